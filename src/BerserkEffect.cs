@@ -1,0 +1,6 @@
+/// <summary>
+/// Adds no behaviour beyond the Effect base.
+/// </summary>
+public class BerserkEffect : Effect
+{
+}

@@ -1,0 +1,298 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class EventProgressionTootip : MonoBehaviour
+{
+	void Awake()
+	{
+		m_RectTransform = transform as RectTransform;
+		m_ZoopAnimation = GetComponentInChildren<ZoopAnimation>(true);
+	}
+	/// <summary>
+	/// A tap anywhere outside the tooltip's rect starts the closing animation; m_Closing blocks
+	/// further taps from restarting it until the animation's callback clears the flag.
+	/// </summary>
+	void Update()
+	{
+		if (!m_Closing && Input.GetMouseButtonDown(0) && !RectTransformUtility.RectangleContainsScreenPoint(m_RectTransform, Input.mousePosition))
+		{
+			m_Closing = true;
+			ZoopAnimation.StartZoop(m_ZoopAnimation.gameObject, false, delegate()
+			{
+				m_Closing = false;
+			});
+		}
+	}
+	public void Setup(GSProgressionEventGoal goalData, long progress, bool collected, RectTransform target)
+	{
+		m_GoalData = goalData;
+		m_Progress = progress;
+		m_Collected = collected;
+		m_TargetTransform = target;
+		// With no tooltip row for this goal, nothing is set up or shown and the tooltip keeps
+		// whatever state it had before.
+		m_Tooltip = GSStaticData<GSTooltip>.ByID(m_GoalData.rewardTooltipID);
+		if (m_Tooltip != null)
+		{
+			SetupDisplay();
+			// The layout must be rebuilt in SetupDisplay before positioning, because the clamping
+			// reads the tooltip's own width and height.
+			SetPosition();
+			// The object is deactivated here so that the zoop-in animation starts it from hidden.
+			base.gameObject.SetActive(false);
+			m_ZoopAnimation.ZoopEvent(true);
+		}
+	}
+	private void SetupDisplay()
+	{
+		GSProgressionEvent gSProgressionEvent = GSStaticData<GSProgressionEvent>.ByID(m_GoalData.progressionEventID);
+		string text = string.Empty;
+		if (gSProgressionEvent != null)
+		{
+			switch (gSProgressionEvent.progressionType)
+			{
+			case GSProgressionEvent.ProgressionType.item:
+			{
+				GSItem item = DB.ItemDB.GetItem(gSProgressionEvent.progressionId);
+				if (item != null)
+				{
+					text = item.localizedDisplayName;
+				}
+				break;
+			}
+			case GSProgressionEvent.ProgressionType.xp:
+				text = "XP";
+				break;
+			case GSProgressionEvent.ProgressionType.summon:
+			case GSProgressionEvent.ProgressionType.bounty:
+			case GSProgressionEvent.ProgressionType.pvp_kills:
+				text = gSProgressionEvent.resourceName.Localize();
+				break;
+			default:
+				Debug.LogWarningFormat("Unsupported progression type during tooltip setup: {0}", new object[]
+				{
+					gSProgressionEvent.progressionType
+				});
+				break;
+			}
+			string text2 = m_Tooltip.headerText.Localize(new object[]
+			{
+				m_GoalData.requiredCount,
+				text
+			});
+			string text3 = string.Empty;
+			GSItem gSItem = GSStaticData<GSItem>.ByID(m_GoalData.rewardItemID.ToString());
+			if (gSItem != null)
+			{
+				List<DB.CraftingDB.QuantityChanceItem> list = new List<DB.CraftingDB.QuantityChanceItem>();
+				int category = gSItem.category;
+				// The reward item's category picks which flattening routine expands it into its
+				// contents; any category other than 2, 8 or 26 goes through FlattenItemQC.
+				if (category != 2)
+				{
+					if (category != 8)
+					{
+						if (category != 26)
+						{
+							list = DB.CraftingDB.FlattenItemQC(m_GoalData.rewardItemID);
+						}
+						else
+						{
+							list = DB.CraftingDB.FlattenMultipurposeQC(gSItem.name_id);
+						}
+					}
+					else
+					{
+						list = DB.CraftingDB.FlattenCraftQC(m_GoalData.rewardItemID);
+					}
+				}
+				else
+				{
+					list = DB.CraftingDB.FlattenPackQC(m_GoalData.rewardItemID);
+				}
+				// Like items are merged so each one appears once, then sorted by category, which
+				// fixes the order of the listed contents.
+				List<DB.CraftingDB.QuantityChanceItem> list2 = new List<DB.CraftingDB.QuantityChanceItem>(DB.CraftingDB.GroupLikeItems(list, true).Values);
+				list2 = DB.CraftingDB.SortItemsByCategory(list2);
+				for (int i = 0; i < list2.Count; i++)
+				{
+					DB.CraftingDB.QuantityChanceItem quantityChanceItem = list2[i];
+					string text4 = quantityChanceItem.item.localizedDisplayName;
+					int? num = null;
+					// For category 3 the first attribute's val1 is read as a class ID, so these
+					// items must have at least one attribute.
+					if (quantityChanceItem.item.category == 3)
+					{
+						List<GSItemAttributes> itemAttributes = DB.ItemDB.GetItemAttributes(quantityChanceItem.item.ID);
+						GSCharacter gSCharacter = GSCharacter.ByClassID(itemAttributes[0].val1);
+						text4 = Core.Str.Build(new string[]
+						{
+							gSCharacter.localizedDisplayName,
+							" ",
+							gSCharacter.localizedName
+						});
+						// For a unit the user already owns, the shown count becomes the summon
+						// group's heroPiecesMin taken from the last non-empty stringValA,
+						// replacing the item's quantity range.
+						if (BlitzHelper.currentUser.GetUnitByClassID(gSCharacter.classID) != null)
+						{
+							string id = null;
+							if (quantityChanceItem.item != null)
+							{
+								List<GSItemAttributes> itemAttributes2 = DB.ItemDB.GetItemAttributes(quantityChanceItem.item.ID);
+								foreach (GSItemAttributes gSItemAttributes in itemAttributes2)
+								{
+									if (!string.IsNullOrEmpty(gSItemAttributes.stringValA))
+									{
+										id = gSItemAttributes.stringValA;
+									}
+								}
+							}
+							if (!string.IsNullOrEmpty(id))
+							{
+								num = new int?(GSSummonGroup.BySummonGroupID(GSStaticData<GSSummonKey>.ByID(id).summonGroupID).heroPiecesMin);
+							}
+							text4 = "TXT_Unit_Owned_Token".Localize(new object[]
+							{
+								text4
+							});
+						}
+					}
+					else if (quantityChanceItem.item.category == 11)
+					{
+						GSCharacter gSCharacter2 = GSCharacter.ByTokenID(quantityChanceItem.item.ID);
+						text4 = Core.Str.Build(new string[]
+						{
+							gSCharacter2.localizedDisplayName,
+							" ",
+							gSCharacter2.localizedName
+						});
+						text4 = "TXT_Unit_Owned_Token".Localize(new object[]
+						{
+							text4
+						});
+					}
+					else if (quantityChanceItem.item.category == 26)
+					{
+						text4 = ((quantityChanceItem.currencyType != LocalUser.CurrencyEnum.coins) ? "Data_GSTooltip_headerText_Crowns".Localize() : "Data_GSTooltip_headerText_Coins".Localize());
+					}
+					// Quantities go before the name: equal min and max give "5 Name", otherwise
+					// "2-5 Name".
+					if (num == null)
+					{
+						if (quantityChanceItem.minQuantity == quantityChanceItem.maxQuantity)
+						{
+							text4 = text4.Insert(0, quantityChanceItem.minQuantity.ToString() + " ");
+						}
+						else
+						{
+							text4 = text4.Insert(0, string.Concat(new object[]
+							{
+								quantityChanceItem.minQuantity,
+								"-",
+								quantityChanceItem.maxQuantity,
+								" "
+							}));
+						}
+					}
+					else
+					{
+						text4 = text4.Insert(0, num.Value.ToString() + " ");
+					}
+					// Every entry but the last gets a trailing ", ", so the contents read as a
+					// single comma-separated line.
+					if (i < list2.Count - 1)
+					{
+						text4 += ", ";
+					}
+					text3 = Core.Str.Build(new string[]
+					{
+						text3,
+						text4
+					});
+				}
+			}
+			string image = m_Tooltip.image;
+			m_Image.SetSprite(image, false);
+			// A goal that is reached but not yet collected shows the collect prompt with the
+			// header as its description; otherwise the header becomes the title and the contents
+			// list the description.
+			if (m_Progress >= m_GoalData.requiredCount && !m_Collected)
+			{
+				m_CollectContainer.SetActive(true);
+				m_TitleText.gameObject.SetActive(false);
+				m_DescriptionText.text = text2;
+			}
+			else
+			{
+				m_CollectContainer.SetActive(false);
+				m_TitleText.gameObject.SetActive(true);
+				m_TitleText.text = text2;
+				m_DescriptionText.text = text3;
+			}
+			base.gameObject.SetActive(true);
+			LayoutRebuilder.ForceRebuildLayoutImmediate(m_RectTransform);
+		}
+	}
+	/// <summary>
+	/// The tooltip is briefly parented to the target with a zero offset so it lands on the target's
+	/// position, then moved back to its old parent and sibling index while keeping that world
+	/// position.
+	/// </summary>
+	private void SetPosition()
+	{
+		Transform parent = m_RectTransform.parent;
+		int siblingIndex = m_RectTransform.GetSiblingIndex();
+		m_RectTransform.SetParent(m_TargetTransform, false);
+		m_RectTransform.anchoredPosition = Vector2.zero;
+		m_RectTransform.SetParent(parent, true);
+		m_RectTransform.SetSiblingIndex(siblingIndex);
+		m_RectTransform.anchoredPosition = GetPosition();
+	}
+	private Vector2 GetPosition()
+	{
+		RectTransform component = base.GetComponentInParent<Canvas>().GetComponent<RectTransform>();
+		float xposition = this.GetXPosition(component);
+		float yposition = this.GetYPosition(component);
+		return new Vector2(xposition, yposition);
+	}
+	private float GetXPosition(RectTransform canvasRect)
+	{
+		float num = m_RectTransform.rect.width * 0.5f;
+		float num2 = canvasRect.rect.width * 0.5f;
+		float x = m_RectTransform.anchoredPosition.x;
+		// Worked example: a 400-wide tooltip at x = 300 on a 1000-wide canvas has its right edge
+		// at 500, which fits; at x = 400 the edge would be 600, so x is pulled back to 300.
+		if (x + num > num2)
+		{
+			x -= x + num - num2;
+		}
+		else if (x - num < -num2)
+		{
+			x += Mathf.Abs(x - num) - num2;
+		}
+		return x;
+	}
+	private float GetYPosition(RectTransform canvasRect)
+	{
+		if (m_TargetTransform == null)
+		{
+			return 0f;
+		}
+		float num = m_RectTransform.rect.height * 0.5f;
+		float num2 = canvasRect.rect.height * 0.5f;
+		// The tooltip is raised by half its own height plus half the target's height and
+		// m_YOffset, which puts it just above the target before clamping.
+		float num3 = m_RectTransform.anchoredPosition.y + num + m_TargetTransform.rect.height * 0.5f + m_YOffset;
+		if (num3 + num > num2)
+		{
+			num3 -= num3 + num - num2;
+		}
+		else if (num3 - num < -num2)
+		{
+			num3 += Mathf.Abs(num3 - num) - num2;
+		}
+		return num3;
+	}
+}

@@ -1,0 +1,62 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+[Serializable]
+public class GSBountyEventBonusCharacter : GSStaticData<GSBountyEventBonusCharacter>
+{
+	public string bountyEventID;
+
+	public string characterID;
+
+	public float killMultiplier;
+
+	/// <summary>
+	/// Maps a bounty event ID to its bonus character IDs. Because the field starts non-null, the
+	/// lazy init in ByBountyEventID never runs, and init must be called directly.
+	/// </summary>
+	private static Dictionary<string, List<string>> idsByBountyEventIDs = new Dictionary<string, List<string>>();
+	public static void init()
+	{
+		GSBountyEventBonusCharacter.idsByBountyEventIDs = new Dictionary<string, List<string>>(GSStaticData<GSBountyEventBonusCharacter>.data.Count);
+		foreach (GSBountyEventBonusCharacter current in GSStaticData<GSBountyEventBonusCharacter>.data.Values)
+		{
+			// Rows without an event ID are logged and left out of the index.
+			if (current.bountyEventID == null)
+			{
+				Debug.LogError("bountyEventID for " + current.id + " is null. Skipping.");
+			}
+			else
+			{
+				if (!GSBountyEventBonusCharacter.idsByBountyEventIDs.ContainsKey(current.bountyEventID))
+				{
+					GSBountyEventBonusCharacter.idsByBountyEventIDs[current.bountyEventID] = new List<string>();
+				}
+				GSBountyEventBonusCharacter.idsByBountyEventIDs[current.bountyEventID].Add(current.id);
+			}
+		}
+	}
+	/// <summary>
+	/// Returns null when the event has no bonus characters. An empty list is only possible when an
+	/// entry holds a null list.
+	/// </summary>
+	public static List<GSBountyEventBonusCharacter> ByBountyEventID(string bountyEventID)
+	{
+		if (GSBountyEventBonusCharacter.idsByBountyEventIDs == null)
+		{
+			GSBountyEventBonusCharacter.init();
+		}
+		if (GSBountyEventBonusCharacter.idsByBountyEventIDs.ContainsKey(bountyEventID))
+		{
+			List<GSBountyEventBonusCharacter> list = new List<GSBountyEventBonusCharacter>();
+			if (GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID] != null)
+			{
+				for (int i = 0; i < GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID].Count; i++)
+				{
+					list.Add(GSStaticData<GSBountyEventBonusCharacter>.ByID(GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID][i]));
+				}
+			}
+			return list;
+		}
+		return null;
+	}
+}

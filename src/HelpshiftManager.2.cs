@@ -1,0 +1,197 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Helpshift;
+
+public partial class HelpshiftManager : Singleton<HelpshiftManager>
+{
+	public HelpshiftManager()
+	{
+	}
+
+	public void Initialize()
+	{
+		Debug.Log("Init Helpshift");
+		m_SDK = new RuntimeImplementation();
+		Debug.Log("[HelpshiftManager] initializing Helpshift.");
+		if (m_SDK != null)
+		{
+			m_SDK.Initialize();
+			Debug.Log("[HelpshiftManager] Helpshift initialized");
+		}
+		else
+		{
+			Debug.LogError("[HelpshiftManager] failed to get the Helpshift Implementation.");
+		}
+	}
+
+	/// <summary>
+	/// Lazily initialises the SDK on first use.
+	/// </summary>
+	public void ShowConversation()
+	{
+		if (m_SDK == null)
+		{
+			Initialize();
+		}
+		if (m_SDK != null)
+		{
+			m_SDK.ShowConversation();
+		}
+	}
+
+	public void ShowFAQs()
+	{
+		if (m_SDK == null)
+		{
+			Initialize();
+		}
+		if (m_SDK != null)
+		{
+			m_SDK.ShowFAQs();
+		}
+	}
+
+	private class EditorImplementation : HelpshiftManager.HelpshiftImplementation
+	{
+		public EditorImplementation() : base()
+		{
+		}
+
+		public override void Initialize()
+		{
+			Debug.Log("EditorImplementation.Initialize()");
+		}
+
+		public override void ShowConversation()
+		{
+			Debug.Log("EditorImplementation.ShowConversation()");
+		}
+
+		public override void ShowFAQs()
+		{
+			Debug.Log("EditorImplementation.ShowFAQs()");
+		}
+	}
+
+	private abstract class HelpshiftImplementation
+	{
+		protected HelpshiftImplementation()
+		{
+		}
+
+		public abstract void Initialize();
+
+		public abstract void ShowConversation();
+
+		public abstract void ShowFAQs();
+	}
+
+	private partial class RuntimeImplementation : HelpshiftManager.HelpshiftImplementation
+	{
+		public RuntimeImplementation() : base()
+		{
+		}
+
+		public override void Initialize()
+		{
+			Debug.Log("RuntimeImplementation.Initialize()");
+			m_SDK = HelpshiftSdk.getInstance();
+			if (m_SDK == null)
+			{
+				Debug.Log("[Helpshift] failed to get instance of HelpshiftSdk.");
+				return;
+			}
+			m_SDK.install();
+			// The user ID is the Helpshift identifier and the username is the display name. The
+			// empty string is passed as the second builder argument.
+			string userName = BlitzHelper.currentUser.ID.ToString();
+			string userName2 = BlitzHelper.currentUser.GetUsername();
+			m_User = new HelpshiftUser.Builder(userName, string.Empty).setName(userName2).build();
+			m_SDK.login(m_User);
+			// NA is the WeChat ID until the asynchronous lookup below replaces it.
+			m_WeChatID = NA;
+			Core.TaskManager.Instance.CreateTask(WaitForLoginUtils()).Start();
+		}
+
+		/// <summary>
+		/// Waits for CMPLoginUtils to exist, then asks for WeChat user info only if the player is
+		/// logged in on that platform.
+		/// </summary>
+		private IEnumerator WaitForLoginUtils()
+		{
+			Debug.LogFormat("Wait for CMPLoginUtils: {0}", new object[] { Time.realtimeSinceStartup });
+			yield return new WaitWhile(delegate()
+			{
+				return CMPLoginUtils.Instance == null;
+			});
+			Debug.LogFormat("CMPLoginUtils available: {0}", new object[] { Time.realtimeSinceStartup });
+			Debug.LogFormat("Helpshift is logged in to WeChat: {0}", new object[] { CMPLoginUtils.Instance.HasLogin(WE_CHAT_PLATFORM_ID) });
+			if (CMPLoginUtils.Instance.HasLogin(WE_CHAT_PLATFORM_ID))
+			{
+				Debug.Log("Getting user info");
+				CMPLoginUtils.OnGetUserInfoSuccess += OnGetWeChatUserInfoSuccess;
+				CMPLoginUtils.Instance.GetUserInfo(WE_CHAT_PLATFORM_ID);
+			}
+		}
+
+		private void OnGetWeChatUserInfoSuccess(string message)
+		{
+			// Unsubscribes first so a later success event does not parse again.
+			CMPLoginUtils.OnGetUserInfoSuccess -= OnGetWeChatUserInfoSuccess;
+			JToken jToken = JToken.Parse(message);
+			JToken jToken2 = jToken["platformContent"];
+			// The union ID is read from platformContent.unionid in the reply JSON.
+			m_WeChatID = jToken2["unionid"].ToObject<string>();
+		}
+
+		public override void ShowConversation()
+		{
+			Debug.Log("RuntimeImplementation.ShowConversation()");
+			m_SDK.showConversationWithMeta(GetUserMetaData());
+		}
+
+		public override void ShowFAQs()
+		{
+			Debug.Log("RuntimeImplementation.ShowFAQs()");
+			m_SDK.showFAQs();
+		}
+
+		private Dictionary<string, object> GetUserMetaData()
+		{
+			int num;
+			// If the key is absent, TryGetValue leaves num at 0, so the spend is reported as 0.
+			BlitzHelper.currentUser.keys.TryGetValue(USD_SPENT_KEY, out num);
+			Dictionary<string, object> dictionary = new Dictionary<string, object>();
+			dictionary.Add("User Level", BlitzHelper.currentUser.GetLevel());
+			dictionary.Add("GPU", SystemInfo.graphicsDeviceName);
+			dictionary.Add("Total Spent USD", num);
+			dictionary.Add("Guild ID", BlitzHelper.currentUser.guildId);
+			dictionary.Add("Guild Rank", BlitzHelper.currentUser.GetGuildRank());
+			dictionary.Add("Trophies", BlitzHelper.currentUser.pvpTrophies);
+			dictionary.Add("Draft Dungeon Floor", DraftDungeonManager.Instance.GetFloorIndex());
+			Dictionary<string, object> dictionary2 = dictionary;
+			// Platform identifiers are sent only when this server property equals 1. Empty values
+			// are sent as NA.
+			if (GSProperties.ByIdAsInt("include platform ids in helpshift metadata") == 1)
+			{
+				string text = SocialManager.Instance.GetPlatformString();
+				if (string.IsNullOrEmpty(text))
+				{
+					text = NA;
+				}
+				string text2 = SocialManager.Instance.PlatformID();
+				if (string.IsNullOrEmpty(text2))
+				{
+					text2 = NA;
+				}
+				dictionary2.Add("WeChat ID", m_WeChatID);
+				dictionary2.Add("Social Platform", text);
+				dictionary2.Add("Social Platform ID", text2);
+			}
+			return dictionary2;
+		}
+	}
+}

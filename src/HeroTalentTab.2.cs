@@ -1,0 +1,42 @@
+using UnityEngine;
+
+/**
+ * Filename: Hero Talent Tab
+ * Description: Deals With Button Layout/functionality inside subMenu_HeroInfo.
+ *              Traits: Button for opening up Talent Menu
+ */
+public partial class HeroTalentTab : MonoBehaviour
+{
+    // Called when Hero is Selected
+    // Toggles visibility depending on Hero Rarity (Hide if Common/Uncommon)
+    public void OnHeroSelected(Character hero, menu_HeroCollections parent)
+    {
+        m_SelectedCharacter = hero;
+        m_Parent = parent;
+        // Heroes below rare hide the tab, but the unlock flag below is still set when a tree
+        // exists.
+        gameObject.SetActive(m_SelectedCharacter.rarity >= Character.Rarity.rare);
+        TalentTree talentTree = GSTalentPreset.GetTalentTree(m_SelectedCharacter.affinity);
+
+        if (talentTree == null)
+        {
+            return;
+        }
+
+        // The flag is never cleared here, so once any hero with a tree is selected it stays true
+        // for later heroes.
+        m_TalentMenuUnlocked = true;
+    }
+
+    public void OnClicked()
+    {
+        if (m_TalentMenuUnlocked == true)
+        {
+            m_Parent.SetMenuState((int)menu_HeroCollections.MenuState.talentState);
+        }
+        else
+        {
+            Tooltip.Get().OpenTooltip("Talent_HeroLevelTooLow");
+        }
+    }
+}

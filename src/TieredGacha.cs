@@ -1,0 +1,12 @@
+using UnityEngine;
+using DB;
+using Common;
+using Spine;
+using Spine.Unity;
+
+/// <summary>
+/// This type adds nothing to StoreEvent.
+/// </summary>
+public class TieredGacha : StoreEvent 
+{
+}

@@ -1,0 +1,8 @@
+public class TransferBeneficialEffectsEffect : TransferEffectsEffect
+{
+    protected override bool ShouldModifyEffect( Effect effect )
+    {
+        // Moves only beneficial effects.
+        return base.ShouldModifyEffect( effect ) && effect.isBeneficial;
+    }
+}

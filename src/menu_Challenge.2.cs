@@ -1,0 +1,10 @@
+public class menu_Challenge : GameMenu
+{
+    /// <summary>
+    /// Setup only dismisses the small loading indicator.
+    /// </summary>
+    public void Setup()
+    {
+        Singleton<LoadingManager>.Instance.HideSmallLoad();
+    }
+}

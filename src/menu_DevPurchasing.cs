@@ -1,0 +1,8 @@
+/// <summary>
+/// Empty placeholder menu; it adds no behaviour beyond GameMenu.
+/// </summary>
+public class menu_DevPurchasing : GameMenu
+{
+	#region Unity lifecycle
+	#endregion
+}

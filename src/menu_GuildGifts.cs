@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class menu_GuildGifts : GameMenu, IGameMenu
+{
+    [SerializeField]
+    private GameObject m_GiftPrefab;
+
+    [SerializeField]
+    private GameObject m_Container;
+
+    [SerializeField]
+    private GameObject m_NoGifts;
+
+    private List<listItem_GuildGifts> m_Entrys = new List<listItem_GuildGifts>();
+
+    private int activeObjects;
+
+    private Dictionary<string, int> stackedEntries = new Dictionary<string, int>();
+
+    public void Init()
+    {
+        AlertManager.Unnotify(19, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.GuildGifts);
+        // A count of -1 means no pooled entries exist yet, so every gift makes a new item.
+        // Otherwise pooled entries are reused in order from index 0.
+        int count = -1;
+        this.stackedEntries.Clear();
+        if (this.m_Entrys.Count > 0)
+        {
+            count = 0;
+        }
+        foreach (ServerObjects.GuildGift current in BlitzHelper.currentUser.GuildGifts)
+        {
+            GSGuildGifts gSGuildGifts = GSGuildGifts.ByNameId(current.giftId);
+            // Gifts whose id has no definition get no entry and do not count as active.
+            if (gSGuildGifts == null)
+            {
+                continue;
+            }
+            // Gifts hiding their giver stack by gift id. The first one gets an entry, and later
+            // ones only raise that entry's counter.
+            if (!gSGuildGifts.show_giver)
+            {
+                if (this.stackedEntries.ContainsKey(current.giftId))
+                {
+                    this.m_Entrys[this.stackedEntries[current.giftId]].IncrementCounter();
+                    continue;
+                }
+                // Records the index this gift's entry will hold: the next pooled slot if one is
+                // left, else the index the new item gets when appended.
+                this.stackedEntries.Add(current.giftId, (this.m_Entrys.Count > count && count >= 0) ? count : this.m_Entrys.Count);
+            }
+            if (this.m_Entrys.Count > count && count >= 0)
+            {
+                this.m_Entrys[count].Init(current, this, gSGuildGifts);
+                this.m_Entrys[count].gameObject.SetActive(true);
+                count++;
+                this.activeObjects++;
+            }
+            else
+            {
+                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_GiftPrefab);
+                gameObject.transform.SetParent(this.m_Container.transform);
+                gameObject.transform.localPosition = Vector3.zero;
+                gameObject.transform.localScale = Vector3.one;
+                listItem_GuildGifts component = gameObject.GetComponent<listItem_GuildGifts>();
+                component.Init(current, this, gSGuildGifts);
+                this.m_Entrys.Add(component);
+                this.activeObjects++;
+            }
+        }
+        // The empty-state object shows only when no entry is active.
+        this.m_NoGifts.SetActive(this.activeObjects <= 0);
+    }
+
+    public override void CloseMenu()
+    {
+        int num = BlitzHelper.currentUser.AvailableGuildGiftsCount();
+        if (num > 0)
+        {
+            // Brings back the alert that Init cleared, so unredeemed gifts still raise it once the
+            // menu closes.
+            AlertManager.Notify(19, num, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.GuildGifts);
+        }
+        base.CloseMenu();
+    }
+
+    /// <summary>
+    /// The item is hidden for later reuse, not destroyed. With all set, the remaining gifts of the
+    /// same id are also removed, as for a stacked entry.
+    /// </summary>
+    public void GiftRedeemed(listItem_GuildGifts redeemer, bool all)
+    {
+        redeemer.gameObject.SetActive(false);
+        this.activeObjects--;
+        this.m_NoGifts.SetActive(this.activeObjects <= 0);
+        BlitzHelper.currentUser.RemoveGift(redeemer.Gift);
+        if (all)
+        {
+            BlitzHelper.currentUser.RemoveGifts(redeemer.GiftID);
+        }
+    }
+
+    public void ChangeTopConfig()
+    {
+        if (VillageManager.Instance != null)
+        {
+            VillageManager.Instance.SetTopVisible(new bool?(true), new bool?(false), new bool?(true), false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted, false, false, false);
+        }
+    }
+}

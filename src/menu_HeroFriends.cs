@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public partial class menu_HeroFriends : GameMenu
+{
+	public void Setup(Character c)
+	{
+		// Clears the list and hides the skill panel first, so reopening for another hero never
+		// leaves rows or skill text from the previous one.
+		this.friendList.Clear();
+		this.m_SkillImg.gameObject.SetActive(false);
+		this.m_TxtFriendSkillName.text = string.Empty;
+		this.m_TxtFriendSkillDesc.text = string.Empty;
+		List<listItem_HeroFriend> list = new List<listItem_HeroFriend>();
+		foreach (int num in BlitzHelper.currentUser.units.Keys)
+		{
+			if (BlitzHelper.currentUser.units[num].classID != c.classID)
+			{
+				int friendshipLevel = BlitzHelper.currentUser.GetFriendshipLevel(c.classID, BlitzHelper.currentUser.units[num].classID);
+				if (friendshipLevel >= 0)
+				{
+					float friendshipPctToNext = BlitzHelper.currentUser.GetFriendshipPctToNext(c.classID, BlitzHelper.currentUser.units[num].classID);
+					// A pair is listed only with at least level 1 or some progress toward it;
+					// level 0 with no progress is skipped, and negative levels never get this far.
+					if (friendshipLevel >= 1 || friendshipPctToNext > 0f)
+					{
+						GameObject gameObject = Object.Instantiate<GameObject>(this.m_ListItemPrefab);
+						listItem_HeroFriend component = gameObject.GetComponent<listItem_HeroFriend>();
+						// The row gets a throwaway level-1 unit built from the class ID only, so
+						// it shows the friend's class rather than the owned unit's own state.
+						component.Setup(new Unit(0, BlitzHelper.currentUser.units[num].classID, 1, 0, 1, "temp", new Dictionary<int, int>(), null), friendshipLevel, friendshipPctToNext);
+						list.Add(component);
+					}
+				}
+			}
+		}
+		if (list.Count > 0)
+		{
+			// Only friendship level orders the rows; ties keep the order of the unit dictionary.
+			list = (from a in list
+			orderby a.FriendLvl descending
+			select a).ToList<listItem_HeroFriend>();
+			foreach (listItem_HeroFriend listItem_HeroFriend in list)
+			{
+				this.friendList.AddItem(listItem_HeroFriend.GetComponent<RectTransform>());
+			}
+		}
+		Skill friendshipSkill = c.friendshipSkill;
+		if (friendshipSkill != null)
+		{
+			this.m_TxtFriendSkillName.text = friendshipSkill.localizedDisplayName.ToUpper();
+			this.m_TxtFriendSkillDesc.text = friendshipSkill.localizedDescription;
+			this.m_SkillImg.gameObject.SetActive(true);
+			this.m_SkillImg.SetSprite(friendshipSkill.img, false);
+		}
+		DB.StoryDB.DoTutorialStoryIfNotDone("Hero Friends", null);
+	}
+
+	public override void OnMenuClose()
+	{
+		MenuBase menuBase = VillageManager.TryGetMenu<menu_HeroCollections>();
+		menuBase.SubmenuClosed();
+	}
+}
