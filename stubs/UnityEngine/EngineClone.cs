@@ -1,0 +1,191 @@
+// Stands in for Unity's serialization as Instantiate and scene/prefab loading use it: copying a hierarchy
+// and its components' fields (the game's classes: public or [SerializeField] fields, by Unity's rules;
+// the stand-ins' own classes: all their fields), remapping references inside the copied hierarchy,
+// and filling a component's serialized reference fields with blank objects of their declared type.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    internal static partial class Engine
+    {
+        static readonly HashSet<Type> engineBases = new HashSet<Type> { typeof(object), typeof(ValueType), typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(Transform), typeof(RectTransform) };
+        internal static bool IsStub(Type t) => t.Assembly == typeof(Object).Assembly;
+
+        internal static IEnumerable<FieldInfo> Fields(Type type, bool serializedOnly)
+        {
+            for (var t = type; t != null && !engineBases.Contains(t); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!serializedOnly || IsSerialized(f)) yield return f;
+        }
+        internal static bool IsSerialized(FieldInfo f) =>
+            !f.IsInitOnly && !f.IsNotSerialized && !f.IsLiteral
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(SerializeReference), false))
+            && SerializableType(f.FieldType);
+        internal static bool SerializableType(Type t)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (t.IsArray) return t.GetArrayRank() == 1 && !t.GetElementType().IsArray && SerializableType(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return SerializableType(t.GetGenericArguments()[0]);
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsAbstract || t.IsPointer) return false;
+            if (IsStub(t)) return t.IsValueType || t.IsSerializable;
+            if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
+            return t.IsSerializable && !t.IsGenericTypeDefinition;
+        }
+
+        static object CopyValue(object v, Dictionary<Object, Object> map, int depth)
+        {
+            if (v == null) return null;
+            if (v is Object o) return map != null && map.TryGetValue(o, out var m) ? m : o;
+            var t = v.GetType();
+            if (t.IsPrimitive || t.IsEnum || v is string || (t.IsValueType && IsStub(t))) return v;
+            if (v is Array arr)
+            {
+                var n = Array.CreateInstance(t.GetElementType(), arr.Length);
+                for (int i = 0; i < arr.Length; i++) n.SetValue(CopyValue(arr.GetValue(i), map, depth), i);
+                return n;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var n = (IList)Activator.CreateInstance(t);
+                foreach (var x in (IList)v) n.Add(CopyValue(x, map, depth));
+                return n;
+            }
+            if (v is Events.UnityEventBase) return Activator.CreateInstance(t, true);
+            if (depth > 7 || !SerializableType(t)) return v;
+            var copy = RuntimeHelpers.GetUninitializedObject(t);
+            CopyFields(v, copy, map, true, depth + 1);
+            return copy;
+        }
+        static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool serializedOnly, int depth)
+        {
+            foreach (var f in Fields(src.GetType(), serializedOnly))
+            {
+                var v = f.GetValue(src);
+                f.SetValue(dst, serializedOnly || v is Object || v is Array || v is IList || v is Events.UnityEventBase ? CopyValue(v, map, depth) : v);
+            }
+        }
+
+        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        {
+            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!(original is GameObject) && !(original is Component))
+            {
+                var o = original.ShallowCopy();
+                o.objName = original.objName + "(Clone)";
+                return o;
+            }
+            var src = original as GameObject ?? ((Component)original).go;
+            var map = new Dictionary<Object, Object>();
+            GameObject root;
+            int savedAsset = assetMode;
+            assetMode = 0; batch++;
+            try
+            {
+                root = CopyTree(src, map, true);
+                foreach (var kv in map.ToArray())
+                    if (kv.Key is Component sc && !(sc is Transform))
+                        CopyFields(sc, kv.Value, map, !IsStub(sc.GetType()), 0);
+                var rt = root.transform;
+                if (!Object.IsNull(parent)) rt.SetParent(parent, worldStays);
+                if (pos.HasValue) { rt.position = pos.Value; rt.rotation = rot.Value; }
+            }
+            finally { batch--; assetMode = savedAsset; }
+            Activate(root);
+            return original is GameObject ? root : map[original];
+        }
+        static GameObject CopyTree(GameObject src, Dictionary<Object, Object> map, bool isRoot)
+        {
+            var g = new GameObject(isRoot ? src.objName + "(Clone)" : src.objName);
+            var st = src.transform;
+            if (st is RectTransform srt) ToRect(g).CopyRect(srt);
+            else g.transform.lp = st.lp;
+            g.transform.lr = st.lr; g.transform.ls = st.ls;
+            g.selfActive = src.selfActive; g.tag = src.tag; g.layer = src.layer;
+            map[src] = g; map[st] = g.transform;
+            foreach (var c in src.comps.Skip(1).ToArray())
+            {
+                if (c.destroyed) continue;
+                var n = (Component)RuntimeHelpers.GetUninitializedObject(c.GetType());
+                n.go = g;
+                try { c.GetType().GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(n, null); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                if (c is Behaviour b) ((Behaviour)n).enabledFlag = b.enabledFlag;
+                g.comps.Add(n);
+                map[c] = n;
+            }
+            foreach (var ch in st.children.ToArray())
+            {
+                var cg = CopyTree(ch.go, map, false);
+                cg.transform.parentT = g.transform;
+                g.transform.children.Add(cg.transform);
+            }
+            return g;
+        }
+
+        // ---- blank objects for serialized references ----
+        internal static void Fill(Component c)
+        {
+            if (Object.IsNull(c) || IsStub(c.GetType())) return;
+            foreach (var f in Fields(c.GetType(), true).ToArray())
+            {
+                var cur = f.GetValue(c);
+                if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
+                if (f.FieldType.IsValueType) continue;
+                var v = Blank(f.FieldType, f.Name, c.go);
+                if (v != null) f.SetValue(c, v);
+            }
+        }
+        internal static object Blank(Type ft, string name, GameObject owner)
+        {
+            if (ft == typeof(string)) return "";
+            if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
+            if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+            if (ft == typeof(GameObject)) return Child(owner, name);
+            if (typeof(Component).IsAssignableFrom(ft))
+            {
+                if (ft.IsAbstract) return null;
+                var ch = Child(owner, name);
+                if (ft == typeof(Transform)) return ch.transform;
+                return AddComponent(ch, ft);
+            }
+            if (typeof(ScriptableObject).IsAssignableFrom(ft)) { if (ft.IsAbstract) return null; var so = ScriptableObject.CreateInstance(ft); so.objName = name; return so; }
+            if (typeof(Object).IsAssignableFrom(ft)) return ft.IsAbstract ? null : NewAsset(ft, name);
+            if (ft.IsClass && !ft.IsAbstract && SerializableType(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                return Activator.CreateInstance(ft, true);
+            return null;
+        }
+        static GameObject Child(GameObject owner, string name)
+        {
+            if (owner.isAsset) assetMode++;
+            GameObject ch;
+            try { ch = new GameObject(name); } finally { if (owner.isAsset) assetMode--; }
+            if (owner.transform is RectTransform) ToRect(ch);
+            ch.transform.SetParent(owner.transform, false);
+            return ch;
+        }
+        internal static Object NewAsset(Type t, string name)
+        {
+            var o = (Object)Activator.CreateInstance(t, true);
+            o.objName = name;
+            return o;
+        }
+        internal static GameObject MakePrefab(string name, Type compType)
+        {
+            assetMode++; batch++;
+            try
+            {
+                var g = new GameObject(name);
+                ToRect(g);
+                var t = compType ?? FindType(name, typeof(MonoBehaviour));
+                if (t != null) Fill(g.GetComponent(t) ?? AddComponent(g, t));
+                return g;
+            }
+            finally { batch--; assetMode--; }
+        }
+    }
+}

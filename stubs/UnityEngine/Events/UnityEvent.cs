@@ -1,0 +1,65 @@
+// Stands in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T...> with listeners
+// added at run time (AddListener, RemoveListener, RemoveAllListeners, Invoke).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
+    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
+    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
+    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        internal readonly List<Delegate> calls = new List<Delegate>();
+        protected void Add(Delegate d) { if (d != null) calls.Add(d); }
+        protected void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
+        protected Delegate[] Snapshot() => calls.ToArray();
+        public void RemoveAllListeners() => calls.Clear();
+        public int GetPersistentEventCount() => 0;
+        public string GetPersistentMethodName(int index) => null;
+        public Object GetPersistentTarget(int index) => null;
+        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => Add(call);
+        public void RemoveListener(UnityAction call) => Remove(call);
+        public void Invoke() { foreach (UnityAction c in Snapshot()) c(); }
+    }
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => Add(call);
+        public void RemoveListener(UnityAction<T0> call) => Remove(call);
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in Snapshot()) c(arg0); }
+    }
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
+        public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> c in Snapshot()) c(arg0, arg1); }
+    }
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2) { foreach (UnityAction<T0, T1, T2> c in Snapshot()) c(arg0, arg1, arg2); }
+    }
+    [Serializable]
+    public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2, T3> call) => Add(call);
+        public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => Remove(call);
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3) { foreach (UnityAction<T0, T1, T2, T3> c in Snapshot()) c(arg0, arg1, arg2, arg3); }
+    }
+}

@@ -1,0 +1,121 @@
+// Stands in for UnityEngine.GameObject: a named node holding a Transform and components, active flags,
+// tags, and the lookups (Find, FindWithTag, GetComponent...) over the stand-in's live objects.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> comps = new List<Component>();
+        internal bool selfActive = true;
+        internal bool isAsset;
+        internal int sceneHandle;
+        string tagValue = "Untagged";
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, null) { }
+        public GameObject(string name, params Type[] components)
+        {
+            objName = name;
+            isAsset = Engine.assetMode > 0;
+            bool rect = components != null && components.Contains(typeof(RectTransform));
+            var t = rect ? new RectTransform() : new Transform();
+            t.go = this;
+            comps.Add(t);
+            Engine.Register(this);
+            if (components != null)
+                foreach (var c in components)
+                    if (c != typeof(Transform) && c != typeof(RectTransform)) AddComponent(c);
+        }
+
+        public Transform transform => (Transform)comps[0];
+        public GameObject gameObject => this;
+        public bool activeSelf => selfActive;
+        public bool activeInHierarchy
+        {
+            get
+            {
+                if (destroyed || isAsset) return false;
+                for (var t = transform; t != null; t = t.parentT)
+                    if (!t.go.selfActive) return false;
+                return true;
+            }
+        }
+        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
+        public string tag { get => tagValue; set => tagValue = value; }
+        public int layer { get; set; }
+        public bool isStatic { get; set; }
+        public Scene scene => new Scene(sceneHandle);
+
+        public void SetActive(bool value)
+        {
+            if (destroyed || value == selfActive) return;
+            if (value) { selfActive = true; if (activeInHierarchy) Engine.Activate(this); }
+            else { bool was = activeInHierarchy; selfActive = false; if (was) Engine.Deactivate(this); }
+        }
+        public bool CompareTag(string tag) => tagValue == tag;
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+        public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType);
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public Component GetComponent(Type type) { foreach (var c in comps) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
+        public Component GetComponent(string type) { foreach (var c in comps) if (!c.destroyed && c.GetType().Name == type) return c; return null; }
+        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null && (object)component is Object o && o; }
+        public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
+        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+        public Component[] GetComponents(Type type) => comps.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+        public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+        public Component GetComponentInChildren(Type type, bool includeInactive) => Engine.InChildren(this, type, includeInactive).FirstOrDefault();
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.InChildren(this, typeof(T), includeInactive).Cast<T>().ToArray();
+        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Engine.InChildren(this, type, includeInactive).ToArray();
+        public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
+        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)Engine.InParent(this, typeof(T), includeInactive).FirstOrDefault();
+        public Component GetComponentInParent(Type type) => Engine.InParent(this, type, false).FirstOrDefault();
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Engine.InParent(this, typeof(T), includeInactive).Cast<T>().ToArray();
+
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(new[] { this }, methodName, value, options);
+        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+            => Engine.SendMessage(Engine.Subtree(this).ToArray(), methodName, parameter, options);
+        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            var list = new List<GameObject>();
+            for (var t = transform; t != null; t = t.parentT) list.Add(t.go);
+            Engine.SendMessage(list.ToArray(), methodName, value, options);
+        }
+
+        public static GameObject Find(string name)
+        {
+            if (name.Contains('/'))
+            {
+                var parts = name.TrimStart('/');
+                int i = parts.IndexOf('/');
+                string first = parts.Substring(0, i);
+                foreach (var r in Engine.Roots())
+                    if (r.name == first && r.activeInHierarchy)
+                    {
+                        var t = r.transform.Find(parts.Substring(i + 1));
+                        if (t != null && t.go.activeInHierarchy) return t.go;
+                    }
+                return null;
+            }
+            return Engine.Live().FirstOrDefault(g => g.objName == name && g.activeInHierarchy);
+        }
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+        public static GameObject FindGameObjectWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
+        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tagValue == tag && g.activeInHierarchy).ToArray();
+    }
+}

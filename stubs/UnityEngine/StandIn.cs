@@ -1,0 +1,34 @@
+// The stand-in engine's API for the host program (the start program that replaces the Unity player):
+//   StandIn.RegisterScene(name, build)  - what SceneManager.LoadScene(name) runs: build() creates the scene's
+//                                         root objects (new GameObject, AddComponent...); their Awake/OnEnable
+//                                         run after build() returns, Start/Update on the next frames.
+//   StandIn.LoadFirstScene(name)        - loads the first scene at once.
+//   StandIn.RunFrame(dt)                - one frame: time advances by dt seconds (scaled by Time.timeScale).
+//   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
+//   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
+//   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
+//                                         as a scene would have filled them (one level deep).
+// Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
+// (unmapped hosts other than loopback get a network error); GAME_RESOURCES is the Resources folder on disk;
+// STANDIN_PLAYERPREFS the PlayerPrefs file; STANDIN_PERSISTENT the persistentDataPath; STANDIN_SEED seeds Random.
+using System;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    public static class StandIn
+    {
+        public static void RegisterScene(string name, Action build) => SceneManager.Register(name, build);
+        public static void LoadFirstScene(string name) => SceneManager.LoadNow(name, LoadSceneMode.Single);
+        public static void RunFrame(float deltaTime = 1f / 60f) => Engine.RunFrame(deltaTime);
+        public static int Run(float seconds, float deltaTime = 1f / 60f)
+        {
+            int frames = 0;
+            for (float t = 0; t < seconds - 1e-6f; t += deltaTime) { Engine.RunFrame(Math.Min(deltaTime, seconds - t)); frames++; }
+            return frames;
+        }
+        public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
+        public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
+    }
+}
