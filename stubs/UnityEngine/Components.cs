@@ -1,0 +1,425 @@
+// Stands in for Unity's scene components that draw, animate or play sound (Camera, Renderer, SpriteRenderer,
+// ParticleSystem, Animator, Animation, AudioSource...): plain components that keep what is set. Nothing is
+// drawn or played. The Animator keeps its parameters and a current state whose normalizedTime runs with
+// Time at its speed (no clips exist here, so a state lasts one second).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public struct Ray
+    {
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float d) => origin + direction * d;
+    }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+        public static Camera current => main;
+        public static Camera[] allCameras => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray();
+        public static int allCamerasCount => allCameras.Length;
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float fieldOfView { get; set; } = 60f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public float depth { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
+        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
+        public RenderTexture targetTexture { get; set; }
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+        public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
+        public int pixelWidth => (int)pixelRect.width;
+        public int pixelHeight => (int)pixelRect.height;
+        public float aspect { get => pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight; set { } }
+        public bool allowHDR { get; set; }
+        public bool allowMSAA { get; set; }
+        public void Render() { }
+        public void ResetAspect() { }
+
+        float HalfHeight(float dist) => orthographic ? orthographicSize : dist * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float hh = HalfHeight(v.z), hw = hh * aspect;
+            return transform.TransformPoint(new Vector3((v.x * 2 - 1) * hw, (v.y * 2 - 1) * hh, v.z));
+        }
+        public Vector3 WorldToViewportPoint(Vector3 w)
+        {
+            var l = transform.InverseTransformPoint(w);
+            float hh = HalfHeight(l.z), hw = hh * aspect;
+            return new Vector3(hw == 0 ? 0.5f : (l.x / hw + 1) / 2, hh == 0 ? 0.5f : (l.y / hh + 1) / 2, l.z);
+        }
+        public Vector3 ScreenToViewportPoint(Vector3 s) { var r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
+        public Vector3 ViewportToScreenPoint(Vector3 v) { var r = pixelRect; return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z); }
+        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
+        public Vector3 WorldToScreenPoint(Vector3 w) => ViewportToScreenPoint(WorldToViewportPoint(w));
+        public Ray ScreenPointToRay(Vector3 s)
+        {
+            var near = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
+            return new Ray(near, orthographic ? transform.forward : near - transform.position);
+        }
+        public Ray ViewportPointToRay(Vector3 v) => ScreenPointToRay(ViewportToScreenPoint(v));
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume { get; set; } = 1f;
+        public static bool pause { get; set; }
+    }
+
+    public class Light : Behaviour
+    {
+        public Color color { get; set; } = Color.white;
+        public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f;
+    }
+
+    public class Renderer : Component
+    {
+        Material[] mats = new Material[0];
+        public bool enabled { get; set; } = true;
+        public bool isVisible => enabled && gameObject.activeInHierarchy;
+        public Material sharedMaterial { get => mats.Length > 0 ? mats[0] : null; set => mats = new[] { value }; }
+        public Material[] sharedMaterials { get => (Material[])mats.Clone(); set => mats = (Material[])value.Clone(); }
+        public Material material
+        {
+            get { if (mats.Length == 0) return null; if (!ownMats) OwnMaterials(); return mats[0]; }
+            set { mats = new[] { value }; ownMats = true; }
+        }
+        public Material[] materials
+        {
+            get { if (!ownMats) OwnMaterials(); return (Material[])mats.Clone(); }
+            set { mats = (Material[])value.Clone(); ownMats = true; }
+        }
+        bool ownMats;
+        void OwnMaterials() { mats = mats.Select(m => m == null ? null : (Material)Instantiate(m)).ToArray(); ownMats = true; }
+        public int sortingOrder { get; set; }
+        public string sortingLayerName { get; set; } = "Default";
+        public int sortingLayerID { get; set; }
+        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
+        public bool receiveShadows { get; set; } = true;
+        public int lightmapIndex { get; set; } = -1;
+        public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1, 1, 0, 0);
+        public void GetPropertyBlock(MaterialPropertyBlock block) { }
+        public void SetPropertyBlock(MaterialPropertyBlock block) { }
+    }
+    public sealed class MaterialPropertyBlock
+    {
+        readonly Dictionary<string, object> props = new Dictionary<string, object>();
+        public void SetColor(string name, Color c) => props[name] = c;
+        public void SetFloat(string name, float f) => props[name] = f;
+        public void SetTexture(string name, Texture t) => props[name] = t;
+        public void Clear() => props.Clear();
+    }
+    public class MeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
+    public sealed class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get => mesh; set => mesh = value; } }
+    public enum SpriteDrawMode { Simple, Sliced, Tiled }
+    public sealed class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool flipX { get; set; }
+        public bool flipY { get; set; }
+        public SpriteDrawMode drawMode { get; set; }
+        public Vector2 size { get; set; }
+    }
+    public sealed class LineRenderer : Renderer
+    {
+        Vector3[] points = new Vector3[0];
+        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+        public bool useWorldSpace { get; set; } = true;
+        public void SetPosition(int index, Vector3 p) => points[index] = p;
+        public Vector3 GetPosition(int index) => points[index];
+        public void SetPositions(Vector3[] p) { for (int i = 0; i < Math.Min(p.Length, points.Length); i++) points[i] = p[i]; }
+    }
+    public sealed class TrailRenderer : Renderer
+    {
+        public float time { get; set; } = 5f;
+        public bool emitting { get; set; } = true;
+        public void Clear() { }
+    }
+
+    // ---- animation ----
+    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
+    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+    public class RuntimeAnimatorController : Object { internal RuntimeAnimatorController() { } public AnimationClip[] animationClips { get; } = new AnimationClip[0]; }
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        readonly Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
+        public AnimatorOverrideController() { objName = ""; }
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; objName = ""; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public AnimationClip this[string name] { get => overrides.TryGetValue(name, out var c) ? c : null; set => overrides[name] = value; }
+        public AnimationClip this[AnimationClip clip] { get => this[clip.name]; set => this[clip.name] = value; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        internal int hash;
+        internal float norm, len;
+        internal bool looping;
+        public int shortNameHash => hash;
+        public int fullPathHash => hash;
+        public int nameHash => hash;
+        public float normalizedTime => norm;
+        public float length => len;
+        public float speed => 1f;
+        public float speedMultiplier => 1f;
+        public bool loop => looping;
+        public bool IsName(string name) => Animator.StringToHash(name) == hash || Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)) == hash;
+        public bool IsTag(string tag) => false;
+    }
+    public struct AnimatorClipInfo { public AnimationClip clip => null; public float weight => 0; }
+
+    public class Animator : Behaviour
+    {
+        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        int stateHash;
+        float stateStart;
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        public float speed { get; set; } = 1f;
+        public bool applyRootMotion { get; set; }
+        public AnimatorCullingMode cullingMode { get; set; }
+        public AnimatorUpdateMode updateMode { get; set; }
+        public bool keepAnimatorControllerStateOnDisable { get; set; }
+        public bool isInitialized => runtimeAnimatorController != null;
+        public bool hasBoundPlayables => false;
+        public int layerCount => 1;
+
+        static readonly uint[] crc = Enumerable.Range(0, 256).Select(n => { uint c = (uint)n; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1; return c; }).ToArray();
+        public static int StringToHash(string name)
+        {
+            uint c = 0xFFFFFFFFu;
+            foreach (var b in Encoding.UTF8.GetBytes(name ?? "")) c = crc[(c ^ b) & 0xFF] ^ (c >> 8);
+            return (int)(c ^ 0xFFFFFFFFu);
+        }
+        float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
+        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
+        public void SetTrigger(int id) => parameters[id] = true;
+        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
+        public void ResetTrigger(int id) => parameters[id] = false;
+        public void SetBool(string name, bool v) => parameters[StringToHash(name)] = v;
+        public void SetBool(int id, bool v) => parameters[id] = v;
+        public bool GetBool(string name) => GetBool(StringToHash(name));
+        public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
+        public void SetInteger(string name, int v) => parameters[StringToHash(name)] = v;
+        public void SetInteger(int id, int v) => parameters[id] = v;
+        public int GetInteger(string name) => GetInteger(StringToHash(name));
+        public int GetInteger(int id) => parameters.TryGetValue(id, out var v) && v is int i ? i : 0;
+        public void SetFloat(string name, float v) => parameters[StringToHash(name)] = v;
+        public void SetFloat(int id, float v) => parameters[id] = v;
+        public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
+        public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
+        public void Play(string stateName) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f);
+        public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
+        public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime);
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { stateHash = stateNameHash; stateStart = Now - normalizedTime; }
+        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0f) => Play(stateName, layer, normalizedTime);
+        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = 0f) => Play(stateName, layer, fixedTime);
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = stateHash, len = 1f, norm = (Now - stateStart) * speed };
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        public bool IsInTransition(int layerIndex) => false;
+        public bool HasState(int layerIndex, int stateID) => true;
+        public void Rebind() { parameters.Clear(); stateHash = 0; stateStart = Now; }
+        public void Update(float deltaTime) => stateStart -= deltaTime;
+        public float GetLayerWeight(int layerIndex) => 1f;
+        public void SetLayerWeight(int layerIndex, float weight) { }
+        public int GetLayerIndex(string layerName) => 0;
+        public T GetBehaviour<T>() where T : StateMachineBehaviour => null;
+        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => new T[0];
+    }
+
+    public class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+    }
+
+    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public sealed class AnimationClip : Object
+    {
+        public AnimationClip() { objName = ""; }
+        public float length { get; set; } = 1f;
+        public float frameRate { get; set; } = 60f;
+        public WrapMode wrapMode { get; set; }
+        public bool legacy { get; set; }
+        public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
+    }
+    public sealed class AnimationState
+    {
+        internal float start;
+        public AnimationClip clip { get; internal set; }
+        public string name { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public float length => clip != null ? clip.length : 1f;
+        public float time { get => (Time.time - start) * speed; set => start = Time.time - value / (speed == 0 ? 1 : speed); }
+        public float normalizedTime { get => time / length; set => time = value * length; }
+        public float weight { get; set; } = 1f;
+        public bool enabled { get; set; }
+        public WrapMode wrapMode { get; set; }
+    }
+    public sealed class Animation : Behaviour, IEnumerable
+    {
+        readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        AnimationState playing;
+        public AnimationClip clip { get; set; }
+        public bool playAutomatically { get; set; } = true;
+        public WrapMode wrapMode { get; set; }
+        public bool isPlaying => playing != null && (playing.wrapMode == WrapMode.Loop || playing.time < playing.length);
+        public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : null;
+        public int GetClipCount() => states.Count;
+        public AnimationClip GetClip(string name) => this[name]?.clip;
+        public void AddClip(AnimationClip c, string newName) => states[newName] = new AnimationState { clip = c, name = newName };
+        public void RemoveClip(string name) => states.Remove(name);
+        public bool IsPlaying(string name) => isPlaying && playing.name == name;
+        public bool Play() => clip != null ? Play(clip.name) : false;
+        public bool Play(PlayMode mode) => Play();
+        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
+        public bool Play(string animation, PlayMode mode)
+        {
+            if (!states.TryGetValue(animation, out var s))
+            {
+                if (clip == null || clip.name != animation) return false;
+                states[animation] = s = new AnimationState { clip = clip, name = animation };
+            }
+            playing = s; s.enabled = true; s.time = 0;
+            return true;
+        }
+        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
+        public void Stop() { if (playing != null) playing.enabled = false; playing = null; }
+        public void Stop(string name) { if (playing?.name == name) Stop(); }
+        public void Rewind() { if (playing != null) playing.time = 0; }
+        public void Sample() { }
+        public IEnumerator GetEnumerator() => states.Values.ToList().GetEnumerator();
+    }
+
+    [Serializable]
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0; }
+        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+    }
+    [Serializable]
+    public class AnimationCurve
+    {
+        public Keyframe[] keys = new Keyframe[0];
+        public WrapMode preWrapMode { get; set; }
+        public WrapMode postWrapMode { get; set; }
+        public AnimationCurve() { }
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
+        public int length => keys.Length;
+        public Keyframe this[int index] => keys[index];
+        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
+        public int AddKey(Keyframe key) { var l = keys.ToList(); l.Add(key); keys = l.OrderBy(k => k.time).ToArray(); return Array.IndexOf(keys, key); }
+        public void RemoveKey(int index) { var l = keys.ToList(); l.RemoveAt(index); keys = l.ToArray(); }
+        public int MoveKey(int index, Keyframe key) { RemoveKey(index); return AddKey(key); }
+        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
+        {
+            float s = t1 == t0 ? 0 : (v1 - v0) / (t1 - t0);
+            return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
+        }
+        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
+        public static AnimationCurve Constant(float t0, float t1, float v) => new AnimationCurve(new Keyframe(t0, v), new Keyframe(t1, v));
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0;
+            if (keys.Length == 1) return keys[0].value;
+            var first = keys[0]; var last = keys[keys.Length - 1];
+            float span = last.time - first.time;
+            if (span > 0 && (time < first.time || time > last.time))
+            {
+                var mode = time < first.time ? preWrapMode : postWrapMode;
+                if (mode == WrapMode.Loop) time = first.time + Mathf.Repeat(time - first.time, span);
+                else if (mode == WrapMode.PingPong) time = first.time + Mathf.PingPong(time - first.time, span);
+            }
+            if (time <= first.time) return first.value;
+            if (time >= last.time) return last.value;
+            int i = 0;
+            while (keys[i + 1].time < time) i++;
+            var a = keys[i]; var b = keys[i + 1];
+            float dt = b.time - a.time;
+            if (dt <= 0) return b.value;
+            if (float.IsInfinity(a.outTangent) || float.IsInfinity(b.inTangent)) return a.value;
+            float t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+            return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+        }
+    }
+
+    // ---- sound ----
+    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public class AudioSource : Behaviour
+    {
+        float started = -1;
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public int priority { get; set; } = 128;
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+        public bool ignoreListenerPause { get; set; }
+        public bool ignoreListenerVolume { get; set; }
+        public AudioRolloffMode rolloffMode { get; set; }
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public float time { get => isPlaying ? Time.time - started : 0; set => started = Time.time - value; }
+        public bool isPlaying => started >= 0 && (loop || clip == null || Time.time - started < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
+        public void Play() => started = Time.time;
+        public void Play(ulong delay) => started = Time.time;
+        public void PlayDelayed(float delay) => started = Time.time + delay;
+        public void PlayOneShot(AudioClip c) { }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
+        public void Stop() => started = -1;
+        public void Pause() => started = -1;
+        public void UnPause() { }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+}
+
+namespace UnityEngine.Audio
+{
+    public class AudioMixer : Object
+    {
+        readonly Dictionary<string, float> values = new Dictionary<string, float>();
+        internal AudioMixer() { }
+        public bool SetFloat(string name, float value) { values[name] = value; return true; }
+        public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
+        public bool ClearFloat(string name) => values.Remove(name);
+        public AudioMixerGroup[] FindMatchingGroups(string subPath) => new AudioMixerGroup[0];
+        public AudioMixerSnapshot FindSnapshot(string name) => null;
+    }
+    public class AudioMixerGroup : Object { internal AudioMixerGroup() { } public AudioMixer audioMixer { get; internal set; } }
+    public class AudioMixerSnapshot : Object { internal AudioMixerSnapshot() { } public void TransitionTo(float timeToReach) { } }
+}

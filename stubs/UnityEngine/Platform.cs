@@ -1,0 +1,224 @@
+// Stands in for Unity's device and settings classes: Input (no input device: nothing pressed, no touches),
+// Physics (no colliders, so no hits), SystemInfo, QualitySettings, RenderSettings, LightmapSettings, Gizmos,
+// Graphics, Handheld, TouchScreenKeyboard, Caching (nothing cached) and LayerMask. They keep what is set.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323, Mouse1 = 324 }
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public struct Touch { public int fingerId { get; set; } public Vector2 position { get; set; } public Vector2 deltaPosition { get; set; } public TouchPhase phase { get; set; } public int tapCount { get; set; } }
+
+    public static class Input
+    {
+        public static Vector3 mousePosition => Vector3.zero;
+        public static Vector2 mouseScrollDelta => Vector2.zero;
+        public static bool multiTouchEnabled { get; set; } = true;
+        public static int touchCount => 0;
+        public static Touch[] touches => new Touch[0];
+        public static bool touchSupported => true;
+        public static bool anyKey => false;
+        public static bool anyKeyDown => false;
+        public static string inputString => "";
+        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
+        public static bool GetMouseButton(int button) => false;
+        public static bool GetMouseButtonDown(int button) => false;
+        public static bool GetMouseButtonUp(int button) => false;
+        public static bool GetKey(KeyCode key) => false;
+        public static bool GetKey(string name) => false;
+        public static bool GetKeyDown(KeyCode key) => false;
+        public static bool GetKeyDown(string name) => false;
+        public static bool GetKeyUp(KeyCode key) => false;
+        public static bool GetKeyUp(string name) => false;
+        public static bool GetButton(string name) => false;
+        public static bool GetButtonDown(string name) => false;
+        public static bool GetButtonUp(string name) => false;
+        public static float GetAxis(string name) => 0f;
+        public static float GetAxisRaw(string name) => 0f;
+    }
+
+    public struct LayerMask
+    {
+        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        public int value { get; set; }
+        public static implicit operator int(LayerMask m) => m.value;
+        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+        public static int NameToLayer(string layerName) => names.IndexOf(layerName);
+        public static string LayerToName(int layer) => layer >= 0 && layer < names.Count ? names[layer] : "";
+        public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int i = NameToLayer(n); if (i >= 0) m |= 1 << i; } return m; }
+    }
+
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Transform transform => null;
+        public Collider collider => null;
+    }
+    public class Collider : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
+    public static class Physics
+    {
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = default; return false; }
+        public static RaycastHit[] RaycastAll(Ray ray) => new RaycastHit[0];
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => new RaycastHit[0];
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) => new RaycastHit[0];
+    }
+
+    public static class SystemInfo
+    {
+        public static string deviceModel => "StandIn";
+        public static string deviceName => Environment.MachineName;
+        public static string deviceUniqueIdentifier => Environment.GetEnvironmentVariable("STANDIN_DEVICE_ID") ?? "standin-device";
+        public static string operatingSystem => Environment.OSVersion.ToString();
+        public static string graphicsDeviceName => "None";
+        public static int graphicsMemorySize => 0;
+        public static int graphicsShaderLevel => 0;
+        public static int systemMemorySize => 0;
+        public static int processorCount => Environment.ProcessorCount;
+        public static bool supportsVibration => false;
+    }
+
+    public static class QualitySettings
+    {
+        static int level;
+        public static string[] names => new[] { "Low", "Medium", "High" };
+        public static int GetQualityLevel() => level;
+        public static void SetQualityLevel(int index) => level = index;
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
+        public static int antiAliasing { get; set; }
+        public static int vSyncCount { get; set; } = 1;
+    }
+
+    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
+    public static class RenderSettings
+    {
+        public static bool fog { get; set; }
+        public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
+        public static Color fogColor { get; set; } = Color.gray;
+        public static float fogDensity { get; set; } = 0.01f;
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; } = 300f;
+        public static Color ambientLight { get; set; } = Color.black;
+        public static float ambientIntensity { get; set; } = 1f;
+    }
+
+    public enum LightmapsMode { NonDirectional, CombinedDirectional }
+    public sealed class LightmapData
+    {
+        public Texture2D lightmapColor { get; set; }
+        public Texture2D lightmapDir { get; set; }
+        public Texture2D shadowMask { get; set; }
+    }
+    public static class LightmapSettings
+    {
+        public static LightmapData[] lightmaps { get; set; } = new LightmapData[0];
+        public static LightmapsMode lightmapsMode { get; set; }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color { get; set; } = Color.white;
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+        public static void DrawSphere(Vector3 center, float radius) { }
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawCube(Vector3 center, Vector3 size) { }
+        public static void DrawWireCube(Vector3 center, Vector3 size) { }
+    }
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
+        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
+    }
+    public static class Handheld
+    {
+        public static void Vibrate() { }
+    }
+
+    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public class TouchScreenKeyboard
+    {
+        public enum Status { Visible, Done, Canceled, LostFocus }
+        public static bool isSupported => false;
+        public static bool visible { get; private set; }
+        public static Rect area => new Rect(0, 0, 0, 0);
+        public static bool hideInput { get; set; }
+        public string text { get; set; }
+        public bool active { get; set; }
+        public Status status { get; private set; } = Status.Visible;
+        public bool done => status == Status.Done;
+        public bool wasCanceled => status == Status.Canceled;
+        public int characterLimit { get; set; }
+        TouchScreenKeyboard(string text) { this.text = text; active = true; }
+        public static TouchScreenKeyboard Open(string text) => new TouchScreenKeyboard(text);
+        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "") => new TouchScreenKeyboard(text);
+    }
+
+    public struct Hash128 : IEquatable<Hash128>
+    {
+        readonly ulong a, b;
+        public Hash128(ulong a, ulong b) { this.a = a; this.b = b; }
+        public bool isValid => a != 0 || b != 0;
+        public static Hash128 Parse(string s)
+        {
+            s = (s ?? "").PadRight(32, '0');
+            return new Hash128(Convert.ToUInt64(s.Substring(0, 16), 16), Convert.ToUInt64(s.Substring(16, 16), 16));
+        }
+        public static Hash128 Compute(string data)
+        {
+            ulong h1 = 14695981039346656037UL, h2 = 1099511628211UL;
+            foreach (char c in data ?? "") { h1 = (h1 ^ c) * 1099511628211UL; h2 = (h2 ^ c) * 14695981039346656037UL + 1; }
+            return new Hash128(h1, h2);
+        }
+        public override string ToString() => a.ToString("x16") + b.ToString("x16");
+        public bool Equals(Hash128 o) => a == o.a && b == o.b;
+        public override bool Equals(object o) => o is Hash128 h && Equals(h);
+        public override int GetHashCode() => (a ^ b).GetHashCode();
+        public static bool operator ==(Hash128 x, Hash128 y) => x.Equals(y);
+        public static bool operator !=(Hash128 x, Hash128 y) => !x.Equals(y);
+    }
+    public static class Caching
+    {
+        public static bool ready => true;
+        public static bool ClearCache() => true;
+        public static bool IsVersionCached(string url, Hash128 hash) => false;
+        public static bool IsVersionCached(string url, int version) => false;
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface IUserProfile { string userName { get; } string id { get; } bool isFriend { get; } }
+    public interface ILocalUser : IUserProfile { void Authenticate(Action<bool> callback); void Authenticate(Action<bool, string> callback); bool authenticated { get; } bool underage { get; } IUserProfile[] friends { get; } }
+    public interface IAchievement { string id { get; set; } double percentCompleted { get; set; } bool completed { get; } bool hidden { get; } DateTime lastReportedDate { get; } void ReportProgress(Action<bool> callback); }
+    public interface ISocialPlatform { ILocalUser localUser { get; } }
+}
+
+namespace UnityEngine
+{
+    using UnityEngine.SocialPlatforms;
+    public static class Social
+    {
+        sealed class NoUser : ILocalUser
+        {
+            public string userName => "";
+            public string id => "";
+            public bool isFriend => false;
+            public bool authenticated => false;
+            public bool underage => false;
+            public IUserProfile[] friends => new IUserProfile[0];
+            public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
+            public void Authenticate(Action<bool, string> callback) => callback?.Invoke(false, "not available");
+        }
+        static readonly ILocalUser user = new NoUser();
+        public static ILocalUser localUser => user;
+        public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
+        public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(new IAchievement[0]);
+        public static void ShowAchievementsUI() { }
+        public static void ShowLeaderboardUI() { }
+    }
+}
