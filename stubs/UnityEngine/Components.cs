@@ -42,6 +42,28 @@ namespace UnityEngine
         public float aspect { get => pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight; set { } }
         public bool allowHDR { get; set; }
         public bool allowMSAA { get; set; }
+        Matrix4x4? projection;
+        public Matrix4x4 projectionMatrix
+        {
+            get
+            {
+                if (projection.HasValue) return projection.Value;
+                var m = Matrix4x4.zero;
+                float n = nearClipPlane, f = farClipPlane;
+                if (orthographic)
+                {
+                    m.m00 = 1 / (orthographicSize * aspect); m.m11 = 1 / orthographicSize; m.m22 = -2 / (f - n); m.m23 = -(f + n) / (f - n); m.m33 = 1;
+                }
+                else
+                {
+                    float c = 1 / Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
+                    m.m00 = c / aspect; m.m11 = c; m.m22 = -(f + n) / (f - n); m.m23 = -2 * f * n / (f - n); m.m32 = -1;
+                }
+                return m;
+            }
+            set => projection = value;
+        }
+        public void ResetProjectionMatrix() => projection = null;
         public void Render() { }
         public void ResetAspect() { }
 
@@ -157,6 +179,12 @@ namespace UnityEngine
     public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
     public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+    public class AnimatorControllerParameter
+    {
+        public string name { get; set; }
+        public int nameHash => Animator.StringToHash(name);
+        public AnimatorControllerParameterType type { get; set; }
+    }
     public class RuntimeAnimatorController : Object { internal RuntimeAnimatorController() { } public AnimationClip[] animationClips { get; } = new AnimationClip[0]; }
     public class AnimatorOverrideController : RuntimeAnimatorController
     {
@@ -188,7 +216,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
+        readonly Dictionary<int, object> values = new Dictionary<int, object>();
         int stateHash;
         float stateStart;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
@@ -200,6 +228,7 @@ namespace UnityEngine
         public bool isInitialized => runtimeAnimatorController != null;
         public bool hasBoundPlayables => false;
         public int layerCount => 1;
+        public AnimatorControllerParameter[] parameters => new AnimatorControllerParameter[0];
 
         static readonly uint[] crc = Enumerable.Range(0, 256).Select(n => { uint c = (uint)n; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1; return c; }).ToArray();
         public static int StringToHash(string name)
@@ -209,23 +238,23 @@ namespace UnityEngine
             return (int)(c ^ 0xFFFFFFFFu);
         }
         float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
-        public void SetTrigger(string name) => parameters[StringToHash(name)] = true;
-        public void SetTrigger(int id) => parameters[id] = true;
-        public void ResetTrigger(string name) => parameters[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => parameters[id] = false;
-        public void SetBool(string name, bool v) => parameters[StringToHash(name)] = v;
-        public void SetBool(int id, bool v) => parameters[id] = v;
+        public void SetTrigger(string name) => values[StringToHash(name)] = true;
+        public void SetTrigger(int id) => values[id] = true;
+        public void ResetTrigger(string name) => values[StringToHash(name)] = false;
+        public void ResetTrigger(int id) => values[id] = false;
+        public void SetBool(string name, bool v) => values[StringToHash(name)] = v;
+        public void SetBool(int id, bool v) => values[id] = v;
         public bool GetBool(string name) => GetBool(StringToHash(name));
-        public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
-        public void SetInteger(string name, int v) => parameters[StringToHash(name)] = v;
-        public void SetInteger(int id, int v) => parameters[id] = v;
+        public bool GetBool(int id) => values.TryGetValue(id, out var v) && v is bool b && b;
+        public void SetInteger(string name, int v) => values[StringToHash(name)] = v;
+        public void SetInteger(int id, int v) => values[id] = v;
         public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => parameters.TryGetValue(id, out var v) && v is int i ? i : 0;
-        public void SetFloat(string name, float v) => parameters[StringToHash(name)] = v;
-        public void SetFloat(int id, float v) => parameters[id] = v;
+        public int GetInteger(int id) => values.TryGetValue(id, out var v) && v is int i ? i : 0;
+        public void SetFloat(string name, float v) => values[StringToHash(name)] = v;
+        public void SetFloat(int id, float v) => values[id] = v;
         public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
-        public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
+        public float GetFloat(int id) => values.TryGetValue(id, out var v) && v is float f ? f : 0f;
         public void Play(string stateName) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime);
@@ -237,7 +266,7 @@ namespace UnityEngine
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
         public bool IsInTransition(int layerIndex) => false;
         public bool HasState(int layerIndex, int stateID) => true;
-        public void Rebind() { parameters.Clear(); stateHash = 0; stateStart = Now; }
+        public void Rebind() { values.Clear(); stateHash = 0; stateStart = Now; }
         public void Update(float deltaTime) => stateStart -= deltaTime;
         public float GetLayerWeight(int layerIndex) => 1f;
         public void SetLayerWeight(int layerIndex, float weight) { }
@@ -410,8 +439,10 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.Audio
 {
+    public enum AudioMixerUpdateMode { Normal, UnscaledTime }
     public class AudioMixer : Object
     {
+        public AudioMixerUpdateMode updateMode { get; set; }
         readonly Dictionary<string, float> values = new Dictionary<string, float>();
         internal AudioMixer() { }
         public bool SetFloat(string name, float value) { values[name] = value; return true; }

@@ -8,6 +8,7 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public sealed class GameObject : Object
     {
@@ -114,6 +115,7 @@ namespace UnityEngine
             }
             return Engine.Live().FirstOrDefault(g => g.objName == name && g.activeInHierarchy);
         }
+        public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString() }; g.AddComponent<MeshRenderer>(); return g; }
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tagValue == tag && g.activeInHierarchy).ToArray();

@@ -98,6 +98,8 @@ namespace UnityEngine
         public float startSize { get => settings.startSize.constant; set => settings.startSize = value; }
         public float startSpeed { get => settings.startSpeed.constant; set => settings.startSpeed = value; }
         public float duration => settings.duration;
+        public float emissionRate { get => settings.rateOverTime.constant; set => settings.rateOverTime = value; }
+        public float startRotation { get => settings.startRotation.constant; set => settings.startRotation = value; }
         public bool loop { get => settings.loop; set => settings.loop = value; }
         public float time { get => playStart < 0 ? 0 : Time.time - playStart; set => playStart = Time.time - value; }
         public bool isPlaying => playStart >= 0 && !paused && (settings.loop || time < settings.duration + settings.startLifetime.constant);

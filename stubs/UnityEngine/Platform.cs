@@ -58,6 +58,37 @@ namespace UnityEngine
         public Collider collider => null;
     }
     public class Collider : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+        public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
+    }
+    public struct Ray2D
+    {
+        Vector2 dir;
+        public Vector2 origin { get; set; }
+        public Vector2 direction { get => dir; set => dir = value.normalized; }
+        public Ray2D(Vector2 origin, Vector2 direction) { this.origin = origin; dir = direction.normalized; }
+        public Vector2 GetPoint(float distance) => origin + dir * distance;
+    }
+    public struct Plane
+    {
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
+        public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
+        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(normal, point) + distance;
+        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0;
+        public bool Raycast(Ray ray, out float enter)
+        {
+            float v = Vector3.Dot(ray.direction, normal), n = -Vector3.Dot(ray.origin, normal) - distance;
+            if (Mathf.Approximately(v, 0f)) { enter = 0f; return false; }
+            enter = n / v;
+            return enter > 0f;
+        }
+    }
     public static class Physics
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
@@ -221,4 +252,29 @@ namespace UnityEngine
         public static void ShowAchievementsUI() { }
         public static void ShowLeaderboardUI() { }
     }
+}
+
+namespace UnityEngine
+{
+    // Stands in for AndroidJavaClass / AndroidJavaObject: there is no Java VM here; calls are recorded and
+    // answer the type's default value.
+    public class AndroidJavaObject : IDisposable
+    {
+        public static readonly List<string> calls = new List<string>();
+        internal readonly string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; calls.Add("new " + className); }
+        public void Call(string methodName, params object[] args) => calls.Add(className + "." + methodName);
+        public T Call<T>(string methodName, params object[] args) { calls.Add(className + "." + methodName); return default; }
+        public void CallStatic(string methodName, params object[] args) => calls.Add(className + "." + methodName);
+        public T CallStatic<T>(string methodName, params object[] args) { calls.Add(className + "." + methodName); return default; }
+        public T Get<T>(string fieldName) => Field<T>(fieldName);
+        public T GetStatic<T>(string fieldName) => Field<T>(fieldName);
+        T Field<T>(string fieldName)
+        {
+            calls.Add(className + "." + fieldName);
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(className + "." + fieldName) : default;
+        }
+        public void Dispose() { }
+    }
+    public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 }

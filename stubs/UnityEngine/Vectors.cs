@@ -137,6 +137,8 @@ namespace UnityEngine
         public static Vector4 one => new Vector4(1, 1, 1, 1);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z + w * w);
         public float sqrMagnitude => x * x + y * y + z * z + w * w;
+        public Vector4 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        public void Normalize() => this = normalized;
         public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
         public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
