@@ -57,13 +57,29 @@ namespace UnityEngine
         public Transform transform => null;
         public Collider collider => null;
     }
-    public class Collider : Component { public bool enabled { get; set; } = true; public bool isTrigger { get; set; } }
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+        public Bounds bounds => WorldBounds();
+        internal virtual Bounds WorldBounds() => new Bounds(transform.position, Vector3.zero);
+        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
+    }
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public int direction { get; set; } = 1;
+        internal override Bounds WorldBounds()
+        {
+            var s = Vector3.zero; s[direction] = Mathf.Max(height, radius * 2);
+            for (int i = 0; i < 3; i++) if (i != direction) s[i] = radius * 2;
+            var b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+            var ls = transform.lossyScale;
+            b.size = Vector3.Scale(s, new Vector3(Mathf.Abs(ls.x), Mathf.Abs(ls.y), Mathf.Abs(ls.z)));
+            return b;
+        }
     }
     public struct Ray2D
     {
