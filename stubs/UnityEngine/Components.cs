@@ -402,7 +402,7 @@ namespace UnityEngine
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
     public class AudioSource : Behaviour
     {
-        float started = -1;
+        float playStart = -1;
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
@@ -417,15 +417,15 @@ namespace UnityEngine
         public AudioRolloffMode rolloffMode { get; set; }
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public float time { get => isPlaying ? Time.time - started : 0; set => started = Time.time - value; }
-        public bool isPlaying => started >= 0 && (loop || clip == null || Time.time - started < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
-        public void Play() => started = Time.time;
-        public void Play(ulong delay) => started = Time.time;
-        public void PlayDelayed(float delay) => started = Time.time + delay;
+        public float time { get => isPlaying ? Time.time - playStart : 0; set => playStart = Time.time - value; }
+        public bool isPlaying => playStart >= 0 && (loop || clip == null || Time.time - playStart < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
+        public void Play() => playStart = Time.time;
+        public void Play(ulong delay) => playStart = Time.time;
+        public void PlayDelayed(float delay) => playStart = Time.time + delay;
         public void PlayOneShot(AudioClip c) { }
         public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public void Stop() => started = -1;
-        public void Pause() => started = -1;
+        public void Stop() => playStart = -1;
+        public void Pause() => playStart = -1;
         public void UnPause() { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }

@@ -66,7 +66,15 @@ namespace UnityEngine
             foreach (var f in Fields(src.GetType(), serializedOnly))
             {
                 var v = f.GetValue(src);
-                f.SetValue(dst, serializedOnly || v is Object || v is Array || v is IList || v is Events.UnityEventBase ? CopyValue(v, map, depth) : v);
+                if (serializedOnly || v == null || v is Object || v is string || v is Array || v is Events.UnityEventBase || v.GetType().IsValueType
+                    || (v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>)))
+                    f.SetValue(dst, CopyValue(v, map, depth));
+                else if (IsStub(v.GetType()) && depth < 8 && !(v is Delegate))
+                {
+                    var copy = RuntimeHelpers.GetUninitializedObject(v.GetType());
+                    CopyFields(v, copy, map, false, depth + 1);
+                    f.SetValue(dst, copy);
+                }
             }
         }
 
@@ -75,7 +83,7 @@ namespace UnityEngine
             if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             if (!(original is GameObject) && !(original is Component))
             {
-                var o = original.ShallowCopy();
+                var o = original is Material m ? new Material(m) : original.ShallowCopy();
                 o.objName = original.objName + "(Clone)";
                 return o;
             }
@@ -181,8 +189,9 @@ namespace UnityEngine
             {
                 var g = new GameObject(name);
                 ToRect(g);
-                var t = compType ?? FindType(name, typeof(MonoBehaviour));
-                if (t != null) Fill(g.GetComponent(t) ?? AddComponent(g, t));
+                var t = FindType(name, typeof(MonoBehaviour));
+                if (t != null) Fill(AddComponent(g, t));
+                if (compType != null && !compType.IsAbstract && g.GetComponent(compType) == null) Fill(AddComponent(g, compType));
                 return g;
             }
             finally { batch--; assetMode--; }

@@ -14,7 +14,8 @@ namespace UnityEngine
         sealed class UnityFields : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type t) =>
-                Engine.Fields(t, true).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).Reverse().Cast<MemberInfo>().ToList();
+                Engine.Fields(t, true).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).OrderBy(f => Depth(f.DeclaringType)).ThenBy(f => f.MetadataToken).Cast<MemberInfo>().ToList();
+            static int Depth(Type t) { int d = 0; for (; t != null; t = t.BaseType) d++; return d; }
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
             {
                 var p = base.CreateProperty(member, memberSerialization);

@@ -43,8 +43,7 @@ namespace UnityEngine
             if (type == typeof(Object) || type == typeof(GameObject)) return Engine.MakePrefab(name, null);
             if (typeof(Component).IsAssignableFrom(type))
             {
-                var g = Engine.MakePrefab(name, type.IsAbstract ? null : type);
-                return g.GetComponent(type);
+                return Engine.MakePrefab(name, type).GetComponent(type);
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
             if (typeof(ScriptableObject).IsAssignableFrom(type)) { var so = ScriptableObject.CreateInstance(type); so.name = name; return so; }
