@@ -369,6 +369,31 @@ namespace UnityEngine
             }
         }
 
+        internal static void Broadcast(string name, object arg)
+        {
+            foreach (var b in all.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.ToArray()).OfType<MonoBehaviour>())
+                if (!b.destroyed && HasMethod(b, name)) CallNamed(b, name, arg, false);
+        }
+        static bool initDone, afterInitDone;
+        internal static void RunInitializeOnLoad(bool afterScene)
+        {
+            if (afterScene ? afterInitDone : initDone) return;
+            if (afterScene) afterInitDone = true; else initDone = true;
+            var stubs = typeof(Object).Assembly.GetName().Name;
+            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == stubs)))
+            {
+                Type[] types;
+                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
+                foreach (var t in types)
+                    foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                        if (a == null || m.GetParameters().Length != 0 || m.ContainsGenericParameters) continue;
+                        if ((a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterScene) Invoke(m, null, null);
+                    }
+            }
+        }
+
         // ---- the frame ----
         static bool inFrame;
         internal static void RunFrame(float dt)

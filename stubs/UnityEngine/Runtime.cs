@@ -138,6 +138,7 @@ namespace UnityEngine
         {
             if (wantsToQuit != null) foreach (Func<bool> f in wantsToQuit.GetInvocationList()) if (!f()) return;
             quitRequested = true;
+            Engine.Broadcast("OnApplicationQuit", null);
             quitting?.Invoke();
             PlayerPrefs.Save();
         }

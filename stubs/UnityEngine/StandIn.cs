@@ -2,7 +2,9 @@
 //   StandIn.RegisterScene(name, build)  - what SceneManager.LoadScene(name) runs: build() creates the scene's
 //                                         root objects (new GameObject, AddComponent...); their Awake/OnEnable
 //                                         run after build() returns, Start/Update on the next frames.
-//   StandIn.LoadFirstScene(name)        - loads the first scene at once.
+//   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
+//                                         methods before and after it as their load type says.
+//   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
 //   StandIn.RunFrame(dt)                - one frame: time advances by dt seconds (scaled by Time.timeScale).
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
@@ -20,7 +22,17 @@ namespace UnityEngine
     public static class StandIn
     {
         public static void RegisterScene(string name, Action build) => SceneManager.Register(name, build);
-        public static void LoadFirstScene(string name) => SceneManager.LoadNow(name, LoadSceneMode.Single);
+        public static void LoadFirstScene(string name)
+        {
+            Engine.RunInitializeOnLoad(false);
+            SceneManager.LoadNow(name, LoadSceneMode.Single);
+            Engine.RunInitializeOnLoad(true);
+        }
+        public static void Pause(bool paused)
+        {
+            Engine.Broadcast("OnApplicationFocus", !paused);
+            Engine.Broadcast("OnApplicationPause", paused);
+        }
         public static void RunFrame(float deltaTime = 1f / 60f) => Engine.RunFrame(deltaTime);
         public static int Run(float seconds, float deltaTime = 1f / 60f)
         {
