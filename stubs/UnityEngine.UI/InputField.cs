@@ -1,0 +1,90 @@
+// Stand-in for UnityEngine.UI.InputField: setting text to a new value raises onValueChanged and shows it
+// in textComponent. A click or ActivateInputField starts an edit; DeactivateInputField ends it and raises
+// onEndEdit. No keyboard is read: the host program sets text.
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class InputField : Selectable, IPointerClickHandler
+    {
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        private string m_Text = string.Empty;
+        private Text m_TextComponent;
+        private bool m_AllowInput;
+        private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
+        private SubmitEvent m_OnEndEdit = new SubmitEvent();
+
+        public OnChangeEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public SubmitEvent onEndEdit
+        {
+            get { return m_OnEndEdit; }
+            set { m_OnEndEdit = value; }
+        }
+
+        public Text textComponent
+        {
+            get { return m_TextComponent; }
+            set { m_TextComponent = value; }
+        }
+
+        public string text
+        {
+            get { return m_Text; }
+            set
+            {
+                string newText = value ?? string.Empty;
+                if (m_Text == newText)
+                {
+                    return;
+                }
+                m_Text = newText;
+                if (m_TextComponent != null)
+                {
+                    m_TextComponent.text = m_Text;
+                }
+                m_OnValueChanged.Invoke(m_Text);
+            }
+        }
+
+        protected void SelectAll()
+        {
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            ActivateInputField();
+        }
+
+        public void ActivateInputField()
+        {
+            if (!IsActive() || !IsInteractable())
+            {
+                return;
+            }
+            m_AllowInput = true;
+        }
+
+        public void DeactivateInputField()
+        {
+            if (!m_AllowInput)
+            {
+                return;
+            }
+            m_AllowInput = false;
+            m_OnEndEdit.Invoke(m_Text);
+        }
+    }
+}

@@ -1,0 +1,102 @@
+// Stand-in for UnityEngine.UI.ScrollRect: keeps its content, viewport, directions, velocity and
+// normalized position; setting a new position raises onValueChanged. Content is not moved: no layout is computed.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class ScrollRect : EventSystems.UIBehaviour
+    {
+        public enum MovementType
+        {
+            Unrestricted,
+            Elastic,
+            Clamped
+        }
+
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
+
+        private RectTransform m_Content;
+        private RectTransform m_Viewport;
+        private bool m_Horizontal = true;
+        private bool m_Vertical = true;
+        private MovementType m_MovementType = MovementType.Elastic;
+        private Vector2 m_NormalizedPosition;
+        private Vector2 m_Velocity;
+        private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+
+        public RectTransform content
+        {
+            get { return m_Content; }
+            set { m_Content = value; }
+        }
+
+        public RectTransform viewport
+        {
+            get { return m_Viewport; }
+            set { m_Viewport = value; }
+        }
+
+        public bool horizontal
+        {
+            get { return m_Horizontal; }
+            set { m_Horizontal = value; }
+        }
+
+        public bool vertical
+        {
+            get { return m_Vertical; }
+            set { m_Vertical = value; }
+        }
+
+        public MovementType movementType
+        {
+            get { return m_MovementType; }
+            set { m_MovementType = value; }
+        }
+
+        public Vector2 velocity
+        {
+            get { return m_Velocity; }
+            set { m_Velocity = value; }
+        }
+
+        public ScrollRectEvent onValueChanged
+        {
+            get { return m_OnValueChanged; }
+            set { m_OnValueChanged = value; }
+        }
+
+        public Vector2 normalizedPosition
+        {
+            get { return m_NormalizedPosition; }
+            set
+            {
+                if (m_NormalizedPosition == value)
+                {
+                    return;
+                }
+                m_NormalizedPosition = value;
+                m_OnValueChanged.Invoke(m_NormalizedPosition);
+            }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get { return m_NormalizedPosition.x; }
+            set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
+        }
+
+        public float verticalNormalizedPosition
+        {
+            get { return m_NormalizedPosition.y; }
+            set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); }
+        }
+
+        public virtual void StopMovement()
+        {
+            m_Velocity = Vector2.zero;
+        }
+    }
+}
