@@ -1,10 +1,13 @@
-// Stand-in for UnityEngine.UI.Graphic, the base of what the UI draws: keeps its colour, material and
-// raycast target. Nothing is drawn; a cross-fade sets the CanvasRenderer at once.
+// Stand-in for UnityEngine.UI.Graphic, the base of what the UI draws: keeps its colour, material (the
+// shared default UI material when none is set) and raycast target. Nothing is drawn; a cross-fade sets
+// the CanvasRenderer at once.
 
 namespace UnityEngine.UI
 {
     public class Graphic : EventSystems.UIBehaviour
     {
+        private static Material s_DefaultUI;
+
         private Color m_Color = Color.white;
         private Material m_Material;
         private bool m_RaycastTarget = true;
@@ -17,7 +20,19 @@ namespace UnityEngine.UI
 
         public virtual Material material
         {
-            get { return m_Material; }
+            get
+            {
+                if (m_Material != null)
+                {
+                    return m_Material;
+                }
+                if (s_DefaultUI == null)
+                {
+                    s_DefaultUI = new Material(Shader.Find("UI/Default"));
+                    s_DefaultUI.name = "Default UI Material";
+                }
+                return s_DefaultUI;
+            }
             set { m_Material = value; }
         }
 

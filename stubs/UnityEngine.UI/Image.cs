@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.Image: keeps its sprite, fill method, origin and amount; nothing is drawn.
-// SetNativeSize sizes the RectTransform to the sprite's rect.
+// SetNativeSize sizes the RectTransform to the sprite's rect in canvas units.
 
 namespace UnityEngine.UI
 {
@@ -54,7 +54,10 @@ namespace UnityEngine.UI
             {
                 return;
             }
-            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
+            // The canvas keeps Unity's default of 100 reference pixels per unit.
+            float pixelsPerUnit = m_Sprite.pixelsPerUnit / 100f;
+            rectTransform.anchorMax = rectTransform.anchorMin;
+            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width / pixelsPerUnit, m_Sprite.rect.height / pixelsPerUnit);
         }
     }
 }
