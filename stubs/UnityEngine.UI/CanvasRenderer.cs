@@ -16,6 +16,11 @@ namespace UnityEngine
             m_Color = color;
         }
 
+        public float GetAlpha()
+        {
+            return m_Color.a;
+        }
+
         public void SetAlpha(float alpha)
         {
             m_Color.a = alpha;

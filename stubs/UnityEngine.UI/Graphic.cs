@@ -52,6 +52,10 @@ namespace UnityEngine.UI
             get { return transform as RectTransform; }
         }
 
+        public virtual void SetNativeSize()
+        {
+        }
+
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
         {
             CanvasRenderer canvasRenderer = GetComponent<CanvasRenderer>();

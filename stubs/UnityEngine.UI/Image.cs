@@ -48,7 +48,7 @@ namespace UnityEngine.UI
             get { return m_Sprite != null ? m_Sprite.texture : null; }
         }
 
-        public virtual void SetNativeSize()
+        public override void SetNativeSize()
         {
             if (m_Sprite == null || rectTransform == null)
             {
