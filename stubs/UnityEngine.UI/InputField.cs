@@ -61,6 +61,7 @@ namespace UnityEngine.UI
 
         protected void SelectAll()
         {
+            // No caret or selection is kept, as no keyboard edits the text.
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)

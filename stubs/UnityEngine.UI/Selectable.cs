@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.UI.Selectable: keeps its interactable state and target graphic, and finds the
-// nearest enabled selectable above or below it (automatic navigation by position).
+// Stand-in for UnityEngine.UI.Selectable: keeps its interactable state and target graphic (by default the
+// Graphic on its own object, as the editor sets it), and finds the nearest enabled selectable above or
+// below it (automatic navigation by position).
 using System.Collections.Generic;
 
 namespace UnityEngine.UI
