@@ -5,6 +5,8 @@ namespace I2.Loc
 	[AddComponentMenu("I2/Localization/SetLanguage Button")]
 	public partial class SetLanguage : MonoBehaviour 
 	{
+		public string _Language;
+
 		void OnClick( )
 		{
 			ApplyLanguage();

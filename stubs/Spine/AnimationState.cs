@@ -1,0 +1,137 @@
+// Stands in for the Spine runtime's animation state (Spine): tracks of queued animations whose time runs
+// on as the state is updated; a non-looping animation raises Complete when its time runs out and the
+// next queued one follows. Nothing is drawn or posed, and with no timeline data no Event is raised.
+using System.Collections.Generic;
+
+namespace Spine
+{
+    public class Animation
+    {
+        // With no skeleton data to read, an animation lasts this long.
+        internal const float DefaultDuration = 1f;
+
+        public string name;
+        public float duration;
+
+        public Animation(string name, float duration)
+        {
+            this.name = name;
+            this.duration = duration;
+        }
+
+        public string Name => name;
+        public float Duration => duration;
+    }
+
+    public class EventData
+    {
+        public string name;
+        public string Name => name;
+        public EventData(string name) { this.name = name; }
+    }
+
+    public class Event
+    {
+        public EventData Data { get; }
+        public Event(EventData data) { Data = data; }
+    }
+
+    public class TrackEntry
+    {
+        public Animation animation;
+        public bool loop;
+        public float delay, time, endTime, timeScale = 1f;
+        internal int trackIndex;
+        internal TrackEntry next;
+        internal float lastCompleted;
+
+        public event AnimationState.TrackEntryDelegate Complete;
+
+        public Animation Animation => animation;
+        public bool Loop { get => loop; set => loop = value; }
+        public float Time { get => time; set => time = value; }
+        public float EndTime { get => endTime; set => endTime = value; }
+        public float TimeScale { get => timeScale; set => timeScale = value; }
+
+        internal void RaiseComplete(AnimationState state, int loopCount)
+        {
+            Complete?.Invoke(state, trackIndex, loopCount);
+            state.RaiseComplete(trackIndex, loopCount);
+        }
+    }
+
+    public class AnimationState
+    {
+        public delegate void TrackEntryDelegate(AnimationState state, int trackIndex, int loopCount);
+        public delegate void EventDelegate(AnimationState state, int trackIndex, Event e);
+
+        public event TrackEntryDelegate Complete;
+        public event EventDelegate Event;
+
+        readonly SkeletonData data;
+        readonly List<TrackEntry> tracks = new List<TrackEntry>();
+
+        public float timeScale = 1f;
+        public float TimeScale { get => timeScale; set => timeScale = value; }
+
+        public AnimationState(SkeletonData data) { this.data = data; }
+
+        public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
+
+        public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
+        {
+            var entry = NewEntry(trackIndex, animationName, loop, 0f);
+            while (tracks.Count <= trackIndex) tracks.Add(null);
+            tracks[trackIndex] = entry;
+            return entry;
+        }
+
+        // A delay of 0 or less starts the animation that long after the end of the one before it.
+        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay)
+        {
+            var last = GetCurrent(trackIndex);
+            if (last == null) return SetAnimation(trackIndex, animationName, loop);
+            while (last.next != null) last = last.next;
+            if (delay <= 0f) delay += last.endTime;
+            last.next = NewEntry(trackIndex, animationName, loop, delay);
+            return last.next;
+        }
+
+        TrackEntry NewEntry(int trackIndex, string animationName, bool loop, float delay)
+        {
+            var animation = data.FindAnimation(animationName);
+            return new TrackEntry { animation = animation, loop = loop, delay = delay, endTime = animation.duration, trackIndex = trackIndex };
+        }
+
+        public void ClearTracks() => tracks.Clear();
+
+        public void Update(float delta)
+        {
+            delta *= timeScale;
+            for (int i = 0; i < tracks.Count; i++)
+            {
+                var entry = tracks[i];
+                if (entry == null) continue;
+                float before = entry.time;
+                entry.time += delta * entry.timeScale;
+                if (entry.endTime > 0f && entry.time >= entry.endTime)
+                {
+                    int count = (int)(entry.time / entry.endTime);
+                    if (entry.loop ? count > (int)(before / entry.endTime) : entry.lastCompleted == 0f)
+                    {
+                        entry.lastCompleted = entry.time;
+                        entry.RaiseComplete(this, count);
+                    }
+                }
+                var next = entry.next;
+                if (next != null && entry.time >= next.delay)
+                {
+                    next.time = entry.time - next.delay;
+                    tracks[i] = next;
+                }
+            }
+        }
+
+        internal void RaiseComplete(int trackIndex, int loopCount) => Complete?.Invoke(this, trackIndex, loopCount);
+    }
+}
