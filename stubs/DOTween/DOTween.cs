@@ -5,9 +5,7 @@ using UnityEngine;
 
 namespace DG.Tweening
 {
-    public enum LoopType { Restart, Yoyo }
     public enum AxisConstraint { None = 0, X = 2, Y = 4, Z = 8, W = 16 }
-    public enum RotateMode { Fast, FastBeyond360 }
 
     public static class DOTween
     {
@@ -38,7 +36,7 @@ namespace DG.Tweening
         {
             int n = 0;
             foreach (var t in tweens.ToArray())
-                if (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)) { t.Kill(complete); n++; }
+                if (Equals(t.target, targetOrId)) { t.Kill(complete); n++; }
             return n;
         }
 
@@ -61,7 +59,7 @@ namespace DG.Tweening
             {
                 if (!t.active) continue;
                 // A tween whose target object was destroyed is dropped without its callbacks.
-                if (t.target is Object o && o == null) { t.active = false; tweens.Remove(t); continue; }
+                if (t.TargetGone) { t.active = false; tweens.Remove(t); continue; }
                 t.Advance(t.independentUpdate ? Time.unscaledDeltaTime : Time.deltaTime);
             }
         }

@@ -48,13 +48,12 @@ namespace DG.Tweening
         public static Tweener DOScale(this Transform target, float endValue, float duration) =>
             target.DOScale(new Vector3(endValue, endValue, endValue), duration);
 
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        // Turns each axis the short way round.
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration) =>
             To(target, duration, tw =>
             {
                 Vector3 s = target.eulerAngles;
-                Vector3 d = mode == RotateMode.Fast
-                    ? new Vector3(ShortDelta(s.x, endValue.x), ShortDelta(s.y, endValue.y), ShortDelta(s.z, endValue.z))
-                    : endValue - s;
+                var d = new Vector3(ShortDelta(s.x, endValue.x), ShortDelta(s.y, endValue.y), ShortDelta(s.z, endValue.z));
                 return k => target.eulerAngles = s + d * k;
             });
 

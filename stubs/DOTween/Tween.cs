@@ -9,34 +9,26 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal object target, id;
-        internal float duration, delay, elapsed;
+        internal object target;
+        internal float duration, elapsed;
         internal int loops = 1, completedLoops;
-        internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal float overshoot = 1.70158f;
-        internal bool independentUpdate, autoKill = true, relative;
-        internal bool started, active = true, playing = true, completed;
-        internal Sequence parent;
-        internal TweenCallback onStart, onUpdate, onComplete, onKill;
+        internal bool independentUpdate, relative;
+        internal bool started, active = true, completed;
+        internal TweenCallback onComplete;
 
         internal abstract void Startup();
         internal abstract void Render(float time);
 
         internal bool Finished => loops >= 0 && completedLoops >= loops;
+        internal bool TargetGone => target is UnityEngine.Object o && o == null;
 
-        // Moves the tween on by dt seconds, fires its callbacks and kills it once it is done.
+        // Moves the tween on by dt seconds; once done it fires OnComplete and is killed.
         internal void Advance(float dt)
         {
-            if (!active || !playing || Finished) return;
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f) return;
-                dt = -delay;
-                delay = 0f;
-            }
-            if (!started) Start();
+            if (!active || Finished) return;
+            if (!started) { started = true; Startup(); }
             elapsed += dt;
             while (elapsed >= duration && !Finished)
             {
@@ -46,60 +38,35 @@ namespace DG.Tweening
                 OnLoopRestart();
                 if (duration <= 0f) break;
             }
-            RenderLoop();
-            onUpdate?.Invoke();
+            Render(elapsed);
             if (Finished) Finish();
         }
 
-        internal void Start()
-        {
-            started = true;
-            Startup();
-            onStart?.Invoke();
-        }
-
         internal virtual void OnLoopRestart() { }
-
-        void RenderLoop()
-        {
-            float t = elapsed;
-            if (loopType == LoopType.Yoyo && completedLoops % 2 == 1 && !Finished) t = duration - t;
-            if (loopType == LoopType.Yoyo && Finished && loops % 2 == 0) t = 0f;
-            Render(t);
-        }
 
         void Finish()
         {
             completed = true;
             onComplete?.Invoke();
-            if (autoKill) Kill();
+            Kill(false);
         }
 
-        public void Kill(bool complete = false)
+        // Completing first jumps the tween to its end and fires its OnComplete (an endless loop stays where it is).
+        internal void Kill(bool complete)
         {
             if (!active) return;
-            if (complete && !Finished) Complete();
-            if (!active) return;
+            if (complete && loops >= 0 && !Finished)
+            {
+                if (!started) { started = true; Startup(); }
+                completedLoops = loops;
+                elapsed = duration;
+                Render(elapsed);
+                completed = true;
+                onComplete?.Invoke();
+            }
             active = false;
             DOTween.tweens.Remove(this);
-            onKill?.Invoke();
         }
-
-        public void Complete()
-        {
-            if (!active || Finished) return;
-            if (!started) Start();
-            delay = 0f;
-            if (loops < 0) { RenderLoop(); return; }
-            completedLoops = loops;
-            elapsed = duration;
-            RenderLoop();
-            onUpdate?.Invoke();
-            Finish();
-        }
-
-        public void Play() => playing = true;
-        public void Pause() => playing = false;
     }
 
     public class Tweener : Tween
@@ -126,33 +93,20 @@ namespace DG.Tweening
     public class Sequence : Tween
     {
         readonly List<(float at, Tween tween)> items = new List<(float, Tween)>();
-        readonly List<(float at, TweenCallback cb)> callbacks = new List<(float, TweenCallback)>();
-        float lastAppendAt, lastTime;
 
         internal Sequence() { ease = Ease.Linear; }
 
-        public Sequence Append(Tween t) { lastAppendAt = duration; return Insert(duration, t); }
-        public Sequence Join(Tween t) => Insert(lastAppendAt, t);
-
-        public Sequence Insert(float atPosition, Tween t)
+        public Sequence Append(Tween t)
         {
-            if (t == null) return this;
             DOTween.tweens.Remove(t);
-            t.parent = this;
-            items.Add((atPosition, t));
-            duration = Math.Max(duration, atPosition + t.delay + t.duration);
+            items.Add((duration, t));
+            duration += t.duration;
             return this;
         }
 
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
 
-        public Sequence AppendCallback(TweenCallback callback)
-        {
-            callbacks.Add((duration, callback));
-            return this;
-        }
-
-        internal override void Startup() { lastTime = -1f; }
+        internal override void Startup() { }
 
         internal override void OnLoopRestart()
         {
@@ -164,7 +118,6 @@ namespace DG.Tweening
                 t.elapsed = 0f;
                 t.Render(0f);
             }
-            lastTime = -1f;
         }
 
         internal override void Render(float time)
@@ -173,22 +126,18 @@ namespace DG.Tweening
             time = Easing.Evaluate(ease, k, overshoot) * duration;
             foreach (var (at, tween) in items)
             {
-                float local = time - at - tween.delay;
-                if (local < 0f || tween.completed || !tween.active) continue;
-                if (!tween.started) tween.Start();
+                float local = time - at;
+                if (local < 0f || tween.completed || !tween.active || tween.TargetGone) continue;
+                if (!tween.started) { tween.started = true; tween.Startup(); }
                 bool done = local >= tween.duration;
                 tween.elapsed = done ? tween.duration : local;
                 tween.Render(tween.elapsed);
-                tween.onUpdate?.Invoke();
                 if (done)
                 {
                     tween.completed = true;
                     tween.onComplete?.Invoke();
                 }
             }
-            foreach (var (at, cb) in callbacks)
-                if (at > lastTime && at <= time) cb?.Invoke();
-            lastTime = time;
         }
     }
 }

@@ -59,6 +59,8 @@ namespace I2.Loc
 
         static string LoadGlobalText()
         {
+            var asset = Resources.Load<TextAsset>(GlobalSourceName);
+            if (asset != null && !string.IsNullOrEmpty(asset.text)) return asset.text;
             using (var s = typeof(LocalizationManager).Assembly.GetManifestResourceStream(GlobalSourceName + ".csv"))
                 return s == null ? null : new StreamReader(s).ReadToEnd();
         }
