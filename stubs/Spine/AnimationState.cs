@@ -10,7 +10,7 @@ namespace Spine
         // With no skeleton data to read, an animation lasts this long.
         internal const float DefaultDuration = 1f;
 
-        public string name;
+        internal string name;
         public float duration;
 
         public Animation(string name, float duration)
@@ -19,45 +19,30 @@ namespace Spine
             this.duration = duration;
         }
 
-        public string Name => name;
         public float Duration => duration;
     }
 
     public class EventData
     {
         public string name;
-        public string Name => name;
-        public EventData(string name) { this.name = name; }
     }
 
     public class Event
     {
-        public EventData Data { get; }
-        public Event(EventData data) { Data = data; }
+        public EventData Data { get; internal set; }
     }
 
     public class TrackEntry
     {
         public Animation animation;
-        public bool loop;
-        public float delay, time, endTime, timeScale = 1f;
-        internal int trackIndex;
+        public float time, endTime, timeScale = 1f;
+        internal bool loop, completed;
+        internal float delay;
         internal TrackEntry next;
-        internal float lastCompleted;
-
-        public event AnimationState.TrackEntryDelegate Complete;
 
         public Animation Animation => animation;
-        public bool Loop { get => loop; set => loop = value; }
         public float Time { get => time; set => time = value; }
         public float EndTime { get => endTime; set => endTime = value; }
-        public float TimeScale { get => timeScale; set => timeScale = value; }
-
-        internal void RaiseComplete(AnimationState state, int loopCount)
-        {
-            Complete?.Invoke(state, trackIndex, loopCount);
-            state.RaiseComplete(trackIndex, loopCount);
-        }
     }
 
     public class AnimationState
@@ -100,10 +85,8 @@ namespace Spine
         TrackEntry NewEntry(int trackIndex, string animationName, bool loop, float delay)
         {
             var animation = data.FindAnimation(animationName);
-            return new TrackEntry { animation = animation, loop = loop, delay = delay, endTime = animation.duration, trackIndex = trackIndex };
+            return new TrackEntry { animation = animation, loop = loop, delay = delay, endTime = animation.duration };
         }
-
-        public void ClearTracks() => tracks.Clear();
 
         public void Update(float delta)
         {
@@ -117,10 +100,10 @@ namespace Spine
                 if (entry.endTime > 0f && entry.time >= entry.endTime)
                 {
                     int count = (int)(entry.time / entry.endTime);
-                    if (entry.loop ? count > (int)(before / entry.endTime) : entry.lastCompleted == 0f)
+                    if (entry.loop ? count > (int)(before / entry.endTime) : !entry.completed)
                     {
-                        entry.lastCompleted = entry.time;
-                        entry.RaiseComplete(this, count);
+                        entry.completed = true;
+                        Complete?.Invoke(this, i, count);
                     }
                 }
                 var next = entry.next;
@@ -131,7 +114,5 @@ namespace Spine
                 }
             }
         }
-
-        internal void RaiseComplete(int trackIndex, int loopCount) => Complete?.Invoke(this, trackIndex, loopCount);
     }
 }

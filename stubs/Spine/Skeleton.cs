@@ -1,8 +1,7 @@
 // Stands in for the Spine runtime's skeleton and its data (Spine): the skin that is set, and the
 // animations asked for by name (with no data shipped, each lasts Animation.DefaultDuration); a
-// skeleton has no slots to find.
+// skeleton has no slots to find, so Slot and Attachment are only the types the code names.
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Spine
 {
@@ -19,28 +18,22 @@ namespace Spine
         }
     }
 
-    public class Skin
-    {
-        public string Name { get; }
-        public Skin(string name) { Name = name; }
-    }
-
     public class Attachment { }
 
     public class Slot
     {
         public float R = 1f, G = 1f, B = 1f, A = 1f;
-        public Attachment Attachment { get; set; }
+        public Attachment Attachment { get; }
     }
 
     public class Skeleton
     {
-        public SkeletonData Data { get; }
-        public Skin Skin { get; private set; }
+        internal readonly SkeletonData data;
+        internal string skinName;
 
-        public Skeleton(SkeletonData data) { Data = data; }
+        public Skeleton(SkeletonData data) { this.data = data; }
 
-        public void SetSkin(string skinName) => Skin = new Skin(skinName);
+        public void SetSkin(string skinName) => this.skinName = skinName;
 
         public void SetToSetupPose() { }
 
