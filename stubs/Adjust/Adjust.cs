@@ -1,0 +1,8 @@
+// Stand-in for the Adjust attribution SDK (com.adjust.sdk). The code names the namespace only
+// (StartSceneManager.cs); nothing in it is called.
+namespace com.adjust.sdk
+{
+    public static class Adjust
+    {
+    }
+}

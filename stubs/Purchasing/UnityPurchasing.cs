@@ -1,0 +1,238 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing): the store listener and controller, the catalogue
+// that ConfigurationBuilder collects, products and their metadata, purchase results and reasons.
+// Initialising hands the catalogue's products to OnInitialized (no store is reached, so the metadata
+// is blank). Every purchase the game starts fails as unpaid (OnPurchaseFailed, PaymentDeclined).
+// Only a test's own call to UnityPurchasing.CompletePurchaseForTest raises ProcessPurchase.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+
+    public enum PurchaseProcessingResult
+    {
+        Complete,
+        Pending
+    }
+
+    public enum PurchaseFailureReason
+    {
+        UserCancelled,
+        PaymentDeclined
+    }
+
+    public enum InitializationFailureReason
+    {
+        NoProductsAvailable
+    }
+
+    public interface IPurchasingModule
+    {
+    }
+
+    public interface IStoreExtension
+    {
+    }
+
+    public interface IAppleExtensions : IStoreExtension
+    {
+        void RestoreTransactions(Action<bool> callback);
+    }
+
+    public interface IExtensionProvider
+    {
+        T GetExtension<T>() where T : IStoreExtension;
+    }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+    }
+
+    public class StandardPurchasingModule : IPurchasingModule
+    {
+        public static StandardPurchasingModule Instance()
+        {
+            return new StandardPurchasingModule();
+        }
+    }
+
+    public class ConfigurationBuilder
+    {
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+
+        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
+        {
+            return new ConfigurationBuilder();
+        }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.RemoveAll(p => p.id == id);
+            products.Add(new ProductDefinition(id, type));
+            return this;
+        }
+    }
+
+    public class ProductDefinition
+    {
+        public ProductDefinition(string id, ProductType type)
+        {
+            this.id = id;
+            storeSpecificId = id;
+            this.type = type;
+        }
+
+        public string id { get; }
+        public string storeSpecificId { get; }
+        public ProductType type { get; }
+    }
+
+    public class ProductMetadata
+    {
+        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        {
+            localizedPriceString = priceString;
+            localizedTitle = title;
+            localizedDescription = description;
+            isoCurrencyCode = currencyCode;
+            this.localizedPrice = localizedPrice;
+        }
+
+        public string localizedPriceString { get; }
+        public string localizedTitle { get; }
+        public string localizedDescription { get; }
+        public string isoCurrencyCode { get; }
+        public decimal localizedPrice { get; }
+    }
+
+    public class Product
+    {
+        internal Product(ProductDefinition definition, ProductMetadata metadata)
+        {
+            this.definition = definition;
+            this.metadata = metadata;
+            availableToPurchase = true;
+        }
+
+        public ProductDefinition definition { get; }
+        public ProductMetadata metadata { get; }
+        public bool availableToPurchase { get; }
+        public string transactionID { get; internal set; }
+        public string receipt { get; internal set; }
+    }
+
+    public class ProductCollection
+    {
+        readonly Dictionary<string, Product> byId = new Dictionary<string, Product>();
+
+        internal ProductCollection(IEnumerable<ProductDefinition> definitions)
+        {
+            foreach (ProductDefinition d in definitions)
+                byId[d.id] = new Product(d, new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m));
+        }
+
+        public Product WithID(string id)
+        {
+            Product p;
+            return id != null && byId.TryGetValue(id, out p) ? p : null;
+        }
+    }
+
+    public class PurchaseEventArgs
+    {
+        internal PurchaseEventArgs(Product purchasedProduct)
+        {
+            this.purchasedProduct = purchasedProduct;
+        }
+
+        public Product purchasedProduct { get; }
+    }
+
+    public static class UnityPurchasing
+    {
+        static StoreController s_Controller;
+
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            if (builder.products.Count == 0)
+            {
+                listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+                return;
+            }
+            s_Controller = new StoreController(listener, new ProductCollection(builder.products));
+            listener.OnInitialized(s_Controller, s_Controller);
+        }
+
+        // For tests only: the store reports a paid purchase of productId to the listener, as it does
+        // after a payment goes through. Nothing in the game or the host calls this.
+        public static PurchaseProcessingResult CompletePurchaseForTest(string productId, string transactionId, string receipt)
+        {
+            Product product = s_Controller?.products.WithID(productId);
+            if (product == null)
+                throw new InvalidOperationException("No initialised store has product " + productId);
+            product.transactionID = transactionId;
+            product.receipt = receipt;
+            PurchaseProcessingResult result = s_Controller.listener.ProcessPurchase(new PurchaseEventArgs(product));
+            if (result == PurchaseProcessingResult.Pending)
+                s_Controller.pending.Add(product);
+            return result;
+        }
+
+        // For tests only: products whose purchase the listener has left pending and not yet confirmed.
+        public static bool IsPendingForTest(string productId)
+        {
+            return s_Controller != null && s_Controller.pending.Exists(p => p.definition.id == productId);
+        }
+
+        sealed class StoreController : IStoreController, IExtensionProvider, IAppleExtensions
+        {
+            internal readonly IStoreListener listener;
+            internal readonly List<Product> pending = new List<Product>();
+
+            internal StoreController(IStoreListener listener, ProductCollection products)
+            {
+                this.listener = listener;
+                this.products = products;
+            }
+
+            public ProductCollection products { get; }
+
+            public void InitiatePurchase(Product product)
+            {
+                listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+            }
+
+            public void ConfirmPendingPurchase(Product product)
+            {
+                pending.Remove(product);
+            }
+
+            public T GetExtension<T>() where T : IStoreExtension
+            {
+                return this is T extension ? extension : default(T);
+            }
+
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                callback?.Invoke(false);
+            }
+        }
+    }
+}
