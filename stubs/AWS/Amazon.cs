@@ -16,7 +16,6 @@ namespace Amazon
     {
         public enum HttpClientOption
         {
-            UnityWWW,
             UnityWebRequest
         }
 
@@ -70,10 +69,7 @@ namespace Amazon.CognitoIdentity
     {
         public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region)
         {
-            IdentityPoolId = identityPoolId;
         }
-
-        public string IdentityPoolId { get; }
     }
 }
 

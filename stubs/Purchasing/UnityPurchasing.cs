@@ -10,9 +10,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        Consumable
     }
 
     public enum PurchaseProcessingResult
@@ -85,40 +83,34 @@ namespace UnityEngine.Purchasing
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
             products.RemoveAll(p => p.id == id);
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type)
+        internal ProductDefinition(string id)
         {
             this.id = id;
             storeSpecificId = id;
-            this.type = type;
         }
 
         public string id { get; }
         public string storeSpecificId { get; }
-        public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
-        public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice)
+        public ProductMetadata(string priceString, string title, decimal localizedPrice)
         {
             localizedPriceString = priceString;
             localizedTitle = title;
-            localizedDescription = description;
-            isoCurrencyCode = currencyCode;
             this.localizedPrice = localizedPrice;
         }
 
         public string localizedPriceString { get; }
         public string localizedTitle { get; }
-        public string localizedDescription { get; }
-        public string isoCurrencyCode { get; }
         public decimal localizedPrice { get; }
     }
 
@@ -145,7 +137,7 @@ namespace UnityEngine.Purchasing
         internal ProductCollection(IEnumerable<ProductDefinition> definitions)
         {
             foreach (ProductDefinition d in definitions)
-                byId[d.id] = new Product(d, new ProductMetadata(string.Empty, string.Empty, string.Empty, string.Empty, 0m));
+                byId[d.id] = new Product(d, new ProductMetadata(string.Empty, string.Empty, 0m));
         }
 
         public Product WithID(string id)
