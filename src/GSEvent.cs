@@ -1,0 +1,4 @@
+[System.Serializable]
+public class GSEvent<T> : GSStaticData<T> where T : GSStaticData
+{
+}

@@ -1,0 +1,4 @@
+[System.Serializable]
+public class GSIAPDataAndroid : GSStaticData<GSIAPDataAndroid>
+{
+}

@@ -1,0 +1,4 @@
+[System.Serializable]
+public class GSNotifications : GSStaticData<GSNotifications>
+{
+}

@@ -1,0 +1,6 @@
+namespace ServerObjects
+{
+  public class LeaderboardGuild
+  {
+  }
+}

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+
+namespace ServerObjects
+{
+  public class ServerObj_Response
+  {
+    public bool success;
+    public string error;
+    public int errorCode;
+    public string rawJson;
+    public string msgID;
+    public long pushTime;
+
+    public AccountConflictObj accountConflicts;
+    public Dictionary<string, AdUnitData> adUnits;
+    public Dictionary<int, long> currency;
+    public currAddedObj[] curAdded;
+    public itemsAddedObj[] itemsAdded;
+    public keyObj[] keysAdded;
+    public Dictionary<int, unitDataObj> unitsAdded;
+    public int[] userExpAdded;
+    public Dictionary<int, float> xpMultipliersApplied;
+    public Dictionary<int, float> vipXpMultipliersApplied;
+    public int lootTokensAdded;
+    public int stamina = -1;
+    public int quickLootStamina;
+    public int unitID;
+
+    public gachaAddedObj gacha;
+    public Dictionary<string, gachaObj> gachaItems;
+    public GiftPackageData giftPackageData;
+    public PortalGacha portalGacha;
+    public PortalGacha portalGachaVM;
+    public PortalGacha portalGachaSummon;
+    public PortalGacha portalGachaSummonVM;
+    public List<int> positions;
+    public int num_completed;
+    public bool event_reset;
+
+    public List<Pet> petAdded;
+    public Pet petUpgraded;
+    public Dictionary<int, Pet> pets;
+    public PetRemovedObj[] petsRemoved;
+    public int equips;
+
+    public List<DailyRewardProgress> dailyLoginRewards;
+    public DailyShopHero dailyShopHero;
+    public Dictionary<string, FeatureShopData> shopData;
+    public int shouldConsumeIAP;
+    public int shouldDOIAPAnalytics;
+
+    public DailyDungeonInfo dailyDungeonInfo;
+    public DungeonInfo dungeonInfo;
+    public TowerProgress towerInfo;
+    public List<UserSideQuest> sideQuests;
+    public long sideQuestLastRefresh;
+
+    public Dictionary<string, ProgressionEventProgress> allProgressionEventProgress;
+    public ProgressionEventProgress progressionEventProgress;
+    public EventProgress eventProgress;
+    public RaidEventData raidEventData;
+    public Dictionary<string, GSSchedule> personalEventSchedule;
+    public LeaderboardRanking userRanking;
+    public LeaderboardRanking guildRanking;
+    public LeaderboardRanking rank_info;
+    public List<LeaderboardUser> users;
+    public List<LeaderboardGuild> guilds;
+    public List<LeaderboardUserDataFull> leaderboardUsers;
+    public int guild_points;
+    public int guild_rank;
+
+    public PostLoginPvpData postLoginPvpData;
+    public DB.PvpDB.BattleLog[] PVPLogs;
+    public pvpOppData[] oppData;
+    public int refreshCount;
+    public int pvpID;
+    public int pvpDayKills;
+    public int[] stealTokenCounts;
+    public bool stealTokenResult;
+    public Brawl brawl;
+    public Brawl endedBrawl;
+    public bool hasEndedBrawl;
+    public BrawlSeason season;
+    public int week;
+    public TournamentBattleResult tournamentEvent;
+
+    public List<Friend> friends;
+    public List<Friend> friendSearchResults;
+    public List<Friend> newFriendsList;
+    public List<FriendRequest> friendRequests;
+    public int[] friendsToRemove;
+    public News[] news;
+
+    public int guildID;
+    public int joinedGuildID;
+    public GuildInfo guildInfo;
+    public GuildInfo[] guildList;
+    public List<GuildMemberEntry> guildMembers;
+    public List<GuildActivityLog> guildActivityLog;
+    public List<GuildChatMessage> msgs;
+    public DeveloperMessages developerMessages;
+    public List<GuildGift> gGifts;
+    public DonationData donationData;
+    public List<UserRankUpdate> updatedUsers;
+    public bool leadershipTransferAvailable;
+    public bool transfered;
+
+    public UnitBorrowingData unitBorrowing;
+  }
+
+  public class EventProgress
+  {
+    public List<InvasionEventProgress> invasionEventProgress;
+  }
+
+  public class TournamentBattleResult
+  {
+    public int personalTrophies;
+    public int personalRank;
+    public int opponentRank;
+    public int guildTrophiesChange;
+  }
+
+  public class UnitBorrowingData
+  {
+    public int maxSharedUnits;
+    public List<BorrowedUnitData> borrowedUnitData;
+    public List<RequestedUnit> requestedUnits;
+    public Dictionary<int, SharedUnit[]> sharedUnits;
+  }
+}
