@@ -1,4 +1,6 @@
 [System.Serializable]
 public class GSDiceEventItem : GSStaticData<GSDiceEventItem>
 {
+	public int itemID;
+	public float xpMultiplier;
 }

@@ -1,4 +1,6 @@
 [System.Serializable]
 public class GSDraftDungeonFloor : GSStaticData<GSDraftDungeonFloor>
 {
+	public string floorName;
+	public string rewardType;
 }

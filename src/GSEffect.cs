@@ -1,4 +1,12 @@
 [System.Serializable]
 public class GSEffect : GSStaticData<GSEffect>
 {
+	public EffectType type;
+	public StatType statAffected;
+	public EffectTargetType statAffectedTarget;
+	public StatType statSource;
+	public float statSourceFraction;
+	public string resistanceType;
+	public bool isPermanent;
+	public bool isVisible = true;
 }

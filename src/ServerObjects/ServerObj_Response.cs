@@ -83,6 +83,7 @@ namespace ServerObjects
     public BrawlSeason season;
     public int week;
     public TournamentBattleResult tournamentEvent;
+    public Dictionary<int, string> weekHeroRewardIDs;
 
     public List<Friend> friends;
     public List<Friend> friendSearchResults;
