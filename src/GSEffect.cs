@@ -5,6 +5,8 @@ public class GSEffect : GSStaticData<GSEffect>
 	public StatType statAffected;
 	public EffectTargetType statAffectedTarget;
 	public StatType statSource;
+	public EffectTargetType statSourceTarget;
+	public bool doesDirectDamage;
 	public float statSourceFraction;
 	public string resistanceType;
 	public bool isPermanent;

@@ -7,6 +7,7 @@ public class GSItemAttributes : GSStaticData<GSItemAttributes>
 	public int val1;
 	public int val2;
 	public int val3;
+	public string stringValA;
 
 	private static Dictionary<int, List<GSItemAttributes>> s_ByItemId = null;
 

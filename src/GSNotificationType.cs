@@ -1,4 +1,6 @@
-[System.Serializable]
-public class GSNotificationType : GSStaticData<GSNotificationType>
+public enum GSNotificationType
 {
+	Invalid = 0,
+	LeaveAppWithKeys,
+	LeaveAppWithUnclaimedGoals,
 }

@@ -1,6 +1,22 @@
 namespace ServerObjects
 {
+  // A member's rank in his guild, lowest first. Goblin is the rank of a plain member; the titles
+  // from Scholar to KeyMaster rank above it; Officer, ViceLeader and GuildLeader lead the guild.
   public enum GuildRank
   {
+    Goblin = 0,
+    Veteran,
+    Elder,
+    Scholar,
+    Lancer,
+    Mercenary,
+    Scaleguard,
+    Reaper,
+    KeyMaster,
+    Officer,
+    ViceLeader,
+    GuildLeader,
+    OFFICER = Officer,
+    GUILD_LOW_RANK_CO_GUILD_MASTER = ViceLeader,
   }
 }
