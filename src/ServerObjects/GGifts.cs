@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+
 namespace ServerObjects
 {
-  public class GGifts
+  // The guild gifts waiting for the player.
+  public class GGifts : List<GuildGift>
   {
   }
 }

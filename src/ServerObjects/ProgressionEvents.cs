@@ -1,6 +1,9 @@
+using System.Collections.Generic;
+
 namespace ServerObjects
 {
-  public class ProgressionEvents
+  // The player's progress in every progression event, by event id.
+  public class ProgressionEvents : Dictionary<string, ProgressionEventProgress>
   {
   }
 }
