@@ -20,11 +20,12 @@ public class LocalUser
 		Coins = coins,
 	}
 
+	// 1 and 2 are the currency ids of crowns (gold) and coins.
 	public enum UserResoureType
 	{
 		none = 0,
-		gold,
-		coins,
+		gold = 1,
+		coins = 2,
 		staminaPVE,
 		kitsune,
 		coin = coins,

@@ -1,6 +1,36 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 namespace DB
 {
     public class SideQuestDB
     {
+        [System.Serializable]
+        public class SideQuest
+        {
+            public int ID;
+            public float power;
+        }
+
+        private static List<SideQuest> s_SideQuests = null;
+
+        public static void Reset()
+        {
+            s_SideQuests = null;
+        }
+
+        public static void init()
+        {
+            TextAsset jsonData = DBFileHelper.TestLoadFromAB("SideQuestDB");
+            ObjectSerializer<List<SideQuest>> serializer = new ObjectSerializer<List<SideQuest>>();
+            s_SideQuests = serializer.GetSerializedObjectFromTextAsset(jsonData);
+        }
+
+        public static SideQuest GetSideQuestById(int id)
+        {
+            if (s_SideQuests == null)
+                init();
+            return s_SideQuests.Find(quest => quest.ID == id);
+        }
     }
 }
