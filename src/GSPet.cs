@@ -7,6 +7,9 @@ public class GSPet : GSStaticData<GSPet>
 	public int itemID;
 	public string name;
 	public string rarity;
+	public string race;
+	public string rarityIcon;
+	public string skillID;
 	public string image;
 	public string prefab;
 	public float prefabYOffset;
