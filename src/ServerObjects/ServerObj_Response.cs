@@ -58,7 +58,7 @@ namespace ServerObjects
     public Dictionary<string, ProgressionEventProgress> allProgressionEventProgress;
     public ProgressionEventProgress progressionEventProgress;
     public EventProgress eventProgress;
-    public RaidEventData raidEventData;
+    public Dictionary<string, RaidEventData> raidEventData;
     public Dictionary<string, GSSchedule> personalEventSchedule;
     public LeaderboardRanking userRanking;
     public LeaderboardRanking guildRanking;
