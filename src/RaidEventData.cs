@@ -81,8 +81,7 @@ public class RaidEventData
 
 		if (raidEvent.schedule.state == ScheduleState.PrePhase)
 		{
-			long seconds = DBTimeHelper.ConvertToTimestamp(raidEvent.schedule.start) - DBTimeHelper.GetCurrentDBTimestamp();
-			return seconds > 0 ? (int)seconds : 0;
+			return (int)(DBTimeHelper.ConvertToTimestamp(raidEvent.schedule.start) - DBTimeHelper.GetCurrentDBTimestamp());
 		}
 
 		if (raidEvent.schedule.state != ScheduleState.MainPhase || GetCurrentTitanPhase() >= phase)

@@ -1,0 +1,16 @@
+[System.Serializable]
+public class GSInvasionEvent : GSEvent<GSInvasionEvent>
+{
+	public string invasionTargetLoc;
+	public string missionNotBeatenImage;
+	public string missionNotFoundImage;
+	public string missionSearchImage;
+	public string noteBackground;
+	public string noteIcon;
+	public int storyId;
+	public string firstBattleNoteID;
+	public string closeNoteID;
+	public string toEasyNoteID;
+	public string toHardNoteID;
+	public string splitDifficultyNoteID;
+}
