@@ -1,0 +1,6 @@
+public enum GSNotificationType
+{
+	Invalid = 0,
+	LeaveAppWithKeys,
+	LeaveAppWithUnclaimedGoals,
+}
