@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleList;
 
 public partial class AutoZoop : MonoBehaviour {
 	

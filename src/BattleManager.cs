@@ -35,7 +35,7 @@ public partial class BattleManager : MonoBehaviour
     public static string BATTLE_SCENE_BUNDLE = "scene_battle";
 
     //character turns
-    public CharacterTurnManager characterTurnManager;
+    public CharTurnManager characterTurnManager;
     public SkillManager skillManager;
     /// <summary>
     /// Null until a skill is chosen. Reset at the start of each SelectAction.

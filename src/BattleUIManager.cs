@@ -9,7 +9,6 @@ using System.Text;
 using Core;
 using DB;
 using UI;
-using GameStateTransitionTracking;
 using I2.Loc;
 
 

@@ -3,7 +3,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using BattleHelpers;
 
 //Handles the turn order of all characters that are in battle, and keeps track of which character
 //is currently acting, for purposes such as targetting.

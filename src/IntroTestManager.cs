@@ -5,7 +5,6 @@ using UnityEngine;
 using Core;
 using Core.Environment;
 using Raid;
-using BattleList;
 using UnityEngine.UI;
 
 public partial class IntroTestManager : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleList;
 
 public partial class TestActionSceneManager : MonoBehaviour {
 	// Use this for initialization

@@ -1,0 +1,8 @@
+// What a team restriction limits heroes by.
+public enum CharacterRestrictionType
+{
+	Character,
+	Affinity,
+	Race,
+	Rarity
+}

@@ -1,0 +1,9 @@
+public partial class ExpandableListItem
+{
+	public enum MenuState
+	{
+		closed,
+		inTransition,
+		open
+	}
+}

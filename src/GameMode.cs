@@ -1,0 +1,13 @@
+// The kind of battle being played.
+public enum GameMode
+{
+	None,
+	Story,
+	ChallengeEvent,
+	Arena,
+	Tournament,
+	RaidEvent,
+	DraftDungeon,
+	DailyDungeon,
+	Tower
+}

@@ -1,0 +1,4 @@
+// The on-screen debug panel.
+public interface IDebugCanvas
+{
+}

@@ -1,0 +1,5 @@
+// The menu a reward tooltip is opened from.
+public enum InMenu
+{
+	Titan
+}

@@ -1,0 +1,4 @@
+public partial class SkillInfoPopup
+{
+	public delegate void heroSkillLeveled(int levels, Character character);
+}

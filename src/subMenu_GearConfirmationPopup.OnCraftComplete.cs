@@ -1,0 +1,4 @@
+public partial class subMenu_GearConfirmationPopup
+{
+	public delegate void OnCraftComplete(GSGearUpgrade previousUpgrade, GSGearUpgrade currentUpgrade);
+}
