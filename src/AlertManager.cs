@@ -50,16 +50,22 @@ public class AlertManager : MonoBehaviour
 		GuildChest
 	}
 
+	// One alert: for an id (a unit, a quest ...), told apart from others for the same id by a
+	// unique id, with the count its badge adds.
 	public class Alert
 	{
 		public const int DEFAULT_ASSOCIATED_ID = -1;
+		public const int DEFAULT_UNIQUE_ID = -1;
+		public const int DEFAULT_QUANTITY = 1;
 
 		public int m_AssociatedID;
+		public int m_UniqueID;
 		public int m_Quantity;
 
-		public Alert(int associatedID, int quantity)
+		public Alert(int associatedID, int uniqueID, int quantity)
 		{
 			m_AssociatedID = associatedID;
+			m_UniqueID = uniqueID;
 			m_Quantity = quantity;
 		}
 	}
@@ -110,26 +116,31 @@ public class AlertManager : MonoBehaviour
 		return alerts;
 	}
 
-	// Sets the alert for the id to the count; a count of zero or less takes it away.
-	public static void Notify(int associatedID, int quantity, AlertType type, AlertCategory category)
+	// Sets the alert for the id and unique id to the count; a count of zero or less takes it away.
+	public static void Notify(int associatedID, int uniqueID, int quantity, AlertType type, AlertCategory category)
 	{
 		List<Alert> alerts = GetAlerts(type, category);
-		Alert current = alerts.Find(a => a.m_AssociatedID == associatedID);
+		Alert current = alerts.Find(a => a.m_AssociatedID == associatedID && a.m_UniqueID == uniqueID);
 		if (current != null ? current.m_Quantity == quantity : quantity <= 0)
 		{
 			return;
 		}
-		alerts.RemoveAll(a => a.m_AssociatedID == associatedID);
+		alerts.RemoveAll(a => a.m_AssociatedID == associatedID && a.m_UniqueID == uniqueID);
 		if (quantity > 0)
 		{
-			alerts.Add(new Alert(associatedID, quantity));
+			alerts.Add(new Alert(associatedID, uniqueID, quantity));
 		}
 		Push(category);
 	}
 
+	public static void Notify(int associatedID, int quantity, AlertType type, AlertCategory category)
+	{
+		Notify(associatedID, Alert.DEFAULT_UNIQUE_ID, quantity, type, category);
+	}
+
 	public static void Notify(int associatedID, AlertType type, AlertCategory category)
 	{
-		Notify(associatedID, 1, type, category);
+		Notify(associatedID, Alert.DEFAULT_UNIQUE_ID, Alert.DEFAULT_QUANTITY, type, category);
 	}
 
 	public static void Unnotify(int associatedID, AlertType type, AlertCategory category)

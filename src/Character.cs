@@ -6,9 +6,10 @@ using I2.Loc;
 using ServerObjects;
 using UnityEngine;
 
-// A hero instance: the owned unit (Unit) joined to its static hero data (GSCharacter), with the
-// stats that follow from level, rank and awakening, its skills, and in battle its hp and effects.
-public class Character : Unit
+// A hero instance: its static hero data (GSCharacter) with the player's unit on it (experience,
+// rank, keys, upgrades), the stats that follow from those, its skills, and in battle its hp and
+// effects.
+public class Character : GSCharacter
 {
 	public const int TEMP_UNIT_ID = -2;
 	public static float WOUNDED_AMOUNT = 0.3f;
@@ -47,6 +48,12 @@ public class Character : Unit
 
 	private GSCharacter m_StaticCharacter;
 
+	public int unitID = -1;
+	public int exp;
+	public int rank;
+	public Dictionary<int, int> unitKeys;
+	public UnitUpgrade upgrades;
+
 	public BattleCharacter battleCharacter;
 	public BattleInitChar.BossType bossType = BattleInitChar.BossType.NotBoss;
 	public float multiplier = 1f;
@@ -83,8 +90,8 @@ public class Character : Unit
 		}
 
 		Character character = new Character();
+		StaticDataCopy.CopyFields(staticCharacter, character);
 		character.m_StaticCharacter = staticCharacter;
-		character.classID = staticCharacter.classID;
 		character.exp = exp;
 		character.rank = rank;
 		character.unitID = unitID;
@@ -93,7 +100,6 @@ public class Character : Unit
 		character.powerOverride = powerOverride;
 		character.bossType = bossType;
 		character.entersOnWave = entersOnWave;
-		character.name = staticCharacter.localizedName;
 		character.localizedAffinity = LocUtil.Localize(staticCharacter.affinity);
 		character.m_Hp = character.maxHP;
 		return character;
@@ -114,36 +120,22 @@ public class Character : Unit
 		return copy;
 	}
 
-	// ---- static hero data ----
+	// ---- static hero data the row holds for the callers ----
 
-	public string id { get { return m_StaticCharacter.id; } }
-	public int rarity { get { return m_StaticCharacter.rarity; } }
-	public string affinity { get { return m_StaticCharacter.affinity; } }
-	public string race { get { return m_StaticCharacter.race; } }
-	public string role { get { return m_StaticCharacter.role; } }
-	public int tokenItemID { get { return m_StaticCharacter.tokenItemID; } }
-	public string image { get { return m_StaticCharacter.image; } }
-	public string affinityImage { get { return m_StaticCharacter.affinityImage; } }
-	public string rarityIcon { get { return m_StaticCharacter.rarityIcon; } }
-	public string maxRarityIcon { get { return m_StaticCharacter.maxRarityIcon; } }
-	public Color rarityColor { get { return m_StaticCharacter.rarityColor; } }
-	public string resourceName { get { return m_StaticCharacter.resourceName; } }
-	public string bossIcon { get { return m_StaticCharacter.bossIcon; } }
-	public string bossBattleImage { get { return m_StaticCharacter.bossBattleImage; } }
-	public string localizedName { get { return m_StaticCharacter.localizedName; } }
-	public string localizedDisplayName { get { return m_StaticCharacter.localizedDisplayName; } }
-	public string localizedRarityName { get { return m_StaticCharacter.localizedRarityName; } }
-	public string localizedDisplayRarity { get { return m_StaticCharacter.localizedRarityName; } }
-	public string localizedRace { get { return m_StaticCharacter.localizedRace; } }
-	public string localizedStory { get { return m_StaticCharacter.localizedStory; } }
-	public string localizedQuote { get { return m_StaticCharacter.localizedQuote; } }
-	public string skillID1 { get { return m_StaticCharacter.skillID1; } }
-	public string skillID2 { get { return m_StaticCharacter.skillID2; } }
-	public string skillID3 { get { return m_StaticCharacter.skillID3; } }
-	public string skillID4 { get { return m_StaticCharacter.skillID4; } }
-	public string skillID5 { get { return m_StaticCharacter.skillID5; } }
-	public string skillID6 { get { return m_StaticCharacter.skillID6; } }
-	public string friendshipSkillID { get { return m_StaticCharacter.friendshipSkillID; } }
+	public new string role { get { return base.role; } }
+	public new string bossIcon { get { return base.bossIcon; } }
+	public new string localizedQuote { get { return base.localizedQuote; } }
+	public new string skillID1 { get { return base.skillID1; } }
+	public new string skillID2 { get { return base.skillID2; } }
+	public new string skillID3 { get { return base.skillID3; } }
+	public new string skillID4 { get { return base.skillID4; } }
+	public new string skillID5 { get { return base.skillID5; } }
+	public new string skillID6 { get { return base.skillID6; } }
+	public new string friendshipSkillID { get { return base.friendshipSkillID; } }
+	public new int villageSlot1 { get { return base.villageSlot1; } }
+	public new int villageSlot2 { get { return base.villageSlot2; } }
+	public new int villageSlot3 { get { return base.villageSlot3; } }
+	public string localizedDisplayRarity { get { return localizedRarityName; } }
 
 	private string m_CurrentAffinity;
 
@@ -171,9 +163,9 @@ public class Character : Unit
 		exp = experience;
 	}
 
-	public int maxLevel { get { return GetMaxLevel(rank); } }
+	public int maxLevel { get { return Unit.GetMaxLevel(rank); } }
 
-	public override int level
+	public int level
 	{
 		get { return Mathf.Min(GSLevelExperience.levelFromExperience((int)rarity, exp), maxLevel); }
 	}
@@ -230,6 +222,19 @@ public class Character : Unit
 		m_Skills = null;
 	}
 
+	// The level of the hero's gear in a slot, 0 with none, as the server keeps it by slot name.
+	public int GetGearLevel(GearSlot slot)
+	{
+		int gearLevel = 0;
+		if (upgrades == null || upgrades.upgrades == null || upgrades.upgrades.gear == null || !upgrades.upgrades.gear.TryGetValue(slot.ToString(), out gearLevel))
+		{
+			return 0;
+		}
+		return gearLevel;
+	}
+
+	public string rarityName { get { return rarityNameForNumber(rarity); } }
+
 	public int TalentLevel { get { return upgrades != null ? upgrades.talentLevel : 0; } }
 	public int TalentPoints { get { return upgrades != null ? upgrades.talentPoints : 0; } }
 	public Dictionary<string, int> Talents { get { return upgrades != null && upgrades.upgrades != null ? upgrades.upgrades.talents : null; } }
@@ -268,7 +273,7 @@ public class Character : Unit
 		}
 		float gear = SumGearAdjustments(StatType.attackPower) + SumGearAdjustments(StatType.maxHp);
 		float talent = SumTalentAdjustments(StatType.attackPower) + SumTalentAdjustments(StatType.maxHp);
-		return power * (m_StaticCharacter.maxHP + m_StaticCharacter.attackPower) + gear + talent;
+		return power * (base.baseMaxHP + base.baseAttackPower) + gear + talent;
 	}
 
 	public float displayPower { get { return DisplayPower(power); } }
@@ -281,7 +286,7 @@ public class Character : Unit
 		get
 		{
 			string description;
-			return m_StaticCharacter.maxHP * Power(level, (int)rarity, 0, maxAwakeningLevel, rank, multiplier, out description) * m_DefenseFactor;
+			return base.baseMaxHP * Power(level, (int)rarity, 0, maxAwakeningLevel, rank, multiplier, out description) * m_DefenseFactor;
 		}
 	}
 	public float maxHP { get { return GetStatValue(StatType.maxHp); } }
@@ -331,28 +336,28 @@ public class Character : Unit
 			case StatType.hp:
 				return m_Hp;
 			case StatType.maxHp:
-				value = m_StaticCharacter.maxHP * power * m_DefenseFactor;
+				value = base.baseMaxHP * power * m_DefenseFactor;
 				break;
 			case StatType.attackPower:
-				value = m_StaticCharacter.attackPower * power;
+				value = base.baseAttackPower * power;
 				break;
 			case StatType.skillPower:
-				value = m_StaticCharacter.skillPower * power;
+				value = base.baseSkillPower * power;
 				break;
 			case StatType.defense:
-				value = m_StaticCharacter.defense;
+				value = base.baseDefense;
 				break;
 			case StatType.crit:
-				value = m_StaticCharacter.crit;
+				value = base.baseCrit;
 				break;
 			case StatType.critDamage:
-				value = m_StaticCharacter.critDamage;
+				value = base.baseCritDamage;
 				break;
 			case StatType.speed:
-				value = m_StaticCharacter.speed;
+				value = base.baseSpeed;
 				break;
 			case StatType.willPower:
-				value = m_StaticCharacter.willPower;
+				value = base.baseWillPower;
 				break;
 			default:
 				return 0f;

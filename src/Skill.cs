@@ -4,7 +4,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 // A hero's skill in use: its static row (GSSkill) with the owner, its slot, the cooldown,
 // silence and lockout that run in battle, and the effects it last spawned.
-public class Skill
+public class Skill : GSSkill
 {
 	public GSSkill staticSkill;
 	public Character owner;
@@ -25,37 +25,23 @@ public class Skill
 	private List<GSEffect> m_TargetStaticEffects;
 	private List<Skill> m_Sequence;
 
-	public static Skill FromStaticSkill(GSSkill staticSkill, Character owner, int skillIndex)
+	public static Skill FromStaticSkill(GSSkill staticSkill, Character owner, int skillIndex = -1)
 	{
 		if (staticSkill == null)
 		{
 			return null;
 		}
 		Skill skill = new Skill();
+		StaticDataCopy.CopyFields(staticSkill, skill);
 		skill.staticSkill = staticSkill;
 		skill.owner = owner;
 		skill.skillIndex = skillIndex;
 		return skill;
 	}
 
-	public static implicit operator GSSkill(Skill skill)
-	{
-		return skill != null ? skill.staticSkill : null;
-	}
-
-	public string id { get { return staticSkill.id; } }
-	public string skillID { get { return staticSkill.skillID; } }
-	public string img { get { return staticSkill.img; } }
-	public string controller { get { return staticSkill.controller; } }
-	public int cooldown { get { return staticSkill.cooldown; } }
-	public int awakenLevel { get { return (int)staticSkill.awakenLevel; } }
-	public int numTargets { get { return staticSkill.numTargets; } }
-	public bool isPassive { get { return staticSkill.isPassive; } }
-	public SkillTargetType targetType { get { return staticSkill.targetType; } }
-	public string localizedDisplayName { get { return staticSkill.localizedDisplayName; } }
-	public string localizedDescription { get { return staticSkill.localizedDescription; } }
-	public string localizedUpgradeDescription { get { return staticSkill.localizedUpgradeDescription; } }
-	public List<GSEffect> staticEffects { get { return staticSkill.staticEffects; } }
+	// Held on the static row for the callers.
+	public new bool isPassive { get { return base.isPassive; } }
+	public new string localizedUpgradeDescription { get { return base.localizedUpgradeDescription; } }
 
 	// The static effects with every effect that each chains into after it.
 	public List<GSEffect> staticEffectsWithSequences
@@ -72,6 +58,33 @@ public class Skill
 			}
 			return all;
 		}
+	}
+
+	// Every static effect the skill can bring about: its effects, what they chain into, and the
+	// effects they name to apply (procs, counters, revive effects ...).
+	public List<GSEffect> FindAllPossibleStaticEffects()
+	{
+		List<GSEffect> all = new List<GSEffect>();
+		Queue<GSEffect> open = new Queue<GSEffect>(staticEffectsWithSequences);
+		while (open.Count > 0)
+		{
+			GSEffect e = open.Dequeue();
+			if (e == null || all.Contains(e))
+			{
+				continue;
+			}
+			all.Add(e);
+			GSEffect sequenced = Effect.GetSequenceStaticEffect(e);
+			if (sequenced != null)
+			{
+				open.Enqueue(sequenced);
+			}
+			if (!Core.Str.IsEmpty(e.effectID) && GSStaticData<GSEffect>.IDExists(e.effectID))
+			{
+				open.Enqueue(GSStaticData<GSEffect>.ByID(e.effectID));
+			}
+		}
+		return all;
 	}
 
 	// This skill, then each skill it is set to play after it.
