@@ -172,6 +172,18 @@ public class Character : GSCharacter
 
 	public bool isMaxRank { get { return GSCharacterRankUp.GetRankUpCosts(this) == null; } }
 
+	// A rank up is open while there is a next rank and the player holds the hero tokens it takes.
+	public bool canRankUp
+	{
+		get
+		{
+			GSCharacterRankUp costs = GSCharacterRankUp.GetRankUpCosts(this);
+			int held;
+			return costs != null && BlitzHelper.currentUser != null && BlitzHelper.currentUser.items != null
+				&& BlitzHelper.currentUser.items.TryGetValue(tokenItemID, out held) && held >= costs.tokenQuantity;
+		}
+	}
+
 	public int awakenedLevel
 	{
 		get
