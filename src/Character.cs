@@ -11,8 +11,8 @@ using UnityEngine;
 // effects.
 public class Character : GSCharacter
 {
-	public const int TEMP_UNIT_ID = -2;
-	public static float WOUNDED_AMOUNT = 0.3f;
+	// Unit id of a hero made for show or for a battle that the player does not own.
+	public const int TEMP_UNIT_ID = -1000;
 
 	// Growth of power per level, per rank above the first, per awakening and per rarity step.
 	private const float LEVEL_POWER_GROWTH = 0.1f;
@@ -165,9 +165,14 @@ public class Character : GSCharacter
 
 	public int maxLevel { get { return Unit.GetMaxLevel(rank); } }
 
+	// The level the experience reaches, held at the rank's cap; a rank of 0 sets no cap.
 	public int level
 	{
-		get { return Mathf.Min(GSLevelExperience.levelFromExperience((int)rarity, exp), maxLevel); }
+		get
+		{
+			int reached = GSLevelExperience.levelFromExperience(rarity, exp);
+			return maxLevel > 0 ? Mathf.Min(reached, maxLevel) : reached;
+		}
 	}
 
 	public bool isMaxRank { get { return GSCharacterRankUp.GetRankUpCosts(this) == null; } }

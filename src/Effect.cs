@@ -530,7 +530,7 @@ public class Effect
 
 	public string tooltipDurationText
 	{
-		get { return isPermanent ? string.Empty : LocUtil.Localize("TXT_SCRIPTS_Skills_CooldownTurns").Replace("{0}", durationRemaining.ToString()); }
+		get { return isPermanent ? string.Empty : LocUtil.Localize("TXT_SCRIPTS_BattleUI_RoundsLeft", durationRemaining); }
 	}
 
 	// ---- preview ----
