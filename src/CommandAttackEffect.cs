@@ -1,20 +1,16 @@
-// Orders the caster's allies to attack the target along with it.
+// The caster orders the ally it targets to attack at once.
 public class CommandAttackEffect : Effect
 {
-	// Only a living target that the caster's side can reach, with a living ally to command.
+	// The ordered ally must be on the caster's side, alive, able to act and not charging.
 	public static bool MeetsRequirements(Effect effect, BattleCharacter target)
 	{
-		if (effect == null || effect.caster == null || target == null || target.character.isDead)
+		if (effect == null || effect.caster == null || target == null || target.character == null)
 		{
 			return false;
 		}
-		foreach (BattleCharacter ally in effect.caster.GetAllies())
-		{
-			if (ally != effect.caster && !ally.character.isDead && !ally.character.IsRenderedInactive())
-			{
-				return true;
-			}
-		}
-		return false;
+		return target.isHeroTeam == effect.caster.isHeroTeam
+			&& !target.character.isDead
+			&& !target.character.IsRenderedInactive()
+			&& !target.character.HasEffect(EffectType.ChargeUp);
 	}
 }
