@@ -270,7 +270,8 @@ public class Effect
 
 	public virtual void Apply(int hitNumber = -1)
 	{
-		if (applyTo == null || applyTo.character == null)
+		// Nothing lands on the dead; only a revive, which has its own Apply, brings them back.
+		if (applyTo == null || applyTo.character == null || applyTo.character.isDead)
 		{
 			return;
 		}
