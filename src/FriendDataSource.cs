@@ -47,7 +47,7 @@ public class FriendDataSource : ScrollBox2DataSource
   /// <summary>
   /// Every state uses the same row type, so that row must handle all four states.
   /// </summary>
-  public override Type ListItemType()
+  public Type ListItemType()
   {
     return typeof(listItem_UserFriend);
   }

@@ -23,7 +23,7 @@ public class RaidEventScrollBoxHeroData : ScrollBox2DataSource {
     /// <summary>
     /// The scroll box builds a listItem_SelectedRaidEventHero row for each entry of this type.
     /// </summary>
-    public override System.Type ListItemType() {
+    public System.Type ListItemType() {
         return typeof(listItem_SelectedRaidEventHero);
     }
 }
