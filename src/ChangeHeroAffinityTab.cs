@@ -1,0 +1,6 @@
+/// <summary>
+/// An affinity tab that filters the hero list by affinity (a SortHeroesButton).
+/// </summary>
+public class ChangeHeroAffinityTab : SortHeroesButton
+{
+}

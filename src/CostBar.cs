@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The cost bar shown on a battle team panel.
+/// </summary>
+public class CostBar : MonoBehaviour
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Drives a UISkeletonPreview in the village.
+/// </summary>
+public class SkeletonPreviewManager : MonoBehaviour
+{
+}

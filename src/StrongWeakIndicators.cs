@@ -1,0 +1,6 @@
+/// <summary>
+/// The affinity strong/weak damage indicators of a team panel (DMStrongWeakIndicators).
+/// </summary>
+public class StrongWeakIndicators : DMStrongWeakIndicators
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// A tooltip button on list items (guild member event points).
+/// </summary>
+public class ToolTipTrigger : TooltipButton
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A UI preview of a hero's Spine skeleton in the village.
+/// </summary>
+public class UISkeletonPreview : MonoBehaviour
+{
+}
