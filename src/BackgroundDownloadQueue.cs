@@ -5,7 +5,6 @@ using UnityEngine;
 using Newtonsoft.Json;
 using AssetBundles;
 using UnityEngine.Networking;
-using FeedbackComponentFactory;
 using UnityEngine.SceneManagement;
 
 public partial class BackgroundDownloadQueue : Singleton<BackgroundDownloadQueue> {

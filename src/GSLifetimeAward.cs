@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
-using ServerSerialization;
 using UnityExtensions;
 
 [Serializable]

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ServerSerialization;
-using ScheduleBadges;
 
 public class LeaderboardEvent : GSLeaderboardEvent, ISchedulable
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Core;
 using DB;
-using Api;
 
 public partial class MapMissionPicker : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using Core.UI;
-using UI.UI.Event;
 using UnityEngine; 
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DB;
-using Common;
 using Spine;
 using Spine.Unity;
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UtilLibrary;
 
 #pragma warning disable 108
 public partial class listItem_Character : MonoBehaviour, ScrollBox2ListItem<HeroGridData>

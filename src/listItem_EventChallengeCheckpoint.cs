@@ -3,7 +3,6 @@ using UnityEngine;
 
 
 
-using Utils;
 using Core;
 
 public partial class listItem_EventChallengeCheckpoint : MonoBehaviour

@@ -1,9 +1,6 @@
 using System;
 using ServerObjects;
-using ServerShared;
-using GlobalStatic;
 using DB;
-using DataUtils;
 using I2.Loc;
 using UnityEngine;
 
