@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.UI.Image: keeps its sprite, fill method, origin and amount; nothing is drawn.
-// SetNativeSize sizes the RectTransform to the sprite's rect.
+// SetNativeSize sizes the RectTransform to the sprite's rect in canvas units.
 
 namespace UnityEngine.UI
 {
@@ -48,13 +48,16 @@ namespace UnityEngine.UI
             get { return m_Sprite != null ? m_Sprite.texture : null; }
         }
 
-        public virtual void SetNativeSize()
+        public override void SetNativeSize()
         {
             if (m_Sprite == null || rectTransform == null)
             {
                 return;
             }
-            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width, m_Sprite.rect.height);
+            // The canvas keeps Unity's default of 100 reference pixels per unit.
+            float pixelsPerUnit = m_Sprite.pixelsPerUnit / 100f;
+            rectTransform.anchorMax = rectTransform.anchorMin;
+            rectTransform.sizeDelta = new Vector2(m_Sprite.rect.width / pixelsPerUnit, m_Sprite.rect.height / pixelsPerUnit);
         }
     }
 }
