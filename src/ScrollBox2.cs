@@ -545,7 +545,7 @@ public partial class ScrollBox2 : MonoBehaviour
             }
         }
 
-        return null;
+        return default(T);
     }
 
     public T Find<T>(Predicate<T> predicate) where T : ScrollBox2DataSource
@@ -556,7 +556,7 @@ public partial class ScrollBox2 : MonoBehaviour
             return (T) m_Data[index].externalData;
         }
 
-        return null;
+        return default(T);
     }
 
     public ScrollBox2DataSource Find(Predicate<ScrollBox2DataSource> predicate)
@@ -599,7 +599,7 @@ public partial class ScrollBox2 : MonoBehaviour
             return (T) m_Data[index].listItem.externalListItem;
         }
 
-        return null;
+        return default(T);
     }
 
     public ScrollBox2DataSource FindLast(Predicate<ScrollBox2DataSource> predicate)

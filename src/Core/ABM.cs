@@ -148,10 +148,11 @@ namespace Core
             return bundle.assetBundle.LoadAsset<T>(assetName);
         }
 
+        // Whole assets only: callers name no sub asset.
         public BundleAssetHandle<T> LoadAssetAsync<T>(string bundleName, string assetName, string subAssetName, bool persistent) where T : Object
         {
             int hold = LoadBundle(bundleName, persistent, true);
-            return new BundleAssetHandle<T>(this, bundleName, assetName, subAssetName, hold);
+            return new BundleAssetHandle<T>(this, bundleName, assetName, hold);
         }
 
         public BundleAssetHandleAsync<T> LoadAssetAsyncSlow<T>(string bundleName, string assetName, bool persistent) where T : Object

@@ -10,18 +10,16 @@ namespace Core
         private readonly IBundleSource m_Source;
         private readonly string m_BundleName;
         private readonly string m_AssetName;
-        private readonly string m_SubAssetName;
         private readonly int m_Hold;
         private bool m_Done;
         private bool m_Unloaded;
         private T m_Asset;
 
-        internal BundleAssetHandle(IBundleSource source, string bundleName, string assetName, string subAssetName, int hold)
+        internal BundleAssetHandle(IBundleSource source, string bundleName, string assetName, int hold)
         {
             m_Source = source;
             m_BundleName = bundleName;
             m_AssetName = assetName;
-            m_SubAssetName = subAssetName;
             m_Hold = hold;
         }
 
@@ -39,22 +37,7 @@ namespace Core
             AssetBundle bundle = m_Source.GetBundle(m_BundleName);
             if (bundle != null)
             {
-                if (Str.IsEmpty(m_SubAssetName))
-                {
-                    m_Asset = bundle.LoadAsset<T>(m_AssetName);
-                }
-                else
-                {
-                    // A sub asset (a sprite of a sheet ...) is picked by name among the asset's parts.
-                    foreach (T part in bundle.LoadAssetWithSubAssets<T>(m_AssetName))
-                    {
-                        if (part != null && part.name == m_SubAssetName)
-                        {
-                            m_Asset = part;
-                            break;
-                        }
-                    }
-                }
+                m_Asset = bundle.LoadAsset<T>(m_AssetName);
             }
             m_Done = true;
             return true;

@@ -216,7 +216,7 @@ namespace Core
 
         public BundleAssetHandle<T> LoadAssetAsync<T>(string bundleName, string assetName) where T : UnityEngine.Object
         {
-            return new BundleAssetHandle<T>(this, bundleName, assetName, string.Empty, 0);
+            return new BundleAssetHandle<T>(this, bundleName, assetName, 0);
         }
 
         public BundleLevelHandle LoadSceneAsync(string bundleName, string sceneName)

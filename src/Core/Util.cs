@@ -244,7 +244,7 @@ namespace Core
         {
             const float castHeight = 100f;
             RaycastHit hit;
-            if (Physics.Raycast(position + up * castHeight, -up, out hit, castHeight * 2f, layerMask))
+            if (Physics.Raycast(new Ray(position + up * castHeight, -up), out hit, castHeight * 2f, layerMask))
             {
                 return hit.point;
             }
