@@ -1,7 +1,7 @@
 namespace UI
 {
 	/// <summary>
-	/// Picture helpers of the game's menus: currency icons and player avatars.
+	/// Picture helpers of the game's menus: currency icons, store item pictures and player avatars.
 	/// </summary>
 	public static class Util
 	{
@@ -23,6 +23,17 @@ namespace UI
 			{
 				target.SetSprite(character.image, false);
 			}
+		}
+
+		// The store item's picture: its front image when asked for and it has one, else its image.
+		public static void SetShopItemImage(SpriteSwapper target, GSStoreItems storeItem, bool useFrontImage, bool setNativeSize = false)
+		{
+			if (target == null || storeItem == null)
+			{
+				return;
+			}
+			string image = useFrontImage && !string.IsNullOrEmpty(storeItem.frontImage) ? storeItem.frontImage : storeItem.image;
+			target.SetSprite(image, setNativeSize);
 		}
 
 		public static void SetPlayerAvatarSprite(SpriteSwapper target)
