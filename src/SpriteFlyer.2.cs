@@ -6,6 +6,8 @@ using I2.Loc;
 
 public partial class SpriteFlyer : MonoBehaviour 
 {
+	public enum FlyerAnimType { none, BurstAndFlyToPoint, HeroPieceBuyAnim }
+
 	public static void CreateFlyingHeroPiece(FlyerAnimType flyAnim, Transform aParent, RectTransform rtTargetPoint, int quantity, GSCharacter c)
 	{
 		for (int i = 0; i < quantity; i ++)
