@@ -629,4 +629,43 @@ public partial class BattleOverManager : MonoBehaviour
             Singleton<DraftDungeonManager>.Instance.RemoveWeekStateChangedAction(DraftDungeonWeekEnded);
         }
     }
+
+    [SerializeField]
+    private GameObject m_RewardSequenceWorldCanvas;
+
+    [SerializeField]
+    private GameObject m_DefeatSequenceCanvas;
+
+    [SerializeField]
+    private RewardSequencePVE m_RewardSequencePVEPrefab;
+
+    [SerializeField]
+    private RewardSequencePVP2 m_RewardSequencePVPPrefab;
+
+    [SerializeField]
+    private RewardSequenceRaidEvent m_RewardSequenceRaidEventPrefab;
+
+    [SerializeField]
+    private menu_DraftDungeonPostBattle m_DraftDungeonPostBattlePrefab;
+
+    [SerializeField]
+    private menu_DraftDungeonPostRun m_DraftDungeonPostRunPrefab;
+
+    [SerializeField]
+    private DefeatSequence m_DefeatSequence;
+
+    [SerializeField]
+    private RectTransform m_BattleLostPanel;
+
+    private RewardSequencePVE m_RewardSequencePVE;
+
+    private RewardSequencePVP2 m_RewardSequencePVP;
+
+    private RewardSequenceRaidEvent m_RewardSequenceRaidEvent;
+
+    private menu_DraftDungeonPostBattle m_DraftDungeonPostBattle;
+
+    private menu_DraftDungeonPostRun m_DraftDungeonPostRun;
+
+    private static BattleOverManager s_Singleton;
 }

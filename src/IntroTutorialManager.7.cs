@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public class IntroTutorialManager : MonoBehaviour {
+public partial class IntroTutorialManager : MonoBehaviour {
     IEnumerator WaitForTapOrTimeout(float durationSeconds, float nonSkipableDuration) {
         // Real time is used, so the wait ignores timeScale; the timeout counts from here and
         // includes the unskippable delay.

@@ -21,7 +21,7 @@ using ProjectConstants;
 
 public partial class StartSceneManager : MonoBehaviour
 {
-	private static readonly int HIGH_QUALITY_LEVEL = 1;
+	public const int HIGH_QUALITY_LEVEL = 1;
 	public static readonly int INTRO_BATTLE_KEY = 151;
 	private static readonly string HIGH_QUALITY_TARGET_FRAMERATE = "high quality target framerate";
 	private static readonly string LOW_QUALITY_TARGET_FRAMERATE = "low quality target framerate";

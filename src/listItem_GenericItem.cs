@@ -10,9 +10,11 @@ public partial class listItem_GenericItem : MonoBehaviour
     /// unset.
     /// </summary>
     public GSItem Item { get; private set; }
-    private static readonly float ANIMATION_WAIT_TIME = 0.075f;
+    public static readonly float ANIMATION_WAIT_TIME = 0.075f;
     private static readonly float TOTAL_ANIMATION_DURATION = 0.3f;
     private static readonly float ALPHA_ANIMATION_DURATION = 0.05f;
+
+    public Text m_TxtQuantity;
 
     public void Setup(GSItem item, int minAmount, int maxAmount, bool showBackground = true, bool useAlternateBG = false)
     {

@@ -7,6 +7,10 @@ using Metagame;
 
 public partial class listItem_HeroPiece : MonoBehaviour
 {
+    public static readonly float ANIMATION_WAIT_TIME;
+    private static readonly float TOTAL_ANIMATION_DURATION;
+    private static readonly float ALPHA_ANIMATION_DURATION;
+
     static listItem_HeroPiece()
     {
         // The timings are in seconds. The tint fades in over the first 0.05 s, while the scale and

@@ -26,6 +26,32 @@ public abstract partial class submenu_DailyGoalsBase : MonoBehaviour
         OnSetup();
     }
 
+    /// <summary>
+    /// Performs setup logic when daily quests are setup.
+    /// </summary>
+    protected abstract void OnSetup();
+
+    /// <summary>
+    /// Handles behaviour after daily rewards have been collected
+    /// </summary>
+    protected abstract void OnRewardsCollected();
+
+    /// <summary>
+    /// Retrieves the collection of active quests (not collected and not expired).
+    /// </summary>
+    /// <returns></returns>
+    protected abstract IEnumerable<ActiveQuest> GetVisibleQuests();
+
+    /// <summary>
+    /// Updates the key quest display after the key quest has changed.
+    /// </summary>
+    protected abstract void OnKeyQuestRefresh();
+
+    /// <summary>
+    /// Performs logic after the quest list has been refreshed.
+    /// </summary>
+    protected abstract void OnQuestsRefreshed();
+
     public void Activate()
     {
         gameObject.SetActive(true);

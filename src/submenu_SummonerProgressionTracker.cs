@@ -31,8 +31,10 @@ public class submenu_SummonerProgressionTracker : SubMenu
 	public enum DelayDuration
 	{
 		Immediate,
-		NewHero,
-		HeroTokens,
+		Short,
+		Long,
+		Summon,
+		Purchase
 	}
 
 	#region Initialization
