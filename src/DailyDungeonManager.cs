@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using ServerObjects;
-using ServerClientCommon;
 using Core;
 
 public class DailyDungeonManager : Singleton<DailyDungeonManager>

@@ -1,16 +1,11 @@
-using Data;
-using GameAnalyticsSDK;
 using System;
 using System.Linq;
 using System.Text;
 using UI;
-using UI.Dialog.AddFunds;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Utils;
 using ServerObjects;
-using Logic;
 using Core;
 
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 
-using ServerClientCommon;
 using ServerObjects;
 
 public class GiftPackageManager : Singleton<GiftPackageManager>

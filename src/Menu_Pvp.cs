@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using RewardSequenceMenus;
 using DG.Tweening;
 using I2.Loc;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using MarchingBytes;
 
 /// <summary>
 /// Shows quick-loot stamina as whole numbers and a countdown to the next point while below max.

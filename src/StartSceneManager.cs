@@ -3,21 +3,16 @@ using System.Collections;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
-using BestHTTP;
 using System.Diagnostics;
-using BitBenderGames;
 using System.IO;
 using Core;
 using System.Text;
 using I2.Loc;
-using AnimationStates;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using DB;
 using ca.melvario.analytics;
 using VALBEVIK;
-using com.adjust.sdk;
-using ProjectConstants;
 
 public partial class StartSceneManager : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Blitz;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,6 @@
 using UnityEngine;
-using Metagame.Data;
 using System;
 using Core;
-using GameState;
-using Metagame;
 
 public partial class listItem_HeroPiece : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using DB;
-using Tweaks;
 
 /// <summary>
 /// One reward icon in a horizontal reward strip; exactly one of the generic image, hero token or

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Core.Geom;
-using HutongGames.PlayMaker;
 using System.Collections;
 using System.Collections.Generic;
 using DB;

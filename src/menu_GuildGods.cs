@@ -1,4 +1,3 @@
-using Game.Character;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Core;
-using Core.Deployment;
 using DG.Tweening;
 using Facebook.Unity;
 using I2.Loc;
 using Random = UnityEngine.Random;
-using Save;
 using ServerObjects;
 using UnityEngine;
 using UnityEngine.Purchasing;

@@ -1,4 +1,3 @@
-using BH.Module.Tower;
 using Core;
 using Core.UI;
 using System.Collections.Generic;
