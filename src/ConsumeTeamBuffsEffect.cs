@@ -15,7 +15,7 @@ public class ConsumeTeamBuffsEffect : Effect
     /// Strips every consumable effect from teammates, skipping the caster; the attack boost comes
     /// from the sequence effect.
     /// </summary>
-    public override IEnumerator Apply(int hitNumber = -1) {
+    public override IEnumerator ApplySpecial(int hitNumber = -1) {
         List<BattleCharacter> team = caster.isHeroTeam ? BattleManager.Instance().GetHeroTeam() : BattleManager.Instance().GetEnemyTeam();
         foreach (BattleCharacter bc in team) {
             if ( bc == caster) {
@@ -34,7 +34,7 @@ public class ConsumeTeamBuffsEffect : Effect
 
     public int FindNumberConsumable( ) {
         List<BattleCharacter> team = caster.isHeroTeam ? BattleManager.Instance().GetHeroTeam() : BattleManager.Instance().GetEnemyTeam();
-        // This count includes the caster's own effects, whereas Apply skips the caster.
+        // This count includes the caster's own effects, whereas ApplySpecial skips the caster.
         int numConsumed = team.Aggregate( 0, (count, bc) => {
                 return count + bc.character.GetAllEffects().Count( x => IsConsumable(x) ) ;
             }
@@ -53,7 +53,7 @@ public class ConsumeTeamBuffsEffect : Effect
     public override Effect sequenceEffect {
         get {
             // Built once; the consumable count is read when first accessed, so it must happen
-            // before Apply removes the effects.
+            // before ApplySpecial removes the effects.
             if ( (_sequenceEffect == null) && (sequenceStaticEffect != null) ) {
                 // Create the sequence effect normally
                 _sequenceEffect = FromStaticEffect(sequenceStaticEffect, sourceSkill, caster, target);

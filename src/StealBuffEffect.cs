@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 public class StealBuffEffect : Effect {
-    public override IEnumerator Apply(int hitNumber = -1) {
+    public override IEnumerator ApplySpecial(int hitNumber = -1) {
         applyTo.SetValueUpdateRequired();
 
         List<Effect> allEffectsOnTarget = 
