@@ -61,6 +61,10 @@ namespace Coffee.UIExtensions
 		//################################
 		// Private Members.
 		//################################
+		static UIParticleOverlayCamera s_Instance;
+
+		Camera m_Camera;
+
 		/// <summary>
 		/// Gets the camera for overlay.
 		/// </summary>
