@@ -1,11 +1,9 @@
 using I2.Loc;
 using UnityEngine.UI;
 
-/// <summary>
-/// Localization helpers over I2: a term's translation (a missing term reads as its own name), with
-/// its {0}, {1}... filled from the arguments and an optional case change, and its assignment to a
-/// Text.
-/// </summary>
+// Localization helpers over I2: a term's translation (a missing term reads as its own name), with
+// its {0}, {1}... filled from the arguments and an optional case change, and its assignment to a
+// Text.
 public static class LocUtil
 {
 	public static string Localize(this string term, params object[] args)
@@ -19,9 +17,7 @@ public static class LocUtil
 		return Modify(Localize(term, args), modification);
 	}
 
-	/// <summary>
-	/// An enum value's term is its name, so an untranslated value shows as that name.
-	/// </summary>
+	// An enum value's term is its name, so an untranslated value shows as that name.
 	public static string LocalizeEnum(object value)
 	{
 		return Localize(value.ToString());
