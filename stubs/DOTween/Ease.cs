@@ -3,7 +3,7 @@ using System;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, OutQuart, InExpo, OutBack, InBounce }
+    public enum Ease { Unset, Linear, OutQuad, InExpo, OutBack, InBounce }
 
     internal static class Easing
     {
@@ -14,9 +14,6 @@ namespace DG.Tweening
             switch (ease)
             {
                 case Ease.Linear: return k;
-                case Ease.InQuad: return k * k;
-                case Ease.InOutQuad: return k < 0.5f ? 2f * k * k : 1f - 2f * (1f - k) * (1f - k);
-                case Ease.OutQuart: return 1f - (float)Math.Pow(1f - k, 4);
                 case Ease.InExpo: return (float)Math.Pow(2, 10 * (k - 1));
                 case Ease.OutBack: { float u = k - 1f; return 1f + (overshoot + 1f) * u * u * u + overshoot * u * u; }
                 case Ease.InBounce: return 1f - OutBounce(1f - k);

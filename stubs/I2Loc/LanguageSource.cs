@@ -1,6 +1,6 @@
 // Stands in for I2 Localization's language sources (I2.Loc): LanguageSourceData holds a term table read
-// from CSV text (a header "Key,Language [code],..." and one row per term); LanguageSourceAsset and
-// LanguageSource are the asset and the component that carry one.
+// from CSV text (a header "Key,Language [code],..." and one row per term); LanguageSourceAsset is the
+// asset that carries one.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -78,11 +78,6 @@ namespace I2.Loc
     }
 
     public class LanguageSourceAsset : ScriptableObject
-    {
-        public LanguageSourceData mSource = new LanguageSourceData();
-    }
-
-    public class LanguageSource : MonoBehaviour
     {
         public LanguageSourceData mSource = new LanguageSourceData();
     }

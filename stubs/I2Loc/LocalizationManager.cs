@@ -70,8 +70,6 @@ namespace I2.Loc
             if (source != null && !Sources.Contains(source)) Sources.Add(source);
         }
 
-        public static void AddSource(LanguageSource source) => AddSource(source.mSource);
-
         public static void RemoveSource(LanguageSourceData source) => Sources.Remove(source);
 
         public static bool HasLanguage(string Language)

@@ -56,16 +56,13 @@ namespace Spine
         readonly SkeletonData data;
         readonly List<TrackEntry> tracks = new List<TrackEntry>();
 
-        public float timeScale = 1f;
-        public float TimeScale { get => timeScale; set => timeScale = value; }
-
         public AnimationState(SkeletonData data) { this.data = data; }
 
         public TrackEntry GetCurrent(int trackIndex) => trackIndex < tracks.Count ? tracks[trackIndex] : null;
 
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
-            var entry = NewEntry(trackIndex, animationName, loop, 0f);
+            var entry = NewEntry(animationName, loop, 0f);
             while (tracks.Count <= trackIndex) tracks.Add(null);
             tracks[trackIndex] = entry;
             return entry;
@@ -78,11 +75,11 @@ namespace Spine
             if (last == null) return SetAnimation(trackIndex, animationName, loop);
             while (last.next != null) last = last.next;
             if (delay <= 0f) delay += last.endTime;
-            last.next = NewEntry(trackIndex, animationName, loop, delay);
+            last.next = NewEntry(animationName, loop, delay);
             return last.next;
         }
 
-        TrackEntry NewEntry(int trackIndex, string animationName, bool loop, float delay)
+        TrackEntry NewEntry(string animationName, bool loop, float delay)
         {
             var animation = data.FindAnimation(animationName);
             return new TrackEntry { animation = animation, loop = loop, delay = delay, endTime = animation.duration };
@@ -90,7 +87,6 @@ namespace Spine
 
         public void Update(float delta)
         {
-            delta *= timeScale;
             for (int i = 0; i < tracks.Count; i++)
             {
                 var entry = tracks[i];
