@@ -5,6 +5,8 @@ namespace Tweening
     [RequireComponent(typeof(RectTransform))]
     public abstract partial class RectTransformTween<T> : Tween<T>
     {
+        private RectTransform m_RectTransform;
+
         /// <summary>
         /// Set in Awake, so it is null if read before Awake runs.
         /// </summary>

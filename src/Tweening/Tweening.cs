@@ -5,6 +5,22 @@ namespace Tweening
 {
     public abstract partial class Tween : MonoBehaviour
     {
+        [SerializeField] private bool m_PlayOnStart;
+        [SerializeField] private float m_Duration;
+        [SerializeField] private AnimationCurve m_Curve;
+        [SerializeField] private int m_LoopCount;
+        [SerializeField] private float m_Delay;
+
+        private float m_CurveTime;
+        private float m_NormalizedValue;
+        private int m_CurrentLoop;
+        private bool m_Playing;
+        private float m_IncrementPerFrame;
+        private float? m_DelayTimer;
+
+        // Applies the curve's value for the current point of the tween.
+        protected abstract void OnUpdate(float tweenValue);
+
         public bool playOnStart
         {
             get { return m_PlayOnStart; }
@@ -186,6 +202,9 @@ namespace Tweening
 
     public abstract partial class Tween<T> : Tween
     {
+        [SerializeField] protected T m_Start;
+        [SerializeField] protected T m_End;
+
         protected Tween()
         {
             m_Start = default(T);
