@@ -1,3 +1,56 @@
-public class ChallengeEvent
+using System.Collections.Generic;
+
+public class ChallengeEvent : GSChallengeEvent, ISchedulable
 {
+	private static readonly string SEEN_PREFKEY = "ChallengeEventSeen";
+
+	public GSSchedule schedule { get; set; }
+
+	public static ChallengeEvent FromStatic(string id, GSSchedule schedule)
+	{
+		GSChallengeEvent staticEvent = GSStaticData<GSChallengeEvent>.ByID(id);
+		string value = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
+		ChallengeEvent challengeEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<ChallengeEvent>(value);
+		challengeEvent.schedule = schedule;
+		return challengeEvent;
+	}
+
+	public static List<ChallengeEvent> currentEvents
+	{
+		get { return GSSchedule.GetPhaseAll<ChallengeEvent>(ScheduleState.MainPhase); }
+	}
+
+	public bool SeenToday
+	{
+		get
+		{
+			int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
+			return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+		}
+	}
+
+	public void MarkSeen()
+	{
+		BlitzPlayerPrefs.SetInt(SEEN_PREFKEY + id, (int)DBTimeHelper.GetCurrentDBTimestamp());
+	}
+
+	// Every battle of the ladder won.
+	public bool IsComplete()
+	{
+		ChallengeEventProgress progress = BlitzHelper.currentUser.GetChallengeEventProgress(id);
+		if (progress == null)
+		{
+			return false;
+		}
+
+		foreach (GSChallengeEventBattle battle in GetBattles())
+		{
+			if (!progress.IsCompleted(battle.id))
+			{
+				return false;
+			}
+		}
+
+		return true;
+	}
 }
