@@ -1,6 +1,11 @@
+using System.Collections.Generic;
+
 namespace ServerObjects
 {
   public class DailyRewardProgress
   {
+    public int dailyRewardID;
+    public int resetType;
+    public List<int> daysToClaim;
   }
 }

@@ -2,5 +2,8 @@ namespace ServerObjects
 {
   public class DungeonWeek
   {
+    public int leftSecs;
+    public int lockWeekSecs;
+    public int timeOffsetSecs;
   }
 }

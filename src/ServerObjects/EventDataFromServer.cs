@@ -1,6 +1,7 @@
 namespace ServerObjects
 {
-  public class EventDataFromServer
+  // The event data of the login answer.
+  public class EventDataFromServer : EventData
   {
   }
 }

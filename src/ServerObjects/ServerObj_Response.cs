@@ -91,6 +91,9 @@ namespace ServerObjects
     public List<FriendRequest> friendRequests;
     public int[] friendsToRemove;
     public News[] news;
+    public profileStatsObj stats;
+    public List<profileHeroObj> favoriteHeroes;
+    public int totalHeroes;
 
     public int guildID;
     public int joinedGuildID;
