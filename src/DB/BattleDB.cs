@@ -47,11 +47,25 @@ namespace DB
         {
             public int ID;
             public string name;
+            public string chapterName;
+            public string description;
+            public string bgSprite;
+            public int lvlReq;
             public int order;
 
             public string localizedName
             {
                 get { return LocUtil.Localize(name); }
+            }
+
+            public string localizedChapterName
+            {
+                get { return LocUtil.Localize(chapterName); }
+            }
+
+            public string localizedDescription
+            {
+                get { return LocUtil.Localize(description); }
             }
         }
 

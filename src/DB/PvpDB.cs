@@ -31,16 +31,59 @@ namespace DB
         }
 
         [System.Serializable]
+        public class pvpTournyRewardItem
+        {
+            public int itemID;
+        }
+
+        [System.Serializable]
         public class pvpTournyReward
         {
             public int tier;
-            public int startRank;
-            public int endRank;
-            public int itemID;
-            public int coins;
-            public int crowns;
+            public int rankMin;
+            public int rankMax;
+            public List<pvpTournyRewardItem> rewards;
         }
 
+        [System.Serializable]
+        public class savedPet
+        {
+            public int attachedUnit;
+            public int itemID;
+            public int unitID;
+            public int level;
+            public int primaryStat;
+            public int secondaryStat;
+            public int tertiaryStat;
+        }
+
+        [System.Serializable]
+        public class savedUnit
+        {
+            public int unitNumber;
+            public int classID;
+            public int lvl;
+            public int rank;
+            public int awakenedLevel;
+            public int power;
+        }
+
+        [System.Serializable]
+        public class savedOpponent
+        {
+            public string enemyGuildName;
+            public int enemyGuildFlag;
+            public List<savedUnit> units;
+            public List<savedPet> pets;
+        }
+
+        [System.Serializable]
+        public class savedPlayer
+        {
+            public int trophyChange;
+        }
+
+        // One pvp battle in the player's log.
         [System.Serializable]
         public class BattleLog
         {
@@ -51,6 +94,14 @@ namespace DB
             }
 
             public int status;
+            public int oppID;
+            public string username;
+            public int userlevel;
+            public int avatarId;
+            public int vipPoints;
+            public int endTime;
+            public savedOpponent opponent;
+            public savedPlayer player;
         }
 
         [System.Serializable]
@@ -143,7 +194,7 @@ namespace DB
         public static List<pvpTournyReward> GetTournamentRewards(int tier)
         {
             List<pvpTournyReward> rewards = Data.tournamentRewards.FindAll(reward => reward.tier == tier);
-            rewards.Sort((x, y) => x.startRank.CompareTo(y.startRank));
+            rewards.Sort((x, y) => x.rankMin.CompareTo(y.rankMin));
             return rewards;
         }
 

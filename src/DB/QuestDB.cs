@@ -46,13 +46,27 @@ namespace DB
             public int weight;
             public int displayKey;
             public string icon;
+            public string name;
+            public string description;
             public string smallName;
+            public int displayPriority;
+            public int refreshAfterCollect;
             public List<int> rewardItemIDs;
 
             // A quest built from an achievement has no quest row: its ID is -1.
             public bool isAchievement
             {
                 get { return ID == -1; }
+            }
+
+            public string localizedName
+            {
+                get { return LocUtil.Localize(name); }
+            }
+
+            public string localizedDescription
+            {
+                get { return LocUtil.Localize(description); }
             }
 
             public string localizedSmallName

@@ -6,10 +6,30 @@ namespace DB
     public class SideQuestDB
     {
         [System.Serializable]
+        public class SideQuestReq
+        {
+            public string type;
+            public int valueAsInt;
+            public string valueAsString;
+        }
+
+        [System.Serializable]
         public class SideQuest
         {
             public int ID;
+            public int type;
+            public string name;
+            public string area;
+            public float duration;
+            public int heroCount;
             public float power;
+            public int rewardItemID;
+            public List<SideQuestReq> reqs;
+
+            public string localizedName
+            {
+                get { return LocUtil.Localize(name); }
+            }
         }
 
         private static List<SideQuest> s_SideQuests = null;
