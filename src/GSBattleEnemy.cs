@@ -6,7 +6,10 @@ public class GSBattleEnemy : GSStaticData<GSBattleEnemy>
 {
 	public int battleID;
 	public int wave;
+	// The enemy's hero (a GSCharacter id) and its class.
+	public string enemyID;
 	public int classID;
+	public float power;
 	public int exp;
 	public int rank;
 	public int isBoss;
@@ -38,7 +41,7 @@ public class GSBattleEnemy : GSStaticData<GSBattleEnemy>
 		}
 
 		GSBattleEnemy enemy = ByID(enemyID);
-		GSCharacter staticCharacter = GSCharacter.ByClassID(enemy.classID);
+		GSCharacter staticCharacter = GSCharacter.IDExists(enemy.enemyID) ? GSCharacter.ByID(enemy.enemyID) : GSCharacter.ByClassID(enemy.classID);
 		if (staticCharacter == null)
 		{
 			return null;

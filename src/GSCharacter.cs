@@ -92,6 +92,12 @@ public class GSCharacter : GSStaticData<GSCharacter>
 	}
 
 	[JsonIgnore]
+	public string rarityName
+	{
+		get { return rarityNameForNumber(rarity); }
+	}
+
+	[JsonIgnore]
 	public Color rarityColor
 	{
 		get { return ColorConstants.RarityColor(rarity); }

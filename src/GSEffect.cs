@@ -8,6 +8,7 @@ public class GSEffect : GSStaticData<GSEffect>
 	public EffectTargetType statSourceTarget;
 	public bool doesDirectDamage;
 	public float statSourceFraction;
+	public float fraction;
 	public string resistanceType;
 	public bool isPermanent;
 	public bool isVisible = true;

@@ -7,6 +7,8 @@ public class GSInvasionEvent : GSEvent<GSInvasionEvent>
 	public string missionSearchImage;
 	public string noteBackground;
 	public string noteIcon;
+	public string waveStartTitle;
+	public string waveStartImage;
 	public int storyId;
 	public string firstBattleNoteID;
 	public string closeNoteID;

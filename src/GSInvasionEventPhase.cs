@@ -7,6 +7,7 @@ public class GSInvasionEventPhase : GSStaticData<GSInvasionEventPhase>
 {
 	public string event_id;
 	public string battle_name;
+	public string note_id;
 	public float startHours;
 	public float endHours;
 

@@ -4,18 +4,18 @@ using Newtonsoft.Json;
 [System.Serializable]
 public class GSItem : GSStaticData<GSItem>
 {
-	public enum Category
+	public static class Category
 	{
-		Currency = 1,
-		Exp = 2,
-		Energy = 4,
-		LootSlot = 5,
-		LootToken = 6,
-		LootTokenBundle = 7,
-		FreebieToken = 8,
-		VIP = 9,
-		Consumable = 10,
-		Booster = 28,
+		public const int Currency = 1;
+		public const int Exp = 2;
+		public const int Energy = 4;
+		public const int LootSlot = 5;
+		public const int LootToken = 6;
+		public const int LootTokenBundle = 7;
+		public const int FreebieToken = 8;
+		public const int VIP = 9;
+		public const int Consumable = 10;
+		public const int Booster = 28;
 	}
 
 	public enum CATEGORY
@@ -121,7 +121,7 @@ public class GSItem : GSStaticData<GSItem>
 	// currency type in val1 and the amount in val2 (see ItemDB.CurrencyAmount).
 	public static GSItem GetCurrency(LocalUser.CurrencyEnum currency, int amount)
 	{
-		foreach (GSItem item in ByCategoryId((int)Category.Consumable))
+		foreach (GSItem item in ByCategoryId(Category.Consumable))
 		{
 			List<GSItemAttributes> attributes = GSItemAttributes.ByItemId(item.ID);
 			if (attributes.Count > 0 && attributes[0].val1 == (int)currency && attributes[0].val2 == amount)

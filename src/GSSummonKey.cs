@@ -11,6 +11,11 @@ public class GSSummonKey : GSStaticData<GSSummonKey>
 	public string overrideDisplayGroup;
 	public int hidden;
 	public int sortOrder;
+	public float commonChance;
+	public float rareChance;
+	public float veryRareChance;
+	public float epicChance;
+	public float legendaryChance;
 	public string glowColor;
 	public string particleColor;
 

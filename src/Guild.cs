@@ -21,6 +21,12 @@ public class Guild
 		get { return guildInfo != null && guildInfo.guildTitanID != 0 ? GSCharacter.ByClassID(guildInfo.guildTitanID) : null; }
 	}
 
+	// The guild has moved on to another titan.
+	public void RefreshTitanData(int titanID)
+	{
+		guildInfo.guildTitanID = titanID;
+	}
+
 	public void PopulateFromGuildInfo(GuildInfo info)
 	{
 		guildInfo = info;

@@ -157,6 +157,7 @@ public class LocalUser
 	public int ID
 	{
 		get { return userID; }
+		set { userID = value; }
 	}
 
 	[JsonIgnore]
@@ -325,6 +326,11 @@ public class LocalUser
 		}
 
 		return false;
+	}
+
+	public bool UserHasResources(int type, int amount, bool doMsg = true)
+	{
+		return UserHasResources((UserResoureType)type, amount, doMsg);
 	}
 
 	private int GetFriendshipExp(int classID1, int classID2)

@@ -2,6 +2,13 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using UnityEngine;
 
+public enum PetStatSlot
+{
+	Primary = 0,
+	Secondary,
+	Tertiary,
+}
+
 public enum PetStatType
 {
 	None = 0,
@@ -24,6 +31,29 @@ public class Pet
 		public string icon;
 		public string statBarName;
 		public string tooltipIDForPetStatType;
+		public PetStatSlot slot;
+
+		public Stat()
+		{
+		}
+
+		// The pet's stat of that type in that slot; a blank stat of the type without a pet.
+		public Stat(Pet pet, PetStatSlot slot, PetStatType type)
+		{
+			this.slot = slot;
+			this.type = type;
+			Stat owned = pet != null && pet.stats != null ? pet.stats.Find(stat => stat.type == type) : null;
+			if (owned != null)
+			{
+				amount = owned.amount;
+				maxAmount = owned.maxAmount;
+				maxAmountForLegendaryPrimary = owned.maxAmountForLegendaryPrimary;
+				isPercent = owned.isPercent;
+				icon = owned.icon;
+				statBarName = owned.statBarName;
+				tooltipIDForPetStatType = owned.tooltipIDForPetStatType;
+			}
+		}
 
 		public static StatType GetStatTypeForPetStatType(PetStatType petStatType)
 		{

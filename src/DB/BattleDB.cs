@@ -36,9 +36,16 @@ namespace DB
             public int quickLootCost;
             public int heroPieceID;
 
+            public string description;
+
             public string localizedDisplayName
             {
                 get { return LocUtil.Localize(displayName); }
+            }
+
+            public string localizedDesc
+            {
+                get { return LocUtil.Localize(description); }
             }
         }
 

@@ -35,9 +35,9 @@ namespace DB
         public class cRequirement
         {
             public int craftingID;
-            public LocalUser.UserResoureType reqKey;
+            // A currency id (crowns, coins ...) or else an item id.
+            public int reqKey;
             public int reqVal;
-            public int reqItemID;
         }
 
         public class CraftCosts
@@ -67,13 +67,13 @@ namespace DB
             {
                 foreach (cRequirement requirement in GetCraftingRequirement(craftingID))
                 {
-                    if (requirement.reqItemID > 0)
+                    if (requirement.reqKey > (int)LocalUser.CurrencyEnum.none && requirement.reqKey < (int)LocalUser.CurrencyEnum.COUNT)
                     {
-                        AddItemCost(requirement.reqItemID, requirement.reqVal);
+                        AddCurrencyCost(requirement.reqKey, requirement.reqVal);
                     }
-                    else if (requirement.reqKey != LocalUser.UserResoureType.none)
+                    else if (requirement.reqKey > 0)
                     {
-                        AddCurrencyCost((int)requirement.reqKey, requirement.reqVal);
+                        AddItemCost(requirement.reqKey, requirement.reqVal);
                     }
                 }
             }

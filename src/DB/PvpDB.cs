@@ -34,6 +34,15 @@ namespace DB
         public class pvpTournyRewardItem
         {
             public int itemID;
+            public int quantity;
+        }
+
+        public class Tournament
+        {
+        }
+
+        public class TournamentUser
+        {
         }
 
         [System.Serializable]

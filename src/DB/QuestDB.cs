@@ -53,10 +53,10 @@ namespace DB
             public int refreshAfterCollect;
             public List<int> rewardItemIDs;
 
-            // A quest built from an achievement has no quest row: its ID is -1.
-            public bool isAchievement
+            // 1 for a quest built from an achievement, which has no quest row (its ID is -1).
+            public int isAchievement
             {
-                get { return ID == -1; }
+                get { return ID == -1 ? 1 : 0; }
             }
 
             public string localizedName

@@ -6,7 +6,7 @@ namespace DB
     public class SideQuestDB
     {
         [System.Serializable]
-        public class SideQuestReq
+        public class SideQuestRequirements
         {
             public string type;
             public int valueAsInt;
@@ -24,7 +24,7 @@ namespace DB
             public int heroCount;
             public float power;
             public int rewardItemID;
-            public List<SideQuestReq> reqs;
+            public List<SideQuestRequirements> reqs;
 
             public string localizedName
             {

@@ -82,7 +82,7 @@ namespace ServerObjects
     public bool hasEndedBrawl;
     public BrawlSeason season;
     public int week;
-    public TournamentBattleResult tournamentEvent;
+    public TournamentEventData tournamentEvent;
     public Dictionary<int, string> weekHeroRewardIDs;
 
     public List<Friend> friends;
@@ -115,14 +115,6 @@ namespace ServerObjects
   public class EventProgress
   {
     public List<InvasionEventProgress> invasionEventProgress;
-  }
-
-  public class TournamentBattleResult
-  {
-    public int personalTrophies;
-    public int personalRank;
-    public int opponentRank;
-    public int guildTrophiesChange;
   }
 
   public class UnitBorrowingData

@@ -11,5 +11,7 @@ namespace ServerObjects
     public bool guildRewardAvailable;
     public int matchesPlayed;
     public int winStreak;
+    public int opponentRank;
+    public int guildTrophiesChange;
   }
 }
