@@ -94,6 +94,7 @@ namespace ServerObjects
     public profileStatsObj stats;
     public List<profileHeroObj> favoriteHeroes;
     public int totalHeroes;
+    public long DBTime;
 
     public int guildID;
     public int joinedGuildID;
