@@ -9,6 +9,9 @@ public static class DBTimeHelper
 	private const long SECONDS_PER_DAY = 24 * 60 * 60;
 	private static readonly DateTime s_Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
+	// True once the server has given its time.
+	public static bool initialized;
+
 	private static long s_OffsetSeconds;
 	private static bool s_Dirty;
 
@@ -21,12 +24,14 @@ public static class DBTimeHelper
 	{
 		s_OffsetSeconds = 0;
 		s_Dirty = false;
+		initialized = false;
 	}
 
 	public static void SetLoginTime(long dbTime)
 	{
 		s_OffsetSeconds = dbTime - LocalTimestamp();
 		s_Dirty = false;
+		initialized = true;
 	}
 
 	// The clock may have drifted (the app was in the background) until the server is asked again.

@@ -8,6 +8,7 @@ public class GSDownloadQueue : GSStaticData<GSDownloadQueue>
 	public string assetbundle;
 	public bool required;
 	public bool waitForTutorial;
+	public bool wifiOnly;
 	public int order;
 
 	public static List<GSDownloadQueue> sortedDownloadQueue()

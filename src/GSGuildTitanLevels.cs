@@ -4,6 +4,7 @@ public class GSGuildTitanLevels : GSStaticData<GSGuildTitanLevels>
 {
 	public int level;
 	public int exp_required;
+	public int points_per_chest;
 
 	public static GSGuildTitanLevels ByLevel(int level)
 	{

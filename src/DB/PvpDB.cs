@@ -43,6 +43,7 @@ namespace DB
 
         public class TournamentUser
         {
+            public int ID;
         }
 
         [System.Serializable]
