@@ -18,8 +18,8 @@ public class GSTalentPreset : GSStaticData<GSTalentPreset>
 	[JsonProperty("talentGroupID")]
 	public string m_TalentGroupID;
 
-	[JsonProperty("unlockLevel")]
-	public int m_UnlockLevel;
+	[JsonProperty("requiredUnlockLevel")]
+	public int m_RequiredUnlockLevel;
 
 	[JsonProperty("cost")]
 	public int m_Cost;

@@ -9,7 +9,7 @@ using UnityEngine;
 
 
 [Serializable]
-public class GSVipReward : GSStaticData<GSVipReward>
+public partial class GSVipReward : GSStaticData<GSVipReward>
 {
     /// <summary>
     /// Unknown skin values in the JSON become Skintype.None instead of failing to parse.

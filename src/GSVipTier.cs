@@ -62,14 +62,9 @@ public class GSVipTier : GSStaticData<GSVipTier>
 
 	public GSVipReward GetTierReward()
 	{
-		if (GSStaticData<GSVipReward>.data == null)
+		foreach (GSVipReward reward in GSVipReward.GetSortedRewards())
 		{
-			return null;
-		}
-
-		foreach (GSVipReward reward in GSStaticData<GSVipReward>.data.Values)
-		{
-			if (reward.IsTierReward && reward.GetTier() == this)
+			if (reward.RequiredPoints == RequiredPoints)
 			{
 				return reward;
 			}

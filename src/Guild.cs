@@ -57,6 +57,11 @@ public class Guild
 		return m_Members.Find(member => member.PlayerID == playerID);
 	}
 
+	public void RemoveGuildMemberByID(int playerID)
+	{
+		m_Members.RemoveAll(member => member.PlayerID == playerID);
+	}
+
 	public void UpdateMemberRank(int playerID, int rank)
 	{
 		GuildMember member = GetGuildMemberByID(playerID);

@@ -49,7 +49,7 @@ public class TalentTree
 	public int GetRequiredUnlockLevel(int row, int column)
 	{
 		GSTalentPreset node = GetTalentNode(row, column);
-		return node != null ? node.m_UnlockLevel : 0;
+		return node != null ? node.m_RequiredUnlockLevel : 0;
 	}
 
 	public List<GSTalent> GetTalentLevels(int row, int column, Character character)
