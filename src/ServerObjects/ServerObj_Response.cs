@@ -82,7 +82,7 @@ namespace ServerObjects
     public bool hasEndedBrawl;
     public BrawlSeason season;
     public int week;
-    public TournamentBattleResult tournamentEvent;
+    public TournamentEventData tournamentEvent;
     public Dictionary<int, string> weekHeroRewardIDs;
 
     public List<Friend> friends;
@@ -91,6 +91,10 @@ namespace ServerObjects
     public List<FriendRequest> friendRequests;
     public int[] friendsToRemove;
     public News[] news;
+    public profileStatsObj stats;
+    public List<profileHeroObj> favoriteHeroes;
+    public int totalHeroes;
+    public long DBTime;
 
     public int guildID;
     public int joinedGuildID;
@@ -112,14 +116,6 @@ namespace ServerObjects
   public class EventProgress
   {
     public List<InvasionEventProgress> invasionEventProgress;
-  }
-
-  public class TournamentBattleResult
-  {
-    public int personalTrophies;
-    public int personalRank;
-    public int opponentRank;
-    public int guildTrophiesChange;
   }
 
   public class UnitBorrowingData
