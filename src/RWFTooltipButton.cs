@@ -1,6 +1,0 @@
-/// <summary>
-/// A tooltip button on the raid and tournament menus.
-/// </summary>
-public class RWFTooltipButton : TooltipButton
-{
-}
