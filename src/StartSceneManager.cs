@@ -3,25 +3,20 @@ using System.Collections;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
-using BestHTTP;
 using System.Diagnostics;
-using BitBenderGames;
 using System.IO;
 using Core;
 using System.Text;
 using I2.Loc;
-using AnimationStates;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using DB;
 using ca.melvario.analytics;
 using VALBEVIK;
-using com.adjust.sdk;
-using ProjectConstants;
 
 public partial class StartSceneManager : MonoBehaviour
 {
-	private static readonly int HIGH_QUALITY_LEVEL = 1;
+	public const int HIGH_QUALITY_LEVEL = 1;
 	public static readonly int INTRO_BATTLE_KEY = 151;
 	private static readonly string HIGH_QUALITY_TARGET_FRAMERATE = "high quality target framerate";
 	private static readonly string LOW_QUALITY_TARGET_FRAMERATE = "low quality target framerate";
