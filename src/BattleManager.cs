@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Core;
-using Core.Attributes;
 using DB;
 using I2.Loc;
 using ServerObjects;

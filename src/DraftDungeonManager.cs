@@ -3,7 +3,6 @@ using Blitz.DB;
 using Blitz.DBLib;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Core;
-using Core.Async;
 using DB;
 using static DB.CraftingDB;
 using GameLib;

@@ -3,7 +3,6 @@ using DB;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using Core.ErrorLog;
 
 /// <summary>
 /// List entry for one hero tile. It runs in an unlocked mode, backed by an owned Character, or a

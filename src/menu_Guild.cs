@@ -8,7 +8,6 @@ using I2.Loc;
 using System.Linq;
 using Spine.Unity;
 using ServerObjects;
-using Assets.Scripts.Vegas;
 using UnityEngine.EventSystems;
 using Holoville.HOTween.Plugins;
 

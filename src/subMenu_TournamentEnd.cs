@@ -7,7 +7,6 @@ using DG.DemiEditor;
 using DG.Tweening;
 using ElementalCombatCalculator;
 using Firebase.Messaging;
-using JSONTemplates;
 using PicoJSON;
 using ServerObjects;
 using Spine.Unity;

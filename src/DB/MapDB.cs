@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 using DG.Tweening;
 
-using TextParser;
-using TextParser.CSVParser;
-
 using UnityEngine;
 
 namespace DB
