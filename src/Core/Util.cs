@@ -139,12 +139,6 @@ namespace Core
             return Vector3.Lerp(start, end, t) + arcNormal.normalized * (arcHeight * rise);
         }
 
-        // Dots per millimetre of the screen.
-        public static float GetDPMM()
-        {
-            return Screen.dpi / 25.4f;
-        }
-
         public static Transform FindInTransformChildren(Transform parent, string name)
         {
             if (parent == null)

@@ -1,10 +1,17 @@
 namespace UI
 {
 	/// <summary>
-	/// Picture helpers of the game's menus: currency icons, store item pictures and player avatars.
+	/// Helpers of the game's menus: screen density, currency icons, store item pictures and player
+	/// avatars.
 	/// </summary>
 	public static class Util
 	{
+		// Dots per millimetre of the screen, so a drag can be measured in physical distance.
+		public static float GetDPMM()
+		{
+			return UnityEngine.Screen.dpi / 25.4f;
+		}
+
 		public static string GetCurrencyIconPath(int currencyType)
 		{
 			return DB.ItemDB.CurrencySpritePath((LocalUser.CurrencyEnum) currencyType);
