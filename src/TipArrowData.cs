@@ -1,9 +1,11 @@
+using System;
 using UnityEngine;
 
 /// <summary>
 /// Where a tutorial step puts its focus highlight (anchors, pivot, position and scale) and the
 /// text of its tip arrow.
 /// </summary>
+[Serializable]
 public class TipArrowData
 {
     public Vector2 arrowAnchorMin;

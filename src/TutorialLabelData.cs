@@ -1,9 +1,11 @@
+using System;
 using UnityEngine;
 
 /// <summary>
 /// A timed text label of a tutorial step: where it sits, what it says (a localization term), and
 /// its delay, fade-in, linger and fade-out times in seconds.
 /// </summary>
+[Serializable]
 public class TutorialLabelData
 {
     public Vector2 anchor;

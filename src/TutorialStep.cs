@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -5,6 +6,7 @@ using System.Collections.Generic;
 /// action, timings, what it highlights and allows, the prefab or story it shows, and the battle,
 /// map and hero it uses.
 /// </summary>
+[Serializable]
 public class TutorialStep
 {
     public string id;
