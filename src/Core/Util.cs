@@ -111,7 +111,13 @@ namespace Core
                 Approximately(b.a, 0f) ? a.a : a.a / b.a);
         }
 
-        public static string FormatNumber(long number)
+        // With thousands separators: 12345 is "12,345".
+        public static string FormatNumber(this int number)
+        {
+            return number.ToString("N0");
+        }
+
+        public static string FormatNumber(this long number)
         {
             return number.ToString("N0");
         }

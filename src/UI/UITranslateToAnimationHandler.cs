@@ -22,6 +22,11 @@ namespace UI
 			m_AnimateFrom = from;
 		}
 
+		public RectTransform GetAnimateFrom()
+		{
+			return m_AnimateFrom;
+		}
+
 		public void SetAnimateTo(RectTransform to)
 		{
 			m_AnimateTo = to;
