@@ -7,6 +7,42 @@ using UnityEngine.UI;
 
 public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 {
+	[SerializeField]
+	private Text m_ChooseHeroesDescriptionText;
+
+	[SerializeField]
+	private RWFTooltipButton[] m_TitanTooltipButtons;
+
+	[SerializeField]
+	private Button[] m_CloseButtons;
+
+	[SerializeField]
+	private ChangeHeroAffinityTab[] m_SortButtons;
+
+	[SerializeField]
+	private RectTransform m_SelectedHeroesParent;
+
+	[SerializeField]
+	private GameObject m_SelectedHeroPrefab;
+
+	[SerializeField]
+	private GameObject m_HeroPrefab;
+
+	[SerializeField]
+	private ScrollBox2D m_ScrollBox;
+
+	[SerializeField]
+	private Button m_ConfirmButton;
+
+	private RaidEvent m_Event;
+	private RaidEventData m_EventData;
+
+	/// <summary>
+	/// Static, so the chosen affinity filter carries over to the next time this menu opens; empty
+	/// means no filter.
+	/// </summary>
+	private static string s_SortAffinity = string.Empty;
+
 	/// <summary>
 	/// Stored per event id, so the tooltip shows once for each event.
 	/// </summary>
