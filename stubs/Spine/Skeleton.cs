@@ -1,0 +1,42 @@
+// Stands in for the Spine runtime's skeleton and its data (Spine): the skin that is set, and the
+// animations asked for by name (with no data shipped, each lasts Animation.DefaultDuration); a
+// skeleton has no slots to find, so Slot and Attachment are only the types the code names.
+using System.Collections.Generic;
+
+namespace Spine
+{
+    public class SkeletonData
+    {
+        readonly Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
+
+        public Animation FindAnimation(string animationName)
+        {
+            if (animationName == null) return null;
+            if (!animations.TryGetValue(animationName, out var a))
+                animations[animationName] = a = new Animation(animationName, Animation.DefaultDuration);
+            return a;
+        }
+    }
+
+    public class Attachment { }
+
+    public class Slot
+    {
+        public float R = 1f, G = 1f, B = 1f, A = 1f;
+        public Attachment Attachment { get; }
+    }
+
+    public class Skeleton
+    {
+        internal readonly SkeletonData data;
+        internal string skinName;
+
+        public Skeleton(SkeletonData data) { this.data = data; }
+
+        public void SetSkin(string skinName) => this.skinName = skinName;
+
+        public void SetToSetupPose() { }
+
+        public Slot FindSlot(string slotName) => null;
+    }
+}
