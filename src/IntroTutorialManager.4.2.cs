@@ -360,7 +360,8 @@ public partial class IntroTutorialManager : MonoBehaviour
         overlay.arrowGeneral.localScale = (scale);
     }
 
-    UITutorialIndicator glowTest = null;
+    GameObject glowTest = null;
+    GameObject indicatorTest = null;
     private void CreateGlowAndArrowHighlight(bool showGlow, GameObject targetGo, TipArrowData arrowData = null)
     {
         // Clears earlier indicators first so only one highlight shows at a time.
@@ -385,7 +386,7 @@ public partial class IntroTutorialManager : MonoBehaviour
     {
         // Turned on at once and recorded so the part can be turned off again when the step ends;
         // the contains check keeps the list free of duplicates.
-        UITutorialStateManager.Instance.SetEnabled(uiType, true, instantAction: true);
+        UITutorialStateManager.Instance.SetEnabled(uiType, true, trySetActive: true);
         if (!stepUIStatesToDisable.Contains(uiType))
             stepUIStatesToDisable.Add(uiType);
     }
@@ -397,7 +398,7 @@ public partial class IntroTutorialManager : MonoBehaviour
             VillageManager.Instance.SetTopVisible(menu: false, stamina: false, pets: false, goldGems: false, VIP: false, popupNotices: false, friends: false, storyStone: false, resources: false, clock: false, readoutEvent: ReadoutEvent.ReadoutCategory.defaulted, showGuildKnight: false, inBattle: false, activePvp: false);
 
         foreach (UITutorialType uiType in Enum.GetValues(typeof(UITutorialType)))
-            UITutorialStateManager.Instance.SetEnabled(uiType, false, instantAction: true);
+            UITutorialStateManager.Instance.SetEnabled(uiType, false, trySetActive: true);
     }
 
     public void DEVUIStateHelper_SetAllTutorialEndState()
@@ -419,7 +420,7 @@ public partial class IntroTutorialManager : MonoBehaviour
     private void UIStateHelper_SetAllTutorialEndState()
     {
         foreach (UITutorialType uiType in Enum.GetValues(typeof(UITutorialType)))
-            UITutorialStateManager.Instance.SetEnabled(uiType, true, instantAction: true);
+            UITutorialStateManager.Instance.SetEnabled(uiType, true, trySetActive: true);
 
         if (VillageManager.Instance != null)
         {

@@ -290,7 +290,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				bool firstTap = false;
 				// The local flag is captured by the lambda. The handler is removed right after the
 				// first tap so later taps do not touch this coroutine.
-				BattleManager.characterTapped tapDelegate = (character, position) => { firstTap = true; };
+				BattleManager.characterTapped tapDelegate = (character) => { firstTap = true; };
 				BattleManager.onCharacterTapped += tapDelegate;
 				blockCharacterSelection = false;
 				while (!firstTap)
@@ -333,7 +333,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				bool enemyTap = false;
 				// The same delegate variable is reused for the enemy tap. It has to be
 				// unsubscribed with this same value, which the code does below.
-				tapDelegate = (character, position) => { enemyTap = true; };
+				tapDelegate = (character) => { enemyTap = true; };
 				BattleManager.onCharacterTapped += tapDelegate;
 				blockCharacterSelection = false;
 
@@ -438,7 +438,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					heroSummonMenu = VillageManager.TryGetMenu<menu_HeroSummoner>();
 					yield return null;
 				}
-				heroSummonMenu.DoTutorialWaitForDrag();
+				heroSummonMenu.DoTutorialWaitForDrag(true);
 				// Item 201 with a count of 1 must stay in the inventory. If it is used up or the
 				// summoner closes, the step ends early.
 				Dictionary<int, int> requirements = new Dictionary<int, int> { {201, 1} };

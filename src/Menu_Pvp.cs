@@ -607,7 +607,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 
 		if (CheckMax(() => { isMatchmaking = false; }))
 		{
-			LoadingManager.Instance.ShowSmallLoad(timeToShow: 0.6f);
+			LoadingManager.Instance.ShowSmallLoad(0.6f);
 			isMatchmaking = true;
 			AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
@@ -745,7 +745,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	{
 		AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
-		LoadingManager.Instance.ShowSmallLoad(timeToShow: 0.6f);
+		LoadingManager.Instance.ShowSmallLoad(0.6f);
 		VillageManager.Instance.OpenMenu<menu_PvpBattleLogs>(VillageManager.MenuType.Menu_PvpBattleLogs, (menu) =>
 		{
 			menu.Setup();

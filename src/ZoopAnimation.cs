@@ -32,7 +32,7 @@ public class ZoopAnimation : MonoBehaviour
       }
    }
 
-   public static void StartZoop(GameObject gameObject, bool active, Action onComplete = null) {
+   public static void StartZoop(GameObject gameObject, bool active = true, Action onComplete = null) {
       if(gameObject != (UnityEngine.Object)null) {
          ZoopAnimation component = gameObject.GetComponent<ZoopAnimation>();
          if(component == (UnityEngine.Object)null) {
@@ -136,14 +136,14 @@ public class ZoopAnimation : MonoBehaviour
             this.m_DestinationScale = this.m_LocalScale;
             if(this.m_Fade != (UnityEngine.Object)null) {
                this.m_Fade.SetAlpha(0.0F);
-               this.m_Fade.StartFadeIn(this.m_ZoopDuration, (Action)null);
+               this.m_Fade.StartFadeIn(this.m_ZoopDuration);
             }
          } else {
             this.m_OriginScale = this.m_LocalScale;
             this.m_DestinationScale = Vector3.one*zoopScale;
             if(this.m_Fade != (UnityEngine.Object)null) {
                this.m_Fade.SetAlpha(1.0F);
-               this.m_Fade.StartFadeOut(this.m_ZoopDuration, (Action)null);
+               this.m_Fade.StartFadeOut(this.m_ZoopDuration);
             }
          }
       }

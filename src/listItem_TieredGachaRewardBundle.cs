@@ -69,7 +69,7 @@ public class listItem_TieredGachaRewardBundle : MonoBehaviour
 				clone.transform.localScale = Vector3.one;
 				clone.transform.localPosition = Vector3.zero;
 				var entry = clone.GetComponent<listItem_GauntletRewardInfo>();
-				entry.Initialize(item.item, item.minQuantity, item.maxQuantity);
+				entry.Initialize(item.item, item.minQuantity, item.maxQuantity, 1, true);
 				m_Entries.Add(entry);
 			}
 		}

@@ -458,13 +458,13 @@ public class menu_GachaPortal : GameMenu, IGameMenu {
 			if (m_ActiveTab == PortalTab.Standard && tokens < 1) {
 				VillageManager.Instance.OpenMenu<Menu_Resupply>(VillageManager.MenuType.Menu_Resupply,
 					(Menu_Resupply menu) => {
-						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN), menu_Shop.StoreCategory.packs, 1, false, this, canExitToAssemble: true);
+						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN), menu_Shop.StoreCategory.packs, 1, false, this);
 					});
 				return;
 			} else if (m_ActiveTab == PortalTab.Elite && tokensVM < 1) {
 				VillageManager.Instance.OpenMenu<Menu_Resupply>(VillageManager.MenuType.Menu_Resupply,
 					(Menu_Resupply menu) => {
-						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN_VM), menu_Shop.StoreCategory.packs, 1, false, this, canExitToAssemble: true);
+						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN_VM), menu_Shop.StoreCategory.packs, 1, false, this);
 					});
 				return;
 			}
@@ -530,13 +530,13 @@ public class menu_GachaPortal : GameMenu, IGameMenu {
 			if (m_ActiveTab == PortalTab.Standard && tokens < kMULTIPULL_AMOUNT) {
 				VillageManager.Instance.OpenMenu<Menu_Resupply>(VillageManager.MenuType.Menu_Resupply,
 					(Menu_Resupply menu) => {
-						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN), menu_Shop.StoreCategory.packs, kMULTIPULL_AMOUNT-tokens, false, this, canExitToAssemble: true);
+						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN), menu_Shop.StoreCategory.packs, kMULTIPULL_AMOUNT-tokens, false, this);
 					});
 				return;
 			} else if(m_ActiveTab == PortalTab.Elite && tokensVM < kMULTIPULL_AMOUNT) {
 				VillageManager.Instance.OpenMenu<Menu_Resupply>(VillageManager.MenuType.Menu_Resupply,
 					(Menu_Resupply menu) => {
-						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN_VM), menu_Shop.StoreCategory.packs, kMULTIPULL_AMOUNT-tokensVM, false, this, canExitToAssemble: true);
+						menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN_VM), menu_Shop.StoreCategory.packs, kMULTIPULL_AMOUNT-tokensVM, false, this);
 					});
 				return;
 			}

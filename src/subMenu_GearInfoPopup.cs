@@ -48,7 +48,7 @@ public class subMenu_GearInfoPopup : MonoBehaviour
     [SerializeField] private Color m_TextRed = Color.red;
 
     private Character m_Character = null;
-    private GearSlot m_Slot = GearSlot.gs_None;
+    private GearSlot m_Slot = GearSlot.None;
     private StatType[] m_StatTypes = new StatType[s_MAX_BONUS_FIELDS];
     private GSGearUpgrade m_GearCurrent;
     private GSGearUpgrade m_GearUpgrade;
