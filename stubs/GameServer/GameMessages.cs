@@ -1,0 +1,273 @@
+// The game server's message endpoint: ServerManager posts a form field "json" holding the message
+// encrypted with its BouncyCastleEncrypt (the IV in the "ivBase64" header). The message is opened
+// with the program's own ServerManager.BouncyCastleDecrypt, answered from the kept player, and the
+// answer is sealed with the program's own BouncyCastleEncrypt, as WWWResponseReceived reads it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class GameMessages
+    {
+        const string SessionHeader = "X-DALNELIO-SESSIONID";
+
+        public readonly PlayerStore Store;
+        readonly Dictionary<string, Func<JObject, JObject>> handlers;
+
+        public GameMessages(PlayerStore store)
+        {
+            Store = store;
+            handlers = new Dictionary<string, Func<JObject, JObject>>
+            {
+                { "user.customerqualifier", CustomerQualifier },
+                { "village.getTime", GetTime },
+                { "village.giveUserExp", GiveUserExp },
+                { "dev.addKey", AddKey },
+                { "dev.addKeys", AddKeys },
+                { "dev.addKeysWithQuantities", AddKeysWithQuantities },
+                { "dev.addItem", AddItem },
+                { "dungeon.getPostLoginDungeonInfo", NoProgress },
+                { "daily_dungeon.getProgress", NoProgress },
+                { "tower.getProgress", NoProgress },
+                { "ads.getAdUnits", GetAdUnits },
+                { "daily_reward.getProgress", GetDailyRewardProgress },
+                { "quest.getDailyQuests", NoProgress },
+                { "quest.getSideQuests", GetSideQuests },
+            };
+        }
+
+        public void Handle(HttpListenerContext ctx)
+        {
+            string body;
+            using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+            {
+                body = r.ReadToEnd();
+            }
+            string field = ReadFormField(body, "json");
+            string iv = ctx.Request.Headers["ivBase64"];
+            if (field == null)
+            {
+                Program.TrySend(ctx.Response, 400, "text/plain", Encoding.UTF8.GetBytes("no json field"));
+                return;
+            }
+            string text = iv != null ? ServerManager.BouncyCastleDecrypt(field, iv) : field;
+            JObject msg = JObject.Parse(text);
+            string cmd = (string)msg["cmd"];
+            Console.WriteLine("GameServer:   cmd " + cmd);
+
+            JObject answer;
+            string newSession = null;
+            if (cmd == "user.create")
+            {
+                answer = CreateUser();
+            }
+            else if (cmd == "user.login")
+            {
+                answer = Login(msg, out newSession);
+            }
+            else if (Store.Current == null || Store.Current.sessionID == null || ctx.Request.Headers[SessionHeader] != Store.Current.sessionID)
+            {
+                answer = Fail("not logged in");
+            }
+            else if (cmd != null && handlers.TryGetValue(cmd, out var handler))
+            {
+                answer = handler(msg);
+                Store.Save();
+            }
+            else
+            {
+                answer = Fail("unknown command " + cmd);
+            }
+
+            string reply = answer.ToString(Formatting.None);
+            string sealedReply = ServerManager.BouncyCastleEncrypt(reply, out string replyIV);
+            ctx.Response.AddHeader("ivBase64", replyIV);
+            if (newSession != null)
+            {
+                ctx.Response.AddHeader(SessionHeader, newSession);
+            }
+            Program.TrySend(ctx.Response, 200, "text/plain", Encoding.UTF8.GetBytes(sealedReply));
+        }
+
+        static string ReadFormField(string body, string name)
+        {
+            foreach (string pair in body.Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
+                {
+                    return WebUtility.UrlDecode(pair.Substring(eq + 1));
+                }
+            }
+            return null;
+        }
+
+        static JObject Fail(string error, int errorCode = 0)
+        {
+            return new JObject { ["success"] = false, ["error"] = error, ["errorCode"] = errorCode };
+        }
+
+        static JObject Ok()
+        {
+            return new JObject { ["success"] = true };
+        }
+
+        Player P => Store.Current;
+
+        // ---- account
+
+        JObject CreateUser()
+        {
+            Player p = Store.CreateAccount();
+            var answer = Ok();
+            answer["userID"] = p.userID;
+            answer["pass"] = p.pass;
+            answer["abTest"] = p.abTest;
+            return answer;
+        }
+
+        JObject Login(JObject msg, out string newSession)
+        {
+            newSession = null;
+            Player p = P;
+            if (p == null || (int?)msg["userID"] != p.userID || (string)msg["pass"] != p.pass)
+            {
+                return Fail("wrong user id or password");
+            }
+            p.sessionID = Guid.NewGuid().ToString("N");
+            Store.Save();
+            newSession = p.sessionID;
+
+            var answer = Ok();
+            answer["DBTime"] = PlayerStore.Now();
+            answer["newDevice"] = false;
+            answer["userData"] = UserData(p);
+            return answer;
+        }
+
+        static JObject UserData(Player p)
+        {
+            var units = new JObject();
+            foreach (var kv in p.units)
+            {
+                units[kv.Key.ToString()] = new JObject
+                {
+                    ["unitID"] = kv.Key,
+                    ["classID"] = kv.Value.classID,
+                    ["exp"] = kv.Value.exp,
+                    ["rank"] = kv.Value.rank,
+                    ["name"] = kv.Value.name,
+                    ["unitKeys"] = JObject.FromObject(kv.Value.unitKeys),
+                };
+            }
+            return new JObject
+            {
+                ["userID"] = p.userID,
+                ["username"] = p.username,
+                ["hasElogs"] = false,
+                ["exp"] = p.exp,
+                ["currency"] = JObject.FromObject(p.currency),
+                ["items"] = JObject.FromObject(p.items),
+                ["units"] = units,
+                ["keys"] = JObject.FromObject(p.keys),
+                ["stamina"] = JObject.FromObject(p.stamina),
+                ["creationTimestamp"] = p.creationTimestamp,
+            };
+        }
+
+        JObject CustomerQualifier(JObject msg)
+        {
+            P.qualifiers[(string)msg["qualifier"]] = msg["value"];
+            return Ok();
+        }
+
+        // ---- time, experience, keys, items
+
+        JObject GetTime(JObject msg)
+        {
+            var answer = Ok();
+            answer["DBTime"] = PlayerStore.Now();
+            return answer;
+        }
+
+        JObject GiveUserExp(JObject msg)
+        {
+            long amount = long.Parse((string)msg["amount"]);
+            P.exp += amount;
+            return Ok();
+        }
+
+        JObject KeysAdded(IEnumerable<KeyValuePair<int, int>> added)
+        {
+            var list = new JArray();
+            foreach (var kv in added)
+            {
+                P.keys[kv.Key] = (P.keys.TryGetValue(kv.Key, out int have) ? have : 0) + kv.Value;
+                list.Add(new JObject { ["keyID"] = kv.Key, ["quantity"] = kv.Value });
+            }
+            var answer = Ok();
+            answer["keysAdded"] = list;
+            return answer;
+        }
+
+        JObject AddKey(JObject msg)
+        {
+            return KeysAdded(new[] { new KeyValuePair<int, int>((int)msg["keyID"], (int?)msg["quantity"] ?? 1) });
+        }
+
+        JObject AddKeys(JObject msg)
+        {
+            return KeysAdded(msg["keys"].ToObject<int[]>().Select(k => new KeyValuePair<int, int>(k, 1)));
+        }
+
+        JObject AddKeysWithQuantities(JObject msg)
+        {
+            return KeysAdded(msg["keys"].ToObject<Dictionary<int, int>>());
+        }
+
+        JObject AddItem(JObject msg)
+        {
+            int itemID = (int)msg["itemID"];
+            int quantity = (int)msg["quantity"];
+            P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + quantity;
+            var answer = Ok();
+            answer["itemsAdded"] = new JArray { new JObject { ["itemID"] = itemID, ["quantity"] = quantity } };
+            return answer;
+        }
+
+        // ---- what the start asks after login; the kept player has no dungeon, tower, reward or
+        // quest progress, no ads are filled
+
+        JObject NoProgress(JObject msg)
+        {
+            return Ok();
+        }
+
+        JObject GetAdUnits(JObject msg)
+        {
+            var answer = Ok();
+            answer["adUnits"] = new JObject();
+            return answer;
+        }
+
+        JObject GetDailyRewardProgress(JObject msg)
+        {
+            var answer = Ok();
+            answer["dailyLoginRewards"] = new JArray();
+            return answer;
+        }
+
+        JObject GetSideQuests(JObject msg)
+        {
+            var answer = Ok();
+            answer["sideQuests"] = new JArray();
+            return answer;
+        }
+    }
+}
