@@ -39,6 +39,21 @@ namespace GameServer
                 { "daily_reward.getProgress", GetDailyRewardProgress },
                 { "quest.getDailyQuests", NoProgress },
                 { "quest.getSideQuests", GetSideQuests },
+                { "user.changeName", ChangeName },
+                { "user.changeAvatar", ChangeAvatar },
+                { "user.linkAccount", LinkAccount },
+                { "user.checkForlinkedAccount", CheckForLinkedAccount },
+                { "user.removeSocialLink", RemoveSocialLink },
+                { "news.getNews", GetNews },
+                { "news.setReadFlag", SetNewsRead },
+                { "buddy.getFriends", NoOtherPlayers },
+                { "buddy.getFriendRequests", NoOtherPlayers },
+                { "buddy.getRecommendedFriends", NoOtherPlayers },
+                { "buddy.getFriendshipData", NoOtherPlayers },
+                { "buddy.searchForFriends", NoOtherPlayers },
+                { "pvp.getOpponents", NoOtherPlayers },
+                { "guild.getInfo", NoOtherPlayers },
+                { "cdm.", Report },
             };
         }
 
@@ -75,7 +90,7 @@ namespace GameServer
             {
                 answer = Fail("not logged in");
             }
-            else if (cmd != null && handlers.TryGetValue(cmd, out var handler))
+            else if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
             {
                 answer = handler(msg);
                 Store.Save();
@@ -268,6 +283,100 @@ namespace GameServer
             var answer = Ok();
             answer["sideQuests"] = new JArray();
             return answer;
+        }
+
+        // ---- the player's own account
+
+        JObject ChangeName(JObject msg)
+        {
+            string name = ((string)msg["userName"] ?? string.Empty).Trim();
+            if (name.Length == 0)
+            {
+                return Fail("invalid name");
+            }
+            P.username = name;
+            return Ok();
+        }
+
+        JObject ChangeAvatar(JObject msg)
+        {
+            int classID = (int)msg["classID"];
+            if (!P.units.Values.Any(u => u.classID == classID))
+            {
+                return Fail("hero not owned");
+            }
+            P.avatarClassID = classID;
+            return Ok();
+        }
+
+        // A platform account links to the kept player; asking about a linked platform account
+        // names the player it is linked to.
+        JObject LinkAccount(JObject msg)
+        {
+            P.links[(string)msg["platform"]] = (string)msg["platformUserID"];
+            return Ok();
+        }
+
+        JObject CheckForLinkedAccount(JObject msg)
+        {
+            var answer = Ok();
+            string platform = (string)msg["platform"];
+            if (P.links.TryGetValue(platform, out string id) && id == (string)msg["platformID"])
+            {
+                answer["accountConflicts"] = new JObject
+                {
+                    ["userID"] = P.userID,
+                    ["username"] = P.username,
+                    ["platform"] = platform,
+                    ["platformID"] = id,
+                };
+            }
+            return answer;
+        }
+
+        JObject RemoveSocialLink(JObject msg)
+        {
+            if ((int)msg["userID"] != P.userID || (string)msg["password"] != P.pass)
+            {
+                return Fail("wrong user id or password");
+            }
+            P.links.Remove((string)msg["platform"]);
+            return Ok();
+        }
+
+        // ---- news: the items of data/server/news.json (none when it is missing); read flags are kept
+
+        JObject GetNews(JObject msg)
+        {
+            var answer = Ok();
+            answer["news"] = Store.ReadData("news.json") as JArray ?? new JArray();
+            return answer;
+        }
+
+        JObject SetNewsRead(JObject msg)
+        {
+            foreach (string id in msg["newsIDs"]?.ToObject<string[]>() ?? new string[0])
+            {
+                if (!P.newsRead.Contains(id))
+                {
+                    P.newsRead.Add(id);
+                }
+            }
+            return Ok();
+        }
+
+        // ---- friends, opponents, guilds: there are no other players, and the player is in no guild
+
+        JObject NoOtherPlayers(JObject msg)
+        {
+            return Ok();
+        }
+
+        // Anti-cheat reports are kept with the logs.
+        JObject Report(JObject msg)
+        {
+            File.AppendAllText(Path.Combine(Store.Folder, "gameserver-logs.txt"), DateTime.UtcNow.ToString("o") + " " + msg.ToString(Formatting.None) + Environment.NewLine);
+            return Ok();
         }
     }
 }

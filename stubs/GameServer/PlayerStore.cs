@@ -40,6 +40,9 @@ namespace GameServer
         public Dictionary<int, int> keys = new Dictionary<int, int>();
         public Dictionary<int, StaminaRecord> stamina = new Dictionary<int, StaminaRecord>();
         public Dictionary<string, JToken> qualifiers = new Dictionary<string, JToken>();
+        public int avatarClassID;
+        public Dictionary<string, string> links = new Dictionary<string, string>();
+        public List<string> newsRead = new List<string>();
         public string sessionID;
     }
 
@@ -65,6 +68,12 @@ namespace GameServer
         public void Save()
         {
             File.WriteAllText(path, JsonConvert.SerializeObject(Current, Formatting.Indented));
+        }
+
+        public JToken ReadData(string file)
+        {
+            string full = Path.Combine(Path.GetDirectoryName(newUserFile), file);
+            return File.Exists(full) ? JToken.Parse(File.ReadAllText(full)) : null;
         }
 
         public static long Now()
