@@ -78,26 +78,13 @@ namespace GameServer
 
             JObject answer;
             string newSession = null;
-            if (cmd == "user.create")
+            try
             {
-                answer = CreateUser();
+                answer = Dispatch(ctx, msg, cmd, out newSession);
             }
-            else if (cmd == "user.login")
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is NullReferenceException || e is JsonException)
             {
-                answer = Login(msg, out newSession);
-            }
-            else if (Store.Current == null || Store.Current.sessionID == null || ctx.Request.Headers[SessionHeader] != Store.Current.sessionID)
-            {
-                answer = Fail("not logged in");
-            }
-            else if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
-            {
-                answer = handler(msg);
-                Store.Save();
-            }
-            else
-            {
-                answer = Fail("unknown command " + cmd);
+                answer = Fail("bad message " + cmd + ": " + e.Message);
             }
 
             string reply = answer.ToString(Formatting.None);
@@ -108,6 +95,30 @@ namespace GameServer
                 ctx.Response.AddHeader(SessionHeader, newSession);
             }
             Program.TrySend(ctx.Response, 200, "text/plain", Encoding.UTF8.GetBytes(sealedReply));
+        }
+
+        JObject Dispatch(HttpListenerContext ctx, JObject msg, string cmd, out string newSession)
+        {
+            newSession = null;
+            if (cmd == "user.create")
+            {
+                return CreateUser();
+            }
+            if (cmd == "user.login")
+            {
+                return Login(msg, out newSession);
+            }
+            if (Store.Current == null || Store.Current.sessionID == null || ctx.Request.Headers[SessionHeader] != Store.Current.sessionID)
+            {
+                return Fail("not logged in");
+            }
+            if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
+            {
+                JObject answer = handler(msg);
+                Store.Save();
+                return answer;
+            }
+            return Fail("unknown command " + cmd);
         }
 
         static string ReadFormField(string body, string name)
@@ -163,6 +174,8 @@ namespace GameServer
             answer["DBTime"] = PlayerStore.Now();
             answer["newDevice"] = false;
             answer["userData"] = UserData(p);
+            // The event schedule is the server's own set: data/server/schedule.json.
+            answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("schedule.json") as JObject ?? new JObject() };
             return answer;
         }
 
