@@ -1,5 +1,4 @@
 using Core.UI;
-using BlitzNet;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,11 +1,7 @@
-using Blitz;
-using Blitz.DB;
-using Blitz.DBLib;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Core;
 using DB;
 using static DB.CraftingDB;
-using GameLib;
 using PlayFab.ClientModels;
 using ServerObjects;
 using System;

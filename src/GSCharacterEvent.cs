@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
-using JALVONORUnity;
 
 /// <summary>
 /// Scheduled wrapper around a character event row, so one hero's state follows its own event

@@ -1,5 +1,4 @@
 using System;
-using JALVONORUnity;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;

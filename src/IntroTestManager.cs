@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Core;
-using Core.Environment;
-using Raid;
 using UnityEngine.UI;
 
 public partial class IntroTestManager : MonoBehaviour

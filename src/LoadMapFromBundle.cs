@@ -1,7 +1,6 @@
 using System.IO;
 using UnityEngine;
 using Core;
-using Raid;
 
 
 public partial class LoadMapFromBundle : MonoBehaviour

@@ -1,4 +1,3 @@
-using Blitz;
 using DB;
 using System;
 using UnityEngine;

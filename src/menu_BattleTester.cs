@@ -9,10 +9,9 @@ using I2.Loc;
 
 using DB;
 
-using DoomTown;
 
 using UnityEngine.SceneManagement;
-using DB.BattleDB;
+using static DB.BattleDB;
 using UnityEngine.UI;
 
 public partial class menu_BattleTester : MonoBehaviour {

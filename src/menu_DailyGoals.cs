@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DB;
 using Maestro;
-using Unity.Linq;
 using Core.UI;
 using I2.Loc;
 using DG.Tweening;

@@ -1,7 +1,5 @@
-using Blitz;
 using Core;
 using DB;
-using Quests;
 using Spine.Unity;
 using DG.Tweening;
 using ServerObjects;
@@ -12,7 +10,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using AssetBundles;
-using GarsaRen;
 
 public partial class menu_HeroCollections : GameMenu, IGameMenu
 {

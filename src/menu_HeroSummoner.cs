@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Blitz;
 using DB;
 using Facebook.MiniJSON;
 using I2.Loc;

@@ -3,7 +3,6 @@ using UnityEngine;
 using Maestro;
 using ServerObjects;
 using I2.Loc;
-using Puppets.UI;
 using Core.UI;
 using SWS;
 using UnityEngine.UI;

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using Bib;
-using VelbeNex;
 using System.Linq;
 
 public partial class subMenu_HeroPicker : SubMenu

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using ArabianNightsEvent;
-using CodeControl;
 using DG.DemiEditor;
 using DG.Tweening;
-using ElementalCombatCalculator;
 using Firebase.Messaging;
 using PicoJSON;
 using ServerObjects;

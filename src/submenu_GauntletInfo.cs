@@ -1,4 +1,3 @@
-using Blitz.Network;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

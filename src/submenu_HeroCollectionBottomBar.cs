@@ -1,4 +1,3 @@
-using BlitzObjects;
 using DB;
 using ServerObjects;
 using System;
