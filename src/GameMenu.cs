@@ -9,7 +9,7 @@ public class GameMenu : MonoBehaviour {
     [System.NonSerialized]
     public VillageManager.MenuType m_MenuType;
 
-    CanvasGroup canvasGroup;
+    protected CanvasGroup canvasGroup;
 
 	public bool zoopClosed = true;
 

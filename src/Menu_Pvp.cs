@@ -12,7 +12,7 @@ using Core;
 public partial class menu_Pvp : GameMenu, IGameMenu
 {
 	private static readonly string GAUNTLET_CHEST_COUNT_PROPERTY = "daily pvp chest count";
-	private static readonly string UNCOLLECTED_REWARDS_JSON_KEY = "UncollectedPvpRewards";
+	public static readonly string UNCOLLECTED_REWARDS_JSON_KEY = "UncollectedPvpRewards";
 	private static readonly string GAUNTLET_CHEST_REQUIREMENTS_PROPERY = "daily pvp chest {0} kills required";
 
 	public menu_Pvp()
