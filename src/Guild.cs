@@ -21,6 +21,12 @@ public class Guild
 		get { return guildInfo != null && guildInfo.guildTitanID != 0 ? GSCharacter.ByClassID(guildInfo.guildTitanID) : null; }
 	}
 
+	// The guild has moved on to another titan.
+	public void RefreshTitanData(int titanID)
+	{
+		guildInfo.guildTitanID = titanID;
+	}
+
 	public void PopulateFromGuildInfo(GuildInfo info)
 	{
 		guildInfo = info;
@@ -49,6 +55,11 @@ public class Guild
 	public GuildMember GetGuildMemberByID(int playerID)
 	{
 		return m_Members.Find(member => member.PlayerID == playerID);
+	}
+
+	public void RemoveGuildMemberByID(int playerID)
+	{
+		m_Members.RemoveAll(member => member.PlayerID == playerID);
 	}
 
 	public void UpdateMemberRank(int playerID, int rank)

@@ -1,0 +1,395 @@
+// The game server's message endpoint: ServerManager posts a form field "json" holding the message
+// encrypted with its BouncyCastleEncrypt (the IV in the "ivBase64" header). The message is opened
+// with the program's own ServerManager.BouncyCastleDecrypt, answered from the kept player, and the
+// answer is sealed with the program's own BouncyCastleEncrypt, as WWWResponseReceived reads it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class GameMessages
+    {
+        const string SessionHeader = "X-DALNELIO-SESSIONID";
+
+        public readonly PlayerStore Store;
+        readonly Dictionary<string, Func<JObject, JObject>> handlers;
+
+        public GameMessages(PlayerStore store)
+        {
+            Store = store;
+            handlers = new Dictionary<string, Func<JObject, JObject>>
+            {
+                { "user.customerqualifier", CustomerQualifier },
+                { "village.getTime", GetTime },
+                { "village.giveUserExp", GiveUserExp },
+                { "dev.addKey", AddKey },
+                { "dev.addKeys", AddKeys },
+                { "dev.addKeysWithQuantities", AddKeysWithQuantities },
+                { "dev.addItem", AddItem },
+                { "dungeon.getPostLoginDungeonInfo", NoProgress },
+                { "daily_dungeon.getProgress", NoProgress },
+                { "tower.getProgress", NoProgress },
+                { "ads.getAdUnits", GetAdUnits },
+                { "daily_reward.getProgress", GetDailyRewardProgress },
+                { "quest.getDailyQuests", NoProgress },
+                { "quest.getSideQuests", GetSideQuests },
+                { "user.changeName", ChangeName },
+                { "user.changeAvatar", ChangeAvatar },
+                { "user.linkAccount", LinkAccount },
+                { "user.checkForlinkedAccount", CheckForLinkedAccount },
+                { "user.removeSocialLink", RemoveSocialLink },
+                { "news.getNews", GetNews },
+                { "news.setReadFlag", SetNewsRead },
+                { "buddy.getFriends", NoOtherPlayers },
+                { "buddy.getFriendRequests", NoOtherPlayers },
+                { "buddy.getRecommendedFriends", NoOtherPlayers },
+                { "buddy.getFriendshipData", NoOtherPlayers },
+                { "buddy.searchForFriends", NoOtherPlayers },
+                { "pvp.getOpponents", NoOtherPlayers },
+                { "guild.getInfo", NoOtherPlayers },
+                { "cdm.", Report },
+            };
+        }
+
+        public void Handle(HttpListenerContext ctx)
+        {
+            string body;
+            using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+            {
+                body = r.ReadToEnd();
+            }
+            string field = ReadFormField(body, "json");
+            string iv = ctx.Request.Headers["ivBase64"];
+            if (field == null)
+            {
+                Program.TrySend(ctx.Response, 400, "text/plain", Encoding.UTF8.GetBytes("no json field"));
+                return;
+            }
+            string text = iv != null ? ServerManager.BouncyCastleDecrypt(field, iv) : field;
+            JObject msg = JObject.Parse(text);
+            string cmd = (string)msg["cmd"];
+            Console.WriteLine("GameServer:   cmd " + cmd);
+
+            JObject answer;
+            string newSession = null;
+            try
+            {
+                answer = Dispatch(ctx, msg, cmd, out newSession);
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is NullReferenceException || e is JsonException)
+            {
+                answer = Fail("bad message " + cmd + ": " + e.Message);
+            }
+
+            string reply = answer.ToString(Formatting.None);
+            string sealedReply = ServerManager.BouncyCastleEncrypt(reply, out string replyIV);
+            ctx.Response.AddHeader("ivBase64", replyIV);
+            if (newSession != null)
+            {
+                ctx.Response.AddHeader(SessionHeader, newSession);
+            }
+            Program.TrySend(ctx.Response, 200, "text/plain", Encoding.UTF8.GetBytes(sealedReply));
+        }
+
+        JObject Dispatch(HttpListenerContext ctx, JObject msg, string cmd, out string newSession)
+        {
+            newSession = null;
+            if (cmd == "user.create")
+            {
+                return CreateUser();
+            }
+            if (cmd == "user.login")
+            {
+                return Login(msg, out newSession);
+            }
+            if (Store.Current == null || Store.Current.sessionID == null || ctx.Request.Headers[SessionHeader] != Store.Current.sessionID)
+            {
+                return Fail("not logged in");
+            }
+            if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
+            {
+                JObject answer = handler(msg);
+                Store.Save();
+                return answer;
+            }
+            return Fail("unknown command " + cmd);
+        }
+
+        static string ReadFormField(string body, string name)
+        {
+            foreach (string pair in body.Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
+                {
+                    return WebUtility.UrlDecode(pair.Substring(eq + 1));
+                }
+            }
+            return null;
+        }
+
+        static JObject Fail(string error, int errorCode = 0)
+        {
+            return new JObject { ["success"] = false, ["error"] = error, ["errorCode"] = errorCode };
+        }
+
+        static JObject Ok()
+        {
+            return new JObject { ["success"] = true };
+        }
+
+        Player P => Store.Current;
+
+        // ---- account
+
+        JObject CreateUser()
+        {
+            Player p = Store.CreateAccount();
+            var answer = Ok();
+            answer["userID"] = p.userID;
+            answer["pass"] = p.pass;
+            answer["abTest"] = p.abTest;
+            return answer;
+        }
+
+        JObject Login(JObject msg, out string newSession)
+        {
+            newSession = null;
+            Player p = P;
+            if (p == null || (int?)msg["userID"] != p.userID || (string)msg["pass"] != p.pass)
+            {
+                return Fail("wrong user id or password");
+            }
+            p.sessionID = Guid.NewGuid().ToString("N");
+            Store.Save();
+            newSession = p.sessionID;
+
+            var answer = Ok();
+            answer["DBTime"] = PlayerStore.Now();
+            answer["newDevice"] = false;
+            answer["userData"] = UserData(p);
+            // The event schedule is the server's own set: data/server/schedule.json.
+            answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("schedule.json") as JObject ?? new JObject() };
+            return answer;
+        }
+
+        static JObject UserData(Player p)
+        {
+            var units = new JObject();
+            foreach (var kv in p.units)
+            {
+                units[kv.Key.ToString()] = new JObject
+                {
+                    ["unitID"] = kv.Key,
+                    ["classID"] = kv.Value.classID,
+                    ["exp"] = kv.Value.exp,
+                    ["rank"] = kv.Value.rank,
+                    ["name"] = kv.Value.name,
+                    ["unitKeys"] = JObject.FromObject(kv.Value.unitKeys),
+                };
+            }
+            return new JObject
+            {
+                ["userID"] = p.userID,
+                ["username"] = p.username,
+                ["hasElogs"] = false,
+                ["exp"] = p.exp,
+                ["currency"] = JObject.FromObject(p.currency),
+                ["items"] = JObject.FromObject(p.items),
+                ["units"] = units,
+                ["keys"] = JObject.FromObject(p.keys),
+                ["stamina"] = JObject.FromObject(p.stamina),
+                ["creationTimestamp"] = p.creationTimestamp,
+            };
+        }
+
+        JObject CustomerQualifier(JObject msg)
+        {
+            P.qualifiers[(string)msg["qualifier"]] = msg["value"];
+            return Ok();
+        }
+
+        // ---- time, experience, keys, items
+
+        JObject GetTime(JObject msg)
+        {
+            var answer = Ok();
+            answer["DBTime"] = PlayerStore.Now();
+            return answer;
+        }
+
+        JObject GiveUserExp(JObject msg)
+        {
+            long amount = long.Parse((string)msg["amount"]);
+            P.exp += amount;
+            return Ok();
+        }
+
+        JObject KeysAdded(IEnumerable<KeyValuePair<int, int>> added)
+        {
+            var list = new JArray();
+            foreach (var kv in added)
+            {
+                P.keys[kv.Key] = (P.keys.TryGetValue(kv.Key, out int have) ? have : 0) + kv.Value;
+                list.Add(new JObject { ["keyID"] = kv.Key, ["quantity"] = kv.Value });
+            }
+            var answer = Ok();
+            answer["keysAdded"] = list;
+            return answer;
+        }
+
+        JObject AddKey(JObject msg)
+        {
+            return KeysAdded(new[] { new KeyValuePair<int, int>((int)msg["keyID"], (int?)msg["quantity"] ?? 1) });
+        }
+
+        JObject AddKeys(JObject msg)
+        {
+            return KeysAdded(msg["keys"].ToObject<int[]>().Select(k => new KeyValuePair<int, int>(k, 1)));
+        }
+
+        JObject AddKeysWithQuantities(JObject msg)
+        {
+            return KeysAdded(msg["keys"].ToObject<Dictionary<int, int>>());
+        }
+
+        JObject AddItem(JObject msg)
+        {
+            int itemID = (int)msg["itemID"];
+            int quantity = (int)msg["quantity"];
+            P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + quantity;
+            var answer = Ok();
+            answer["itemsAdded"] = new JArray { new JObject { ["itemID"] = itemID, ["quantity"] = quantity } };
+            return answer;
+        }
+
+        // ---- what the start asks after login; the kept player has no dungeon, tower, reward or
+        // quest progress, no ads are filled
+
+        JObject NoProgress(JObject msg)
+        {
+            return Ok();
+        }
+
+        JObject GetAdUnits(JObject msg)
+        {
+            var answer = Ok();
+            answer["adUnits"] = new JObject();
+            return answer;
+        }
+
+        JObject GetDailyRewardProgress(JObject msg)
+        {
+            var answer = Ok();
+            answer["dailyLoginRewards"] = new JArray();
+            return answer;
+        }
+
+        JObject GetSideQuests(JObject msg)
+        {
+            var answer = Ok();
+            answer["sideQuests"] = new JArray();
+            return answer;
+        }
+
+        // ---- the player's own account
+
+        JObject ChangeName(JObject msg)
+        {
+            string name = ((string)msg["userName"] ?? string.Empty).Trim();
+            if (name.Length == 0)
+            {
+                return Fail("invalid name");
+            }
+            P.username = name;
+            return Ok();
+        }
+
+        JObject ChangeAvatar(JObject msg)
+        {
+            int classID = (int)msg["classID"];
+            if (!P.units.Values.Any(u => u.classID == classID))
+            {
+                return Fail("hero not owned");
+            }
+            P.avatarClassID = classID;
+            return Ok();
+        }
+
+        // A platform account links to the kept player; asking about a linked platform account
+        // names the player it is linked to.
+        JObject LinkAccount(JObject msg)
+        {
+            P.links[(string)msg["platform"]] = (string)msg["platformUserID"];
+            return Ok();
+        }
+
+        JObject CheckForLinkedAccount(JObject msg)
+        {
+            var answer = Ok();
+            string platform = (string)msg["platform"];
+            if (P.links.TryGetValue(platform, out string id) && id == (string)msg["platformID"])
+            {
+                answer["accountConflicts"] = new JObject
+                {
+                    ["userID"] = P.userID,
+                    ["username"] = P.username,
+                    ["platform"] = platform,
+                    ["platformID"] = id,
+                };
+            }
+            return answer;
+        }
+
+        JObject RemoveSocialLink(JObject msg)
+        {
+            if ((int)msg["userID"] != P.userID || (string)msg["password"] != P.pass)
+            {
+                return Fail("wrong user id or password");
+            }
+            P.links.Remove((string)msg["platform"]);
+            return Ok();
+        }
+
+        // ---- news: the items of data/server/news.json (none when it is missing); read flags are kept
+
+        JObject GetNews(JObject msg)
+        {
+            var answer = Ok();
+            answer["news"] = Store.ReadData("news.json") as JArray ?? new JArray();
+            return answer;
+        }
+
+        JObject SetNewsRead(JObject msg)
+        {
+            foreach (string id in msg["newsIDs"]?.ToObject<string[]>() ?? new string[0])
+            {
+                if (!P.newsRead.Contains(id))
+                {
+                    P.newsRead.Add(id);
+                }
+            }
+            return Ok();
+        }
+
+        // ---- friends, opponents, guilds: there are no other players, and the player is in no guild
+
+        JObject NoOtherPlayers(JObject msg)
+        {
+            return Ok();
+        }
+
+        // Anti-cheat reports are kept with the logs.
+        JObject Report(JObject msg)
+        {
+            File.AppendAllText(Path.Combine(Store.Folder, "gameserver-logs.txt"), DateTime.UtcNow.ToString("o") + " " + msg.ToString(Formatting.None) + Environment.NewLine);
+            return Ok();
+        }
+    }
+}
