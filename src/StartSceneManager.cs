@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
-using System.Diagnostics;
 using System.IO;
 using Core;
 using System.Text;
