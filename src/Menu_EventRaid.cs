@@ -861,11 +861,11 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 		if (unitID > 0)
 		{
 			Character chars = BlitzHelper.currentUser.units[unitID];
-			listItem.Setup(chars, phase, true, OnUserCharacterClicked);
+			listItem.Setup(chars, phase, true, OnUserCharacterClicked, null);
 		}
 		else
 		{
-			listItem.Setup(null, phase, false, OnUserCharacterClicked);
+			listItem.Setup(null, phase, false, OnUserCharacterClicked, null);
 		}
 	}
 

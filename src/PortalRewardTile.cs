@@ -117,7 +117,7 @@ public class PortalRewardTile : MonoBehaviour
             }
             else if (mpItem.currency_type == LocalUser.CurrencyEnum.coins)
             {
-                m_Tooltip.GenerateFromCurrency(LocalUser.CurrencyEnum.coins);
+                m_Tooltip.GenerateFromCurrency((int)LocalUser.CurrencyEnum.coins);
                 m_Tooltip.m_JustCallback = false;
                 m_RewardImage.SetSprite("Ico_Coin");
                 // Coins show the same "x" and minimum count form as items.

@@ -21,7 +21,7 @@ public class ProgressionEventDailyActionInfo : MonoBehaviour
 
     private float? m_RefreshTimer;
     private float? m_TooltipTimer;
-    private int m_ResetTimestamp;
+    private long m_ResetTimestamp;
 
     //  Engine Functions
     private void Start()

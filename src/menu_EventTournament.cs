@@ -297,7 +297,7 @@ public partial class menu_EventTournament : EventMenu<TournamentEvent> {
 
     private void OnOpenMenu(menu_PvpVersusMenu menu, ServerObjects.ServerObj_Response resp)
     {
-        menu.Setup(resp, TournamentEvent.currentEvent, isEvent: true);
+        menu.Setup(resp, TournamentEvent.currentEvent, true);
         menu.ShowEventTooltip("Event_ToC_FightButtonWarning");
     }
 
