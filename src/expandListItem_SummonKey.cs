@@ -247,7 +247,7 @@ public partial class expandListItem_SummonKey : ExpandableListItem
         return null;
     }
 
-    public override void ToggleState()
+    public void ToggleState()
     {
         base.ToggleState();
 
