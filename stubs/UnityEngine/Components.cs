@@ -10,7 +10,6 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
     public struct Ray
     {
         public Vector3 origin { get; set; }
@@ -21,27 +20,20 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+        public static Camera main => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().FirstOrDefault(c => c.enabled && c.go.CompareTag("MainCamera"));
         public static Camera current => main;
-        public static Camera[] allCameras => Engine.FindObjects(typeof(Camera), false).Cast<Camera>().Where(c => c.enabled).ToArray();
-        public static int allCamerasCount => allCameras.Length;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public RenderTexture targetTexture { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public Rect pixelRect { get => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); set => rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
         public int pixelWidth => (int)pixelRect.width;
         public int pixelHeight => (int)pixelRect.height;
         public float aspect { get => pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight; set { } }
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
         Matrix4x4? projection;
         public Matrix4x4 projectionMatrix
         {
@@ -65,7 +57,6 @@ namespace UnityEngine
         }
         public void ResetProjectionMatrix() => projection = null;
         public void Render() { }
-        public void ResetAspect() { }
 
         float HalfHeight(float dist) => orthographic ? orthographicSize : dist * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
         public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -88,21 +79,9 @@ namespace UnityEngine
             var near = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
             return new Ray(near, orthographic ? transform.forward : near - transform.position);
         }
-        public Ray ViewportPointToRay(Vector3 v) => ScreenPointToRay(ViewportToScreenPoint(v));
     }
 
-    public class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
-    }
 
-    public class Light : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-    }
 
     public class Renderer : Component
     {
@@ -124,77 +103,32 @@ namespace UnityEngine
         bool ownMats;
         void OwnMaterials() { mats = mats.Select(m => m == null ? null : (Material)Instantiate(m)).ToArray(); ownMats = true; }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int sortingLayerID { get; set; }
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1, 1, 0, 0);
-        public void GetPropertyBlock(MaterialPropertyBlock block) { }
-        public void SetPropertyBlock(MaterialPropertyBlock block) { }
-    }
-    public sealed class MaterialPropertyBlock
-    {
-        readonly Dictionary<string, object> props = new Dictionary<string, object>();
-        public void SetColor(string name, Color c) => props[name] = c;
-        public void SetFloat(string name, float f) => props[name] = f;
-        public void SetTexture(string name, Texture t) => props[name] = t;
-        public void Clear() => props.Clear();
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
     public sealed class MeshFilter : Component { public Mesh mesh { get; set; } public Mesh sharedMesh { get => mesh; set => mesh = value; } }
-    public enum SpriteDrawMode { Simple, Sliced, Tiled }
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
         public bool flipX { get; set; }
         public bool flipY { get; set; }
-        public SpriteDrawMode drawMode { get; set; }
         public Vector2 size { get; set; }
-    }
-    public sealed class LineRenderer : Renderer
-    {
-        Vector3[] points = new Vector3[0];
-        public int positionCount { get => points.Length; set => Array.Resize(ref points, value); }
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public Color startColor { get; set; } = Color.white;
-        public Color endColor { get; set; } = Color.white;
-        public bool useWorldSpace { get; set; } = true;
-        public void SetPosition(int index, Vector3 p) => points[index] = p;
-        public Vector3 GetPosition(int index) => points[index];
-        public void SetPositions(Vector3[] p) { for (int i = 0; i < Math.Min(p.Length, points.Length); i++) points[i] = p[i]; }
-    }
-    public sealed class TrailRenderer : Renderer
-    {
-        public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
-        public void Clear() { }
     }
 
     // ---- animation ----
-    public enum AnimatorCullingMode { AlwaysAnimate, CullUpdateTransforms, CullCompletely }
-    public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
     public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
     public class AnimatorControllerParameter
     {
         public string name { get; set; }
-        public int nameHash => Animator.StringToHash(name);
         public AnimatorControllerParameterType type { get; set; }
     }
     public class RuntimeAnimatorController : Object { internal RuntimeAnimatorController() { } public AnimationClip[] animationClips { get; } = new AnimationClip[0]; }
-    public class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        readonly Dictionary<string, AnimationClip> overrides = new Dictionary<string, AnimationClip>();
-        public AnimatorOverrideController() { objName = ""; }
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; objName = ""; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public AnimationClip this[string name] { get => overrides.TryGetValue(name, out var c) ? c : null; set => overrides[name] = value; }
-        public AnimationClip this[AnimationClip clip] { get => this[clip.name]; set => this[clip.name] = value; }
-    }
 
     public struct AnimatorStateInfo
     {
@@ -202,17 +136,12 @@ namespace UnityEngine
         internal float norm, len;
         internal bool looping;
         public int shortNameHash => hash;
-        public int fullPathHash => hash;
-        public int nameHash => hash;
         public float normalizedTime => norm;
         public float length => len;
         public float speed => 1f;
-        public float speedMultiplier => 1f;
         public bool loop => looping;
         public bool IsName(string name) => Animator.StringToHash(name) == hash || Animator.StringToHash(name.Substring(name.LastIndexOf('.') + 1)) == hash;
-        public bool IsTag(string tag) => false;
     }
-    public struct AnimatorClipInfo { public AnimationClip clip => null; public float weight => 0; }
 
     public class Animator : Behaviour
     {
@@ -221,13 +150,7 @@ namespace UnityEngine
         float stateStart;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool keepAnimatorControllerStateOnDisable { get; set; }
         public bool isInitialized => runtimeAnimatorController != null;
-        public bool hasBoundPlayables => false;
-        public int layerCount => 1;
         public AnimatorControllerParameter[] parameters => new AnimatorControllerParameter[0];
 
         static readonly uint[] crc = Enumerable.Range(0, 256).Select(n => { uint c = (uint)n; for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1; return c; }).ToArray();
@@ -237,19 +160,14 @@ namespace UnityEngine
             foreach (var b in Encoding.UTF8.GetBytes(name ?? "")) c = crc[(c ^ b) & 0xFF] ^ (c >> 8);
             return (int)(c ^ 0xFFFFFFFFu);
         }
-        float Now => updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledTime : Time.time;
         public void SetTrigger(string name) => values[StringToHash(name)] = true;
         public void SetTrigger(int id) => values[id] = true;
-        public void ResetTrigger(string name) => values[StringToHash(name)] = false;
-        public void ResetTrigger(int id) => values[id] = false;
         public void SetBool(string name, bool v) => values[StringToHash(name)] = v;
         public void SetBool(int id, bool v) => values[id] = v;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => values.TryGetValue(id, out var v) && v is bool b && b;
         public void SetInteger(string name, int v) => values[StringToHash(name)] = v;
         public void SetInteger(int id, int v) => values[id] = v;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => values.TryGetValue(id, out var v) && v is int i ? i : 0;
         public void SetFloat(string name, float v) => values[StringToHash(name)] = v;
         public void SetFloat(int id, float v) => values[id] = v;
         public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
@@ -258,21 +176,10 @@ namespace UnityEngine
         public void Play(string stateName) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { stateHash = stateNameHash; stateStart = Now - normalizedTime; }
-        public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = 0f) => Play(stateName, layer, normalizedTime);
-        public void CrossFadeInFixedTime(string stateName, float transitionDuration, int layer = -1, float fixedTime = 0f) => Play(stateName, layer, fixedTime);
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = stateHash, len = 1f, norm = (Now - stateStart) * speed };
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { stateHash = stateNameHash; stateStart = Time.time - normalizedTime; }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = stateHash, len = 1f, norm = (Time.time - stateStart) * speed };
         public bool IsInTransition(int layerIndex) => false;
-        public bool HasState(int layerIndex, int stateID) => true;
-        public void Rebind() { values.Clear(); stateHash = 0; stateStart = Now; }
         public void Update(float deltaTime) => stateStart -= deltaTime;
-        public float GetLayerWeight(int layerIndex) => 1f;
-        public void SetLayerWeight(int layerIndex, float weight) { }
-        public int GetLayerIndex(string layerName) => 0;
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => null;
-        public T[] GetBehaviours<T>() where T : StateMachineBehaviour => new T[0];
     }
 
     public class StateMachineBehaviour : ScriptableObject
@@ -280,22 +187,12 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public sealed class AnimationClip : Object
     {
         public AnimationClip() { objName = ""; }
         public float length { get; set; } = 1f;
-        public float frameRate { get; set; } = 60f;
-        public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; }
-        public bool isLooping => wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong;
     }
     public sealed class AnimationState
     {
@@ -308,7 +205,6 @@ namespace UnityEngine
         public float normalizedTime { get => time / length; set => time = value * length; }
         public float weight { get; set; } = 1f;
         public bool enabled { get; set; }
-        public WrapMode wrapMode { get; set; }
     }
     public sealed class Animation : Behaviour, IEnumerable
     {
@@ -316,18 +212,12 @@ namespace UnityEngine
         AnimationState playing;
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
-        public WrapMode wrapMode { get; set; }
-        public bool isPlaying => playing != null && (playing.wrapMode == WrapMode.Loop || playing.time < playing.length);
+        public bool isPlaying => playing != null && playing.time < playing.length;
         public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : null;
-        public int GetClipCount() => states.Count;
-        public AnimationClip GetClip(string name) => this[name]?.clip;
         public void AddClip(AnimationClip c, string newName) => states[newName] = new AnimationState { clip = c, name = newName };
-        public void RemoveClip(string name) => states.Remove(name);
         public bool IsPlaying(string name) => isPlaying && playing.name == name;
         public bool Play() => clip != null ? Play(clip.name) : false;
-        public bool Play(PlayMode mode) => Play();
-        public bool Play(string animation) => Play(animation, PlayMode.StopSameLayer);
-        public bool Play(string animation, PlayMode mode)
+        public bool Play(string animation)
         {
             if (!states.TryGetValue(animation, out var s))
             {
@@ -337,11 +227,8 @@ namespace UnityEngine
             playing = s; s.enabled = true; s.time = 0;
             return true;
         }
-        public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) => Play(animation, mode);
         public void Stop() { if (playing != null) playing.enabled = false; playing = null; }
         public void Stop(string name) { if (playing?.name == name) Stop(); }
-        public void Rewind() { if (playing != null) playing.time = 0; }
-        public void Sample() { }
         public IEnumerator GetEnumerator() => states.Values.ToList().GetEnumerator();
     }
 
@@ -356,16 +243,10 @@ namespace UnityEngine
     public class AnimationCurve
     {
         public Keyframe[] keys = new Keyframe[0];
-        public WrapMode preWrapMode { get; set; }
-        public WrapMode postWrapMode { get; set; }
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
         public int length => keys.Length;
         public Keyframe this[int index] => keys[index];
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-        public int AddKey(Keyframe key) { var l = keys.ToList(); l.Add(key); keys = l.OrderBy(k => k.time).ToArray(); return Array.IndexOf(keys, key); }
-        public void RemoveKey(int index) { var l = keys.ToList(); l.RemoveAt(index); keys = l.ToArray(); }
-        public int MoveKey(int index, Keyframe key) { RemoveKey(index); return AddKey(key); }
         public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
         {
             float s = t1 == t0 ? 0 : (v1 - v0) / (t1 - t0);
@@ -378,13 +259,6 @@ namespace UnityEngine
             if (keys.Length == 0) return 0;
             if (keys.Length == 1) return keys[0].value;
             var first = keys[0]; var last = keys[keys.Length - 1];
-            float span = last.time - first.time;
-            if (span > 0 && (time < first.time || time > last.time))
-            {
-                var mode = time < first.time ? preWrapMode : postWrapMode;
-                if (mode == WrapMode.Loop) time = first.time + Mathf.Repeat(time - first.time, span);
-                else if (mode == WrapMode.PingPong) time = first.time + Mathf.PingPong(time - first.time, span);
-            }
             if (time <= first.time) return first.value;
             if (time >= last.time) return last.value;
             int i = 0;
@@ -399,36 +273,11 @@ namespace UnityEngine
     }
 
     // ---- sound ----
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
     public class AudioSource : Behaviour
     {
-        float playStart = -1;
-        public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public int priority { get; set; } = 128;
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool ignoreListenerPause { get; set; }
-        public bool ignoreListenerVolume { get; set; }
-        public AudioRolloffMode rolloffMode { get; set; }
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
-        public float time { get => isPlaying ? Time.time - playStart : 0; set => playStart = Time.time - value; }
-        public bool isPlaying => playStart >= 0 && (loop || clip == null || Time.time - playStart < clip.length / Math.Max(0.01f, Math.Abs(pitch)));
-        public void Play() => playStart = Time.time;
-        public void Play(ulong delay) => playStart = Time.time;
-        public void PlayDelayed(float delay) => playStart = Time.time + delay;
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public void Stop() => playStart = -1;
-        public void Pause() => playStart = -1;
-        public void UnPause() { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
+        public float time { get; set; }
     }
 }
 
@@ -447,8 +296,6 @@ namespace UnityEngine.Audio
         internal AudioMixer() { }
         public bool SetFloat(string name, float value) { values[name] = value; return true; }
         public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-        public bool ClearFloat(string name) => values.Remove(name);
-        public AudioMixerGroup[] FindMatchingGroups(string subPath) => new AudioMixerGroup[0];
         public AudioMixerSnapshot FindSnapshot(string name) => null;
     }
     public class AudioMixerGroup : Object { internal AudioMixerGroup() { } public AudioMixer audioMixer { get; internal set; } }

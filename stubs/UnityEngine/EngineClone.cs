@@ -24,7 +24,7 @@ namespace UnityEngine
         }
         internal static bool IsSerialized(FieldInfo f) =>
             !f.IsInitOnly && !f.IsNotSerialized && !f.IsLiteral
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(SerializeReference), false))
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
             && SerializableType(f.FieldType);
         internal static bool SerializableType(Type t)
         {

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -50,8 +49,6 @@ namespace UnityEngine
         [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
         public string tag { get => tagValue; set => tagValue = value; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public Scene scene => new Scene(sceneHandle);
 
         public void SetActive(bool value)
         {
@@ -89,15 +86,8 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(new[] { this }, methodName, value, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-            => Engine.SendMessage(Engine.Subtree(this).ToArray(), methodName, parameter, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var list = new List<GameObject>();
-            for (var t = transform; t != null; t = t.parentT) list.Add(t.go);
-            Engine.SendMessage(list.ToArray(), methodName, value, options);
-        }
 
+        public static GameObject FindWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
         public static GameObject Find(string name)
         {
             if (name.Contains('/'))
@@ -116,8 +106,5 @@ namespace UnityEngine
             return Engine.Live().FirstOrDefault(g => g.objName == name && g.activeInHierarchy);
         }
         public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString() }; g.AddComponent<MeshRenderer>(); return g; }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tagValue == tag && g.activeInHierarchy).ToArray();
     }
 }

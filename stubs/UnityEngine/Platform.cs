@@ -1,27 +1,18 @@
 // Stands in for Unity's device and settings classes: Input (no input device: nothing pressed, no touches),
 // Physics (no colliders, so no hits), SystemInfo, QualitySettings, RenderSettings, LightmapSettings, Gizmos,
-// Graphics, Handheld, TouchScreenKeyboard, Caching (nothing cached) and LayerMask. They keep what is set.
+// Graphics, TouchScreenKeyboard, Caching (nothing cached) and LayerMask. They keep what is set.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum KeyCode { None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, Mouse0 = 323, Mouse1 = 324 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public int fingerId { get; set; } public Vector2 position { get; set; } public Vector2 deltaPosition { get; set; } public TouchPhase phase { get; set; } public int tapCount { get; set; } }
 
     public static class Input
     {
         public static Vector3 mousePosition => Vector3.zero;
-        public static Vector2 mouseScrollDelta => Vector2.zero;
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => 0;
-        public static Touch[] touches => new Touch[0];
-        public static bool touchSupported => true;
-        public static bool anyKey => false;
-        public static bool anyKeyDown => false;
-        public static string inputString => "";
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
         public static bool GetMouseButton(int button) => false;
         public static bool GetMouseButtonDown(int button) => false;
         public static bool GetMouseButtonUp(int button) => false;
@@ -31,11 +22,6 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) => false;
         public static bool GetKeyUp(KeyCode key) => false;
         public static bool GetKeyUp(string name) => false;
-        public static bool GetButton(string name) => false;
-        public static bool GetButtonDown(string name) => false;
-        public static bool GetButtonUp(string name) => false;
-        public static float GetAxis(string name) => 0f;
-        public static float GetAxisRaw(string name) => 0f;
     }
 
     public struct LayerMask
@@ -45,7 +31,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => names.IndexOf(layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Count ? names[layer] : "";
         public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int i = NameToLayer(n); if (i >= 0) m |= 1 << i; } return m; }
     }
 
@@ -60,11 +45,11 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
         public Bounds bounds => WorldBounds();
         internal virtual Bounds WorldBounds() => new Bounds(transform.position, Vector3.zero);
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = default; return false; }
     }
+    public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } }
     public class CapsuleCollider : Collider
     {
         public Vector3 center { get; set; }
@@ -95,8 +80,6 @@ namespace UnityEngine
         public float distance { get; set; }
         public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
         public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-        public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(normal, point) + distance;
-        public bool GetSide(Vector3 point) => GetDistanceToPoint(point) > 0;
         public bool Raycast(Ray ray, out float enter)
         {
             float v = Vector3.Dot(ray.direction, normal), n = -Vector3.Dot(ray.origin, normal) - distance;
@@ -120,14 +103,10 @@ namespace UnityEngine
     {
         public static string deviceModel => "StandIn";
         public static string deviceName => Environment.MachineName;
-        public static string deviceUniqueIdentifier => Environment.GetEnvironmentVariable("STANDIN_DEVICE_ID") ?? "standin-device";
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static string graphicsDeviceName => "None";
         public static int graphicsMemorySize => 0;
         public static int graphicsShaderLevel => 0;
-        public static int systemMemorySize => 0;
-        public static int processorCount => Environment.ProcessorCount;
-        public static bool supportsVibration => false;
     }
 
     public static class QualitySettings
@@ -138,7 +117,6 @@ namespace UnityEngine
         public static void SetQualityLevel(int index) => level = index;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
         public static int antiAliasing { get; set; }
-        public static int vSyncCount { get; set; } = 1;
     }
 
     public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
@@ -159,7 +137,6 @@ namespace UnityEngine
     {
         public Texture2D lightmapColor { get; set; }
         public Texture2D lightmapDir { get; set; }
-        public Texture2D shadowMask { get; set; }
     }
     public static class LightmapSettings
     {
@@ -172,37 +149,26 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawCube(Vector3 center, Vector3 size) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
-    public static class Handheld
-    {
-        public static void Vibrate() { }
-    }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
     public class TouchScreenKeyboard
     {
-        public enum Status { Visible, Done, Canceled, LostFocus }
-        public static bool isSupported => false;
+        enum Status { Visible, Done, Canceled }
         public static bool visible { get; private set; }
         public static Rect area => new Rect(0, 0, 0, 0);
-        public static bool hideInput { get; set; }
         public string text { get; set; }
         public bool active { get; set; }
-        public Status status { get; private set; } = Status.Visible;
+        Status status = Status.Visible;
         public bool done => status == Status.Done;
         public bool wasCanceled => status == Status.Canceled;
-        public int characterLimit { get; set; }
         TouchScreenKeyboard(string text) { this.text = text; active = true; }
         public static TouchScreenKeyboard Open(string text) => new TouchScreenKeyboard(text);
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "") => new TouchScreenKeyboard(text);
     }
 
     public struct Hash128 : IEquatable<Hash128>
@@ -239,10 +205,8 @@ namespace UnityEngine
 
 namespace UnityEngine.SocialPlatforms
 {
-    public interface IUserProfile { string userName { get; } string id { get; } bool isFriend { get; } }
-    public interface ILocalUser : IUserProfile { void Authenticate(Action<bool> callback); void Authenticate(Action<bool, string> callback); bool authenticated { get; } bool underage { get; } IUserProfile[] friends { get; } }
-    public interface IAchievement { string id { get; set; } double percentCompleted { get; set; } bool completed { get; } bool hidden { get; } DateTime lastReportedDate { get; } void ReportProgress(Action<bool> callback); }
-    public interface ISocialPlatform { ILocalUser localUser { get; } }
+    public interface ILocalUser { string userName { get; } string id { get; } bool authenticated { get; } }
+    public interface IAchievement { string id { get; } double percentCompleted { get; } bool completed { get; } bool hidden { get; } }
 }
 
 namespace UnityEngine
@@ -254,19 +218,12 @@ namespace UnityEngine
         {
             public string userName => "";
             public string id => "";
-            public bool isFriend => false;
             public bool authenticated => false;
-            public bool underage => false;
-            public IUserProfile[] friends => new IUserProfile[0];
-            public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
-            public void Authenticate(Action<bool, string> callback) => callback?.Invoke(false, "not available");
         }
         static readonly ILocalUser user = new NoUser();
         public static ILocalUser localUser => user;
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
         public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(new IAchievement[0]);
-        public static void ShowAchievementsUI() { }
-        public static void ShowLeaderboardUI() { }
     }
 }
 
@@ -281,8 +238,6 @@ namespace UnityEngine
         public AndroidJavaObject(string className, params object[] args) { this.className = className; calls.Add("new " + className); }
         public void Call(string methodName, params object[] args) => calls.Add(className + "." + methodName);
         public T Call<T>(string methodName, params object[] args) { calls.Add(className + "." + methodName); return default; }
-        public void CallStatic(string methodName, params object[] args) => calls.Add(className + "." + methodName);
-        public T CallStatic<T>(string methodName, params object[] args) { calls.Add(className + "." + methodName); return default; }
         public T Get<T>(string fieldName) => Field<T>(fieldName);
         public T GetStatic<T>(string fieldName) => Field<T>(fieldName);
         T Field<T>(string fieldName)

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    public class PlayerPrefsException : Exception { public PlayerPrefsException(string error) : base(error) { } }
 
     public static class PlayerPrefs
     {

@@ -93,28 +93,17 @@ namespace UnityEngine
             foreach (var k in cache.Where(kv => kv.Value == (object)assetToUnload).Select(kv => kv.Key).ToArray()) cache.Remove(k);
         }
         public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); Engine.AddPending(op, () => true); return op; }
-        public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindObjects(type, true).Concat(cache.Values.Where(v => v && type.IsInstanceOfType(v))).Distinct().ToArray();
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => FindObjectsOfTypeAll(typeof(T)).Cast<T>().ToArray();
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindObjects(typeof(T), true).Concat(cache.Values.Where(v => v && v is T)).Distinct().Cast<T>().ToArray();
     }
 
     public class AssetBundleCreateRequest : AsyncOperation { internal AssetBundle bundle; public AssetBundle assetBundle => bundle; }
-    public class AssetBundleRequest : ResourceRequest
-    {
-        internal Object[] all = new Object[0];
-        public Object[] allAssets => all;
-    }
+    public class AssetBundleRequest : ResourceRequest { }
 
     public class AssetBundle : Object
     {
-        static readonly List<AssetBundle> loadedBundles = new List<AssetBundle>();
         readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
         internal AssetBundle() { }
-        static AssetBundle Open(string name)
-        {
-            var b = new AssetBundle { objName = name };
-            loadedBundles.Add(b);
-            return b;
-        }
+        static AssetBundle Open(string name) => new AssetBundle { objName = name };
         internal static AssetBundle FromBytes(byte[] data, string name) => data == null ? null : Open(name);
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
         public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
@@ -132,11 +121,7 @@ namespace UnityEngine
             Engine.AddPending(r, () => true);
             return r;
         }
-        public static IEnumerable<AssetBundle> GetAllLoadedAssetBundles() => loadedBundles.Where(b => b).ToArray();
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { foreach (var b in loadedBundles.ToArray()) b.Unload(unloadAllObjects); }
 
-        public bool isStreamedSceneAssetBundle => false;
-        public bool Contains(string name) => true;
         public Object LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T));
         public Object LoadAsset(string name, Type type)
@@ -155,27 +140,14 @@ namespace UnityEngine
         {
             var r = new AssetBundleRequest();
             r.result = LoadAsset(name, type);
-            r.all = r.result ? new[] { r.result } : new Object[0];
-            Engine.AddPending(r, () => true);
-            return r;
-        }
-        public Object[] LoadAllAssets() => assets.Values.Where(v => v).Distinct().ToArray();
-        public T[] LoadAllAssets<T>() where T : Object => LoadAllAssets().OfType<T>().ToArray();
-        public Object[] LoadAllAssets(Type type) => LoadAllAssets().Where(type.IsInstanceOfType).ToArray();
-        public AssetBundleRequest LoadAllAssetsAsync()
-        {
-            var r = new AssetBundleRequest { all = LoadAllAssets() };
-            r.result = r.all.FirstOrDefault();
             Engine.AddPending(r, () => true);
             return r;
         }
         public string[] GetAllAssetNames() => assets.Keys.Select(k => k.Item1.ToLowerInvariant()).Distinct().ToArray();
-        public string[] GetAllScenePaths() => new string[0];
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (var a in assets.Values) if (a) Engine.DestroyNow(a);
             assets.Clear();
-            loadedBundles.Remove(this);
             destroyed = true;
         }
     }
@@ -187,6 +159,5 @@ namespace UnityEngine
         public string[] GetAllAssetBundlesWithVariant() => new string[0];
         public Hash128 GetAssetBundleHash(string assetBundleName) => Hash128.Compute(assetBundleName);
         public string[] GetAllDependencies(string assetBundleName) => new string[0];
-        public string[] GetDirectDependencies(string assetBundleName) => new string[0];
     }
 }

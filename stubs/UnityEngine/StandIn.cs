@@ -25,7 +25,7 @@ namespace UnityEngine
         public static void LoadFirstScene(string name)
         {
             Engine.RunInitializeOnLoad(false);
-            SceneManager.LoadNow(name, LoadSceneMode.Single);
+            SceneManager.LoadNow(name);
             Engine.RunInitializeOnLoad(true);
         }
         public static void Pause(bool paused)

@@ -19,11 +19,10 @@ namespace UnityEngine
 
         internal virtual Vector3 GetLocalPosition() => lp;
         internal virtual void SetLocalPosition(Vector3 v) => lp = v;
-        public Vector3 localPosition { get => GetLocalPosition(); set { SetLocalPosition(value); hasChanged = true; } }
-        public Quaternion localRotation { get => lr; set { lr = value; hasChanged = true; } }
-        public Vector3 localScale { get => ls; set { ls = value; hasChanged = true; } }
+        public Vector3 localPosition { get => GetLocalPosition(); set => SetLocalPosition(value); }
+        public Quaternion localRotation { get => lr; set => lr = value; }
+        public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-        public bool hasChanged { get; set; }
 
         public Vector3 position
         {
@@ -41,7 +40,6 @@ namespace UnityEngine
         public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Matrix4x4 localToWorldMatrix => parentT == null ? Matrix4x4.TRS(localPosition, lr, ls) : parentT.localToWorldMatrix * Matrix4x4.TRS(localPosition, lr, ls);
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -57,46 +55,22 @@ namespace UnityEngine
         }
         public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
         public void Translate(Vector3 t) => Translate(t, Space.Self);
         public void Translate(Vector3 t, Space relativeTo) => position += relativeTo == Space.World ? t : TransformDirection(t);
         public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Translate(Vector3 t, Transform relativeTo) => position += relativeTo ? relativeTo.TransformDirection(t) : t;
-        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
-        public void Rotate(Vector3 euler, Space relativeTo)
-        {
-            var q = Quaternion.Euler(euler);
-            if (relativeTo == Space.Self) localRotation = lr * q; else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-        public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) => Rotate(axis, angle, relativeTo, 0);
-        void Rotate(Vector3 axis, float angle, Space relativeTo, int _)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            if (relativeTo == Space.Self) localRotation = lr * q; else rotation = q * rotation;
-        }
+
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             var q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            var d = worldPosition - position;
-            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, worldUp);
-        }
-
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
-        public int hierarchyCount => 1 + children.Sum(c => c.hierarchyCount);
         public Transform GetChild(int index)
         {
             if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
@@ -122,10 +96,7 @@ namespace UnityEngine
             bool nowActive = go.activeInHierarchy;
             if (wasActive && !nowActive) Engine.Deactivate(go);
             else if (!wasActive && nowActive) Engine.Activate(go);
-            hasChanged = true;
         }
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation) { this.position = position; this.rotation = rotation; }
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation) { this.localPosition = localPosition; this.localRotation = localRotation; }
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
@@ -140,7 +111,6 @@ namespace UnityEngine
             }
             return cur;
         }
-        public Transform FindChild(string n) => Find(n);
 
         internal List<Transform> Siblings => parentT != null ? parentT.children : null;
         public int GetSiblingIndex() => parentT != null ? parentT.children.IndexOf(this) : Engine.RootIndex(go);
@@ -160,7 +130,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
 
         Vector2 anchMin = new Vector2(0.5f, 0.5f), anchMax = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f), size = new Vector2(100, 100);
         Vector3 anchored;
@@ -211,19 +180,7 @@ namespace UnityEngine
             sd[i] = s - (i == 0 ? pr.width : pr.height) * (anchMax[i] - anchMin[i]);
             size = sd;
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float s)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float a = end ? 1 : 0;
-            var mn = anchMin; mn[axis] = a; anchMin = mn;
-            var mx = anchMax; mx[axis] = a; anchMax = mx;
-            var sd = size; sd[axis] = s; size = sd;
-            var ap = anchoredPosition;
-            ap[axis] = end ? -inset - s * (1 - piv[axis]) : inset + s * piv[axis];
-            anchoredPosition = ap;
-        }
-        public void GetLocalCorners(Vector3[] corners)
+        void GetLocalCorners(Vector3[] corners)
         {
             var r = rect;
             corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
@@ -234,7 +191,6 @@ namespace UnityEngine
             GetLocalCorners(corners);
             for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
         }
-        public void ForceUpdateRectTransforms() { }
 
         internal void CopyRect(RectTransform o) { anchMin = o.anchMin; anchMax = o.anchMax; piv = o.piv; size = o.size; anchored = o.anchored; }
     }

@@ -10,8 +10,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
     public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-    public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-    public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
     [Serializable]
     public abstract class UnityEventBase
@@ -21,10 +19,6 @@ namespace UnityEngine.Events
         protected void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
         protected Delegate[] Snapshot() => calls.ToArray();
         public void RemoveAllListeners() => calls.Clear();
-        public int GetPersistentEventCount() => 0;
-        public string GetPersistentMethodName(int index) => null;
-        public Object GetPersistentTarget(int index) => null;
-        public void SetPersistentListenerState(int index, UnityEventCallState state) { }
     }
 
     [Serializable]

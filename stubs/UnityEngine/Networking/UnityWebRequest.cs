@@ -1,5 +1,5 @@
-// Stands in for UnityEngine.Networking (UnityWebRequest, download and upload handlers, UnityWebRequestAssetBundle,
-// UnityWebRequestTexture): real HTTP with System.Net.Http.HttpClient, run in the background and completed on
+// Stands in for UnityEngine.Networking (UnityWebRequest, download and upload handlers, UnityWebRequestAssetBundle):
+// real HTTP with System.Net.Http.HttpClient, run in the background and completed on
 // the frame loop. Hosts named by the code are mapped to this machine by STANDIN_HOSTS ("host=127.0.0.1:8123,...",
 // a value without a scheme means http); other hosts than loopback get a network error unless STANDIN_ALLOW_NET=1.
 using System;
@@ -16,7 +16,6 @@ namespace UnityEngine.Networking
 {
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest { get; internal set; }
     }
 
     internal static class HostMap
@@ -48,8 +47,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
-        public const string kHttpVerbGET = "GET", kHttpVerbHEAD = "HEAD", kHttpVerbPOST = "POST", kHttpVerbPUT = "PUT", kHttpVerbCREATE = "CREATE", kHttpVerbDELETE = "DELETE";
+        internal enum Result { InProgress, Success, ConnectionError, ProtocolError }
         static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseCookies = false, AllowAutoRedirect = true, AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate }) { Timeout = Timeout.InfiniteTimeSpan };
 
         readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -58,39 +56,25 @@ namespace UnityEngine.Networking
         Task<(long code, Dictionary<string, string> headers, byte[] body, string netError)> task;
         CancellationTokenSource cancel;
 
-        public UnityWebRequest() { method = kHttpVerbGET; }
+        public UnityWebRequest() { method = "GET"; }
         public UnityWebRequest(string url) : this() { this.url = url; }
-        public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri) { }
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method) { this.downloadHandler = downloadHandler; this.uploadHandler = uploadHandler; }
 
         public string url { get; set; }
-        public Uri uri { get => new Uri(url); set => url = value.AbsoluteUri; }
         public string method { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; } = 32;
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; } = true;
-        public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-        public bool disposeUploadHandlerOnDispose { get; set; } = true;
-        public bool disposeCertificateHandlerOnDispose { get; set; } = true;
-        public CertificateHandler certificateHandler { get; set; }
         public DownloadHandler downloadHandler { get; set; }
-        public UploadHandler uploadHandler { get; set; }
+        internal UploadHandler uploadHandler { get; set; }
         public long responseCode { get; private set; }
         public string error { get; private set; }
-        public Result result { get; private set; } = Result.InProgress;
+        internal Result result { get; private set; } = Result.InProgress;
         public bool isNetworkError => result == Result.ConnectionError;
         public bool isHttpError => result == Result.ProtocolError;
         public bool isDone => op != null && op.isDone;
-        public bool isModifiable => op == null;
         public float downloadProgress => isDone ? 1f : op == null ? -1f : 0f;
-        public float uploadProgress => isDone ? 1f : op == null ? -1f : 0f;
-        public ulong downloadedBytes => (ulong)(downloadHandler?.bytes?.Length ?? 0);
-        public ulong uploadedBytes => isDone ? (ulong)(uploadHandler?.data?.Length ?? 0) : 0;
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
         public string GetResponseHeader(string name) => responseHeaders != null && responseHeaders.TryGetValue(name, out var v) ? v : null;
         public Dictionary<string, string> GetResponseHeaders() => responseHeaders == null ? null : new Dictionary<string, string>(responseHeaders);
 
@@ -98,15 +82,15 @@ namespace UnityEngine.Networking
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
             if (op != null) throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
-            op = new UnityWebRequestAsyncOperation { webRequest = this };
+            op = new UnityWebRequestAsyncOperation();
             op.onFinish = Apply;
             cancel = new CancellationTokenSource();
             if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
             var target = url;
             var body = uploadHandler?.data;
-            var contentType = GetRequestHeader("Content-Type") ?? uploadHandler?.contentType;
+            var contentType = requestHeaders.TryGetValue("Content-Type", out var ct) ? ct : uploadHandler?.contentType;
             var headers = requestHeaders.Where(h => !h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)).ToArray();
-            var verb = method ?? kHttpVerbGET;
+            var verb = method ?? "GET";
             var token = cancel.Token;
             task = Task.Run(() => Execute(target, verb, body, contentType, headers, token));
             Engine.AddPending(op, () => task.IsCompleted);
@@ -171,36 +155,14 @@ namespace UnityEngine.Networking
         }
         public void Dispose()
         {
-            if (disposeDownloadHandlerOnDispose) downloadHandler?.Dispose();
-            if (disposeUploadHandlerOnDispose) uploadHandler?.Dispose();
+            downloadHandler?.Dispose();
+            uploadHandler?.Dispose();
         }
 
-        public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-        public static string EscapeURL(string s, Encoding e) => s == null ? null : WebUtility.UrlEncode(s);
-        public static string UnEscapeURL(string s) => s == null ? null : WebUtility.UrlDecode(s);
-        public static string UnEscapeURL(string s, Encoding e) => UnEscapeURL(s);
-
-        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null);
-        public static UnityWebRequest Get(Uri uri) => Get(uri.AbsoluteUri);
-        public static UnityWebRequest Delete(string uri) => new UnityWebRequest(uri, kHttpVerbDELETE);
-        public static UnityWebRequest Head(string uri) => new UnityWebRequest(uri, kHttpVerbHEAD);
-        public static UnityWebRequest Put(string uri, byte[] bodyData) => new UnityWebRequest(uri, kHttpVerbPUT, new DownloadHandlerBuffer(), new UploadHandlerRaw(bodyData));
-        public static UnityWebRequest Put(string uri, string bodyData) => Put(uri, Encoding.UTF8.GetBytes(bodyData));
-        public static UnityWebRequest Post(string uri, string postData)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(WebUtility.UrlEncode(postData))));
-            r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-            return r;
-        }
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), new UploadHandlerRaw(Encoding.UTF8.GetBytes(postData ?? "")));
-            r.SetRequestHeader("Content-Type", contentType);
-            return r;
-        }
+        public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerBuffer(), null);
         public static UnityWebRequest Post(string uri, WWWForm formData)
         {
-            var r = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), formData == null ? null : new UploadHandlerRaw(formData.data));
+            var r = new UnityWebRequest(uri, "POST", new DownloadHandlerBuffer(), formData == null ? null : new UploadHandlerRaw(formData.data));
             if (formData != null) foreach (var h in formData.headers) r.SetRequestHeader(h.Key, h.Value);
             return r;
         }
@@ -210,12 +172,6 @@ namespace UnityEngine.Networking
             if (formFields != null) foreach (var kv in formFields) form.AddField(kv.Key, kv.Value);
             return Post(uri, form);
         }
-    }
-
-    public class CertificateHandler : IDisposable
-    {
-        protected virtual bool ValidateCertificate(byte[] certificateData) => false;
-        public void Dispose() { }
     }
 
     public class DownloadHandler : IDisposable
@@ -234,21 +190,10 @@ namespace UnityEngine.Networking
     {
         public static string GetContent(UnityWebRequest www) => www.downloadHandler?.text;
     }
-    public sealed class DownloadHandlerTexture : DownloadHandler
-    {
-        Texture2D tex;
-        public DownloadHandlerTexture() { }
-        public DownloadHandlerTexture(bool readable) { }
-        public Texture2D texture { get { if (tex == null && bytes != null) { tex = new Texture2D(0, 0); tex.LoadImage(bytes); } return tex; } }
-        public static Texture2D GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerTexture)?.texture;
-    }
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         AssetBundle bundle;
         string name = "";
-        public DownloadHandlerAssetBundle(string url, uint crc) { }
-        public DownloadHandlerAssetBundle(string url, uint version, uint crc) { }
-        public DownloadHandlerAssetBundle(string url, Hash128 hash, uint crc) { }
         internal override void Receive(byte[] data, string url)
         {
             base.Receive(data, url);
@@ -257,24 +202,11 @@ namespace UnityEngine.Networking
         public AssetBundle assetBundle => bundle ?? (bundle = AssetBundle.FromBytes(bytes, name));
         public static AssetBundle GetContent(UnityWebRequest www) => (www.downloadHandler as DownloadHandlerAssetBundle)?.assetBundle;
     }
-    public sealed class DownloadHandlerFile : DownloadHandler
-    {
-        readonly string path;
-        public bool removeFileOnAbort { get; set; }
-        public DownloadHandlerFile(string path) { this.path = path; }
-        internal override void Receive(byte[] data, string url)
-        {
-            base.Receive(data, url);
-            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
-            File.WriteAllBytes(path, data ?? new byte[0]);
-        }
-    }
-
     public class UploadHandler : IDisposable
     {
         internal byte[] bytes;
         public byte[] data => bytes;
-        public string contentType { get; set; }
+        internal string contentType { get; set; }
         public float progress => 0f;
         public virtual void Dispose() { }
     }
@@ -285,14 +217,7 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestAssetBundle
     {
-        public static UnityWebRequest GetAssetBundle(string uri) => GetAssetBundle(uri, 0u);
-        public static UnityWebRequest GetAssetBundle(string uri, uint crc) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, crc), null);
-        public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, version, crc), null);
-        public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc = 0) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerAssetBundle(uri, hash, crc), null);
-    }
-    public static class UnityWebRequestTexture
-    {
-        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null);
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) => GetTexture(uri);
+        public static UnityWebRequest GetAssetBundle(string uri) => new UnityWebRequest(uri, "GET", new DownloadHandlerAssetBundle(), null);
+        public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc = 0) => new UnityWebRequest(uri, "GET", new DownloadHandlerAssetBundle(), null);
     }
 }
