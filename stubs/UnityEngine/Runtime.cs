@@ -75,7 +75,7 @@ namespace UnityEngine
         public static string persistentDataPath => Dir("STANDIN_PERSISTENT", "persistent");
         public static string streamingAssetsPath => Dir("STANDIN_STREAMING", "streaming");
         public static string dataPath => Dir("STANDIN_DATA", "data");
-        public static RuntimePlatform platform => RuntimePlatform.Android;
+        public static RuntimePlatform platform => Enum.TryParse(Environment.GetEnvironmentVariable("STANDIN_PLATFORM"), out RuntimePlatform p) ? p : RuntimePlatform.Android;
         public static string version => Environment.GetEnvironmentVariable("STANDIN_APP_VERSION") ?? "1.0";
         public static string identifier => Environment.GetEnvironmentVariable("STANDIN_APP_ID") ?? "com.standin.game";
         public static bool isEditor => false;

@@ -12,7 +12,9 @@
 //                                         as a scene would have filled them (one level deep).
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
 // (unmapped hosts other than loopback get a network error); GAME_RESOURCES is the Resources folder on disk;
-// STANDIN_PLAYERPREFS the PlayerPrefs file; STANDIN_PERSISTENT the persistentDataPath; STANDIN_SEED seeds Random.
+// STANDIN_PLAYERPREFS the PlayerPrefs file; STANDIN_PERSISTENT / STANDIN_STREAMING / STANDIN_DATA the Application
+// paths (default: folders under <temp>/standin); STANDIN_SEED seeds Random; STANDIN_PLATFORM the platform (Android);
+// STANDIN_APP_VERSION / STANDIN_APP_ID the Application version and identifier. Debug writes to stderr.
 using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
