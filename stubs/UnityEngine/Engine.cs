@@ -79,17 +79,27 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
+        static Type[] gameTypes;
+        static int assemblyCount;
+        // The types of the stand-ins and of the assemblies built on them (the game's own classes).
+        internal static Type[] GameTypes()
+        {
+            var asms = AppDomain.CurrentDomain.GetAssemblies();
+            if (gameTypes != null && asms.Length == assemblyCount) return gameTypes;
+            assemblyCount = asms.Length;
+            typesByName.Clear();
+            var stubs = typeof(Object).Assembly;
+            return gameTypes = asms.Where(a => a == stubs || !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name)).SelectMany(a =>
+            {
+                try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
+            }).ToArray();
+        }
         internal static Type FindType(string name, Type baseType)
         {
+            var types = GameTypes();
             string key = baseType.FullName + ":" + name;
             if (typesByName.TryGetValue(key, out var t)) return t;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                t = types.FirstOrDefault(x => (x.Name == name || x.FullName == name) && baseType.IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition);
-                if (t != null) break;
-            }
+            t = types.FirstOrDefault(x => (x.Name == name || x.FullName == name) && baseType.IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition);
             return typesByName[key] = t;
         }
 
@@ -127,6 +137,7 @@ namespace UnityEngine
         {
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
+            catch (ArgumentException e) { Debug.LogException(e); return null; }
         }
         internal static void SendMessage(GameObject[] targets, string name, object value, SendMessageOptions options)
         {
@@ -379,19 +390,13 @@ namespace UnityEngine
         {
             if (afterScene ? afterInitDone : initDone) return;
             if (afterScene) afterInitDone = true; else initDone = true;
-            var stubs = typeof(Object).Assembly.GetName().Name;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == stubs)))
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                foreach (var t in types)
-                    foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                        if (a == null || m.GetParameters().Length != 0 || m.ContainsGenericParameters) continue;
-                        if ((a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterScene) Invoke(m, null, null);
-                    }
-            }
+            foreach (var t in GameTypes())
+                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (a == null || m.GetParameters().Length != 0 || m.ContainsGenericParameters) continue;
+                    if ((a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterScene) Invoke(m, null, null);
+                }
         }
 
         // ---- the frame ----
