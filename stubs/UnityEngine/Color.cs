@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Color and Color32: colour values, their arithmetic and HSV conversions.
+// Stands in for UnityEngine.Color and Color32: colour values and their arithmetic.
 using System;
 
 namespace UnityEngine

@@ -139,23 +139,6 @@ namespace UnityEngine
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
             catch (ArgumentException e) { Debug.LogException(e); return null; }
         }
-        internal static void SendMessage(GameObject[] targets, string name, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var g in targets)
-            {
-                if (!g.activeInHierarchy) continue;
-                foreach (var c in g.comps.ToArray())
-                    if (c is MonoBehaviour mb && !mb.destroyed && HasMethod(mb, name))
-                    {
-                        any = true;
-                        var r = CallNamed(mb, name, value, false);
-                        if (r is IEnumerator e) StartCoroutine(mb, e);
-                    }
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + name + " has no receiver!");
-        }
 
         // ---- components and activation ----
         internal static Component AddComponent(GameObject g, Type type)

@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public sealed class GameObject : Object
@@ -82,10 +81,6 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) => Engine.InParent(this, type, false).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => Engine.InParent(this, typeof(T), includeInactive).Cast<T>().ToArray();
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(new[] { this }, methodName, value, options);
 
         public static GameObject FindWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
         public static GameObject Find(string name)

@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Rect, RectInt, RectOffset and Bounds: plain rectangle and box math.
+// Stands in for UnityEngine.Rect, RectOffset and Bounds: plain rectangle and box math.
 using System;
 
 namespace UnityEngine

@@ -1,5 +1,5 @@
 // Stands in for Unity's coroutine yield types: YieldInstruction, Coroutine, WaitForSeconds(Realtime),
-// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, WaitUntil, WaitWhile, AsyncOperation.
+// WaitForEndOfFrame, CustomYieldInstruction, WaitUntil, WaitWhile, AsyncOperation.
 // The frame loop in Engine.cs reads them.
 using System;
 using System.Collections;
