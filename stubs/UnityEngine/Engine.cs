@@ -225,7 +225,9 @@ namespace UnityEngine
             if (o is GameObject g)
             {
                 if (g.isAsset) { foreach (var s in Subtree(g)) { s.destroyed = true; foreach (var c in s.comps) c.destroyed = true; } return; }
+                if (g.dying) return;
                 var sub = Subtree(g);
+                foreach (var s in sub) s.dying = true;
                 Deactivate(g);
                 foreach (var s in sub)
                     foreach (var c in s.comps.ToArray())
@@ -335,7 +337,6 @@ namespace UnityEngine
         {
             foreach (var i in invokes) if (i.mb == (object)mb && (name == null || i.name == name)) i.done = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => !i.done && i.mb == (object)mb && (name == null || i.name == name));
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
@@ -392,7 +393,7 @@ namespace UnityEngine
             {
                 Time.unscaledDeltaValue = dt;
                 Time.unscaledValue += dt;
-                Time.deltaValue = dt * Time.timeScale;
+                Time.deltaValue = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
                 Time.timeValue += Time.deltaValue;
                 int frame = ++Time.frameCount;
                 PollOps();

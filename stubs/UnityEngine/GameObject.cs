@@ -12,7 +12,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> comps = new List<Component>();
         internal bool selfActive = true;
-        internal bool isAsset;
+        internal bool isAsset, dying;
         internal int sceneHandle;
         string tagValue = "Untagged";
 
