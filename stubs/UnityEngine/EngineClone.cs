@@ -139,7 +139,7 @@ namespace UnityEngine
         internal static void Fill(Component c)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
-            foreach (var f in Fields(c.GetType(), true).ToArray())
+            foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
                 var cur = f.GetValue(c);
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
@@ -178,7 +178,9 @@ namespace UnityEngine
         }
         internal static Object NewAsset(Type t, string name)
         {
-            var o = (Object)Activator.CreateInstance(t, true);
+            Object o;
+            try { o = (Object)Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(t); o.id = Object.NextId(); }
             o.objName = name;
             return o;
         }

@@ -11,7 +11,8 @@ namespace UnityEngine
     public class Object
     {
         static int nextId;
-        internal int id = System.Threading.Interlocked.Increment(ref nextId);
+        internal int id = NextId();
+        internal static int NextId() => System.Threading.Interlocked.Increment(ref nextId);
         internal bool destroyed;
         internal string objName;
 
@@ -24,7 +25,7 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Object o ? this == o : (other == null && IsNull(this));
         public override int GetHashCode() => id;
 
-        internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.id = System.Threading.Interlocked.Increment(ref nextId); o.destroyed = false; return o; }
+        internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.id = NextId(); o.destroyed = false; return o; }
         internal static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
         public static bool operator ==(Object a, Object b)
         {
