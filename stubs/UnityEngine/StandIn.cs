@@ -10,6 +10,8 @@
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
 //                                         as a scene would have filled them (one level deep).
+// Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
+// AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
 // (unmapped hosts other than loopback get a network error); GAME_RESOURCES is the Resources folder on disk;
 // STANDIN_PLAYERPREFS the PlayerPrefs file; STANDIN_PERSISTENT / STANDIN_STREAMING / STANDIN_DATA the Application
