@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Core;
-using Core.Attributes;
 using DB;
 using I2.Loc;
 using ServerObjects;
@@ -35,7 +34,7 @@ public partial class BattleManager : MonoBehaviour
     public static string BATTLE_SCENE_BUNDLE = "scene_battle";
 
     //character turns
-    public CharacterTurnManager characterTurnManager;
+    public CharTurnManager characterTurnManager;
     public SkillManager skillManager;
     /// <summary>
     /// Null until a skill is chosen. Reset at the start of each SelectAction.

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using RewardSequenceMenus;
 using DG.Tweening;
 using I2.Loc;
 using UnityEngine.UI;
@@ -608,7 +607,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 
 		if (CheckMax(() => { isMatchmaking = false; }))
 		{
-			LoadingManager.Instance.ShowSmallLoad(timeToShow: 0.6f);
+			LoadingManager.Instance.ShowSmallLoad(0.6f);
 			isMatchmaking = true;
 			AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
@@ -746,7 +745,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	{
 		AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
-		LoadingManager.Instance.ShowSmallLoad(timeToShow: 0.6f);
+		LoadingManager.Instance.ShowSmallLoad(0.6f);
 		VillageManager.Instance.OpenMenu<menu_PvpBattleLogs>(VillageManager.MenuType.Menu_PvpBattleLogs, (menu) =>
 		{
 			menu.Setup();

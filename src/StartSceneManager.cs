@@ -3,25 +3,20 @@ using System.Collections;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
-using BestHTTP;
 using System.Diagnostics;
-using BitBenderGames;
 using System.IO;
 using Core;
 using System.Text;
 using I2.Loc;
-using AnimationStates;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using DB;
 using ca.melvario.analytics;
 using VALBEVIK;
-using com.adjust.sdk;
-using ProjectConstants;
 
 public partial class StartSceneManager : MonoBehaviour
 {
-	private static readonly int HIGH_QUALITY_LEVEL = 1;
+	public const int HIGH_QUALITY_LEVEL = 1;
 	public static readonly int INTRO_BATTLE_KEY = 151;
 	private static readonly string HIGH_QUALITY_TARGET_FRAMERATE = "high quality target framerate";
 	private static readonly string LOW_QUALITY_TARGET_FRAMERATE = "low quality target framerate";
@@ -407,7 +402,7 @@ public partial class StartSceneManager : MonoBehaviour
 		// loop in Start, not taken from the isAgreed argument.
 		m_WaitingOnGDPR = false;
 	}
-	ABM GetOrCreateMenusABM(string address)
+	Core.ABM GetOrCreateMenusABM(string address)
 	{
 		if (MenusABM.Exists() == true)
 		{
@@ -415,7 +410,7 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		return MenusABM.Create(address);
 	}
-	ABM GetOrCreateEnvABM(string address)
+	Core.ABM GetOrCreateEnvABM(string address)
 	{
 		if (EnvABM.Exists() == true)
 		{
@@ -423,7 +418,7 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		return EnvABM.Create(address);
 	}
-	ABM GetOrCreateCharABM(string address)
+	Core.ABM GetOrCreateCharABM(string address)
 	{
 		if (CharABM.Exists() == true)
 		{
@@ -454,9 +449,9 @@ public partial class StartSceneManager : MonoBehaviour
 	{
 		Debug.LogFormat("<color=maroon>StartSceneManager.DoInitialDownloads() Initialize ABMs {0}</color>", LoadingManager.Instance.GetBigLoadTime().ToString());
 
-		ABM menusABM = GetOrCreateMenusABM(Settings.assetBundleAddress);
-		ABM envABM = GetOrCreateEnvABM(Settings.assetBundleAddress);
-		ABM charABM = GetOrCreateCharABM(Settings.assetBundleAddress);
+		Core.ABM menusABM = GetOrCreateMenusABM(Settings.assetBundleAddress);
+		Core.ABM envABM = GetOrCreateEnvABM(Settings.assetBundleAddress);
+		Core.ABM charABM = GetOrCreateCharABM(Settings.assetBundleAddress);
 
 		while (ABMs.Initialized() == false)
 		{
@@ -632,9 +627,9 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		
 		// Load asset bundle manager.
-		ABM menusABM = null;
-		ABM envABM = null;
-		ABM charABM = null;
+		Core.ABM menusABM = null;
+		Core.ABM envABM = null;
+		Core.ABM charABM = null;
 		try
 		{
 			Debug.Log(Str.Build("StartSceneManager.doBasicRequirements() Initialize menus ABM " , LoadingManager.Instance.GetBigLoadTime().ToString()));
