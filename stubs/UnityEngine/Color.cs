@@ -52,3 +52,32 @@ namespace UnityEngine
         public override string ToString() => $"RGBA({r}, {g}, {b}, {a})";
     }
 }
+
+namespace UnityEngine
+{
+    // Stands in for UnityEngine.Gradient: colour and alpha keys (a new gradient is white and opaque) blended
+    // linearly by Evaluate.
+    [Serializable]
+    public class Gradient
+    {
+        internal (float time, Color color)[] colorKeys = { (0f, Color.white), (1f, Color.white) };
+        internal (float time, float alpha)[] alphaKeys = { (0f, 1f), (1f, 1f) };
+        static T Blend<T>((float time, T value)[] keys, float t, Func<T, T, float, T> lerp)
+        {
+            if (t <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+                if (t <= keys[i].time)
+                {
+                    float span = keys[i].time - keys[i - 1].time;
+                    return lerp(keys[i - 1].value, keys[i].value, span <= 0 ? 1 : (t - keys[i - 1].time) / span);
+                }
+            return keys[keys.Length - 1].value;
+        }
+        public Color Evaluate(float time)
+        {
+            var c = Blend(colorKeys, time, Color.LerpUnclamped);
+            c.a = Blend(alphaKeys, time, Mathf.LerpUnclamped);
+            return c;
+        }
+    }
+}

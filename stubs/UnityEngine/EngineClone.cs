@@ -57,9 +57,14 @@ namespace UnityEngine
             }
             if (v is Events.UnityEventBase) return Activator.CreateInstance(t, true);
             if (depth > 7 || !SerializableType(t)) return v;
-            var copy = RuntimeHelpers.GetUninitializedObject(t);
-            CopyFields(v, copy, map, true, depth + 1);
+            var copy = NewPlain(t);
+            CopyFields(v, copy, map, !IsStub(t), depth + 1);
             return copy;
+        }
+        static object NewPlain(Type t)
+        {
+            var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
         }
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool serializedOnly, int depth)
         {
@@ -71,7 +76,7 @@ namespace UnityEngine
                     f.SetValue(dst, CopyValue(v, map, depth));
                 else if (IsStub(v.GetType()) && depth < 8 && !(v is Delegate))
                 {
-                    var copy = RuntimeHelpers.GetUninitializedObject(v.GetType());
+                    var copy = NewPlain(v.GetType());
                     CopyFields(v, copy, map, false, depth + 1);
                     f.SetValue(dst, copy);
                 }
