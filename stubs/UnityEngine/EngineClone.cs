@@ -24,7 +24,7 @@ namespace UnityEngine
         }
         internal static bool IsSerialized(FieldInfo f) =>
             !f.IsInitOnly && !f.IsNotSerialized && !f.IsLiteral
-            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false) || f.IsDefined(typeof(SerializeReference), false))
+            && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
             && SerializableType(f.FieldType);
         internal static bool SerializableType(Type t)
         {
@@ -57,9 +57,14 @@ namespace UnityEngine
             }
             if (v is Events.UnityEventBase) return Activator.CreateInstance(t, true);
             if (depth > 7 || !SerializableType(t)) return v;
-            var copy = RuntimeHelpers.GetUninitializedObject(t);
-            CopyFields(v, copy, map, true, depth + 1);
+            var copy = NewPlain(t);
+            CopyFields(v, copy, map, !IsStub(t), depth + 1);
             return copy;
+        }
+        static object NewPlain(Type t)
+        {
+            var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            return ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(t);
         }
         static void CopyFields(object src, object dst, Dictionary<Object, Object> map, bool serializedOnly, int depth)
         {
@@ -71,7 +76,7 @@ namespace UnityEngine
                     f.SetValue(dst, CopyValue(v, map, depth));
                 else if (IsStub(v.GetType()) && depth < 8 && !(v is Delegate))
                 {
-                    var copy = RuntimeHelpers.GetUninitializedObject(v.GetType());
+                    var copy = NewPlain(v.GetType());
                     CopyFields(v, copy, map, false, depth + 1);
                     f.SetValue(dst, copy);
                 }
@@ -139,7 +144,7 @@ namespace UnityEngine
         internal static void Fill(Component c)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
-            foreach (var f in Fields(c.GetType(), true).ToArray())
+            foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
                 var cur = f.GetValue(c);
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
@@ -178,7 +183,9 @@ namespace UnityEngine
         }
         internal static Object NewAsset(Type t, string name)
         {
-            var o = (Object)Activator.CreateInstance(t, true);
+            Object o;
+            try { o = (Object)Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { o = (Object)RuntimeHelpers.GetUninitializedObject(t); o.id = Object.NextId(); }
             o.objName = name;
             return o;
         }

@@ -10,9 +10,13 @@
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
 //                                         as a scene would have filled them (one level deep).
+// Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
+// AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
 // (unmapped hosts other than loopback get a network error); GAME_RESOURCES is the Resources folder on disk;
-// STANDIN_PLAYERPREFS the PlayerPrefs file; STANDIN_PERSISTENT the persistentDataPath; STANDIN_SEED seeds Random.
+// STANDIN_PLAYERPREFS the PlayerPrefs file; STANDIN_PERSISTENT / STANDIN_STREAMING / STANDIN_DATA the Application
+// paths (default: folders under <temp>/standin); STANDIN_SEED seeds Random; STANDIN_PLATFORM the platform (Android);
+// STANDIN_APP_VERSION / STANDIN_APP_ID the Application version and identifier. Debug writes to stderr.
 using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
@@ -25,7 +29,7 @@ namespace UnityEngine
         public static void LoadFirstScene(string name)
         {
             Engine.RunInitializeOnLoad(false);
-            SceneManager.LoadNow(name, LoadSceneMode.Single);
+            SceneManager.LoadNow(name);
             Engine.RunInitializeOnLoad(true);
         }
         public static void Pause(bool paused)
