@@ -328,7 +328,7 @@ public partial class BattleCharacter : MonoBehaviour
 		}
 	}
 
-	public void ApplyPassives(SkillTargetType passiveOrder, bool applyAnimatedPassives, bool revive)
+	public void ApplyPassives(SkillTargetType passiveOrder, bool applyAnimatedPassives, bool revive = false)
 	{
 		if (DebugLogSettings.BattleCharacterGeneralLogs)
 		{

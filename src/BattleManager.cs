@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Core;
-using Core.Attributes;
 using DB;
 using I2.Loc;
 using ServerObjects;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using SkillTarget = SkillTargetManager.SkillTarget;
 
 public partial class BattleManager : MonoBehaviour
 {
@@ -63,7 +63,7 @@ public partial class BattleManager : MonoBehaviour
     private float selectTimer;
     private float switchTimer;
     private bool playingSelectAnimation;
-    private bool endOfBattlePunch;
+    public bool endOfBattlePunch;
 
     /// <summary>
     /// Index of the next reinforcement in this wave's queue. Reset to 0 at each wave start.
