@@ -21,7 +21,7 @@ public partial class BattleUIManager
 	public SkillActivationPanelBehaviour skillActivationPanel;
 	public TeamPanel bottomPanel;
 	public DamageCounter damageCounter;
-	public MapRulePanel mapRulePanel;
+	public Tooltip mapRulePanel;
 	public NotePanel m_NotePanel;
 	public WaveIndicatorPanelBehaviour waveIndicatorPanel;
 	public WaveIndicatorPanelBehaviour eventBannerPanel;

@@ -27,7 +27,7 @@ public partial class DMStatusBar : MonoBehaviour
     /// Shared by every status bar; each bar copies it into m_FilteringStatusEffects in Update and
     /// rebuilds when the two differ.
     /// </summary>
-    private static bool s_FilterStatusEffects = true;
+    public static bool s_FilterStatusEffects = true;
 
     /// <summary>
     /// Old panels are destroyed before the new character is set, so no panel from the previous

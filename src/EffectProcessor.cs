@@ -8,6 +8,7 @@ public class EffectProcessor
 	private readonly bool m_IsPassive;
 	private int m_HitNumber = -1;
 	private bool m_Processed;
+	private bool m_Evaded;
 
 	public EffectProcessor(List<Effect> effects, bool isPassive)
 	{
@@ -61,12 +62,14 @@ public class EffectProcessor
 		m_Processed = true;
 		int hitNumber = immediate ? -1 : m_HitNumber;
 
+		bool anyLanded = false;
 		foreach (Effect queued in m_Effects)
 		{
 			if (!queued.RollForChance(queued.chance, hitNumber))
 			{
 				continue;
 			}
+			anyLanded = true;
 			foreach (Effect effect in queued.sequence)
 			{
 				if (effect.caster == null)
@@ -88,5 +91,12 @@ public class EffectProcessor
 				}
 			}
 		}
+		// Every effect failed its roll: the target got away from the whole skill.
+		m_Evaded = m_Effects.Count > 0 && !anyLanded;
+	}
+
+	public bool WasEvaded()
+	{
+		return m_Evaded;
 	}
 }

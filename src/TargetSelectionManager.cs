@@ -11,7 +11,7 @@ public partial class TargetSelectionManager : MonoBehaviour
     static readonly float TAP_DURATION = 0.25f;  // how long the player needs to hold down their mouse button before it's a targeting action
     static readonly float HOLD_DURATION = 0.5f;  // how long it takes to fill the radial indicator and show the detailed character popup
 
-    static bool s_AcceptInput = true;
+    public static bool s_AcceptInput = true;
 
     BattleCharacter m_SelectedTarget = null;        // character that has been selected for targeting
     float m_TouchTimer = 0;                         // touch timer in seconds. after a certain duration, we'd call that "holding down the mouse button" rather than "pressing it"
