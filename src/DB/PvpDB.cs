@@ -34,6 +34,16 @@ namespace DB
         public class pvpTournyRewardItem
         {
             public int itemID;
+            public int quantity;
+        }
+
+        public class Tournament
+        {
+        }
+
+        public class TournamentUser
+        {
+            public int ID;
         }
 
         [System.Serializable]
