@@ -48,10 +48,10 @@ public partial class AdditionalAttackOverride : ACOverride
 		yield return new WaitForEndOfFrame();
 		float comboActionDelay = 0f;
 		float initialActionDelay = 0f;
-		// With OnLastHit, the combo's first hit is lined up after the initial action's last hit;
+		// When the combo lands as hits (getHit), its first hit is lined up after the initial action's last hit;
 		// otherwise the combo's last hit follows the initial first hit. Example: initial 1.2s,
 		// combo 0.5s gives a delay of 0.7s plus five frames; a negative result is clamped to 0.
-		if (overrideActionController.actionSetup.getHitTrigger == ActionData.HitTrigger.OnLastHit)
+		if (overrideActionController.actionSetup.getHitTrigger == getHitTriggerType.getHit)
 		{
 			float estimatedComboHitDelay = EstimateHitDelay(overrideActionController, false, comboCharacterPosition, targetPosition);
 			float estimatedInitialHitDelay = EstimateHitDelay(ac, true, initialCharacterPosition, targetPosition);

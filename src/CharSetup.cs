@@ -191,7 +191,7 @@ public class CharSetup
 			// Dictionary.Add throws if an enemy has a unitID that is already present.
 			enemies.Add(battleCharacter.character.unitID, battleCharacter);
 
-			if (battleCharacter.character.bossType == Character.BossType.None)
+			if (battleCharacter.character.bossType == BattleInitChar.BossType.NotBoss)
 			{					
 				enemyBattleChars.Add(battleCharacter);
 			}
@@ -307,7 +307,7 @@ public class CharSetup
 					m.AddPlayerCharacter(battleCharacters[i].transform, i);
 				}
 			}
-			else if (battleCharacters[i].character.bossType == Character.BossType.None)
+			else if (battleCharacters[i].character.bossType == BattleInitChar.BossType.NotBoss)
 			{
 				m.AddOpponentCharacter(groupNumber, battleCharacters[i].transform, i);
 			}

@@ -67,7 +67,7 @@ public class DMTitanHealthBar : DMHealthBar
         {
             PositionAndFillBar(m_DamageBar, damageAnchor, healthEnd);
             PositionAndFillBar(m_GlowBar, damageAnchor, healthEnd);
-            m_GlowBar.SetBaseColor(Util.NewColor(m_DamageGlowColour, m_GlowBar.color.a));
+            UITintable.SetBaseColor(m_GlowBar, Util.NewColor(m_DamageGlowColour, m_GlowBar.color.a));
         }
         else
         {
