@@ -16,7 +16,7 @@ public partial class ExpandableListItem : MonoBehaviour
         return m_CurrentTargetState == MenuState.open || m_CurrentState == MenuState.open;
     }
     
-    public void ToggleState()
+    public virtual void ToggleState()
 	{
 		// Toggling during a transition does nothing, yet the box is still sorted.
 		if( m_CurrentState == MenuState.closed )

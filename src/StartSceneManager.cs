@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 using System.IO;
 using Core;
 using System.Text;
@@ -402,7 +403,7 @@ public partial class StartSceneManager : MonoBehaviour
 		// loop in Start, not taken from the isAgreed argument.
 		m_WaitingOnGDPR = false;
 	}
-	ABM GetOrCreateMenusABM(string address)
+	Core.ABM GetOrCreateMenusABM(string address)
 	{
 		if (MenusABM.Exists() == true)
 		{
@@ -410,7 +411,7 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		return MenusABM.Create(address);
 	}
-	ABM GetOrCreateEnvABM(string address)
+	Core.ABM GetOrCreateEnvABM(string address)
 	{
 		if (EnvABM.Exists() == true)
 		{
@@ -418,7 +419,7 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		return EnvABM.Create(address);
 	}
-	ABM GetOrCreateCharABM(string address)
+	Core.ABM GetOrCreateCharABM(string address)
 	{
 		if (CharABM.Exists() == true)
 		{
@@ -449,9 +450,9 @@ public partial class StartSceneManager : MonoBehaviour
 	{
 		Debug.LogFormat("<color=maroon>StartSceneManager.DoInitialDownloads() Initialize ABMs {0}</color>", LoadingManager.Instance.GetBigLoadTime().ToString());
 
-		ABM menusABM = GetOrCreateMenusABM(Settings.assetBundleAddress);
-		ABM envABM = GetOrCreateEnvABM(Settings.assetBundleAddress);
-		ABM charABM = GetOrCreateCharABM(Settings.assetBundleAddress);
+		Core.ABM menusABM = GetOrCreateMenusABM(Settings.assetBundleAddress);
+		Core.ABM envABM = GetOrCreateEnvABM(Settings.assetBundleAddress);
+		Core.ABM charABM = GetOrCreateCharABM(Settings.assetBundleAddress);
 
 		while (ABMs.Initialized() == false)
 		{
@@ -627,9 +628,9 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		
 		// Load asset bundle manager.
-		ABM menusABM = null;
-		ABM envABM = null;
-		ABM charABM = null;
+		Core.ABM menusABM = null;
+		Core.ABM envABM = null;
+		Core.ABM charABM = null;
 		try
 		{
 			Debug.Log(Str.Build("StartSceneManager.doBasicRequirements() Initialize menus ABM " , LoadingManager.Instance.GetBigLoadTime().ToString()));

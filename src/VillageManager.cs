@@ -63,7 +63,7 @@ public partial class VillageManager : MonoBehaviour
 
 
     [Header("Menu UI Prefabs")]
-    private static readonly List<string> REQUIRED_BUNDLE_LIST = new List<string>() { "sprite_hero_bundle",
+    public static readonly List<string> REQUIRED_BUNDLE_LIST = new List<string>() { "sprite_hero_bundle",
                                                                                      "sprite_storyavatar_bundle",
                                                                                      "sprite_background_bundle",
                                                                                      "sprite_property_bundle",
@@ -78,9 +78,9 @@ public partial class VillageManager : MonoBehaviour
                                                                                      "prefab_summonkeys",
                                                                                      "sprite_status_bundle", "sprite_status_bundle", "pets_animated_bundle","news_banners","loading_screens",
                                                                                      MenuManager.EVENT_MENUS_BUNDLE_NAME };
-    private static readonly string VILLAGE_SCENE_BUNDLE = "scene_village";
-    private static readonly string MENUS_SCENE_BUNDLE = "scene_menus_village";
-    private static readonly string TUTORIAL_SCENE_BUNDLE = "scene_menus_tutorial";
+    public static readonly string VILLAGE_SCENE_BUNDLE = "scene_village";
+    public static readonly string MENUS_SCENE_BUNDLE = "scene_menus_village";
+    public static readonly string TUTORIAL_SCENE_BUNDLE = "scene_menus_tutorial";
 
     public static readonly MenuType[] ALL_MENU_TYPES = Enum.GetValues(typeof(MenuType)) as MenuType[];
     public static readonly MenuType[] HIDE_VILLAGE_MODEL_MENUS = new MenuType[] { MenuType.Menu_Shop, MenuType.Menu_Pvp, MenuType.Menu_HeroGrid, MenuType.Menu_Map, MenuType.Menu_PvpVersusMenu };

@@ -1,0 +1,101 @@
+// The start program: does the Unity player's part and no more. It registers each scene that the code
+// loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
+// frame loop, reading typed commands from standard input in place of touch:
+//   list | click <button name> | type <input name> <text> | wait <seconds> | quit
+// The game's components are found by name in the Game assembly, so that the program builds while some of
+// them are still pending; a scene object whose component isn't built says so on the console.
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+static class Program
+{
+    const float FRAME = 1f / 30f;
+
+    // Scene name -> its root objects, each "object name: component, component".
+    static readonly (string scene, string[] roots)[] Scenes =
+    {
+        ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
+        ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
+        ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountRecovery" }),
+        ("CustomSettings", new string[0]),
+        ("LoginScene", new[] { "LoginManager: LoginManager" }),
+    };
+
+    static void Main(string[] args)
+    {
+        foreach (var (scene, roots) in Scenes)
+            StandIn.RegisterScene(scene, () => { foreach (var r in roots) Build(scene, r); });
+        StandIn.LoadFirstScene(args.Length > 0 ? args[0] : "StartScene");
+        StandIn.Run(1f, FRAME);
+
+        while (true)
+        {
+            Console.Write("> ");
+            var line = Console.ReadLine();
+            if (line == null) return;
+            var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0) continue;
+            switch (parts[0])
+            {
+                case "quit": return;
+                case "list": List(); break;
+                case "wait":
+                    StandIn.Run(parts.Length > 1 && float.TryParse(parts[1], out var s) ? s : 1f, FRAME);
+                    break;
+                case "click":
+                    var button = Find<Button>(Arg(parts, 1));
+                    if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
+                    else { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    break;
+                case "type":
+                    var input = Find<InputField>(parts.Length > 1 ? parts[1] : "");
+                    if (input == null) Console.WriteLine("no active input named '" + Arg(parts, 1) + "'");
+                    else { input.ActivateInputField(); input.text = Arg(parts, 2); input.DeactivateInputField(); StandIn.RunFrame(FRAME); }
+                    break;
+                default:
+                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, wait <seconds>, quit");
+                    break;
+            }
+        }
+    }
+
+    static string Arg(string[] parts, int i) => parts.Length > i ? parts[i] : "";
+
+    static void Build(string scene, string root)
+    {
+        var name = root.Split(':')[0].Trim();
+        var go = new GameObject(name);
+        foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
+        {
+            var type = Type.GetType(typeName + ", Game");
+            if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
+            else StandIn.Fill(go.AddComponent(type));
+        }
+    }
+
+    // A button or input by its object's name, or a button by the text on it.
+    static T Find<T>(string name) where T : Component
+    {
+        var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
+        return all.FirstOrDefault(c => c.gameObject.name == name)
+            ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
+
+    static void List()
+    {
+        foreach (var root in StandIn.RootObjects())
+        {
+            Console.WriteLine(root.name);
+            foreach (var t in root.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+                Console.WriteLine("  text   " + t.gameObject.name + ": " + t.text);
+            foreach (var i in root.GetComponentsInChildren<InputField>())
+                Console.WriteLine("  input  " + i.gameObject.name + ": " + i.text);
+            foreach (var b in root.GetComponentsInChildren<Button>())
+                Console.WriteLine("  button " + b.gameObject.name + (Label(b) is string l ? " [" + l + "]" : "") + (b.IsInteractable() ? "" : " (not interactable)"));
+        }
+    }
+}
