@@ -52,7 +52,11 @@ namespace GameServer
                 { "buddy.getFriendshipData", NoOtherPlayers },
                 { "buddy.searchForFriends", NoOtherPlayers },
                 { "pvp.getOpponents", NoOtherPlayers },
-                { "guild.getInfo", NoOtherPlayers },
+                { "guild.getGuildInfo", NoOtherPlayers },
+                { "pvp.postLogin", NoOtherPlayers },
+                { "pvp.getBrawl", NoOtherPlayers },
+                { "mail.getMail", NoProgress },
+                { "mail.getMailEx", NoProgress },
                 { "cdm.", Report },
             };
         }
@@ -269,8 +273,8 @@ namespace GameServer
             return answer;
         }
 
-        // ---- what the start asks after login; the kept player has no dungeon, tower, reward or
-        // quest progress, no ads are filled
+        // ---- what the start asks after login; the kept player has no dungeon, tower, reward,
+        // quest progress or mail, no ads are filled
 
         JObject NoProgress(JObject msg)
         {
@@ -378,7 +382,8 @@ namespace GameServer
             return Ok();
         }
 
-        // ---- friends, opponents, guilds: there are no other players, and the player is in no guild
+        // ---- friends, opponents, guilds, brawls: there are no other players, and the player is in
+        // no guild
 
         JObject NoOtherPlayers(JObject msg)
         {
