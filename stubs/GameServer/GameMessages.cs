@@ -158,6 +158,9 @@ namespace GameServer
             var answer = Ok();
             answer["userID"] = p.userID;
             answer["pass"] = p.pass;
+            // The new account has no account on the platform service (flare) linked to it.
+            answer["flarePlatformUserID"] = string.Empty;
+            answer["flarePass"] = string.Empty;
             answer["abTest"] = p.abTest;
             return answer;
         }
