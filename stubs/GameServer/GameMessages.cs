@@ -18,6 +18,7 @@ namespace GameServer
         const string SessionHeader = "X-DALNELIO-SESSIONID";
 
         public readonly PlayerStore Store;
+        readonly Random random = new Random();
         readonly Dictionary<string, Func<JObject, JObject>> handlers;
 
         public GameMessages(PlayerStore store)
@@ -58,6 +59,8 @@ namespace GameServer
                 { "mail.getMail", NoProgress },
                 { "mail.getMailEx", NoProgress },
                 { "cdm.", Report },
+                { "village.craft", Craft },
+                { "store.buyNonIAPItem", BuyStoreItem },
             };
         }
 
@@ -182,7 +185,7 @@ namespace GameServer
             answer["newDevice"] = false;
             answer["userData"] = UserData(p);
             // The event schedule is the server's own set: data/server/schedule.json.
-            answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("schedule.json") as JObject ?? new JObject() };
+            answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
             return answer;
         }
 
@@ -369,7 +372,7 @@ namespace GameServer
         JObject GetNews(JObject msg)
         {
             var answer = Ok();
-            answer["news"] = Store.ReadData("news.json") as JArray ?? new JArray();
+            answer["news"] = Store.ReadData("server/news.json") as JArray ?? new JArray();
             return answer;
         }
 
@@ -398,6 +401,134 @@ namespace GameServer
         {
             File.AppendAllText(Path.Combine(Store.Folder, "gameserver-logs.txt"), DateTime.UtcNow.ToString("o") + " " + msg.ToString(Formatting.None) + Environment.NewLine);
             return Ok();
+        }
+
+        // ---- crafting and the store: a recipe (craftingID) costs its rows of
+        // bindata/CraftingDB_Requirements (a currency id 1-4 or an item id, and an amount) and gives
+        // its rows of gsbindata/CraftingItem (an item, min to max of it, at a chance); an item that
+        // a hero of gsbindata/Character is made from gives that hero.
+
+        const string Bundles = "bundles/menus/";
+
+        JObject Craft(JObject msg)
+        {
+            return DoCraft((int)msg["craftingID"], (int?)msg["qty"] ?? 1);
+        }
+
+        JObject BuyStoreItem(JObject msg)
+        {
+            string storeItemID = (string)msg["storeItemID"];
+            JObject item = (Store.ReadData(Bundles + "gsbindata/StoreItems.json") as JObject)?[storeItemID] as JObject;
+            if (item == null || (bool?)item["visible"] == false)
+            {
+                return Fail("unknown store item " + storeItemID);
+            }
+            int reqKey = (int?)item["reqKey"] ?? 0;
+            int hideKey = (int?)item["hideKey"] ?? 0;
+            if ((reqKey > 0 && !P.keys.ContainsKey(reqKey)) || (hideKey > 0 && P.keys.ContainsKey(hideKey)))
+            {
+                return Fail("store item not available");
+            }
+            int limit = (int?)item["limit"] ?? 0;
+            P.storePurchases.TryGetValue(storeItemID, out int bought);
+            if (limit > 0 && bought >= limit)
+            {
+                return Fail("store item limit reached");
+            }
+            JObject answer = DoCraft((int?)item["craftingID"] ?? 0, 1);
+            if ((bool)answer["success"])
+            {
+                P.storePurchases[storeItemID] = bought + 1;
+            }
+            return answer;
+        }
+
+        JObject DoCraft(int craftingID, int qty)
+        {
+            var costs = ((Store.ReadData(Bundles + "bindata/CraftingDB_Requirements.json") as JArray) ?? new JArray())
+                .Where(r => (int)r["craftingID"] == craftingID).ToList();
+            var results = ((Store.ReadData(Bundles + "gsbindata/CraftingItem.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value).Where(r => (int)r["craftingID"] == craftingID).ToList();
+            if (qty < 1 || (costs.Count == 0 && results.Count == 0))
+            {
+                return Fail("unknown crafting id " + craftingID);
+            }
+
+            foreach (JToken cost in costs)
+            {
+                int key = (int)cost["reqKey"];
+                long need = (long)(int)cost["reqVal"] * qty;
+                long have = IsCurrency(key) ? (P.currency.TryGetValue(key, out long c) ? c : 0) : (P.items.TryGetValue(key, out int i) ? i : 0);
+                if (have < need)
+                {
+                    return Fail("not enough of " + key);
+                }
+            }
+            foreach (JToken cost in costs)
+            {
+                int key = (int)cost["reqKey"];
+                int need = (int)cost["reqVal"] * qty;
+                if (IsCurrency(key))
+                {
+                    P.currency[key] -= need;
+                }
+                else
+                {
+                    P.items[key] -= need;
+                }
+            }
+
+            var heroItems = new Dictionary<int, int>();
+            foreach (JProperty hero in ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject()).Properties())
+            {
+                int heroItem = (int?)hero.Value["itemID"] ?? 0;
+                if (heroItem > 0)
+                {
+                    heroItems[heroItem] = (int)hero.Value["classID"];
+                }
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            for (int n = 0; n < qty; n++)
+            {
+                foreach (JToken row in results)
+                {
+                    if (random.NextDouble() >= ((double?)row["chance"] ?? 1.0))
+                    {
+                        continue;
+                    }
+                    int itemID = (int)row["itemID"];
+                    int min = (int?)row["min"] ?? 1;
+                    int count = random.Next(min, Math.Max(min, (int?)row["max"] ?? 1) + 1);
+                    if (heroItems.TryGetValue(itemID, out int classID))
+                    {
+                        for (int h = 0; h < count; h++)
+                        {
+                            int unitID = PlayerStore.AddHero(P, classID, 1, null);
+                            unitsAdded[unitID.ToString()] = new JObject { ["unitID"] = unitID, ["classID"] = classID, ["exp"] = 0, ["rank"] = 1, ["unitKeys"] = new JObject() };
+                        }
+                    }
+                    else
+                    {
+                        P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + count;
+                        itemsAdded[itemID] = (itemsAdded.TryGetValue(itemID, out int got) ? got : 0) + count;
+                    }
+                }
+            }
+
+            var answer = Ok();
+            answer["currency"] = JObject.FromObject(P.currency);
+            answer["itemsAdded"] = new JArray(itemsAdded.Select(kv => new JObject { ["itemID"] = kv.Key, ["quantity"] = kv.Value }));
+            if (unitsAdded.Count > 0)
+            {
+                answer["unitsAdded"] = unitsAdded;
+            }
+            return answer;
+        }
+
+        static bool IsCurrency(int key)
+        {
+            return key >= 1 && key <= 4;
         }
     }
 }

@@ -43,21 +43,22 @@ namespace GameServer
         public int avatarClassID;
         public Dictionary<string, string> links = new Dictionary<string, string>();
         public List<string> newsRead = new List<string>();
+        public Dictionary<string, int> storePurchases = new Dictionary<string, int>();
         public string sessionID;
     }
 
     public class PlayerStore
     {
         readonly string path;
-        readonly string newUserFile;
+        readonly string dataDir;
 
         public Player Current { get; private set; }
         public string Folder => Path.GetDirectoryName(path);
 
-        public PlayerStore(string path, string newUserFile)
+        public PlayerStore(string path, string dataDir)
         {
             this.path = Path.GetFullPath(path);
-            this.newUserFile = newUserFile;
+            this.dataDir = dataDir;
             Directory.CreateDirectory(Folder);
             if (File.Exists(this.path))
             {
@@ -70,9 +71,10 @@ namespace GameServer
             File.WriteAllText(path, JsonConvert.SerializeObject(Current, Formatting.Indented));
         }
 
+        // A file of the data folder, read when asked so that an edit counts at once; null if missing.
         public JToken ReadData(string file)
         {
-            string full = Path.Combine(Path.GetDirectoryName(newUserFile), file);
+            string full = Path.Combine(dataDir, file);
             return File.Exists(full) ? JToken.Parse(File.ReadAllText(full)) : null;
         }
 
@@ -82,10 +84,10 @@ namespace GameServer
         }
 
         // A new account replaces the one kept before; its id follows the last one, so the old
-        // credentials no longer log in. Its start (resources, heroes, keys) comes from newuser.json.
+        // credentials no longer log in. Its start (resources, heroes, keys) comes from data/server/newuser.json.
         public Player CreateAccount()
         {
-            JObject start = JObject.Parse(File.ReadAllText(newUserFile));
+            JObject start = (JObject)ReadData("server/newuser.json");
             var p = new Player
             {
                 userID = (Current != null ? Current.userID : 0) + 1,

@@ -42,7 +42,7 @@ namespace GameServer
             {
                 statePath = Path.Combine(Path.GetTempPath(), "standin", "gameserver-player.json");
             }
-            messages = new GameMessages(new PlayerStore(statePath, Path.Combine(dataDir, "server", "newuser.json")));
+            messages = new GameMessages(new PlayerStore(statePath, dataDir));
 
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
