@@ -276,7 +276,12 @@ namespace GameServer
         {
             int itemID = (int)msg["itemID"];
             int quantity = (int)msg["quantity"];
-            P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + quantity;
+            int have = P.items.TryGetValue(itemID, out int h) ? h : 0;
+            if (have + quantity < 0)
+            {
+                return Fail("not enough of " + itemID);
+            }
+            P.items[itemID] = have + quantity;
             var answer = Ok();
             answer["itemsAdded"] = new JArray { new JObject { ["itemID"] = itemID, ["quantity"] = quantity } };
             return answer;
