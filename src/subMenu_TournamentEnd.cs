@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using ArabianNightsEvent;
-using CodeControl;
 using DG.DemiEditor;
 using DG.Tweening;
-using ElementalCombatCalculator;
 using Firebase.Messaging;
-using JSONTemplates;
 using PicoJSON;
 using ServerObjects;
 using Spine.Unity;
