@@ -1,7 +1,8 @@
 // The game server's message endpoint: ServerManager posts a form field "json" holding the message
-// encrypted with its BouncyCastleEncrypt (the IV in the "ivBase64" header). The message is opened
-// with the program's own ServerManager.BouncyCastleDecrypt, answered from the kept player, and the
-// answer is sealed with the program's own BouncyCastleEncrypt, as WWWResponseReceived reads it.
+// encrypted with its BouncyCastleEncrypt (the IV in the "ivBase64" header), or plain when its
+// useEncryption is off. A sealed message is opened with the program's own
+// ServerManager.BouncyCastleDecrypt, answered from the kept player, and the answer sealed with the
+// program's own BouncyCastleEncrypt, as WWWResponseReceived reads it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -97,14 +98,19 @@ namespace GameServer
                 answer = Fail("bad message " + cmd + ": " + e.Message);
             }
 
+            // The answer takes the request's form: sealed when the request was, plain when not
+            // (WWWResponseReceived opens it only when the "ivBase64" header is there).
             string reply = answer.ToString(Formatting.None);
-            string sealedReply = ServerManager.BouncyCastleEncrypt(reply, out string replyIV);
-            ctx.Response.AddHeader("ivBase64", replyIV);
+            if (iv != null)
+            {
+                reply = ServerManager.BouncyCastleEncrypt(reply, out string replyIV);
+                ctx.Response.AddHeader("ivBase64", replyIV);
+            }
             if (newSession != null)
             {
                 ctx.Response.AddHeader(SessionHeader, newSession);
             }
-            Program.TrySend(ctx.Response, 200, "text/plain", Encoding.UTF8.GetBytes(sealedReply));
+            Program.TrySend(ctx.Response, 200, "text/plain", Encoding.UTF8.GetBytes(reply));
         }
 
         JObject Dispatch(HttpListenerContext ctx, JObject msg, string cmd, out string newSession)
