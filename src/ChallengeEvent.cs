@@ -53,4 +53,26 @@ public class ChallengeEvent : GSChallengeEvent, ISchedulable
 
 		return true;
 	}
+
+	public bool BadgeVisible()
+	{
+		return schedule != null && schedule.showsHudBadge == 1;
+	}
+
+	// The menu shows the ladder in the main phase and the guild standings after it.
+	public void BadgeClicked()
+	{
+		switch (schedule.state)
+		{
+		case ScheduleState.PrePhase:
+			break;
+		case ScheduleState.MainPhase:
+		case ScheduleState.PostPhase:
+			VillageManager.Instance.OpenMenu<menu_EventChallenge>(VillageManager.MenuType.Menu_EventChallenge, delegate(menu_EventChallenge aMenu)
+			{
+				aMenu.Setup(this);
+			});
+			break;
+		}
+	}
 }

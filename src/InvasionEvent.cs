@@ -19,9 +19,32 @@ public class InvasionEvent : GSInvasionEvent, ISchedulable
 		get { return GSSchedule.GetPhase<InvasionEvent>(ScheduleState.MainPhase); }
 	}
 
+	private static readonly string SEEN_PREFKEY = "InvasionEventSeen";
+
+	public void MarkSeen()
+	{
+		BlitzPlayerPrefs.SetInt(SEEN_PREFKEY + id, (int)DBTimeHelper.GetCurrentDBTimestamp());
+	}
+
 	public bool BadgeVisible()
 	{
 		return schedule != null && schedule.showsHudBadge == 1;
+	}
+
+	// The events that share a schedule's linking id are shown together on the linked progression
+	// event's menu.
+	public void BadgeClicked()
+	{
+		if (schedule == null || schedule.state != ScheduleState.MainPhase)
+		{
+			return;
+		}
+
+		System.Collections.Generic.List<ProgressionEvent> linked = GSSchedule.GetLinkedEvents<ProgressionEvent>(schedule.linkingId);
+		if (linked != null && linked.Count > 0)
+		{
+			linked[0].BadgeClicked();
+		}
 	}
 
 	public bool IsCurrentPhaseComplete(GSInvasionEventPhase phase)

@@ -135,4 +135,12 @@ public class RaidEvent : GSRaidEvent, ISchedulable
 			return progress != null && progress.DailyActions != null ? progress.DailyActions.ResetTimestamp : 0;
 		}
 	}
+
+	public void BadgeClicked()
+	{
+		if (schedule != null && schedule.state == ScheduleState.MainPhase)
+		{
+			menu_EventRaid.OpenMenu(this);
+		}
+	}
 }

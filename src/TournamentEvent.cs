@@ -36,4 +36,12 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 	{
 		return schedule != null && schedule.showsHudBadge == 1;
 	}
+
+	public void BadgeClicked()
+	{
+		if (schedule != null && schedule.state == ScheduleState.MainPhase)
+		{
+			menu_EventTournament.OpenMenu(this);
+		}
+	}
 }

@@ -11,13 +11,13 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 	private Text m_ChooseHeroesDescriptionText;
 
 	[SerializeField]
-	private RWFTooltipButton[] m_TitanTooltipButtons;
+	private TooltipButton[] m_TitanTooltipButtons;
 
 	[SerializeField]
 	private Button[] m_CloseButtons;
 
 	[SerializeField]
-	private ChangeHeroAffinityTab[] m_SortButtons;
+	private SortHeroesButton[] m_SortButtons;
 
 	[SerializeField]
 	private RectTransform m_SelectedHeroesParent;
@@ -29,7 +29,7 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 	private GameObject m_HeroPrefab;
 
 	[SerializeField]
-	private ScrollBox2D m_ScrollBox;
+	private ScrollBox2 m_ScrollBox;
 
 	[SerializeField]
 	private Button m_ConfirmButton;
