@@ -1,4 +1,5 @@
 using Core;
+using ServerObjects;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;

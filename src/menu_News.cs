@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using ServerObjects;
 
 public partial class menu_News : GameMenu, IGameMenu
 {
