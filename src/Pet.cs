@@ -118,6 +118,18 @@ public class Pet
 	}
 
 	[JsonIgnore]
+	public string prefab
+	{
+		get { return staticPet != null ? staticPet.prefab : string.Empty; }
+	}
+
+	[JsonIgnore]
+	public float prefabYOffset
+	{
+		get { return staticPet != null ? staticPet.prefabYOffset : 0f; }
+	}
+
+	[JsonIgnore]
 	public string localizedName
 	{
 		get { return staticPet != null ? staticPet.localizedName : string.Empty; }

@@ -8,7 +8,7 @@ using Core;
 // and experience widgets, the sub-menus of its tabs, and the state of the rank-up and potion requests.
 public partial class menu_HeroCollections
 {
-	private Character m_SelectedUnit;
+	public Character m_SelectedUnit;
 	private List<int> m_UnitIDList;
 	private int m_CurrentUnitIDListIndex = -1;
 	private int m_CurrentUnitRank;
@@ -23,7 +23,7 @@ public partial class menu_HeroCollections
 	private bool m_PotionBatchPending;
 	private bool m_BackPressed;
 	private bool m_GoingToStore;
-	private static bool rankupTutDone;
+	public static bool rankupTutDone;
 
 	public HeroCollectionTab[] m_Tabs = new HeroCollectionTab[0];
 	public RewardXPBar m_ExpBar;

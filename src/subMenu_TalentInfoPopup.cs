@@ -321,6 +321,6 @@ public partial class subMenu_TalentInfoPopup : MonoBehaviour
 
 	public void OnExitClicked()
 	{
-		ZoopAnimation.StartZoop(base.gameObject, zoopIn: false);
+		ZoopAnimation.StartZoop(base.gameObject, active: false);
 	}
 }
