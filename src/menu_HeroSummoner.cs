@@ -576,7 +576,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
       // Skipped results show event progress at once. Otherwise hero pieces wait longer than whole
       // heroes.
       submenu_SummonerProgressionTracker.DelayDuration delay = skip
-        ? submenu_SummonerProgressionTracker.DelayDuration.None
+        ? submenu_SummonerProgressionTracker.DelayDuration.Immediate
         : (heroPieces ? submenu_SummonerProgressionTracker.DelayDuration.Long : submenu_SummonerProgressionTracker.DelayDuration.Short);
       this.m_EventProgressionTracker.Show(true, delay);
     }
