@@ -41,4 +41,5 @@ public partial class menu_HeroSummoner
 	public RectTransform noSummonSection;
 	public UIAnimationSequence m_StarKeyAnimationSequence;
 	public Image m_StarKeyFillBar;
+	public ZoopAnimation m_LoadingSpinner;
 }

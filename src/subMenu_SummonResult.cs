@@ -95,7 +95,7 @@ public partial class subMenu_SummonResult : SubMenu, IGameMenu
 		m_activated = true;
 
         //rate us box trigger
-		if(c.rarity > Character.Rarity.epic)
+		if(c.rarity > Character.Rarity.Epic)
 		{
             if (lastSummonedCharacter == null)
             {
@@ -236,7 +236,7 @@ public partial class subMenu_SummonResult : SubMenu, IGameMenu
 
 			m_SkillBoxes[boxIndex].gameObject.SetActive(true);
 			m_SkillBoxes[boxIndex].Setup(skill);
-			m_ContextualTooltips[boxIndex].Setup(skill);
+			m_ContextualTooltips[boxIndex].Setup(gsSkill);
 
 			boxIndex++;
 		}
