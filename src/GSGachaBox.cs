@@ -30,6 +30,17 @@ public class GSGachaBox : GSStaticData<GSGachaBox>
 	[JsonProperty("aboveButtonText")]
 	public string AboveButtonText;
 
+	[JsonProperty("chest")]
+	public string Chest;
+
+	[JsonProperty("resettable")]
+	public int Resettable;
+
+	public string backgroundImage;
+	public string backsplashImage;
+	public string bannerColorHex;
+	public string backgroundColorHex;
+
 	public static GSGachaBox ByStoreItemID(int storeItemID)
 	{
 		if (data == null)
