@@ -53,6 +53,7 @@ public class GSCharacter : GSStaticData<GSCharacter>
 	public int vipUnlockTier;
 	public bool visible = true;
 	public HeroState heroState;
+	public float shopScale;
 
 	private static Dictionary<int, GSCharacter> s_ByClassID = null;
 	private static Dictionary<int, GSCharacter> s_ByTokenID = null;

@@ -270,7 +270,7 @@ public partial class menu_Shop:GameMenu, IGameMenu
 		// The busy flag is cleared only inside the server callback. If no response ever arrives,
 		// purchases stay blocked.
 		this.m_WaitingForServerResponse = true;
-		Unit character = item.GetCharacter ();
+		Character character = item.GetCharacter ();
 		int classID = character.classID;
 		ServerManager.Instance.SendMSG_storeBuyDailyHero (classID, 1, delegate(ServerObjects.ServerObj_Response resp)
 		{
