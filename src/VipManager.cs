@@ -6,9 +6,9 @@ using UnityEngine;
 
 public partial class VipManager : Singleton<VipManager>
 {
-	public static event Action<GSVipTier> OnTierChanged;
+	public event Action<GSVipTier> OnTierChanged;
 	public static event Action<GSVipReward> OnRewardCollected;
-	public static event Action<int, string> OnPointsChanged; //pointsDelta, source
+	public event Action<int, string> OnPointsChanged; //pointsDelta, source
 
 	private Action<ServerObj_Response> m_CollectRewardCallback = null;
 	private GSVipReward m_CollectingRewardData = null;

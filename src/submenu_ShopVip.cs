@@ -129,7 +129,7 @@ public partial class submenu_ShopVip : MonoBehaviour
 			index = m_FocusedTier.GetSortedIndex() + 1;
 		}
 
-		m_Carousel.ScrollToIndex(index, animate:true, onComplete);
+		m_Carousel.ScrollToIndex(index, completeAction: onComplete);
 	}
 
 	private void SnapToTier(GSVipTier tier)
@@ -194,7 +194,7 @@ public partial class submenu_ShopVip : MonoBehaviour
 		{
 			// The story popup needs input, so the blocker is lifted while it plays.
 			Singleton<LoadingManager>.Instance.DisableInputBlocker();
-			PopupManager.Instance().NewStoryPopup(story, storyComplete: () => complete = true, override_storyLocationData: true);
+			PopupManager.Instance().NewStoryPopup(story, completeCall: () => complete = true);
 		}
 		else
 		{
@@ -360,7 +360,7 @@ public partial class submenu_ShopVip : MonoBehaviour
 		// Show reward sequence screen
 		bool menuClosed = false;
 		RewardSequenceScreen rewardSequenceScreen = VillageManager.Instance.OpenMenu<RewardSequenceScreen>(VillageManager.MenuType.Menu_RewardSequence, null);
-		rewardSequenceScreen.Setup(rewardResponse, reward.RewardChestSkin, closeAction:() => {
+		rewardSequenceScreen.Setup(rewardResponse, reward.RewardChestSkin, closeCallback:() => {
 			menuClosed = true;
 		});
 
