@@ -37,7 +37,70 @@ public class FeatureShopSlotData
 			return 0;
 		}
 
-		return Math.Max( 0, shopItem.Limit - m_PurchaseCount );
+		return Math.Max( 0, GetPurchaseLimit() - m_PurchaseCount );
+	}
+
+	// The item's own limit, raised by each VIP limit increase of its group that the player's VIP
+	// points unlock.
+	public int GetPurchaseLimit()
+	{
+		GSShopItem shopItem = ShopItem;
+		if( shopItem == null )
+		{
+			return 0;
+		}
+
+		int limit = shopItem.Limit;
+		int vipPoints = Singleton<VipManager>.Instance.VipPoints;
+		foreach( GSVipShopItemLimit vipLimit in GSVipShopItemLimit.ByGroupID( shopItem.VipLimitGroup ) )
+		{
+			if( GSVipBenefit.GetHighestBenefitOfType( GSVipBenefit.BenefitType.ShopItemLimit, vipPoints, vipLimit.id ) != null )
+			{
+				limit += vipLimit.LimitIncrease;
+			}
+		}
+		return limit;
+	}
+
+	// Some VIP tier raises the item's limit.
+	public bool IsLimitAffectedByVip()
+	{
+		GSShopItem shopItem = ShopItem;
+		return shopItem != null && GSVipShopItemLimit.ByGroupID( shopItem.VipLimitGroup ).Length > 0;
+	}
+
+	// The player's VIP points unlock a raise of the item's limit.
+	public bool IsVipLimitActive()
+	{
+		GSShopItem shopItem = ShopItem;
+		if( shopItem == null )
+		{
+			return false;
+		}
+
+		int vipPoints = Singleton<VipManager>.Instance.VipPoints;
+		foreach( GSVipShopItemLimit vipLimit in GSVipShopItemLimit.ByGroupID( shopItem.VipLimitGroup ) )
+		{
+			if( GSVipBenefit.GetHighestBenefitOfType( GSVipBenefit.BenefitType.ShopItemLimit, vipPoints, vipLimit.id ) != null )
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	// A hero (or hero pieces) offered through a VIP weight group: it only comes up in the shop
+	// through the VIP event weights.
+	public bool IsEventOnlyCharacter()
+	{
+		GSShopItem shopItem = ShopItem;
+		if( shopItem == null )
+		{
+			return false;
+		}
+
+		bool isHero = shopItem.ContainsItemCategory( ItemCategory.Unit ) || shopItem.ContainsItemCategory( ItemCategory.UnitPiece );
+		return isHero && GSVipShopItemWeight.ByGroupID( shopItem.VipWeightGroup ).Length > 0;
 	}
 
 	// The slot is paid for in its shop's currency item.
