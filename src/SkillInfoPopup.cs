@@ -35,7 +35,7 @@ public partial class SkillInfoPopup : listItem_Skill
 
         m_DescriptionText.text = skill.localizedDescription;
         LocUtil.LocalizeAndAssignText(m_CooldownText, "TXT_SCRIPTS_Skills_CooldownTurns", skill.cooldown);
-        m_ContextualTooltip.Setup(skill);
+        m_ContextualTooltip.Setup(skill.staticSkill);
 
         m_UpgradeButtonFX.gameObject.SetActive(CanAffordGems());
         m_UpgradeOutroFX.gameObject.SetActive(false);
@@ -242,7 +242,7 @@ public partial class SkillInfoPopup : listItem_Skill
             // greyed when gems are short.
             UITintable.SetBaseColor(m_CostText, CanAffordCoins() ? Color.white : ColorConstants.outOfResources);
 
-            Color c = ColorConstants.GetAffinityColor((ClassDB.Affinity)m_GemItemRequirement.property);
+            Color c = ColorConstants.GetAffinityColor((DB.ClassDB.Affinity)m_GemItemRequirement.property);
 
             UITintable.SetBaseColor(m_GemProgressBar, c);
             m_Button.interactable = m_IsAvailable;

@@ -210,7 +210,7 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 		// The filter is set before the items are added, so the current affinity applies from the
 		// first fill.
 		this.FilterHeroBox();
-		this.m_ScrollBox.AddItems<HeroGridData>(list2, this.m_ItemPrefab, false);
+		this.m_ScrollBox.AddItems<ScrollBox2DataSource>(list2, this.m_ItemPrefab, false);
 	}
 
 	private IEnumerable<GSCharacter> GetUnownedCharacters()
@@ -222,7 +222,7 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 				// This writes the event state onto the shared static record; the upcoming-hero
 				// ordering reads it later.
 				character.heroState = GSCharacterEvent.CharacterState(character.classID);
-				if (character.heroState == GSCharacterEvent.HeroState.NotEligible)
+				if (character.heroState == HeroState.None)
 				{
 					// Lazy iterator: the instantiated-set check runs during enumeration, which is
 					// why the list is built from it before sorting.
@@ -240,7 +240,7 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 			if (character.visible && !this.m_InstantiatedClassIDs.Contains(character.classID) && !string.IsNullOrEmpty(character.image))
 			{
 				character.heroState = GSCharacterEvent.CharacterState(character.classID);
-				if (character.heroState != GSCharacterEvent.HeroState.NotEligible)
+				if (character.heroState != HeroState.None)
 				{
 					yield return character;
 				}
