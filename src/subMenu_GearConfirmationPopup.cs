@@ -43,7 +43,7 @@ public partial class subMenu_GearConfirmationPopup : MonoBehaviour
 
         m_CraftingCost.text = package.coinCost.ToString();
         // Red marks a coin cost above the player's current coins.
-        if (package.coinCost > BlitzHelper.currentUser.currency[(int)Currency.COINS])
+        if (package.coinCost > BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.coins])
         {
             m_CraftingCost.color = ColorConstants.invalidRed;
         }
@@ -111,7 +111,7 @@ public partial class subMenu_GearConfirmationPopup : MonoBehaviour
     {
         // Uses the package stored by Initialize, so an event arriving before Initialize has run
         // would find no package.
-        if (m_Package.coinCost > BlitzHelper.currentUser.currency[(int)Currency.COINS])
+        if (m_Package.coinCost > BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.coins])
         {
             m_CraftingCost.color = ColorConstants.invalidRed;
         }
