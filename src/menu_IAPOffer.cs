@@ -69,7 +69,7 @@ public partial class menu_IAPOffer : GameMenu, IGameMenu
                         level = quantityChanceItem.maxQuantity;
                     }
                     RectTransform item = null;
-                    if (quantityChanceItem.currencyType != ItemCurrencyType.NULL)
+                    if (quantityChanceItem.currencyType != LocalUser.CurrencyEnum.none)
                     {
                         item = listItem_SpecialOfferItem.InstantiateAsGeneric(ItemDB.CurrencySpritePath(quantityChanceItem.currencyType, false), num, quantityChanceItem.item, -1, m_SelectedStoreObj).GetComponent<RectTransform>();
                     }
