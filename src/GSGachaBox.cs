@@ -8,6 +8,8 @@ public class GSGachaBox : GSStaticData<GSGachaBox>
 	public int? tierIndex;
 	public int tabSortOrder;
 	public bool tabVisible = true;
+	public string tabIcon;
+	public string tabName;
 
 	[JsonProperty("image")]
 	public string Image;

@@ -23,17 +23,17 @@ public partial class menu_ShopOOR : SubMenu, IGameMenu
         int diffNeeded = 0;
         string currency = Core.Str.EMPTY;
         switch(cost.firstCurrencyCost.type) {
-            case (int)StoreDB.currenciesAvailable.coin:
+            case (int)LocalUser.CurrencyEnum.coins:
                 currency = "Coins";
                 // The balance is cast to int before subtracting. When the cost is not in coins or
                 // crowns, the shortfall stays 0.
                 diffNeeded = cost.firstCurrencyCost.amount - (int)CurrencyManager.getCurrency(LocalUser.UserResoureType.coin);
                 break;
-            case (int)StoreDB.currenciesAvailable.crown:
+            case (int)LocalUser.CurrencyEnum.crowns:
                 currency = "Crowns";
                 diffNeeded = cost.firstCurrencyCost.amount - (int)CurrencyManager.getCurrency(LocalUser.UserResoureType.crown);
                 break;
-            case (int)StoreDB.currenciesAvailable.NotACurrency:
+            case (int)LocalUser.CurrencyEnum.none:
                 currency = "Not a Currency Cost";
                 Debug.LogError("menu_ShopOOR.Setup: Cost of craft with id " + selectedItem.m_StoreObj.craftingID + " is in an unsupported NON-currency type.");
                 break;

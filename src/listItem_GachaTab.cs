@@ -39,7 +39,7 @@ public partial class listItem_GachaTab : MonoBehaviour
 			return;
 		}
 
-		GSStoreItems storeObject = DB.StoreDB.GetStoreItemFaster(m_GachaBox.StoreItem);
+		GSStoreItems storeObject = DB.StoreDB.GetStoreItemFaster(m_GachaBox.storeItemID);
 		if (storeObject == null)
 		{
 			return;
