@@ -38,7 +38,7 @@ public partial class subMenu_StoreFront : MonoBehaviour
     {
         // Front items must pass StoreItemsPredicate, so an item whose store product metadata has
         // not loaded yet is left out.
-        var storeItems = StoreDB.GetStoreItems((int)StoreTabType.FRONT).FindAll(StoreItemsPredicate);
+        var storeItems = StoreDB.GetStoreItems((int)menu_Shop.StoreCategory.packs).FindAll(StoreItemsPredicate);
         
         // When GSStoreItems are missing, fill up with the ids listed in the GSProperty "store front default store item ids"
         if (storeItems.Count < m_FrontPacks.Length)
@@ -107,7 +107,7 @@ public partial class subMenu_StoreFront : MonoBehaviour
     /// </summary>
     private void OnItemClicked(GSStoreItems storeItem)
     {
-        if (storeItem.tabID == (int)StoreTabType.ANDROID_CURRENCY)
+        if (storeItem.tabID == (int)menu_Shop.StoreCategory.currencies)
         {
             HandleAndroidCurrency(storeItem);
         }
