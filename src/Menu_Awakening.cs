@@ -162,7 +162,7 @@ public class Menu_Awakening : GameMenu
 		for (int i = 0; i < m_GemIDs.Length; i++)
 		{
 			m_GemIDs[i] = gems[i].reqKey;
-			Item item = ItemDB.GetItem(m_GemIDs[i]);
+			GSItem item = ItemDB.GetItem(m_GemIDs[i]);
 
 			if (item == null)
 			{
@@ -181,7 +181,7 @@ public class Menu_Awakening : GameMenu
 			m_GemIcons[i].gameObject.SetActive(true);
 			m_GemCountLabels[i].gameObject.SetActive(true);
 
-			List<ItemAttribute> attrib = ItemDB.GetItemAttributes(m_GemIDs[i]);
+			List<GSItemAttributes> attrib = ItemDB.GetItemAttributes(m_GemIDs[i]);
 			if (attrib.Count > 0)
 			{
 				// The item's first attribute holds a tint as 0–255 channels; 255,128,0 gives (1,
@@ -322,7 +322,7 @@ public class Menu_Awakening : GameMenu
 				continue;
 			}
 			
-			Item item = ItemDB.GetItem(m_GemIDs[i]);
+			GSItem item = ItemDB.GetItem(m_GemIDs[i]);
 
 			if (item == null)
 			{
