@@ -136,7 +136,7 @@ public partial class FeatureShopManager : Singleton<FeatureShopManager> {
          shopKey = slotData.ShopItem.Shop.id;
       }
 
-      Debug.Log("New Purchase made analytics");
+      UnityEngine.Debug.Log("New Purchase made analytics");
       Singleton<AnalyticsManager>.Instance.PurchaseMade(
          itemID
          , shopItemID

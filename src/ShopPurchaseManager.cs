@@ -427,7 +427,7 @@ public class SummonItemsCache
         // rather than merged.
         m_GroupedSummonItems = new Dictionary<string, GroupedSummonItem>();
 
-        List<GSItem> summonCritters = GSItem.ByCategoryId((int)DataCategory.DataCategoryType.summonitem);
+        List<GSItem> summonCritters = GSItem.ByCategoryId((int)ItemCategory.SummonKey);
 
         foreach(var item in summonCritters)
         {
@@ -479,7 +479,7 @@ public class SummonItemsCache
                 if (fullItem == null) {
                     continue;
                 }
-                else if (fullItem.category == (int)DataCategory.DataCategoryType.summonitem)
+                else if (fullItem.category == (int)ItemCategory.SummonKey)
                 {
                     if (GSSummonKey.ByItemID(item) != null)
                     {

@@ -10,7 +10,7 @@ public partial class expandListItem_PetEggs : ExpandableListItem
         res.m_Index = index;
         res.m_Resp = resp;
         // The count is read once at creation and is not refreshed later.
-        res.m_TxtEggCount.text = "<color=#55FFEBFF>" + BlitzHelper.currentUser.GetItemCategoryCount(ItemCategoryRow.CategoryID.PET_EGGS) + " </color> eggs waiting";
+        res.m_TxtEggCount.text = "<color=#55FFEBFF>" + BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.petEgg) + " </color> eggs waiting";
         return res;
     }
 
