@@ -68,12 +68,12 @@ public class FeatureShopData
 	/// </summary>
 	public bool CanAffordRefresh()
 	{
-		if( Shop.RefreshCrownCost > 0 && Shop.RefreshCrownCost > CurrencyManager.getCurrency( CurrencyManager.eCurrencyType.Crown ) )
+		if( Shop.RefreshCrownCost > 0 && Shop.RefreshCrownCost > CurrencyManager.getCurrency( LocalUser.CurrencyEnum.Crown ) )
 		{
 			return false;
 		}
 
-		if( Shop.RefreshCoinCost > 0 && Shop.RefreshCoinCost > CurrencyManager.getCurrency( CurrencyManager.eCurrencyType.Coin ) )
+		if( Shop.RefreshCoinCost > 0 && Shop.RefreshCoinCost > CurrencyManager.getCurrency( LocalUser.CurrencyEnum.Coins ) )
 		{
 			return false;
 		}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using DB;
 using UnityEngine;
 
 [System.Serializable]
@@ -174,7 +175,7 @@ public class GSTieredGachaItems : GSStaticData<GSTieredGachaItems>
 		}
 		else
 		{
-			tt.GenerateFromCurrency(crown_cost > 0 ? LocalUser.CurrencyEnum.Crown : LocalUser.CurrencyEnum.Cup);
+			tt.GenerateFromCurrency((int)(crown_cost > 0 ? LocalUser.CurrencyEnum.Crown : LocalUser.CurrencyEnum.Cup));
 		}
 	}
 

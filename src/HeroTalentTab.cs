@@ -14,7 +14,7 @@ public class HeroTalentTab : MonoBehaviour
         m_SelectedCharacter = hero;
         m_Parent = parent;
 
-        gameObject.SetActive(m_SelectedCharacter.rarity > CharacterRarity.Epic);
+        gameObject.SetActive(m_SelectedCharacter.rarity > Character.Rarity.Epic);
 
         TalentTree talentTree = GSTalentPreset.GetTalentTree(m_SelectedCharacter.affinity);
 

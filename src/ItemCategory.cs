@@ -1,9 +1,10 @@
-// The item category numbers of the game data (GSItem.category). 3, 10, 11, 26 and 28 are the
+// The item category numbers of the game data (GSItem.category). 3, 4, 10, 11, 26 and 28 are the
 // numbers that the code compares against; the other names of this list number on from 30.
 public enum ItemCategory
 {
 	NONE = 0,
 	Unit = 3,
+	MOTHER_KEY_SUMMON_BUY_IN = 4,
 	Currency = 10,
 	UnitPiece = 11,
 	MultipurposeItem = 26,

@@ -70,7 +70,7 @@ public class SummonKeyNotifier : MonoBehaviour
                     continue;
                 }
                 // A key counts only with a count above zero; the first match ends the scan.
-                if (itm.category == (int) ItemInfoModal.eCategories.MOTHER_KEY_SUMMON_BUY_IN && BlitzHelper.currentUser.items[idx] > 0)
+                if (itm.category == (int) ItemCategory.MOTHER_KEY_SUMMON_BUY_IN && BlitzHelper.currentUser.items[idx] > 0)
                 {
                     newKeysAvailable = true;
                     break;

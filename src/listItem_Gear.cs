@@ -302,7 +302,7 @@ public class listItem_Gear : MonoBehaviour
             GSTooltip tooltip = new GSTooltip
             {
                 localizedHeaderText = m_FragmentItem.localizedDisplayName,
-                localizedInfoText = m_FragmentItem.description,
+                localizedInfoText = m_FragmentItem.localizedDisplayDescription,
             };
 
             Tooltip.Get().OpenTooltip(tooltip);
@@ -316,7 +316,7 @@ public class listItem_Gear : MonoBehaviour
             GSTooltip tooltip = new GSTooltip
             {
                 localizedHeaderText = m_EssenceItem.localizedDisplayName,
-                localizedInfoText = m_EssenceItem.description,
+                localizedInfoText = m_EssenceItem.localizedDisplayDescription,
             };
 
             Tooltip.Get().OpenTooltip(tooltip);
@@ -330,7 +330,7 @@ public class listItem_Gear : MonoBehaviour
             GSTooltip tooltip = new GSTooltip
             {
                 localizedHeaderText = m_ForgeDustItem.localizedDisplayName,
-                localizedInfoText = m_ForgeDustItem.description,
+                localizedInfoText = m_ForgeDustItem.localizedDisplayDescription,
             };
 
             Tooltip.Get().OpenTooltip(tooltip);

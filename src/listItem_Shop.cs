@@ -202,7 +202,7 @@ public class listItem_Shop : MonoBehaviour {
 
         // VIP points show only for IAP items on the purchase tab; elsewhere the container is
         // hidden.
-        if(IsIAPItem() && m_StoreObj.tabID == (int)StoreMenu.TAB_INDEX.PURCHASE) {
+        if(IsIAPItem() && m_StoreObj.tabID == (int)menu_Shop.StoreCategory.currencies) {
             if (m_VipPointsText != null) {
 
                 if(m_IAPObj == null && m_IAPAndroid == null) {
@@ -332,7 +332,7 @@ public class listItem_Shop : MonoBehaviour {
 
 		// Purchase-tab items go to the platform store when a product ID exists; otherwise the
 		// callback decides.
-		if (m_StoreObj.tabID == (int)StoreMenu.TAB_INDEX.PURCHASE) {
+		if (m_StoreObj.tabID == (int)menu_Shop.StoreCategory.currencies) {
 			if (m_IAPObj != null && !string.IsNullOrEmpty (m_IAPObj.productID)) {
 				ShopPurchaseManager.Instance.BuyGSIAPDataIOS (m_IAPObj.productID, m_StoreObj, null);
 			}else if(m_IAPAndroid != null && !string.IsNullOrEmpty(m_IAPAndroid.productID)){

@@ -257,7 +257,7 @@ namespace DB {
 			// row exists for the item's name_id. Otherwise the cost falls back to the crafting ID.
 			if( item != null && item.category == 26 )
 			{
-				GSItemMultipurpose multipurpose = GSItemMultipurpose.ByNameID(item.name_id);
+				List<GSItemMultipurpose> multipurpose = GSItemMultipurpose.ByNameID(item.name_id);
 				if (multipurpose != null)
 				{
 					return GSItemMultipurpose.Cost(item.name_id);
