@@ -14,10 +14,10 @@ public partial class subMenu_HeroPicker : SubMenu
     , new Vector3(-6.0f, -0.9f, 46.0f)
     };
 
-    private static int INVALID_ID = -1;
+    public static int INVALID_ID = -1;
     private static int MIN_UNITS = 1;
-    private static int MAX_UNITS = 4;
-    private static int MAX_SELECTABLE_UNITS = 4;
+    public static int MAX_UNITS = 4;
+    public static int MAX_SELECTABLE_UNITS = 4;
     private static string REMEMBER_SELECTED_UNIT_KEY = "SelectUnitIDInSlot{0}";
 
     private static Dictionary<string, int> PROPERTY_INDICES = new Dictionary<string, int>()
@@ -30,8 +30,8 @@ public partial class subMenu_HeroPicker : SubMenu
 
     private static int MAX_LOADED_UNITS = 4;
 
-    private static int WHITE_DICE_ID = 501;
-    private static int GOLD_DICE_ID = 502;
+    public static int WHITE_DICE_ID = 501;
+    public static int GOLD_DICE_ID = 502;
 
     private const float UNIT_BIG_HEIGHT = 5.5f;
     private const float UNIT_FRIEND_HEART_OFFSET = -2.0f;
@@ -1087,7 +1087,7 @@ public partial class subMenu_HeroPicker : SubMenu
             battleChar.character = new Character();
             // Rarity is forced to the same value for every preview model so sorting order does not
             // vary between heroes.
-            battleChar.character.rarity = (int)Rarity.RARE; //we don't have a good way to control sorting order with rarity, just override as the same for all
+            battleChar.character.rarity = (int)GSCharacter.Rarity.Rare; //we don't have a good way to control sorting order with rarity, just override as the same for all
             battleChar.character.hp = 1;
             battleChar.character.classID = classId;
             battleChar.isHeroTeam = true;
