@@ -18,7 +18,7 @@ static class Program
     {
         ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
         ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
-        ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountRecovery" }),
+        ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager" }),
     };

@@ -1,0 +1,50 @@
+using System;
+using ServerObjects;
+
+// Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
+// currencies, items and keys up to what the response says, then hands it to the callers.
+public class ServerResponder
+{
+    public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
+    {
+        LocalUser user = BlitzHelper.currentUser;
+        if (user != null && response != null)
+        {
+            // The response holds the currencies' new totals.
+            if (response.currency != null)
+            {
+                foreach (var currency in response.currency)
+                {
+                    user.currency[currency.Key] = currency.Value;
+                }
+            }
+            if (response.itemsAdded != null)
+            {
+                foreach (itemsAddedObj item in response.itemsAdded)
+                {
+                    int count;
+                    user.items.TryGetValue(item.itemID, out count);
+                    user.items[item.itemID] = count + item.quantity;
+                }
+            }
+            if (response.keysAdded != null)
+            {
+                foreach (keyObj key in response.keysAdded)
+                {
+                    int count;
+                    user.keys.TryGetValue(key.keyID, out count);
+                    user.keys[key.keyID] = count + key.quantity;
+                }
+            }
+        }
+
+        if (callback != null)
+        {
+            callback(responseString);
+        }
+        if (processedCallback != null)
+        {
+            processedCallback(response);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+
+// The platform's social sign-in (Google Play Games): whether the player is signed in, and the
+// platform's id and name for the login request.
+public class SocialManager : SingletonWithoutMonoBehaviour<SocialManager>
+{
+    public bool authenticationSuccessful;
+    // The sign-in has been tried once this start (the SocialAccountCheck scene does it).
+    public bool userCheckinDone;
+
+    public void Authenticate(Action onDone)
+    {
+        Social.localUser.Authenticate(success =>
+        {
+            authenticationSuccessful = success;
+            userCheckinDone = true;
+            if (onDone != null)
+            {
+                onDone();
+            }
+        });
+    }
+
+    public string PlatformID()
+    {
+        return authenticationSuccessful ? Social.localUser.id : null;
+    }
+
+    public string Alias()
+    {
+        return authenticationSuccessful ? Social.localUser.userName : null;
+    }
+
+    public string GetPlatformString()
+    {
+        return authenticationSuccessful ? "googlePlay" : null;
+    }
+
+    public void ShowAchievements()
+    {
+        if (authenticationSuccessful)
+        {
+            Social.ShowAchievementsUI();
+        }
+    }
+
+    public void Reset()
+    {
+        authenticationSuccessful = false;
+        userCheckinDone = false;
+    }
+}

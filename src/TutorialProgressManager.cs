@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+// Marks the intro tutorial as played for a player who skips it: every checkpoint key and the
+// tutorial's end key are given to the player.
+public static class TutorialProgressManager
+{
+    public static void tutorialCompleted()
+    {
+        List<int> keys = new List<int>(IntroTutorialManager.checkpointKeys.Values);
+        keys.Add(IntroTutorialManager.KEY_TUTORIAL_END_1);
+        ServerManager.Instance.SendMSG_addKeys(keys.ToArray(), true);
+    }
+}
