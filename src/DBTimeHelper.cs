@@ -1,29 +1,23 @@
 using System;
-using Newtonsoft.Json.Linq;
-using ServerObjects;
+using UnityEngine;
 
-/// <summary>
-/// The server's clock ("DB time", Unix seconds in UTC), kept as an offset from the device clock:
-/// set at login, marked dirty while the app is in the background, and fetched again when it
-/// comes back. Also the UTC-aligned reset times built on it.
-/// </summary>
+// The server's clock ("DB time"): the local clock corrected by the offset the server last gave,
+// in Unix seconds.
 public static class DBTimeHelper
 {
-	public const string TIMED_KEY_PERIOD_PROPERTY = "timed key period";
-
+	public const string TIMED_KEY_PERIOD_PROPERTY = "timed key period seconds";
 	private const long SECONDS_PER_DAY = 24 * 60 * 60;
-	private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+	private static readonly DateTime s_Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
+	// True once the server has given its time.
 	public static bool initialized;
 
 	private static long s_OffsetSeconds;
 	private static bool s_Dirty;
 
-	public static void SetLoginTime(long dbTimestamp)
+	private static long LocalTimestamp()
 	{
-		s_OffsetSeconds = dbTimestamp - ConvertToTimestamp(DateTime.UtcNow);
-		s_Dirty = false;
-		initialized = true;
+		return (long)(DateTime.UtcNow - s_Epoch).TotalSeconds;
 	}
 
 	public static void Reset()
@@ -33,6 +27,14 @@ public static class DBTimeHelper
 		initialized = false;
 	}
 
+	public static void SetLoginTime(long dbTime)
+	{
+		s_OffsetSeconds = dbTime - LocalTimestamp();
+		s_Dirty = false;
+		initialized = true;
+	}
+
+	// The clock may have drifted (the app was in the background) until the server is asked again.
 	public static void SetTimeDirty()
 	{
 		s_Dirty = true;
@@ -43,54 +45,25 @@ public static class DBTimeHelper
 		return s_Dirty;
 	}
 
-	// Asks the server for its time (the "DBTime" of the reply); the callback runs once the reply is
-	// in, whether or not it held a time.
-	public static void UpdateTimeFromServer(Action onUpdated)
+	public static void UpdateTimeFromServer(Action onComplete)
 	{
-		ServerManager.Instance.SendMSG_villageGetTime((ServerObj_Response response) =>
+		ServerManager.Instance.SendMSG_villageGetTime(response =>
 		{
-			long dbTimestamp;
-			if (TryReadDBTime(response, out dbTimestamp))
+			if (response != null && response.success)
 			{
-				SetLoginTime(dbTimestamp);
+				SetLoginTime(response.DBTime);
 			}
-			else
+
+			if (onComplete != null)
 			{
-				s_Dirty = false;
-			}
-			if (onUpdated != null)
-			{
-				onUpdated();
+				onComplete();
 			}
 		});
 	}
 
-	private static bool TryReadDBTime(ServerObj_Response response, out long dbTimestamp)
-	{
-		dbTimestamp = 0;
-		if (response == null || string.IsNullOrEmpty(response.rawJson))
-		{
-			return false;
-		}
-		try
-		{
-			JToken time = JObject.Parse(response.rawJson)["DBTime"];
-			if (time == null)
-			{
-				return false;
-			}
-			dbTimestamp = time.Value<long>();
-			return true;
-		}
-		catch (Newtonsoft.Json.JsonException)
-		{
-			return false;
-		}
-	}
-
 	public static long GetCurrentDBTimestamp()
 	{
-		return ConvertToTimestamp(DateTime.UtcNow) + s_OffsetSeconds;
+		return LocalTimestamp() + s_OffsetSeconds;
 	}
 
 	public static DateTime GetCurrentDBDateTime()
@@ -100,45 +73,42 @@ public static class DBTimeHelper
 
 	public static DateTime ConvertToDateTime(long timestamp)
 	{
-		return EPOCH.AddSeconds(timestamp);
+		return s_Epoch.AddSeconds(timestamp);
 	}
 
 	public static long ConvertToTimestamp(DateTime dateTime)
 	{
-		if (dateTime.Kind == DateTimeKind.Local)
-		{
-			dateTime = dateTime.ToUniversalTime();
-		}
-		return (long) (dateTime - EPOCH).TotalSeconds;
+		DateTime utc = dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime;
+		return (long)(utc - s_Epoch).TotalSeconds;
 	}
 
-	public static long SecondsUntilTimestamp(long timestamp)
+	public static int SecondsUntilTimestamp(long timestamp)
 	{
-		return timestamp - GetCurrentDBTimestamp();
+		return (int)(timestamp - GetCurrentDBTimestamp());
 	}
 
-	// The next moment after now that is a whole number of periods since the epoch (UTC), e.g. a
-	// period of 28800 gives the next of 00:00, 08:00 and 16:00 UTC.
+	// The next multiple of the period, counted from the epoch (so aligned to UTC midnight for a
+	// period that divides a day).
 	public static long NextUTCAlignedPeriod(long periodSeconds)
 	{
 		long now = GetCurrentDBTimestamp();
 		return (now / periodSeconds + 1) * periodSeconds;
 	}
 
-	public static long NextUTCAlignedPeriodByProperty(string periodProperty)
+	public static long NextUTCAlignedPeriodByProperty(string property)
 	{
-		return NextUTCAlignedPeriod(GSProperties.ByIdAsInt(periodProperty));
+		return NextUTCAlignedPeriod(GSProperties.ByIdAsInt(property));
 	}
 
-	// The next UTC midnight, moved by offsetSeconds (a daily reset at 03:00 UTC has 10800).
-	public static long NextUTCMidnightTimestamp(long offsetSeconds = 0)
+	// The next midnight, UTC shifted by offsetSeconds.
+	public static long NextUTCMidnightTimestamp(int offsetSeconds = 0)
 	{
-		long now = GetCurrentDBTimestamp();
-		return ((now - offsetSeconds) / SECONDS_PER_DAY + 1) * SECONDS_PER_DAY + offsetSeconds;
+		long now = GetCurrentDBTimestamp() - offsetSeconds;
+		return (now / SECONDS_PER_DAY + 1) * SECONDS_PER_DAY + offsetSeconds;
 	}
 
 	public static int GetSecsTillNextDay()
 	{
-		return (int) (NextUTCMidnightTimestamp() - GetCurrentDBTimestamp());
+		return (int)(NextUTCMidnightTimestamp() - GetCurrentDBTimestamp());
 	}
 }

@@ -3,8 +3,6 @@ using System.Collections;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using System;
-using System.Diagnostics;
-using Debug = UnityEngine.Debug;
 using System.IO;
 using Core;
 using System.Text;

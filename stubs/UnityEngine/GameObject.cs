@@ -3,18 +3,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
     public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
     public sealed class GameObject : Object
     {
         internal readonly List<Component> comps = new List<Component>();
         internal bool selfActive = true;
-        internal bool isAsset;
+        internal bool isAsset, dying;
         internal int sceneHandle;
         string tagValue = "Untagged";
 
@@ -50,8 +48,6 @@ namespace UnityEngine
         [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
         public string tag { get => tagValue; set => tagValue = value; }
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public Scene scene => new Scene(sceneHandle);
 
         public void SetActive(bool value)
         {
@@ -85,19 +81,8 @@ namespace UnityEngine
         public Component GetComponentInParent(Type type) => Engine.InParent(this, type, false).FirstOrDefault();
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => Engine.InParent(this, typeof(T), includeInactive).Cast<T>().ToArray();
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options) => Engine.SendMessage(new[] { this }, methodName, value, options);
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-            => Engine.SendMessage(Engine.Subtree(this).ToArray(), methodName, parameter, options);
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            var list = new List<GameObject>();
-            for (var t = transform; t != null; t = t.parentT) list.Add(t.go);
-            Engine.SendMessage(list.ToArray(), methodName, value, options);
-        }
 
+        public static GameObject FindWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
         public static GameObject Find(string name)
         {
             if (name.Contains('/'))
@@ -116,8 +101,5 @@ namespace UnityEngine
             return Engine.Live().FirstOrDefault(g => g.objName == name && g.activeInHierarchy);
         }
         public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString() }; g.AddComponent<MeshRenderer>(); return g; }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.Live().FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.Live().Where(g => g.tagValue == tag && g.activeInHierarchy).ToArray();
     }
 }

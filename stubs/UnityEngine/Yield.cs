@@ -1,5 +1,5 @@
 // Stands in for Unity's coroutine yield types: YieldInstruction, Coroutine, WaitForSeconds(Realtime),
-// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, WaitUntil, WaitWhile, AsyncOperation.
+// WaitForEndOfFrame, CustomYieldInstruction, WaitUntil, WaitWhile, AsyncOperation.
 // The frame loop in Engine.cs reads them.
 using System;
 using System.Collections;
@@ -27,7 +27,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {

@@ -1,0 +1,699 @@
+// The game server's message endpoint: ServerManager posts a form field "json" holding the message
+// encrypted with its BouncyCastleEncrypt (the IV in the "ivBase64" header), or plain when its
+// useEncryption is off. A sealed message is opened with the program's own
+// ServerManager.BouncyCastleDecrypt, answered from the kept player, and the answer sealed with the
+// program's own BouncyCastleEncrypt, as WWWResponseReceived reads it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class GameMessages
+    {
+        const string SessionHeader = "X-DALNELIO-SESSIONID";
+
+        public readonly PlayerStore Store;
+        readonly Random random = new Random();
+        readonly Dictionary<string, Func<JObject, JObject>> handlers;
+
+        public GameMessages(PlayerStore store)
+        {
+            Store = store;
+            handlers = new Dictionary<string, Func<JObject, JObject>>
+            {
+                { "user.customerqualifier", CustomerQualifier },
+                { "village.getTime", GetTime },
+                { "village.giveUserExp", GiveUserExp },
+                { "dev.addKey", AddKey },
+                { "dev.addKeys", AddKeys },
+                { "dev.addKeysWithQuantities", AddKeysWithQuantities },
+                { "dev.addItem", AddItem },
+                { "dungeon.getPostLoginDungeonInfo", NoProgress },
+                { "daily_dungeon.getProgress", NoProgress },
+                { "tower.getProgress", NoProgress },
+                { "ads.getAdUnits", GetAdUnits },
+                { "daily_reward.getProgress", GetDailyRewardProgress },
+                { "quest.getDailyQuests", NoProgress },
+                { "quest.getSideQuests", GetSideQuests },
+                { "user.changeName", ChangeName },
+                { "user.changeAvatar", ChangeAvatar },
+                { "user.linkAccount", LinkAccount },
+                { "user.checkForlinkedAccount", CheckForLinkedAccount },
+                { "user.removeSocialLink", RemoveSocialLink },
+                { "news.getNews", GetNews },
+                { "news.setReadFlag", SetNewsRead },
+                { "buddy.getFriends", NoOtherPlayers },
+                { "buddy.getFriendRequests", NoOtherPlayers },
+                { "buddy.getRecommendedFriends", NoOtherPlayers },
+                { "buddy.getFriendshipData", NoOtherPlayers },
+                { "buddy.searchForFriends", NoOtherPlayers },
+                { "pvp.getOpponents", NoOtherPlayers },
+                { "guild.getGuildInfo", NoOtherPlayers },
+                { "pvp.postLogin", NoOtherPlayers },
+                { "pvp.getBrawl", NoOtherPlayers },
+                { "mail.getMail", NoProgress },
+                { "mail.getMailEx", NoProgress },
+                { "cdm.", Report },
+                { "village.craft", Craft },
+                { "store.buyNonIAPItem", BuyStoreItem },
+                { "village.consumeUnitEXPItem", ConsumeUnitExpItem },
+                { "village.consumeUnitEXPItemsWithQuantities", ConsumeUnitExpItems },
+                { "village.rankUpUnit", RankUpUnit },
+                { "village.summon", Summon },
+            };
+        }
+
+        public void Handle(HttpListenerContext ctx)
+        {
+            string body;
+            using (var r = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+            {
+                body = r.ReadToEnd();
+            }
+            string field = ReadFormField(body, "json");
+            string iv = ctx.Request.Headers["ivBase64"];
+            if (field == null)
+            {
+                Program.TrySend(ctx.Response, 400, "text/plain", Encoding.UTF8.GetBytes("no json field"));
+                return;
+            }
+            string text = iv != null ? ServerManager.BouncyCastleDecrypt(field, iv) : field;
+            JObject msg = JObject.Parse(text);
+            string cmd = (string)msg["cmd"];
+            Console.WriteLine("GameServer:   cmd " + cmd);
+
+            JObject answer;
+            string newSession = null;
+            try
+            {
+                answer = Dispatch(ctx, msg, cmd, out newSession);
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException || e is NullReferenceException || e is JsonException)
+            {
+                answer = Fail("bad message " + cmd + ": " + e.Message);
+            }
+
+            // The answer takes the request's form: sealed when the request was, plain when not
+            // (WWWResponseReceived opens it only when the "ivBase64" header is there).
+            string reply = answer.ToString(Formatting.None);
+            if (iv != null)
+            {
+                reply = ServerManager.BouncyCastleEncrypt(reply, out string replyIV);
+                ctx.Response.AddHeader("ivBase64", replyIV);
+            }
+            if (newSession != null)
+            {
+                ctx.Response.AddHeader(SessionHeader, newSession);
+            }
+            Program.TrySend(ctx.Response, 200, "text/plain", Encoding.UTF8.GetBytes(reply));
+        }
+
+        JObject Dispatch(HttpListenerContext ctx, JObject msg, string cmd, out string newSession)
+        {
+            newSession = null;
+            if (cmd == "user.create")
+            {
+                return CreateUser();
+            }
+            if (cmd == "user.login")
+            {
+                return Login(msg, out newSession);
+            }
+            if (Store.Current == null || Store.Current.sessionID == null || ctx.Request.Headers[SessionHeader] != Store.Current.sessionID)
+            {
+                return Fail("not logged in");
+            }
+            if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
+            {
+                JObject answer = handler(msg);
+                Store.Save();
+                return answer;
+            }
+            return Fail("unknown command " + cmd);
+        }
+
+        static string ReadFormField(string body, string name)
+        {
+            foreach (string pair in body.Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                if (eq > 0 && WebUtility.UrlDecode(pair.Substring(0, eq)) == name)
+                {
+                    return WebUtility.UrlDecode(pair.Substring(eq + 1));
+                }
+            }
+            return null;
+        }
+
+        static JObject Fail(string error, int errorCode = 0)
+        {
+            return new JObject { ["success"] = false, ["error"] = error, ["errorCode"] = errorCode };
+        }
+
+        static JObject Ok()
+        {
+            return new JObject { ["success"] = true };
+        }
+
+        Player P => Store.Current;
+
+        // ---- account
+
+        JObject CreateUser()
+        {
+            Player p = Store.CreateAccount();
+            var answer = Ok();
+            answer["userID"] = p.userID;
+            answer["pass"] = p.pass;
+            // The new account has no account on the platform service (flare) linked to it.
+            answer["flarePlatformUserID"] = string.Empty;
+            answer["flarePass"] = string.Empty;
+            answer["abTest"] = p.abTest;
+            return answer;
+        }
+
+        JObject Login(JObject msg, out string newSession)
+        {
+            newSession = null;
+            Player p = P;
+            if (p == null || (int?)msg["userID"] != p.userID || (string)msg["pass"] != p.pass)
+            {
+                return Fail("wrong user id or password");
+            }
+            p.sessionID = Guid.NewGuid().ToString("N");
+            Store.Save();
+            newSession = p.sessionID;
+
+            var answer = Ok();
+            answer["DBTime"] = PlayerStore.Now();
+            answer["newDevice"] = false;
+            answer["userData"] = UserData(p);
+            // The event schedule is the server's own set: data/server/schedule.json.
+            answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
+            return answer;
+        }
+
+        static JObject UserData(Player p)
+        {
+            var units = new JObject();
+            foreach (var kv in p.units)
+            {
+                units[kv.Key.ToString()] = new JObject
+                {
+                    ["unitID"] = kv.Key,
+                    ["classID"] = kv.Value.classID,
+                    ["exp"] = kv.Value.exp,
+                    ["rank"] = kv.Value.rank,
+                    ["name"] = kv.Value.name,
+                    ["unitKeys"] = JObject.FromObject(kv.Value.unitKeys),
+                };
+            }
+            return new JObject
+            {
+                ["userID"] = p.userID,
+                ["username"] = p.username,
+                ["hasElogs"] = false,
+                ["exp"] = p.exp,
+                ["currency"] = JObject.FromObject(p.currency),
+                ["items"] = JObject.FromObject(p.items),
+                ["units"] = units,
+                ["keys"] = JObject.FromObject(p.keys),
+                ["stamina"] = JObject.FromObject(p.stamina),
+                ["creationTimestamp"] = p.creationTimestamp,
+            };
+        }
+
+        JObject CustomerQualifier(JObject msg)
+        {
+            P.qualifiers[(string)msg["qualifier"]] = msg["value"];
+            return Ok();
+        }
+
+        // ---- time, experience, keys, items
+
+        JObject GetTime(JObject msg)
+        {
+            var answer = Ok();
+            answer["DBTime"] = PlayerStore.Now();
+            return answer;
+        }
+
+        JObject GiveUserExp(JObject msg)
+        {
+            long amount = long.Parse((string)msg["amount"]);
+            P.exp += amount;
+            return Ok();
+        }
+
+        JObject KeysAdded(IEnumerable<KeyValuePair<int, int>> added)
+        {
+            var list = new JArray();
+            foreach (var kv in added)
+            {
+                P.keys[kv.Key] = (P.keys.TryGetValue(kv.Key, out int have) ? have : 0) + kv.Value;
+                list.Add(new JObject { ["keyID"] = kv.Key, ["quantity"] = kv.Value });
+            }
+            var answer = Ok();
+            answer["keysAdded"] = list;
+            return answer;
+        }
+
+        JObject AddKey(JObject msg)
+        {
+            return KeysAdded(new[] { new KeyValuePair<int, int>((int)msg["keyID"], (int?)msg["quantity"] ?? 1) });
+        }
+
+        JObject AddKeys(JObject msg)
+        {
+            return KeysAdded(msg["keys"].ToObject<int[]>().Select(k => new KeyValuePair<int, int>(k, 1)));
+        }
+
+        JObject AddKeysWithQuantities(JObject msg)
+        {
+            return KeysAdded(msg["keys"].ToObject<Dictionary<int, int>>());
+        }
+
+        JObject AddItem(JObject msg)
+        {
+            int itemID = (int)msg["itemID"];
+            int quantity = (int)msg["quantity"];
+            int have = P.items.TryGetValue(itemID, out int h) ? h : 0;
+            if (have + quantity < 0)
+            {
+                return Fail("not enough of " + itemID);
+            }
+            P.items[itemID] = have + quantity;
+            var answer = Ok();
+            answer["itemsAdded"] = new JArray { new JObject { ["itemID"] = itemID, ["quantity"] = quantity } };
+            return answer;
+        }
+
+        // ---- what the start asks after login; the kept player has no dungeon, tower, reward,
+        // quest progress or mail, no ads are filled
+
+        JObject NoProgress(JObject msg)
+        {
+            return Ok();
+        }
+
+        JObject GetAdUnits(JObject msg)
+        {
+            var answer = Ok();
+            answer["adUnits"] = new JObject();
+            return answer;
+        }
+
+        JObject GetDailyRewardProgress(JObject msg)
+        {
+            var answer = Ok();
+            answer["dailyLoginRewards"] = new JArray();
+            return answer;
+        }
+
+        JObject GetSideQuests(JObject msg)
+        {
+            var answer = Ok();
+            answer["sideQuests"] = new JArray();
+            return answer;
+        }
+
+        // ---- the player's own account
+
+        JObject ChangeName(JObject msg)
+        {
+            string name = ((string)msg["userName"] ?? string.Empty).Trim();
+            if (name.Length == 0)
+            {
+                return Fail("invalid name");
+            }
+            P.username = name;
+            return Ok();
+        }
+
+        JObject ChangeAvatar(JObject msg)
+        {
+            int classID = (int)msg["classID"];
+            if (!P.units.Values.Any(u => u.classID == classID))
+            {
+                return Fail("hero not owned");
+            }
+            P.avatarClassID = classID;
+            return Ok();
+        }
+
+        // A platform account links to the kept player; asking about a linked platform account
+        // names the player it is linked to.
+        JObject LinkAccount(JObject msg)
+        {
+            P.links[(string)msg["platform"]] = (string)msg["platformUserID"];
+            return Ok();
+        }
+
+        JObject CheckForLinkedAccount(JObject msg)
+        {
+            var answer = Ok();
+            string platform = (string)msg["platform"];
+            if (P.links.TryGetValue(platform, out string id) && id == (string)msg["platformID"])
+            {
+                answer["accountConflicts"] = new JObject
+                {
+                    ["userID"] = P.userID,
+                    ["username"] = P.username,
+                    ["platform"] = platform,
+                    ["platformID"] = id,
+                };
+            }
+            return answer;
+        }
+
+        JObject RemoveSocialLink(JObject msg)
+        {
+            if ((int)msg["userID"] != P.userID || (string)msg["password"] != P.pass)
+            {
+                return Fail("wrong user id or password");
+            }
+            P.links.Remove((string)msg["platform"]);
+            return Ok();
+        }
+
+        // ---- news: the items of data/server/news.json (none when it is missing); read flags are kept
+
+        JObject GetNews(JObject msg)
+        {
+            var answer = Ok();
+            answer["news"] = Store.ReadData("server/news.json") as JArray ?? new JArray();
+            return answer;
+        }
+
+        JObject SetNewsRead(JObject msg)
+        {
+            foreach (string id in msg["newsIDs"]?.ToObject<string[]>() ?? new string[0])
+            {
+                if (!P.newsRead.Contains(id))
+                {
+                    P.newsRead.Add(id);
+                }
+            }
+            return Ok();
+        }
+
+        // ---- friends, opponents, guilds, brawls: there are no other players, and the player is in
+        // no guild
+
+        JObject NoOtherPlayers(JObject msg)
+        {
+            return Ok();
+        }
+
+        // Anti-cheat reports are kept with the logs.
+        JObject Report(JObject msg)
+        {
+            File.AppendAllText(Path.Combine(Store.Folder, "gameserver-logs.txt"), DateTime.UtcNow.ToString("o") + " " + msg.ToString(Formatting.None) + Environment.NewLine);
+            return Ok();
+        }
+
+        // ---- crafting and the store: a recipe (craftingID) costs its rows of
+        // bindata/CraftingDB_Requirements (a currency id 1-4 or an item id, and an amount) and gives
+        // its rows of gsbindata/CraftingItem (an item, min to max of it, at a chance); an item that
+        // a hero of gsbindata/Character is made from gives that hero.
+
+        const string Bundles = "bundles/menus/";
+
+        JObject Craft(JObject msg)
+        {
+            return DoCraft((int)msg["craftingID"], (int?)msg["qty"] ?? 1);
+        }
+
+        JObject BuyStoreItem(JObject msg)
+        {
+            string storeItemID = (string)msg["storeItemID"];
+            JObject item = (Store.ReadData(Bundles + "gsbindata/StoreItems.json") as JObject)?[storeItemID] as JObject;
+            if (item == null || (bool?)item["visible"] == false)
+            {
+                return Fail("unknown store item " + storeItemID);
+            }
+            int reqKey = (int?)item["reqKey"] ?? 0;
+            int hideKey = (int?)item["hideKey"] ?? 0;
+            if ((reqKey > 0 && !P.keys.ContainsKey(reqKey)) || (hideKey > 0 && P.keys.ContainsKey(hideKey)))
+            {
+                return Fail("store item not available");
+            }
+            int limit = (int?)item["limit"] ?? 0;
+            P.storePurchases.TryGetValue(storeItemID, out int bought);
+            if (limit > 0 && bought >= limit)
+            {
+                return Fail("store item limit reached");
+            }
+            JObject answer = DoCraft((int?)item["craftingID"] ?? 0, 1);
+            if ((bool)answer["success"])
+            {
+                P.storePurchases[storeItemID] = bought + 1;
+            }
+            return answer;
+        }
+
+        JObject DoCraft(int craftingID, int qty)
+        {
+            var costs = ((Store.ReadData(Bundles + "bindata/CraftingDB_Requirements.json") as JArray) ?? new JArray())
+                .Where(r => (int)r["craftingID"] == craftingID).ToList();
+            var results = ((Store.ReadData(Bundles + "gsbindata/CraftingItem.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value).Where(r => (int)r["craftingID"] == craftingID).ToList();
+            if (qty < 1 || (costs.Count == 0 && results.Count == 0))
+            {
+                return Fail("unknown crafting id " + craftingID);
+            }
+
+            foreach (JToken cost in costs)
+            {
+                int key = (int)cost["reqKey"];
+                long need = (long)(int)cost["reqVal"] * qty;
+                long have = IsCurrency(key) ? (P.currency.TryGetValue(key, out long c) ? c : 0) : (P.items.TryGetValue(key, out int i) ? i : 0);
+                if (have < need)
+                {
+                    return Fail("not enough of " + key);
+                }
+            }
+            foreach (JToken cost in costs)
+            {
+                int key = (int)cost["reqKey"];
+                int need = (int)cost["reqVal"] * qty;
+                if (IsCurrency(key))
+                {
+                    P.currency[key] -= need;
+                }
+                else
+                {
+                    P.items[key] -= need;
+                }
+            }
+
+            var heroItems = new Dictionary<int, int>();
+            foreach (JProperty hero in ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject()).Properties())
+            {
+                int heroItem = (int?)hero.Value["itemID"] ?? 0;
+                if (heroItem > 0)
+                {
+                    heroItems[heroItem] = (int)hero.Value["classID"];
+                }
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            for (int n = 0; n < qty; n++)
+            {
+                foreach (JToken row in results)
+                {
+                    if (random.NextDouble() >= ((double?)row["chance"] ?? 1.0))
+                    {
+                        continue;
+                    }
+                    int itemID = (int)row["itemID"];
+                    int min = (int?)row["min"] ?? 1;
+                    int count = random.Next(min, Math.Max(min, (int?)row["max"] ?? 1) + 1);
+                    if (heroItems.TryGetValue(itemID, out int classID))
+                    {
+                        for (int h = 0; h < count; h++)
+                        {
+                            AddHero(unitsAdded, classID);
+                        }
+                    }
+                    else
+                    {
+                        P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + count;
+                        itemsAdded[itemID] = (itemsAdded.TryGetValue(itemID, out int got) ? got : 0) + count;
+                    }
+                }
+            }
+
+            var answer = Ok();
+            answer["currency"] = JObject.FromObject(P.currency);
+            answer["itemsAdded"] = new JArray(itemsAdded.Select(kv => new JObject { ["itemID"] = kv.Key, ["quantity"] = kv.Value }));
+            if (unitsAdded.Count > 0)
+            {
+                answer["unitsAdded"] = unitsAdded;
+            }
+            return answer;
+        }
+
+        static bool IsCurrency(int key)
+        {
+            return key >= 1 && key <= 4;
+        }
+
+        // ---- heroes: an experience item (category 2 in gsbindata/Item) gives a hero its row's val0; a rank-up
+        // costs the coins and hero tokens of the gsbindata/CharacterRankUp row for the hero's
+        // rarity and next rank (a row naming the hero's id first, then one naming none).
+
+        const int ExpItemCategory = 2;
+
+        JObject ConsumeUnitExpItem(JObject msg)
+        {
+            return ConsumeExpItems(int.Parse((string)msg["unitID"]), new Dictionary<int, int> { { int.Parse((string)msg["itemID"]), 1 } });
+        }
+
+        JObject ConsumeUnitExpItems(JObject msg)
+        {
+            return ConsumeExpItems(int.Parse((string)msg["unitID"]), msg["items"].ToObject<Dictionary<int, int>>());
+        }
+
+        JObject ConsumeExpItems(int unitID, Dictionary<int, int> use)
+        {
+            if (!P.units.TryGetValue(unitID, out HeroRecord hero))
+            {
+                return Fail("unknown unit " + unitID);
+            }
+            var itemRows = (Store.ReadData(Bundles + "gsbindata/Item.json") as JObject) ?? new JObject();
+            int gained = 0;
+            foreach (var kv in use)
+            {
+                JToken row = itemRows[kv.Key.ToString()];
+                if (row == null || (int?)row["category"] != ExpItemCategory || kv.Value < 1)
+                {
+                    return Fail("not an experience item " + kv.Key);
+                }
+                if (!P.items.TryGetValue(kv.Key, out int have) || have < kv.Value)
+                {
+                    return Fail("not enough of " + kv.Key);
+                }
+                gained += (int)row["val0"] * kv.Value;
+            }
+            foreach (var kv in use)
+            {
+                P.items[kv.Key] -= kv.Value;
+            }
+            hero.exp += gained;
+            var answer = Ok();
+            answer["unitID"] = unitID;
+            return answer;
+        }
+
+        JObject RankUpUnit(JObject msg)
+        {
+            int unitID = (int)msg["unitID"];
+            if (!P.units.TryGetValue(unitID, out HeroRecord hero))
+            {
+                return Fail("unknown unit " + unitID);
+            }
+            JToken character = ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value).FirstOrDefault(c => (int)c["classID"] == hero.classID);
+            if (character == null)
+            {
+                return Fail("unknown hero class " + hero.classID);
+            }
+            var rows = ((Store.ReadData(Bundles + "gsbindata/CharacterRankUp.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value)
+                .Where(r => (int?)r["rarity"] == (int?)character["rarity"] && (int?)r["nextRank"] == hero.rank + 1).ToList();
+            JToken cost = rows.FirstOrDefault(r => (string)r["overrideCharacterID"] == (string)character["id"])
+                ?? rows.FirstOrDefault(r => string.IsNullOrEmpty((string)r["overrideCharacterID"]));
+            if (cost == null)
+            {
+                return Fail("no rank above " + hero.rank);
+            }
+            int coins = Math.Max(0, (int?)cost["coinCost"] ?? 0);
+            int tokens = Math.Max(0, (int?)cost["tokenQuantity"] ?? 0);
+            int tokenItem = (int?)character["tokenItemID"] ?? 0;
+            long haveCoins = P.currency.TryGetValue(2, out long c) ? c : 0;
+            int haveTokens = P.items.TryGetValue(tokenItem, out int t) ? t : 0;
+            if (haveCoins < coins || haveTokens < tokens)
+            {
+                return Fail("not enough to rank up");
+            }
+            P.currency[2] = haveCoins - coins;
+            if (tokens > 0)
+            {
+                P.items[tokenItem] = haveTokens - tokens;
+            }
+            hero.rank++;
+            var answer = Ok();
+            answer["unitID"] = unitID;
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
+        }
+
+        void AddHero(JObject unitsAdded, int classID)
+        {
+            int unitID = PlayerStore.AddHero(P, classID, 1, null);
+            unitsAdded[unitID.ToString()] = new JObject { ["unitID"] = unitID, ["classID"] = classID, ["exp"] = 0, ["rank"] = 1, ["unitKeys"] = new JObject() };
+        }
+
+        // ---- summoning: a summon key (gsbindata/SummonKey) spends its key item and, for each key,
+        // draws a rarity by the key's chances and a hero of that rarity from the key's summon group
+        // (gsbindata/SummonGroup); any hero of the group when none has the drawn rarity.
+
+        static readonly string[] RarityChances = { "commonChance", "rareChance", "veryRareChance", "epicChance", "legendaryChance" };
+
+        JObject Summon(JObject msg)
+        {
+            string keyID = (string)msg["summonKeyID"];
+            int q = (int?)msg["q"] ?? 1;
+            JToken key = (Store.ReadData(Bundles + "gsbindata/SummonKey.json") as JObject)?[keyID];
+            if (key == null || q < 1)
+            {
+                return Fail("unknown summon key " + keyID);
+            }
+            int keyItem = (int)key["itemID"];
+            if (!P.items.TryGetValue(keyItem, out int have) || have < q)
+            {
+                return Fail("not enough of " + keyItem);
+            }
+            var characters = ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject());
+            var pool = ((Store.ReadData(Bundles + "gsbindata/SummonGroup.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value)
+                .Where(g => (string)g["summonGroupID"] == (string)key["summonGroupID"])
+                .Select(g => characters[(string)g["characterID"]]).Where(c => c != null).ToList();
+            if (pool.Count == 0)
+            {
+                return Fail("summon key " + keyID + " has no heroes");
+            }
+
+            P.items[keyItem] = have - q;
+            var unitsAdded = new JObject();
+            for (int n = 0; n < q; n++)
+            {
+                double total = RarityChances.Sum(c => (double?)key[c] ?? 0);
+                double roll = random.NextDouble() * total;
+                int rarity = RarityChances.Length;
+                for (int r = 0; r < RarityChances.Length; r++)
+                {
+                    roll -= (double?)key[RarityChances[r]] ?? 0;
+                    if (roll < 0)
+                    {
+                        rarity = r + 1;
+                        break;
+                    }
+                }
+                var ofRarity = pool.Where(c => (int?)c["rarity"] == rarity).ToList();
+                var from = ofRarity.Count > 0 ? ofRarity : pool;
+                AddHero(unitsAdded, (int)from[random.Next(from.Count)]["classID"]);
+            }
+            var answer = Ok();
+            answer["unitsAdded"] = unitsAdded;
+            return answer;
+        }
+    }
+}
