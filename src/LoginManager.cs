@@ -72,7 +72,7 @@ public partial class LoginManager : MonoBehaviour
         public int showFirstGGift;
         public int userID; //used by response deviceQuery
         public aUser user;
-        public LocalUser userData;
+        public userDataObj userData;
         public int code; //used by response "PAUSERR"
         public int errorCode;
         public flareLoginResponse flare;
@@ -566,7 +566,7 @@ public partial class LoginManager : MonoBehaviour
             DailyDungeonManager.Instance.UpdateProgress();
             TowerManager.Instance.UpdateProgress();
 
-            AdUnitManager.Instance.Initialize();
+            AdUnitManager.Instance.Initialize(null);
 
             // Check to hand out the daily rewards.
             DailyRewardsManager.SendServerMSGDailyRewardProgress();

@@ -13,10 +13,7 @@ public class ServerResponder
             // The response holds the currencies' new totals.
             if (response.currency != null)
             {
-                foreach (var currency in response.currency)
-                {
-                    user.currency[currency.Key] = currency.Value;
-                }
+                CurrencyManager.updateCurrency(response.currency, source);
             }
             if (response.itemsAdded != null)
             {

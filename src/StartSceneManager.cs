@@ -274,7 +274,7 @@ public partial class StartSceneManager : MonoBehaviour
 
 			foreach (BattleDB.BattleDBItem battle in BattleDB.GetAllBattles().Values)
 			{
-				if (battle.mapID == 2000)
+				if (battle.mapID == "2000")
 				{
 					ints.Add ( battle.winKey );
 				}

@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+
+// The game's analytics events: each call sends one named event, with what the caller gives, through
+// Analytics (which adds the common attributes and hands it to the analytics services).
+public class AnalyticsManager : Singleton<AnalyticsManager>
+{
+	// Where the player is ("village", "battle"), sent with the events.
+	public string area;
+
+	public void SetUrl(string url)
+	{
+		Analytics.Instance.UpdateCommonAttribute("analytics_url", url);
+	}
+
+	public void DoEndpoints(string url, string assetBundleAddress, string serverAddress, string jsonAddress, string environment)
+	{
+		Send("endpoints", "url", url, "asset_bundle_address", assetBundleAddress, "server_address", serverAddress, "json_address", jsonAddress, "environment", environment);
+	}
+
+	public void DoError(string message, string extraInfo)
+	{
+		Send("error", "message", message, "info", extraInfo);
+	}
+
+	public void DoException(string logString, string stackTrace)
+	{
+		Send("exception", "message", logString, "stack_trace", stackTrace);
+	}
+
+	public void DoInstall()
+	{
+		Send("install");
+	}
+
+	public void DoSessionStart()
+	{
+		Send("session_start");
+	}
+
+	public void LoadScreen(float seconds, bool firstLoad)
+	{
+		Send("load_screen", "seconds", seconds, "first_load", firstLoad);
+	}
+
+	public void ServerCallFailure(string command, float seconds, string error)
+	{
+		Send("server_call_failure", "command", command, "seconds", seconds, "error", error);
+	}
+
+	public void ServerCallDelay(string command, float seconds)
+	{
+		Send("server_call_delay", "command", command, "seconds", seconds);
+	}
+
+	// The event's data from name/value pairs, with the area.
+	private void Send(string eventName, params object[] pairs)
+	{
+		Dictionary<string, object> data = new Dictionary<string, object>();
+		for (int i = 0; i + 1 < pairs.Length; i += 2)
+		{
+			data[(string)pairs[i]] = pairs[i + 1];
+		}
+		if (area != null)
+		{
+			data["area"] = area;
+		}
+		Analytics.Instance.sendEvent(eventName, data);
+	}
+}
