@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class VillageEnvironmentManager : EnvironmentManager
+public partial class VillageEnvironmentManager : EnvironmentManager
 {
 	/// <summary>
 	/// Sets both of these FOV values to 60 for the village.

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+// VillageEnvironmentManager's fields: where the hero collection and gacha portal cameras stand in
+// the village model, and their fields of view.
+public partial class VillageEnvironmentManager
+{
+	public Transform m_HeroCollectionCameraLocator;
+	// Where the hero collection shows the hero, kept in the middle of the visible strip.
+	public Transform m_HeroCollectionCharacterLocator;
+	public Transform m_GachaPortalCameraLocator;
+
+	public float m_HeroCollectionFOV;
+	public float m_GachaPortalFOV;
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+// VillageManager's fields and the menu opener (the rest is in VillageManager.cs).
+public partial class VillageManager
+{
+    // The number of guild flag sprites ("badge_flat_01" ...).
+    private const int MAXFLAGS = 20;
+
+    private static VillageManager s_Instance;
+
+    // The village screen, its bars and canvases.
+    [SerializeField] public menu_VillageMain m_villageMain;
+    [SerializeField] private menu_VillageTop topBarMenu;
+    [SerializeField] private GameObject topBar2;
+    [SerializeField] private Canvas topBarCanvas;
+    [SerializeField] private Canvas mainCanvas;
+    [SerializeField] private GameObject topLeft;
+    [SerializeField] private GameObject bottomUI;
+    [SerializeField] private GameObject ChatObject;
+    [SerializeField] private TooltipButton guildButtonTooltip;
+    [SerializeField] public TrackingBadgeListController m_TrackingBadgeList;
+    // Where a hero model stands when no environment locator is there.
+    [SerializeField] public Transform m_HeroModelAnchor;
+
+    [SerializeField] public Camera villageCamera;
+    [SerializeField] public Camera fxCamera;
+    [SerializeField] private Camera summonCamera;
+    [SerializeField] private Camera heroColletionCamera;
+    [SerializeField] private Camera gachaPortalCamera;
+
+    [NonSerialized] public SummonKeyNotifier m_SummonAlertKey;
+
+    // The open menus by type, and the menus that set the top bar, the last one on top.
+    private Dictionary<Type, GameMenu> m_TypeMenus = new Dictionary<Type, GameMenu>();
+    private List<IGameMenu> m_MenuStack = new List<IGameMenu>();
+    // Set once the bars have been reset for an empty stack.
+    private bool m_StackEmptyReset;
+    private VillageMenuQueue m_MenuQueue = new VillageMenuQueue();
+
+    // The top bar's readout: the override in use, and the scheduled overrides by category.
+    private GSReadoutEvent readoutOverride;
+    private Dictionary<ReadoutEvent.ReadoutCategory, GSReadoutEvent> m_ReadoutOverrides = new Dictionary<ReadoutEvent.ReadoutCategory, GSReadoutEvent>();
+    private ReadoutEvent.ReadoutCategory currentCategory = ReadoutEvent.ReadoutCategory.Null;
+
+    // Counts down to the free summon's reset while checkTimedKey is set.
+    private bool checkTimedKey;
+    private float timedKeyTimer;
+
+    // Guild flag sprite names, and the guild languages with their flags, in the same order.
+    public List<string> flags = new List<string>();
+    public List<string> languages = new List<string>();
+    public List<string> languageFlags = new List<string>();
+
+    // Opens the menu of that type: the one MenuManager holds, or a copy of its prefab for menus that
+    // are destroyed on close. Returns it as T, after setupCall.
+    private T OpenMenuInternal<T>(MenuType menuType, Action<T> setupCall) where T : GameMenu
+    {
+        GameMenu menu = this.GetMenu(menuType);
+        if (menu == null)
+        {
+            menu = MenuManager.GetMenu<GameMenu>(menuType);
+            if (menu == null)
+            {
+                return null;
+            }
+            if (menu.DestroyOnClose())
+            {
+                menu = Instantiate(menu.gameObject, MenuManager.Get().transform, false).GetComponent<GameMenu>();
+                menu.Initialize();
+            }
+            menu.m_MenuType = menuType;
+            m_GameMenus[(int)menuType] = menu;
+            m_TypeMenus[menu.GetType()] = menu;
+        }
+
+        Debug.Log("VillageManager.OpenMenu() " + menuType);
+        menu.gameObject.SetActive(true);
+        menu.OpenMenu();
+        if (menu is IGameMenu)
+        {
+            RegisterMenuToStack((IGameMenu)menu);
+        }
+        if (Array.IndexOf(HIDE_VILLAGE_MODEL_MENUS, menuType) >= 0)
+        {
+            this.SetVillageModelVisible(false);
+        }
+
+        T typedMenu = menu as T;
+        if (setupCall != null && typedMenu != null)
+        {
+            setupCall(typedMenu);
+        }
+        return typedMenu;
+    }
+}
