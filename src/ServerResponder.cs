@@ -23,6 +23,7 @@ public class ServerResponder
                     user.items.TryGetValue(item.itemID, out count);
                     user.items[item.itemID] = count + item.quantity;
                 }
+                ItemManager.ItemsChanged(source);
             }
             if (response.keysAdded != null)
             {

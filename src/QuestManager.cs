@@ -1,0 +1,140 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+// The player's daily goals and achievements (BlitzHelper.currentUser.activeQuests): which ones the
+// player has not seen yet, and the damage dealt in the current battle for the damage goals.
+public class QuestManager : Singleton<QuestManager>
+{
+	private const string SEEN_QUESTS_PREFKEY = "SeenQuestIDs";
+
+	public delegate void questsUpdated(List<ActiveQuest> newQuests);
+	public static event questsUpdated onQuestsUpdated;
+	public delegate void questsViewed();
+	public static event questsViewed onQuestsViewed;
+
+	private HashSet<int> m_SeenQuestIDs;
+
+	// Damage of the current battle: by the hero team's dealers and by the other team's, per target.
+	private Dictionary<BattleCharacter, Dictionary<BattleCharacter, int>> m_HeroDamage = new Dictionary<BattleCharacter, Dictionary<BattleCharacter, int>>();
+	private Dictionary<BattleCharacter, Dictionary<BattleCharacter, int>> m_EnemyDamage = new Dictionary<BattleCharacter, Dictionary<BattleCharacter, int>>();
+
+	// After login: reads which quests the player has seen and tells the listeners of the new ones.
+	public void Init()
+	{
+		m_SeenQuestIDs = null;
+		UpdateNotifications(GetNewQuests());
+	}
+
+	public List<ActiveQuest> GetNewQuests()
+	{
+		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.activeQuests == null)
+		{
+			return new List<ActiveQuest>();
+		}
+		HashSet<int> seen = SeenQuestIDs();
+		return BlitzHelper.currentUser.activeQuests.Where(q => !seen.Contains(q.ID)).ToList();
+	}
+
+	public void UpdateNotifications(List<ActiveQuest> newQuests)
+	{
+		if (onQuestsUpdated != null)
+		{
+			onQuestsUpdated(newQuests);
+		}
+	}
+
+	// Marks the quests of that category (daily goals or achievements; all for null) as seen.
+	public void MarkQuestsSeen(AlertManager.AlertCategory? category = null)
+	{
+		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.activeQuests == null)
+		{
+			return;
+		}
+		HashSet<int> seen = SeenQuestIDs();
+		foreach (ActiveQuest quest in BlitzHelper.currentUser.activeQuests)
+		{
+			bool isAchievement = !string.IsNullOrEmpty(quest.achievementID);
+			if (category == null
+				|| (category == AlertManager.AlertCategory.Achievement && isAchievement)
+				|| (category == AlertManager.AlertCategory.DailyGoal && !isAchievement))
+			{
+				seen.Add(quest.ID);
+			}
+		}
+		BlitzPlayerPrefs.SetString(SEEN_QUESTS_PREFKEY, string.Join(",", seen));
+		if (onQuestsViewed != null)
+		{
+			onQuestsViewed();
+		}
+	}
+
+	// Joining a guild can complete goals: the goals are fetched again.
+	public void OnGuildJoinedOrCreated()
+	{
+		ServerManager.Instance.SendMSG_getDailyQuests(response => UpdateNotifications(GetNewQuests()));
+	}
+
+	public void OnDamageApplied(BattleCharacter caster, BattleCharacter target, int amount)
+	{
+		if (caster == null || target == null)
+		{
+			return;
+		}
+		Dictionary<BattleCharacter, Dictionary<BattleCharacter, int>> damage = caster.isHeroTeam ? m_HeroDamage : m_EnemyDamage;
+		Dictionary<BattleCharacter, int> byTarget;
+		if (!damage.TryGetValue(caster, out byTarget))
+		{
+			byTarget = new Dictionary<BattleCharacter, int>();
+			damage[caster] = byTarget;
+		}
+		int dealt;
+		byTarget.TryGetValue(target, out dealt);
+		byTarget[target] = dealt + amount;
+	}
+
+	// Damage dealt by the hero team (true) or by the other team (false), by dealer and target.
+	public Dictionary<BattleCharacter, Dictionary<BattleCharacter, int>> GetDamageDealt(bool heroTeam)
+	{
+		return heroTeam ? m_HeroDamage : m_EnemyDamage;
+	}
+
+	public int GetDamageRecieved(BattleCharacter target)
+	{
+		int total = 0;
+		foreach (Dictionary<BattleCharacter, int> byTarget in m_HeroDamage.Values.Concat(m_EnemyDamage.Values))
+		{
+			int dealt;
+			if (byTarget.TryGetValue(target, out dealt))
+			{
+				total += dealt;
+			}
+		}
+		return total;
+	}
+
+	public void ClearDamageData()
+	{
+		m_HeroDamage.Clear();
+		m_EnemyDamage.Clear();
+	}
+
+	private HashSet<int> SeenQuestIDs()
+	{
+		if (m_SeenQuestIDs == null)
+		{
+			m_SeenQuestIDs = new HashSet<int>();
+			string saved = BlitzPlayerPrefs.GetString(SEEN_QUESTS_PREFKEY, string.Empty);
+			foreach (string id in saved.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				int questID;
+				if (int.TryParse(id, out questID))
+				{
+					m_SeenQuestIDs.Add(questID);
+				}
+			}
+		}
+		return m_SeenQuestIDs;
+	}
+}

@@ -1,0 +1,22 @@
+using System.Linq;
+
+// The player's heroes (BlitzHelper.currentUser.units): tells the listeners when they change.
+public static class UnitManager
+{
+	public delegate void unitsUpdated(Character[] newUnits, string source);
+	public static event unitsUpdated OnUnitsUpdate;
+	// Raised with only the heroes that were added.
+	public static event unitsUpdated OnNewUnitsAdded;
+
+	public static void removeUnit(int unitID, string source)
+	{
+		if (BlitzHelper.currentUser == null || !BlitzHelper.currentUser.units.Remove(unitID))
+		{
+			return;
+		}
+		if (OnUnitsUpdate != null)
+		{
+			OnUnitsUpdate(BlitzHelper.currentUser.units.Values.ToArray(), source);
+		}
+	}
+}
