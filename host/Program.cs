@@ -21,6 +21,8 @@ static class Program
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager" }),
+        // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
     };
 
     static void Main(string[] args)
