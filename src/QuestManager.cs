@@ -37,6 +37,19 @@ public class QuestManager : Singleton<QuestManager>
 		return BlitzHelper.currentUser.activeQuests.Where(q => !seen.Contains(q.ID)).ToList();
 	}
 
+	// The daily goal that the tip banner shows: the unfinished one first in display order.
+	public ActiveQuest GetNextDailyTipQuest()
+	{
+		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.activeQuests == null)
+		{
+			return null;
+		}
+		return BlitzHelper.currentUser.activeQuests
+			.Where(q => string.IsNullOrEmpty(q.achievementID) && !q.IsComplete() && q.GetQuestData() != null)
+			.OrderBy(q => q.GetQuestData().displayPriority)
+			.FirstOrDefault();
+	}
+
 	public void UpdateNotifications(List<ActiveQuest> newQuests)
 	{
 		if (onQuestsUpdated != null)
