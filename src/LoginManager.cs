@@ -477,7 +477,7 @@ public partial class LoginManager : MonoBehaviour
             // succeed after Response_CreateNewUser or an earlier session has stored "userID".
             BlitzHelper.currentUser = new LocalUser(BlitzPlayerPrefs.GetInt("userID"),
                                                     name,
-                                                    BlitzPlayerPrefs.GetString("pass"),
+                                                    BlitzPlayerPrefs.GetString("userPass"),
                                                     hasElogs,
                                                     exp,
                                                     currency,
