@@ -83,6 +83,11 @@ namespace UnityEngine
 
 
 
+    public class Light : Behaviour
+    {
+        public float intensity { get; set; } = 1f;
+    }
+
     public class Renderer : Component
     {
         Material[] mats = new Material[0];

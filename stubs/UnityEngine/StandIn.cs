@@ -29,7 +29,7 @@ namespace UnityEngine
         public static void LoadFirstScene(string name)
         {
             Engine.RunInitializeOnLoad(false);
-            SceneManager.LoadNow(name);
+            SceneManager.LoadNow(name, LoadSceneMode.Single);
             Engine.RunInitializeOnLoad(true);
         }
         public static void Pause(bool paused)
