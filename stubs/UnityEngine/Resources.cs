@@ -2,10 +2,13 @@
 // Resources reads TextAssets from a folder on disk (GAME_RESOURCES, default ./Resources beside the program):
 // Load<TextAsset>("json/x") reads <root>/json/x.* . Any other asset is a blank object of that name; a
 // GameObject prefab carries the game's MonoBehaviour whose class has the prefab's name, its serialized
-// references filled with blank objects. An AssetBundle hands out blank objects the same way.
+// references filled with blank objects. An AssetBundle hands out its assets the same way: a bundle's bytes
+// that form a zip archive hold one asset a file (named by the file name without extension, as the game server
+// stand-in serves them); other bytes make a bundle with no files, whose assets are all blank.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 
 namespace UnityEngine
@@ -35,11 +38,11 @@ namespace UnityEngine
             var name = Path.GetFileName(full);
             return Directory.GetFiles(dir, name + ".*").Where(f => !f.EndsWith(".meta")).OrderBy(f => f).FirstOrDefault();
         }
-        internal static Object Make(string path, Type type, string file)
+        internal static Object Make(string path, Type type, Func<byte[]> file)
         {
             string name = Path.GetFileName(path);
             if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
-                return file != null ? new TextAsset(File.ReadAllBytes(file), name) : null;
+                return file != null ? new TextAsset(file(), name) : null;
             if (type == typeof(Object) || type == typeof(GameObject)) return Engine.MakePrefab(name, null);
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -50,7 +53,7 @@ namespace UnityEngine
             if (file != null && (type == typeof(Texture2D) || type == typeof(Sprite)))
             {
                 var tex = new Texture2D(0, 0) { name = name };
-                tex.LoadImage(File.ReadAllBytes(file));
+                tex.LoadImage(file());
                 if (type == typeof(Texture2D)) return tex;
                 var sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
                 sp.name = name;
@@ -66,7 +69,8 @@ namespace UnityEngine
             if (path == null) return null;
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
-            o = Make(path, systemTypeInstance, FindFile(Root, path));
+            var f = FindFile(Root, path);
+            o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;
         }
@@ -102,15 +106,39 @@ namespace UnityEngine
     public class AssetBundle : Object
     {
         readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
+        readonly Dictionary<string, byte[]> files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         internal AssetBundle() { }
         static AssetBundle Open(string name) => new AssetBundle { objName = name };
-        internal static AssetBundle FromBytes(byte[] data, string name) => data == null ? null : Open(name);
+        internal static AssetBundle FromBytes(byte[] data, string name)
+        {
+            if (data == null) return null;
+            var b = Open(name);
+            try
+            {
+                using (var zip = new ZipArchive(new MemoryStream(data), ZipArchiveMode.Read))
+                    foreach (var e in zip.Entries)
+                    {
+                        if (e.FullName.EndsWith("/")) continue;
+                        var ms = new MemoryStream();
+                        using (var s = e.Open()) s.CopyTo(ms);
+                        b.files[e.FullName] = ms.ToArray();
+                    }
+            }
+            catch (InvalidDataException) { }
+            return b;
+        }
+        byte[] FileFor(string assetName)
+        {
+            if (files.TryGetValue(assetName, out var d)) return d;
+            var n = Path.GetFileNameWithoutExtension(assetName);
+            return files.FirstOrDefault(kv => string.Equals(Path.GetFileNameWithoutExtension(kv.Key), n, StringComparison.OrdinalIgnoreCase)).Value;
+        }
         public static AssetBundle LoadFromFile(string path) => LoadFromFile(path, 0, 0);
         public static AssetBundle LoadFromFile(string path, uint crc) => LoadFromFile(path, crc, 0);
         public static AssetBundle LoadFromFile(string path, uint crc, ulong offset)
         {
             if (!File.Exists(path)) { Debug.LogError("Unable to open archive file: " + path); return null; }
-            return Open(Path.GetFileNameWithoutExtension(path));
+            return FromBytes(File.ReadAllBytes(path), Path.GetFileNameWithoutExtension(path));
         }
         public static AssetBundleCreateRequest LoadFromFileAsync(string path, uint crc = 0, ulong offset = 0) => Request(LoadFromFile(path, crc, offset));
         public static AssetBundle LoadFromMemory(byte[] binary, uint crc = 0) => FromBytes(binary, "");
@@ -130,7 +158,8 @@ namespace UnityEngine
             var key = (name, type);
             if (assets.TryGetValue(key, out var o) && o) return o;
             var baseName = Path.GetFileNameWithoutExtension(name);
-            o = type == typeof(TextAsset) ? new TextAsset(new byte[0], baseName) : Resources.Make(baseName, type, null);
+            var file = FileFor(name);
+            o = Resources.Make(baseName, type, file == null ? null : (Func<byte[]>)(() => file));
             if (!IsNull(o)) assets[key] = o;
             return o;
         }
@@ -143,11 +172,12 @@ namespace UnityEngine
             Engine.AddPending(r, () => true);
             return r;
         }
-        public string[] GetAllAssetNames() => assets.Keys.Select(k => k.Item1.ToLowerInvariant()).Distinct().ToArray();
+        public string[] GetAllAssetNames() => files.Keys.Concat(assets.Keys.Select(k => k.Item1)).Select(n => n.ToLowerInvariant()).Distinct().ToArray();
         public void Unload(bool unloadAllLoadedObjects)
         {
             if (unloadAllLoadedObjects) foreach (var a in assets.Values) if (a) Engine.DestroyNow(a);
             assets.Clear();
+            files.Clear();
             destroyed = true;
         }
     }
