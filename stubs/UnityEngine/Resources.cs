@@ -159,7 +159,8 @@ namespace UnityEngine
             if (assets.TryGetValue(key, out var o) && o) return o;
             var baseName = Path.GetFileNameWithoutExtension(name);
             var file = FileFor(name);
-            o = Resources.Make(baseName, type, file == null ? null : (Func<byte[]>)(() => file));
+            if (type == typeof(AssetBundleManifest)) o = AssetBundleManifest.Read(file, baseName);
+            else o = Resources.Make(baseName, type, file == null ? null : (Func<byte[]>)(() => file));
             if (!IsNull(o)) assets[key] = o;
             return o;
         }
@@ -182,12 +183,33 @@ namespace UnityEngine
         }
     }
 
+    // The manifest lists the bundles named by its bundle's file "AssetBundleManifest": a line a bundle,
+    // "name" or "name: dependency dependency..."; with no such file it lists none.
     public class AssetBundleManifest : Object
     {
+        readonly Dictionary<string, string[]> bundles = new Dictionary<string, string[]>();
         internal AssetBundleManifest() { }
-        public string[] GetAllAssetBundles() => new string[0];
-        public string[] GetAllAssetBundlesWithVariant() => new string[0];
+        internal static AssetBundleManifest Read(byte[] file, string name)
+        {
+            var m = new AssetBundleManifest { objName = name };
+            if (file != null)
+                foreach (var line in new TextAsset(file, name).text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+                {
+                    int colon = line.IndexOf(':');
+                    var deps = colon < 0 ? new string[0] : line.Substring(colon + 1).Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    m.bundles[(colon < 0 ? line : line.Substring(0, colon)).Trim()] = deps;
+                }
+            return m;
+        }
+        public string[] GetAllAssetBundles() => bundles.Keys.ToArray();
+        public string[] GetAllAssetBundlesWithVariant() => bundles.Keys.Where(b => b.Contains('.')).ToArray();
         public Hash128 GetAssetBundleHash(string assetBundleName) => Hash128.Compute(assetBundleName);
-        public string[] GetAllDependencies(string assetBundleName) => new string[0];
+        public string[] GetAllDependencies(string assetBundleName)
+        {
+            var all = new List<string>();
+            void Add(string b) { if (bundles.TryGetValue(b, out var deps)) foreach (var d in deps) if (!all.Contains(d)) { all.Add(d); Add(d); } }
+            Add(assetBundleName);
+            return all.ToArray();
+        }
     }
 }
