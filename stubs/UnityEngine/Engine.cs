@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly List<GameObject> all = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
-        static readonly List<(AsyncOperation op, Func<bool> ready)> pendingOps = new List<(AsyncOperation, Func<bool>)>();
+        static readonly List<(AsyncOperation op, Func<bool> ready, System.Threading.Tasks.Task work)> pendingOps = new List<(AsyncOperation, Func<bool>, System.Threading.Tasks.Task)>();
         class InvokeEntry { public MonoBehaviour mb; public string name; public float at, rate; public bool done; }
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
 
@@ -351,9 +351,13 @@ namespace UnityEngine
         }
 
         // ---- async operations completed on the frame loop ----
-        internal static void AddPending(AsyncOperation op, Func<bool> ready) => pendingOps.Add((op, ready));
-        static void PollOps()
+        // work: a background task (an HTTP request) that the frame waits for, at most the frame's own length
+        // in real time, so that game time doesn't run ahead of the network.
+        internal static void AddPending(AsyncOperation op, Func<bool> ready, System.Threading.Tasks.Task work = null) => pendingOps.Add((op, ready, work));
+        static void PollOps(float dt)
         {
+            var working = pendingOps.Where(p => p.work != null && !p.work.IsCompleted).Select(p => p.work).ToArray();
+            if (working.Length > 0) System.Threading.Tasks.Task.WaitAny(working, TimeSpan.FromSeconds(Math.Min(Math.Max(dt, 0f), 0.1f)));
             foreach (var p in pendingOps.ToArray())
             {
                 bool ready;
@@ -396,7 +400,7 @@ namespace UnityEngine
                 Time.deltaValue = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
                 Time.timeValue += Time.deltaValue;
                 int frame = ++Time.frameCount;
-                PollOps();
+                PollOps(dt);
                 var behaviours = all.ToArray().SelectMany(g => g.comps.ToArray()).OfType<MonoBehaviour>().ToArray();
                 foreach (var b in behaviours)
                     if (!b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Call(b, "Start"); }

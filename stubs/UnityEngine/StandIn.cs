@@ -5,7 +5,9 @@
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
 //                                         methods before and after it as their load type says.
 //   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
-//   StandIn.RunFrame(dt)                - one frame: time advances by dt seconds (scaled by Time.timeScale).
+//   StandIn.RunFrame(dt)                - one frame: time advances by dt seconds (scaled by Time.timeScale); while an
+//                                         HTTP request is in flight the frame waits for it up to dt (at most 0.1 s) in
+//                                         real time, so that game time doesn't run ahead of the network.
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,

@@ -93,7 +93,7 @@ namespace UnityEngine.Networking
             var verb = method ?? "GET";
             var token = cancel.Token;
             task = Task.Run(() => Execute(target, verb, body, contentType, headers, token));
-            Engine.AddPending(op, () => task.IsCompleted);
+            Engine.AddPending(op, () => task.IsCompleted, task);
             return op;
         }
 
