@@ -126,7 +126,7 @@ namespace UnityEngine
             return r;
         }
         internal static bool HasMethod(Object target, string name, bool oneArgOk = true) => Method(target.GetType(), name, oneArgOk) != null;
-        internal static object CallNamed(Object target, string name, object value, bool forCoroutine)
+        internal static object CallNamed(Object target, string name, object value)
         {
             var m = Method(target.GetType(), name, true);
             if (m == null) return null;
@@ -344,7 +344,7 @@ namespace UnityEngine
                 if (i.done || Time.time < i.at) continue;
                 if (Object.IsNull(i.mb)) { i.done = true; continue; }
                 if (i.rate > 0) i.at += i.rate; else i.done = true;
-                var r = CallNamed(i.mb, i.name, null, false);
+                var r = CallNamed(i.mb, i.name, null);
                 if (r is IEnumerator e && i.mb.go.activeInHierarchy) StartCoroutine(i.mb, e);
             }
             invokes.RemoveAll(i => i.done);
@@ -371,7 +371,7 @@ namespace UnityEngine
         internal static void Broadcast(string name, object arg)
         {
             foreach (var b in all.ToArray().Where(g => g.activeInHierarchy).SelectMany(g => g.comps.ToArray()).OfType<MonoBehaviour>())
-                if (!b.destroyed && HasMethod(b, name)) CallNamed(b, name, arg, false);
+                if (!b.destroyed && HasMethod(b, name)) CallNamed(b, name, arg);
         }
         static bool initDone, afterInitDone;
         internal static void RunInitializeOnLoad(bool afterScene)

@@ -18,7 +18,6 @@ namespace UnityEngine
         internal float resumeAt;
         internal int lastStep;
         internal bool done, atEndOfFrame;
-        internal string methodName;
     }
 
     public sealed class WaitForSeconds : YieldInstruction
