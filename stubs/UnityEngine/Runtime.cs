@@ -30,7 +30,7 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message is Object o && !o ? "null" : message.ToString();
             string tag = type == LogType.Log ? "" : "[" + type + "] ";
-            Console.Error.WriteLine(tag + text);
+            Console.Error.WriteLine(tag + text + (string.IsNullOrEmpty(stack) ? "" : "\n" + stack));
             try { Application.RaiseLog(text, stack ?? "", type); } catch (Exception e) { Console.Error.WriteLine("[Exception] in log handler: " + e); }
         }
         public static void Log(object message) => Write(LogType.Log, message, null);
@@ -39,7 +39,12 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, null);
         public static void LogError(object message) => Write(LogType.Error, message, null);
         public static void LogError(object message, Object context) => Write(LogType.Error, message, null);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+        public static void LogException(Exception exception)
+        {
+            var stack = exception.StackTrace ?? "";
+            int cut = stack.IndexOf("   at System.Reflection.", StringComparison.Ordinal);
+            Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, cut > 0 ? stack.Substring(0, cut).TrimEnd() : stack);
+        }
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
         public static void LogFormat(Object context, string format, params object[] args) => LogFormat(format, args);
