@@ -33,7 +33,7 @@ public static class BattleInitData
 	public static RaidEvent raidEvent;
 	public static GSRaidEventBoostTier rageBoostTier;
 	public static ChallengeEvent challangeEvent;
-	public static Dictionary<int, InvasionPhase> eventStories = new Dictionary<int, InvasionPhase>();
+	public static Dictionary<int, InvasionStoryPoint> eventStories = new Dictionary<int, InvasionStoryPoint>();
 	public static List<int> eventBannerWaves = new List<int>();
 
 	// The sides' guild titans
@@ -158,7 +158,7 @@ public static class BattleInitData
 		raidEvent = null;
 		rageBoostTier = null;
 		challangeEvent = null;
-		eventStories = new Dictionary<int, InvasionPhase>();
+		eventStories = new Dictionary<int, InvasionStoryPoint>();
 		eventBannerWaves = new List<int>();
 		playerGuildTitanInfo = null;
 		opponentGuildTitanInfo = null;

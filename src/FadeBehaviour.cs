@@ -18,7 +18,7 @@ public partial class FadeBehaviour : MonoBehaviour
     /// <summary>
     /// The shader to use to make the renderer semi-transparent
     /// </summary>
-    private static string DEFAULT_FADE_SHADER = "Custom/TransparentPhysicalShader";
+    public static string DEFAULT_FADE_SHADER = "Custom/TransparentPhysicalShader";
     
     /// <summary>
     /// Check if a renderer is currently fading
@@ -179,7 +179,7 @@ public partial class FadeBehaviour : MonoBehaviour
         /// <summary>
         /// Start a fade based on the passed in details
         /// </summary>
-        public void StartFade(FadeDetails details, bool highPriority, bool oneStageFade = false)
+        public void StartFade(FadeDetails details, bool highPriority = false, bool oneStageFade = false)
         {
             if (m_Renderer == null || this == null || details == null)
                 return;

@@ -117,7 +117,7 @@ public class StealTokenEffect : Effect
         GameObject prefab = DMBundleUtil.LoadAsset<GameObject>( "Steal_Token" );
         if( prefab != null )
         {
-            GameObject go = Instantiate( prefab );
+            GameObject go = Object.Instantiate( prefab );
             // Parented to the caster's mid marker with reset local transforms so it sits centred
             // on the caster.
             go.transform.SetParent( caster.battleChar.midMarker );
