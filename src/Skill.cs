@@ -181,6 +181,17 @@ public class Skill : GSSkill
 		}
 	}
 
+	// What the skill's tooltip shows in battle: its name, what it does and its icon.
+	public GSTooltip GenerateTooltip()
+	{
+		return new GSTooltip
+		{
+			localizedHeaderText = localizedDisplayName.ToUpper(),
+			localizedInfoText = localizedDescription,
+			image = img
+		};
+	}
+
 	public bool IsOnCooldown()
 	{
 		return currentCooldown > 0;

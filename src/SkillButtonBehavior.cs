@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // in Player skill bar
-public class SkillButtonBehavior : MonoBehaviour {
+public partial class SkillButtonBehavior : MonoBehaviour {
     public Transform mIconMask;
     public RectTransform mRectTransform;
     /// <summary>
