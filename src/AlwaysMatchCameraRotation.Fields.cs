@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The camera whose rotation the object copies (the main camera unless one is given).
+public partial class AlwaysMatchCameraRotation
+{
+	public Camera m_Camera;
+}
