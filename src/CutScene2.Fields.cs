@@ -20,6 +20,6 @@ public partial class CutScene2
     public bool isDone;
 
     private FadeBehaviour.FadeTarget[] fades = new FadeBehaviour.FadeTarget[0];
-    private Transform cutsceneCameraLocator;
-    private bool isMirrored;
+    public Transform cutsceneCameraLocator;
+    public bool isMirrored;
 }
