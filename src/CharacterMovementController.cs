@@ -129,7 +129,7 @@ public partial class CharacterMovementController : MonoBehaviour
 	{
 		if(mSegmentIndex >= mRail.GetSegmentCount() || mRail.GetActiveSegment(mSegmentIndex).mWaypoints.Length <= 0)
 		{
-			return new Core.SimpleTransform(transform);
+			return new Core.SimpleTransform(base.transform);
 		}
 		
 		Segment activeSegment = mRail.GetActiveSegment(mSegmentIndex);
@@ -144,7 +144,7 @@ public partial class CharacterMovementController : MonoBehaviour
 	{
 		if(mSegmentIndex >= mRail.GetSegmentCount() || mRail.GetActiveSegment(mSegmentIndex).mWaypoints.Length <= 0)
 		{
-			return new Core.SimpleTransform(transform);
+			return new Core.SimpleTransform(base.transform);
 		}
 		
 		Segment activeSegment = mRail.GetActiveSegment(mSegmentIndex);
