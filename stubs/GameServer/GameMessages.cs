@@ -66,6 +66,8 @@ namespace GameServer
                 { "village.consumeUnitEXPItemsWithQuantities", ConsumeUnitExpItems },
                 { "village.rankUpUnit", RankUpUnit },
                 { "village.summon", Summon },
+                { "battle.battleStart", BattleStart },
+                { "battle.battleOver", BattleOver },
             };
         }
 
@@ -462,8 +464,7 @@ namespace GameServer
         {
             var costs = ((Store.ReadData(Bundles + "bindata/CraftingDB_Requirements.json") as JArray) ?? new JArray())
                 .Where(r => (int)r["craftingID"] == craftingID).ToList();
-            var results = ((Store.ReadData(Bundles + "gsbindata/CraftingItem.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value).Where(r => (int)r["craftingID"] == craftingID).ToList();
+            var results = CraftResults(craftingID);
             if (qty < 1 || (costs.Count == 0 && results.Count == 0))
             {
                 return Fail("unknown crafting id " + craftingID);
@@ -493,6 +494,23 @@ namespace GameServer
                 }
             }
 
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            for (int n = 0; n < qty; n++)
+            {
+                GiveCraftResults(results, itemsAdded, unitsAdded);
+            }
+            return WithRewards(Ok(), itemsAdded, unitsAdded);
+        }
+
+        List<JToken> CraftResults(int craftingID)
+        {
+            return ((Store.ReadData(Bundles + "gsbindata/CraftingItem.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value).Where(r => (int)r["craftingID"] == craftingID).ToList();
+        }
+
+        void GiveCraftResults(List<JToken> results, Dictionary<int, int> itemsAdded, JObject unitsAdded)
+        {
             var heroItems = new Dictionary<int, int>();
             foreach (JProperty hero in ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject()).Properties())
             {
@@ -502,35 +520,32 @@ namespace GameServer
                     heroItems[heroItem] = (int)hero.Value["classID"];
                 }
             }
-            var itemsAdded = new Dictionary<int, int>();
-            var unitsAdded = new JObject();
-            for (int n = 0; n < qty; n++)
+            foreach (JToken row in results)
             {
-                foreach (JToken row in results)
+                if (random.NextDouble() >= ((double?)row["chance"] ?? 1.0))
                 {
-                    if (random.NextDouble() >= ((double?)row["chance"] ?? 1.0))
+                    continue;
+                }
+                int itemID = (int)row["itemID"];
+                int min = (int?)row["min"] ?? 1;
+                int count = random.Next(min, Math.Max(min, (int?)row["max"] ?? 1) + 1);
+                if (heroItems.TryGetValue(itemID, out int classID))
+                {
+                    for (int h = 0; h < count; h++)
                     {
-                        continue;
-                    }
-                    int itemID = (int)row["itemID"];
-                    int min = (int?)row["min"] ?? 1;
-                    int count = random.Next(min, Math.Max(min, (int?)row["max"] ?? 1) + 1);
-                    if (heroItems.TryGetValue(itemID, out int classID))
-                    {
-                        for (int h = 0; h < count; h++)
-                        {
-                            AddHero(unitsAdded, classID);
-                        }
-                    }
-                    else
-                    {
-                        P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + count;
-                        itemsAdded[itemID] = (itemsAdded.TryGetValue(itemID, out int got) ? got : 0) + count;
+                        AddHero(unitsAdded, classID);
                     }
                 }
+                else
+                {
+                    P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + count;
+                    itemsAdded[itemID] = (itemsAdded.TryGetValue(itemID, out int got) ? got : 0) + count;
+                }
             }
+        }
 
-            var answer = Ok();
+        JObject WithRewards(JObject answer, Dictionary<int, int> itemsAdded, JObject unitsAdded)
+        {
             answer["currency"] = JObject.FromObject(P.currency);
             answer["itemsAdded"] = new JArray(itemsAdded.Select(kv => new JObject { ["itemID"] = kv.Key, ["quantity"] = kv.Value }));
             if (unitsAdded.Count > 0)
@@ -694,6 +709,89 @@ namespace GameServer
             var answer = Ok();
             answer["unitsAdded"] = unitsAdded;
             return answer;
+        }
+
+        // ---- battles of bindata/BattleDB: a start needs the battle's needKey and owned heroes and
+        // hands a key for its end; a won end (wavesDefeated 1000) gives the battle's winKey, its
+        // currency reward (min to max), its recipe's results, its first-win recipe's results the
+        // first time, and player experience equal to its stamina cost.
+
+        JObject BattleStart(JObject msg)
+        {
+            int battleID = (int)msg["battleID"];
+            JToken battle = FindBattle(battleID);
+            if (battle == null)
+            {
+                return Fail("unknown battle " + battleID);
+            }
+            int needKey = (int?)battle["needKey"] ?? 0;
+            if (needKey > 0 && !P.keys.ContainsKey(needKey))
+            {
+                return Fail("battle " + battleID + " is locked");
+            }
+            int[] unitIDs = msg["unitIDs"]?.ToObject<int[]>() ?? new int[0];
+            if (unitIDs.Length == 0 || unitIDs.Any(u => !P.units.ContainsKey(u)))
+            {
+                return Fail("heroes not owned");
+            }
+            P.battleOverKey = Guid.NewGuid().ToString("N");
+            P.battleID = battleID;
+            var answer = Ok();
+            answer["battleOverKey"] = P.battleOverKey;
+            return answer;
+        }
+
+        JObject BattleOver(JObject msg)
+        {
+            if (P.battleOverKey == null || (string)msg["battleOverKey"] != P.battleOverKey)
+            {
+                return Fail("no battle started");
+            }
+            JToken battle = FindBattle(P.battleID);
+            P.battleOverKey = null;
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            var answer = Ok();
+            if (battle == null || ((int?)msg["wavesDefeated"] ?? 0) < 1000)
+            {
+                return answer;
+            }
+
+            int winKey = (int?)battle["winKey"] ?? 0;
+            bool firstWin = winKey > 0 && !P.keys.ContainsKey(winKey);
+            JToken reward = ((Store.ReadData(Bundles + "bindata/BattleDB.json") as JObject)?["rewards"] as JArray ?? new JArray())
+                .FirstOrDefault(r => (int)r["battleID"] == P.battleID);
+            if (reward != null)
+            {
+                int type = (int?)reward["currencyType"] ?? 0;
+                int min = (int?)reward["minCurrency"] ?? 0;
+                int amount = random.Next(min, Math.Max(min, (int?)reward["maxCurrency"] ?? 0) + 1);
+                if (IsCurrency(type) && amount > 0)
+                {
+                    P.currency[type] = (P.currency.TryGetValue(type, out long c) ? c : 0) + amount;
+                    answer["curAdded"] = new JArray { new JObject { ["amount"] = amount, ["currencyType"] = type } };
+                }
+                GiveCraftResults(CraftResults((int?)reward["craftingID"] ?? 0), itemsAdded, unitsAdded);
+                if (firstWin)
+                {
+                    GiveCraftResults(CraftResults((int?)reward["firstWinCraftingID"] ?? 0), itemsAdded, unitsAdded);
+                }
+            }
+            if (winKey > 0)
+            {
+                P.keys[winKey] = (P.keys.TryGetValue(winKey, out int k) ? k : 0) + 1;
+                answer["keysAdded"] = new JArray { new JObject { ["keyID"] = winKey, ["quantity"] = 1 } };
+            }
+            int exp = (int?)battle["staminaCost"] ?? 0;
+            P.exp += exp;
+            answer["userExpAdded"] = new JArray { exp };
+            return WithRewards(answer, itemsAdded, unitsAdded);
+        }
+
+        JToken FindBattle(int battleID)
+        {
+            return ((Store.ReadData(Bundles + "bindata/BattleDB.json") as JObject)?["battles"] as JArray ?? new JArray())
+                .FirstOrDefault(b => (int)b["ID"] == battleID);
         }
     }
 }

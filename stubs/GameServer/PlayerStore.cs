@@ -44,6 +44,8 @@ namespace GameServer
         public Dictionary<string, string> links = new Dictionary<string, string>();
         public List<string> newsRead = new List<string>();
         public Dictionary<string, int> storePurchases = new Dictionary<string, int>();
+        public string battleOverKey;
+        public int battleID;
         public string sessionID;
     }
 
