@@ -68,6 +68,7 @@ namespace GameServer
                 { "village.summon", Summon },
                 { "battle.battleStart", BattleStart },
                 { "battle.battleOver", BattleOver },
+                { "battle.quickLoot", QuickLoot },
             };
         }
 
@@ -714,7 +715,8 @@ namespace GameServer
         // ---- battles of bindata/BattleDB: a start needs the battle's needKey and owned heroes and
         // hands a key for its end; a won end (wavesDefeated 1000) gives the battle's winKey, its
         // currency reward (min to max), its recipe's results, its first-win recipe's results the
-        // first time, and player experience equal to its stamina cost.
+        // first time, and player experience equal to its stamina cost. A quick loot repeats a won
+        // battle's rewards.
 
         JObject BattleStart(JObject msg)
         {
@@ -749,18 +751,36 @@ namespace GameServer
             }
             JToken battle = FindBattle(P.battleID);
             P.battleOverKey = null;
-            var itemsAdded = new Dictionary<int, int>();
-            var unitsAdded = new JObject();
             var answer = Ok();
             if (battle == null || ((int?)msg["wavesDefeated"] ?? 0) < 1000)
             {
                 return answer;
             }
+            return BattleRewards(battle, answer, true);
+        }
 
+        // A quick loot of a battle already won gives its rewards again, the first-win ones aside.
+        JObject QuickLoot(JObject msg)
+        {
+            int battleID = (int)msg["battleID"];
+            JToken battle = FindBattle(battleID);
+            int winKey = battle == null ? 0 : (int?)battle["winKey"] ?? 0;
+            if (battle == null || winKey <= 0 || !P.keys.ContainsKey(winKey))
+            {
+                return Fail("battle " + battleID + " not won yet");
+            }
+            return BattleRewards(battle, Ok(), false);
+        }
+
+        JObject BattleRewards(JToken battle, JObject answer, bool addWinKey)
+        {
+            int battleID = (int)battle["ID"];
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
             int winKey = (int?)battle["winKey"] ?? 0;
             bool firstWin = winKey > 0 && !P.keys.ContainsKey(winKey);
             JToken reward = ((Store.ReadData(Bundles + "bindata/BattleDB.json") as JObject)?["rewards"] as JArray ?? new JArray())
-                .FirstOrDefault(r => (int)r["battleID"] == P.battleID);
+                .FirstOrDefault(r => (int)r["battleID"] == battleID);
             if (reward != null)
             {
                 int type = (int?)reward["currencyType"] ?? 0;
@@ -777,7 +797,7 @@ namespace GameServer
                     GiveCraftResults(CraftResults((int?)reward["firstWinCraftingID"] ?? 0), itemsAdded, unitsAdded);
                 }
             }
-            if (winKey > 0)
+            if (addWinKey && winKey > 0)
             {
                 P.keys[winKey] = (P.keys.TryGetValue(winKey, out int k) ? k : 0) + 1;
                 answer["keysAdded"] = new JArray { new JObject { ["keyID"] = winKey, ["quantity"] = 1 } };
