@@ -38,9 +38,9 @@ namespace GameServer
                 { "daily_dungeon.getProgress", NoProgress },
                 { "tower.getProgress", NoProgress },
                 { "ads.getAdUnits", GetAdUnits },
-                { "daily_reward.getProgress", GetDailyRewardProgress },
+                { "daily_reward.getProgress", NoProgress },
                 { "quest.getDailyQuests", NoProgress },
-                { "quest.getSideQuests", GetSideQuests },
+                { "quest.getSideQuests", NoProgress },
                 { "user.changeName", ChangeName },
                 { "user.changeAvatar", ChangeAvatar },
                 { "user.linkAccount", LinkAccount },
@@ -309,20 +309,6 @@ namespace GameServer
         {
             var answer = Ok();
             answer["adUnits"] = new JObject();
-            return answer;
-        }
-
-        JObject GetDailyRewardProgress(JObject msg)
-        {
-            var answer = Ok();
-            answer["dailyLoginRewards"] = new JArray();
-            return answer;
-        }
-
-        JObject GetSideQuests(JObject msg)
-        {
-            var answer = Ok();
-            answer["sideQuests"] = new JArray();
             return answer;
         }
 
