@@ -79,17 +79,27 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> typesByName = new Dictionary<string, Type>();
+        static Type[] gameTypes;
+        static int assemblyCount;
+        // The types of the stand-ins and of the assemblies built on them (the game's own classes).
+        internal static Type[] GameTypes()
+        {
+            var asms = AppDomain.CurrentDomain.GetAssemblies();
+            if (gameTypes != null && asms.Length == assemblyCount) return gameTypes;
+            assemblyCount = asms.Length;
+            typesByName.Clear();
+            var stubs = typeof(Object).Assembly;
+            return gameTypes = asms.Where(a => a == stubs || !a.IsDynamic && a.GetReferencedAssemblies().Any(r => r.Name == stubs.GetName().Name)).SelectMany(a =>
+            {
+                try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); }
+            }).ToArray();
+        }
         internal static Type FindType(string name, Type baseType)
         {
+            var types = GameTypes();
             string key = baseType.FullName + ":" + name;
             if (typesByName.TryGetValue(key, out var t)) return t;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                t = types.FirstOrDefault(x => (x.Name == name || x.FullName == name) && baseType.IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition);
-                if (t != null) break;
-            }
+            t = types.FirstOrDefault(x => (x.Name == name || x.FullName == name) && baseType.IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition);
             return typesByName[key] = t;
         }
 
@@ -127,23 +137,7 @@ namespace UnityEngine
         {
             try { return m.Invoke(target, args); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); return null; }
-        }
-        internal static void SendMessage(GameObject[] targets, string name, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (var g in targets)
-            {
-                if (!g.activeInHierarchy) continue;
-                foreach (var c in g.comps.ToArray())
-                    if (c is MonoBehaviour mb && !mb.destroyed && HasMethod(mb, name))
-                    {
-                        any = true;
-                        var r = CallNamed(mb, name, value, false);
-                        if (r is IEnumerator e) StartCoroutine(mb, e);
-                    }
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + name + " has no receiver!");
+            catch (ArgumentException e) { Debug.LogException(e); return null; }
         }
 
         // ---- components and activation ----
@@ -231,7 +225,9 @@ namespace UnityEngine
             if (o is GameObject g)
             {
                 if (g.isAsset) { foreach (var s in Subtree(g)) { s.destroyed = true; foreach (var c in s.comps) c.destroyed = true; } return; }
+                if (g.dying) return;
                 var sub = Subtree(g);
+                foreach (var s in sub) s.dying = true;
                 Deactivate(g);
                 foreach (var s in sub)
                     foreach (var c in s.comps.ToArray())
@@ -341,7 +337,6 @@ namespace UnityEngine
         {
             foreach (var i in invokes) if (i.mb == (object)mb && (name == null || i.name == name)) i.done = true;
         }
-        internal static bool IsInvoking(MonoBehaviour mb, string name) => invokes.Any(i => !i.done && i.mb == (object)mb && (name == null || i.name == name));
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
@@ -379,19 +374,13 @@ namespace UnityEngine
         {
             if (afterScene ? afterInitDone : initDone) return;
             if (afterScene) afterInitDone = true; else initDone = true;
-            var stubs = typeof(Object).Assembly.GetName().Name;
-            foreach (var asm in AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == stubs)))
-            {
-                Type[] types;
-                try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
-                foreach (var t in types)
-                    foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
-                        if (a == null || m.GetParameters().Length != 0 || m.ContainsGenericParameters) continue;
-                        if ((a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterScene) Invoke(m, null, null);
-                    }
-            }
+            foreach (var t in GameTypes())
+                foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var a = m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>();
+                    if (a == null || m.GetParameters().Length != 0 || m.ContainsGenericParameters) continue;
+                    if ((a.loadType == RuntimeInitializeLoadType.AfterSceneLoad) == afterScene) Invoke(m, null, null);
+                }
         }
 
         // ---- the frame ----
@@ -404,7 +393,7 @@ namespace UnityEngine
             {
                 Time.unscaledDeltaValue = dt;
                 Time.unscaledValue += dt;
-                Time.deltaValue = dt * Time.timeScale;
+                Time.deltaValue = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
                 Time.timeValue += Time.deltaValue;
                 int frame = ++Time.frameCount;
                 PollOps();
