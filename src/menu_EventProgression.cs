@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-public class menu_EventProgression : EventMenu<ProgressionEvent>
+public partial class menu_EventProgression : EventMenu<ProgressionEvent>
 {
     public menu_EventProgression()
     {

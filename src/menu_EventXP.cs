@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class Menu_EventXP : EventMenu<ExpEvent> 
+public partial class Menu_EventXP : EventMenu<ExpEvent> 
 {
     protected override void OnUpdate()
     {

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The fields of LoadMapFromBundle that its own code and its callers use: the serialized references that the
+// scene or prefab fills, and the state the class keeps between calls.
+public partial class LoadMapFromBundle
+{
+	private string m_MapBundlePath;
+
+	private string m_MapPrefabName;
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The fields of MapRulePanel that its own code and its callers use: the serialized references that the
+// scene or prefab fills, and the state the class keeps between calls.
+public partial class MapRulePanel
+{
+	private GSTooltip m_DisplayedMapRule;
+}

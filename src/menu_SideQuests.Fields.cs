@@ -1,0 +1,65 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The fields of menu_SideQuests that its own code and its callers use: the serialized references that the
+// scene or prefab fills, and the state the class keeps between calls.
+public partial class menu_SideQuests
+{
+	public ScreenState currentState;
+
+	private bool firstTimeLoad;
+
+	private UnityEngine.Events.UnityAction m_ConfirmCallback;
+
+	[SerializeField]
+	private GameObject m_ConfirmPopup;
+
+	[SerializeField]
+	private Text m_ConirmDesc;
+
+	[SerializeField]
+	private Text m_CostText;
+
+	public List<SideQuestFrame> questFrames;
+
+	[SerializeField]
+	private CanvasGroup questListCanvasGroup;
+
+	[SerializeField]
+	private Text questRefreshText;
+
+	[SerializeField]
+	private GameObject refreshGO;
+
+	[SerializeField]
+	private Button refreshQuestButton;
+
+	private float refreshSecondsRemaining;
+
+	[SerializeField]
+	private GameObject refreshTimeGO;
+
+	[SerializeField]
+	private Text refreshTimeText;
+
+	[SerializeField]
+	private Image selectedProgressImage;
+
+	[SerializeField]
+	private Image selectedQuestListImage;
+
+	public submenu_sideQuestTeamSelect teamSelect;
+
+	public GameObject teamSelectGO;
+
+	// The three screens of the side quest menu: the running quests, the list to pick a new one
+	// from, and the team picked for one.
+	public enum ScreenState
+	{
+		progress,
+		questList,
+		teamSelect,
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The fields of subMenu_DraftDungeonLeaderBoard that its own code and its callers use: the serialized references that the
+// scene or prefab fills, and the state the class keeps between calls.
+public partial class subMenu_DraftDungeonLeaderBoard
+{
+	public ListItem_DDLeaderboardPanel currentSelected;
+
+	[SerializeField]
+	private GameObject ddlp_Original;
+
+	[SerializeField]
+	private GuildMemberModify guildMemberModify;
+
+	[SerializeField]
+	private GameObject guildMemberModifyPrefab;
+
+	[SerializeField]
+	private Transform m_ContextMenuParent;
+
+	[SerializeField]
+	private Image m_GradientBot;
+
+	[SerializeField]
+	private Image m_GradientTop;
+
+	public SpriteSwapper m_LeagueIcon;
+
+	private List<ListItem_DDLeaderboardPanel> m_Panels;
+
+	private bool m_WaitingOnRankings;
+
+	private bool m_tappedthisframe;
+
+	[SerializeField]
+	private ScrollRect scrollRect;
+
+	[SerializeField]
+	private ScrollBox2 scroller;
+
+	[SerializeField]
+	private RectTransform scrolltransform;
+}
