@@ -19,6 +19,10 @@ public partial class MapHeroPanel
 
 	private bool hoveringOver;
 
+	public GameObject m_BonusText;
+
+	public GameObject m_BorrowButton;
+
 	private Character m_Character;
 
 	public string m_CharacterID;
@@ -117,6 +121,8 @@ public partial class MapHeroPanel
 
 	[SerializeField]
 	private GameObject powerArea;
+
+	public DB.SideQuestDB.SideQuestRequirements requirement;
 
 	private bool stopUpdate;
 

@@ -15,6 +15,8 @@ public partial class SideQuestFrame
 
 	private Dictionary<string,string> backgrounds = new Dictionary<string,string>();
 
+	public CanvasGroup canvasGroup;
+
 	[SerializeField]
 	private SpriteSwapper chestImage;
 
@@ -50,7 +52,13 @@ public partial class SideQuestFrame
 	[SerializeField]
 	private Text[] m_EventTexts;
 
+	[SerializeField]
+	private Button openChestButton;
+
 	public System.Action<ServerObjects.UserSideQuest, string> openChestButtonCb;
+
+	[SerializeField]
+	private Button pickQuestButton;
 
 	public System.Action<int> pickQuestButtonCb;
 

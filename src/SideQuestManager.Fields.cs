@@ -11,9 +11,11 @@ public partial class SideQuestManager
 
 	private int cacheDurationToPickFrom;
 
-	private double cacheExpireTime;
+	private long cacheExpireTime;
 
-	private double cacheExpireTimeToPickFrom;
+	private long cacheExpireTimeToPickFrom;
+
+	private Action<List<ServerObjects.UserSideQuest>> onComplete;
 
 	private Action<List<ServerObjects.UserSideQuest>> onCompleteToPickFrom;
 

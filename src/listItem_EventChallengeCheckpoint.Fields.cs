@@ -9,6 +9,10 @@ public partial class listItem_EventChallengeCheckpoint
 {
 	public bool beaten;
 
+	public RectTransform box;
+
+	public GSChallengeEventBattle challengeBattle;
+
 	[SerializeField]
 	private GameObject checkmark;
 
@@ -24,4 +28,6 @@ public partial class listItem_EventChallengeCheckpoint
 	public GSItem rewardItem;
 
 	public GSCharacter staticCharacter;
+
+	public Transform tooltipPosition;
 }

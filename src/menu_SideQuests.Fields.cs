@@ -7,9 +7,20 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class menu_SideQuests
 {
+	[SerializeField]
+	private Transform QuestFrameSpawn;
+
+	[SerializeField]
+	private GameObject QuestListItemPrefab;
+
+	[SerializeField]
+	private Transform QuestListItemSpawn;
+
 	public ScreenState currentState;
 
 	private bool firstTimeLoad;
+
+	private bool initialized;
 
 	private UnityEngine.Events.UnityAction m_ConfirmCallback;
 
@@ -22,10 +33,27 @@ public partial class menu_SideQuests
 	[SerializeField]
 	private Text m_CostText;
 
+	[SerializeField]
+	private Button progressButton;
+
+	[SerializeField]
+	private GameObject progressGO;
+
+	[SerializeField]
+	private GameObject questFramePrefab;
+
 	public List<SideQuestFrame> questFrames;
 
 	[SerializeField]
+	private Button questListButton;
+
+	[SerializeField]
 	private CanvasGroup questListCanvasGroup;
+
+	[SerializeField]
+	private GameObject questListGO;
+
+	public List<SideQuestListItem> questListItems;
 
 	[SerializeField]
 	private Text questRefreshText;
@@ -36,7 +64,7 @@ public partial class menu_SideQuests
 	[SerializeField]
 	private Button refreshQuestButton;
 
-	private float refreshSecondsRemaining;
+	private long refreshSecondsRemaining;
 
 	[SerializeField]
 	private GameObject refreshTimeGO;

@@ -9,6 +9,8 @@ public partial class submenu_sideQuestTeamSelect
 {
 	private ServerObjects.UserSideQuest currentQuest;
 
+	public Action<ServerObjects.UserSideQuest> fightButtonCb;
+
 	[SerializeField]
 	private GameObject m_Background;
 
