@@ -29,7 +29,7 @@ public class GuildManager : Singleton<GuildManager>
         public long m_ts;
         public long m_id;
         public int m_UserId = 0;
-        public int messageId = 0;
+        public string messageId = null;
     }
     private List<ChatEntry> m_ChatStack = new List<ChatEntry>();
     private float m_RefreshTimer;

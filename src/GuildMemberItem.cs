@@ -33,7 +33,7 @@ public class GuildMemberItem : MonoBehaviour, IPointerUpHandler
 			}
 			else
 			{
-				avatar.SetupForRemoteUser(member.avatarId, member.Level, member.vipPoints, playerGameObject : null);
+				avatar.SetupForRemoteUser(member.avatarId, member.Level, member.vipPoints);
 			}
 		}
 
@@ -55,7 +55,7 @@ public class GuildMemberItem : MonoBehaviour, IPointerUpHandler
                     // Only the local user's total adds cachedDonationPoints, so that donations
                     // made this session show before the member data catches up. Other members show
                     // their stored total unchanged.
-                    donationPoints = member.guildPointsDonated + guildMenu.cachedDonationPoints;
+                    donationPoints = member.guildPointsDonated + menu_Guild.cachedDonationPoints;
                 }
                 else
                 {
@@ -186,10 +186,10 @@ public class GuildMemberItem : MonoBehaviour, IPointerUpHandler
 
 	[FormerlySerializedAs("points_txt")][SerializeField] private Text activeTimeText = null;
 	[FormerlySerializedAs("donated_txt")][SerializeField] private Text donatedText = null;
-	[FormerlySerializedAs("role_txt")][SerializeField] private Text rankText = null;
+	[FormerlySerializedAs("role_txt")][SerializeField] public Text rankText = null;
 	[FormerlySerializedAs("BtnClick")][SerializeField] private UIButton btnClick = null;
 
-	[SerializeField] private Image onlineStatusImage = null;
+	[SerializeField] private SpriteSwapper onlineStatusImage = null;
 	[SerializeField] private PlayerAvatar m_Avatar = null;
 
 	public delegate void ClickCallback(Vector3 popupPos, bool openPopup);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ServerObjects;
 
 // A letter in the player's mailbox, with what it gives when claimed.
 public class Mail
@@ -9,11 +10,20 @@ public class Mail
 	public int mailID;
 	public int userMailID;
 	public long readTS;
-	public Dictionary<int, int> items;
-	public Dictionary<int, int> currency;
+	// The letter's header and text, in the language that the mail was asked for.
+	public string localizedHead;
+	public string localizedBody;
+	// Set on the letters of mail.getMailEx: their rewards are claimed (mail.claimRewards) rather
+	// than the letter only marked read.
+	public bool isMailEx;
+	public List<itemsAddedObj> items;
+	// Amounts keyed by LocalUser.CurrencyEnum.
+	public Dictionary<int, int> currencies;
+	public int trophies;
+	public int exp;
 
 	public bool IncludesItems()
 	{
-		return (items != null && items.Count > 0) || (currency != null && currency.Count > 0);
+		return (items != null && items.Count > 0) || (currencies != null && currencies.Count > 0) || trophies > 0 || exp > 0;
 	}
 }

@@ -82,12 +82,12 @@ public partial class menu_Guild : GameMenu, IGameMenu
 		
 		// Re-request chat if our timer says so
 		chatUpdateTimer += Time.deltaTime;
-		// Polls the server for chat newer than lastChatMessageID whenever the user's
+		// Polls the server for chat newer than m_LastID whenever the user's
 		// guildChatUpdateTime elapses. SendChatMessage sets this timer to one second short of that
 		// time so a sent message shows up about a second later.
 		if (chatUpdateTimer > BlitzHelper.currentUser.guildChatUpdateTime) {
 			chatUpdateTimer = 0;
-			Singleton<GuildManager>.Instance.GetLatestChatMessages(lastChatMessageID, delegate(ServerObjects.ServerObj_Response resp){ PopulateChat(); });
+			Singleton<GuildManager>.Instance.GetLatestChatMessages((int)m_LastID, delegate(ServerObjects.ServerObj_Response resp){ PopulateChat(); });
 		}
 
         // Snaps the log to the bottom once its content first outgrows the viewport after Setup,

@@ -91,6 +91,7 @@ namespace ServerObjects
     public List<FriendRequest> friendRequests;
     public int[] friendsToRemove;
     public News[] news;
+    public Mail[] mail;
     public profileStatsObj stats;
     public List<profileHeroObj> favoriteHeroes;
     public int totalHeroes;

@@ -1,0 +1,7 @@
+using UnityEngine.UI;
+
+// The unread-mail badge's image.
+public partial class MailCheckImage
+{
+	public Image imgNotification;
+}
