@@ -13,7 +13,7 @@ public partial class BrawlManager : Singleton<BrawlManager>
     /// </summary>
     private long brawlCacheDuration = 60;
 
-    public void HandleNullBrawlResponse(UnityAction onClick)
+    public void HandleNullBrawlResponse(UnityAction onClick = null)
     {
         string title = LocUtil.Localize("TXT_UI_PvpUnavailable_Header");
         string desc = LocUtil.Localize("TXT_UI_PvpUnavailable_Description");
