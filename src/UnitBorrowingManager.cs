@@ -617,7 +617,7 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   DoInitialFriendShare(Action onComplete)
   {
     List<int> list = new List<int>();
-    string[] affinities = GSCharacter.affinities;
+    List<string> affinities = GSCharacter.affinities;
     foreach (string text in affinities)
     {
       CharacterRestriction restriction = CharacterRestriction.FromAffinity(text);

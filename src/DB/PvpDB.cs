@@ -76,8 +76,13 @@ namespace DB
             public int rank;
             public int awakenedLevel;
             public int power;
+            // What the unit had left (0 to 1) and what it dealt by the battle's end.
+            public float hpPct;
+            public float damageDealt;
         }
 
+        // One side of a pvp battle in the log: its guild, team and trophies. The battle stats panel
+        // shows either side through the same fields.
         [System.Serializable]
         public class savedOpponent
         {
@@ -85,12 +90,13 @@ namespace DB
             public int enemyGuildFlag;
             public List<savedUnit> units;
             public List<savedPet> pets;
+            public int trophies;
+            public int trophyChange;
         }
 
         [System.Serializable]
-        public class savedPlayer
+        public class savedPlayer : savedOpponent
         {
-            public int trophyChange;
         }
 
         // One pvp battle in the player's log.
