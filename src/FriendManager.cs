@@ -229,7 +229,7 @@ public partial class FriendManager : Singleton<FriendManager>
             });
     }
 
-    public void CollectAllFriendCoins(Action onComplete)
+    public void CollectAllFriendCoins(Action onComplete = null)
     {
         List<int> uncollectedFriendIDs = new List<int>();
         foreach (KeyValuePair<int, Friend> kvp in m_Friends)
@@ -313,7 +313,7 @@ public partial class FriendManager : Singleton<FriendManager>
             });
     }
 
-    public void SendAllFriendCoins(Action onComplete)
+    public void SendAllFriendCoins(Action onComplete = null)
     {
         List<int> unsentFriendIDs = new List<int>();
         foreach (KeyValuePair<int, Friend> kvp in m_Friends)
@@ -513,7 +513,7 @@ public partial class FriendManager : Singleton<FriendManager>
         UpdateNotificationBadges();
     }
 
-    public void RemoveFriend(int friendUserID, Action onComplete)
+    public void RemoveFriend(int friendUserID, Action onComplete = null)
     {
         Friend friend = null;
         // TryGetValue leaves friend null for an unknown ID. The server call is still sent, but
