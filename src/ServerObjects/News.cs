@@ -9,6 +9,11 @@ namespace ServerObjects
     public string subtitle;
     public string newsSubtitleColor;
     public string mainImage;
+    // The panel's text, and its main picture: a sprite of the game's bundles when bundled, else a
+    // picture to download.
+    public string mainText;
+    public bool bundled;
+    public string shopPackItemMain;
     public string moreInfoText;
     public string moreInfoImage;
     public string heroID;
