@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Canvas: keeps its render mode, camera, scale factor and sort order; the
-// root canvas is the highest Canvas among its parents. Nothing is drawn: an overlay canvas covers the screen.
+// Stand-in for UnityEngine.Canvas: keeps its render mode, camera, scale factor, sort order and sort
+// override; the root canvas is the highest Canvas among its parents. Nothing is drawn: an overlay canvas
+// covers the screen.
 
 namespace UnityEngine
 {
@@ -16,6 +17,7 @@ namespace UnityEngine
         private Camera m_WorldCamera;
         private float m_ScaleFactor = 1f;
         private int m_SortingOrder;
+        private bool m_OverrideSorting;
 
         public RenderMode renderMode
         {
@@ -39,6 +41,12 @@ namespace UnityEngine
         {
             get { return m_SortingOrder; }
             set { m_SortingOrder = value; }
+        }
+
+        public bool overrideSorting
+        {
+            get { return m_OverrideSorting; }
+            set { m_OverrideSorting = value; }
         }
 
         public Canvas rootCanvas

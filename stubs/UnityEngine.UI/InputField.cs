@@ -19,6 +19,7 @@ namespace UnityEngine.UI
         private string m_Text = string.Empty;
         private Text m_TextComponent;
         private bool m_AllowInput;
+        private bool m_ReadOnly;
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
@@ -38,6 +39,12 @@ namespace UnityEngine.UI
         {
             get { return m_TextComponent; }
             set { m_TextComponent = value; }
+        }
+
+        public bool readOnly
+        {
+            get { return m_ReadOnly; }
+            set { m_ReadOnly = value; }
         }
 
         public string text
