@@ -1,9 +1,10 @@
 using UnityEngine;
 
-// CameraMovementController's fields (the methods are in CameraMovementController.cs).
+// The battle camera's moves: a transition between two poses, a punch in and out, a look at a point,
+// a cutscene's animation with its blends, a shake and a field of view blend; and the camera it
+// drives, with the joints it hangs from.
 public partial class CameraMovementController
 {
-    // A move of the camera from one orientation to another over m_Duration seconds.
     public partial class CameraTransition
     {
         public Core.SimpleTransform m_TransitionOrigin;
@@ -13,7 +14,6 @@ public partial class CameraMovementController
         private AnimationCurve m_EaseCurve;
     }
 
-    // In to the target, a hold, and back out.
     public partial class CameraPunch
     {
         private CameraTransition m_PunchIn;
@@ -22,7 +22,6 @@ public partial class CameraMovementController
         private float m_Timer;
     }
 
-    // Turns the camera toward a point (relative to a transform, when there is one), blending in and out.
     public partial class CameraLookAt
     {
         private Transform m_LookAtTransform;
@@ -32,7 +31,6 @@ public partial class CameraMovementController
         private float m_BlendDuration;
     }
 
-    // Follows a cut scene's camera, blending in to it and back out when it ends.
     public partial class CameraAnimation
     {
         private CutScene2 m_CutScene;
@@ -60,20 +58,16 @@ public partial class CameraMovementController
 
     private static CameraMovementController s_Singleton;
 
-    // The camera hangs under the shake joint, under the look-at joint, under this object.
     private Camera m_Camera;
     private Transform m_LookAtJoint;
     private Transform m_ShakeJoint;
-
     private CameraTransition m_Transition;
     private CameraPunch m_Punch;
     private CameraLookAt m_LookAt;
     private CameraAnimation m_Animation;
-    // Where the camera goes once the animation that is playing ends.
     private Core.SimpleTransform m_AnimationEndOrientation;
     private CameraShake m_Shake;
     private CameraFOVBlend m_FOVBlend;
-
-    private float m_CurrentFOV;
     private float m_BaseFOV;
+    private float m_CurrentFOV;
 }

@@ -1,10 +1,7 @@
-using UnityEngine;
 using UnityEngine.UI;
 
-// MailCheckImage's fields (the methods are in MailCheckImage.cs).
+// The unread-mail badge's image.
 public partial class MailCheckImage
 {
-	// The badge shown while there is mail.
-	[SerializeField]
-	private Image imgNotification;
+	public Image imgNotification;
 }
