@@ -9,17 +9,15 @@ public class SocialManager : SingletonWithoutMonoBehaviour<SocialManager>
     // The sign-in has been tried once this start (the SocialAccountCheck scene does it).
     public bool userCheckinDone;
 
+    // Takes the platform's sign-in state; the check-in is then done.
     public void Authenticate(Action onDone)
     {
-        Social.localUser.Authenticate(success =>
+        authenticationSuccessful = Social.localUser.authenticated;
+        userCheckinDone = true;
+        if (onDone != null)
         {
-            authenticationSuccessful = success;
-            userCheckinDone = true;
-            if (onDone != null)
-            {
-                onDone();
-            }
-        });
+            onDone();
+        }
     }
 
     public string PlatformID()
@@ -35,14 +33,6 @@ public class SocialManager : SingletonWithoutMonoBehaviour<SocialManager>
     public string GetPlatformString()
     {
         return authenticationSuccessful ? "googlePlay" : null;
-    }
-
-    public void ShowAchievements()
-    {
-        if (authenticationSuccessful)
-        {
-            Social.ShowAchievementsUI();
-        }
     }
 
     public void Reset()
