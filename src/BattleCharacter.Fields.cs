@@ -5,6 +5,13 @@ using CodeStage.AntiCheat.ObscuredTypes;
 // use this battle and the handlers that show it.
 public partial class BattleCharacter
 {
+	// Which side of the battle a character fights on.
+	public enum EntitySide
+	{
+		PLAYER,
+		ENEMY
+	}
+
 	// Below this fraction of max HP a unit counts as wounded.
 	public static readonly float WOUNDED_AMOUNT;
 

@@ -6,6 +6,8 @@ using System.Collections.Generic;
 public partial class BattleManager
 {
     public bool loadingComplete;
+    // Set by the tutorial while it holds the enemies back.
+    public bool delayStart;
     public List<BattleCharacter> defeatedEnemies = new List<BattleCharacter>();
     public List<BattleCharacter> charactersKilledThisTurn = new List<BattleCharacter>();
 

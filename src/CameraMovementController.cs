@@ -972,5 +972,5 @@ public partial class CameraMovementController : MonoBehaviour
     /// <summary>
     /// Default vertical FOV in degrees at the 16:9 reference aspect.
     /// </summary>
-    private static float DEFAULT_FOV = 18.87396f;
+    public static float DEFAULT_FOV = 18.87396f;
 }

@@ -106,6 +106,17 @@ public class CharManager
 		return chars;
 	}
 
+	// One side of the field at the current wave: the heroes, or the wave's enemies.
+	public List<BattleCharacter> getChars(BattleCharacter.EntitySide side)
+	{
+		if (side == BattleCharacter.EntitySide.PLAYER)
+		{
+			return new List<BattleCharacter>(heroes.Values);
+		}
+		BattleManager battleManager = BattleManager.Instance();
+		return new List<BattleCharacter>(GetWave(battleManager != null ? battleManager.currentWave : 0).Values);
+	}
+
 	public List<BattleCharacter> getAvailableChars(int wave)
 	{
 		return getChars(wave).Where(c => c != null && !c.character.isDead).ToList();

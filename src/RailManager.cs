@@ -13,7 +13,7 @@ using UnityEngine.Profiling;
 public partial class RailManager : MonoBehaviour
 {
 	// Constants
-	private static readonly float BOSSINTRO_READY_TIME = 3.5f;
+	public static readonly float BOSSINTRO_READY_TIME = 3.5f;
 	private static readonly float BOSSINTRO_START_TIME = 0.25f;
 	public static readonly string RAIL_MOVEMENT_SETTINGS_PATH = "Assets/AssetsBlitz/RailMovementSettings/{0}.asset";
 	public static readonly string RAIL_MOVEMENT_SETTINGS_NAME = "RailMovementSettings";

@@ -11,7 +11,7 @@ public partial class menu_BattleOptions : MonoBehaviour
 	private static string GAME_SPEED_KEY = "BattleOptions_GameSpeed";
 	private static string GAME_MUSICVOLUME_KEY = "GameOptions_MusicVolume";
 	private static string GAME_SFXVOLUME_KEY = "GameOptions_SFXVolume";
-	private static string GAME_AUTOBATTLE_KEY = "BattleOptions_AutoBattle";
+	public static string GAME_AUTOBATTLE_KEY = "BattleOptions_AutoBattle";
 	private static string ROUND_LIMIT_TOOLTIP_ID = "RoundLimit";
 	private static string ENEMIES_LEFT_TOOLTIP_ID = "EnemiesLeft";
 
