@@ -18,9 +18,11 @@ static class Program
     {
         ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
         ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
-        ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountRecovery" }),
+        ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager" }),
+        // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
     };
 
     static void Main(string[] args)
