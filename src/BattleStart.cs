@@ -1,0 +1,184 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Core;
+using DB;
+using ServerObjects;
+using UnityEngine;
+
+/// <summary>
+/// Starts a battle from the menus: fills BattleInitData with the mode, the teams, the map and what
+/// the mode brings (the event, the opponent), has the server open the battle where the mode needs
+/// it (the menus of the dungeons and the tower have their managers do it first), then, under the
+/// big load, loads the battle scene from its bundle and the map, and starts the scene's
+/// BattleManager with them and a CharLoader for the characters' models.
+/// </summary>
+public class BattleStart : Singleton<BattleStart>
+{
+	// The battle scene, in the "scene_battle" bundle (BattleManager.BATTLE_SCENE_BUNDLE).
+	private const string BATTLE_SCENE = "battle";
+	// Kept while an authenticated battle is under way; the battle screen clears it at the end.
+	private const string AUTHENTICATION_SAVED_KEY = "BattleStartAuthenticationSaved";
+
+	private Coroutine m_Loading;
+
+	// A battle of the battle list (story, challenge event, raid event): the server opens it first.
+	public static void StartBattle(int battleID, List<Character> heroes, GameMode gameMode, string eventID)
+	{
+		SetupBattle(battleID, heroes, gameMode, eventID);
+		BattleStartAuthentication(battleID, heroes.Select(c => c.unitID).ToList(), response =>
+		{
+			if (response != null && response.success)
+			{
+				Instance.LoadBattle();
+			}
+		});
+	}
+
+	public static void StartDailyDungeonBattle(List<Character> heroes, int battleID)
+	{
+		SetupBattle(battleID, heroes, GameMode.DailyDungeon, null);
+		Instance.LoadBattle();
+	}
+
+	public static void StartTowerBattle(List<Character> heroes, int battleID)
+	{
+		SetupBattle(battleID, heroes, GameMode.Tower, null);
+		Instance.LoadBattle();
+	}
+
+	// The dungeon's enemies come by battle of the floor, one wave each.
+	public static void StartDraftDungeonBattle(List<Character> heroes, Dictionary<int, List<Character>> enemyGroups, string mapID)
+	{
+		SetupTeams(heroes, enemyGroups);
+		BattleInitData.gameMode = GameMode.DraftDungeon;
+		BattleInitData.SetMap(mapID);
+		Instance.LoadBattle();
+	}
+
+	// Against another player's team (the server has already opened the match).
+	public static void StartMultBattle(List<Character> heroes, List<Character> enemies, int[] stealTokenCounts, int pvpID, pvpOppData opponentData, bool pvpFaked = false)
+	{
+		SetupVersus(heroes, enemies, stealTokenCounts, opponentData);
+		BattleInitData.gameMode = GameMode.Arena;
+		BattleInitData.pvpID = pvpID;
+		BattleInitData.pvpFaked = pvpFaked;
+		Instance.LoadBattle();
+	}
+
+	public static void StartTournamentBattle(List<Character> heroes, List<Character> enemies, int[] stealTokenCounts, pvpOppData opponentData, string mapID)
+	{
+		SetupVersus(heroes, enemies, stealTokenCounts, opponentData);
+		BattleInitData.gameMode = GameMode.Tournament;
+		BattleInitData.SetMap(mapID);
+		Instance.LoadBattle();
+	}
+
+	/// <summary>
+	/// Has the server open the battle for these heroes; its answer carries the key the battle's end
+	/// is sent with.
+	/// </summary>
+	public static void BattleStartAuthentication(int battleID, List<int> unitIDs, System.Action<ServerObj_Response> callback = null)
+	{
+		ServerManager.Instance.SendMSG_battleStart(battleID, unitIDs, response =>
+		{
+			if (response != null && response.success)
+			{
+				BattleInitData.battleOverKey = response.battleOverKey;
+				PlayerPrefs.SetInt(AUTHENTICATION_SAVED_KEY, battleID);
+			}
+			if (callback != null)
+			{
+				callback(response);
+			}
+		});
+	}
+
+	private static void SetupBattle(int battleID, List<Character> heroes, GameMode gameMode, string eventID)
+	{
+		SetupTeams(heroes, GSBattleEnemy.GetBattleEnemies(battleID));
+		BattleInitData.gameMode = gameMode;
+		BattleInitData.eventID = eventID;
+		BattleInitData.SetBattleID(battleID);
+		BattleInitData.battleHasBeenBeatenBefore = BattleDB.BattleIsBeaten(battleID);
+
+		BattleDB.BattleDBItem battle = BattleDB.GetBattleByID(battleID);
+		if (battle != null)
+		{
+			BattleInitData.SetMap(battle.mapID);
+		}
+
+		if (gameMode == GameMode.ChallengeEvent && ChallengeEvent.currentEvents != null)
+		{
+			BattleInitData.challangeEvent = ChallengeEvent.currentEvents.Find(e => e.id == eventID);
+		}
+		else if (gameMode == GameMode.RaidEvent)
+		{
+			BattleInitData.raidEvent = RaidEvent.currentEvent;
+			RaidEventBoostData boost = Singleton<RaidEventManager>.Instance.GetCachedBoost(eventID);
+			BattleInitData.rageBoostTier = boost != null ? GSRaidEventBoostTier.GetTierForLevel(eventID, boost.GetCurrentLevel()) : null;
+		}
+	}
+
+	// The heroes, and the enemies as waves in the order of their wave number.
+	private static void SetupTeams(List<Character> heroes, Dictionary<int, List<Character>> enemyWaves)
+	{
+		BattleInitData.heroes = new List<Character>(heroes);
+		BattleInitData.enemies = enemyWaves == null
+			? new List<Character[]>()
+			: enemyWaves.OrderBy(wave => wave.Key).Select(wave => wave.Value.ToArray()).ToList();
+		BattleInitData.enemyReinforcements = new List<Character[]>();
+		BattleInitData.battleCanceled = false;
+		BattleInitData.friendshipCombosDone = 0;
+
+		LocalUser user = BlitzHelper.currentUser;
+		BattleInitData.playerGuildTitanInfo = user != null && user.guild != null && user.guild.guildInfo != null && user.guild.guildInfo.guildTitanID != 0
+			? user.guild.guildInfo
+			: null;
+	}
+
+	private static void SetupVersus(List<Character> heroes, List<Character> enemies, int[] stealTokenCounts, pvpOppData opponentData)
+	{
+		SetupTeams(heroes, new Dictionary<int, List<Character>> { { 0, enemies } });
+		BattleInitData.stealTokenCounts = stealTokenCounts;
+		BattleInitData.pvpOpponentData = opponentData;
+	}
+
+	private void LoadBattle()
+	{
+		if (m_Loading != null)
+		{
+			StopCoroutine(m_Loading);
+		}
+		Singleton<LoadingManager>.Instance.ShowBigLoad(() =>
+		{
+			GameStateManager.SetGameState(GameState.Battle);
+			m_Loading = StartCoroutine(LoadBattleScene());
+		}, -1f, null, GameState.Battle, BattleInitData.gameMode);
+	}
+
+	private IEnumerator LoadBattleScene()
+	{
+		BundleLevelHandle level = DMBundleUtil.LoadLevelAsync(BATTLE_SCENE);
+		if (level == null)
+		{
+			m_Loading = null;
+			yield break;
+		}
+		while (!level.IsDone())
+		{
+			yield return null;
+		}
+		// The scene's objects wake on the frame after it loads.
+		while (BattleManager.Instance() == null)
+		{
+			yield return null;
+		}
+
+		GameObject mapPrefab = BattleInitData.map != null ? DMBundleUtil.LoadAsset<GameObject>(BattleInitData.map.m_AssetName) : null;
+		CharLoader charLoader = new CharLoader();
+		charLoader.Initialize();
+		BattleManager.Instance().StartInitialization(mapPrefab, charLoader);
+		m_Loading = null;
+	}
+}
