@@ -227,6 +227,12 @@ public partial class BattleManager : MonoBehaviour
             yield break;
         }
 
+        // The tutorial holds the start of the first wave while it sets delayStart.
+        while (this.delayStart)
+        {
+            yield return null;
+        }
+
         int waveCount = BattleInitData.enemies.Count;
         // Stops early once battleEnded is set. If every wave ends without a loss, the battle is
         // recorded as a win.
