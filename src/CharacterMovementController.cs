@@ -16,7 +16,7 @@ public partial class CharacterMovementController : MonoBehaviour
 		}
 	}
 
-	static readonly float   SPEED      = 10.0f; /**< Base speed */
+	public static readonly float   SPEED      = 10.0f; /**< Base speed */
 	/// <summary>
 	/// Raycasts for ground skip layer 9, so characters are not placed on objects in that layer.
 	/// </summary>
