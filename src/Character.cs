@@ -151,7 +151,8 @@ public class Character : GSCharacter
 
 	// ---- level, rank, awakening ----
 
-	public int displayExp { get { return exp; } }
+	// The experience shown; a menu raises it ahead of the server's answer.
+	public int displayExp { get { return exp; } set { exp = value; } }
 
 	public int GetExperience()
 	{
