@@ -1,7 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Core;
 using DB;
 using ServerObjects;
 using UnityEngine;
@@ -9,18 +7,13 @@ using UnityEngine;
 /// <summary>
 /// Starts a battle from the menus: fills BattleInitData with the mode, the teams, the map and what
 /// the mode brings (the event, the opponent), has the server open the battle where the mode needs
-/// it (the menus of the dungeons and the tower have their managers do it first), then, under the
-/// big load, loads the battle scene from its bundle and the map, and starts the scene's
-/// BattleManager with them and a CharLoader for the characters' models.
+/// it (the menus of the dungeons and the tower have their managers do it first), then has
+/// PreBattleClearManager take the player into it.
 /// </summary>
-public class BattleStart : Singleton<BattleStart>
+public static class BattleStart
 {
-	// The battle scene, in the "scene_battle" bundle (BattleManager.BATTLE_SCENE_BUNDLE).
-	private const string BATTLE_SCENE = "battle";
 	// Kept while an authenticated battle is under way; the battle screen clears it at the end.
 	private const string AUTHENTICATION_SAVED_KEY = "BattleStartAuthenticationSaved";
-
-	private Coroutine m_Loading;
 
 	// A battle of the battle list (story, challenge event, raid event): the server opens it first.
 	public static void StartBattle(int battleID, List<Character> heroes, GameMode gameMode, string eventID)
@@ -30,7 +23,7 @@ public class BattleStart : Singleton<BattleStart>
 		{
 			if (response != null && response.success)
 			{
-				Instance.LoadBattle();
+				PreBattleClearManager.Instance.EnterBattle();
 			}
 		});
 	}
@@ -38,13 +31,13 @@ public class BattleStart : Singleton<BattleStart>
 	public static void StartDailyDungeonBattle(List<Character> heroes, int battleID)
 	{
 		SetupBattle(battleID, heroes, GameMode.DailyDungeon, null);
-		Instance.LoadBattle();
+		PreBattleClearManager.Instance.EnterBattle();
 	}
 
 	public static void StartTowerBattle(List<Character> heroes, int battleID)
 	{
 		SetupBattle(battleID, heroes, GameMode.Tower, null);
-		Instance.LoadBattle();
+		PreBattleClearManager.Instance.EnterBattle();
 	}
 
 	// The dungeon's enemies come by battle of the floor, one wave each.
@@ -53,7 +46,7 @@ public class BattleStart : Singleton<BattleStart>
 		SetupTeams(heroes, enemyGroups);
 		BattleInitData.gameMode = GameMode.DraftDungeon;
 		BattleInitData.SetMap(mapID);
-		Instance.LoadBattle();
+		PreBattleClearManager.Instance.EnterBattle();
 	}
 
 	// Against another player's team (the server has already opened the match).
@@ -63,7 +56,7 @@ public class BattleStart : Singleton<BattleStart>
 		BattleInitData.gameMode = GameMode.Arena;
 		BattleInitData.pvpID = pvpID;
 		BattleInitData.pvpFaked = pvpFaked;
-		Instance.LoadBattle();
+		PreBattleClearManager.Instance.EnterBattle();
 	}
 
 	public static void StartTournamentBattle(List<Character> heroes, List<Character> enemies, int[] stealTokenCounts, pvpOppData opponentData, string mapID)
@@ -71,7 +64,7 @@ public class BattleStart : Singleton<BattleStart>
 		SetupVersus(heroes, enemies, stealTokenCounts, opponentData);
 		BattleInitData.gameMode = GameMode.Tournament;
 		BattleInitData.SetMap(mapID);
-		Instance.LoadBattle();
+		PreBattleClearManager.Instance.EnterBattle();
 	}
 
 	/// <summary>
@@ -142,43 +135,5 @@ public class BattleStart : Singleton<BattleStart>
 		SetupTeams(heroes, new Dictionary<int, List<Character>> { { 0, enemies } });
 		BattleInitData.stealTokenCounts = stealTokenCounts;
 		BattleInitData.pvpOpponentData = opponentData;
-	}
-
-	private void LoadBattle()
-	{
-		if (m_Loading != null)
-		{
-			StopCoroutine(m_Loading);
-		}
-		Singleton<LoadingManager>.Instance.ShowBigLoad(() =>
-		{
-			GameStateManager.SetGameState(GameState.Battle);
-			m_Loading = StartCoroutine(LoadBattleScene());
-		}, -1f, null, GameState.Battle, BattleInitData.gameMode);
-	}
-
-	private IEnumerator LoadBattleScene()
-	{
-		BundleLevelHandle level = DMBundleUtil.LoadLevelAsync(BATTLE_SCENE);
-		if (level == null)
-		{
-			m_Loading = null;
-			yield break;
-		}
-		while (!level.IsDone())
-		{
-			yield return null;
-		}
-		// The scene's objects wake on the frame after it loads.
-		while (BattleManager.Instance() == null)
-		{
-			yield return null;
-		}
-
-		GameObject mapPrefab = BattleInitData.map != null ? DMBundleUtil.LoadAsset<GameObject>(BattleInitData.map.m_AssetName) : null;
-		CharLoader charLoader = new CharLoader();
-		charLoader.Initialize();
-		BattleManager.Instance().StartInitialization(mapPrefab, charLoader);
-		m_Loading = null;
 	}
 }
