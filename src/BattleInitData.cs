@@ -38,7 +38,7 @@ public static class BattleInitData
 
 	// The sides' guild titans
 	public static GuildInfo playerGuildTitanInfo;
-	public static TitanListData opponentGuildTitanInfo;
+	public static pvpGuildTitanInfo opponentGuildTitanInfo;
 
 	// Against another player
 	public static int pvpID;

@@ -55,6 +55,8 @@ public static class BattleStart
 		SetupVersus(heroes, enemies, stealTokenCounts, opponentData);
 		BattleInitData.gameMode = GameMode.Arena;
 		BattleInitData.pvpID = pvpID;
+		// The trophies before the match, to show what it won or lost.
+		BattleInitData.playerTrophies = BlitzHelper.currentUser != null ? BlitzHelper.currentUser.pvpTrophies : 0;
 		BattleInitData.pvpFaked = pvpFaked;
 		PreBattleClearManager.Instance.EnterBattle();
 	}
@@ -122,6 +124,7 @@ public static class BattleStart
 			: enemyWaves.OrderBy(wave => wave.Key).Select(wave => wave.Value.ToArray()).ToList();
 		BattleInitData.enemyReinforcements = new List<Character[]>();
 		BattleInitData.battleCanceled = false;
+		BattleInitData.opponentGuildTitanInfo = null;
 		BattleInitData.friendshipCombosDone = 0;
 
 		LocalUser user = BlitzHelper.currentUser;
@@ -135,5 +138,6 @@ public static class BattleStart
 		SetupTeams(heroes, new Dictionary<int, List<Character>> { { 0, enemies } });
 		BattleInitData.stealTokenCounts = stealTokenCounts;
 		BattleInitData.pvpOpponentData = opponentData;
+		BattleInitData.opponentGuildTitanInfo = opponentData != null ? opponentData.guildCurrentTitanInfo : null;
 	}
 }
