@@ -528,7 +528,7 @@ public partial class CameraMovementController : MonoBehaviour
     }
 
     // -------------------------------------------------------------------------------------------------------------- //
-    public void StartTransition(Core.SimpleTransform destination, float duration, AnimationCurve ease = null)
+    public void StartTransition(Core.SimpleTransform destination, float duration = 0.0f, AnimationCurve ease = null)
     {
         // A transition cancels a running cutscene camera, but that cutscene object is not
         // destroyed here.
@@ -677,7 +677,7 @@ public partial class CameraMovementController : MonoBehaviour
     }
 
     // -------------------------------------------------------------------------------------------------------------- //
-    public void BlendFOV(float fov, float duration, bool temporary, AnimationCurve ease = null)
+    public void BlendFOV(float fov, float duration = 0.0f, bool temporary = false, AnimationCurve ease = null)
     {
         // Zero or negative means "use the default FOV".
         if (fov <= Core.Util.EPSILON)
