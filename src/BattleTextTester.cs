@@ -43,11 +43,11 @@ public partial class BattleTextTester: MonoBehaviour
 
 			if( tester.m_ScreenScrolling )
 			{	
-				newButton.onClick.AddListener(()=>BattleTextManager.StartScreenText(new Vector2(0.5f, 0.5f), textType, textMessage));
+				newButton.onClick.AddListener(()=>BattleTextManager.StartScreenText(new Vector2(0.5f, 0.5f), textType, textMessage, 0));
 			}
 			else
 			{	
-				newButton.onClick.AddListener(()=>BattleTextManager.StartWorldText(Vector3.zero, textType, textMessage));
+				newButton.onClick.AddListener(()=>BattleTextManager.StartWorldText(Vector3.zero, textType, textMessage, 0, 0));
 			}
 		}
 	}
