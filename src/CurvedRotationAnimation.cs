@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 public class CurvedRotationAnimation
 {
+    // By default a turn is linear and takes a quarter second, as long as an attacker's look-at turn
+    // when it walks (ActionController.walk).
     [Serializable]
     public class RotationCurves
     {
