@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Newtonsoft.Json;
 
 public enum NotificationFormat
@@ -32,6 +33,38 @@ public class GSNotifications : GSStaticData<GSNotifications>
 	public string localizedDisplayText
 	{
 		get { return LocUtil.Localize(displayText); }
+	}
+
+	// The row's type as NotificationManager names its reminders; null when it is none of them.
+	[JsonIgnore]
+	public NotificationType? notificationType
+	{
+		get
+		{
+			NotificationType result;
+			return Enum.TryParse(type, true, out result) ? result : (NotificationType?)null;
+		}
+	}
+
+	/// <summary>
+	/// The IDs of the rows of one NotificationManager type, in the data's order.
+	/// </summary>
+	public static List<string> GetAllOfType(NotificationType notificationType)
+	{
+		List<string> ids = new List<string>();
+		if (data == null)
+		{
+			return ids;
+		}
+
+		foreach (GSNotifications notification in data.Values)
+		{
+			if (notification.notificationType == notificationType)
+			{
+				ids.Add(notification.id);
+			}
+		}
+		return ids;
 	}
 
 	public static GSNotificationType GetTypeByString(string typeName)

@@ -97,9 +97,9 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 
 					// LeaveAppWithKeys shows the current basic quest key count as its badge, not
 					// the configured badge number.
-					switch (notificationData.type) {		//Check if NotificationData overrides badge number
+					switch (notificationData.notificationType) {		//Check if NotificationData overrides badge number
 						case NotificationType.LeaveAppWithKeys:
-							badgeNumber = BlitzHelper.currentUser.GetItemCategoryCount(ServerObjects.ItemBase.ItemCategory.QUEST_KEY_BASIC);
+							badgeNumber = BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.QUEST_KEY_BASIC);
 							break;
 						default:
 							badgeNumber = notificationData.badges;
@@ -112,7 +112,7 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 		}
 
 		if (m_PushNotification != null && !isLocal) {
-			m_PushNotification.ScheduleNotification(notificationData.type, notificationData.localizedDisplayText, notificationData.image,  (int)delay);	
+			m_PushNotification.ScheduleNotification(notificationData.notificationType.Value, notificationData.localizedDisplayText, notificationData.image,  (int)delay);	
 		}
 
 	}
@@ -274,7 +274,7 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 		// negative cooldown value bypasses the check.
 		DateTime cooldownEnd = new DateTime(Convert.ToInt64(PlayerPrefs.GetString(NotificationType.LeaveAppWithKeys.ToString(), "0")));	//cooldown end time
 
-		if (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetItemCategoryCount(ServerObjects.ItemBase.ItemCategory.QUEST_KEY_BASIC) > 0) {
+		if (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.QUEST_KEY_BASIC) > 0) {
 			if (cooldownEnd < DateTime.Now.AddSeconds(gsn.cooldown * -1) || gsn.cooldown < 0) {
 
 				QueueNotification(gsn.id, gsn.delaySeconds);
@@ -334,7 +334,7 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 		if (gsn == null) { return; }
 		
 		DateTime cooldownEnd = new DateTime(Convert.ToInt64(PlayerPrefs.GetString(NotificationType.LeaveAppWithKeys.ToString(), "0")));	//cooldown end time
-		if (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetItemCategoryCount(ServerObjects.ItemBase.ItemCategory.QUEST_KEY_BASIC) > 0) {
+		if (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.QUEST_KEY_BASIC) > 0) {
 			if (cooldownEnd < DateTime.Now.AddSeconds(gsn.cooldown * -1) || gsn.cooldown < 0) {
 				List<Mail> messages = MailManager.GetMail();
 				if (messages == null) { return; }
@@ -367,9 +367,9 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 		DateTime cooldownEnd = new DateTime(Convert.ToInt64(PlayerPrefs.GetString(NotificationType.LeaveAppWithKeys.ToString(), "0")));	//cooldown end time
 		if (BlitzHelper.currentUser != null) {
 			if (cooldownEnd < DateTime.Now.AddSeconds(gsn.cooldown * -1) || gsn.cooldown < 0) {
-				if (SideQuestManager.Instance != null && SideQuestManager.Instance.userSideQuests != null) {
+				if (SideQuestManager.Instance != null && SideQuestManager.Instance.GetCachedUserSideQuests() != null) {
 					// The soonest endTS among the user's side quests sets the delay.
-					ServerObjects.UserSideQuest nextLeadCompletion = SideQuestManager.Instance.userSideQuests.OrderBy(x => x.endTS).FirstOrDefault();	//oldest timestamp
+					ServerObjects.UserSideQuest nextLeadCompletion = SideQuestManager.Instance.GetCachedUserSideQuests().OrderBy(x => x.endTS).FirstOrDefault();	//oldest timestamp
 					int timeOut = nextLeadCompletion == null ? 0 : nextLeadCompletion.endTS - (int)DBTimeHelper.GetCurrentDBTimestamp();
 					if (timeOut > 0) {
 						QueueNotification(gsn.id, timeOut);
