@@ -1,24 +1,45 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using ServerObjects;
 
-// The brawl end screen's scene references and state: the league and the player's final rank, the
-// ended brawl's ranking, and the reward chest.
+// The fields of subMenu_TournamentEnd that its own code and its callers use: the serialized references that the
+// scene or prefab fills, and the state the class keeps between calls.
 public partial class subMenu_TournamentEnd
 {
-	public Text txtLeageName;
-	public SpriteSwapper leagueHeader;
-	public SpriteSwapper rankImage;
-	public Text rankNumberText;
-	public Text trophyCountText;
-	public ScrollBox2 scrollBox;
-	public GameObject leaderboardUserPrefab;
-	public Button collectRewardsButton;
-	public UIAnimationSequence chestIdleAnimationSequence;
-	public UIAnimationSequence chestDespawnAnimationSequence;
+	[SerializeField]
+	private UIAnimationSequence chestDespawnAnimationSequence;
 
-	private ServerObj_Response response;
-	private Action onClose;
+	[SerializeField]
+	private UIAnimationSequence chestIdleAnimationSequence;
+
+	[SerializeField]
+	private Button collectRewardsButton;
+
+	[SerializeField]
+	private GameObject leaderboardUserPrefab;
+
+	[SerializeField]
+	private SpriteSwapper leagueHeader;
+
+	private System.Action onClose;
+
 	private int playerIndex;
+
+	[SerializeField]
+	private SpriteSwapper rankImage;
+
+	[SerializeField]
+	private Text rankNumberText;
+
+	private ServerObjects.ServerObj_Response response;
+
+	[SerializeField]
+	private ScrollBox2 scrollBox;
+
+	[SerializeField]
+	private Text trophyCountText;
+
+	[SerializeField]
+	private Text txtLeageName;
 }
