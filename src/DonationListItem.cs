@@ -1,3 +1,4 @@
+using static GSConstants;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -18,10 +18,10 @@ public class GuildManager : Singleton<GuildManager>
     private bool m_GotMessages = false;
     private bool m_EndReached = false;
 
-    private Dictionary<long, GuildActivityLog> m_GuildActivityLog = new Dictionary<long, GuildActivityLog>();
-    private Dictionary<long, JoinRequest> m_JoinRequests = new Dictionary<long, JoinRequest>();
-    private Dictionary<long, GuildChatMessage> m_Messages = new Dictionary<long, GuildChatMessage>();
-    private Dictionary<long, DeveloperMessages> m_DeveloperMessages = new Dictionary<long, DeveloperMessages>();
+    public Dictionary<long, GuildActivityLog> m_GuildActivityLog = new Dictionary<long, GuildActivityLog>();
+    public Dictionary<long, JoinRequest> m_JoinRequests = new Dictionary<long, JoinRequest>();
+    public Dictionary<long, GuildChatMessage> m_Messages = new Dictionary<long, GuildChatMessage>();
+    public Dictionary<long, DeveloperMessages> m_DeveloperMessages = new Dictionary<long, DeveloperMessages>();
 
     public class ChatEntry
     {

@@ -179,7 +179,7 @@ public class GuildMemberItem : MonoBehaviour, IPointerUpHandler
         return guildMember == null ? 0 : guildMember.PlayerID;
     }
 	// Custom Accessors (data member variables)
-	[FormerlySerializedAs("username_txt")][SerializeField] private Text nameText = null;
+	[FormerlySerializedAs("username_txt")][SerializeField] public Text nameText = null;
     [SerializeField] protected Text eventScore;
 	[FormerlySerializedAs("userlevel_txt")][SerializeField] private Text levelText = null;
 	[FormerlySerializedAs("VIPLabel")][SerializeField] private SpriteLoader vipLabel = null;

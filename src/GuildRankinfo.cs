@@ -1,3 +1,4 @@
+using ServerObjects;
 using UnityEngine;
 using UnityEngine.UI;
 

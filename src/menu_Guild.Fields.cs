@@ -62,7 +62,7 @@ public partial class menu_Guild
 	private bool m_OpeningGuildGifts;
 	private DonationBonus m_DonationBonus;
 	private ServerObj_Response currentResponse;
-	private int currentSelectedUserID;
+	public static int currentSelectedUserID;
 	private int currentTitanID;
 	private GameObject currentTitanGO;
 }

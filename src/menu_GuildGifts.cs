@@ -106,7 +106,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
     {
         if (VillageManager.Instance != null)
         {
-            VillageManager.Instance.SetTopVisible(new bool?(true), new bool?(false), new bool?(true), false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted, false, false, false);
+            VillageManager.Instance.SetTopVisible(true, false, true, false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted, false, false, false);
         }
     }
 }

@@ -59,7 +59,7 @@ public partial class menu_HeroFriends : GameMenu
 
 	public override void OnMenuClose()
 	{
-		MenuBase menuBase = VillageManager.TryGetMenu<menu_HeroCollections>();
+		menu_HeroCollections menuBase = VillageManager.TryGetMenu<menu_HeroCollections>();
 		menuBase.SubmenuClosed();
 	}
 }

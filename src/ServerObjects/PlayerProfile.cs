@@ -8,6 +8,7 @@ namespace ServerObjects
     private int m_PlayerID;
     private profileStatsObj m_Stats;
     private List<profileHeroObj> m_FavoriteHeroes;
+    private List<profileHeroObj> m_AllHeroes;
     private int m_TotalHeroes;
 
     public PlayerProfile(ServerObj_Response response, int playerID)
@@ -15,6 +16,7 @@ namespace ServerObjects
       m_PlayerID = playerID;
       m_Stats = response.stats;
       m_FavoriteHeroes = response.favoriteHeroes ?? new List<profileHeroObj>();
+      m_AllHeroes = response.heroes ?? new List<profileHeroObj>();
       m_TotalHeroes = response.totalHeroes;
     }
 
@@ -42,8 +44,19 @@ namespace ServerObjects
 
     public List<Character> GetFavoriteHeroes()
     {
+      return ToCharacters(m_FavoriteHeroes);
+    }
+
+    // Every hero the player owns (the hero collection page).
+    public List<Character> GetAllHeroes()
+    {
+      return ToCharacters(m_AllHeroes);
+    }
+
+    private static List<Character> ToCharacters(List<profileHeroObj> profileHeroes)
+    {
       List<Character> heroes = new List<Character>();
-      foreach (profileHeroObj hero in m_FavoriteHeroes)
+      foreach (profileHeroObj hero in profileHeroes)
       {
         GSCharacter staticCharacter = GSCharacter.ByClassID(hero.classID);
         if (staticCharacter != null)

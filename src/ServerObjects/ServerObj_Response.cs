@@ -94,6 +94,7 @@ namespace ServerObjects
     public Mail[] mail;
     public profileStatsObj stats;
     public List<profileHeroObj> favoriteHeroes;
+    public List<profileHeroObj> heroes;
     public int totalHeroes;
     public long DBTime;
 
