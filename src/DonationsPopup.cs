@@ -26,7 +26,7 @@ public partial class DonationsPopup : MonoBehaviour
 	private void Open()
 	{
 		this.m_Window.SetActive(true);
-		this.m_CoinCount = CurrencyManager.getCurrency(CurrencyType.COIN);
+		this.m_CoinCount = CurrencyManager.getCurrency(LocalUser.CurrencyEnum.coins);
 		this.m_Coins.text = ((long)this.m_CoinCount).ToString();
 	}
 

@@ -166,7 +166,7 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 			ScheduleLocalNotification("Dark Moon", "Test notification", 10, nt);
 			break;
 		case NotificationType.leaveAppWithKeys:
-			if(BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetItemCategoryCount(BlitzItemCategory.KEY) > 0)
+			if(BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetItemCategoryCount(ItemCategory.QUEST_KEY_BASIC) > 0)
 			{
 				int repeatLimit = PlayerPrefs.GetInt(leaveAppWithKeysRepeatLimitPrefKey, 0);
 

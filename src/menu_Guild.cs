@@ -405,7 +405,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
     private IEnumerator WaitAFrame()
     {
         yield return new WaitForEndOfFrame();
-        rawImage.texture = CameraManager.Instance.MakeRenderTexture("guildMenu", (int)rawImageRect.rect.width, (int)rawImageRect.rect.height);
+        rawImage.texture = CameraManager.Instance.MakeRenderTexture("guildMenu", (int)rawImageRect.rect.width, (int)rawImageRect.rect.height, 24);
     }
 	
 	/// <summary>
@@ -513,7 +513,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
 
         if (rewardItems != null)
         {
-            RewardTooltip.Get().OpenTooltip(rewardItems, titleKey: "TXT_SCRIPTS_Generic_Reward");
+            RewardTooltip.Get().OpenTooltip(rewardItems, header: "TXT_SCRIPTS_Generic_Reward");
         }
     }
 

@@ -172,7 +172,7 @@ public partial class menu_UnitBorrowing : GameMenu, IGameMenu
         // respected.
         int cost = GSUnitBorrowData.GetCrownRefreshCost(m_BorrowType, sharedUnit.UserType);
 
-        if (cost <= CurrencyManager.getCurrency(CurrencyManager.CurrencyType.Crowns))
+        if (cost <= CurrencyManager.getCurrency(LocalUser.CurrencyEnum.crowns))
         {
             UnitBorrowingManager.Instance.RefreshBorrow(sharedUnit.UserID, m_BorrowType, sharedUnit.UserType, () => OnRefreshComplete(sharedUnit));
         }

@@ -78,6 +78,8 @@ namespace ServerObjects
     public int[] stealTokenCounts;
     public bool stealTokenResult;
     public Brawl brawl;
+    // The player's pvp league when the reply was made (the skin of a pvp reward chest).
+    public int pvpTier;
     public Brawl endedBrawl;
     public bool hasEndedBrawl;
     public BrawlSeason season;
