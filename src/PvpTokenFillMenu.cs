@@ -35,7 +35,7 @@ public partial class PvpTokenFillMenu : MonoBehaviour
 
 		flyingCoin.gameObject.SetActive(false);
 		bool particleEffectOn = false;
-		PlaySoundResult result = null;
+		DarkTonic.MasterAudio.PlaySoundResult result = null;
 
 		while (timeTillClose > 0)
 		{
