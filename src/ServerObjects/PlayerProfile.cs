@@ -42,6 +42,10 @@ namespace ServerObjects
     public int GetFarthestBattleZone() { return m_Stats.farthestBattleZoneID; }
     public int GetTotalHeroesCount() { return m_TotalHeroes; }
 
+    // The local player's own edits, kept in the profile on screen while the server is told.
+    public void EditAvatarID(int avatarClassID) { m_Stats.avatarClassID = avatarClassID; }
+    public void EditUserName(string name) { m_Stats.name = name; }
+
     public List<Character> GetFavoriteHeroes()
     {
       return ToCharacters(m_FavoriteHeroes);
