@@ -28,7 +28,7 @@ public class GuildJoinRequestObject : GuildChatObject
 
             // Ranks from low co-guild-master upward may act; all others, and non-members, see
             // desaturated buttons.
-            if (rank >= GuildRank.GUILD_LOW_RANK_CO_GUILD_MASTER)
+            if (rank >= GuildRank.ViceLeader)
             {
                 UIDesaturater.SetDesaturated(m_ButtonAccept.gameObject, false);
                 UIDesaturater.SetDesaturated(m_ButtonReject.gameObject, false);
@@ -56,7 +56,7 @@ public class GuildJoinRequestObject : GuildChatObject
             {
                 // The same rank check is repeated at click time because desaturating does not
                 // block clicks.
-                if (member.MemberRank >= ServerObjects.GuildRank.GUILD_LOW_RANK_CO_GUILD_MASTER)
+                if (member.MemberRank >= ServerObjects.GuildRank.ViceLeader)
                 {
                     Singleton<GuildManager>.Instance.RejectJoinRequest(m_Request.requestID, (ServerObjects.ServerObj_Response response) =>
                     {
@@ -80,7 +80,7 @@ public class GuildJoinRequestObject : GuildChatObject
 
             if (member != null)
             {
-                if (member.MemberRank >= ServerObjects.GuildRank.GUILD_LOW_RANK_CO_GUILD_MASTER)
+                if (member.MemberRank >= ServerObjects.GuildRank.ViceLeader)
                 {
                     Singleton<GuildManager>.Instance.AcceptJoinRequest(m_Request.requestID, (ServerObjects.ServerObj_Response response) =>
                     {

@@ -2,6 +2,7 @@ namespace ServerObjects
 {
   // A member's rank in his guild, lowest first. Goblin is the rank of a plain member; the titles
   // from Scholar to KeyMaster rank above it; Officer, ViceLeader and GuildLeader lead the guild.
+  // Each rank has one name only: GuildRankSelector lists the ranks by Enum.GetValues.
   public enum GuildRank
   {
     Goblin = 0,
@@ -16,7 +17,5 @@ namespace ServerObjects
     Officer,
     ViceLeader,
     GuildLeader,
-    OFFICER = Officer,
-    GUILD_LOW_RANK_CO_GUILD_MASTER = ViceLeader,
   }
 }
