@@ -277,7 +277,7 @@ public class DeviceNotificationManager : Singleton<DeviceNotificationManager>
 		PlayerPrefs.SetInt(NOTIFICATION_DELAYED_CANCEL_PREFKEY_PREFIX + staticNotification.id, 0);   // You'd think it be a good idea to cancel any existing notification before scheduling a new one, but we have to write it anyway to reset this parameter. You can also cancel any server scheduled notification while one is in the pipeline, which this call is not; hence the need for this.
 		m_NotificationsPendingScheduling.Add(staticNotification.id);
 
-		ServerManager.Instance.SendMSG_scheduleRichIOSNotification(periodSeconds, staticNotification.localizedDisplayText, staticNotification.image, (ServerObjects.ServerObj_Response obj) =>
+		ServerManager.Instance.SendMSG_scheduleRichIOSNotification(notificationType.ToString(), periodSeconds, staticNotification.localizedDisplayText, staticNotification.image, (ServerObjects.ServerObj_Response obj) =>
 		{
 			PushNotificationScheduledIOS(staticNotification.id, obj);
 		});

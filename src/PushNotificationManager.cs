@@ -121,7 +121,7 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 		// Clears any pending delayed cancel before sending the request.
 		PlayerPrefs.SetInt(PushNotificationManager.NOTIFICATION_DELAYED_CANCEL_PREFKEY_PREFIX + staticNotification.id, 0);
 		this.m_NotificationsPendingScheduling.Add(staticNotification.id);
-		ServerManager.Instance.SendMSG_scheduleRichIOSNotification(periodSeconds, staticNotification.localizedDisplayText, staticNotification.image, delegate(ServerObjects.ServerObj_Response obj)
+		ServerManager.Instance.SendMSG_scheduleRichIOSNotification(notificationType.ToString(), periodSeconds, staticNotification.localizedDisplayText, staticNotification.image, delegate(ServerObjects.ServerObj_Response obj)
 		{
 			this.NotificationScheduledIOS(staticNotification.id, obj);
 		});
