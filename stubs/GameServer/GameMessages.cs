@@ -467,6 +467,8 @@ namespace GameServer
                     return Fail("not enough of " + key);
                 }
             }
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
             foreach (JToken cost in costs)
             {
                 int key = (int)cost["reqKey"];
@@ -477,12 +479,9 @@ namespace GameServer
                 }
                 else
                 {
-                    P.items[key] -= need;
+                    ChangeItem(key, -need, itemsAdded);
                 }
             }
-
-            var itemsAdded = new Dictionary<int, int>();
-            var unitsAdded = new JObject();
             for (int n = 0; n < qty; n++)
             {
                 GiveCraftResults(results, itemsAdded, unitsAdded);
@@ -525,16 +524,27 @@ namespace GameServer
                 }
                 else
                 {
-                    P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + count;
-                    itemsAdded[itemID] = (itemsAdded.TryGetValue(itemID, out int got) ? got : 0) + count;
+                    ChangeItem(itemID, count, itemsAdded);
                 }
             }
+        }
+
+        // Items spent are told as negative itemsAdded, as ServerResponder adds them up.
+        void ChangeItem(int itemID, int count, Dictionary<int, int> itemsAdded)
+        {
+            P.items[itemID] = (P.items.TryGetValue(itemID, out int have) ? have : 0) + count;
+            itemsAdded[itemID] = (itemsAdded.TryGetValue(itemID, out int got) ? got : 0) + count;
+        }
+
+        static JArray ItemsAdded(Dictionary<int, int> itemsAdded)
+        {
+            return new JArray(itemsAdded.Select(kv => new JObject { ["itemID"] = kv.Key, ["quantity"] = kv.Value }));
         }
 
         JObject WithRewards(JObject answer, Dictionary<int, int> itemsAdded, JObject unitsAdded)
         {
             answer["currency"] = JObject.FromObject(P.currency);
-            answer["itemsAdded"] = new JArray(itemsAdded.Select(kv => new JObject { ["itemID"] = kv.Key, ["quantity"] = kv.Value }));
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
             if (unitsAdded.Count > 0)
             {
                 answer["unitsAdded"] = unitsAdded;
@@ -584,13 +594,15 @@ namespace GameServer
                 }
                 gained += (int)row["val0"] * kv.Value;
             }
+            var itemsAdded = new Dictionary<int, int>();
             foreach (var kv in use)
             {
-                P.items[kv.Key] -= kv.Value;
+                ChangeItem(kv.Key, -kv.Value, itemsAdded);
             }
             hero.exp += gained;
             var answer = Ok();
             answer["unitID"] = unitID;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
             return answer;
         }
 
@@ -626,15 +638,15 @@ namespace GameServer
                 return Fail("not enough to rank up");
             }
             P.currency[2] = haveCoins - coins;
+            var itemsAdded = new Dictionary<int, int>();
             if (tokens > 0)
             {
-                P.items[tokenItem] = haveTokens - tokens;
+                ChangeItem(tokenItem, -tokens, itemsAdded);
             }
             hero.rank++;
             var answer = Ok();
             answer["unitID"] = unitID;
-            answer["currency"] = JObject.FromObject(P.currency);
-            return answer;
+            return WithRewards(answer, itemsAdded, new JObject());
         }
 
         void AddHero(JObject unitsAdded, int classID)
@@ -673,7 +685,8 @@ namespace GameServer
                 return Fail("summon key " + keyID + " has no heroes");
             }
 
-            P.items[keyItem] = have - q;
+            var itemsAdded = new Dictionary<int, int>();
+            ChangeItem(keyItem, -q, itemsAdded);
             var unitsAdded = new JObject();
             for (int n = 0; n < q; n++)
             {
@@ -695,6 +708,7 @@ namespace GameServer
             }
             var answer = Ok();
             answer["unitsAdded"] = unitsAdded;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
             return answer;
         }
 
