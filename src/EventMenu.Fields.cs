@@ -77,8 +77,6 @@ public partial class EventMenu<T>
 
 	protected ServerObjects.LeaderboardRanking m_PersonalRanking;
 
-	protected int m_PhaseTimer;
-
 	[SerializeField]
 	private List<BonusCharacterButton> m_PreSpawnedCharacterRules = new List<BonusCharacterButton>();
 
@@ -87,6 +85,4 @@ public partial class EventMenu<T>
 
 	[SerializeField]
 	private TooltipButton m_TimerTooltip;
-
-	protected bool m_ToMap;
 }

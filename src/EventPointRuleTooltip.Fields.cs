@@ -7,6 +7,8 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class EventPointRuleTooltip
 {
+	private static EventPointRuleTooltip s_Singleton;
+
 	[SerializeField]
 	private GameObject m_CurrentBonusContainer;
 
@@ -32,7 +34,4 @@ public partial class EventPointRuleTooltip
 
 	[SerializeField]
 	private Text m_YourItemsText;
-
-	[SerializeField]
-	private EventPointRuleTooltip s_Singleton;
 }

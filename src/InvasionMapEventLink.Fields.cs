@@ -35,10 +35,10 @@ public partial class InvasionMapEventLink
 	private float m_UpdateTimer;
 
 	[SerializeField]
-	private TooltipButton m_WaveTooltip;
+	private InvasionWaveTooltip m_WaveTooltip;
 
 	[SerializeField]
-	private GameObject m_WaveTooltipPrefab;
+	private InvasionWaveTooltip m_WaveTooltipPrefab;
 
 	private Dictionary<int, SpriteSwapper> m_ZoneIcons;
 

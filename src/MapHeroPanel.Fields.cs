@@ -37,7 +37,7 @@ public partial class MapHeroPanel
 
 	private MapHeroPanelData m_Data;
 
-	private Action m_DragAction;
+	private UnityEngine.Events.UnityAction m_DragAction;
 
 	private bool m_Dragging;
 
@@ -49,7 +49,7 @@ public partial class MapHeroPanel
 	[SerializeField]
 	private RankStars m_HeroRank;
 
-	private Action m_HoldAction;
+	private UnityEngine.Events.UnityAction m_HoldAction;
 
 	private bool m_InTouch;
 
@@ -83,11 +83,9 @@ public partial class MapHeroPanel
 	[SerializeField]
 	private Text m_Level;
 
-	[SerializeField]
-	private GameObject m_LevelText;
+	public GameObject m_LevelText;
 
-	[SerializeField]
-	private SpriteSwapper m_MaxLevel;
+	public SpriteSwapper m_MaxLevel;
 
 	public GameObject m_PetContainer;
 

@@ -9,24 +9,24 @@ public partial class Menu_EventRaidHeroPicker
 {
 	private static int INVALID_ID;
 
+	private static int MAX_ALLY_UNITS;
+
 	private static int MAX_LOADED_UNITS;
+
+	private static int MAX_SELECTABLE_UNITS;
 
 	private static int MAX_UNITS;
 
 	private static int MIN_UNITS;
 
-	private static readonly string SKIP_TEAM_TOOLTIP_KEY;
+	private static readonly string REMEMBER_SELECTED_UNIT_KEY;
 
-	private int MAX_ALLY_UNITS;
-
-	private int MAX_SELECTABLE_UNITS;
-
-	private string REMEMBER_SELECTED_UNIT_KEY;
+	private static readonly string SKIP_TEAM_TOOLTIP_KEY = "RaidSkipTeamTooltipSeen";
 
 	[SerializeField]
 	private MapHeroPanel[] m_AllyPanels;
 
-	private Character[][] m_AllyUnits;
+	private Character[] m_AllyUnits;
 
 	[SerializeField]
 	private submenu_BoostItems m_BoostItemsMenu;

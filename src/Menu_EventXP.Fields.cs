@@ -10,5 +10,10 @@ public partial class Menu_EventXP
 	[SerializeField]
 	private GameObject m_FightButton;
 
+	[SerializeField]
+	private Text m_PhaseTimer;
+
+	private bool m_ToMap;
+
 	private long m_timeSeconds;
 }

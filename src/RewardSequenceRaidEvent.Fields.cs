@@ -7,9 +7,10 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class RewardSequenceRaidEvent
 {
-	private static readonly int RAGE_POINTS_ITEM_ID;
+	private static readonly string RAGE_POINTS_TOOLTIP_KEY = "RagePointsTooltipSeen";
 
-	private string RAGE_POINTS_TOOLTIP_KEY;
+	[SerializeField]
+	private int RAGE_POINTS_ITEM_ID;
 
 	[SerializeField]
 	private UIAnimationSequence m_BannerAnimationSequence;

@@ -47,10 +47,10 @@ public partial class SideQuestFrame
 	private menu_SideQuests m_Controller;
 
 	[SerializeField]
-	private GameObject[] m_EventBanners;
+	private List<GameObject> m_EventBanners = new List<GameObject>();
 
 	[SerializeField]
-	private Text[] m_EventTexts;
+	private List<Text> m_EventTexts = new List<Text>();
 
 	[SerializeField]
 	private Button openChestButton;

@@ -21,10 +21,13 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 		get { return GSSchedule.GetPhase<TournamentEvent>(ScheduleState.MainPhase); }
 	}
 
-	public bool SeenToday()
+	public bool SeenToday
 	{
-		int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
-		return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+		get
+		{
+			int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
+			return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+		}
 	}
 
 	public void MarkSeen()

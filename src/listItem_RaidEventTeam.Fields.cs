@@ -7,7 +7,8 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class listItem_RaidEventTeam
 {
-	private System.IFormatProvider? PLACEMENT_IMAGE_FORMAT;
+	[SerializeField]
+	private string PLACEMENT_IMAGE_FORMAT;
 
 	[SerializeField]
 	private Transform m_AvatarParent;

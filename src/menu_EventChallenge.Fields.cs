@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public partial class menu_EventChallenge
 {
 	[SerializeField]
-	private RectTransform aboveFight;
+	private Text aboveFight;
 
 	[SerializeField]
 	private Text allBattlesComplete;

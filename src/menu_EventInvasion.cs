@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class menu_EventInvasion : EventMenu<InvasionEvent>
+public partial class menu_EventInvasion : EventMenu<InvasionEvent>
 {
     protected override void OnUpdate()
     {

@@ -33,7 +33,7 @@ public partial class menu_EventProgression
 	[SerializeField]
 	private Text m_DailyActionsRemainingText;
 
-	private int m_DailyActionsTimer;
+	private float? m_DailyActionsTimer;
 
 	[SerializeField]
 	private Text m_DailyActionsTimerText;

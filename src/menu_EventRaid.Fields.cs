@@ -7,6 +7,8 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class menu_EventRaid
 {
+	private static bool m_InGuild;
+
 	[SerializeField]
 	private Text m_ActionButtonText;
 
@@ -28,8 +30,6 @@ public partial class menu_EventRaid
 	[SerializeField]
 	private Text m_GuildRank;
 
-	private bool m_InGuild;
-
 	[SerializeField]
 	private Button m_JoinGuildButton;
 
@@ -48,6 +48,8 @@ public partial class menu_EventRaid
 	private GameObject m_NoGuildPhase;
 
 	private ServerObjects.ServerObj_Response m_PendingRewardResponse;
+
+	private float m_PhaseTimer;
 
 	[SerializeField]
 	private Text m_PhaseTimerPrefixText;

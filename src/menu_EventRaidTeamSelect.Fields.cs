@@ -7,6 +7,10 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class menu_EventRaidTeamSelect
 {
+	private static readonly string EMPTY_HEROES_TOOLTIP_KEY = "RaidEmptyHeroesTooltipSeen";
+
+	private static readonly string MULTI_TEAM_MESSAGE_KEY = "RaidMultiTeamMessageSeen";
+
 	private float m_AutoPhaseSwitchDelay;
 
 	private Action<int[],GSRaidEventPhase.TitanPhase> m_OnTeamUpdatedCallback;

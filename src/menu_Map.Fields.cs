@@ -7,6 +7,10 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class menu_Map
 {
+	public static bool s_PlayingIslandUnlockSequence;
+
+	public static int s_SelectedDifficulty;
+
 	[SerializeField]
 	private Canvas canvas;
 
@@ -33,7 +37,7 @@ public partial class menu_Map
 	private subMenu_HeroPicker m_HeroPicker;
 
 	[SerializeField]
-	private GameObject m_HeroPickerPrefab;
+	private subMenu_HeroPicker m_HeroPickerPrefab;
 
 	[SerializeField]
 	private GameObject m_LeftArrow;
@@ -84,10 +88,6 @@ public partial class menu_Map
 
 	[SerializeField]
 	private Text m_TxtStamCost2;
-
-	public bool s_PlayingIslandUnlockSequence;
-
-	public int s_SelectedDifficulty;
 
 	[SerializeField]
 	private CanvasScaler scaler;

@@ -7,6 +7,8 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class menu_SideQuests
 {
+	public static submenu_sideQuestTeamSelect teamSelect;
+
 	[SerializeField]
 	private Transform QuestFrameSpawn;
 
@@ -77,8 +79,6 @@ public partial class menu_SideQuests
 
 	[SerializeField]
 	private Image selectedQuestListImage;
-
-	public submenu_sideQuestTeamSelect teamSelect;
 
 	public GameObject teamSelectGO;
 

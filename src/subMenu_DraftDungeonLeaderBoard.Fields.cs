@@ -16,7 +16,7 @@ public partial class subMenu_DraftDungeonLeaderBoard
 	private GuildMemberModify guildMemberModify;
 
 	[SerializeField]
-	private GameObject guildMemberModifyPrefab;
+	private GuildMemberModify guildMemberModifyPrefab;
 
 	[SerializeField]
 	private Transform m_ContextMenuParent;

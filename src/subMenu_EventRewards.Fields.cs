@@ -71,7 +71,7 @@ public partial class subMenu_EventRewards
 	[SerializeField]
 	private GameObject m_Star5;
 
-	private List<GameObject>[] m_Stars;
+	private List<GameObject> m_Stars;
 
 	[SerializeField]
 	private Text m_TextTourneyName;

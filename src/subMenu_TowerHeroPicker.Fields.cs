@@ -7,15 +7,15 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class subMenu_TowerHeroPicker
 {
+	private static readonly int INVALID_ID;
+
+	private static readonly int MAX_SELECTABLE_UNITS;
+
 	private static readonly int MAX_UNITS;
 
 	private static readonly int MIN_UNITS;
 
 	private static readonly string REMEMBER_SELECTED_TOWER_UNIT_KEY;
-
-	private int INVALID_ID;
-
-	private int MAX_SELECTABLE_UNITS;
 
 	private string m_AffinityFilter;
 
@@ -67,7 +67,7 @@ public partial class subMenu_TowerHeroPicker
 	private RectTransform m_RewardsList;
 
 	[SerializeField]
-	private GameObject m_RewardsPrefab;
+	private listItem_PvpMainHorizontalReward m_RewardsPrefab;
 
 	[SerializeField]
 	private Image m_RightEdgeGradient;
