@@ -7,6 +7,10 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class EventMenu<T>
 {
+	private static readonly string INFO_BUTTON_PREFS_KEY = "EventInfoButtonSeen";
+
+	protected bool PlayingStory;
+
 	[SerializeField]
 	protected Button m_ActionButton;
 

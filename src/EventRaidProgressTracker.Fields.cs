@@ -24,7 +24,7 @@ public partial class EventRaidProgressTracker
 	private Text m_ResourceNameText;
 
 	[SerializeField]
-	private Transform m_RewardItemParent;
+	private RectTransform m_RewardItemParent;
 
 	[SerializeField]
 	private GameObject m_RewardItemPrefab;

@@ -6,6 +6,7 @@ public class GSDailyDungeon : GSStaticData<GSDailyDungeon>
 	public string dungeonName;
 	public string affinity;
 	public int sortOrder;
+	public string tooltipID;
 
 	public List<GSDailyDungeonFloor> GetFloors()
 	{

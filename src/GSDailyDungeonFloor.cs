@@ -5,6 +5,10 @@ public class GSDailyDungeonFloor : GSStaticData<GSDailyDungeonFloor>
 {
 	public string dungeonID;
 	public int floorIndex;
+	public string battleCostItemMpNameID;
+	public string unlockRewardItemMpNameID;
+	// The hero property the floor's battles take heroes of (the hero picker's useOnlyProperty).
+	public string affinityRestriction;
 
 	// The floors of one dungeon, in floor order.
 	public static List<GSDailyDungeonFloor> ByDungeonID(string dungeonID)

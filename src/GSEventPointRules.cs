@@ -33,6 +33,10 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 	[JsonProperty("battleID")]
 	private int m_BattleID;
 
+	// The localization term of the rule's line in the event's rules popup.
+	[JsonProperty("bonusText")]
+	private string m_BonusText = string.Empty;
+
 	[JsonIgnore]
 	public RuleType Rule
 	{
@@ -43,6 +47,11 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 	public int IntVariable
 	{
 		get { return m_IntVariable; }
+	}
+
+	public string GetBonusText()
+	{
+		return string.IsNullOrEmpty(m_BonusText) ? string.Empty : LocUtil.Localize(m_BonusText, m_IntVariable);
 	}
 
 	public static List<GSEventPointRules> ByEventID(string eventID)

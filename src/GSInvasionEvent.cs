@@ -2,6 +2,10 @@
 public class GSInvasionEvent : GSEvent<GSInvasionEvent>
 {
 	public string invasionTargetLoc;
+	public string phaseTimerLoc;
+	public string phaseCompleteTimerLoc;
+	public string phaseActionButtonLoc;
+	public string zoneMarkerImage;
 	public string missionNotBeatenImage;
 	public string missionNotFoundImage;
 	public string missionSearchImage;

@@ -6,6 +6,7 @@ public class GSLeaderboardEvent : GSEvent<GSLeaderboardEvent>
 {
 	public string pointsImage;
 	public string pointsTooltip;
+	public RewardSequenceScreen.Skintype rewardChestSkin;
 	// 1: the leaderboard of that kind is not shown.
 	public int hideGuild;
 	public int hidePersonal;

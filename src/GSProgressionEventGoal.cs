@@ -7,4 +7,6 @@ public class GSProgressionEventGoal : GSStaticData<GSProgressionEventGoal>
 	public int requiredCount;
 	public int rewardItemID;
 	public string rewardTooltipID;
+	public string rewardIcon;
+	public string backgroundOverrideSprite;
 }

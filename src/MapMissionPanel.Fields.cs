@@ -7,6 +7,9 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class MapMissionPanel
 {
+	[SerializeField]
+	private GameObject NewBattleChest;
+
 	private bool isNextLoot;
 
 	public int m_BattleID;
@@ -48,7 +51,7 @@ public partial class MapMissionPanel
 	[SerializeField]
 	private Image m_Selected;
 
-	public Image m_SelectedImage;
+	public ZoopAnimation m_SelectedImage;
 
 	private float m_Timer;
 

@@ -214,6 +214,18 @@ public class ProgressionEvent : GSProgressionEvent, ISchedulable
 		return needing;
 	}
 
+	// The raid that shares this event's schedule linking id, or null.
+	public RaidEvent GetLinkedRaidEvent()
+	{
+		if (schedule == null)
+		{
+			return null;
+		}
+
+		List<RaidEvent> linked = GSSchedule.GetLinkedEvents<RaidEvent>(schedule.linkingId);
+		return linked != null && linked.Count > 0 ? linked[0] : null;
+	}
+
 	public bool HasGoalsNeedingCollection()
 	{
 		return GetGoalsNeedingCollection().Count > 0;

@@ -126,6 +126,13 @@ public class RaidEvent : GSRaidEvent, ISchedulable
 		return goals;
 	}
 
+	// The goals of the linked progression event that are reached and not yet collected.
+	public List<GSProgressionEventGoal> GetGoalsNeedingCollection()
+	{
+		ProgressionEvent linked = GetLinkedProgressionEvent();
+		return linked != null ? linked.GetGoalsNeedingCollection() : new List<GSProgressionEventGoal>();
+	}
+
 	// When the tickets of the linked progression event come back.
 	public long DailyActionResetTimestamp
 	{

@@ -24,6 +24,63 @@ public class RaidEventData
 	[JsonProperty("votes")]
 	private List<RaidEventVote> m_Votes = new List<RaidEventVote>();
 
+	// The guild member whose team the player fights beside; a team skip asks the server for the
+	// next one.
+	[JsonProperty("nextTeamUserID")]
+	public int NextAvailableTeamUserID;
+
+	[JsonProperty("teamSkipsLeft")]
+	public int TeamSkipsLeft;
+
+	[JsonProperty("teamSkipCost")]
+	public int TeamSkipCost;
+
+	[JsonIgnore]
+	public string PersonalRankString
+	{
+		get { return PersonalRank > 0 ? PersonalRank.ToString() : "-"; }
+	}
+
+	[JsonIgnore]
+	public string GuildRankString
+	{
+		get { return GuildRank > 0 ? GuildRank.ToString() : "-"; }
+	}
+
+	// The local user has picked heroes for at least one titan phase.
+	[JsonIgnore]
+	public bool UserTeamExists
+	{
+		get
+		{
+			if (m_Teams == null)
+			{
+				return false;
+			}
+
+			foreach (Dictionary<int, List<RaidEventUnitData>> phaseTeams in m_Teams.Values)
+			{
+				List<RaidEventUnitData> team = null;
+				if (phaseTeams.TryGetValue(BlitzHelper.currentUser.ID, out team) && team.Count > 0)
+				{
+					return true;
+				}
+			}
+
+			return false;
+		}
+	}
+
+	[JsonIgnore]
+	public string NextAvailableTeamUserName
+	{
+		get
+		{
+			RaidEventUnitData[] team = GetNextAvailableTeam(GetCurrentTitanPhase());
+			return team != null && team.Length > 0 && team[0].UserName != null ? team[0].UserName : Core.Str.EMPTY;
+		}
+	}
+
 	[JsonIgnore]
 	public RaidEvent Event
 	{
@@ -101,6 +158,84 @@ public class RaidEventData
 	public bool CanEditTeamForPhase(GSRaidEventPhase.TitanPhase phase)
 	{
 		return !IsTeamSelectionLocked(phase);
+	}
+
+	public bool CanEditTeamForAnyPhase()
+	{
+		foreach (GSRaidEventPhase.TitanPhase phase in System.Enum.GetValues(typeof(GSRaidEventPhase.TitanPhase)))
+		{
+			if (phase != GSRaidEventPhase.TitanPhase.Invalid && CanEditTeamForPhase(phase))
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	// A titan phase lasts at most until the event's main phase ends.
+	public System.TimeSpan GetTimeToPhaseEnd(GSRaidEventPhase.TitanPhase phase)
+	{
+		RaidEvent raidEvent = Event;
+		if (raidEvent == null || raidEvent.schedule.state != ScheduleState.MainPhase || IsPhaseComplete(phase))
+		{
+			return System.TimeSpan.Zero;
+		}
+
+		long untilEnd = DBTimeHelper.ConvertToTimestamp(raidEvent.schedule.end) - DBTimeHelper.GetCurrentDBTimestamp();
+		return System.TimeSpan.FromSeconds(untilEnd > 0 ? untilEnd : 0);
+	}
+
+	// The team the player fights beside in the phase, or null when no member has one.
+	public RaidEventUnitData[] GetNextAvailableTeam(GSRaidEventPhase.TitanPhase phase)
+	{
+		List<RaidEventUnitData> team = null;
+		return GetGuildTeamsByPhase(phase).TryGetValue(NextAvailableTeamUserID, out team) && team.Count > 0 ? team.ToArray() : null;
+	}
+
+	public bool CanSkipTeam()
+	{
+		return TeamSkipsLeft > 0;
+	}
+
+	public int GetTeamSkipCoinCost()
+	{
+		return TeamSkipCost;
+	}
+
+	public bool CanAffordTeamSkip()
+	{
+		return BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.coins, GetTeamSkipCoinCost(), false);
+	}
+
+	// The local user's vote on the member's team in the phase: 1 up, -1 down, 0 none.
+	public int GetLocalUserVoteForUser(GSRaidEventPhase.TitanPhase phase, int votedForUserID)
+	{
+		RaidEventVote vote = m_Votes.Find(v => v.Phase == phase && v.VoterUserID == BlitzHelper.currentUser.ID && v.VotedForUserID == votedForUserID);
+		return vote != null ? vote.Vote : 0;
+	}
+
+	public int GetUpVoteCountForUser(GSRaidEventPhase.TitanPhase phase, int votedForUserID)
+	{
+		return m_Votes.FindAll(v => v.Phase == phase && v.VotedForUserID == votedForUserID && v.Vote > 0).Count;
+	}
+
+	public int GetDownVoteCountForUser(GSRaidEventPhase.TitanPhase phase, int votedForUserID)
+	{
+		return m_Votes.FindAll(v => v.Phase == phase && v.VotedForUserID == votedForUserID && v.Vote < 0).Count;
+	}
+
+	public void UpdateVote(GSRaidEventPhase.TitanPhase phase, int voterUserID, int votedForUserID, int vote)
+	{
+		RaidEventVote existing = m_Votes.Find(v => v.Phase == phase && v.VoterUserID == voterUserID && v.VotedForUserID == votedForUserID);
+		if (existing != null)
+		{
+			existing.UpdateVote(vote);
+			return;
+		}
+
+		int guildID = BlitzHelper.currentUser.guild != null ? BlitzHelper.currentUser.guild.guildInfo.guildID : 0;
+		m_Votes.Add(RaidEventVote.Create(guildID, EventID, phase, voterUserID, votedForUserID, vote));
 	}
 
 	public Dictionary<int, List<RaidEventUnitData>> GetGuildTeamsByPhase(GSRaidEventPhase.TitanPhase phase)

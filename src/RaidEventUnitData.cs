@@ -17,6 +17,19 @@ public class RaidEventUnitData
 	public Dictionary<int, int> unitKeys;
 	public UnitUpgrade upgrades;
 
+	// The member who owns the hero, as the team lists show them.
+	[JsonProperty("userName")]
+	public string UserName;
+
+	[JsonProperty("userLevel")]
+	public int UserLevel;
+
+	[JsonProperty("avatarID")]
+	public int AvatarID;
+
+	[JsonProperty("vipPoints")]
+	public int VipPoints;
+
 	public Character ToCharacter()
 	{
 		GSCharacter staticCharacter = GSCharacter.ByClassID(classID);

@@ -7,10 +7,9 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class RewardSequenceRaidEvent
 {
-	private static readonly string RAGE_POINTS_TOOLTIP_KEY = "RagePointsTooltipSeen";
+	private static readonly int RAGE_POINTS_ITEM_ID;
 
-	[SerializeField]
-	private int RAGE_POINTS_ITEM_ID;
+	private static readonly string RAGE_POINTS_TOOLTIP_KEY = "RagePointsTooltipSeen";
 
 	[SerializeField]
 	private UIAnimationSequence m_BannerAnimationSequence;

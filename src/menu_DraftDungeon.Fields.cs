@@ -56,7 +56,7 @@ public partial class menu_DraftDungeon
 	private Text m_RewardsFloorNumberText;
 
 	[SerializeField]
-	private Image m_RewardsIcon;
+	private RectTransform m_RewardsIcon;
 
 	[SerializeField]
 	private GameObject m_RewardsOverlay;

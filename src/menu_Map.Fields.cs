@@ -12,6 +12,9 @@ public partial class menu_Map
 	public static int s_SelectedDifficulty;
 
 	[SerializeField]
+	private GameObject Background;
+
+	[SerializeField]
 	private Canvas canvas;
 
 	private bool isReady;

@@ -37,6 +37,8 @@ public partial class subMenu_DraftDungeonWeekEnd
 
 	private List<ListItem_DDLeaderboardPanel> m_LeaderPanels;
 
+	public Button m_LeadersButton;
+
 	[SerializeField]
 	private SpriteSwapper m_LeagueBorder;
 

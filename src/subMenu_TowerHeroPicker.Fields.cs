@@ -7,6 +7,8 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class subMenu_TowerHeroPicker
 {
+	private static readonly string CANTFIGHTTOOLTIP;
+
 	private static readonly int INVALID_ID;
 
 	private static readonly int MAX_SELECTABLE_UNITS;

@@ -19,6 +19,7 @@ namespace DB
             public int ID;
             public int type;
             public string name;
+            public string description;
             public string area;
             public float duration;
             public int heroCount;
@@ -29,6 +30,11 @@ namespace DB
             public string localizedName
             {
                 get { return LocUtil.Localize(name); }
+            }
+
+            public string localizedDescription
+            {
+                get { return LocUtil.Localize(description); }
             }
         }
 
