@@ -43,20 +43,20 @@ public partial class CarouselMenu
 
 	private bool m_Locked;
 
-	private float m_MaxScale;
+	public float m_MaxScale;
 
 	[SerializeField]
 	private RectTransform[] m_MenuElements;
 
-	private float m_MinScale;
+	public float m_MinScale;
 
 	private float m_ScaleExponent;
 
 	private UnityEngine.Events.UnityAction<int> m_ScrollCompleteAction;
 
-	private float m_Spacing;
+	public float m_Spacing;
 
-	private float m_SpacingAdjustment;
+	public float m_SpacingAdjustment;
 
 	private bool m_Stopped;
 

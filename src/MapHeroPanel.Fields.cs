@@ -59,7 +59,7 @@ public partial class MapHeroPanel
 	private Core.UI.ButtonBehaviour m_InfoButton;
 
 	[SerializeField]
-	private Vector3 m_InitialTouchPosition;
+	private Vector2 m_InitialTouchPosition;
 
 	private bool m_IsSelected;
 

@@ -242,7 +242,7 @@ public partial class SideQuestListItem : MonoBehaviour {
     // sets the slot button graphics with the character data
     public void SetCharacterSlot(int classID, int slot, bool desaturate = false )
     {
-        slotData[slot].SimpleSetUp(classID);
+        slotData[slot].SimpleSetUp(classID, 0);
         slotData[slot].m_HeroPower.transform.parent.gameObject.SetActive(false);
         slotData[slot].m_CharacterPortrait.m_RarityImage.gameObject.SetActive(true);
         slotData[slot].m_CharacterPortrait.m_iconPlus.gameObject.SetActive(false);

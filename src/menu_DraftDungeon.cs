@@ -505,7 +505,7 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 
 	public void ButtonClaimFloorReward()
 	{
-		GSDraftDungeonFloor gsdraftDungeonFloor = Singleton<DraftDungeonManager>.Instance.ClaimFloorReward(new Action<ServerObj_Response>(this.OnRewardClaimed));
+		GSDraftDungeonReward gsdraftDungeonFloor = Singleton<DraftDungeonManager>.Instance.ClaimFloorReward(new Action<ServerObj_Response>(this.OnRewardClaimed));
 		// A non-null floor means the claim request was sent. The overlay is closed later by
 		// OnRewardClaimed or EndRewardSequence.
 		if (gsdraftDungeonFloor != null)
@@ -514,7 +514,7 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 			return;
 		}
 		this.FloorRewardsDone();
-		global::Debug.LogError("menu_DraftDungeon.ButtonClaimFloorReward() No rewards for floor", null);
+		Debug.LogError("menu_DraftDungeon.ButtonClaimFloorReward() No rewards for floor", null);
 	}
 
 	private void OnRewardClaimed(ServerObj_Response response)
@@ -523,7 +523,7 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		if ((response.curAdded == null || response.curAdded.Length == 0) && (response.itemsAdded == null || response.itemsAdded.Length == 0))
 		{
 			this.FloorRewardsDone();
-			global::Debug.LogError("menu_DraftDungeon.OnRewardClaimed() Server did not give weekly rewards", null);
+			Debug.LogError("menu_DraftDungeon.OnRewardClaimed() Server did not give weekly rewards", null);
 			return;
 		}
 		this.m_Reward = response;

@@ -262,8 +262,8 @@ public partial class menu_DraftDungeonBattleSelect : MonoBehaviour
 			UIDesaturater.SetDesaturated(m_NextUp2.gameObject, true);
 		}
 
-		ZoopAnimation.ForceZoop(m_CharacterPortraitOne.gameObject);
-		ZoopAnimation.ForceZoop(m_CharacterPortraitTwo.gameObject);
+		ZoopAnimation.ForceZoop(m_CharacterPortraitOne.gameObject, true);
+		ZoopAnimation.ForceZoop(m_CharacterPortraitTwo.gameObject, true);
 
 		gameObject.SetActive(true);
 	}

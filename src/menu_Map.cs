@@ -277,7 +277,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, num);
 			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, num2);
 			s_SelectedDifficulty = num3;
-			m_LocationCarousel.ScrollToIndex(num, instantScroll: true);
+			m_LocationCarousel.ScrollToIndex(num, true);
 		}
 		else if (s_SelectedDifficulty != num3)
 		{
@@ -326,7 +326,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, num);
 			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, num2);
 			s_SelectedDifficulty = 0;
-			m_LocationCarousel.ScrollToIndex(num, instantScroll: true);
+			m_LocationCarousel.ScrollToIndex(num, true);
 		}
 		else if (s_SelectedDifficulty != 0)
 		{
@@ -514,7 +514,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 	{
 		if (GetBattleID() > 0)
 		{
-			ZoopAnimation.StartZoop(m_QuickLoot, setActive: true);
+			ZoopAnimation.StartZoop(m_QuickLoot, true);
 			m_QuickLoot.GetComponent<DB.SubMenu_QuickLoot>().Setup();
 		}
 	}
@@ -571,7 +571,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 			for (int l = 0; l < m_DifficultyButtons.Length; l++)
 			{
 				m_DifficultyButtons[l].glowImg.SetActive(l == s_SelectedDifficulty);
-				m_DifficultyButtons[l].desaturator.SetGreyscaled(greyscaled: false);
+				m_DifficultyButtons[l].desaturator.SetGreyscaled(false);
 			}
 		}
 		// Set before the schedule work, so ReSetupOnEnabled can run even if a story popup starts
@@ -597,7 +597,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 				DB.StoryDB.BattleStory battleStory = DB.StoryDB.ByID(invasionEvent.storyId);
 				if (battleStory != null && !BlitzHelper.currentUser.HasKey(battleStory.hideKey))
 				{
-					VillageManager.Instance.SetTopVisible(visible: false, bReadout: true, bEnergy: true, bAddMony: true, bAddCrys: true, bAddStam: true, bAddEnergy: true, bReroll: false, bReset: false, bCancelBreak: false, ReadoutEvent.ReadoutCategory.defaulted);
+					VillageManager.Instance.SetTopVisible(false, true, true, true, true, true, true, false, false, false, ReadoutEvent.ReadoutCategory.defaulted);
 					StartCoroutine(PlayStory(battleStory));
 					break;
 				}
@@ -682,7 +682,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 			for (int i = 0; i < m_DifficultyButtons.Length; i++)
 			{
 				m_DifficultyButtons[i].glowImg.SetActive(i == s_SelectedDifficulty);
-				m_DifficultyButtons[i].desaturator.SetGreyscaled(greyscaled: false);
+				m_DifficultyButtons[i].desaturator.SetGreyscaled(false);
 			}
 		}
 		return result;
@@ -715,7 +715,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 		{
 			mapLocation.Update(s_SelectedDifficulty);
 		}
-		VillageManager.Instance.SetBottomVisible(visible: false);
+		VillageManager.Instance.SetBottomVisible(false);
 		m_ProgressBar.fillAmount = m_DestProgress;
 		Singleton<LoadingManager>.Instance.HideSmallLoad();
 		// A first-time tutorial story takes priority; the village map story is checked only when
@@ -782,7 +782,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 					ValidateDifficulty();
 					m_Locations[i].m_ListItem.SetDarkened(darkened: true);
 					m_LocationCarousel.Unlock();
-					m_LocationCarousel.ScrollToIndex(i, instantScroll: false, UnlockLocation);
+					m_LocationCarousel.ScrollToIndex(i, false, UnlockLocation);
 					// The carousel is locked only while it still has to move; the scroll callback
 					// sets m_CarouselReady, and Update then unlocks it.
 					if (i != m_LocationCarousel.GetCurrentIndex())
@@ -795,7 +795,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 		}
 		// With no stored value the default is index 0.
 		int int2 = BlitzPlayerPrefs.GetInt(LAST_SELECTED_LOCATION_PREFKEY);
-		m_LocationCarousel.ScrollToIndex(int2, instantScroll: false, ScrollComplete);
+		m_LocationCarousel.ScrollToIndex(int2, false, ScrollComplete);
 		if (int2 != m_LocationCarousel.GetCurrentIndex())
 		{
 			m_LocationCarousel.Lock();
@@ -825,7 +825,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 		}
 		if (VillageManager.Instance != null)
 		{
-			VillageManager.Instance.SetBottomVisible(visible: true);
+			VillageManager.Instance.SetBottomVisible(true);
 		}
 		base.OnDisable();
 	}
@@ -877,7 +877,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 				{
 					m_DifficultyButtons[i].glowImg.SetActive(value: false);
 					m_DifficultyButtons[i].lockImg.SetActive(value: true);
-					m_DifficultyButtons[i].desaturator.SetGreyscaled(greyscaled: true);
+					m_DifficultyButtons[i].desaturator.SetGreyscaled(true);
 					if (flag2)
 					{
 						m_DifficultyButtons[i].button.interactable = false;
@@ -908,7 +908,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 			if (flag && !flag2 && m_DifficultyButtons != null)
 			{
 				m_DifficultyButtons[i].lockImg.SetActive(value: false);
-				m_DifficultyButtons[i].desaturator.SetGreyscaled(greyscaled: false);
+				m_DifficultyButtons[i].desaturator.SetGreyscaled(false);
 			}
 		}
 		// Clamped to at least 1 so a location with no missions shows 0 percent instead of dividing
@@ -1016,7 +1016,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 		if (m_TutorialGlowMap.activeInHierarchy && !IntroTutorialManager.isTutorial)
 		{
 			m_TutorialGlowMap.SetActive(value: false);
-			VillageManager.Instance.SetTopVisible(visible: true, bReadout: false, bEnergy: false, bAddMony: false, bAddCrys: false, bAddStam: false, bAddEnergy: false, bReroll: false, bReset: false, bCancelBreak: false, ReadoutEvent.ReadoutCategory.defaulted);
+			VillageManager.Instance.SetTopVisible(true, false, false, false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted);
 		}
 		m_OpenHeroPickerButton.interactable = (m_SelectedMission >= 0);
 		if (IntroTutorialManager.isTutorial && !UITutorialStateHandler.IsEnabled(m_OpenHeroPickerButton.gameObject))
@@ -1055,20 +1055,20 @@ public partial class menu_Map : GameMenu, IGameMenu
 			{
 				m_QuickToolTip.SetActive(value: false);
 				m_QuickButton.GetComponent<Button>().interactable = true;
-				m_QuickButton.GetComponent<UIDesaturater>().SetGreyscaled(greyscaled: false);
+				m_QuickButton.GetComponent<UIDesaturater>().SetGreyscaled(false);
 			}
 			else
 			{
 				m_QuickToolTip.SetActive(value: true);
 				m_QuickButton.GetComponent<Button>().interactable = false;
-				m_QuickButton.GetComponent<UIDesaturater>().SetGreyscaled(greyscaled: true);
+				m_QuickButton.GetComponent<UIDesaturater>().SetGreyscaled(true);
 			}
 		}
 		else
 		{
 			m_QuickToolTip.SetActive(value: false);
 			m_QuickButton.GetComponent<Button>().interactable = false;
-			m_QuickButton.GetComponent<UIDesaturater>().SetGreyscaled(greyscaled: true);
+			m_QuickButton.GetComponent<UIDesaturater>().SetGreyscaled(true);
 		}
 	}
 
@@ -1089,8 +1089,8 @@ public partial class menu_Map : GameMenu, IGameMenu
 	{
 		if (VillageManager.Instance != null)
 		{
-			VillageManager.Instance.SetBottomVisible(visible: false);
-			VillageManager.Instance.SetTopVisible(visible: true, bReadout: false, bEnergy: false, bAddMony: false, bAddCrys: false, bAddStam: false, bAddEnergy: false, bReroll: false, bReset: false, bCancelBreak: false, ReadoutEvent.ReadoutCategory.defaulted);
+			VillageManager.Instance.SetBottomVisible(false);
+			VillageManager.Instance.SetTopVisible(true, false, false, false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted);
 		}
 	}
 }

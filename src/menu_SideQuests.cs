@@ -423,7 +423,7 @@ public partial class menu_SideQuests : GameMenu, IGameMenu
                 AnalyticsManager.Instance.DoSideQuestStart(userSideQuest, unitIDs);
                 if (resp != null && resp.success)
                 {
-                    this.teamSelect.ClearUnitIDs();
+                    teamSelect.ClearUnitIDs();
                     ClickedProgressButton(true, true);
                 }
                 else
