@@ -14,7 +14,35 @@ public class GSTowerFloor : GSStaticData<GSTowerFloor>
 	public string m_BattleRewardItemMpNameID;
 
 	[JsonProperty("restrictions")]
-	public string[] m_Restrictions = new string[0];
+	private string[] m_RestrictionStrings = new string[0];
+
+	[JsonIgnore]
+	private CharacterRestriction[] m_ParsedRestrictions;
+
+	// The hero restrictions of the floor, read from their restriction strings once.
+	[JsonIgnore]
+	public CharacterRestriction[] m_Restrictions
+	{
+		get
+		{
+			if (m_ParsedRestrictions == null)
+			{
+				List<CharacterRestriction> restrictions = new List<CharacterRestriction>();
+				foreach (string restriction in m_RestrictionStrings)
+				{
+					CharacterRestriction parsed = CharacterRestriction.FromRestrictionString(restriction);
+					if (parsed != null)
+					{
+						restrictions.Add(parsed);
+					}
+				}
+
+				m_ParsedRestrictions = restrictions.ToArray();
+			}
+
+			return m_ParsedRestrictions;
+		}
+	}
 
 	[JsonProperty("tooltipID")]
 	public string m_TooltipID;

@@ -263,7 +263,7 @@ public partial class SideQuestFrame : MonoBehaviour {
 		if (speedUpButtonCb != null) {
 				// Returns before any skip if the user lacks the gold; the purchase popup is shown
 				// in that case.
-				if (!BlitzHelper.currentUser.UserHasResources (LocalUser.UserResoureType.gold, (int)cost, showPurchaseCurrencyPopup: true))
+				if (!BlitzHelper.currentUser.UserHasResources (LocalUser.UserResoureType.gold, (int)cost, true))
 					return;
 
 				DB.SideQuestDB.SideQuest sq = DB.SideQuestDB.GetSideQuestById (currentUserSideQuest.sideQuestID);

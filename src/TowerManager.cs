@@ -198,7 +198,7 @@ public class TowerManager : Singleton<TowerManager>
 		{
 			// Subscribing only when VipManager already exists means this manager misses tier
 			// changes if VipManager is created later.
-			Singleton<VipManager>.Instance.OnTierChanged += OnVipTierChanged;
+			VipManager.OnTierChanged += OnVipTierChanged;
 		}
 	}
 
@@ -206,7 +206,7 @@ public class TowerManager : Singleton<TowerManager>
 	{
 		if (Singleton<VipManager>.Instance != null)
 		{
-			Singleton<VipManager>.Instance.OnTierChanged -= OnVipTierChanged;
+			VipManager.OnTierChanged -= OnVipTierChanged;
 		}
 
 		base.OnDestroy();

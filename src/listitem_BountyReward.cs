@@ -21,7 +21,7 @@ public class listitem_BountyReward : MonoBehaviour
 	[NonSerialized] public bool m_WorldReward;
 	[NonSerialized] public BountyEvent m_BountyEvent;
 	[NonSerialized] public GSBountyEventGoal m_StaticBountyEventGoal;
-	[NonSerialized] public Item m_PrimaryRewardItem;
+	[NonSerialized] public GSItem m_PrimaryRewardItem;
 	[NonSerialized] public GSCharacter m_StaticCharacterReward;
 	[NonSerialized] public bool m_Collected;
 	[NonSerialized] public bool m_ReadyForColection;

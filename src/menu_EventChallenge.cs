@@ -390,7 +390,7 @@ public partial class menu_EventChallenge : EventMenu<ChallengeEvent>
         AudioManager.Instance.PlayButtonSound(AudioManager.ButtonType.START_BATTLE);
 
         // Setup a battle! Start battle resource, grab battle, go to level - ServerManagerStart battle
-        List<int> heroIds = heroPicker.GetSelectedUnits();
+        int[] heroIds = heroPicker.GetSelectedUnits();
 
         // -1 marks an empty hero slot and is skipped.
         List<Character> charList = heroIds.Where(id => id != -1).Select(id => BlitzHelper.currentUser.units[id]).ToList();

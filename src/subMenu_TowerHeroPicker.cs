@@ -319,11 +319,11 @@ public partial class subMenu_TowerHeroPicker : SubMenu, IGameMenu
                     // previous result; borrowed units are not in that dictionary.
                     if (restriction.RestrictionType == CharacterRestrictionType.Affinity)
                     {
-                        Character character = null;
-                        BlitzHelper.currentUser.units.TryGetValue(selectedUnitID, out character);
-                        if (character != null)
+                        Character selectedUnit = null;
+                        BlitzHelper.currentUser.units.TryGetValue(selectedUnitID, out selectedUnit);
+                        if (selectedUnit != null)
                         {
-                            if (character.affinity != restriction.RestrictionID)
+                            if (selectedUnit.affinity != restriction.RestrictionID)
                             {
                                 restrictionConditionMet = false;
                             }

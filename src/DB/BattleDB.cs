@@ -163,6 +163,22 @@ namespace DB
             return null;
         }
 
+        // The battles of a zone at every difficulty, in play order.
+        public static List<BattleDBItem> GetBattlesInZone(int zoneID)
+        {
+            List<BattleDBItem> battles = new List<BattleDBItem>();
+            foreach (BattleDBItem battle in GetAllBattles().Values)
+            {
+                if (battle.zoneID == zoneID)
+                {
+                    battles.Add(battle);
+                }
+            }
+
+            battles.Sort((x, y) => x.order.CompareTo(y.order));
+            return battles;
+        }
+
         // The battles of a zone at one difficulty, in play order.
         public static List<BattleDBItem> GetBattlesInZone(int zoneID, int difficulty)
         {
