@@ -84,7 +84,7 @@ public partial class listItem_EventRewards : MonoBehaviour
 
                                         // Currency entries use the currency sprite; everything
                                         // else uses the item's own art.
-                                        if(qc.currencyType != Currency.EQCurrencyType.None)
+                                        if(qc.currencyType != LocalUser.CurrencyEnum.none)
                                         {
                                                 ir = listItem_HorizontalReward.InstantiateAsGeneric(DB.ItemDB.CurrencySpritePath(qc.currencyType), minQC, qc.item, -1);
                                         }

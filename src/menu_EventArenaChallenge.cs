@@ -84,7 +84,7 @@ public class menu_EventArenaChallenge : EventMenu
 			return;
 		}
 
-		StoreDB.StoreObj obj = StoreDB.GetStoreItem(m_ButtonItems[index].storeItemID);
+		GSStoreItems obj = StoreDB.GetStoreItem(m_ButtonItems[index].storeItemID);
 		if (obj == null)
 		{
 			Debug.LogError("menu_EventArenaChallenge.ClickStoreButton: id \"" + m_ButtonItems[index].storeItemID + "\" is an invalid store item id.");
