@@ -36,7 +36,7 @@ public class EventChallengeTooltip : MonoBehaviour
         RectTransform t = (RectTransform)transform;
         t.anchoredPosition = Vector2.zero;
 
-		Rect selfRect = t.ScreenRectForRectTransform(null);
+		Rect selfRect = Core.Util.ScreenRectForRectTransform(t, null);
 		// Clamps the screen rect so it fits on screen, e.g. x=-30 becomes 0, and moves the anchor
 		// by the same offset.
 		Rect offsetRect = new Rect(

@@ -37,7 +37,7 @@ public partial class RewardSequenceRaidEvent : MonoBehaviour
         }
 
         // Reward animation.
-        m_RewardsAnimation.Initialize(response);
+        m_RewardsAnimation.Initialize(response, 0);
 
         // Animations..
         m_BannerAnimationSequence.SpineEvent += OnSpineEvent;

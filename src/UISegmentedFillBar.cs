@@ -136,7 +136,7 @@ public partial class UISegmentedFillBar : MonoBehaviour
 	private void Update()
 	{
 		// The fill animation waits while this object is zooping and always lasts one second.
-		if (m_UsingCoroutine && !gameObject.CheckForZoop() && m_Timer < 1f)
+		if (m_UsingCoroutine && !ZoopAnimation.CheckForZoop(gameObject) && m_Timer < 1f)
 		{
 			m_Timer = Mathf.Clamp01(m_Timer + Time.deltaTime);
 			float intermediary = m_EndingValue - m_StartingValue;

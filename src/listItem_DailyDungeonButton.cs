@@ -44,7 +44,7 @@ public class listItem_DailyDungeonButton : MonoBehaviour
         bool isSelected = Core.Str.Equals(m_Dungeon.id, selectedDungeon.id);
         m_SelectedImage.gameObject.SetActive(isSelected);
         m_ButtonImage.gameObject.SetActive(!isSelected);
-        m_InactiveImage.SetBaseColor(isSelected ? ColorConstants.invalidRed : Color.white);
+        UITintable.SetBaseColor(m_InactiveImage, isSelected ? ColorConstants.invalidRed : Color.white);
 
         GSDailyDungeon currentDungeon = Singleton<DailyDungeonManager>.Instance.GetCurrentDungeon(true);
         string currentId = currentDungeon != null ? currentDungeon.id : Core.Str.EMPTY;
