@@ -103,4 +103,9 @@ public class ArenaChallengeEvent : GSArenaChallengeEvent, ISchedulable
     }
 
     #endregion
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Arena Challenge Events
+	}
 }

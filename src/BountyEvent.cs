@@ -220,4 +220,9 @@ public class BountyEvent : GSBountyEvent, ISchedulable
 			return this.InfoTooltipID;
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Bounty Events
+	}
 }

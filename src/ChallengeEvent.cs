@@ -75,4 +75,9 @@ public class ChallengeEvent : GSChallengeEvent, ISchedulable
 			break;
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Challenge Events
+	}
 }

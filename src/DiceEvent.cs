@@ -43,4 +43,9 @@ public class DiceEvent : GSDiceEvent, ISchedulable
 			linked[0].BadgeClicked();
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Dice Events
+	}
 }

@@ -55,4 +55,9 @@ public class ExpEvent : GSExpEvent, ISchedulable
 			linked[0].BadgeClicked();
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Exp Events
+	}
 }

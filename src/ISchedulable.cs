@@ -16,4 +16,7 @@ public interface ISchedulable
 	void MarkSeen();
 	bool BadgeVisible();
 	void BadgeClicked();
+
+	// Called each time the schedule hands the event out for the current date.
+	void CreatePhaseMessage();
 }

@@ -80,4 +80,9 @@ public class InvasionEvent : GSInvasionEvent, ISchedulable
 			invasionEvent.progress.searched_battles.Add(battle.name);
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Invasion Events
+	}
 }

@@ -230,4 +230,9 @@ public class ProgressionEvent : GSProgressionEvent, ISchedulable
 	{
 		return GetGoalsNeedingCollection().Count > 0;
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Progression Events
+	}
 }

@@ -150,4 +150,9 @@ public class RaidEvent : GSRaidEvent, ISchedulable
 			menu_EventRaid.OpenMenu(this);
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Raid Events
+	}
 }

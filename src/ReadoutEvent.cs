@@ -41,4 +41,9 @@ public class ReadoutEvent : GSReadoutEvent, ISchedulable
 	public void BadgeClicked()
 	{
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Readout Events
+	}
 }

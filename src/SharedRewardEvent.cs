@@ -128,4 +128,9 @@ public class SharedRewardEvent : GSSharedRewardEvent, ISchedulable
 			return this.InfoTooltipID;
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Shared Reward Events
+	}
 }

@@ -47,4 +47,9 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 			menu_EventTournament.OpenMenu(this);
 		}
 	}
+
+	public void CreatePhaseMessage()
+	{
+		// no phase message for Tournament Events
+	}
 }
