@@ -50,6 +50,7 @@ public partial class CarouselMenu
 
 	public float m_MinScale;
 
+	[SerializeField]
 	private float m_ScaleExponent;
 
 	private UnityEngine.Events.UnityAction<int> m_ScrollCompleteAction;

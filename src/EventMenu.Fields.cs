@@ -45,6 +45,7 @@ public partial class EventMenu<T>
 	[SerializeField]
 	private Text m_CharacterRulesTitle;
 
+	[SerializeField]
 	protected bool m_CollectingRewards;
 
 	[SerializeField]

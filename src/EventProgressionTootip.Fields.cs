@@ -35,6 +35,7 @@ public partial class EventProgressionTootip
 
 	private GSTooltip m_Tooltip;
 
+	[SerializeField]
 	private float m_YOffset;
 
 	[SerializeField]

@@ -32,6 +32,7 @@ public partial class EventRaidProgressTracker
 	[SerializeField]
 	private List<listItem_EventRaidReward> m_RewardItems = new List<listItem_EventRaidReward>();
 
+	[SerializeField]
 	private float m_SliderAnimationDuration;
 
 	[SerializeField]

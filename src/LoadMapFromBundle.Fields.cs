@@ -7,7 +7,9 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class LoadMapFromBundle
 {
+	[SerializeField]
 	private string m_MapBundlePath;
 
+	[SerializeField]
 	private string m_MapPrefabName;
 }

@@ -9,8 +9,10 @@ public partial class ScaleBounce
 {
 	public Transform[] m_TargetTransforms;
 
+	[SerializeField]
 	private float scaleSize;
 
+	[SerializeField]
 	private float speed;
 
 	private float timer;

@@ -52,13 +52,11 @@ public partial class SideQuestFrame
 	[SerializeField]
 	private List<Text> m_EventTexts = new List<Text>();
 
-	[SerializeField]
-	private Button openChestButton;
+	public Button openChestButton;
 
 	public System.Action<ServerObjects.UserSideQuest, string> openChestButtonCb;
 
-	[SerializeField]
-	private Button pickQuestButton;
+	public Button pickQuestButton;
 
 	public System.Action<int> pickQuestButtonCb;
 
@@ -80,8 +78,7 @@ public partial class SideQuestFrame
 
 	public int slotNumber;
 
-	[SerializeField]
-	private Button speedUpButton;
+	public Button speedUpButton;
 
 	public System.Action<int> speedUpButtonCb;
 
@@ -93,5 +90,5 @@ public partial class SideQuestFrame
 	[SerializeField]
 	private Text timeLeftText;
 
-	private int tutorialFixedcost;
+	public int tutorialFixedcost = -1;
 }

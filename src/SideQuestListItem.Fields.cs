@@ -14,8 +14,7 @@ public partial class SideQuestListItem
 
 	public System.Action<ServerObjects.UserSideQuest> buttonClickCb;
 
-	[SerializeField]
-	private TooltipButton buttonGO;
+	public TooltipButton buttonGO;
 
 	[SerializeField]
 	private Image buttonImage;

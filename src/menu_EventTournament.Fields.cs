@@ -65,5 +65,6 @@ public partial class menu_EventTournament
 	[SerializeField]
 	private Text m_WinStreak;
 
+	[SerializeField]
 	private bool m_showingMainPhase;
 }

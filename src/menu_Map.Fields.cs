@@ -19,6 +19,7 @@ public partial class menu_Map
 
 	private bool isReady;
 
+	[SerializeField]
 	private bool isTutorialScrolling;
 
 	private bool m_CarouselIsMoving;

@@ -79,5 +79,6 @@ public partial class submenu_sideQuestTeamSelect
 	[SerializeField]
 	private Gradient successGradient;
 
+	[SerializeField]
 	private bool tutorialLock;
 }

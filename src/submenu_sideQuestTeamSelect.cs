@@ -12,7 +12,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
     /// INVALID_ID marks an empty entry in m_SelectedUnits. Panels use a unit ID of 0 for an empty
     /// slot instead.
     /// </summary>
-    private static int INVALID_ID = -1;
+    public static int INVALID_ID = -1;
     private static int MIN_UNITS = 1;
     private static int MAX_UNITS = 6;
     private static int MAX_SELECTABLE_UNITS = 6;
