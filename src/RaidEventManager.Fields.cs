@@ -7,9 +7,9 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class RaidEventManager
 {
-	public Dictionary<string, RaidEventData> m_EventData;
+	private Dictionary<string, RaidEventData> m_EventData;
 
 	private Dictionary<string, GSRaidEventPhase.TitanPhase> m_Phases;
 
-	public float m_Timer;
+	private float m_Timer;
 }
