@@ -3,5 +3,5 @@ public class GSDraftDungeonFloor : GSStaticData<GSDraftDungeonFloor>
 {
 	public string floorName;
 	public string rewardType;
-	public int mapID;
+	public string mapID;
 }
