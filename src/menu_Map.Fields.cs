@@ -7,11 +7,19 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class menu_Map
 {
+	public static bool s_PlayingIslandUnlockSequence;
+
+	public static int s_SelectedDifficulty;
+
+	[SerializeField]
+	private GameObject Background;
+
 	[SerializeField]
 	private Canvas canvas;
 
 	private bool isReady;
 
+	[SerializeField]
 	private bool isTutorialScrolling;
 
 	private bool m_CarouselIsMoving;
@@ -33,7 +41,7 @@ public partial class menu_Map
 	private subMenu_HeroPicker m_HeroPicker;
 
 	[SerializeField]
-	private GameObject m_HeroPickerPrefab;
+	private subMenu_HeroPicker m_HeroPickerPrefab;
 
 	[SerializeField]
 	private GameObject m_LeftArrow;
@@ -84,10 +92,6 @@ public partial class menu_Map
 
 	[SerializeField]
 	private Text m_TxtStamCost2;
-
-	public bool s_PlayingIslandUnlockSequence;
-
-	public int s_SelectedDifficulty;
 
 	[SerializeField]
 	private CanvasScaler scaler;
