@@ -15,6 +15,7 @@ public partial class AudioManager
 		SELECT_ENEMY,
 		TABSWITCH,
 		TOGGLE,
-		NOTIFICATION
+		NOTIFICATION,
+		NO_SOUND
 	}
 }

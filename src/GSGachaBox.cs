@@ -36,6 +36,10 @@ public class GSGachaBox : GSStaticData<GSGachaBox>
 	[JsonProperty("resettable")]
 	public int Resettable;
 
+	// The reward sequence box skin (a RewardSequenceScreen.Skintype name) and the card's spine animation.
+	public string sequenceBox;
+	public string spineAnimation;
+
 	public string backgroundImage;
 	public string backsplashImage;
 	public string bannerColorHex;
@@ -132,6 +136,11 @@ public class GSGachaBox : GSStaticData<GSGachaBox>
 		int count = 0;
 		user.items.TryGetValue(CostItem, out count);
 		return count;
+	}
+
+	public bool CanAfford()
+	{
+		return GetCostOwnedAmount() >= Cost;
 	}
 
 	public void SetTooltip(TooltipButton tooltip)

@@ -18,7 +18,7 @@ public partial class PlaySFXButton : MonoBehaviour
     void PlaySound()
     {
         // NO_SOUND buttons are hooked but stay silent.
-        if (buttonType != ButtonSoundType.NO_SOUND)
+        if (buttonType != AudioManager.ButtonType.NO_SOUND)
         {
             Singleton<AudioManager>.Instance.PlayButtonSound(buttonType);
         }

@@ -12,4 +12,10 @@ public static class TransformExtensions
             transform.GetChild(i).ApplyRecursively(action);
         }
     }
+
+    // Whether the other transform is this one or lies below it.
+    public static bool IsTransformMyChild(this Transform transform, Transform other)
+    {
+        return other != null && other.IsChildOf(transform);
+    }
 }

@@ -28,7 +28,7 @@ public partial class listItem_Card : MonoBehaviour
         m_Diff = !canAfford ? m_Data.Cost : 0;
         if (!canAfford)
         {
-            m_Diff -= curCost;
+            m_Diff -= (int)curCost;
         }
 
         for (int i = 0; i < m_CardBack.Length; i++)
@@ -71,7 +71,7 @@ public partial class listItem_Card : MonoBehaviour
                 m_Diff = !canAfford ? m_Data.Cost : 0;
                 if (!canAfford)
                 {
-                    m_Diff -= owned;
+                    m_Diff -= (int)owned;
                 }
                 // The purchase itself is passed as the retry action, so a successful top-up
                 // re-enters this method and checks affordability again. Item costs pass 0 as the

@@ -44,7 +44,7 @@ public partial class menu_ExpItems : SubMenu
 				continue;
 			}
 
-			if (item.category != (int)ItemDB.ItemCategory.EXP_POTION)
+			if (item.category != (int)ItemCategory.EXP_POTION)
 				continue;	// Only list experience crystals.
 			
 			//Check if we need only show the EXP items for the selected unit (for hero experience).

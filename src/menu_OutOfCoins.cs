@@ -19,7 +19,7 @@ public partial class menu_OutOfCoins : GameMenu, IGameMenu
     public void Setup(int amount)
     {
         // Determine the amount of coins left we need
-        m_MissingCoins = amount - (int)CurrencyManager.getCurrency(CurrencyTypes.coins);
+        m_MissingCoins = amount - (int)CurrencyManager.getCurrency(LocalUser.CurrencyEnum.coins);
 
         LocUtil.LocalizeAndAssignText(m_MessageText, "TXT_SCRIPTS_OutOfCurrency_CoinsMessage", ColorUtility.ToHtmlStringRGBA(ColorConstants.outOfResources), GameUtil.FormatNumber(m_MissingCoins));
 

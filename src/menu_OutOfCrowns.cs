@@ -10,7 +10,7 @@ public partial class menu_OutOfCrowns : GameMenu, IGameMenu
     public void Setup(int amount)
     {
         // Shortfall against the current crown balance; zero or negative if already enough.
-        m_MissingCrowns = amount - (int)CurrencyManager.getCurrency(CurrencyTypes.crowns);
+        m_MissingCrowns = amount - (int)CurrencyManager.getCurrency(LocalUser.CurrencyEnum.crowns);
 
         LocUtil.LocalizeAndAssignText(m_MessageText, "TXT_SCRIPTS_OutOfCurrency_CrownsMessage", ColorUtility.ToHtmlStringRGBA(ColorConstants.outOfResources), GameUtil.FormatNumber(m_MissingCrowns));
     }

@@ -10,7 +10,7 @@ public partial class menu_ReceiveRewards : GameMenu, IGameMenu
 	{
 		if (itemIDs != null && itemIDs.Count > 0)
 		{
-			VillageManager.Instance.OpenMenu<menu_ReceiveRewards>(VillageManager.MenuType.Menu_ReceiveRewards);
+			VillageManager.Instance.OpenMenu<menu_ReceiveRewards>(VillageManager.MenuType.Menu_ReceiveRewards, null);
 			menu_ReceiveRewards recRewardMenu = null;
 			float maxWaitTime = 5f;
 			// Waits up to about five seconds of frame time for the opened menu to exist, checking

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// The object zooped each time this one is enabled.
+public partial class AutoZoop
+{
+	public GameObject zoopTarget;
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// Colour helpers called on the UI objects themselves.
+public static class GraphicExtensions
+{
+	// Sets the graphic's untinted colour through UITintable, so the tints above it stay in effect.
+	public static void SetBaseColor(this Graphic graphic, Color color)
+	{
+		UITintable.SetBaseColor(graphic, color);
+	}
+
+	// The same colour with another alpha.
+	public static Color NewColor(this Color color, float alpha)
+	{
+		return Core.Util.NewColor(color, alpha);
+	}
+}

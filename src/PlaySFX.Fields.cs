@@ -1,0 +1,5 @@
+// The sound event played when the object starts.
+public partial class PlaySFX
+{
+	public string audioEvent;
+}
