@@ -52,6 +52,27 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("server_call_delay", "command", command, "seconds", seconds);
 	}
 
+	public void DoBattleStart(ServerObjects.ServerObj_Response response, string context, string mode, int battleID, List<int> heroIDs, int staminaCost)
+	{
+		Send("battle_start", "context", context, "mode", mode, "battle_id", battleID, "heroes", string.Join(",", heroIDs), "stamina_cost", staminaCost);
+	}
+
+	public void DoBattleEnd(ServerObjects.ServerObj_Response response, bool win, string context, int battleID = 0)
+	{
+		Send("battle_end", "win", win, "context", context, "battle_id", battleID);
+	}
+
+	// XP that a hero gained in battle with the share added by XP bonuses.
+	public void DieHeroXPApplied(Character unit, int expGained, float pctApplied, int battleID)
+	{
+		Send("hero_xp_applied", "unit_id", unit.unitID, "class_id", unit.classID, "exp_gained", expGained, "pct_applied", pctApplied, "battle_id", battleID);
+	}
+
+	public void DoTutorialStep(string step, int stepNumber)
+	{
+		Send("tutorial_step", "step", step, "step_number", stepNumber);
+	}
+
 	// The event's data from name/value pairs, with the area.
 	private void Send(string eventName, params object[] pairs)
 	{

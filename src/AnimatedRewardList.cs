@@ -161,10 +161,7 @@ public partial class AnimatedRewardList : MonoBehaviour
                     listItem_GenericItem.InstantiateAsCurrency(
                         currency_type,
                         BattleOverData.currencyGained[i].amount,
-                        adjustToMax: true,
-						donntadjustByFriendShip: true,
-						ignoreAnimation: false,
-						prebonus: BattleOverData.GetBonusCurrencyAmount(currency_type));
+						bonusAmount: BattleOverData.GetBonusCurrencyAmount(currency_type));
 
                 genericItem.transform.SetParent(m_ItemRewardArea, false);
             }

@@ -485,7 +485,7 @@ public partial class RewardSequencePVE : MonoBehaviour
 
 	public void ButtonTowerShare()
 	{
-		UIDesaturater.SetDesaturated(m_TowerShareButton.gameObject, desaturate: true);
+		UIDesaturater.SetDesaturated(m_TowerShareButton.gameObject, desaturated: true);
 		m_TowerShareButton.interactable = false;
 		// Floor index is sent one-based from the zero-based previous floor index. The button is
 		// disabled first so the same team is not shared twice.

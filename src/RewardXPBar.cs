@@ -5,7 +5,7 @@ using Core;
 
 public partial class RewardXPBar : MonoBehaviour
 {
-	static float BASE_ANIMATION_DURATION = 1.3f;
+	public static float BASE_ANIMATION_DURATION = 1.3f;
 	static float MAX_ANIMATION_DURATION = 5.0f;
 	static float ADDITIONAL_DURATION_PER_LEVEL = 0.5f;
 	static float MAX_FILL_AMOUNT = 0.98f;

@@ -59,7 +59,7 @@ public class ZoopAnimation : MonoBehaviour
       }
    }
 
-   public static void ForceZoop(GameObject gameObject, bool active, Action onComplete = null) {
+   public static void ForceZoop(GameObject gameObject, bool active = true, Action onComplete = null) {
       ZoopAnimation component = gameObject.GetComponent<ZoopAnimation>();
       if(component == (UnityEngine.Object)null) {
          if(onComplete != null) {
@@ -109,7 +109,7 @@ public class ZoopAnimation : MonoBehaviour
       this.ZoopEvent(active, ZOOP_DURATION, ZOOP_SCALE, active?DEFAULT_CURVE_IN:DEFAULT_CURVE_OUT, forceReAnimate);
    }
 
-   public void ZoopEvent(bool active, float zoopDuration, float zoopScale, AnimationCurve curve, bool forceReAnimate) {
+   public void ZoopEvent(bool active, float zoopDuration, float zoopScale, AnimationCurve curve, bool forceReAnimate = false) {
       if((!this.m_IsZooping || this.m_ActiveAfterZoop != active) && (forceReAnimate || this.m_IsZooping || this.gameObject.activeSelf != active)) {
          this.EndCurrentZoop(true);
          UIButtonBloop.StopBlooping(this.gameObject);
