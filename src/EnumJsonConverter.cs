@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using Core;
+using UnityEngine;
 
 /// <summary>
 /// Enum converter for use in Json serialization/deserialization.

@@ -2,6 +2,9 @@
 [System.Serializable]
 public class GSContextualTooltip : GSStaticData<GSContextualTooltip>
 {
+	// The GSTooltip that explains it.
+	public string tooltipID;
+
 	// Null when the effect has no tooltip.
 	public static GSContextualTooltip GetContextualTooltipByID(string id)
 	{

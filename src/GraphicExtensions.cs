@@ -10,6 +10,12 @@ public static class GraphicExtensions
 		UITintable.SetBaseColor(graphic, color);
 	}
 
+	// Greys out the object and what is under it, or gives it back its colours.
+	public static void SetDesaturated(this GameObject gameObject, bool desaturated)
+	{
+		UIDesaturater.SetDesaturated(gameObject, desaturated);
+	}
+
 	// The same colour with another alpha.
 	public static Color NewColor(this Color color, float alpha)
 	{

@@ -120,6 +120,90 @@ public class QuestManager : Singleton<QuestManager>
 		m_EnemyDamage.Clear();
 	}
 
+	// Quick looting and guild donations can complete goals: the goals are fetched again.
+	public void OnBattleQuickLooted(int battleID)
+	{
+		RefreshQuestList();
+	}
+
+	public void OnGuildDonated()
+	{
+		RefreshQuestList();
+	}
+
+	public delegate void questCollected(ActiveQuest activeQuest);
+	public static event questCollected onQuestCollected;
+
+	// The daily goals that show: those with goal data whose time has not run out.
+	public List<ActiveQuest> GetVisibleQuests()
+	{
+		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.activeQuests == null)
+		{
+			return new List<ActiveQuest>();
+		}
+		return BlitzHelper.currentUser.activeQuests.Where(q => string.IsNullOrEmpty(q.achievementID) && q.IsVisible()).ToList();
+	}
+
+	// The achievements that show: those with achievement data.
+	public List<ActiveQuest> GetVisibleAchievements()
+	{
+		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.activeQuests == null)
+		{
+			return new List<ActiveQuest>();
+		}
+		return BlitzHelper.currentUser.activeQuests.Where(q => !string.IsNullOrEmpty(q.achievementID) && q.GetQuestData() != null).ToList();
+	}
+
+	// Fetches the goals again, tells the listeners of new ones, then calls back.
+	public void RefreshQuestList(Action onRefreshed = null)
+	{
+		ServerManager.Instance.SendMSG_getDailyQuests(response =>
+		{
+			UpdateNotifications(GetNewQuests());
+			if (onRefreshed != null)
+			{
+				onRefreshed();
+			}
+		});
+	}
+
+	// Claims the goal's rewards; the listeners hear of it before the caller gets the response.
+	public void CollectQuest(ActiveQuest activeQuest, Action<ServerObjects.ServerObj_Response> onCollected)
+	{
+		ServerManager.Instance.SendMSG_claimQuestReward(activeQuest.ID, response =>
+		{
+			if (onQuestCollected != null)
+			{
+				onQuestCollected(activeQuest);
+			}
+			if (onCollected != null)
+			{
+				onCollected(response);
+			}
+		});
+	}
+
+	public void RemoveQuest(ActiveQuest activeQuest)
+	{
+		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.activeQuests == null)
+		{
+			return;
+		}
+		BlitzHelper.currentUser.activeQuests = BlitzHelper.currentUser.activeQuests.Where(q => q != activeQuest).ToArray();
+	}
+
+	// Sets the progress of the given goals here and on the server.
+	public void TutorialProgressActiveQuests(Dictionary<ActiveQuest, int> progress)
+	{
+		List<ServerManager.GoalProgressObj> goals = new List<ServerManager.GoalProgressObj>();
+		foreach (KeyValuePair<ActiveQuest, int> pair in progress)
+		{
+			pair.Key.progress = pair.Value;
+			goals.Add(new ServerManager.GoalProgressObj(pair.Key.ID, pair.Value));
+		}
+		ServerManager.Instance.SendMSG_setDailyGoalProgress(goals.ToArray());
+	}
+
 	private HashSet<int> SeenQuestIDs()
 	{
 		if (m_SeenQuestIDs == null)

@@ -14,7 +14,7 @@ public partial class RewardTooltip
 		public int maxquantity;
 	}
 
-	public GameObject m_MainPanel;
+	public ZoopAnimation m_MainPanel;
 	public Text headerText;
 	public GameObject pvpRewardListItemPrefab;
 	public Transform rewardSpawnPoint;

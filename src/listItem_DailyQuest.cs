@@ -104,8 +104,8 @@ public partial class listItem_DailyQuest : MonoBehaviour, ScrollBox2ListItem<Dai
 		}
 
 		AlertManager.AlertCategory questCategory = m_QuestData != null && m_QuestData.isAchievement != 0 ?
-			AlertManager.AlertCategory.Achievements : AlertManager.AlertCategory.DailyGoals;
-		NotificationHandler.SetAssociatedCategory(gameObject, questCategory);
+			AlertManager.AlertCategory.Achievement : AlertManager.AlertCategory.DailyGoal;
+		NotificationHandler.SetAssociatedCategory(gameObject, new[] { questCategory });
 		NotificationHandler.SetAssociatedID(gameObject, m_ActiveQuest.ID);
 	}
 

@@ -101,7 +101,7 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
     if (this.m_CachedCharacterReference == null)
       return;
     string image = this.m_CachedCharacterReference.image;
-    this.m_HeroTokenImage.SetSprite(image, false, (Material) null);
+    this.m_HeroTokenImage.SetSprite(image, false);
     ((Behaviour) this.m_HeroTokenMask).enabled = true;
     ((Behaviour) this.m_HeroTokenBG).enabled = true;
     ((Component) this.m_HeroTokenBG).gameObject.SetActive(true);

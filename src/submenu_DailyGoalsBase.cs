@@ -183,7 +183,7 @@ public abstract partial class submenu_DailyGoalsBase : MonoBehaviour
 
         // Clear post goal collected alerts
         AlertManager.AlertType alertType = AlertManager.AlertType.ActionAvailable;
-        AlertManager.AlertCategory alertCategory = activeQuest.GetQuestData().isAchievement == 1 ? AlertManager.AlertCategory.ACHIEVEMENT : AlertManager.AlertCategory.GOALS;
+        AlertManager.AlertCategory alertCategory = activeQuest.GetQuestData().isAchievement == 1 ? AlertManager.AlertCategory.Achievement : AlertManager.AlertCategory.DailyGoal;
         AlertManager.Get().ClearNotification(activeQuest.ID, alertType, alertCategory, true);
 
         m_IsCollecting = false;
@@ -245,7 +245,7 @@ public abstract partial class submenu_DailyGoalsBase : MonoBehaviour
         // Find all resource quests in update quest list
         bool IsResourceQuest(ActiveQuest q)
         {
-            return q.GetQuestData().goalType == (int)GOAL_TYPE.COLLECT;
+            return q.GetQuestData().goalType == (int)DB.QuestDB.GoalType.Collect;
         }
 
         List<ActiveQuest> potentialKeyQuests = m_ActiveQuests.FindAll(IsResourceQuest);

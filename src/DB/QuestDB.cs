@@ -28,6 +28,8 @@ namespace DB
             UseExp,
             BrawlComplete,
             BrawlChampion,
+            // Collecting an amount of a resource: the key goal shown above the list.
+            Collect,
         }
 
         [System.Serializable]

@@ -24,6 +24,7 @@ namespace DB
             public int heroCount;
             public float power;
             public int rewardItemID;
+            public float giveExp;
             public List<SideQuestRequirements> reqs;
 
             public string localizedName

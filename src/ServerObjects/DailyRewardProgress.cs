@@ -7,5 +7,6 @@ namespace ServerObjects
     public int dailyRewardID;
     public int resetType;
     public List<int> daysToClaim;
+    public int curDay;
   }
 }

@@ -249,3 +249,21 @@ namespace UnityEngine
     }
     public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
 }
+
+namespace UnityEngine
+{
+    // Stands in for AndroidJNI: there is no Java VM here, so no class or field is found (zero handles)
+    // and a static field reads as zero.
+    public static class AndroidJNI
+    {
+        public static IntPtr FindClass(string name) => IntPtr.Zero;
+        public static IntPtr GetStaticFieldID(IntPtr clazz, string name, string sig) => IntPtr.Zero;
+        public static int GetStaticIntField(IntPtr clazz, IntPtr fieldID) => 0;
+    }
+
+    // Stands in for GL: nothing is drawn, so clearing does nothing.
+    public static class GL
+    {
+        public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
+    }
+}
