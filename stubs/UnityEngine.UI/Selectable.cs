@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.UI.Selectable: keeps its interactable state and target graphic (by default the
 // Graphic on its own object, as the editor sets it), and finds the nearest enabled selectable above or
-// below it (automatic navigation by position).
+// below it (automatic navigation by position). Select makes it the current event system's selection.
 using System.Collections.Generic;
 
 namespace UnityEngine.UI
@@ -52,6 +52,15 @@ namespace UnityEngine.UI
                 }
             }
             return true;
+        }
+
+        public virtual void Select()
+        {
+            if (EventSystems.EventSystem.current == null)
+            {
+                return;
+            }
+            EventSystems.EventSystem.current.SetSelectedGameObject(gameObject, null);
         }
 
         public Selectable FindSelectableOnUp()
