@@ -7,7 +7,7 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class SideQuestListItem
 {
-	private Dictionary<string,int> affinityCounter = new Dictionary<string,int>();
+	private Dictionary<string,int> affinityCounter = NewAffinityCounter();
 
 	[SerializeField]
 	private Button button;
@@ -53,5 +53,17 @@ public partial class SideQuestListItem
 	[SerializeField]
 	private Text timeLeft;
 
-	private Dictionary<string,int> unitCounter = new Dictionary<string,int>();
+	private Dictionary<string,int> unitCounter = NewAffinityCounter();
+
+	// A count for each hero affinity, every one starting at zero.
+	private static Dictionary<string, int> NewAffinityCounter()
+	{
+		Dictionary<string, int> counter = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+		foreach (string affinity in GSCharacter.affinities)
+		{
+			counter[affinity] = 0;
+		}
+
+		return counter;
+	}
 }
