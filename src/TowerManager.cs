@@ -198,7 +198,7 @@ public class TowerManager : Singleton<TowerManager>
 		{
 			// Subscribing only when VipManager already exists means this manager misses tier
 			// changes if VipManager is created later.
-			VipManager.OnTierChanged += OnVipTierChanged;
+			Singleton<VipManager>.Instance.OnTierChanged += OnVipTierChanged;
 		}
 	}
 
@@ -206,7 +206,7 @@ public class TowerManager : Singleton<TowerManager>
 	{
 		if (Singleton<VipManager>.Instance != null)
 		{
-			VipManager.OnTierChanged -= OnVipTierChanged;
+			Singleton<VipManager>.Instance.OnTierChanged -= OnVipTierChanged;
 		}
 
 		base.OnDestroy();
