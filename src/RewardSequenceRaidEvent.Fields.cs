@@ -9,7 +9,7 @@ public partial class RewardSequenceRaidEvent
 {
 	private static readonly int RAGE_POINTS_ITEM_ID;
 
-	private string RAGE_POINTS_TOOLTIP_KEY;
+	private static readonly string RAGE_POINTS_TOOLTIP_KEY = "RagePointsTooltipSeen";
 
 	[SerializeField]
 	private UIAnimationSequence m_BannerAnimationSequence;
