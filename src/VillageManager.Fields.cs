@@ -21,14 +21,26 @@ public partial class VillageManager
     [SerializeField] private GameObject ChatObject;
     [SerializeField] private TooltipButton guildButtonTooltip;
     [SerializeField] public TrackingBadgeListController m_TrackingBadgeList;
-    // Where a hero model stands when no environment locator is there.
+    // Where a hero model stands when no environment locator is there, the right-hand spot, and the
+    // shop pack preview's hero.
     [SerializeField] public Transform m_HeroModelAnchor;
+    [SerializeField] public Transform m_HeroModelAnchorRight;
+    [SerializeField] public Transform shopPackHeroAnchor;
+    [SerializeField] public GameObject m_ButtonArena;
+    [SerializeField] public GameObject m_ButtonSummon;
+    // The daily goals button's tutorial state.
+    [SerializeField] public UITutorialStateHandler m_GoalsTutorialStateHandler;
+    // Where the quick-loot stamina flies to, and the dark backdrop of a summon.
+    [SerializeField] public GameObject m_TargetQuickLoot;
+    [SerializeField] public GameObject m_DarkSummonBG;
+    // The summon result asks for a rating at most once a session.
+    [NonSerialized] public bool hasSeenRateUsThisSession;
 
     [SerializeField] public Camera villageCamera;
     [SerializeField] public Camera fxCamera;
     [SerializeField] private Camera summonCamera;
-    [SerializeField] private Camera heroColletionCamera;
-    [SerializeField] private Camera gachaPortalCamera;
+    [SerializeField] public Camera heroColletionCamera;
+    [SerializeField] public Camera gachaPortalCamera;
 
     [NonSerialized] public SummonKeyNotifier m_SummonAlertKey;
 

@@ -16,9 +16,9 @@ public partial class VillageManager : MonoBehaviour
 {
     // Village Element References
     [SerializeField] private DailyGoalTipBanner m_DailyGoalTipBanner;
-    [SerializeField] private GameObject m_ButtonStore;
-    [SerializeField] private GameObject m_ButtonQuests;
-    [SerializeField] private GameObject m_ButtonHeroes;
+    [SerializeField] public GameObject m_ButtonStore;
+    [SerializeField] public GameObject m_ButtonQuests;
+    [SerializeField] public GameObject m_ButtonHeroes;
     [SerializeField] private GameObject m_ButtonDailyGoals;
     [SerializeField] private GameObject m_ButtonAchievements;
     [SerializeField] private GameObject m_ButtonFindQuest;
@@ -35,23 +35,23 @@ public partial class VillageManager : MonoBehaviour
     [SerializeField] private GameObject m_ButtonOptions;
     [SerializeField] private GameObject m_ButtonDraftDungeon = null;
     [SerializeField] private GameObject m_ButtonDailyDungeon = null;
-    [SerializeField] private GameObject m_ButtonTower = null;
+    [SerializeField] public GameObject m_ButtonTower = null;
     [SerializeField] private GameObject m_ButtonGachaPortal = null;
     [SerializeField] private GameObject m_ButtonRaid = null;
     [SerializeField] private GameObject m_ButtonRaidEvent = null;
     [SerializeField] private GameObject m_ButtonFriends = null;
 
     [SerializeField]
-    private GameObject m_SummonerClickBox;
+    public GameObject m_SummonerClickBox;
     [SerializeField]
-    private GameObject m_GachaPortalClickBox;
+    public GameObject m_GachaPortalClickBox;
 
     [Header("Hero / Equipment Menus")]
     [SerializeField] private GameMenu[] m_GameMenus = null;
     [SerializeField] private CurrencyDefinitions m_currencyDefinitions = null;
 
-    [SerializeField] private HeroInfoAndDetails m_MapHeroWindows = null;
-    [SerializeField] private HeroInfoAndDetails m_DailyRewardsHeroWindow = null;
+    [SerializeField] public HeroInfoAndDetails m_MapHeroWindows = null;
+    [SerializeField] public HeroInfoAndDetails m_DailyRewardsHeroWindow = null;
     [SerializeField] private UISkeletonPreview m_MapHeroSkeleton = null;
     [SerializeField] private SkeletonPreviewManager m_MapHeroSkeletonManager = null;
     [SerializeField] private UISkeletonPreview m_MapHeroSkeletonShadow = null;
@@ -100,11 +100,11 @@ public partial class VillageManager : MonoBehaviour
                                                                                      MenuType.Menu_Map };
     public static readonly List<MenuType> WORLD_SPACE_MENUS = new List<MenuType>() { MenuType.Menu_RewardSequence };
     private static bool firstSessionVillageLoad = true;
-    private static bool s_HasOpenedMapSinceStartup = false;
+    public static bool s_HasOpenedMapSinceStartup = false;
 
     // Village Assets
     [Space(6f)]
-    [SerializeField] private AssetHandler m_assetHandler;
+    [SerializeField] public AssetHandler m_assetHandler;
 
 
     // Misc Variables
