@@ -87,4 +87,140 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		}
 		Analytics.Instance.sendEvent(eventName, data);
 	}
+
+	public void PurchaseMade(string itemName, string storeType, int quantity, double cost, string currency, string detail = null, string currentTab = null, float price = 0f)
+	{
+		Send("purchase_made", "item", itemName, "store", storeType, "quantity", quantity, "cost", cost, "currency", currency, "detail", detail, "tab", currentTab, "price", price);
+	}
+
+	public void PurchaseFailed(string itemName, string storeType, int quantity, double cost, string currency, string detail = null, string currentTab = null)
+	{
+		Send("purchase_failed", "item", itemName, "store", storeType, "quantity", quantity, "cost", cost, "currency", currency, "detail", detail, "tab", currentTab);
+	}
+
+	public void IAPPurchased(UnityEngine.Purchasing.PurchaseEventArgs args)
+	{
+		Send("iap_purchased", "product", args.purchasedProduct.definition.id);
+	}
+
+	public void IAPFailed(UnityEngine.Purchasing.PurchaseEventArgs args)
+	{
+		Send("iap_failed", "product", args.purchasedProduct.definition.id);
+	}
+
+	public void FreeShopRefreshTracking(string refresh)
+	{
+		Send("free_shop_refresh", "refresh", refresh);
+	}
+
+	// A tracking event that a menu built (its name and payload).
+	public void AddEvent(TrackingEvent trackingEvent)
+	{
+		Dictionary<string, object> data = new Dictionary<string, object>(trackingEvent.Payload);
+		if (area != null)
+		{
+			data["area"] = area;
+		}
+		Analytics.Instance.sendEvent(trackingEvent.Name, data);
+	}
+
+	public void DoTutorialWave(int battleID, int wave)
+	{
+		Send("tutorial_wave", "battle", battleID, "wave", wave);
+	}
+
+	public void DoSideQuestStart(ServerObjects.UserSideQuest sideQuest, List<int> unitIDs)
+	{
+		Send("side_quest_start", "side_quest", sideQuest != null ? sideQuest.sideQuestID : 0, "units", unitIDs);
+	}
+
+	public void DoSideQuestEnd(ServerObjects.UserSideQuest sideQuest)
+	{
+		Send("side_quest_end", "side_quest", sideQuest != null ? sideQuest.sideQuestID : 0);
+	}
+
+	public void OnTowerFloorSkipped(int fromFloor, int toFloor)
+	{
+		Send("tower_floor_skipped", "from", fromFloor, "to", toFloor);
+	}
+
+	public void OnTalentLevelUp(GSTalent talent, Character character, int row, int column)
+	{
+		Send("talent_level_up", "talent", talent.id, "class", character.classID, "row", row, "column", column);
+	}
+
+	public void OnGearUpgraded(Character character, GSGearUpgrade upgrade)
+	{
+		Send("gear_upgraded", "class", character.classID, "upgrade", upgrade.id);
+	}
+
+	public void OnSharedHeroRequest(int floor, string restrictionID)
+	{
+		Send("shared_hero_request", "floor", floor, "restriction", restrictionID);
+	}
+
+	public void OnSharedHeroUpdate(int unitID, string action)
+	{
+		Send("shared_hero_update", "unit", unitID, "action", action);
+	}
+
+	public void OnFriendRequestSent(int friendUserID, int friendLevel, string source)
+	{
+		Send("friend_request_sent", "friend", friendUserID, "friend_level", friendLevel, "source", source);
+	}
+
+	public void OnFriendRequestReplied(int friendUserID, int friendLevel, bool accepted)
+	{
+		Send("friend_request_replied", "friend", friendUserID, "friend_level", friendLevel, "accepted", accepted);
+	}
+
+	public void OnFriendCoinExchanged(string direction, int collectable, int friendUserID)
+	{
+		Send("friend_coin", "direction", direction, "collectable", collectable, "friend", friendUserID);
+	}
+
+	public void GuildCreated()
+	{
+		Send("guild_created");
+	}
+
+	public void GuildJoined(bool joined)
+	{
+		Send("guild_joined", "joined", joined);
+	}
+
+	public void GuildLeft()
+	{
+		Send("guild_left");
+	}
+
+	public void GuildManagement(int playerID, int newRank, int oldRank)
+	{
+		Send("guild_management", "player", playerID, "new_rank", newRank, "old_rank", oldRank);
+	}
+
+	public void GuildDonate(ServerObjects.DonationData donation)
+	{
+		Send("guild_donate", "points", donation.points, "coins", donation.coins, "exp", donation.exp);
+	}
+
+	public void GuildRewardCollected(ServerObjects.GuildInfo guild)
+	{
+		Send("guild_reward_collected", "guild", guild.guildID);
+	}
+
+	public void GuildTitanChanged(int titanID)
+	{
+		Send("guild_titan_changed", "titan", titanID);
+	}
+
+	public void BountyGoalCollected(BountyEvent bountyEvent, GSBountyEventGoal goal)
+	{
+		Send("bounty_goal_collected", "event", bountyEvent.id, "goal", goal.id);
+	}
+
+	public void BountyWorldGoalCollected(BountyEvent bountyEvent)
+	{
+		Send("bounty_world_goal_collected", "event", bountyEvent.id);
+	}
 }
