@@ -29,7 +29,7 @@ namespace AssetBundles
         private readonly Dictionary<string, LoadedAssetBundle> m_LoadedAssetBundles = new Dictionary<string, LoadedAssetBundle>();
         private readonly Dictionary<string, string> m_DownloadingErrors = new Dictionary<string, string>();
         private readonly Dictionary<string, string[]> m_Dependencies = new Dictionary<string, string[]>();
-        private readonly List<AssetBundleLoadOperation> m_InProgressOperations = new List<AssetBundleLoadOperation>();
+        internal readonly List<AssetBundleLoadOperation> m_InProgressOperations = new List<AssetBundleLoadOperation>();
         public readonly HashSet<string> m_DownloadingBundles = new HashSet<string>();
         public readonly Queue<QueuedAssetBundle> m_QueuedAssetBundles = new Queue<QueuedAssetBundle>();
     }
