@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Colour helpers called on the UI objects themselves.
+// Colour, greying and layer helpers called on the objects themselves.
 public static class GraphicExtensions
 {
 	// Sets the graphic's untinted colour through UITintable, so the tints above it stay in effect.
@@ -14,6 +14,12 @@ public static class GraphicExtensions
 	public static void SetDesaturated(this GameObject gameObject, bool desaturated)
 	{
 		UIDesaturater.SetDesaturated(gameObject, desaturated);
+	}
+
+	// Puts the object and everything under it on the named layer.
+	public static void SetLayer(this GameObject gameObject, string layerName)
+	{
+		Core.Util.SetLayer(gameObject, layerName);
 	}
 
 	// The same colour with another alpha.

@@ -15,7 +15,7 @@ public partial class UITutorialStateHandler
 	[SerializeField]
 	private Button m_TutorialTargetButton2;
 	[SerializeField]
-	private Button m_TutorialTargetNestingButton;
+	private Core.UI.ButtonBehaviour m_TutorialTargetNestingButton;
 	[SerializeField]
 	private bool m_Desaturate;
 	[SerializeField]

@@ -98,7 +98,7 @@ namespace DB
 
         //Note: I check the category to see what type to instantiate as listItem_GenericItem takes a different
         //parameter to hero pieces, or 2, or 3 compared to the region items/battlerewards.
-				if ( curItemObj.item.category == (int)Item.ItemCategory.Hero_Piece && curItemObj.chance > 0 )
+				if ( curItemObj.item.category == (int)ItemCategory.Hero_Piece && curItemObj.chance > 0 )
         { //hero piece
 					bool isResetting = false;
 					int resetTime = BattleDB.GetBattlePieceResetTime( m_MenuMap.GetBattleID() );
@@ -127,14 +127,14 @@ namespace DB
           // frame.
           m_HeroPieces.Add( curHeroItem );
 
-        } else if (curItemObj.item.category == (int)Item.ItemCategory.Consumable_Item && curItemObj.chance > 0)
+        } else if (curItemObj.item.category == (int)ItemCategory.Consumable_Item && curItemObj.chance > 0)
         { //generic item
           GameObject curGenericItem = Instantiate(m_GenericItemPanel);
           curGenericItem.gameObject.transform.SetParent(m_ScrollingPanelParent.transform,false);
           curGenericItem.gameObject.SetActive(true);
           curGenericItem.GetComponent<listItem_GenericItem>().Setup( curItemObj.item, curItemObj.minQuantity, curItemObj.maxQuantity, false, true);
         }
-				else if (curItemObj.item.category == (int)Item.ItemCategory.Gear && curItemObj.chance > 0)
+				else if (curItemObj.item.category == (int)ItemCategory.Gear && curItemObj.chance > 0)
         { //Gear
           GameObject curGenericItem = Instantiate(m_GenericItemPanel);
           curGenericItem.gameObject.transform.SetParent(m_ScrollingPanelParent.transform,false);

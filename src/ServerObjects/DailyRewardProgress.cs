@@ -8,5 +8,7 @@ namespace ServerObjects
     public int resetType;
     public List<int> daysToClaim;
     public int curDay;
+    public int summonKeyID;
+    public int endTs;
   }
 }

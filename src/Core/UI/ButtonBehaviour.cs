@@ -34,6 +34,12 @@ namespace Core.UI
             Click();
         }
 
+        // A tap made by code (the tutorial's), the same as a click.
+        public void OnTapped()
+        {
+            Click();
+        }
+
         public void OnPointerDown(PointerEventData eventData)
         {
             if (!interactable)
