@@ -650,7 +650,7 @@ public partial class RewardSequenceScreen : GameMenu
         this.TurnOffHeroFrame(item);
     }
 
-    private void SetPetData(RewardCardItem item, GSPet petAdded)
+    private void SetPetData(RewardCardItem item, Pet petAdded)
     {
         item.currentItem.gameObject.SetActive(true);
         this.cardAnim.initialSkinName = "default";
