@@ -2,19 +2,28 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-// The avatar's picture, VIP frames, outline, level text and button, whether it is the local
-// player's, and what a click does.
+// PlayerAvatar's fields (the methods are in PlayerAvatar.cs).
 public partial class PlayerAvatar
 {
-	public SpriteSwapper m_AvatarSprite;
-	public SpriteSwapper m_FrameSmall;
-	public SpriteSwapper m_FrameLarge;
-	public GameObject m_Outline;
-	public GameObject m_LevelContainer;
-	public Text m_LevelText;
-	public Button m_Button;
+    [SerializeField]
+    private SpriteSwapper m_AvatarSprite;
+    // The VIP frame, large or small by the tier's benefit.
+    [SerializeField]
+    private SpriteSwapper m_FrameLarge;
+    [SerializeField]
+    private SpriteSwapper m_FrameSmall;
+    [SerializeField]
+    private GameObject m_Outline;
+    [SerializeField]
+    private GameObject m_LevelContainer;
+    [SerializeField]
+    private Text m_LevelText;
+    [SerializeField]
+    private Button m_Button;
+    // The button's press effect, found on the button.
+    private UIButtonBloop m_Bloop;
 
-	private UIButtonBloop m_Bloop;
-	private bool m_IsLocalUser;
-	private Action m_OnClickCallback;
+    // Shows the local player (and follows their avatar and VIP tier changes).
+    private bool m_IsLocalUser;
+    private Action m_OnClickCallback;
 }

@@ -1,20 +1,21 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// A hero in a unit list: icon, rank icons and progress, friend and selection marks, and the hero it shows.
+// One hero of a unit list (vault, awakening): the hero and its index in the list, its icon and
+// info text, the rank icons and their colours, the rank progress bar, and the selection marks.
 public partial class listItem_Unit
 {
+	private Color m_ActualRankColor;
+
+	public int m_Index;
+	public Character m_UnitInfo;
 	public SpriteSwapper m_icon;
-	public GameObject m_iconFriend;
-	public Image[] m_RankIconImages;
-	public Color m_MaxRankColor;
-	public ProgressBarBehaviour m_RankProgressBar;
-	public Material[] m_GreyscaleMats;
+	public Image m_iconFriend;
 	public Text m_UnitInfoText;
+	public Image[] m_RankIconImages = new Image[0];
+	public Color m_MaxRankColor = Color.white;
+	public ProgressBarBehaviour m_RankProgressBar;
+	public Material[] m_GreyscaleMats = new Material[0];
 	public GameObject m_SelectedImage;
 	public GameObject m_FXborder;
-
-	private Color m_ActualRankColor;
-	private Character m_UnitInfo;
-	private int m_Index;
 }

@@ -78,6 +78,8 @@ namespace ServerObjects
     public int[] stealTokenCounts;
     public bool stealTokenResult;
     public Brawl brawl;
+    // The player's pvp league when the reply was made (the skin of a pvp reward chest).
+    public int pvpTier;
     public Brawl endedBrawl;
     public bool hasEndedBrawl;
     public BrawlSeason season;
@@ -94,6 +96,7 @@ namespace ServerObjects
     public Mail[] mail;
     public profileStatsObj stats;
     public List<profileHeroObj> favoriteHeroes;
+    public List<profileHeroObj> heroes;
     public int totalHeroes;
     public long DBTime;
 
