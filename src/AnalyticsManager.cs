@@ -68,6 +68,11 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("hero_xp_applied", "unit_id", unit.unitID, "class_id", unit.classID, "exp_gained", expGained, "pct_applied", pctApplied, "battle_id", battleID);
 	}
 
+	public void GuildDonate(ServerObjects.DonationData donationData)
+	{
+		Send("guild_donate", "donation", donationData);
+	}
+
 	public void DoTutorialStep(string step, int stepNumber)
 	{
 		Send("tutorial_step", "step", step, "step_number", stepNumber);

@@ -26,6 +26,14 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 	[JsonProperty("intVariable")]
 	private int m_IntVariable;
 
+	// The rule's text argument (an affinity, a race ...) and its number argument (a multiplier or
+	// an exponent).
+	[JsonProperty("stringVariable")]
+	private string m_StringVariable = string.Empty;
+
+	[JsonProperty("value")]
+	private float m_Value;
+
 	// 0: the rule holds in every zone / battle.
 	[JsonProperty("zoneID")]
 	private int m_ZoneID;
@@ -47,6 +55,18 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 	public int IntVariable
 	{
 		get { return m_IntVariable; }
+	}
+
+	[JsonIgnore]
+	public string StringVariable
+	{
+		get { return m_StringVariable; }
+	}
+
+	[JsonIgnore]
+	public float Value
+	{
+		get { return m_Value; }
 	}
 
 	public string GetBonusText()

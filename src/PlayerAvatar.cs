@@ -25,7 +25,7 @@ public partial class PlayerAvatar : MonoBehaviour
         subMenu_EditAvatar.OnAvatarChanged += this.OnPlayerAvatarChanged;
         if (Singleton<VipManager>.Instance != null)
         {
-            VipManager.OnTierChanged += this.OnVipTierChanged;
+            Singleton<VipManager>.Instance.OnTierChanged += this.OnVipTierChanged;
         }
     }
     private void OnDestroy()
@@ -33,7 +33,7 @@ public partial class PlayerAvatar : MonoBehaviour
         subMenu_EditAvatar.OnAvatarChanged -= this.OnPlayerAvatarChanged;
         if (Singleton<VipManager>.Instance != null)
         {
-            VipManager.OnTierChanged -= this.OnVipTierChanged;
+            Singleton<VipManager>.Instance.OnTierChanged -= this.OnVipTierChanged;
         }
     }
     /// <summary>

@@ -16,6 +16,11 @@ namespace UnityEngine.UI
         {
         }
 
+        // Checks each typed character; no keyboard is read here, so it is only kept.
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+        public OnValidateInput onValidateInput;
+
         private string m_Text = string.Empty;
         private Text m_TextComponent;
         private bool m_AllowInput;
