@@ -59,12 +59,12 @@ public class Menu_CurrencyFlyer : GameMenu, IGameMenu
                 //Get the amount of Sprites we need to throw -based on amt added
                 float amtToSpawn = Mathf.Clamp(servResponse.curAdded[i].amount / 30f, 5f, 20f);
                 //---COINS
-                if (servResponse.curAdded[i].currencyType == (int)CurrencyType.COIN)
+                if (servResponse.curAdded[i].currencyType == (int)LocalUser.CurrencyEnum.coins)
                 {
                     SpriteFlyer.CreateFlyingCurrencySprite(SpriteFlyer.FlyerAnimType.BurstAndFlyToPoint, parent, shopParent.FlySpriteAnchorCoin, Mathf.RoundToInt(amtToSpawn), servResponse.curAdded[i].currencyType);
                 }
                 //---CROWNS
-                if (servResponse.curAdded[i].currencyType == (int)CurrencyType.CRYSTAL)
+                if (servResponse.curAdded[i].currencyType == (int)LocalUser.CurrencyEnum.crowns)
                 {
                     SpriteFlyer.CreateFlyingCurrencySprite(SpriteFlyer.FlyerAnimType.BurstAndFlyToPoint, parent, shopParent.FlySpriteAnchorCrown, Mathf.RoundToInt(amtToSpawn), servResponse.curAdded[i].currencyType);
                 }
