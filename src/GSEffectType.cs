@@ -14,23 +14,6 @@ public class GSEffectType : GSStaticData<GSEffectType>
 	public EffectType type;
 	public string procEffect;
 	public StatType statAffected;
-	// The effect kind's icon, whether it helps its target, and its name and description terms.
-	public string iconImage;
-	public bool isBeneficial;
-	public string displayName;
-	public string description;
-
-	[Newtonsoft.Json.JsonIgnore]
-	public string localizedDisplayName
-	{
-		get { return LocUtil.Localize(displayName); }
-	}
-
-	[Newtonsoft.Json.JsonIgnore]
-	public string localizedDescription
-	{
-		get { return LocUtil.Localize(description); }
-	}
 
 	public static List<GSEffectType> AllByType(EffectType type)
 	{
