@@ -9,7 +9,7 @@ public partial class IntroTestManager : MonoBehaviour
 {
 
 	[Serializable]
-	public class IntroTest : TestEnvironment
+	public partial class IntroTest : TestEnvironment
 	{
 
 

@@ -7,6 +7,9 @@ using UnityEngine.UI;
 // overlay and skip buttons.
 public partial class IntroTutorialOverlay
 {
+	// Called when the player leaves a special action screen (map or back).
+	public delegate void OnSpecialActionComplete();
+
 	public RectTransform m_TutorialElements;
 	public RectTransform m_SafeZoneParent;
 	public RectTransform m_FullscreenParent;

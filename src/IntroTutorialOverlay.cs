@@ -189,7 +189,7 @@ public partial class IntroTutorialOverlay : MonoBehaviour
 		overlayButtonPressed = true;
 	}
 
-    public System.Action SpecialActionComplete;
+    public OnSpecialActionComplete SpecialActionComplete;
 
     // **************************************************** //
     public void ButtonMap()
