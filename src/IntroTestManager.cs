@@ -142,7 +142,7 @@ public partial class IntroTestManager : MonoBehaviour
 		SimpleTransform worldCameraOrientation = CalculateCameraOrientation(waypointOrientation, cameraOrientation.m_CameraPositionOffset, cameraOrientation.m_CameraLookPointOffset);
 
 		CameraMovementController.Get().StartTransition(worldCameraOrientation, 0.0f);
-		CameraMovementController.Get().BlendFOV(cameraOrientation.m_FieldOfView, 0.0f, instantLockCameraMovement:false);
+		CameraMovementController.Get().BlendFOV(cameraOrientation.m_FieldOfView, 0.0f);
 
 		// Runs movement at eight times speed to skip ahead, then restores normal speed once both
 		// waits finish.

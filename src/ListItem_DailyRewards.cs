@@ -241,7 +241,7 @@ public class listItem_DailyRewards : MonoBehaviour
         {
             m_VipIcon.image.color = Color.white;
 
-		    DB.ItemDB.CreateCurrencyType currencyType = DB.ItemDB.CurrencyType(anItem.ID, false);
+		    DB.ItemDB.CreateCurrencyType currencyType = (DB.ItemDB.CreateCurrencyType)DB.ItemDB.CurrencyType(anItem.ID, false);
             if (currencyType == DB.ItemDB.CreateCurrencyType.COINS)
             {
                 GSVipBenefit benefit = GSVipBenefit.GetHighestBenefitOfType(GSVipBenefit.BenefitType.DailyLoginCoins,
