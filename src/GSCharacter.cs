@@ -54,6 +54,33 @@ public class GSCharacter : GSStaticData<GSCharacter>
 	public bool visible = true;
 	public HeroState heroState;
 	public float shopScale;
+	public string role;
+	public string bossIcon;
+	public string quote;
+
+	// The hero's skills by slot, and the skill a friend's copy of the hero brings.
+	public string skillID1;
+	public string skillID2;
+	public string skillID3;
+	public string skillID4;
+	public string skillID5;
+	public string skillID6;
+	public string friendshipSkillID;
+
+	// The village locators (1-based) where the idle hero may stand; 0 for none.
+	public int villageSlot1;
+	public int villageSlot2;
+	public int villageSlot3;
+
+	// Stats at power 1, before level, rank, awakening, gear and talents.
+	public float baseMaxHP;
+	public float baseAttackPower;
+	public float baseSkillPower;
+	public float baseDefense;
+	public float baseCrit;
+	public float baseCritDamage;
+	public float baseSpeed;
+	public float baseWillPower;
 
 	private static Dictionary<int, GSCharacter> s_ByClassID = null;
 	private static Dictionary<int, GSCharacter> s_ByTokenID = null;
@@ -74,6 +101,12 @@ public class GSCharacter : GSStaticData<GSCharacter>
 	public string localizedStory
 	{
 		get { return LocUtil.Localize(story); }
+	}
+
+	[JsonIgnore]
+	public string localizedQuote
+	{
+		get { return LocUtil.Localize(quote); }
 	}
 
 	[JsonIgnore]

@@ -20,6 +20,16 @@ public class GSRaidEventBoostTier : GSStaticData<GSRaidEventBoostTier>
 	[JsonProperty("decayPeriod")]
 	public int DecayPeriod;
 
+	// The passive skill the boost gives the player's heroes in the raid's battles.
+	[JsonProperty("boostSkillID")]
+	public string BoostSkillID;
+
+	[JsonIgnore]
+	public GSSkill BoostStaticSkill
+	{
+		get { return GSStaticData<GSSkill>.IDExists(BoostSkillID) ? GSStaticData<GSSkill>.ByID(BoostSkillID) : null; }
+	}
+
 	public static List<GSRaidEventBoostTier> ByEventID(string eventID)
 	{
 		List<GSRaidEventBoostTier> tiers = new List<GSRaidEventBoostTier>();

@@ -21,7 +21,11 @@ public class GSSkill : GSStaticData<GSSkill>
 	public int cooldown;
 	public string displayName;
 	public string description;
+	public string upgradeDescription;
 	public string img;
+	public bool isPassive;
+	// The skill that plays right after this one.
+	public string sequenceSkillID;
 	public string controller;
 	public List<string> effectIDs = new List<string>();
 
@@ -35,6 +39,12 @@ public class GSSkill : GSStaticData<GSSkill>
 	public string localizedDescription
 	{
 		get { return LocUtil.Localize(description); }
+	}
+
+	[JsonIgnore]
+	public string localizedUpgradeDescription
+	{
+		get { return LocUtil.Localize(upgradeDescription); }
 	}
 
 	[JsonIgnore]

@@ -77,6 +77,8 @@ namespace ServerObjects
     public int pvpDayKills;
     public int[] stealTokenCounts;
     public bool stealTokenResult;
+    // The key the server gives a battle it opens; the battle's end is sent with it.
+    public string battleOverKey;
     public Brawl brawl;
     public Brawl endedBrawl;
     public bool hasEndedBrawl;

@@ -8,14 +8,18 @@ namespace ServerObjects
     public int awakenedLevel;
     public int talentLevel;
     public int talentPoints;
-    /// <summary>
-    /// Talent levels keyed by talent name.
-    /// </summary>
     public UnitUpgradeData upgrades;
   }
 
   public class UnitUpgradeData
   {
+    /// <summary>
+    /// Talent levels keyed by talent name.
+    /// </summary>
     public Dictionary<string, int> talents;
+    /// <summary>
+    /// Gear levels keyed by gear slot name.
+    /// </summary>
+    public Dictionary<string, int> gear;
   }
 }
