@@ -52,6 +52,31 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("server_call_delay", "command", command, "seconds", seconds);
 	}
 
+	// A battle opened: its kind ("pve", "pvp" ...), the battle's id (in PvP the opponent's user id),
+	// the heroes taken in, and the stamina it cost; the server's answer, if there is one, says
+	// whether it was opened.
+	public void DoBattleStart(ServerObjects.ServerObj_Response response, string context, string battleType, int battleID, List<int> unitIDs, int staminaCost)
+	{
+		Send("battle_start", "context", context, "battle_type", battleType, "battle_id", battleID,
+			"unit_ids", unitIDs != null ? string.Join(",", unitIDs) : string.Empty, "stamina_cost", staminaCost,
+			"server_success", response != null && response.success);
+	}
+
+	// A battle over: won or lost, in the battle's game mode; the battle's id is the one being
+	// played unless the caller names one.
+	public void DoBattleEnd(ServerObjects.ServerObj_Response response, bool win, string context, int battleID = -1)
+	{
+		Send("battle_end", "win", win, "context", context, "game_mode", BattleInitData.gameMode.ToString(),
+			"battle_id", battleID >= 0 ? battleID : BattleInitData.GetBattleID(),
+			"server_success", response != null && response.success);
+	}
+
+	// A wave of a tutorial battle reached.
+	public void DoTutorialWave(int battleID, int wave)
+	{
+		Send("tutorial_wave", "battle_id", battleID, "wave", wave);
+	}
+
 	// The event's data from name/value pairs, with the area.
 	private void Send(string eventName, params object[] pairs)
 	{

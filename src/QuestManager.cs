@@ -76,6 +76,12 @@ public class QuestManager : Singleton<QuestManager>
 		ServerManager.Instance.SendMSG_getDailyQuests(response => UpdateNotifications(GetNewQuests()));
 	}
 
+	// A battle is starting: its damage is counted from nothing.
+	public void WatchBattle()
+	{
+		ClearDamageData();
+	}
+
 	public void OnDamageApplied(BattleCharacter caster, BattleCharacter target, int amount)
 	{
 		if (caster == null || target == null)
