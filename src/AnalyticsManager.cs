@@ -52,29 +52,31 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("server_call_delay", "command", command, "seconds", seconds);
 	}
 
-	// A battle opened: its kind ("pve", "pvp" ...), the battle's id (in PvP the opponent's user id),
-	// the heroes taken in, and the stamina it cost; the server's answer, if there is one, says
-	// whether it was opened.
-	public void DoBattleStart(ServerObjects.ServerObj_Response response, string context, string battleType, int battleID, List<int> unitIDs, int staminaCost)
+	public void DoBattleStart(ServerObjects.ServerObj_Response response, string context, string mode, int battleID, List<int> heroIDs, int staminaCost)
 	{
-		Send("battle_start", "context", context, "battle_type", battleType, "battle_id", battleID,
-			"unit_ids", unitIDs != null ? string.Join(",", unitIDs) : string.Empty, "stamina_cost", staminaCost,
-			"server_success", response != null && response.success);
+		Send("battle_start", "context", context, "mode", mode, "battle_id", battleID, "heroes", string.Join(",", heroIDs), "stamina_cost", staminaCost);
 	}
 
-	// A battle over: won or lost, in the battle's game mode; the battle's id is the one being
-	// played unless the caller names one.
-	public void DoBattleEnd(ServerObjects.ServerObj_Response response, bool win, string context, int battleID = -1)
+	public void DoBattleEnd(ServerObjects.ServerObj_Response response, bool win, string context, int battleID = 0)
 	{
-		Send("battle_end", "win", win, "context", context, "game_mode", BattleInitData.gameMode.ToString(),
-			"battle_id", battleID >= 0 ? battleID : BattleInitData.GetBattleID(),
-			"server_success", response != null && response.success);
+		Send("battle_end", "win", win, "context", context, "battle_id", battleID);
+	}
+
+	// XP that a hero gained in battle with the share added by XP bonuses.
+	public void DieHeroXPApplied(Character unit, int expGained, float pctApplied, int battleID)
+	{
+		Send("hero_xp_applied", "unit_id", unit.unitID, "class_id", unit.classID, "exp_gained", expGained, "pct_applied", pctApplied, "battle_id", battleID);
 	}
 
 	// A wave of a tutorial battle reached.
 	public void DoTutorialWave(int battleID, int wave)
 	{
 		Send("tutorial_wave", "battle_id", battleID, "wave", wave);
+	}
+
+	public void DoTutorialStep(string step, int stepNumber)
+	{
+		Send("tutorial_step", "step", step, "step_number", stepNumber);
 	}
 
 	// The event's data from name/value pairs, with the area.

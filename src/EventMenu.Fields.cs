@@ -7,6 +7,10 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class EventMenu<T>
 {
+	private static readonly string INFO_BUTTON_PREFS_KEY = "EventInfoButtonSeen";
+
+	protected bool PlayingStory;
+
 	[SerializeField]
 	protected Button m_ActionButton;
 
@@ -41,6 +45,7 @@ public partial class EventMenu<T>
 	[SerializeField]
 	private Text m_CharacterRulesTitle;
 
+	[SerializeField]
 	protected bool m_CollectingRewards;
 
 	[SerializeField]
@@ -77,8 +82,6 @@ public partial class EventMenu<T>
 
 	protected ServerObjects.LeaderboardRanking m_PersonalRanking;
 
-	protected int m_PhaseTimer;
-
 	[SerializeField]
 	private List<BonusCharacterButton> m_PreSpawnedCharacterRules = new List<BonusCharacterButton>();
 
@@ -87,6 +90,4 @@ public partial class EventMenu<T>
 
 	[SerializeField]
 	private TooltipButton m_TimerTooltip;
-
-	protected bool m_ToMap;
 }

@@ -24,7 +24,7 @@ public partial class EventRaidProgressTracker
 	private Text m_ResourceNameText;
 
 	[SerializeField]
-	private Transform m_RewardItemParent;
+	private RectTransform m_RewardItemParent;
 
 	[SerializeField]
 	private GameObject m_RewardItemPrefab;
@@ -32,6 +32,7 @@ public partial class EventRaidProgressTracker
 	[SerializeField]
 	private List<listItem_EventRaidReward> m_RewardItems = new List<listItem_EventRaidReward>();
 
+	[SerializeField]
 	private float m_SliderAnimationDuration;
 
 	[SerializeField]

@@ -80,6 +80,8 @@ namespace ServerObjects
     // The key the server gives a battle it opens; the battle's end is sent with it.
     public string battleOverKey;
     public Brawl brawl;
+    // The player's pvp league when the reply was made (the skin of a pvp reward chest).
+    public int pvpTier;
     public Brawl endedBrawl;
     public bool hasEndedBrawl;
     public BrawlSeason season;
@@ -96,6 +98,7 @@ namespace ServerObjects
     public Mail[] mail;
     public profileStatsObj stats;
     public List<profileHeroObj> favoriteHeroes;
+    public List<profileHeroObj> heroes;
     public int totalHeroes;
     public long DBTime;
 
