@@ -569,7 +569,7 @@ public partial class ActionStateHandler : MonoBehaviour
         // nothing.
         if( effectData.m_SpawnLocatorName.Length > 0 )
         {
-            spawnPosition = rootTransform.FindInTransformChildren( effectData.m_SpawnLocatorName );
+            spawnPosition = Core.Util.FindInTransformChildren( rootTransform, effectData.m_SpawnLocatorName );
         }
 
         if( spawnPosition == null )

@@ -655,10 +655,10 @@ public partial class AudioManager : Singleton<AudioManager>
 	}
 
 	//---IMPLEMENTATION---------------------
-	static float[] VOLUMES = new float[]{ -106.0f, 0.0f };
+	public static float[] VOLUMES = new float[]{ -106.0f, 0.0f };
 
-	static string GAME_MUSICVOLUME_KEY = "GameOptions_MusicVolume";
-	static string GAME_SFXVOLUME_KEY = "GameOptions_SFXVolume";
+	public static string GAME_MUSICVOLUME_KEY = "GameOptions_MusicVolume";
+	public static string GAME_SFXVOLUME_KEY = "GameOptions_SFXVolume";
 	
 	static string[] MUSIC_BUSES = new string[] {
 		"music"

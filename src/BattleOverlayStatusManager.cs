@@ -18,7 +18,7 @@ public class BattleOverlayStatusManager : MonoBehaviour
             m_StatusBars[index].SetBattleCharacter(bc);
 
             Vector3 overheadBattlePoint = bc.battleChar.GetFixedOverheadPoint(0f);
-            Canvas parentCanvas = m_StatusBars[index].transform.GetComponentInHighestParent<Canvas>();
+            Canvas parentCanvas = Core.Util.GetComponentInHighestParent<Canvas>(m_StatusBars[index].transform);
             m_StatusBars[index].transform.position = Util.ProjectOntoCanvas(overheadBattlePoint, parentCanvas, 0f);
             m_StatusBars[index].GetComponent<RectTransform>().anchoredPosition += Vector2.up * 33f;
 

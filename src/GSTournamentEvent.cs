@@ -10,6 +10,8 @@ public class GSTournamentEvent : GSEvent<GSTournamentEvent>
 	public bool usesLeaderboard;
 	public string mapID;
 	public float powerMultiplier = 1f;
+	// Both teams' skills start the tournament's battles on their cooldown.
+	public bool skillsStartOnCooldown;
 	public Dictionary<int, int> levelCaps = new Dictionary<int, int>();
 	public Dictionary<int, int> rankCaps = new Dictionary<int, int>();
 	public Dictionary<int, int> expCaps = new Dictionary<int, int>();

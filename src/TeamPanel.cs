@@ -34,7 +34,7 @@ public partial class TeamPanel : MonoBehaviour
 	public             PropertyTooltip  m_PropertyTooltip;
 	public             TeamPanelStatusBar m_StatusBar;
 
-	private            BattleCharacter  battleCharacter;
+	public             BattleCharacter  battleCharacter;
 	private            BattleCharacter  rememberedBattleCharacter;
 	private            List<TeamPanelSkill> teamPanelSkills;
 	private            bool             initialized;

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 public class TournamentEvent : GSTournamentEvent, ISchedulable
 {
 	private static readonly string SEEN_PREFKEY = "TournamentEventSeen";
@@ -19,6 +21,31 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 	public static TournamentEvent currentEvent
 	{
 		get { return GSSchedule.GetPhase<TournamentEvent>(ScheduleState.MainPhase); }
+	}
+
+	// At a battle's start, with the tournament's rule set, every skill that has a cooldown starts
+	// on it, on both teams, as if just used (as SkillManager sets it on use).
+	public void ApplyCooldowns(Dictionary<int, BattleCharacter> heroes, Dictionary<int, Dictionary<int, BattleCharacter>> enemies)
+	{
+		if (!skillsStartOnCooldown)
+		{
+			return;
+		}
+		List<BattleCharacter> all = new List<BattleCharacter>(heroes.Values);
+		foreach (Dictionary<int, BattleCharacter> wave in enemies.Values)
+		{
+			all.AddRange(wave.Values);
+		}
+		foreach (BattleCharacter battleCharacter in all)
+		{
+			foreach (Skill skill in battleCharacter.activeSkills)
+			{
+				if (skill.skillIndex > 0 && skill.cooldown > 0)
+				{
+					skill.currentCooldown = skill.cooldown + 1;
+				}
+			}
+		}
 	}
 
 	public bool SeenToday

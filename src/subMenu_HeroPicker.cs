@@ -16,7 +16,7 @@ public partial class subMenu_HeroPicker : SubMenu
 
     private static int INVALID_ID = -1;
     private static int MIN_UNITS = 1;
-    private static int MAX_UNITS = 4;
+    public static int MAX_UNITS = 4;
     private static int MAX_SELECTABLE_UNITS = 4;
     private static string REMEMBER_SELECTED_UNIT_KEY = "SelectUnitIDInSlot{0}";
 

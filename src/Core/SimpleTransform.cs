@@ -31,6 +31,11 @@ namespace Core
             return m_Rotation;
         }
 
+        public void SetRotation(Quaternion rotation)
+        {
+            m_Rotation = rotation;
+        }
+
         public void SetTransform(Transform transform)
         {
             transform.position = m_Position;

@@ -12,6 +12,12 @@ namespace UI
 			return UnityEngine.Screen.dpi / 25.4f;
 		}
 
+		// The trophy of PvP matches, or the tournament's trophy (the one its trophy rule shows).
+		public static string GetPVPTrophyIcon(bool isTournament)
+		{
+			return isTournament ? "Ico_Trophy02" : "Ico_Trophy";
+		}
+
 		public static string GetCurrencyIconPath(int currencyType)
 		{
 			return DB.ItemDB.CurrencySpritePath((LocalUser.CurrencyEnum) currencyType);
