@@ -112,7 +112,7 @@ public class Effect
 		effect.stacksRequired = staticEffect.stacksRequired;
 		effect.isPermanent = staticEffect.isPermanent;
 		effect.isVisible = staticEffect.isVisible;
-		effect.m_Fraction = staticEffect.statSourceFraction;
+		effect.m_Fraction = staticEffect.fraction;
 		effect.sequenceStaticEffect = GetSequenceStaticEffect(staticEffect);
 		effect.sourceSkill = sourceSkill;
 		effect.caster = caster;

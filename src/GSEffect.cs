@@ -16,7 +16,6 @@ public class GSEffect : GSStaticData<GSEffect>
 	public StatType statSource;
 	public EffectTargetType statSourceTarget;
 	public bool doesDirectDamage;
-	public float statSourceFraction;
 	public float fraction;
 	public string resistanceType;
 	public bool isPermanent;
