@@ -306,7 +306,8 @@ public class LocalUser
 			currency.TryGetValue((int)CurrencyEnum.crowns, out amount);
 			return amount;
 		case UserResoureType.staminaPVE:
-			return Singleton<StaminaManager>.Instance.GetStamina();
+			// Stamina regenerates in fractions; only whole points can be spent.
+			return (long)Singleton<StaminaManager>.Instance.GetStamina();
 		default:
 			return 0;
 		}
