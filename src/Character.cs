@@ -120,21 +120,6 @@ public class Character : GSCharacter
 		return copy;
 	}
 
-	// ---- static hero data the row holds for the callers ----
-
-	public new string role { get { return base.role; } }
-	public new string bossIcon { get { return base.bossIcon; } }
-	public new string localizedQuote { get { return base.localizedQuote; } }
-	public new string skillID1 { get { return base.skillID1; } }
-	public new string skillID2 { get { return base.skillID2; } }
-	public new string skillID3 { get { return base.skillID3; } }
-	public new string skillID4 { get { return base.skillID4; } }
-	public new string skillID5 { get { return base.skillID5; } }
-	public new string skillID6 { get { return base.skillID6; } }
-	public new string friendshipSkillID { get { return base.friendshipSkillID; } }
-	public new int villageSlot1 { get { return base.villageSlot1; } }
-	public new int villageSlot2 { get { return base.villageSlot2; } }
-	public new int villageSlot3 { get { return base.villageSlot3; } }
 	public string localizedDisplayRarity { get { return localizedRarityName; } }
 
 	private string m_CurrentAffinity;
@@ -251,8 +236,6 @@ public class Character : GSCharacter
 		return gearLevel;
 	}
 
-	public string rarityName { get { return rarityNameForNumber(rarity); } }
-
 	public int TalentLevel { get { return upgrades != null ? upgrades.talentLevel : 0; } }
 	public int TalentPoints { get { return upgrades != null ? upgrades.talentPoints : 0; } }
 	public Dictionary<string, int> Talents { get { return upgrades != null && upgrades.upgrades != null ? upgrades.upgrades.talents : null; } }
@@ -291,7 +274,7 @@ public class Character : GSCharacter
 		}
 		float gear = SumGearAdjustments(StatType.attackPower) + SumGearAdjustments(StatType.maxHp);
 		float talent = SumTalentAdjustments(StatType.attackPower) + SumTalentAdjustments(StatType.maxHp);
-		return power * (base.baseMaxHP + base.baseAttackPower) + gear + talent;
+		return power * (baseMaxHP + baseAttackPower) + gear + talent;
 	}
 
 	public float displayPower { get { return DisplayPower(power); } }
@@ -304,7 +287,7 @@ public class Character : GSCharacter
 		get
 		{
 			string description;
-			return base.baseMaxHP * Power(level, (int)rarity, 0, maxAwakeningLevel, rank, multiplier, out description) * m_DefenseFactor;
+			return baseMaxHP * Power(level, (int)rarity, 0, maxAwakeningLevel, rank, multiplier, out description) * m_DefenseFactor;
 		}
 	}
 	public float maxHP { get { return GetStatValue(StatType.maxHp); } }
@@ -354,28 +337,28 @@ public class Character : GSCharacter
 			case StatType.hp:
 				return m_Hp;
 			case StatType.maxHp:
-				value = base.baseMaxHP * power * m_DefenseFactor;
+				value = baseMaxHP * power * m_DefenseFactor;
 				break;
 			case StatType.attackPower:
-				value = base.baseAttackPower * power;
+				value = baseAttackPower * power;
 				break;
 			case StatType.skillPower:
-				value = base.baseSkillPower * power;
+				value = baseSkillPower * power;
 				break;
 			case StatType.defense:
-				value = base.baseDefense;
+				value = baseDefense;
 				break;
 			case StatType.crit:
-				value = base.baseCrit;
+				value = baseCrit;
 				break;
 			case StatType.critDamage:
-				value = base.baseCritDamage;
+				value = baseCritDamage;
 				break;
 			case StatType.speed:
-				value = base.baseSpeed;
+				value = baseSpeed;
 				break;
 			case StatType.willPower:
-				value = base.baseWillPower;
+				value = baseWillPower;
 				break;
 			default:
 				return 0f;

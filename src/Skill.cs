@@ -39,10 +39,6 @@ public class Skill : GSSkill
 		return skill;
 	}
 
-	// Held on the static row for the callers.
-	public new bool isPassive { get { return base.isPassive; } }
-	public new string localizedUpgradeDescription { get { return base.localizedUpgradeDescription; } }
-
 	// The static effects with every effect that each chains into after it.
 	public List<GSEffect> staticEffectsWithSequences
 	{
