@@ -16,7 +16,7 @@ public partial class CharacterMovementController : MonoBehaviour
 		}
 	}
 
-	static readonly float   SPEED      = 10.0f; /**< Base speed */
+	public static readonly float   SPEED      = 10.0f; /**< Base speed */
 	/// <summary>
 	/// Raycasts for ground skip layer 9, so characters are not placed on objects in that layer.
 	/// </summary>
@@ -129,7 +129,7 @@ public partial class CharacterMovementController : MonoBehaviour
 	{
 		if(mSegmentIndex >= mRail.GetSegmentCount() || mRail.GetActiveSegment(mSegmentIndex).mWaypoints.Length <= 0)
 		{
-			return new Core.SimpleTransform(transform);
+			return new Core.SimpleTransform(base.transform);
 		}
 		
 		Segment activeSegment = mRail.GetActiveSegment(mSegmentIndex);
@@ -144,7 +144,7 @@ public partial class CharacterMovementController : MonoBehaviour
 	{
 		if(mSegmentIndex >= mRail.GetSegmentCount() || mRail.GetActiveSegment(mSegmentIndex).mWaypoints.Length <= 0)
 		{
-			return new Core.SimpleTransform(transform);
+			return new Core.SimpleTransform(base.transform);
 		}
 		
 		Segment activeSegment = mRail.GetActiveSegment(mSegmentIndex);

@@ -1,57 +1,55 @@
 using System.Collections.Generic;
 
-// Keeps the player's currency balances (the currency dictionary of the signed-in user, keyed by
-// currency id) and tells the menus when crowns or coins change.
+// The player's currencies (BlitzHelper.currentUser.currency): reads them, takes the new totals that a
+// server response gives, and tells the listeners how the crowns and coins changed.
 public static class CurrencyManager
 {
 	public delegate void currencyUpdated(long crownChange, long coinChange, string source);
-
 	public static event currencyUpdated OnCurrencyUpdate;
 
-	private static long s_LastCrowns;
-	private static long s_LastCoins;
-
-	public static long getCurrency(int currencyID)
+	public static long getCurrency(int type)
 	{
-		long amount = 0;
-		if (BlitzHelper.currentUser != null && BlitzHelper.currentUser.currency != null)
+		if (BlitzHelper.currentUser == null)
 		{
-			BlitzHelper.currentUser.currency.TryGetValue(currencyID, out amount);
+			return 0;
 		}
+		long amount;
+		BlitzHelper.currentUser.currency.TryGetValue(type, out amount);
 		return amount;
 	}
 
-	public static long getCurrency(LocalUser.CurrencyEnum currency)
+	public static long getCurrency(LocalUser.CurrencyEnum type)
 	{
-		return getCurrency((int)currency);
+		return getCurrency((int)type);
 	}
 
-	public static long getCurrency(LocalUser.UserResoureType currency)
+	public static long getCurrency(LocalUser.UserResoureType type)
 	{
-		return getCurrency((int)currency);
+		return getCurrency((int)type);
 	}
 
-	// Takes the new balances as the user's own and reports the change of crowns and coins since
-	// the last update.
-	public static void updateCurrency(Dictionary<int, long> currency, string context)
+	// Sets the totals of the currencies in newCurrency; context names what changed them.
+	public static void updateCurrency(Dictionary<int, long> newCurrency, string context)
 	{
-		if (currency == null || BlitzHelper.currentUser == null)
+		if (BlitzHelper.currentUser == null || newCurrency == null)
 		{
 			return;
 		}
-		if (!ReferenceEquals(currency, BlitzHelper.currentUser.currency))
-		{
-			BlitzHelper.currentUser.currency = new Dictionary<int, long>(currency);
-		}
 		long crowns = getCurrency(LocalUser.CurrencyEnum.crowns);
 		long coins = getCurrency(LocalUser.CurrencyEnum.coins);
-		long crownChange = crowns - s_LastCrowns;
-		long coinChange = coins - s_LastCoins;
-		s_LastCrowns = crowns;
-		s_LastCoins = coins;
+
+		Dictionary<int, long> currency = BlitzHelper.currentUser.currency;
+		if (newCurrency != currency)
+		{
+			foreach (KeyValuePair<int, long> entry in newCurrency)
+			{
+				currency[entry.Key] = entry.Value;
+			}
+		}
+
 		if (OnCurrencyUpdate != null)
 		{
-			OnCurrencyUpdate(crownChange, coinChange, context);
+			OnCurrencyUpdate(getCurrency(LocalUser.CurrencyEnum.crowns) - crowns, getCurrency(LocalUser.CurrencyEnum.coins) - coins, context);
 		}
 	}
 }

@@ -26,12 +26,24 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 	[JsonProperty("intVariable")]
 	private int m_IntVariable;
 
+	// The rule's text argument (an affinity, a race ...) and its number argument (a multiplier or
+	// an exponent).
+	[JsonProperty("stringVariable")]
+	private string m_StringVariable = string.Empty;
+
+	[JsonProperty("value")]
+	private float m_Value;
+
 	// 0: the rule holds in every zone / battle.
 	[JsonProperty("zoneID")]
 	private int m_ZoneID;
 
 	[JsonProperty("battleID")]
 	private int m_BattleID;
+
+	// The localization term of the rule's line in the event's rules popup.
+	[JsonProperty("bonusText")]
+	private string m_BonusText = string.Empty;
 
 	[JsonIgnore]
 	public RuleType Rule
@@ -43,6 +55,23 @@ public class GSEventPointRules : GSStaticData<GSEventPointRules>
 	public int IntVariable
 	{
 		get { return m_IntVariable; }
+	}
+
+	[JsonIgnore]
+	public string StringVariable
+	{
+		get { return m_StringVariable; }
+	}
+
+	[JsonIgnore]
+	public float Value
+	{
+		get { return m_Value; }
+	}
+
+	public string GetBonusText()
+	{
+		return string.IsNullOrEmpty(m_BonusText) ? string.Empty : LocUtil.Localize(m_BonusText, m_IntVariable);
 	}
 
 	public static List<GSEventPointRules> ByEventID(string eventID)

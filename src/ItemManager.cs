@@ -1,27 +1,20 @@
 using System.Collections.Generic;
 
-// The items of the signed-in user: tells the menus when they change, and keeps the summon items
-// grouped for the summoner (built again when the user's item dictionary is replaced).
+// The player's items (BlitzHelper.currentUser.items): tells the listeners when they change, and keeps
+// the summon items grouped for the summoner.
 public static class ItemManager
 {
 	public delegate void itemsUpdated(Dictionary<int, int> newItems, string source);
-
 	public static event itemsUpdated OnItemsUpdate;
 
-	private static SummonItemsCache s_SummonItemCache;
-	private static Dictionary<int, int> s_CachedItems;
+	public static SummonItemsCache summonItemCache = new SummonItemsCache();
 
-	public static SummonItemsCache summonItemCache
+	// The player's items have changed (source names what changed them).
+	public static void ItemsChanged(string source)
 	{
-		get
+		if (OnItemsUpdate != null && BlitzHelper.currentUser != null)
 		{
-			Dictionary<int, int> items = BlitzHelper.currentUser != null ? BlitzHelper.currentUser.items : null;
-			if (s_SummonItemCache == null || !ReferenceEquals(items, s_CachedItems))
-			{
-				s_CachedItems = items;
-				s_SummonItemCache = new SummonItemsCache();
-			}
-			return s_SummonItemCache;
+			OnItemsUpdate(BlitzHelper.currentUser.items, source);
 		}
 	}
 }

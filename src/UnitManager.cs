@@ -1,23 +1,22 @@
-using System;
-using System.Collections.Generic;
+using System.Linq;
 
-// Keeps the heroes (units) of the signed-in user and tells the menus when the list changes.
+// The player's heroes (BlitzHelper.currentUser.units): tells the listeners when they change.
 public static class UnitManager
 {
 	public delegate void unitsUpdated(Character[] newUnits, string source);
-
 	public static event unitsUpdated OnUnitsUpdate;
+	// Raised with only the heroes that were added.
 	public static event unitsUpdated OnNewUnitsAdded;
 
 	public static void removeUnit(int unitID, string source)
 	{
-		if (BlitzHelper.currentUser == null || BlitzHelper.currentUser.units == null)
+		if (BlitzHelper.currentUser == null || !BlitzHelper.currentUser.units.Remove(unitID))
 		{
 			return;
 		}
-		if (BlitzHelper.currentUser.units.Remove(unitID) && OnUnitsUpdate != null)
+		if (OnUnitsUpdate != null)
 		{
-			OnUnitsUpdate(new Character[0], source);
+			OnUnitsUpdate(BlitzHelper.currentUser.units.Values.ToArray(), source);
 		}
 	}
 }

@@ -82,12 +82,12 @@ public partial class menu_Guild : GameMenu, IGameMenu
 		
 		// Re-request chat if our timer says so
 		chatUpdateTimer += Time.deltaTime;
-		// Polls the server for chat newer than lastChatMessageID whenever the user's
+		// Polls the server for chat newer than m_LastID whenever the user's
 		// guildChatUpdateTime elapses. SendChatMessage sets this timer to one second short of that
 		// time so a sent message shows up about a second later.
 		if (chatUpdateTimer > BlitzHelper.currentUser.guildChatUpdateTime) {
 			chatUpdateTimer = 0;
-			Singleton<GuildManager>.Instance.GetLatestChatMessages(lastChatMessageID, delegate(ServerObjects.ServerObj_Response resp){ PopulateChat(); });
+			Singleton<GuildManager>.Instance.GetLatestChatMessages((int)m_LastID, delegate(ServerObjects.ServerObj_Response resp){ PopulateChat(); });
 		}
 
         // Snaps the log to the bottom once its content first outgrows the viewport after Setup,
@@ -405,7 +405,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
     private IEnumerator WaitAFrame()
     {
         yield return new WaitForEndOfFrame();
-        rawImage.texture = CameraManager.Instance.MakeRenderTexture("guildMenu", (int)rawImageRect.rect.width, (int)rawImageRect.rect.height);
+        rawImage.texture = CameraManager.Instance.MakeRenderTexture("guildMenu", (int)rawImageRect.rect.width, (int)rawImageRect.rect.height, 24);
     }
 	
 	/// <summary>
@@ -513,7 +513,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
 
         if (rewardItems != null)
         {
-            RewardTooltip.Get().OpenTooltip(rewardItems, titleKey: "TXT_SCRIPTS_Generic_Reward");
+            RewardTooltip.Get().OpenTooltip(rewardItems, header: "TXT_SCRIPTS_Generic_Reward");
         }
     }
 

@@ -19,16 +19,23 @@ namespace DB
             public int ID;
             public int type;
             public string name;
+            public string description;
             public string area;
             public float duration;
             public int heroCount;
             public float power;
             public int rewardItemID;
+            public float giveExp;
             public List<SideQuestRequirements> reqs;
 
             public string localizedName
             {
                 get { return LocUtil.Localize(name); }
+            }
+
+            public string localizedDescription
+            {
+                get { return LocUtil.Localize(description); }
             }
         }
 

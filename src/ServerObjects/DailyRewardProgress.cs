@@ -7,5 +7,8 @@ namespace ServerObjects
     public int dailyRewardID;
     public int resetType;
     public List<int> daysToClaim;
+    public int curDay;
+    public int summonKeyID;
+    public int endTs;
   }
 }

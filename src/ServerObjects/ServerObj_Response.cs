@@ -77,7 +77,11 @@ namespace ServerObjects
     public int pvpDayKills;
     public int[] stealTokenCounts;
     public bool stealTokenResult;
+    // The key the server gives a battle it opens; the battle's end is sent with it.
+    public string battleOverKey;
     public Brawl brawl;
+    // The player's pvp league when the reply was made (the skin of a pvp reward chest).
+    public int pvpTier;
     public Brawl endedBrawl;
     public bool hasEndedBrawl;
     public BrawlSeason season;
@@ -91,8 +95,10 @@ namespace ServerObjects
     public List<FriendRequest> friendRequests;
     public int[] friendsToRemove;
     public News[] news;
+    public Mail[] mail;
     public profileStatsObj stats;
     public List<profileHeroObj> favoriteHeroes;
+    public List<profileHeroObj> heroes;
     public int totalHeroes;
     public long DBTime;
 

@@ -16,9 +16,15 @@ namespace UnityEngine.UI
         {
         }
 
+        // Checks each typed character; no keyboard is read here, so it is only kept.
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+        public OnValidateInput onValidateInput;
+
         private string m_Text = string.Empty;
         private Text m_TextComponent;
         private bool m_AllowInput;
+        private bool m_ReadOnly;
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         private SubmitEvent m_OnEndEdit = new SubmitEvent();
 
@@ -38,6 +44,12 @@ namespace UnityEngine.UI
         {
             get { return m_TextComponent; }
             set { m_TextComponent = value; }
+        }
+
+        public bool readOnly
+        {
+            get { return m_ReadOnly; }
+            set { m_ReadOnly = value; }
         }
 
         public string text
