@@ -21,7 +21,7 @@ public partial class Gyroscope : MonoBehaviour
         if (m_DraggableArea == null)
             return;
 
-        Rect screenRect = m_DraggableArea.ScreenRectForRectTransform();
+        Rect screenRect = Util.ScreenRectForRectTransform(m_DraggableArea);
         // Release is checked before press and hold, so a release always ends the drag even if the
         // pointer is outside the area.
         if (Input.GetMouseButtonUp(0) && m_Dragging)
@@ -80,7 +80,7 @@ public partial class Gyroscope : MonoBehaviour
         // Figure out the angle the user wants to rotate toward
         // This is based off:
         // https://stackoverflow.com/questions/3486172/angle-between-3-points/12802363#12802363
-        Rect screenRect = m_DraggableArea.ScreenRectForRectTransform();
+        Rect screenRect = Util.ScreenRectForRectTransform(m_DraggableArea);
         float directionToWheelCenter = Input.mousePosition.x - screenRect.center.x;
         float previousDirectionToWheelCenter = m_PreviousTouchXPosition - screenRect.center.x;
         

@@ -31,8 +31,8 @@ public partial class menu_GachaBox
 	public Text m_HeaderText;
 	public Text m_InfoText;
 	public Text m_PurchaseText;
-	public UITintable m_HeaderBanner;
-	public UITintable m_InsetBackground;
+	public Image m_HeaderBanner;
+	public Image m_InsetBackground;
 	public GameObject m_TimerPanel;
 	public Text m_TimerText;
 }

@@ -343,7 +343,7 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 	{
 		var classID = character.classID;
 		GameObject model = MenuModelLoader.SetupPrefab(prefab, character.classID, VillageManager.Instance.HeroCollectionCharacterLocator, Vector3.zero,
-		                                               Quaternion.Euler(0, -30f, 0), 1f, GetComponentInParent<Canvas>().worldCamera, gameObject, addTouchTapTrigger: true, unitsLayerZOffset: 7.8f );
+		                                               Quaternion.Euler(0, -30f, 0), 1f, GetComponentInParent<Canvas>().worldCamera, gameObject );
 		if( model != null && gameObject != null )
 		{
 			if(m_ModelObj != null)
@@ -890,7 +890,7 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 				m_TextScrollQueue[i].timeTillFire -= Time.deltaTime;
 				if(m_TextScrollQueue[i].timeTillFire <= 0f)
 				{
-					ScrollingText.SpawnText(m_TextScrollQueue[i].txt, Color.white, m_TextScrollQueue[i].txtSize);
+					ScrollingText.SpawnText(m_TextScrollQueue[i].txt, Color.white, m_TextScrollQueue[i].txtSize, 1.8f);
 					// Stepping the index back after RemoveAt keeps the next entry from being
 					// skipped.
 					m_TextScrollQueue.RemoveAt(i);
