@@ -248,7 +248,7 @@ public partial class menu_Shop:GameMenu, IGameMenu
 			VillageManager.Instance.OpenMenu<menu_ShopPackPreview> (VillageManager.MenuType.Menu_ShopPackPreview, delegate(menu_ShopPackPreview preview)
 			{
 				preview.Setup (selectedItem.m_StoreObj);
-			}, true, true, false);
+			});
 			return;
 		}
 		if (this.m_DailyHeroAnimMenuLockTime > 0f) {
@@ -400,7 +400,7 @@ public partial class menu_Shop:GameMenu, IGameMenu
 			this.m_WaitingForServerResponse = false;
 			menu.Setup ();
 		}
-		, true, true, false);
+		);
 	}
 
 	private void SetupHeroDeals ()
@@ -458,7 +458,7 @@ public partial class menu_Shop:GameMenu, IGameMenu
 			VillageManager.Instance.OpenMenu<menu_ShopPackPreview> (VillageManager.MenuType.Menu_ShopPackPreview, delegate(menu_ShopPackPreview preview)
 			{
 				preview.Setup (storeItem);
-			}, true, true, false);
+			});
 			return;
 		}
 		if (this.m_DailyHeroAnimMenuLockTime > 0f) {
