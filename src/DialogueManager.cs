@@ -12,7 +12,7 @@ public partial class DialogueManager : MonoBehaviour
     private static readonly float COMMENT_DURATION = 2.5f;
     private static readonly float RESPONSE_DELAY = 2.0f;
     private static readonly float RESPONSE_DURATION = 2.5f;
-    private static bool s_Enabled = true;
+    public static bool s_Enabled = true;
 
     public static DialogueManager Get()
     {

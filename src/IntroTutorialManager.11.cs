@@ -11,7 +11,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 		if (sccA != null && sccA.currentUIHandler != null)
 		{
 			this.overlay.specialActionPropertyDialog.SetActive(true);
-			RectTransform specialActionRect_Anchor = sccA.currentUIHandler.GetTutorialAffinityAnchor();
+			Vector2 specialActionRect_Anchor = sccA.currentUIHandler.GetTutorialAffinityAnchor();
 			this.overlay.Focus(specialActionRect_Anchor, default(Vector2), default(Vector2), new Vector2(0.5f, 0.5f), new Vector3(0.5f, 0.5f, 1f), null);
 			this.overlay.ShowSpecialActionPropertyDialog(strongOrWeak, specialActionRect_Anchor);
 			// GetMouseButtonUp is true only on the release frame, so poll every frame until the

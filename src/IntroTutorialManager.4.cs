@@ -522,7 +522,7 @@ public partial class IntroTutorialManager : MonoBehaviour
                 bool cutscenePlaying = false;
 				// If no village world-map story is available, the flag stays false and the step
 				// ends at once.
-				StoryLine episodeOneCutsceneStoryLine = StoryDB.CheckForVillageStory(StoryDB.storyType.villageWorldMap);
+				DB.StoryDB.BattleStory episodeOneCutsceneStoryLine = StoryDB.CheckForVillageStory(StoryDB.storyType.villageWorldMap);
 				if (episodeOneCutsceneStoryLine != null)
 				{
 					cutscenePlaying = true;
@@ -672,7 +672,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				BattleInitData.SetBattleID(step.battleID);
 				// Indexes the battle table directly. A battleID missing from the table throws
 				// here.
-				DB.MapProperty.Battle battleProps = BattleDB.GetAllBattles()[step.battleID];
+				BattleDB.BattleDBItem battleProps = BattleDB.GetAllBattles()[step.battleID];
 				BattleInitData.levelName = battleProps.localizedDisplayName;
 				BattleInitData.areaName = BattleDB.s_BattleZones[battleProps.zoneID].localizedName;
 
@@ -927,7 +927,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				
 				CreateGlowAndArrowHighlight(true, collectionMenu.m_ButtonRankup.gameObject, step.tipArrowData);
 
-				while (collectionMenu.rankupTutDone == false)
+				while (menu_HeroCollections.rankupTutDone == false)
 				{
 					yield return null;
 				}
@@ -1297,7 +1297,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 
 				Singleton<UITutorialStateManager>.Instance.SetEnabled(UITutorialType.Village_MapHardMode, true, true);
 				
-				StoryLine mapUINeedExpaining = new DB.StoryDB.BattleStory(-1, -1, -1, -1, -1, -1, step.story.ToArray());
+				DB.StoryDB.BattleStory mapUINeedExpaining = new DB.StoryDB.BattleStory(-1, -1, -1, -1, -1, -1, step.story.ToArray());
 				PopupManager.Instance().NewStoryPopup(mapUINeedExpaining, false, true);					
 				
 				// Waits for the static hard-difficulty selection. Switching the difficulty in any
@@ -1396,7 +1396,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					yield return null;
 				}
 				
-				GO.SideQuestSlot sqSlot = null;
+				SideQuestListItem sqSlot = null;
 				for(int i = 0; i < sideQuestMenu0.questListItems.Count; i++)
 				{
 					UITutorialStateHandler item = sideQuestMenu0.questListItems[i].buttonGO.GetComponent<UITutorialStateHandler>();
@@ -1532,7 +1532,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 					yield return null;
 				}
 				
-				GO.SideQuestSlot sqSSlot = null;
+				SideQuestListItem sqSSlot = null;
 				for(int i = 0; i < sideQuestFrames.questListItems.Count; i++)
 				{
 					UITutorialStateHandler item = sideQuestFrames.questListItems[i].buttonGO.GetComponent<UITutorialStateHandler>();
