@@ -68,11 +68,6 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("hero_xp_applied", "unit_id", unit.unitID, "class_id", unit.classID, "exp_gained", expGained, "pct_applied", pctApplied, "battle_id", battleID);
 	}
 
-	public void GuildDonate(ServerObjects.DonationData donationData)
-	{
-		Send("guild_donate", "donation", donationData);
-	}
-
 	// A wave of a tutorial battle reached.
 	public void DoTutorialWave(int battleID, int wave)
 	{
@@ -133,11 +128,6 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 			data["area"] = area;
 		}
 		Analytics.Instance.sendEvent(trackingEvent.Name, data);
-	}
-
-	public void DoTutorialWave(int battleID, int wave)
-	{
-		Send("tutorial_wave", "battle", battleID, "wave", wave);
 	}
 
 	public void DoSideQuestStart(ServerObjects.UserSideQuest sideQuest, List<int> unitIDs)
