@@ -8,7 +8,7 @@ namespace ServerObjects
     public int resetType;
     public List<int> daysToClaim;
     public int curDay;
-    public int summonKeyID;
+    public string summonKeyID;
     public int endTs;
   }
 }
