@@ -68,17 +68,6 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("hero_xp_applied", "unit_id", unit.unitID, "class_id", unit.classID, "exp_gained", expGained, "pct_applied", pctApplied, "battle_id", battleID);
 	}
 
-	public void GuildDonate(ServerObjects.DonationData donationData)
-	{
-		Send("guild_donate", "donation", donationData);
-	}
-
-	// A wave of a tutorial battle reached.
-	public void DoTutorialWave(int battleID, int wave)
-	{
-		Send("tutorial_wave", "battle_id", battleID, "wave", wave);
-	}
-
 	public void DoTutorialStep(string step, int stepNumber)
 	{
 		Send("tutorial_step", "step", step, "step_number", stepNumber);
