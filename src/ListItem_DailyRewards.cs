@@ -241,8 +241,8 @@ public class listItem_DailyRewards : MonoBehaviour
         {
             m_VipIcon.image.color = Color.white;
 
-		    DB.ItemDB.CreateCurrencyType currencyType = (DB.ItemDB.CreateCurrencyType)DB.ItemDB.CurrencyType(anItem.ID, false);
-            if (currencyType == DB.ItemDB.CreateCurrencyType.COINS)
+		    int currencyType = DB.ItemDB.CurrencyType(anItem.ID, false);
+            if (currencyType == (int)LocalUser.CurrencyEnum.coins)
             {
                 GSVipBenefit benefit = GSVipBenefit.GetHighestBenefitOfType(GSVipBenefit.BenefitType.DailyLoginCoins,
                     Singleton<VipManager>.Instance.VipPoints);
@@ -286,7 +286,7 @@ public class listItem_DailyRewards : MonoBehaviour
                     }
                 }
             }
-            else if (currencyType == DB.ItemDB.CreateCurrencyType.CROWNS)
+            else if (currencyType == (int)LocalUser.CurrencyEnum.crowns)
             {
                 GSVipBenefit benefit = GSVipBenefit.GetHighestBenefitOfType(GSVipBenefit.BenefitType.DailyLoginCrowns,
                     Singleton<VipManager>.Instance.VipPoints);

@@ -241,13 +241,6 @@ namespace DB
             return imagePath;
         }
 
-        // The currency a currency item gives, by its currency id (LocalUser.CurrencyEnum).
-        public enum CreateCurrencyType
-        {
-            CROWNS = LocalUser.CurrencyEnum.crowns,
-            COINS = LocalUser.CurrencyEnum.coins,
-        }
-
         public static int CurrencyType(int itemID, bool shopVersion = false)
         {
             List<GSItemAttributes> attributes = GetItemAttributes(itemID);
