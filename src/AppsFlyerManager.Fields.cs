@@ -1,5 +1,0 @@
-// The install's attribution as AppsFlyer reported it.
-public partial class AppsFlyerManager
-{
-    private ConversionData conversionData;
-}
