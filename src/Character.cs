@@ -132,7 +132,7 @@ public class Character : GSCharacter
 	}
 
 	public bool isBoss { get { return bossType != BattleInitChar.BossType.NotBoss; } }
-	public bool isGuildTitan { get { return bossType == BattleInitChar.BossType.GuildTitan; } }
+	public bool isGuildTitan { get { return bossType == BattleInitChar.BossType.GUILD; } }
 
 	// ---- level, rank, awakening ----
 
