@@ -68,6 +68,13 @@ public class GSItem : GSStaticData<GSItem>
 		get { return LocUtil.Localize(display_description); }
 	}
 
+	// The item's description as the gear tooltips show it.
+	[JsonIgnore]
+	public string description
+	{
+		get { return localizedDisplayDescription; }
+	}
+
 	public static GSItem ByNameId(string nameId)
 	{
 		if (nameId == null || data == null)
