@@ -73,12 +73,6 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("guild_donate", "donation", donationData);
 	}
 
-	// A wave of a tutorial battle reached.
-	public void DoTutorialWave(int battleID, int wave)
-	{
-		Send("tutorial_wave", "battle_id", battleID, "wave", wave);
-	}
-
 	public void DoTutorialStep(string step, int stepNumber)
 	{
 		Send("tutorial_step", "step", step, "step_number", stepNumber);
