@@ -73,7 +73,7 @@ public class AccountRecoveryPopup : MonoBehaviour
    }
 
    private IEnumerator WaitForLocalLogin(bool facebookButton) {
-      Singleton<LoadingManager>.Instance.ShowSmallLoad(0.6F, (ActivityIndicator)null, -1.0F);
+      Singleton<LoadingManager>.Instance.ShowSmallLoad(0.6F, (Action)null, -1.0F);
       yield return new WaitUntil(new Func<Boolean>(this.CurrentUserValid));
       if(facebookButton) {
          if(!FB.IsLoggedIn) {

@@ -47,7 +47,8 @@ public class AlertManager : MonoBehaviour
 		GuildJoined,
 		GuildChatMessage,
 		GuildGifts,
-		GuildChest
+		GuildChest,
+		SharedRewardEvent
 	}
 
 	// One alert: for an id (a unit, a quest ...), told apart from others for the same id by a

@@ -70,7 +70,7 @@ public class NewsMenuShop : NewsMenuContent
         {
             switch (item.category)
             {
-                case ItemObjects.ItemObjectCategories.Character:
+                case (int)ItemCategory.Unit:
                     // The class id comes from val1 of the item's first attribute.
                     GSCharacter character = GSCharacter.ByClassID(
                         DB.ItemDB.GetItemAttributes(item.ID).FirstOrDefault().val1
@@ -82,7 +82,7 @@ public class NewsMenuShop : NewsMenuContent
                     }
 
                     break;
-                case ItemObjects.ItemObjectCategories.Rankup:
+                case (int)ItemCategory.UnitPiece:
                     GSCharacter rankupCharacter = GSCharacter.ByClassID(
                         DB.ClassDB.GetRankupItemClass(item.ID)
                     );
@@ -92,17 +92,8 @@ public class NewsMenuShop : NewsMenuContent
                         spriteSwapper.SetSprite(rankupCharacter.image, false);
                     }
                     break;
-                case ItemObjects.ItemObjectCategories.Currency:
+                case (int)ItemCategory.Currency:
                     spriteSwapper.SetSprite(DB.ItemDB.CurrencySpritePath(item.ID), false);
-                    break;
-                case ItemObjects.ItemObjectCategories.Pet:
-                    break;
-                case ItemObjects.ItemObjectCategories.Consumable:
-                case ItemObjects.ItemObjectCategories.RoomDecoration:
-                case ItemObjects.ItemObjectCategories.Gear:
-                case ItemObjects.ItemObjectCategories.EquipmentEnhancementItem:
-                    break;
-                case ItemObjects.ItemObjectCategories.PerUserBoost:
                     break;
                 default:
                     break;

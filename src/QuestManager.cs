@@ -150,6 +150,28 @@ public class QuestManager : Singleton<QuestManager>
 		RefreshQuestList();
 	}
 
+	// Friend coins and friend requests sent, a side quest finished and a brawl's end (the player's
+	// zero-based place) can complete goals too: the goals are fetched again.
+	public void CheckForFriendCoinGoal()
+	{
+		RefreshQuestList();
+	}
+
+	public void CheckForFriendRequestGoal()
+	{
+		RefreshQuestList();
+	}
+
+	public void OnSideQuestComplete(ServerObjects.UserSideQuest userSideQuest)
+	{
+		RefreshQuestList();
+	}
+
+	public void BrawlEnded(int playerIndex)
+	{
+		RefreshQuestList();
+	}
+
 	public delegate void questCollected(ActiveQuest activeQuest);
 	public static event questCollected onQuestCollected;
 

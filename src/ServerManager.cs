@@ -825,6 +825,17 @@ public partial class ServerManager : MonoBehaviour
         SendHTTPMessage("json", sendString, "event", processedCallback);
     }
 
+    // A shared reward event's item: the gifts it holds for the player under that event.
+    public void SendMSG_redeemGuildItem(int giftId, string eventID, Action<ServerObj_Response> processedCallback = null)
+    {
+        Dictionary<string, object> keyVals = new Dictionary<string, object>();
+        keyVals.Add("cmd", "guild.claimGuildItems");
+        keyVals.Add("giftId", giftId);
+        keyVals.Add("eventID", eventID);
+        string sendString = GenerateSendJson(keyVals);
+        SendHTTPMessage("json", sendString, "event", processedCallback);
+    }
+
     public void SendMSG_getGuildItem(Action<ServerObj_Response> processedCallback = null)
     {
         string sendString = "{\"cmd\":\"guild.getGuildItems\"}";
@@ -1476,6 +1487,25 @@ public partial class ServerManager : MonoBehaviour
         keyVals.Add("goalID", goalID);
         string sendString = GenerateSendJson(keyVals);
         SendHTTPMessage("json", sendString, "event.collectProgressionEventReward", processedCallback);
+    }
+
+    public void SendMSG_eventCollectBountyEventWorldRewards(string eventID, Action<ServerObj_Response> processedCallback)
+    {
+        Dictionary<string, object> keyVals = new Dictionary<string, object>();
+        keyVals.Add("cmd", "event.collectBountyEventWorldRewards");
+        keyVals.Add("eventID", eventID);
+        string sendString = GenerateSendJson(keyVals);
+        SendHTTPMessage("json", sendString, "event.collectBountyEventWorldRewards", processedCallback);
+    }
+
+    public void SendMSG_eventCollectBountyEventGoalRewards(string eventID, string goalID, Action<ServerObj_Response> processedCallback)
+    {
+        Dictionary<string, object> keyVals = new Dictionary<string, object>();
+        keyVals.Add("cmd", "event.collectBountyEventGoalRewards");
+        keyVals.Add("eventID", eventID);
+        keyVals.Add("goalID", goalID);
+        string sendString = GenerateSendJson(keyVals);
+        SendHTTPMessage("json", sendString, "event.collectBountyEventGoalRewards", processedCallback);
     }
 
     public void SendMSG_devAddProgressionEventProgress(int progress, Action<ServerObj_Response> processedCallback)

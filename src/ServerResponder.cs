@@ -2,7 +2,8 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, then hands it to the callers.
+// currencies, items and keys up to what the response says, fills the raid event cache, then hands it
+// to the callers.
 public class ServerResponder
 {
     public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
@@ -33,6 +34,11 @@ public class ServerResponder
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
                 }
+            }
+            // RaidEventManager's callbacks read its cache, which must hold the reply by then.
+            if (response.raidEventData != null)
+            {
+                RaidEventManager.Instance.UpdateCachedDataFromServer(response.raidEventData);
             }
         }
 

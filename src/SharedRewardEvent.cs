@@ -92,7 +92,7 @@ public class SharedRewardEvent : GSSharedRewardEvent, ISchedulable
 		int num = BlitzHelper.currentUser.gMailAmounts.ContainsKey(id) ? BlitzHelper.currentUser.gMailAmounts[id] : 0;
 		if (num > 0)
 		{
-			NotificationManager.Notify(NotificationManager.Notification.DEFAULT_ASSOCIATED_ID, num, NotificationManager.NotificationType.ActionAvailable, NotificationManager.NotificationCategory.SharedRewardEvent);
+			AlertManager.Notify(AlertManager.Alert.DEFAULT_ASSOCIATED_ID, num, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.SharedRewardEvent);
 		}
 		return num;
 	}

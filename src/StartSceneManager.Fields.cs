@@ -10,6 +10,8 @@ public partial class StartSceneManager
 
     [SerializeField]
     private GameEnvironmentSettings settings;
+    // The build number from the environment settings, for the logs.
+    public static int m_buildNum;
     // The loading screen's prefab, made when no LoadingManager is there yet.
     [SerializeField]
     private GameObject loadingManager;

@@ -199,6 +199,7 @@ public partial class StartSceneManager : MonoBehaviour
 					PlayerPrefs.SetInt ("devStart_newUser", 1);
 				}
 				BlitzHelper.internalVersion = settings.internalGameVersion.ToString ();
+				m_buildNum = settings.buildNum;
 				
 				LoadingManager.Instance.ShowBigLoad (null, -1.0f, null, GameState.None, GameMode.None);
 				yield return null;

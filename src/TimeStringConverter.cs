@@ -17,8 +17,8 @@ public static class TimeStringConverter
 	private const int HOUR = 60 * MINUTE;
 	private const int DAY = 24 * HOUR;
 
-	// Negative seconds (a time already past) show as zero.
-	public static string SecToString(int seconds, timeFormat format)
+	// Negative seconds (a time already past) show as zero. Letters are the usual format.
+	public static string SecToString(int seconds, timeFormat format = timeFormat.dayHourMinSec_Letters)
 	{
 		if (seconds < 0)
 		{

@@ -26,6 +26,8 @@ public partial class VillageManager
     [SerializeField] public Transform m_HeroModelAnchor;
     [SerializeField] public Transform m_HeroModelAnchorRight;
     [SerializeField] public Transform shopPackHeroAnchor;
+    // The spot under the character camera where the pvp match-found menu stands the heroes.
+    [SerializeField] public Transform m_CharacterCamera;
     [SerializeField] public GameObject m_ButtonArena;
     [SerializeField] public GameObject m_ButtonSummon;
     // The daily goals button's tutorial state.
@@ -65,26 +67,13 @@ public partial class VillageManager
     public List<string> languages = new List<string>();
     public List<string> languageFlags = new List<string>();
 
-    // Opens the menu of that type: the one MenuManager holds, or a copy of its prefab for menus that
-    // are destroyed on close. Returns it as T, after setupCall.
+    // Opens the menu of that type (LoadMenuInternal). Returns it as T, after setupCall.
     private T OpenMenuInternal<T>(MenuType menuType, Action<T> setupCall) where T : GameMenu
     {
-        GameMenu menu = this.GetMenu(menuType);
+        GameMenu menu = LoadMenuInternal(menuType);
         if (menu == null)
         {
-            menu = MenuManager.GetMenu<GameMenu>(menuType);
-            if (menu == null)
-            {
-                return null;
-            }
-            if (menu.DestroyOnClose())
-            {
-                menu = Instantiate(menu.gameObject, MenuManager.Get().transform, false).GetComponent<GameMenu>();
-                menu.Initialize();
-            }
-            menu.m_MenuType = menuType;
-            m_GameMenus[(int)menuType] = menu;
-            m_TypeMenus[menu.GetType()] = menu;
+            return null;
         }
 
         Debug.Log("VillageManager.OpenMenu() " + menuType);
@@ -105,5 +94,46 @@ public partial class VillageManager
             setupCall(typedMenu);
         }
         return typedMenu;
+    }
+
+    // The menu of that type, ready to open: the one already held, else the one MenuManager holds, or
+    // a copy of its prefab for menus that are destroyed on close. Null when there is none.
+    private GameMenu LoadMenuInternal(MenuType menuType)
+    {
+        GameMenu menu = this.GetMenu(menuType);
+        if (menu == null)
+        {
+            menu = MenuManager.GetMenu<GameMenu>(menuType);
+            if (menu == null)
+            {
+                return null;
+            }
+            if (menu.DestroyOnClose())
+            {
+                menu = Instantiate(menu.gameObject, MenuManager.Get().transform, false).GetComponent<GameMenu>();
+                menu.Initialize();
+            }
+            menu.m_MenuType = menuType;
+            m_GameMenus[(int)menuType] = menu;
+            m_TypeMenus[menu.GetType()] = menu;
+        }
+        return menu;
+    }
+
+    // Readies the menu of that type without opening it.
+    public void LoadMenuAsync(MenuType menuType)
+    {
+        LoadMenuInternal(menuType);
+    }
+
+    public void OpenMenuAsync(MenuType menuType)
+    {
+        OpenMenuInternal<GameMenu>(menuType, null);
+    }
+
+    // Opens the menu of that type and hands it to setupCall once it is open.
+    public void OpenMenuAsync<T>(MenuType menuType, Action<T> setupCall) where T : GameMenu
+    {
+        OpenMenuInternal<T>(menuType, setupCall);
     }
 }

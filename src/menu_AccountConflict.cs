@@ -18,7 +18,7 @@ public partial class menu_AccountConflict : GameMenu, IGameMenu {
         string convertedUsername = GameUtil.DecodeNonAsciiString (conflictObj.username);
         convertedUsername = GameUtil.DecodeNonAsciiString(convertedUsername);
         LocUtil.LocalizeAndAssignText(m_TxtDesc, "TXT_SCRIPTS_AccountConflict_Description",
-                new aiw<string, int, string, int>(convertedUsername, conflictObj.level, locName, locLvl));
+                convertedUsername, conflictObj.level, locName, locLvl);
         gameObject.SetActive(true);
     }
 

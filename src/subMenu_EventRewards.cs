@@ -188,8 +188,8 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
                         // after the player switches tabs can tell it is stale.
                         m_DisplayedClassID = classID;
                         MenuModelLoader.Load3DModel(classID, VillageManager.Instance.m_HeroModelAnchorRight.transform, pos,
-                            Quaternion.Euler(0f, -30f, 0f), scale: scale, camera: GetComponentInParent<Canvas>().worldCamera, parent: gameObject, fitInParent: true,
-                            onLoaded: go =>
+                            Quaternion.Euler(0f, -30f, 0f), baseScale: scale, characterCamera: GetComponentInParent<Canvas>().worldCamera, callingGameObject: gameObject,
+                            completeCallback: go =>
                             {
                                 if (go != null && gameObject != null)
                                 {
@@ -203,7 +203,7 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
                                     }
                                     else
                                     {
-                                        MenuModelLoader.ClampHeight(go, scale);
+                                        MenuModelLoader.ClampHeight(go, scale, 5f);
                                     }
                                 }
                             });

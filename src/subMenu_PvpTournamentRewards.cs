@@ -255,19 +255,7 @@ public partial class subMenu_PvpTournamentRewards : SubMenu
     public override void ChangeTopConfig()
     {
         if( VillageManager.Instance != null ) {
-            VillageManager.Instance.SetTopVisible(
-                showCurrency: false,
-                showDonate: false,
-                showCrowns: false,
-                showCoins: false,
-                showTokens: false,
-                showXP: false,
-                showVolume: false,
-                showXPBar: false,
-                isDailyXPBar: false,
-                showSettings: false,
-                category: ReadoutEvent.ReadoutCategory.defaulted,
-                showNotification: false);
+            VillageManager.Instance.SetTopVisible(false, false, false, false, false, false, false, false, false, false, ReadoutEvent.ReadoutCategory.defaulted, false, false, false);
         }
     }
 

@@ -413,20 +413,9 @@ public partial class subMenu_SeasonsLeaderboard : SubMenu, IGameMenu
 		if (VillageManager.Instance != null)
 		{
 			VillageManager.Instance.SetTopVisible(
-				propBack: false,
-				propHome: true,
-				propCoins: true,
-				propGems: true,
-				propPoints: true,
-				propPointsBubble: true,
-				propTickets: true,
-				propElixir: false,
-				propGemFireflies: false,
-				propCoinFireflies: false,
-				propReadoutEventCategory: ReadoutEvent.ReadoutCategory.defaulted, 
-				propSet: false,
-				propExpectPurchase: false,
-				_onlyIfTutorialCompleted: false);
+				rootIsVisible: true,
+				showCurrency: true,
+				readoutCategory: ReadoutEvent.ReadoutCategory.defaulted);
 		}
 	}
 

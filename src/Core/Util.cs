@@ -272,7 +272,7 @@ namespace Core
         }
 
         // The rect's screen-space bounds; with no canvas given, the rect's own root canvas is used.
-        public static Rect ScreenRectForRectTransform(RectTransform rectTransform, Canvas canvas = null)
+        public static Rect ScreenRectForRectTransform(this RectTransform rectTransform, Canvas canvas = null)
         {
             if (canvas == null)
             {
@@ -380,8 +380,9 @@ namespace Core
             }
         }
 
-        // Calls the action each frame with the progress 0..1 over the duration, ending with 1.
-        public static IEnumerator DoForDuration(float duration, Action<float> action)
+        // Calls the action each frame with the progress 0..1 over the duration, ending with 1, then
+        // onComplete.
+        public static IEnumerator DoForDuration(float duration, Action<float> action, Action onComplete = null)
         {
             float timer = 0f;
             while (timer < duration)
@@ -391,6 +392,10 @@ namespace Core
                 timer += Time.deltaTime;
             }
             action(1f);
+            if (onComplete != null)
+            {
+                onComplete();
+            }
         }
     }
 }

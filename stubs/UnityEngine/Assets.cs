@@ -117,6 +117,9 @@ namespace UnityEngine
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public Texture GetTexture(int id) => Get<Texture>(N(id), null);
         public void SetTextureOffset(string name, Vector2 v) => props[name + "_off"] = v;
+        public Vector2 GetTextureOffset(string name) => Get(name + "_off", Vector2.zero);
+        // A texture's tiling is (1, 1) until set.
+        public Vector2 GetTextureScale(string name) => Get(name + "_scale", Vector2.one);
     }
 
     public class TextAsset : Object
