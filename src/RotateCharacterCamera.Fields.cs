@@ -1,17 +1,12 @@
 using UnityEngine;
 
-// The fields of RotateCharacterCamera: the target it looks at, its orbit's speed and radius, and the
-// orbit's centre, axes and aim point taken at Start.
+// The orbit: the target looked at, the turn speed and the radius; the centre, axes and look point
+// are taken from where the camera stands at Start.
 public partial class RotateCharacterCamera
 {
-	[SerializeField]
-	private Transform m_LookAt;
-
-	[SerializeField]
-	private float m_DegreesPerSecond;
-
-	[SerializeField]
-	private float m_Radius;
+	public Transform m_LookAt;
+	public float m_DegreesPerSecond;
+	public float m_Radius;
 
 	private Vector3 m_CenterPoint;
 	private Vector3 m_Up;

@@ -1,14 +1,11 @@
 using UnityEngine;
 
-// The fields of SkydomeScrollWithCamera: the dome's renderer, its flat forward and right axes, the
-// scale of the circle the camera's view ray meets, and an offset added to the scroll.
+// The dome's renderer and its flat forward and right, found at Start; how far out the camera's
+// view ray meets the dome (a multiple of the renderer's extent) and a fixed shift of the scroll.
 public partial class SkydomeScrollWithCamera
 {
-	[SerializeField]
-	private float mRadiusMultiplier = 1f;
-
-	[SerializeField]
-	private float mHorizontalOffset;
+	public float mRadiusMultiplier;
+	public float mHorizontalOffset;
 
 	private MeshRenderer mRenderer;
 	private Vector2 mForward;
