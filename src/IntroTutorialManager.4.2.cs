@@ -395,7 +395,7 @@ public partial class IntroTutorialManager : MonoBehaviour
     {
         // Hides every top bar element at tutorial start, then disables each UI tutorial type.
         if (VillageManager.Instance != null)
-            VillageManager.Instance.SetTopVisible(menu: false, stamina: false, pets: false, goldGems: false, VIP: false, popupNotices: false, friends: false, storyStone: false, resources: false, clock: false, readoutEvent: ReadoutEvent.ReadoutCategory.defaulted, showGuildKnight: false, inBattle: false, activePvp: false);
+            VillageManager.Instance.SetTopVisible(false);
 
         foreach (UITutorialType uiType in Enum.GetValues(typeof(UITutorialType)))
             UITutorialStateManager.Instance.SetEnabled(uiType, false, trySetActive: true);
@@ -426,7 +426,7 @@ public partial class IntroTutorialManager : MonoBehaviour
         {
             // The top bar is only restored when the PvP menu is not open.
             if (VillageManager.TryGetMenu<menu_Pvp>() == null)
-                VillageManager.Instance.SetTopVisible(menu: true, stamina: true, pets: true, goldGems: true, VIP: true, popupNotices: true, friends: true, storyStone: true, resources: false, clock: true, readoutEvent: ReadoutEvent.ReadoutCategory.defaulted, showGuildKnight: false, inBattle: false, activePvp: false);
+                VillageManager.Instance.SetTopVisible(true);
             VillageManager.Instance.m_ButtonStore.interactable = true;
             VillageManager.Instance.m_TrackingBadgeList.SetReadyToTrack();
         }

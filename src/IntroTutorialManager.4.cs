@@ -94,10 +94,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				// never ends.
 				VillageManager.Instance.OpenMenu<menu_AccountName>(VillageManager.MenuType.Menu_AccountName, delegate (menu_AccountName menu)
 				{
-					menu.nameConfirmed = delegate
+					menu.SetNameChangeCallback(delegate
 					{
 						nameSelected = true;
-					};
+					});
 				});
 				// Top and bottom village bars stay hidden for as long as this loop waits.
 				while (!nameSelected)
@@ -1302,7 +1302,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				
 				// Waits for the static hard-difficulty selection. Switching the difficulty in any
 				// other way also ends the step.
-				while (menu_Map.s_SelectedDifficulty != (int)menu_Map.DifficultyReturnCode.DIFFICULTY_HARD)
+				while (menu_Map.s_SelectedDifficulty != (int)BattleDB.BattleDifficulty.Hard)
 				{
 					yield return null;
 				}

@@ -317,7 +317,7 @@ public partial class IntroTutorialManager : MonoBehaviour
                     shop = VillageManager.TryGetMenu<menu_Shop>();
                     yield return null;
                 }
-                UIShopConfirmMenu shopConfirm = null;
+                menu_ShopBuyConfirm shopConfirm = null;
                 // The confirm dialog is built after the shop menu opens, so each object is polled
                 // in turn.
                 while (shopConfirm == null)

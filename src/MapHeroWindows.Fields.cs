@@ -9,6 +9,12 @@ public partial class MapHeroWindows
 {
 	private MapHeroWindows.MapHeroWindow[] m_Windows;
 
+	// The lock shown over the fourth hero window until the "fourth slot" feature unlocks, and the
+	// text that names the unlock level.
+	public GameObject m_FourthWindowLockIcon;
+
+	public Text m_FourthWindowLockText;
+
 	// One of the hero windows of the team picker: the camera that shows the chosen hero, the
 	// hero's info, rank and pet, and the dice flip state of a dice event.
 	[Serializable]

@@ -10,7 +10,7 @@ public partial class SideQuestListItem
 	private Dictionary<string,int> affinityCounter = NewAffinityCounter();
 
 	[SerializeField]
-	private Button button;
+	public Button button;
 
 	public System.Action<ServerObjects.UserSideQuest> buttonClickCb;
 

@@ -16,7 +16,7 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 	private static readonly int MIN_UNITS = 1;
 	private static readonly int MAX_UNITS = 4;
 	private static readonly int MAX_SELECTABLE_UNITS = 4;
-	private static readonly string REMEMBER_SELECTED_UNIT_KEY = "PvpSelectUnitIDInSlot{0}";
+	public static readonly string REMEMBER_SELECTED_UNIT_KEY = "PvpSelectUnitIDInSlot{0}";
 	private static readonly string REMEMBER_TOURNAMENT_UNIT_KEY = "TournamentUnitIDInSlot{0}";
 
 	private void Awake()
