@@ -6,6 +6,10 @@ using UnityEngine.UI;
 public partial class WaveIndicatorPanelBehaviour
 {
     public UIAnimationSequence sequence;
+    // The area and wave labels' rects, each sized to its text before the two are placed to meet at
+    // the anchor.
+    public UISizeFromText area;
+    public UISizeFromText wave;
     public Text waveText;
     public Text areaText;
     public Text eventText;
