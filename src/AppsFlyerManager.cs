@@ -148,10 +148,10 @@ public partial class AppsFlyerManager : Singleton<AppsFlyerManager>
             eventValue.Add("item_name", itemBought.name);
             DB.CraftingDB.CraftCosts getItemCost = DB.StoreDB.CalculateCraftCosts(itemBought);
             if(dayToCheckFor == 0) {
-                if(getItemCost.firstCurrencyCost.type == GData.ECraftCostType.Crowns && getItemCost.firstCurrencyCost.amount > 0) {
+                if(getItemCost.firstCurrencyCost.type == (int)LocalUser.CurrencyEnum.crowns && getItemCost.firstCurrencyCost.amount > 0) {
                     eventValue.Add("cost_crowns", getItemCost.firstCurrencyCost.amount.ToString());
                     SendRichEvent("day0_shop_crowns", eventValue);
-                } else if (getItemCost.firstCurrencyCost.type == GData.ECraftCostType.Coins) {
+                } else if (getItemCost.firstCurrencyCost.type == (int)LocalUser.CurrencyEnum.coins) {
                     eventValue.Add("cost_coins", getItemCost.firstCurrencyCost.amount.ToString());
                 } else if (itemBought.IAPID != 0) {
                     eventValue.Add("cost_iap", getItemCost.firstCurrencyCost.amount.ToString());

@@ -11,6 +11,12 @@ public partial class menu_Map
 
 	public static int s_SelectedDifficulty;
 
+	// The values that s_SelectedDifficulty takes (DB.BattleDB.BattleDifficulty).
+	public enum DifficultyReturnCode
+	{
+		DIFFICULTY_HARD = (int)DB.BattleDB.BattleDifficulty.Hard
+	}
+
 	[SerializeField]
 	private GameObject Background;
 

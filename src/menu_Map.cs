@@ -694,12 +694,12 @@ public partial class menu_Map : GameMenu, IGameMenu
 		// control.
 		if (!IntroTutorialManager.isTutorial || (IntroTutorialManager.isTutorial && IntroTutorialManager.freeMapControl))
 		{
-			m_HeroPicker.m_TutorialFightGlow.SetActive(value: false);
+			m_HeroPicker.m_TutorialFightGlow.gameObject.SetActive(value: false);
 			m_TutorialGlowMap.SetActive(value: false);
 		}
 		else
 		{
-			m_HeroPicker.m_TutorialFightGlow.SetActive(value: true);
+			m_HeroPicker.m_TutorialFightGlow.gameObject.SetActive(value: true);
 			m_TutorialGlowMap.SetActive(value: true);
 		}
 		// Waits for Awake to finish building m_Locations; everything below indexes into it.
