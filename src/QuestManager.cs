@@ -172,6 +172,17 @@ public class QuestManager : Singleton<QuestManager>
 		RefreshQuestList();
 	}
 
+	// Potions given to a hero and pets upgraded can complete goals as well.
+	public void PotionsConsumed(Character character, int potionCount)
+	{
+		RefreshQuestList();
+	}
+
+	public void OnPetUpgraded(Pet pet, int upgradeCount)
+	{
+		RefreshQuestList();
+	}
+
 	public delegate void questCollected(ActiveQuest activeQuest);
 	public static event questCollected onQuestCollected;
 
