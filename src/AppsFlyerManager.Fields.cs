@@ -1,4 +1,4 @@
-// The install's conversion data, as last parsed from the AppsFlyer callback.
+// The install's attribution as AppsFlyer reported it.
 public partial class AppsFlyerManager
 {
     private ConversionData conversionData;
