@@ -1302,7 +1302,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 				
 				// Waits for the static hard-difficulty selection. Switching the difficulty in any
 				// other way also ends the step.
-				while (menu_Map.s_SelectedDifficulty != (int)BattleDB.BattleDifficulty.Hard)
+				while (menu_Map.s_SelectedDifficulty != (int)menu_Map.DifficultyReturnCode.DIFFICULTY_HARD)
 				{
 					yield return null;
 				}
