@@ -759,7 +759,7 @@ public partial class Menu_EventRaidHeroPicker : GameMenu, IGameMenu
 
   private void TeamSkipOutOfResources() {
     int heroCost = m_RaidEventData.GetTeamSkipCoinCost();
-    long coins = CurrencyManager.getCurrency(CurrencyManager.Type.COINS);
+    long coins = CurrencyManager.getCurrency(LocalUser.CurrencyEnum.coins);
     if(coins < heroCost) {
       // Opens the coin shop with the shortfall. For example, a cost of 50 with 30 coins asks for
       // 20.
@@ -772,7 +772,7 @@ public partial class Menu_EventRaidHeroPicker : GameMenu, IGameMenu
     }
     
     heroCost = m_RaidEventData.GetTeamSkipCoinCost();
-    long crowns = CurrencyManager.getCurrency(CurrencyManager.Type.CROWNS);
+    long crowns = CurrencyManager.getCurrency(LocalUser.CurrencyEnum.crowns);
     if(crowns < heroCost) {
       int crownsNeeded = (int)(heroCost - crowns);
       VillageManager.Instance.OpenMenu<menu_OutOfCrowns>(VillageManager.MenuType.Menu_OutOfCrowns,

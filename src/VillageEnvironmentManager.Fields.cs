@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // VillageEnvironmentManager's fields: where the hero collection and gacha portal cameras stand in
-// the village model, and their fields of view.
+// the village model, and their fields of view; the summoning stone, hidden while a summon plays.
 public partial class VillageEnvironmentManager
 {
 	public Transform m_HeroCollectionCameraLocator;
@@ -11,4 +11,6 @@ public partial class VillageEnvironmentManager
 
 	public float m_HeroCollectionFOV;
 	public float m_GachaPortalFOV;
+
+	public GameObject m_SummoningStone;
 }

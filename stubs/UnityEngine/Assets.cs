@@ -25,6 +25,14 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height, format, mipChain) { }
         Color32[] Px => pixels ?? (pixels = new Color32[width * height]);
         public Color[] GetPixels() { var r = new Color[Px.Length]; for (int i = 0; i < r.Length; i++) r[i] = Px[i]; return r; }
+        // The block's pixels, row by row from its bottom row (y), as Unity gives them.
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var r = new Color[blockWidth * blockHeight];
+            for (int row = 0; row < blockHeight; row++)
+                for (int col = 0; col < blockWidth; col++) r[row * blockWidth + col] = Px[(y + row) * width + x + col];
+            return r;
+        }
         public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, Px.Length); i++) Px[i] = colors[i]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
