@@ -25,6 +25,14 @@ namespace UnityEngine
         public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height, format, mipChain) { }
         Color32[] Px => pixels ?? (pixels = new Color32[width * height]);
         public Color[] GetPixels() { var r = new Color[Px.Length]; for (int i = 0; i < r.Length; i++) r[i] = Px[i]; return r; }
+        // The block's pixels, row by row from its bottom row (y), as Unity gives them.
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
+        {
+            var r = new Color[blockWidth * blockHeight];
+            for (int row = 0; row < blockHeight; row++)
+                for (int col = 0; col < blockWidth; col++) r[row * blockWidth + col] = Px[(y + row) * width + x + col];
+            return r;
+        }
         public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, Px.Length); i++) Px[i] = colors[i]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
@@ -117,6 +125,9 @@ namespace UnityEngine
         public Texture GetTexture(string name) => Get<Texture>(name, null);
         public Texture GetTexture(int id) => Get<Texture>(N(id), null);
         public void SetTextureOffset(string name, Vector2 v) => props[name + "_off"] = v;
+        public Vector2 GetTextureOffset(string name) => Get(name + "_off", Vector2.zero);
+        // A texture's tiling is (1, 1) until set.
+        public Vector2 GetTextureScale(string name) => Get(name + "_scale", Vector2.one);
     }
 
     public class TextAsset : Object
