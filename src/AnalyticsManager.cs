@@ -68,6 +68,13 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("hero_xp_applied", "unit_id", unit.unitID, "class_id", unit.classID, "exp_gained", expGained, "pct_applied", pctApplied, "battle_id", battleID);
 	}
 
+	// The hero that an event die rolled into a picker slot, with the die (null when its static data
+	// is missing).
+	public void DieHeroRolled(ServerObjects.ServerObj_Response response, GSDiceEventItem die)
+	{
+		Send("die_hero_rolled", "unit_id", response.unitID, "die_item_id", die != null ? die.itemID : 0, "xp_multiplier", die != null ? die.xpMultiplier : 0f);
+	}
+
 	public void DoTutorialStep(string step, int stepNumber)
 	{
 		Send("tutorial_step", "step", step, "step_number", stepNumber);

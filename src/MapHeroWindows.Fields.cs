@@ -7,7 +7,7 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class MapHeroWindows
 {
-	private MapHeroWindows.MapHeroWindow[] m_Windows;
+	public MapHeroWindows.MapHeroWindow[] m_Windows;
 
 	// The lock shown over the fourth hero window until the "fourth slot" feature unlocks, and the
 	// text that names the unlock level.

@@ -46,20 +46,20 @@ public partial class menu_HeroVault : GameMenu, IGameMenu
 		if (VillageManager.Instance != null)
 		{
 			VillageManager.Instance.SetTopVisible(
-				visible: false,
-				top_config_gold: true,
-				top_config_gem: true,
-				top_config_flux: true,
-				top_config_energy: true,
-				top_config_sp: true,
-				top_config_runestones: true,
-				top_config_item_placeholder: false,
-				top_config_stamina_placeholder: false,
-				top_config_exp_placeholder: false,
-				readcat: ReadoutEvent.ReadoutCategory.defaulted,
-				top_config_gold_small: false,
-				top_config_gem_small: false,
-				top_config_flux_small: false
+				rootIsVisible: false,
+				showUsername: true,
+				showCurrency: true,
+				showOptions: true,
+				showQuestButton: true,
+				showPVEStam: true,
+				showChat: true,
+				showQuickLoot: false,
+				overrideSorting: false,
+				showExtraItems: false,
+				readoutCategory: ReadoutEvent.ReadoutCategory.defaulted,
+				showFriends: false,
+				showItem: false,
+				hideCoins: false
 			);
 		}
 	}

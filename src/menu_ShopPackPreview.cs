@@ -628,7 +628,7 @@ public partial class menu_ShopPackPreview : GameMenu, IGameMenu {
 		
 		// chance for village popup
 		float spChance = 0;
-		if (BattleInitData.gameMode == BattleInitData.GameMode.Raid) {
+		if (BattleInitData.gameMode == GameMode.RaidEvent) {
 			spChance = GSProperties.ByIdAsFloat("shop preview chance");
 		} else {
 			spChance = GSProperties.ByIdAsFloat(BattleInitData.lastBattleWon ? "shop preview chance on win" : "shop preview chance on loss");

@@ -144,20 +144,20 @@ public partial class submenu_LevelUp : GameMenu, IGameMenu
 		if (VillageManager.Instance != null)
 		{
 			VillageManager.Instance.SetTopVisible(
-				showAccount:					false,
-				showMenuButtons:				true,
-				showAdventure:					true,
-				showBlitzRing:					true,
-				showCrestBackgroundAndButton:	true,
-				showProfileSection:				true,
-				showResourcesRegion:			true,
-				showResourcesLabel:				false,
-				showDailyNews:					false,
-				showDailyNewsTopBar:			false,
-				showDailyNewsCoreData:			ReadoutEvent.ReadoutCategory.defaulted,
-				showRankings:					false,
-				showRefillStamina:				false,
-				showYourTeam:					false);
+				rootIsVisible:		false,
+				showUsername:		true,
+				showCurrency:		true,
+				showOptions:		true,
+				showQuestButton:	true,
+				showPVEStam:		true,
+				showChat:			true,
+				showQuickLoot:		false,
+				overrideSorting:	false,
+				showExtraItems:		false,
+				readoutCategory:	ReadoutEvent.ReadoutCategory.defaulted,
+				showFriends:		false,
+				showItem:			false,
+				hideCoins:			false);
 		}
 	}
 }

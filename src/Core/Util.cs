@@ -350,6 +350,19 @@ namespace Core
             });
         }
 
+        // Like DoForDuration, but ends early, at progress 1, on the first frame that stopWhen is true.
+        public static IEnumerator DoForDuration(float duration, Action<float> action, Func<bool> stopWhen)
+        {
+            float timer = 0f;
+            while (timer < duration && !stopWhen())
+            {
+                action(timer / duration);
+                yield return null;
+                timer += Time.deltaTime;
+            }
+            action(1f);
+        }
+
         // Fades the UI under the transform from startAlpha (the root's current alpha when left
         // negative) to targetAlpha over the duration, reporting each alpha to onAlpha.
         public static IEnumerator Fade(Transform root, float targetAlpha, float duration, float startAlpha = -1f, Action<float> onAlpha = null)

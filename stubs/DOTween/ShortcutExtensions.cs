@@ -24,6 +24,13 @@ namespace DG.Tweening
                 return k => target.position = Snap(Vector3.LerpUnclamped(s, e, k), snapping);
             });
 
+        public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
+            To(target, duration, tw =>
+            {
+                Vector3 s = target.localPosition, e = tw.relative ? s + endValue : endValue;
+                return k => target.localPosition = Snap(Vector3.LerpUnclamped(s, e, k), snapping);
+            });
+
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false) =>
             To(target, duration, tw =>
             {

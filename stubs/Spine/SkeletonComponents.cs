@@ -58,6 +58,9 @@ namespace Spine.Unity
             if (!string.IsNullOrEmpty(animationName)) state.SetAnimation(0, animationName, loop);
         }
 
+        // Builds the skeleton and its animation state again from the start.
+        public void Reset() => Initialize(true);
+
         void Update()
         {
             if (valid) state.Update(Time.deltaTime * timeScale);

@@ -6,7 +6,7 @@ namespace Core.UI
     public partial class ButtonRadioBehaviour
     {
         [SerializeField]
-        private ButtonBehaviour[] m_RadioGroup = new ButtonBehaviour[0];
+        public ButtonBehaviour[] m_RadioGroup = new ButtonBehaviour[0];
         // The button selected on Start; negative selects none.
         [SerializeField]
         private int m_SelectedByDefault = -1;
