@@ -94,10 +94,10 @@ public partial class IntroTutorialManager : MonoBehaviour
 				// never ends.
 				VillageManager.Instance.OpenMenu<menu_AccountName>(VillageManager.MenuType.Menu_AccountName, delegate (menu_AccountName menu)
 				{
-					menu.nameConfirmed = delegate
+					menu.SetNameChangeCallback(delegate
 					{
 						nameSelected = true;
-					};
+					});
 				});
 				// Top and bottom village bars stay hidden for as long as this loop waits.
 				while (!nameSelected)
