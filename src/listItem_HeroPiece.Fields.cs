@@ -7,7 +7,7 @@ public partial class listItem_HeroPiece
 {
 	private GSCharacter m_CachedCharacter;
 	private int m_AffinityIndex = -1;
-	private float m_ResetTime;
+	public float m_ResetTime;
 	private bool m_Animating;
 	private float m_Timer;
 	private AnimationCurve m_AnimationCurve;
