@@ -50,8 +50,8 @@ public partial class VillageManager : MonoBehaviour
     [SerializeField] private GameMenu[] m_GameMenus = null;
     [SerializeField] private CurrencyDefinitions m_currencyDefinitions = null;
 
-    [SerializeField] public HeroInfoAndDetails m_MapHeroWindows = null;
-    [SerializeField] public HeroInfoAndDetails m_DailyRewardsHeroWindow = null;
+    [SerializeField] public MapHeroWindows m_MapHeroWindows = null;
+    [SerializeField] public DailyRewardsHeroWindow m_DailyRewardsHeroWindow = null;
     [SerializeField] private UISkeletonPreview m_MapHeroSkeleton = null;
     [SerializeField] private SkeletonPreviewManager m_MapHeroSkeletonManager = null;
     [SerializeField] private UISkeletonPreview m_MapHeroSkeletonShadow = null;

@@ -1,8 +1,0 @@
-using UnityEngine;
-
-/// <summary>
-/// The village panel that holds a hero's info and details windows.
-/// </summary>
-public class HeroInfoAndDetails : MonoBehaviour
-{
-}
