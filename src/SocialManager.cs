@@ -5,6 +5,8 @@ using UnityEngine;
 // platform's id and name for the login request.
 public class SocialManager : SingletonWithoutMonoBehaviour<SocialManager>
 {
+    private const string PVP_LEADERBOARD_PROPERTY = "pvp leaderboard id";
+
     public bool authenticationSuccessful;
     // The sign-in has been tried once this start (the SocialAccountCheck scene does it).
     public bool userCheckinDone;
@@ -33,6 +35,22 @@ public class SocialManager : SingletonWithoutMonoBehaviour<SocialManager>
     public string GetPlatformString()
     {
         return authenticationSuccessful ? "googlePlay" : null;
+    }
+
+    // The player's PvP trophies, to the platform's PvP leaderboard (its id is a game property).
+    public void ReportPVPScore()
+    {
+        if (!authenticationSuccessful || BlitzHelper.currentUser == null)
+        {
+            return;
+        }
+        Social.ReportScore(BlitzHelper.currentUser.pvpTrophies, GSProperties.ByIdAsString(PVP_LEADERBOARD_PROPERTY), success =>
+        {
+            if (!success)
+            {
+                Debug.LogWarning("SocialManager.ReportPVPScore: the platform did not take the score.");
+            }
+        });
     }
 
     public void Reset()
