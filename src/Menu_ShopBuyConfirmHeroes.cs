@@ -63,7 +63,6 @@ public partial class menu_ShopBuyConfirmHeroes : GameMenu, IGameMenu
             string nameSuffix = this.m_StoreObj.GetCharacter().id + " token";
             AnalyticsManager.Instance.PurchaseMade(nameSuffix, nameSuffix, 1, rarity.Cost(this.m_StoreObj.GetCharacter().classID), "Coins", null, menu_Shop.StoreCategory.deals.ToString(), 0.0f);
 
-            this.m_CharacterPortrait.GSCharacterRef.tutorialUtilized();
         }
 
 
