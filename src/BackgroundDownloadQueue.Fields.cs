@@ -7,8 +7,8 @@ using UnityEngine.Networking;
 public partial class BackgroundDownloadQueue
 {
     private List<GSDownloadQueue> toDownload;
-    private GSDownloadQueue currentDownloadEntry;
-    private UnityWebRequest currentDownload;
+    public GSDownloadQueue currentDownloadEntry;
+    public UnityWebRequest currentDownload;
     private AsyncOperation sendOperation;
     private bool isOnWifi;
     private bool initialized;
