@@ -131,9 +131,9 @@ public partial class IntroTutorialManager : MonoBehaviour {
         if (loadVillage) {
             Debug.Log(loadVillage);
             yield return LoadVillage();
-            // On a fresh village load, both the village UI and the village manager must report
-            // ready before the village is cached.
-            while (!VillageUIManager.StaticIsReady() || !VillageManager.Instance.IsReady()) { yield return null; }
+            // On a fresh village load, the village manager must exist and report ready before
+            // the village is cached.
+            while (VillageManager.Instance == null || !VillageManager.Instance.IsReady()) { yield return null; }
         } else yield return new WaitUntil(() => VillageManager.Instance.IsReady());
         village = VillageManager.Instance;
         initialized = true;

@@ -311,7 +311,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 			// Closing every menu first makes sure the heroes button is reachable. The PvP menu
 			// check then waits until that menu has actually gone.
 			VillageManager.Instance.CloseAllMenus();
-			while (VillageManager.Instance.m_ButtonHeroes == null || (!VillageManager.Instance.m_ButtonHeroes.IsActive() || (VillageManager.TryGetMenu<menu_Pvp>() != null)))
+			while (VillageManager.Instance.m_ButtonHeroes == null || (!VillageManager.Instance.m_ButtonHeroes.gameObject.activeInHierarchy || (VillageManager.TryGetMenu<menu_Pvp>() != null)))
 			{
 				yield return null;
 			}

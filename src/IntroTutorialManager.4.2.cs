@@ -427,7 +427,7 @@ public partial class IntroTutorialManager : MonoBehaviour
             // The top bar is only restored when the PvP menu is not open.
             if (VillageManager.TryGetMenu<menu_Pvp>() == null)
                 VillageManager.Instance.SetTopVisible(true);
-            VillageManager.Instance.m_ButtonStore.interactable = true;
+            VillageManager.Instance.m_ButtonStore.GetComponent<Button>().interactable = true;
             VillageManager.Instance.m_TrackingBadgeList.SetReadyToTrack();
         }
 

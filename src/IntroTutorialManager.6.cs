@@ -287,7 +287,7 @@ public partial class IntroTutorialManager : MonoBehaviour
                 VillageManager.Instance.CloseAllMenus();
                 // The step waits until the heroes button is active and no PvP menu is open,
                 // because CloseAllMenus may take effect over several frames.
-                while (VillageManager.Instance.m_ButtonHeroes == null || !VillageManager.Instance.m_ButtonHeroes.IsActive() || VillageManager.TryGetMenu<menu_Pvp>() != null)
+                while (VillageManager.Instance.m_ButtonHeroes == null || !VillageManager.Instance.m_ButtonHeroes.gameObject.activeInHierarchy || VillageManager.TryGetMenu<menu_Pvp>() != null)
                 {
                     yield return null;
                 }

@@ -18,6 +18,7 @@ public class TutorialData : MonoBehaviour
 	public float timescale = 1f;
 	public string originalScene;
 	public string firstBattleStep;
+	public IntroStory introStory = new IntroStory();
 
 	public List<string> introSequence = new List<string>();
 	public List<string> rankupSequence = new List<string>();

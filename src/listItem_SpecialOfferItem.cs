@@ -24,20 +24,17 @@ public class listItem_SpecialOfferItem : listItem_HorizontalReward
 	{
 		switch( item.category )
 		{
-		case (int)DB.Item.Category.Item:
+		case (int)ItemCategory.Unit:
             return InstantiateAsHero( GSCharacter.ByClassID(DB.ItemDB.GetItemAttributes(item.ID).FirstOrDefault().val1) , quantity , item );
-		case (int)DB.Item.Category.Currency:
+		case (int)ItemCategory.Currency:
 			return InstantiateAsGeneric( DB.ItemDB.CurrencySpritePath( item.ID ) , DB.ItemDB.CurrencyAmount( item.ID ) , item, max, storeItem );
-		case (int)DB.Item.Category.Consumable:
+		case (int)ItemCategory.Consumable:
             // select strikes
 			return InstantiateAsGeneric( item.img ?? string.Empty, quantity , item, max, storeItem );
-        case (int)DB.Item.Category.RPPackage:
+        case (int)ItemCategory.UnitPiece:
             // select hero
             return InstantiateAsHeroPiece( GSCharacter.ByClassID(DB.ClassDB.GetRankupItemClass(item.ID)), quantity);
-        case (int)DB.Item.Category.Energy:
-            // select energy
-            return InstantiateAsEnergy(item);
-        case (int)DB.Item.Category.Guild:
+        case (int)ItemCategory.GuildGift:
             // Glyph Craft
             var entry = InstantiateAsGeneric(item.img ?? string.Empty, quantity, item, max, storeItem);
             GSGuildGifts gift = GSGuildGifts.ByNameId(item.name_id);
