@@ -7,6 +7,9 @@ public partial class DailyRewardsManager
 	private static ServerObj_Response s_DailyRewardsResponse;
 	private static ServerObj_Response s_CachedResponse;
 	// The rewards are shown once a session, when there is something new to show.
+	// The hero that the current daily rewards' summon key gives, shown in the village's daily rewards window.
+	public static GSCharacter s_CachedHeroReward;
+
 	private static bool s_NeedToShowRewards;
 	private static bool s_DailyRewardsShown;
 }

@@ -53,6 +53,15 @@ public class SocialManager : SingletonWithoutMonoBehaviour<SocialManager>
         });
     }
 
+    // The platform's achievements screen, once the player is signed in to it.
+    public void ShowAchievements()
+    {
+        if (authenticationSuccessful)
+        {
+            Social.ShowAchievementsUI();
+        }
+    }
+
     public void Reset()
     {
         authenticationSuccessful = false;

@@ -224,6 +224,8 @@ namespace UnityEngine
         public static ILocalUser localUser => user;
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
         public static void LoadAchievements(Action<IAchievement[]> callback) => callback?.Invoke(new IAchievement[0]);
+        public static void ReportScore(long score, string board, Action<bool> callback) => callback?.Invoke(false);
+        public static void ShowAchievementsUI() { }
     }
 }
 
