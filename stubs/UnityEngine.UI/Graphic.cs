@@ -1,9 +1,11 @@
 // Stand-in for UnityEngine.UI.Graphic, the base of what the UI draws: keeps its colour, material (the
 // shared default UI material when none is set) and raycast target. Nothing is drawn; a cross-fade sets
 // the CanvasRenderer at once.
+// Like the real one, it requires a CanvasRenderer on its object.
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(CanvasRenderer))]
     public class Graphic : EventSystems.UIBehaviour
     {
         private static Material s_DefaultUI;

@@ -158,7 +158,7 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-            if (ft == typeof(GameObject)) return Child(owner, name);
+            if (ft == typeof(GameObject)) return PrefabFor(name) ?? Child(owner, name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
@@ -171,6 +171,19 @@ namespace UnityEngine
             if (ft.IsClass && !ft.IsAbstract && SerializableType(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 return Activator.CreateInstance(ft, true);
             return null;
+        }
+        // A GameObject field named after one of the game's components ("loadingManager", "fooPrefab") is a
+        // prefab reference: the blank object is a prefab carrying that component (not nested further).
+        static int prefabFills;
+        static GameObject PrefabFor(string field)
+        {
+            if (prefabFills > 0 || string.IsNullOrEmpty(field)) return null;
+            var n = field.EndsWith("Prefab") ? field.Substring(0, field.Length - 6) : field;
+            if (n.Length == 0) return null;
+            n = char.ToUpperInvariant(n[0]) + n.Substring(1);
+            if (FindType(n, typeof(MonoBehaviour)) == null) return null;
+            prefabFills++;
+            try { return MakePrefab(n, null); } finally { prefabFills--; }
         }
         static GameObject Child(GameObject owner, string name)
         {
