@@ -1,7 +1,8 @@
 // Stands in for Unity's serialization as Instantiate and scene/prefab loading use it: copying a hierarchy
 // and its components' fields (the game's classes: public or [SerializeField] fields, by Unity's rules;
 // the stand-ins' own classes: all their fields), remapping references inside the copied hierarchy,
-// and filling a component's serialized reference fields with blank objects of their declared type.
+// and filling a component's serialized reference fields with blank objects of their declared type
+// (a blank component's own references too, two levels in all).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -141,7 +142,8 @@ namespace UnityEngine
         }
 
         // ---- blank objects for serialized references ----
-        internal static void Fill(Component c)
+        // Blank components get their own references filled too, down to two levels, as a scene holds them.
+        internal static void Fill(Component c, int depth = 0)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
@@ -150,6 +152,7 @@ namespace UnityEngine
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
+                if (depth < 1 && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
@@ -190,7 +193,7 @@ namespace UnityEngine
             if (owner.isAsset) assetMode++;
             GameObject ch;
             try { ch = new GameObject(name); } finally { if (owner.isAsset) assetMode--; }
-            if (owner.transform is RectTransform) ToRect(ch);
+            ToRect(ch); // blank objects stand for UI parts mostly; a RectTransform serves as a Transform too
             ch.transform.SetParent(owner.transform, false);
             return ch;
         }

@@ -11,7 +11,7 @@
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
-//                                         as a scene would have filled them (one level deep).
+//                                         as a scene would have filled them (two levels deep).
 // Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
 // AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
