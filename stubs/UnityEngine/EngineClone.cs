@@ -161,7 +161,7 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-            if (ft == typeof(GameObject)) return PrefabFor(name) ?? Child(owner, name);
+            if (ft == typeof(GameObject)) return PrefabFor(name) ?? UiPart(Child(owner, name), name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
@@ -175,7 +175,8 @@ namespace UnityEngine
                 return Activator.CreateInstance(ft, true);
             return null;
         }
-        // A GameObject field named after one of the game's components ("loadingManager", "fooPrefab") is a
+        // A GameObject field named after one of the game's components ("loadingManager", "fooPrefab", or that name
+        // with "Manager") is a
         // prefab reference: the blank object is a prefab carrying that component (not nested further).
         static int prefabFills;
         static GameObject PrefabFor(string field)
@@ -184,9 +185,23 @@ namespace UnityEngine
             var n = field.EndsWith("Prefab") ? field.Substring(0, field.Length - 6) : field;
             if (n.Length == 0) return null;
             n = char.ToUpperInvariant(n[0]) + n.Substring(1);
+            if (FindType(n, typeof(MonoBehaviour)) == null) n += "Manager"; // "introTutorialPrefab": IntroTutorialManager
             if (FindType(n, typeof(MonoBehaviour)) == null) return null;
             prefabFills++;
             try { return MakePrefab(n, null); } finally { prefabFills--; }
+        }
+        // A GameObject field named for a UI part ("mProgressText", "closeButton") carries that part.
+        static readonly (string suffix, Type type)[] uiParts =
+        {
+            ("Text", typeof(UI.Text)), ("Label", typeof(UI.Text)), ("Image", typeof(UI.Image)), ("Icon", typeof(UI.Image)),
+            ("Button", typeof(UI.Button)), ("Btn", typeof(UI.Button)), ("Toggle", typeof(UI.Toggle)), ("Slider", typeof(UI.Slider)),
+        };
+        static GameObject UiPart(GameObject g, string field)
+        {
+            var n = field.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+            foreach (var (suffix, type) in uiParts)
+                if (n.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { AddComponent(g, type); break; }
+            return g;
         }
         static GameObject Child(GameObject owner, string name)
         {
