@@ -25,8 +25,16 @@ static class Program
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
     };
 
+    // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
+    static readonly (string prefab, string[] components)[] Prefabs =
+    {
+        ("PopupCanvas", new[] { "PopupManager" }),
+    };
+
     static void Main(string[] args)
     {
+        foreach (var (prefab, components) in Prefabs)
+            StandIn.RegisterPrefab(prefab, components);
         foreach (var (scene, roots) in Scenes)
             StandIn.RegisterScene(scene, () => { foreach (var r in roots) Build(scene, r); });
         StandIn.LoadFirstScene(args.Length > 0 ? args[0] : "StartScene");

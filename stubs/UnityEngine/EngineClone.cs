@@ -220,6 +220,8 @@ namespace UnityEngine
             o.objName = name;
             return o;
         }
+        // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
+        internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
         internal static GameObject MakePrefab(string name, Type compType)
         {
             assetMode++; batch++;
@@ -229,6 +231,9 @@ namespace UnityEngine
                 ToRect(g);
                 var t = FindType(name, typeof(MonoBehaviour));
                 if (t != null) Fill(AddComponent(g, t));
+                if (prefabs.TryGetValue(name, out var held))
+                    foreach (var h in held)
+                        if (FindType(h, typeof(MonoBehaviour)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
                 if (compType != null && !compType.IsAbstract && g.GetComponent(compType) == null) Fill(AddComponent(g, compType));
                 return g;
             }

@@ -2,6 +2,8 @@
 //   StandIn.RegisterScene(name, build)  - what SceneManager.LoadScene(name) runs: build() creates the scene's
 //                                         root objects (new GameObject, AddComponent...); their Awake/OnEnable
 //                                         run after build() returns, Start/Update on the next frames.
+//   StandIn.RegisterPrefab(name, comps) - the game components (class names) that a prefab or asset of that name holds,
+//                                         beside the one whose class has the prefab's name.
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
 //                                         methods before and after it as their load type says.
 //   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
@@ -28,6 +30,7 @@ namespace UnityEngine
     public static class StandIn
     {
         public static void RegisterScene(string name, Action build) => SceneManager.Register(name, build);
+        public static void RegisterPrefab(string name, params string[] components) => Engine.prefabs[name] = components;
         public static void LoadFirstScene(string name)
         {
             Engine.RunInitializeOnLoad(false);
