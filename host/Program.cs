@@ -29,6 +29,8 @@ static class Program
     static readonly (string prefab, string[] components)[] Prefabs =
     {
         ("PopupCanvas", new[] { "PopupManager" }),
+        // StartSceneManager.introTutorialPrefab: the intro tutorial with its scripted steps.
+        ("IntroTutorialManager", new[] { "TutorialData" }),
     };
 
     static void Main(string[] args)
