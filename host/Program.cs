@@ -9,7 +9,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Program
+public static class Program
 {
     const float FRAME = 1f / 30f;
 
@@ -33,12 +33,18 @@ static class Program
         ("IntroTutorialManager", new[] { "TutorialData" }),
     };
 
-    static void Main(string[] args)
+    // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
+    public static void Register()
     {
         foreach (var (prefab, components) in Prefabs)
             StandIn.RegisterPrefab(prefab, components);
         foreach (var (scene, roots) in Scenes)
             StandIn.RegisterScene(scene, () => { foreach (var r in roots) Build(scene, r); });
+    }
+
+    static void Main(string[] args)
+    {
+        Register();
         StandIn.LoadFirstScene(args.Length > 0 ? args[0] : "StartScene");
         StandIn.Run(1f, FRAME);
 
