@@ -35,6 +35,7 @@ public partial class menu_Map
 	[SerializeField]
 	private Text m_ChapterText;
 
+	[SerializeField]
 	private menu_Map.DifficultyButton[] m_DifficultyButtons;
 
 	[SerializeField]
