@@ -52,12 +52,12 @@ public static class Program
         {
             Console.Write("> ");
             var line = Console.ReadLine();
-            if (line == null) return;
+            // Leaving is the player's quit: OnApplicationQuit, and PlayerPrefs are written.
+            if (line == null || line.Trim() == "quit") { Application.Quit(); return; }
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) continue;
             switch (parts[0])
             {
-                case "quit": return;
                 case "list": List(); break;
                 case "wait":
                     StandIn.Run(parts.Length > 1 && float.TryParse(parts[1], out var s) ? s : 1f, FRAME);
@@ -76,6 +76,7 @@ public static class Program
                     Console.WriteLine("commands: list, click <button name>, type <input name> <text>, wait <seconds>, quit");
                     break;
             }
+            if (Application.quitRequested) { Console.WriteLine("host: the game quit"); return; }
         }
     }
 
