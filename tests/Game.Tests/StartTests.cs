@@ -38,6 +38,7 @@ public class StartTests
 
         Assert.True(LoginManager.loggedIn);
         Assert.NotNull(BlitzHelper.currentUser);
+        try { Directory.Delete(temp, true); } catch (IOException) { }
     }
 
     static int FreePort()
