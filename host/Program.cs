@@ -30,7 +30,7 @@ public static class Program
     {
         ("PopupCanvas", new[] { "PopupManager" }),
         // StartSceneManager.introTutorialPrefab: the intro tutorial with its scripted steps.
-        ("IntroTutorialManager", new[] { "TutorialData" }),
+        ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).

@@ -175,9 +175,8 @@ namespace UnityEngine
                 return Activator.CreateInstance(ft, true);
             return null;
         }
-        // A GameObject field named after one of the game's components ("loadingManager", "fooPrefab", or that name
-        // with "Manager") is a
-        // prefab reference: the blank object is a prefab carrying that component (not nested further).
+        // A GameObject field named after one of the game's components or a registered prefab ("loadingManager",
+        // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further).
         static int prefabFills;
         static GameObject PrefabFor(string field)
         {
@@ -185,8 +184,7 @@ namespace UnityEngine
             var n = field.EndsWith("Prefab") ? field.Substring(0, field.Length - 6) : field;
             if (n.Length == 0) return null;
             n = char.ToUpperInvariant(n[0]) + n.Substring(1);
-            if (FindType(n, typeof(MonoBehaviour)) == null) n += "Manager"; // "introTutorialPrefab": IntroTutorialManager
-            if (FindType(n, typeof(MonoBehaviour)) == null) return null;
+            if (FindType(n, typeof(MonoBehaviour)) == null && !prefabs.ContainsKey(n)) return null;
             prefabFills++;
             try { return MakePrefab(n, null); } finally { prefabFills--; }
         }
