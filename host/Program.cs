@@ -9,7 +9,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-static class Program
+public static class Program
 {
     const float FRAME = 1f / 30f;
 
@@ -25,10 +25,26 @@ static class Program
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
     };
 
-    static void Main(string[] args)
+    // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
+    static readonly (string prefab, string[] components)[] Prefabs =
     {
+        ("PopupCanvas", new[] { "PopupManager" }),
+        // StartSceneManager.introTutorialPrefab: the intro tutorial with its scripted steps.
+        ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
+    };
+
+    // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
+    public static void Register()
+    {
+        foreach (var (prefab, components) in Prefabs)
+            StandIn.RegisterPrefab(prefab, components);
         foreach (var (scene, roots) in Scenes)
             StandIn.RegisterScene(scene, () => { foreach (var r in roots) Build(scene, r); });
+    }
+
+    static void Main(string[] args)
+    {
+        Register();
         StandIn.LoadFirstScene(args.Length > 0 ? args[0] : "StartScene");
         StandIn.Run(1f, FRAME);
 
@@ -36,12 +52,12 @@ static class Program
         {
             Console.Write("> ");
             var line = Console.ReadLine();
-            if (line == null) return;
+            // Leaving is the player's quit: OnApplicationQuit, and PlayerPrefs are written.
+            if (line == null || line.Trim() == "quit") { Application.Quit(); return; }
             var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) continue;
             switch (parts[0])
             {
-                case "quit": return;
                 case "list": List(); break;
                 case "wait":
                     StandIn.Run(parts.Length > 1 && float.TryParse(parts[1], out var s) ? s : 1f, FRAME);
@@ -60,6 +76,7 @@ static class Program
                     Console.WriteLine("commands: list, click <button name>, type <input name> <text>, wait <seconds>, quit");
                     break;
             }
+            if (Application.quitRequested) { Console.WriteLine("host: the game quit"); return; }
         }
     }
 

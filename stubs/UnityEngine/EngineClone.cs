@@ -1,7 +1,8 @@
 // Stands in for Unity's serialization as Instantiate and scene/prefab loading use it: copying a hierarchy
 // and its components' fields (the game's classes: public or [SerializeField] fields, by Unity's rules;
 // the stand-ins' own classes: all their fields), remapping references inside the copied hierarchy,
-// and filling a component's serialized reference fields with blank objects of their declared type.
+// and filling a component's serialized reference fields with blank objects of their declared type
+// (a blank component's own references too, two levels in all).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -141,7 +142,8 @@ namespace UnityEngine
         }
 
         // ---- blank objects for serialized references ----
-        internal static void Fill(Component c)
+        // Blank components get their own references filled too, down to two levels, as a scene holds them.
+        internal static void Fill(Component c, int depth = 0)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
@@ -150,6 +152,7 @@ namespace UnityEngine
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
+                if (depth < 1 && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
@@ -158,7 +161,7 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-            if (ft == typeof(GameObject)) return Child(owner, name);
+            if (ft == typeof(GameObject)) return PrefabFor(name) ?? UiPart(Child(owner, name), name);
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
@@ -172,12 +175,38 @@ namespace UnityEngine
                 return Activator.CreateInstance(ft, true);
             return null;
         }
+        // A GameObject field named after one of the game's components or a registered prefab ("loadingManager",
+        // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further).
+        static int prefabFills;
+        static GameObject PrefabFor(string field)
+        {
+            if (prefabFills > 0 || string.IsNullOrEmpty(field)) return null;
+            var n = field.EndsWith("Prefab") ? field.Substring(0, field.Length - 6) : field;
+            if (n.Length == 0) return null;
+            n = char.ToUpperInvariant(n[0]) + n.Substring(1);
+            if (FindType(n, typeof(MonoBehaviour)) == null && !prefabs.ContainsKey(n)) return null;
+            prefabFills++;
+            try { return MakePrefab(n, null); } finally { prefabFills--; }
+        }
+        // A GameObject field named for a UI part ("mProgressText", "closeButton") carries that part.
+        static readonly (string suffix, Type type)[] uiParts =
+        {
+            ("Text", typeof(UI.Text)), ("Label", typeof(UI.Text)), ("Image", typeof(UI.Image)), ("Icon", typeof(UI.Image)),
+            ("Button", typeof(UI.Button)), ("Btn", typeof(UI.Button)), ("Toggle", typeof(UI.Toggle)), ("Slider", typeof(UI.Slider)),
+        };
+        static GameObject UiPart(GameObject g, string field)
+        {
+            var n = field.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
+            foreach (var (suffix, type) in uiParts)
+                if (n.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { AddComponent(g, type); break; }
+            return g;
+        }
         static GameObject Child(GameObject owner, string name)
         {
             if (owner.isAsset) assetMode++;
             GameObject ch;
             try { ch = new GameObject(name); } finally { if (owner.isAsset) assetMode--; }
-            if (owner.transform is RectTransform) ToRect(ch);
+            ToRect(ch); // blank objects stand for UI parts mostly; a RectTransform serves as a Transform too
             ch.transform.SetParent(owner.transform, false);
             return ch;
         }
@@ -189,6 +218,8 @@ namespace UnityEngine
             o.objName = name;
             return o;
         }
+        // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
+        internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
         internal static GameObject MakePrefab(string name, Type compType)
         {
             assetMode++; batch++;
@@ -198,6 +229,9 @@ namespace UnityEngine
                 ToRect(g);
                 var t = FindType(name, typeof(MonoBehaviour));
                 if (t != null) Fill(AddComponent(g, t));
+                if (prefabs.TryGetValue(name, out var held))
+                    foreach (var h in held)
+                        if (FindType(h, typeof(MonoBehaviour)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
                 if (compType != null && !compType.IsAbstract && g.GetComponent(compType) == null) Fill(AddComponent(g, compType));
                 return g;
             }

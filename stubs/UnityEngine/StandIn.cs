@@ -2,6 +2,8 @@
 //   StandIn.RegisterScene(name, build)  - what SceneManager.LoadScene(name) runs: build() creates the scene's
 //                                         root objects (new GameObject, AddComponent...); their Awake/OnEnable
 //                                         run after build() returns, Start/Update on the next frames.
+//   StandIn.RegisterPrefab(name, comps) - the game components (class names) that a prefab or asset of that name holds,
+//                                         beside the one whose class has the prefab's name.
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
 //                                         methods before and after it as their load type says.
 //   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
@@ -11,7 +13,7 @@
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
-//                                         as a scene would have filled them (one level deep).
+//                                         as a scene would have filled them (two levels deep).
 // Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
 // AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
@@ -28,6 +30,7 @@ namespace UnityEngine
     public static class StandIn
     {
         public static void RegisterScene(string name, Action build) => SceneManager.Register(name, build);
+        public static void RegisterPrefab(string name, params string[] components) => Engine.prefabs[name] = components;
         public static void LoadFirstScene(string name)
         {
             Engine.RunInitializeOnLoad(false);
