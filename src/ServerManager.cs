@@ -43,9 +43,7 @@ public partial class ServerManager : MonoBehaviour
 
     private const float SERVER_DELAY_SHOW_LOAD_TIME = 4.0f;
     private static ServerManager instance = null;
-    // Off: the key literal below lost its characters' high bytes in this copy, so no AES key of a valid
-    // length can be built from it; messages go plain (the server stand-in reads both forms).
-    private static bool useEncryption = false;
+    private static bool useEncryption = true;
 
     public static ServerManager Instance
     {

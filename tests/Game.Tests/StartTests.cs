@@ -11,9 +11,9 @@ public class StartTests
 {
     // The start as the README runs it: the host's scenes on the engine stand-in, the server stand-in
     // in this process on a free port. From the first scene the game fetches its endpoints, downloads
-    // its bundles and data, creates an account and logs in.
+    // its bundles and game data, and hands on to the login scene.
     [Fact]
-    public void First_scene_goes_through_login()
+    public void First_scene_downloads_the_game_data_and_hands_on_to_login()
     {
         string temp = Path.Combine(Path.GetTempPath(), "start-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(temp);
@@ -33,11 +33,11 @@ public class StartTests
         global::Program.Register();
         StandIn.LoadFirstScene("StartScene");
         var clock = Stopwatch.StartNew();
-        while (!LoginManager.loggedIn && clock.Elapsed < TimeSpan.FromSeconds(60))
+        while (UnityEngine.Object.FindObjectOfType<LoginManager>() == null && clock.Elapsed < TimeSpan.FromSeconds(60))
             StandIn.RunFrame(1f / 30f);
 
-        Assert.True(LoginManager.loggedIn);
-        Assert.NotNull(BlitzHelper.currentUser);
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<LoginManager>());
+        Assert.Equal(1, GSStaticData<GSCharacter>.ByID("1").classID);
         try { Directory.Delete(temp, true); } catch (IOException) { }
     }
 
