@@ -1,7 +1,10 @@
 // The start program: does the Unity player's part and no more. It registers each scene that the code
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
-//   list | click <button name> | type <input name> <text> | wait <seconds> | quit
+//   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
+//   | wait <seconds> | quit
+// call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
+// one of the object's components, with no argument or one of a basic type or enum.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
 // them are still pending; a scene object whose component isn't built says so on the console.
 using System;
@@ -67,13 +70,18 @@ public static class Program
                     if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     else { button.Press(); StandIn.Run(0.5f, FRAME); }
                     break;
+                case "call":
+                    var rest = Arg(parts, 2).Split(' ', 2);
+                    Console.WriteLine(Call(Arg(parts, 1), rest[0], rest.Length > 1 ? rest[1] : null));
+                    StandIn.Run(0.5f, FRAME);
+                    break;
                 case "type":
                     var input = Find<InputField>(parts.Length > 1 ? parts[1] : "");
                     if (input == null) Console.WriteLine("no active input named '" + Arg(parts, 1) + "'");
                     else { input.ActivateInputField(); input.text = Arg(parts, 2); input.DeactivateInputField(); StandIn.RunFrame(FRAME); }
                     break;
                 default:
-                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, wait <seconds>, quit");
+                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, call <object> <Component>.<Method> [argument], wait <seconds>, quit");
                     break;
             }
             if (Application.quitRequested) { Console.WriteLine("host: the game quit"); return; }
@@ -104,11 +112,43 @@ public static class Program
 
     static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
 
+    // The game's components on an object (not the engine's or the UI's stand-ins).
+    static string GameComponents(GameObject go) =>
+        string.Join(", ", go.GetComponents<Component>().Where(c => c.GetType().Assembly.GetName().Name == "Game").Select(c => c.GetType().Name));
+
+    static string Call(string objectName, string target, string argument)
+    {
+        var dot = target.LastIndexOf('.');
+        if (dot < 1) return "call: give <object> <Component>.<Method> [argument]";
+        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == objectName).ToArray();
+        if (objects.Length == 0) return "no active object named '" + objectName + "'";
+        var component = objects.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot));
+        if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);
+        var methods = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
+            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1)).ToArray();
+        foreach (var m in methods)
+        {
+            object[] args = new object[0];
+            if (argument != null)
+            {
+                var type = m.GetParameters()[0].ParameterType;
+                try { args = new[] { type.IsEnum ? Enum.Parse(type, argument, true) : Convert.ChangeType(argument, type, System.Globalization.CultureInfo.InvariantCulture) }; }
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException) { continue; }
+            }
+            try { m.Invoke(component, args); }
+            catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            return "called " + component.GetType().Name + "." + m.Name;
+        }
+        return component.GetType().Name + " has no public " + target.Substring(dot + 1) + " taking " + (argument == null ? "no argument" : "'" + argument + "'");
+    }
+
     static void List()
     {
         foreach (var root in StandIn.RootObjects())
         {
-            Console.WriteLine(root.name);
+            Console.WriteLine(root.name + (GameComponents(root) is string rc && rc.Length > 0 ? " (" + rc + ")" : ""));
+            foreach (var g in root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).Where(g => g != root && GameComponents(g).Length > 0))
+                Console.WriteLine("  object " + g.name + " (" + GameComponents(g) + ")");
             foreach (var t in root.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
                 Console.WriteLine("  text   " + t.gameObject.name + ": " + t.text);
             foreach (var i in root.GetComponentsInChildren<InputField>())

@@ -9,6 +9,7 @@ using UnityEngine;
 // A hero instance: its static hero data (GSCharacter) with the player's unit on it (experience,
 // rank, keys, upgrades), the stats that follow from those, its skills, and in battle its hp and
 // effects.
+[Serializable]
 public class Character : GSCharacter
 {
 	// Unit id of a hero made for show or for a battle that the player does not own.

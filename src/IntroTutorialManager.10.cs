@@ -175,6 +175,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
         // The scene camera is captured only after the battle transition has ended, when
         // Camera.main refers to the battle scene.
         while (PreBattleClearManager.Instance.IsTransitioning()) { yield return null; }
+        isIntroBattleReady = true;
         if (Camera.main != null) {
             sceneCam = Camera.main;
             sceneCam.enabled = false;

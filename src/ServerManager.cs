@@ -43,7 +43,7 @@ public partial class ServerManager : MonoBehaviour
 
     private const float SERVER_DELAY_SHOW_LOAD_TIME = 4.0f;
     private static ServerManager instance = null;
-    private static bool useEncryption = true;
+    private static bool useEncryption = false;
 
     public static ServerManager Instance
     {

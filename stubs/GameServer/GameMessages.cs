@@ -8,13 +8,27 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
-    public class GameMessages
+    // Marks a handler of GameMessages (in any of its files) as the answer to a message: [Message("guild.create")].
+    // A handler so marked takes the place of one in the table of the constructor.
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class MessageAttribute : Attribute
+    {
+        public readonly string Cmd;
+
+        public MessageAttribute(string cmd)
+        {
+            Cmd = cmd;
+        }
+    }
+
+    public partial class GameMessages
     {
         const string SessionHeader = "X-DALNELIO-SESSIONID";
 
@@ -70,6 +84,13 @@ namespace GameServer
                 { "battle.battleOver", BattleOver },
                 { "battle.quickLoot", QuickLoot },
             };
+            foreach (MethodInfo m in GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                foreach (MessageAttribute a in m.GetCustomAttributes<MessageAttribute>())
+                {
+                    handlers[a.Cmd] = (Func<JObject, JObject>)Delegate.CreateDelegate(typeof(Func<JObject, JObject>), this, m);
+                }
+            }
         }
 
         public void Handle(HttpListenerContext ctx)
@@ -128,7 +149,8 @@ namespace GameServer
             {
                 return Login(msg, out newSession);
             }
-            if (Store.Current == null || Store.Current.sessionID == null || ctx.Request.Headers[SessionHeader] != Store.Current.sessionID)
+            Store.Current = Store.BySession(ctx.Request.Headers[SessionHeader]);
+            if (Store.Current == null)
             {
                 return Fail("not logged in");
             }
@@ -184,12 +206,13 @@ namespace GameServer
         JObject Login(JObject msg, out string newSession)
         {
             newSession = null;
-            Player p = P;
-            if (p == null || (int?)msg["userID"] != p.userID || (string)msg["pass"] != p.pass)
+            Player p = Store.Find((int?)msg["userID"] ?? 0);
+            if (p == null || (string)msg["pass"] != p.pass)
             {
                 return Fail("wrong user id or password");
             }
             p.sessionID = Guid.NewGuid().ToString("N");
+            Store.Current = p;
             Store.Save();
             newSession = p.sessionID;
 

@@ -1,8 +1,11 @@
-// The one player the game-server stand-in keeps: account, resources, heroes and keys, saved to a
-// file after each change so that a restart of either side keeps the account that the game stored.
+// The accounts the game-server stand-in keeps (each game install that creates a user is one player:
+// account, resources, heroes and keys) and the state they share, saved to one file after each change so
+// that a restart of either side keeps every account that the game stored. Player and ServerState are
+// partial: each area of messages keeps its own fields in its own file.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,7 +28,7 @@ namespace GameServer
         public long elapsedTime;
     }
 
-    public class Player
+    public partial class Player
     {
         public int userID;
         public string pass;
@@ -49,12 +52,21 @@ namespace GameServer
         public string sessionID;
     }
 
+    // Every account by user id, and what the players share.
+    public partial class ServerState
+    {
+        public Dictionary<int, Player> players = new Dictionary<int, Player>();
+    }
+
     public class PlayerStore
     {
         readonly string path;
         readonly string dataDir;
 
-        public Player Current { get; private set; }
+        public ServerState State { get; private set; }
+        // The player whose message is being answered (the one its session names).
+        public Player Current { get; set; }
+        public IEnumerable<Player> Players => State.players.Values;
         public string Folder => Path.GetDirectoryName(path);
 
         public PlayerStore(string path, string dataDir)
@@ -62,22 +74,29 @@ namespace GameServer
             this.path = Path.GetFullPath(path);
             this.dataDir = dataDir;
             Directory.CreateDirectory(Folder);
-            if (File.Exists(this.path))
-            {
-                Current = JsonConvert.DeserializeObject<Player>(File.ReadAllText(this.path));
-            }
+            State = File.Exists(this.path) ? JsonConvert.DeserializeObject<ServerState>(File.ReadAllText(this.path)) : null;
+            State = State ?? new ServerState();
         }
 
         public void Save()
         {
-            File.WriteAllText(path, JsonConvert.SerializeObject(Current, Formatting.Indented));
+            File.WriteAllText(path, JsonConvert.SerializeObject(State, Formatting.Indented));
         }
 
-        // A file of the data folder, read when asked so that an edit counts at once; null if missing.
+        public Player Find(int userID)
+        {
+            return State.players.TryGetValue(userID, out Player p) ? p : null;
+        }
+
+        public Player BySession(string sessionID)
+        {
+            return sessionID == null ? null : Players.FirstOrDefault(p => p.sessionID == sessionID);
+        }
+
+        // A data set of the data folder with its parts, read when asked so that an edit counts at once; null if missing.
         public JToken ReadData(string file)
         {
-            string full = Path.Combine(dataDir, file);
-            return File.Exists(full) ? JToken.Parse(File.ReadAllText(full)) : null;
+            return Program.ReadJson(Path.Combine(dataDir, file));
         }
 
         public static long Now()
@@ -85,14 +104,14 @@ namespace GameServer
             return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
         }
 
-        // A new account replaces the one kept before; its id follows the last one, so the old
-        // credentials no longer log in. Its start (resources, heroes, keys) comes from data/server/newuser.json.
+        // A new account takes the next user id. Its start (resources, heroes, keys) comes from
+        // data/server/newuser.json.
         public Player CreateAccount()
         {
             JObject start = (JObject)ReadData("server/newuser.json");
             var p = new Player
             {
-                userID = (Current != null ? Current.userID : 0) + 1,
+                userID = (State.players.Count > 0 ? State.players.Keys.Max() : 0) + 1,
                 pass = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant(),
                 abTest = (string)start["abTest"],
                 creationTimestamp = Now(),
@@ -110,6 +129,7 @@ namespace GameServer
             {
                 AddHero(p, (int)hero["classID"], (int?)hero["rank"] ?? 1, (string)hero["name"]);
             }
+            State.players[p.userID] = p;
             Current = p;
             Save();
             return p;

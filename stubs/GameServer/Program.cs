@@ -208,11 +208,19 @@ namespace GameServer
                     {
                         foreach (string f in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
                         {
-                            ZipArchiveEntry e = zip.CreateEntry(Path.GetFileName(f));
+                            string file = Path.GetFileName(f);
+                            bool part = file.EndsWith(".json", StringComparison.Ordinal) && file.IndexOf('.') < file.Length - 5;
+                            if (part)
+                            {
+                                continue;
+                            }
+                            ZipArchiveEntry e = zip.CreateEntry(file);
                             e.LastWriteTime = new DateTimeOffset(2000, 1, 1, 0, 0, 0, TimeSpan.Zero);
                             using (Stream s = e.Open())
                             {
-                                byte[] bytes = File.ReadAllBytes(f);
+                                byte[] bytes = file.EndsWith(".json", StringComparison.Ordinal)
+                                    ? Encoding.UTF8.GetBytes(ReadJson(f).ToString(Formatting.Indented))
+                                    : File.ReadAllBytes(f);
                                 s.Write(bytes, 0, bytes.Length);
                             }
                         }
@@ -232,6 +240,40 @@ namespace GameServer
                 }
                 return ms.ToArray();
             }
+        }
+
+        // A data set may stand in several files: <Name>.json and <Name>.<part>.json beside it (each job
+        // ships its own records in its own part). They are read as one: objects joined by property
+        // (arrays of the same property joined), arrays joined.
+        public static JToken ReadJson(string file)
+        {
+            if (!File.Exists(file))
+            {
+                return null;
+            }
+            JToken data = JToken.Parse(File.ReadAllText(file));
+            string name = Path.GetFileNameWithoutExtension(file);
+            foreach (string partFile in Directory.GetFiles(Path.GetDirectoryName(file), name + ".*.json").OrderBy(f => f, StringComparer.Ordinal))
+            {
+                data = Join(data, JToken.Parse(File.ReadAllText(partFile)));
+            }
+            return data;
+        }
+
+        static JToken Join(JToken a, JToken b)
+        {
+            if (a is JArray aa && b is JArray ba)
+            {
+                return new JArray(aa.Concat(ba));
+            }
+            if (a is JObject ao && b is JObject bo)
+            {
+                foreach (JProperty prop in bo.Properties())
+                {
+                    ao[prop.Name] = ao[prop.Name] is JArray have && prop.Value is JArray more ? new JArray(have.Concat(more)) : prop.Value;
+                }
+            }
+            return a;
         }
 
         // The geo-IP service answers for the caller's address; a loopback or private caller has no

@@ -16,7 +16,8 @@ namespace DarkTonic.MasterAudio
         static readonly List<GroupBus> NoBuses = new List<GroupBus>();
         static readonly Dictionary<string, SoundGroupVariation> groups = new Dictionary<string, SoundGroupVariation>();
 
-        public List<GroupBus> groupBuses = new List<GroupBus>();
+        // The game's audio prefab routes its buses through one mixer; the stand-in holds one such bus.
+        public List<GroupBus> groupBuses = new List<GroupBus> { new GroupBus { busName = "Master", mixerChannel = new AudioMixerGroup { audioMixer = new AudioMixer() } } };
 
         void Awake()
         {

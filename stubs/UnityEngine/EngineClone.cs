@@ -2,10 +2,13 @@
 // and its components' fields (the game's classes: public or [SerializeField] fields, by Unity's rules;
 // the stand-ins' own classes: all their fields), remapping references inside the copied hierarchy,
 // and filling a component's serialized reference fields with blank objects of their declared type
-// (a blank component's own references too, two levels in all).
+// (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
+// that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
+// name to its serialized fields, applied when the prefab is handed out, as Unity deserializes a prefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -220,6 +223,15 @@ namespace UnityEngine
         }
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
+        static void ApplyPrefabData(GameObject g, string name)
+        {
+            var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
+            var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
+            if (!File.Exists(file)) return;
+            foreach (var p in Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)).Properties())
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
+                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+        }
         internal static GameObject MakePrefab(string name, Type compType)
         {
             assetMode++; batch++;
@@ -233,6 +245,7 @@ namespace UnityEngine
                     foreach (var h in held)
                         if (FindType(h, typeof(MonoBehaviour)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
                 if (compType != null && !compType.IsAbstract && g.GetComponent(compType) == null) Fill(AddComponent(g, compType));
+                ApplyPrefabData(g, name);
                 return g;
             }
             finally { batch--; assetMode--; }
