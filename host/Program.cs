@@ -24,6 +24,10 @@ public static class Program
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager" }),
+        // The battle's scene, from the "scene_battle" bundle (PreBattleClearManager loads it): its camera and the
+        // managers that the scene holds (their Instance/Get is set in Awake).
+        ("battle", new[] { "Main Camera: Camera", "BattleManager: BattleManager", "BattleUI: Canvas, CanvasScaler, CanvasGroup, BattleUIManager",
+            "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
     };
@@ -34,6 +38,15 @@ public static class Program
         ("PopupCanvas", new[] { "PopupManager" }),
         // StartSceneManager.introTutorialPrefab: the intro tutorial with its scripted steps.
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
+        // The intro battle's map (GSMap assetName) and character models (GSCharacter resourceName).
+        ("map_2000", new[] { "RailManager" }),
+        // CharIndicatorManager.indicatorPrefab: the ring under a character.
+        ("Indicator", new[] { "CharIndicator", "Billboard" }),
+        // TeamPanel.skillPrefab: a skill of the character shown in the bottom panel.
+        ("Skill", new[] { "TeamPanelSkill" }),
+        ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -68,7 +81,7 @@ public static class Program
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
                     if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
-                    else { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    else { Tap(button); StandIn.Run(0.5f, FRAME); }
                     break;
                 case "call":
                     var rest = Arg(parts, 2).Split(' ', 2);
@@ -94,20 +107,52 @@ public static class Program
     {
         var name = root.Split(':')[0].Trim();
         var go = new GameObject(name);
+        if (name == "Main Camera") go.tag = "MainCamera"; // as Unity's scenes hold their camera
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
-            var type = Type.GetType(typeName + ", Game");
+            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t));
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
         }
     }
 
-    // A button or input by its object's name, or a button by the text on it.
+    // A button or input by its object's name ("name#2": the second of that name, in list order), or a button
+    // by the text on it.
     static T Find<T>(string name) where T : Component
     {
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
-        return all.FirstOrDefault(c => c.gameObject.name == name)
+        var (n, nth) = Nth(name);
+        return all.Where(c => c.gameObject.name == n).Skip(nth - 1).FirstOrDefault()
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    static (string, int) Nth(string name)
+    {
+        int hash = name.LastIndexOf('#');
+        return hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth) && nth > 0 ? (name.Substring(0, hash), nth) : (name, 1);
+    }
+
+    // A tap as Unity's event system gives it: pointer down, up and click, each to the handlers on the first object
+    // from the button up that has one (a Button clicks on its own).
+    static void Tap(Button button)
+    {
+        var e = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        Send<UnityEngine.EventSystems.IPointerDownHandler>(button, h => h.OnPointerDown(e));
+        Send<UnityEngine.EventSystems.IPointerUpHandler>(button, h => h.OnPointerUp(e));
+        Send<UnityEngine.EventSystems.IPointerClickHandler>(button, h => h.OnPointerClick(e));
+    }
+
+    static void Send<T>(Component from, Action<T> send)
+    {
+        for (var t = from.transform; t != null; t = t.parent)
+        {
+            var handlers = t.GetComponents<Component>().OfType<T>().ToArray();
+            if (handlers.Length == 0) continue;
+            foreach (var h in handlers)
+                try { send(h); }
+                catch (Exception e) { Debug.LogException(e); } // as Unity's event system logs a handler's exception
+            return;
+        }
     }
 
     static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
@@ -120,9 +165,10 @@ public static class Program
     {
         var dot = target.LastIndexOf('.');
         if (dot < 1) return "call: give <object> <Component>.<Method> [argument]";
-        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == objectName).ToArray();
+        var (name, nth) = Nth(objectName);
+        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == name).ToArray();
         if (objects.Length == 0) return "no active object named '" + objectName + "'";
-        var component = objects.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot));
+        var component = objects.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == target.Substring(0, dot)).Skip(nth - 1).FirstOrDefault();
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);
         var methods = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
             .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1)).ToArray();

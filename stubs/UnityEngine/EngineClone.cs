@@ -4,7 +4,9 @@
 // and filling a component's serialized reference fields with blank objects of their declared type
 // (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
 // that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
-// name to its serialized fields, applied when the prefab is handed out, as Unity deserializes a prefab.
+// name to its serialized fields, applied when the prefab is handed out, as Unity deserializes a prefab (a
+// scene's root objects take <object>.json the same way); a scene's references between its own root objects
+// are linked to them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -164,19 +167,35 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-            if (ft == typeof(GameObject)) return PrefabFor(name) ?? UiPart(Child(owner, name), name);
+            if (ft == typeof(GameObject)) { var g = PrefabFor(name); if (g == null) blanks.Add(g = UiPart(Child(owner, name), name)); return g; }
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
-                return AddComponent(ch, ft);
+                var blank = AddComponent(ch, ft);
+                if (blank != null) blanks.Add(blank);
+                return blank;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) { if (ft.IsAbstract) return null; var so = ScriptableObject.CreateInstance(ft); so.objName = name; return so; }
             if (typeof(Object).IsAssignableFrom(ft)) return ft.IsAbstract ? null : NewAsset(ft, name);
             if (ft.IsClass && !ft.IsAbstract && SerializableType(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 return Activator.CreateInstance(ft, true);
             return null;
+        }
+        // A scene's root objects take their data as a prefab does (data/prefabs/<object>.json).
+        // A scene wires its own objects to each other: a reference that got a blank component while another root
+        // object of the same scene holds one of that type points at that one (the blank goes), as the scene set it.
+        static readonly HashSet<Object> blanks = new HashSet<Object>();
+        internal static void LinkScene(int handle)
+        {
+            foreach (var root in Roots().Where(g => g.sceneHandle == handle)) ApplyPrefabData(root, root.objName);
+            var held = Roots().Where(g => g.sceneHandle == handle).SelectMany(g => g.comps).Where(c => c is MonoBehaviour && !IsStub(c.GetType())).ToArray();
+            foreach (var c in held)
+                foreach (var f in Fields(c.GetType(), true))
+                    if (f.GetValue(c) is Component b && blanks.Contains(b) && held.FirstOrDefault(h => h != c && f.FieldType.IsInstanceOfType(h)) is Component h)
+                    { f.SetValue(c, h); DestroyNow(b.go); }
+            blanks.Clear();
         }
         // A GameObject field named after one of the game's components or a registered prefab ("loadingManager",
         // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further).
@@ -228,9 +247,48 @@ namespace UnityEngine
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
             if (!File.Exists(file)) return;
-            foreach (var p in Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)).Properties())
+            foreach (var p in JObject.Parse(File.ReadAllText(file)).Properties())
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                    ApplyValues(c, (JObject)p.Value);
+        }
+        // A field referring to an object of the prefab is given as that object's values: the object it holds (else a
+        // new child carrying the field's type) takes them, its own references filled; an array, a child each; null: a
+        // reference the prefab leaves empty. "gameObject" is the object's own: {"active": false, "tag": "...",
+        // "<Component>": {values}}; "transform": {"localPosition": {"x":..,"y":..,"z":..}}.
+        static void ApplyValues(Component c, JObject values)
+        {
+            if (!IsStub(c.GetType())) JsonUtility.FromJsonOverwrite(values.ToString(), c);
+            Component Part(Component part, Type type, string name, JToken v)
+            {
+                if (Object.IsNull(part)) part = AddComponent(Child(c.go, name), type);
+                Fill(part);
+                ApplyValues(part, (JObject)v);
+                return part;
+            }
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var v = values[f.Name];
+                var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (v == null || !typeof(Object).IsAssignableFrom(elem)) continue;
+                if (v.Type == JTokenType.Null)
+                {
+                    if (f.GetValue(c) is Object b && blanks.Contains(b)) DestroyNow(b is Component bc ? bc.go : b);
+                    f.SetValue(c, null);
+                }
+                else if (!typeof(Component).IsAssignableFrom(elem)) continue;
+                else if (v is JArray a && f.FieldType.IsArray)
+                {
+                    var arr = Array.CreateInstance(elem, a.Count);
+                    for (int i = 0; i < a.Count; i++) arr.SetValue(Part(null, elem, f.Name + i, a[i]), i);
+                    f.SetValue(c, arr);
+                }
+                else if (v is JObject) f.SetValue(c, Part(f.GetValue(c) as Component, elem, f.Name, v));
+            }
+            foreach (var p in (values["gameObject"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
+                if (p.Name == "active") c.gameObject.SetActive((bool)p.Value);
+                else if (p.Name == "tag") c.gameObject.tag = (string)p.Value;
+                else if (FindType(p.Name, typeof(Component)) is Type ct) Part(c.gameObject.GetComponent(ct) ?? AddComponent(c.gameObject, ct), ct, p.Name, p.Value);
+            if (values["transform"]?["localPosition"] is JToken position) c.transform.localPosition = position.ToObject<Vector3>();
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
@@ -243,7 +301,7 @@ namespace UnityEngine
                 if (t != null) Fill(AddComponent(g, t));
                 if (prefabs.TryGetValue(name, out var held))
                     foreach (var h in held)
-                        if (FindType(h, typeof(MonoBehaviour)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
+                        if (FindType(h, typeof(Component)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
                 if (compType != null && !compType.IsAbstract && g.GetComponent(compType) == null) Fill(AddComponent(g, compType));
                 ApplyPrefabData(g, name);
                 return g;

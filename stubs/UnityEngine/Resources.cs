@@ -70,7 +70,9 @@ namespace UnityEngine
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
             var f = FindFile(Root, path);
-            o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
+            // An untyped load is the asset's own type: a material file (.mat) is a Material.
+            var type = systemTypeInstance == typeof(Object) && f != null && f.EndsWith(".mat", StringComparison.OrdinalIgnoreCase) ? typeof(Material) : systemTypeInstance;
+            o = Make(path, type, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;
         }

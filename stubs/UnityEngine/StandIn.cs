@@ -2,7 +2,8 @@
 //   StandIn.RegisterScene(name, build)  - what SceneManager.LoadScene(name) runs: build() creates the scene's
 //                                         root objects (new GameObject, AddComponent...); their Awake/OnEnable
 //                                         run after build() returns, Start/Update on the next frames.
-//   StandIn.RegisterPrefab(name, comps) - the game components (class names) that a prefab or asset of that name holds,
+//   StandIn.RegisterPrefab(name, comps) - the components (class names: the game's, or the engine's such as Animator)
+//                                         that a prefab or asset of that name holds,
 //                                         beside the one whose class has the prefab's name.
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
 //                                         methods before and after it as their load type says.

@@ -57,7 +57,7 @@ namespace UnityEngine.SceneManagement
             Engine.batch++;
             try { builders[name]?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
-            finally { Engine.batch--; creating = null; }
+            finally { Engine.LinkScene(handle); Engine.batch--; creating = null; }
             foreach (var g in Engine.Roots().Where(g => g.sceneHandle == handle).ToArray()) Engine.Activate(g);
         }
     }
