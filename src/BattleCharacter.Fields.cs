@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 // A character on the battlefield: its data, its side and place in the team, the skills it can
-// use this battle and the handlers that show it.
-public partial class BattleCharacter
+// use this battle and the handlers that show it. Characters sort in turn order (CompareTo).
+public partial class BattleCharacter : System.IComparable<BattleCharacter>
 {
 	// Which side of the battle a character fights on.
 	public enum EntitySide

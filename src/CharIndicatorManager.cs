@@ -127,7 +127,7 @@ public partial class CharIndicatorManager : MonoBehaviour
                     indicator.GetComponent<CharIndicator>().ShowEnemySelected((bool)c.isHeroTeam);
                 }
             }
-            Billboard billboard = indicator.GetComponentInChildren<Billboard>();
+            Billboard billboard = indicator.GetComponentInChildren<Billboard>(true);
             billboard.m_Origin = c.transform;
 
             indicator.name = "Target Indicator (" + c.gameObject.name + ")";

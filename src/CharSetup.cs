@@ -335,7 +335,7 @@ public class CharSetup
 	private float CalculateSizeRating(BattleCharacter character)
 	{
 		// Throws NullReferenceException if the character has no CapsuleCollider in its hierarchy.
-		CapsuleCollider col = character.GetComponentInChildren<CapsuleCollider>();
+		CapsuleCollider col = character.GetComponentInChildren<CapsuleCollider>(true);
 		return col.radius;
 	}
 

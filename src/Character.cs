@@ -106,9 +106,10 @@ public class Character : GSCharacter
 		return character;
 	}
 
+	// A hero that a prefab holds (the tutorial's) carries its static data itself.
 	public Character CreateCleanDuplicate()
 	{
-		Character copy = FromCharacter(m_StaticCharacter, exp, rank, unitID, upgrades, unitKeys, powerOverride, bossType, entersOnWave);
+		Character copy = FromCharacter(m_StaticCharacter ?? this, exp, rank, unitID, upgrades, unitKeys, powerOverride, bossType, entersOnWave);
 		copy.multiplier = multiplier;
 		copy.battleEnemyID = battleEnemyID;
 		copy.aiOverride = aiOverride;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 // An enemy of a battle: the hero class it is, its experience and rank, and its wave.
 [System.Serializable]
@@ -47,20 +48,25 @@ public class GSBattleEnemy : GSStaticData<GSBattleEnemy>
 			return null;
 		}
 
-		return Character.FromCharacter(staticCharacter, enemy.exp, enemy.rank + rankBonus, Character.TEMP_UNIT_ID, null, null);
+		Character character = Character.FromCharacter(staticCharacter, enemy.exp, enemy.rank + rankBonus, Character.TEMP_UNIT_ID, null, null);
+		character.battleEnemyID = enemyID;
+		return character;
 	}
 
-	// The battle's enemies as characters, by wave.
+	// The battle's enemies as characters, by wave in wave order; each its own unit id (TEMP_UNIT_ID,
+	// TEMP_UNIT_ID - 1 ...), as the battle keys its characters and their models by unit id.
 	public static Dictionary<int, List<Character>> GetBattleEnemies(int battleID)
 	{
 		Dictionary<int, List<Character>> waves = new Dictionary<int, List<Character>>();
-		foreach (GSBattleEnemy enemy in ByBattleID(battleID))
+		int unitID = Character.TEMP_UNIT_ID;
+		foreach (GSBattleEnemy enemy in ByBattleID(battleID).OrderBy(e => e.wave))
 		{
 			Character character = CreateCharacter(enemy.id, 0);
 			if (character == null)
 			{
 				continue;
 			}
+			character.unitID = unitID--;
 
 			List<Character> wave = null;
 			if (!waves.TryGetValue(enemy.wave, out wave))

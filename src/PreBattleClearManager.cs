@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using Core;
 using UnityEngine;
 
 // Takes the player into the battle that BattleInitData describes: under the big load it loads the
-// battle scene from its bundle, then the map, and starts the scene's BattleManager with them and a
+// battle scene from its bundle, then the map and the characters' models, and starts the scene's BattleManager with them and a
 // CharLoader for the characters' models.
 public class PreBattleClearManager : Singleton<PreBattleClearManager>
 {
@@ -60,9 +62,27 @@ public class PreBattleClearManager : Singleton<PreBattleClearManager>
             yield return null;
         }
 
-        GameObject mapPrefab = BattleInitData.map != null ? DMBundleUtil.LoadAsset<GameObject>(BattleInitData.map.m_AssetName) : null;
+        // The bundles the battle reads (the intro battle needs only its few), the map and the characters'
+        // models: the battle is set up once they are in (or their loads have failed).
+        BundleListHandle required = ABMs.Get(DMBundleUtil.ABM_MENUS).LoadBundleList(IntroTutorialManager.isIntroBattle ? BattleManager.TUTORIAL_REQUIRED_BUNDLE_LIST : BattleManager.REQUIRED_BUNDLE_LIST, false);
+        BundleAssetHandle<GameObject> mapHandle = BattleInitData.map != null ? DMBundleUtil.LoadAssetAsync<GameObject>(BattleInitData.map.m_AssetName) : null;
         CharLoader charLoader = new CharLoader();
         charLoader.Initialize();
+        List<BundleAssetHandle<GameObject>> models = new List<BundleAssetHandle<GameObject>>();
+        foreach (Character character in BattleInitData.heroes.Concat(BattleInitData.enemies.SelectMany(wave => wave)).Concat(BattleInitData.enemyReinforcements.SelectMany(wave => wave)))
+        {
+            BundleAssetHandle<GameObject> model = character != null ? DMBundleUtil.LoadAssetAsync<GameObject>(character.resourceName) : null;
+            if (model != null)
+            {
+                models.Add(model);
+            }
+        }
+        while (!required.IsDone() || (mapHandle != null && !mapHandle.IsDone()) || models.Exists(model => !model.IsDone()))
+        {
+            yield return null;
+        }
+
+        GameObject mapPrefab = mapHandle != null ? mapHandle.GetAsset() : null;
         BattleManager.Instance().StartInitialization(mapPrefab, charLoader);
         m_Transitioning = false;
         m_Transition = null;
