@@ -23,7 +23,7 @@ public static class Program
         ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
-        ("LoginScene", new[] { "LoginManager: LoginManager" }),
+        ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
     };
@@ -34,6 +34,8 @@ public static class Program
         ("PopupCanvas", new[] { "PopupManager" }),
         // StartSceneManager.introTutorialPrefab: the intro tutorial with its scripted steps.
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
+        // The village model ("village model asset name") with its environment.
+        ("village_model", new[] { "VillageEnvironmentManager" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).

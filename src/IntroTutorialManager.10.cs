@@ -124,10 +124,12 @@ public partial class IntroTutorialManager : MonoBehaviour {
         IEnumerator story = TutorialData.Instance.introStory.LoadStory(this.gameObject.transform, savedIntroProgress);
         StartCoroutine(story);
         yield return story;
-        yield return LoadIntroBattle();
-        // The intro battle is loaded in every case, and the village logic waits until that battle
-        // counts as completed.
-        yield return new WaitUntil(() => CompletedBattleInTutorial());
+        // The intro battle is loaded until its key is held, and the village logic waits until that
+        // battle counts as completed.
+        if (!BlitzHelper.currentUser.HasKey(StartSceneManager.INTRO_BATTLE_KEY)) {
+            yield return LoadIntroBattle();
+            yield return new WaitUntil(() => CompletedBattleInTutorial());
+        }
         if (loadVillage) {
             Debug.Log(loadVillage);
             yield return LoadVillage();
@@ -136,6 +138,10 @@ public partial class IntroTutorialManager : MonoBehaviour {
             while (VillageManager.Instance == null || !VillageManager.Instance.IsReady()) { yield return null; }
         } else yield return new WaitUntil(() => VillageManager.Instance.IsReady());
         village = VillageManager.Instance;
+        // The intro sequence's steps (its checkpoints give their keys) run once the village is there.
+        foreach (string stepId in TutorialData.Instance.introSequence) {
+            if (TutorialData.Instance.steps.ContainsKey(stepId)) yield return DoTutorialStep(TutorialData.Instance.steps[stepId]);
+        }
         initialized = true;
     }
 

@@ -12,8 +12,22 @@ public class PostBattleClearManager : Singleton<PostBattleClearManager>
     private Coroutine m_Transition;
     private bool m_Done = true;
 
+    // The first entry after the start waits for the start scene's one-off setup to have run
+    // (BlitzHelper.startSceneRan), which the village reads as started.
     public void EnterVillageFirstTime()
     {
+        StopTransition();
+        m_Done = false;
+        m_Transition = StartCoroutine(EnterWhenStarted());
+    }
+
+    private IEnumerator EnterWhenStarted()
+    {
+        while (!BlitzHelper.startSceneRan)
+        {
+            yield return null;
+        }
+        m_Transition = null;
         EnterVillage();
     }
 

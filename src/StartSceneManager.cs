@@ -262,6 +262,7 @@ public partial class StartSceneManager : MonoBehaviour
 		bool tutorialPlayed = false;
 		// I need to make sure the intro tutorial is loaded before loading anythign else
 		GameObject intro = Instantiate(introTutorialPrefab) as GameObject;
+		DontDestroyOnLoad(intro);
 		tutorialPlayed = true;
 		if (PlayerPrefs.HasKey("devStart_newUser") && PlayerPrefs.GetInt("devStart_newUser") == 1 &&
 			PlayerPrefs.HasKey("devStart_doIntro") && PlayerPrefs.GetInt("devStart_doIntro") == 0)

@@ -4,7 +4,8 @@
 // and filling a component's serialized reference fields with blank objects of their declared type
 // (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
 // that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
-// name to its serialized fields, applied when the prefab is handed out, as Unity deserializes a prefab.
+// name to its serialized fields ("/child" keys the same for a child object), applied when the prefab is handed
+// out, as Unity deserializes a prefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -146,6 +147,7 @@ namespace UnityEngine
 
         // ---- blank objects for serialized references ----
         // Blank components get their own references filled too, down to two levels, as a scene holds them.
+        static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 3;
         internal static void Fill(Component c, int depth = 0)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
@@ -155,7 +157,7 @@ namespace UnityEngine
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
-                if (depth < 1 && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
+                if (depth < FillDepth && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
@@ -228,9 +230,24 @@ namespace UnityEngine
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
             if (!File.Exists(file)) return;
-            foreach (var p in Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)).Properties())
+            ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
+        }
+        // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
+        // same for a child object of that name (a blank reference's object is named after its field).
+        static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
+        {
+            foreach (var p in data.Properties())
+            {
+                if (p.Name.StartsWith("/"))
+                {
+                    var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    continue;
+                }
+                if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
                     JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+            }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
