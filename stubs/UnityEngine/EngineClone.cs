@@ -193,7 +193,7 @@ namespace UnityEngine
             prefabFills++;
             try { return MakePrefab(n, null); } finally { prefabFills--; }
         }
-        // A GameObject field named for a UI part ("mProgressText", "closeButton") carries that part.
+        // A GameObject field named for a UI part ("mProgressText", "closeButton", "m_ButtonStore") carries that part.
         static readonly (string suffix, Type type)[] uiParts =
         {
             ("Text", typeof(UI.Text)), ("Label", typeof(UI.Text)), ("Image", typeof(UI.Image)), ("Icon", typeof(UI.Image)),
@@ -203,7 +203,8 @@ namespace UnityEngine
         {
             var n = field.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
             foreach (var (suffix, type) in uiParts)
-                if (n.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { AddComponent(g, type); break; }
+                if (n.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { AddComponent(g, type); return g; }
+            if (n.TrimStart('m', '_').StartsWith("Button", StringComparison.Ordinal)) AddComponent(g, typeof(UI.Button)); // "m_ButtonStore"
             return g;
         }
         static GameObject Child(GameObject owner, string name)
