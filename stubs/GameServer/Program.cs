@@ -21,6 +21,9 @@ namespace GameServer
         static string dataDir;
         static GameMessages messages;
 
+        // The message handlers of the running server (for a test that runs it in its own process).
+        public static GameMessages Messages => messages;
+
         public static int Main(string[] args)
         {
             string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAMESERVER_PORT");

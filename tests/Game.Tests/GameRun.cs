@@ -1,0 +1,104 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The game as the README starts it, once for every test of the "game" collection (the engine stand-in is
+// one per process): the server stand-in in this process on a free port with its state in a temp folder,
+// the host's scenes and prefabs on the engine stand-in, and a new player taken from the first scene
+// through the story and the intro battle to the village. The tests then run the jobs from there, in turn.
+public sealed class GameRun : IDisposable
+{
+    public readonly string Temp = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+    public readonly GameServer.GameMessages Server;
+
+    public GameRun()
+    {
+        Directory.CreateDirectory(Temp);
+        int port = FreePort();
+        string stand = "127.0.0.1:" + port;
+        Environment.SetEnvironmentVariable("STANDIN_HOSTS", "cdn-endpoints.game.example=" + stand + ",ip-api.com=" + stand
+            + ",tools.logs.example=" + stand + ",tools.studio.example=" + stand);
+        Environment.SetEnvironmentVariable("STANDIN_PLAYERPREFS", Path.Combine(Temp, "prefs.json"));
+        Environment.SetEnvironmentVariable("STANDIN_PERSISTENT", Path.Combine(Temp, "persistent"));
+        Environment.SetEnvironmentVariable("STANDIN_PREFABS", Path.Combine(DataDir(), "prefabs"));
+        Environment.SetEnvironmentVariable("GAMESERVER_STATE", Path.Combine(Temp, "server.json"));
+
+        // The server thread ends with the test process.
+        var server = new Thread(() => GameServer.Program.Main(new[] { port.ToString(), DataDir() })) { IsBackground = true };
+        server.Start();
+        WaitForListener(port);
+        Server = GameServer.Program.Messages;
+
+        global::Program.Register();
+        StandIn.LoadFirstScene("StartScene");
+    }
+
+    // Runs frames until the condition holds (or the time is out); the story's continue is pressed as a
+    // player would.
+    public bool RunUntil(Func<bool> done, double seconds = 60)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+        {
+            StandIn.RunFrame(1f / 30f);
+            var story = UnityEngine.Object.FindObjectOfType<StoryPopup>();
+            if (story != null && story.isActiveAndEnabled)
+                Press(story.transform, "m_ContinueScreenwideButton");
+        }
+        return done();
+    }
+
+    public bool InVillage() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && IntroTutorialManager.IsInitialized();
+
+    // Presses the active button of that name under the object, as a tap would.
+    public static bool Press(Transform under, string name)
+    {
+        var button = under.GetComponentsInChildren<Button>().FirstOrDefault(b => b.gameObject.name == name);
+        if (button == null) return false;
+        button.Press();
+        return true;
+    }
+
+    public void Dispose()
+    {
+        try { Directory.Delete(Temp, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
+    }
+
+    static int FreePort()
+    {
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start();
+        int port = ((IPEndPoint)l.LocalEndpoint).Port;
+        l.Stop();
+        return port;
+    }
+
+    static void WaitForListener(int port)
+    {
+        for (int i = 0; i < 100; i++)
+        {
+            try { using (new TcpClient("127.0.0.1", port)) return; }
+            catch (SocketException) { Thread.Sleep(50); }
+        }
+    }
+
+    public static string DataDir()
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            if (Directory.Exists(Path.Combine(dir.FullName, "data", "endpoints")))
+                return Path.Combine(dir.FullName, "data");
+        throw new DirectoryNotFoundException("data folder");
+    }
+}
+
+[CollectionDefinition("game")]
+public class GameCollection : ICollectionFixture<GameRun>
+{
+}
