@@ -1,0 +1,415 @@
+// The game server's arena (pvp.*): every kept account is in it. An account defends with the team it
+// last set (pvp.setPVPDefender: the team it last attacked with) or, before it set one, with its
+// strongest heroes (rank, then experience); its opponents are the other accounts, the one nearest in
+// trophies first. A match's end moves the trophies of both sides by their difference (gsbindata
+// Properties "pvp trophy k factor" and "pvp trophy rating scale", as a rating) and logs it for both.
+// The week's brawl is the accounts of the player's league (bindata/PvpDB tiers by trophies), ranked by
+// trophies; the world ranking is every account.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class PvpMatch
+    {
+        public int pvpID;
+        public int oppID;
+        public int stolen;
+    }
+
+    public partial class Player
+    {
+        public int pvpTrophies;
+        public List<int> pvpDefenders = new List<int>();
+        public int pvpDailyKills;
+        public long pvpChestResetTS;
+        public int pvpRefreshCount;
+        public int pvpOpponentID;
+        public PvpMatch pvpMatch;
+        public List<JObject> pvpLogs = new List<JObject>();
+    }
+
+    public partial class ServerState
+    {
+        public int nextPvpID = 1;
+    }
+
+    public partial class GameMessages
+    {
+        const int MaxDefenders = 4;
+        const int MaxPvpLogs = 30;
+        const long PvpWeek = 7 * 24 * 3600;
+        const long PvpDay = 24 * 3600;
+
+        [Message("pvp.postLogin")]
+        JObject PvpPostLogin(JObject msg)
+        {
+            ResetDailyKills(P);
+            var answer = Ok();
+            answer["postLoginPvpData"] = new JObject
+            {
+                ["pvpDefenders"] = new JArray(Defenders(P)),
+                ["numTrophies"] = P.pvpTrophies,
+                ["pvpDailyKills"] = P.pvpDailyKills,
+                ["pvpChestResetTS"] = P.pvpChestResetTS,
+                ["pvpTier"] = PvpTier(P.pvpTrophies),
+            };
+            return answer;
+        }
+
+        [Message("pvp.getBrawl")]
+        JObject PvpGetBrawl(JObject msg)
+        {
+            int tier = PvpTier(P.pvpTrophies);
+            if (tier == 0)
+            {
+                return Fail("no league for " + P.pvpTrophies + " trophies");
+            }
+            long week = PlayerStore.Now() / PvpWeek;
+            var users = RankedUsers(Store.Players.Where(p => PvpTier(p.pvpTrophies) == tier));
+            var answer = Ok();
+            answer["brawl"] = new JObject
+            {
+                ["tier"] = tier,
+                ["week"] = week,
+                ["start"] = week * PvpWeek,
+                ["end"] = (week + 1) * PvpWeek,
+                ["secondsUntilEnd"] = (week + 1) * PvpWeek - PlayerStore.Now(),
+                ["users"] = users,
+            };
+            answer["hasEndedBrawl"] = false;
+            answer["pvpTier"] = tier;
+            return answer;
+        }
+
+        // No brawl of the player's has ended with rewards kept for him.
+        [Message("pvp.getEndedBrawl")]
+        JObject PvpGetEndedBrawl(JObject msg)
+        {
+            var answer = Ok();
+            answer["week"] = PlayerStore.Now() / PvpWeek;
+            return answer;
+        }
+
+        [Message("pvp.getBigBrawlRankings")]
+        JObject PvpWorldRankings(JObject msg)
+        {
+            int min = Math.Max(0, (int?)msg["minRank"] ?? 0);
+            int max = (int?)msg["maxRank"] ?? 100;
+            var rows = new JArray();
+            foreach (JObject user in RankedUsers(Store.Players))
+            {
+                int rank = (int)user["rank"];
+                if (rank > min && rank <= Math.Max(max, min + 1))
+                {
+                    rows.Add(new JObject { ["user"] = user, ["tier"] = PvpTier((int)user["trophies"]), ["index"] = rows.Count });
+                }
+            }
+            var answer = Ok();
+            answer["leaderboardUsers"] = rows;
+            return answer;
+        }
+
+        [Message("pvp.claimBigBrawlRewards")]
+        JObject PvpClaimSeasonRewards(JObject msg)
+        {
+            return Fail("no season has ended for this player");
+        }
+
+        // The opponent offered stays until a refresh or a match; none when no other account has heroes.
+        [Message("pvp.getOpponents")]
+        JObject PvpGetOpponents(JObject msg)
+        {
+            var candidates = OpponentCandidates();
+            Player opp = candidates.FirstOrDefault(p => p.userID == P.pvpOpponentID) ?? candidates.FirstOrDefault();
+            return OpponentAnswer(opp);
+        }
+
+        // A new opponent (the next one by trophies) costs coins: (refreshes ^ exponent + min) * (1 + (level - 1)
+        // * multiplier), as the game shows it.
+        [Message("pvp.refreshOpponents")]
+        JObject PvpRefreshOpponents(JObject msg)
+        {
+            var candidates = OpponentCandidates();
+            if (candidates.Count == 0)
+            {
+                return OpponentAnswer(null);
+            }
+            int cost = (int)Math.Ceiling((Math.Pow(P.pvpRefreshCount, Property("pvp refresh cost exponent"))
+                + Property("pvp refresh cost min")) * (1 + (AccountLevel(P) - 1) * Property("pvp refresh cost player level multiplier")));
+            long coins = P.currency.TryGetValue(2, out long c) ? c : 0;
+            if (coins < cost)
+            {
+                return Fail("not enough coins for a new opponent");
+            }
+            P.currency[2] = coins - cost;
+            P.pvpRefreshCount++;
+            int at = candidates.FindIndex(p => p.userID == P.pvpOpponentID);
+            var answer = OpponentAnswer(candidates[(at + 1) % candidates.Count]);
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
+        }
+
+        [Message("pvp.setPVPDefender")]
+        JObject PvpSetDefender(JObject msg)
+        {
+            var defenders = msg["defenders"]?.ToObject<List<int>>() ?? new List<int>();
+            if (defenders.Count == 0 || defenders.Count > MaxDefenders || defenders.Distinct().Count() != defenders.Count || defenders.Any(u => !P.units.ContainsKey(u)))
+            {
+                return Fail("defenders must be 1 to " + MaxDefenders + " owned heroes");
+            }
+            P.pvpDefenders = defenders;
+            return Ok();
+        }
+
+        [Message("pvp.startMatch")]
+        JObject PvpStartMatch(JObject msg)
+        {
+            int oppID = (int)msg["oppID"];
+            Player opp = OpponentCandidates().FirstOrDefault(p => p.userID == oppID);
+            if (opp == null)
+            {
+                return Fail("no opponent " + oppID);
+            }
+            P.pvpMatch = new PvpMatch { pvpID = Store.State.nextPvpID++, oppID = oppID };
+            var answer = Ok();
+            answer["pvpID"] = P.pvpMatch.pvpID;
+            answer["stealTokenCounts"] = new JArray(P.pvpMatch.stolen);
+            return answer;
+        }
+
+        // The winner gains k * (1 - his expected score), the loser loses as much (down to none).
+        [Message("pvp.matchOver")]
+        JObject PvpMatchOver(JObject msg)
+        {
+            PvpMatch match = P.pvpMatch;
+            if (match == null || (int)msg["pvpID"] != match.pvpID || (int)msg["oppID"] != match.oppID)
+            {
+                return Fail("no match " + msg["pvpID"] + " started");
+            }
+            Player opp = Store.Find(match.oppID);
+            bool win = ((int?)msg["win"] ?? 0) == 1;
+            Player winner = win ? P : opp, loser = win ? opp : P;
+            double expected = 1 / (1 + Math.Pow(10, (loser.pvpTrophies - winner.pvpTrophies) / Property("pvp trophy rating scale")));
+            int change = Math.Max(1, (int)Math.Round(Property("pvp trophy k factor") * (1 - expected)));
+            int lost = Math.Min(loser.pvpTrophies, change);
+            winner.pvpTrophies += change;
+            loser.pvpTrophies -= lost;
+            int myChange = win ? change : -lost, oppChange = win ? -lost : change;
+
+            ResetDailyKills(P);
+            P.pvpDailyKills += msg["defeatedUnitIDs"]?.Count() ?? 0;
+            long now = PlayerStore.Now();
+            JArray heroes = msg["heroData"] as JArray ?? new JArray(), enemies = msg["enemyData"] as JArray ?? new JArray();
+            AddPvpLog(P, new JObject
+            {
+                ["status"] = win ? 1 : 0, ["oppID"] = opp.userID, ["username"] = opp.username, ["userlevel"] = AccountLevel(opp),
+                ["avatarId"] = opp.avatarClassID, ["vipPoints"] = 0, ["endTime"] = now,
+                ["opponent"] = LogSide(enemies, msg["enemyPets"], (string)msg["enemyGuildName"], (int?)msg["enemyGuildFlag"] ?? -1, opp.pvpTrophies, oppChange),
+                ["player"] = LogSide(heroes, msg["heroPets"], string.Empty, -1, P.pvpTrophies, myChange),
+            });
+            AddPvpLog(opp, new JObject
+            {
+                ["status"] = win ? 0 : 1, ["oppID"] = P.userID, ["username"] = P.username, ["userlevel"] = AccountLevel(P),
+                ["avatarId"] = P.avatarClassID, ["vipPoints"] = 0, ["endTime"] = now,
+                ["opponent"] = LogSide(heroes, msg["heroPets"], string.Empty, -1, P.pvpTrophies, myChange),
+                ["player"] = LogSide(enemies, msg["enemyPets"], string.Empty, -1, opp.pvpTrophies, oppChange),
+            });
+            P.pvpMatch = null;
+            P.pvpOpponentID = 0;
+
+            var answer = Ok();
+            answer["pvpDayKills"] = P.pvpDailyKills;
+            answer["pvpTier"] = PvpTier(P.pvpTrophies);
+            return answer;
+        }
+
+        [Message("pvp.getPVPLogs")]
+        JObject PvpGetLogs(JObject msg)
+        {
+            var answer = Ok();
+            answer["PVPLogs"] = new JArray(P.pvpLogs);
+            return answer;
+        }
+
+        // A hero of the player's team steals a token of an opposing defender's hero (its tokenItemID in
+        // gsbindata/Character) at "pvp steal token chance", up to "pvp steal token limit" a match
+        // (error code 1); the defender loses one where he holds it.
+        [Message("pvp.stealTokenPVP")]
+        JObject PvpStealToken(JObject msg)
+        {
+            PvpMatch match = P.pvpMatch;
+            if (match == null || (int)msg["pvpID"] != match.pvpID || (int)msg["opponentUserID"] != match.oppID)
+            {
+                return Fail("no match " + msg["pvpID"] + " started");
+            }
+            Player opp = Store.Find(match.oppID);
+            int target = (int)msg["targetUnitID"];
+            if (!P.units.ContainsKey((int)msg["attackerUnitID"]) || !Defenders(opp).Contains(target))
+            {
+                return Fail("unknown hero", 3);
+            }
+            if (match.stolen >= Property("pvp steal token limit"))
+            {
+                var limited = Fail("steal token limit reached", 1);
+                limited["stealTokenCounts"] = new JArray(match.stolen);
+                return limited;
+            }
+            var answer = Ok();
+            var itemsAdded = new Dictionary<int, int>();
+            JToken character = CharacterByClass(opp.units[target].classID);
+            int token = (int?)character?["tokenItemID"] ?? 0;
+            bool stolen = token > 0 && random.NextDouble() < Property("pvp steal token chance");
+            if (stolen)
+            {
+                match.stolen++;
+                ChangeItem(token, 1, itemsAdded);
+                if (opp.items.TryGetValue(token, out int held) && held > 0)
+                {
+                    opp.items[token] = held - 1;
+                }
+            }
+            answer["stealTokenResult"] = stolen;
+            answer["stealTokenCounts"] = new JArray(match.stolen);
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            return answer;
+        }
+
+        // ---- helpers
+
+        void AddPvpLog(Player p, JObject log)
+        {
+            p.pvpLogs.Insert(0, log);
+            if (p.pvpLogs.Count > MaxPvpLogs)
+            {
+                p.pvpLogs.RemoveRange(MaxPvpLogs, p.pvpLogs.Count - MaxPvpLogs);
+            }
+        }
+
+        static JObject LogSide(JArray units, JToken pets, string guildName, int guildFlag, int trophies, int change)
+        {
+            return new JObject
+            {
+                ["enemyGuildName"] = guildName ?? string.Empty,
+                ["enemyGuildFlag"] = guildFlag,
+                ["units"] = new JArray(units.Select(u => new JObject
+                {
+                    ["unitNumber"] = u["position"], ["classID"] = u["classID"], ["lvl"] = u["level"], ["rank"] = u["rank"],
+                    ["awakenedLevel"] = u["awakenedLevel"] ?? 0, ["power"] = u["displayPower"], ["hpPct"] = u["hpRatio"], ["damageDealt"] = u["damage"],
+                })),
+                ["pets"] = new JArray((pets as JArray ?? new JArray()).Select(p => new JObject
+                {
+                    ["attachedUnit"] = p["position"], ["itemID"] = p["itemId"], ["unitID"] = p["unitId"], ["level"] = p["lvl"],
+                    ["primaryStat"] = p["primaryStat"], ["secondaryStat"] = p["secondaryStat"], ["tertiaryStat"] = p["tertiaryStat"],
+                })),
+                ["trophies"] = trophies,
+                ["trophyChange"] = change,
+            };
+        }
+
+        // The other accounts that have heroes to defend with, nearest in trophies first.
+        List<Player> OpponentCandidates()
+        {
+            return Store.Players.Where(p => p.userID != P.userID && Defenders(p).Count > 0)
+                .OrderBy(p => Math.Abs(p.pvpTrophies - P.pvpTrophies)).ThenBy(p => p.userID).ToList();
+        }
+
+        JObject OpponentAnswer(Player opp)
+        {
+            var answer = Ok();
+            answer["refreshCount"] = P.pvpRefreshCount;
+            if (opp == null)
+            {
+                return answer;
+            }
+            P.pvpOpponentID = opp.userID;
+            var units = new JObject();
+            var defenders = Defenders(opp);
+            foreach (int unitID in defenders)
+            {
+                HeroRecord h = opp.units[unitID];
+                units[unitID.ToString()] = new JObject
+                {
+                    ["unitID"] = unitID, ["classID"] = h.classID, ["rank"] = h.rank, ["exp"] = h.exp,
+                    ["unitKeys"] = JObject.FromObject(h.unitKeys), ["name"] = h.name,
+                };
+            }
+            answer["oppData"] = new JArray(new JObject
+            {
+                ["userID"] = opp.userID,
+                ["username"] = opp.username,
+                ["level"] = AccountLevel(opp),
+                ["avatarClassID"] = opp.avatarClassID,
+                ["numTrophies"] = opp.pvpTrophies,
+                ["pvpDefenders"] = new JArray(defenders),
+                ["units"] = units,
+                ["pets"] = new JArray(),
+                ["guildID"] = 0,
+                ["vipPoints"] = 0,
+            });
+            return answer;
+        }
+
+        // The team set, of heroes still owned; before one is set, the strongest heroes.
+        static List<int> Defenders(Player p)
+        {
+            var set = p.pvpDefenders.Where(p.units.ContainsKey).ToList();
+            return set.Count > 0 ? set : p.units.OrderByDescending(u => u.Value.rank).ThenByDescending(u => u.Value.exp).ThenBy(u => u.Key)
+                .Take(MaxDefenders).Select(u => u.Key).ToList();
+        }
+
+        JArray RankedUsers(IEnumerable<Player> players)
+        {
+            var users = new JArray();
+            foreach (Player p in players.OrderByDescending(p => p.pvpTrophies).ThenBy(p => p.userID))
+            {
+                users.Add(new JObject
+                {
+                    ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["avatarId"] = p.avatarClassID,
+                    ["vipPoints"] = 0, ["rank"] = users.Count + 1, ["trophies"] = p.pvpTrophies, ["guildname"] = string.Empty, ["guildFlag"] = -1,
+                });
+            }
+            return users;
+        }
+
+        // The league (bindata/PvpDB tiers) whose trophy range holds the count; 0 for none.
+        int PvpTier(int trophies)
+        {
+            JToken tier = ((Store.ReadData(Bundles + "bindata/PvpDB.json") as JObject)?["tiers"] as JArray ?? new JArray())
+                .FirstOrDefault(t => trophies >= (int)t["minTrophy"] && trophies <= (int)t["maxTrophy"]);
+            return tier == null ? 0 : (int)tier["ID"];
+        }
+
+        // The day's kills count from the day's start (UTC); the chest resets at its end.
+        static void ResetDailyKills(Player p)
+        {
+            long now = PlayerStore.Now();
+            if (now >= p.pvpChestResetTS)
+            {
+                p.pvpDailyKills = 0;
+                p.pvpRefreshCount = 0;
+                p.pvpChestResetTS = (now / PvpDay + 1) * PvpDay;
+            }
+        }
+
+        int AccountLevel(Player p)
+        {
+            var levels = (Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject();
+            return levels.Properties().Select(l => l.Value).Where(l => (long)l["exp"] <= p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
+        }
+
+        double Property(string id)
+        {
+            JToken value = (Store.ReadData(Bundles + "gsbindata/Properties.json") as JObject)?[id]?["value"];
+            return value == null ? 0 : double.Parse((string)value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        JToken CharacterByClass(int classID)
+        {
+            return ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value).FirstOrDefault(c => (int)c["classID"] == classID);
+        }
+    }
+}
