@@ -50,7 +50,7 @@ namespace GameServer
             var answer = Ok();
             answer["postLoginPvpData"] = new JObject
             {
-                ["pvpDefenders"] = new JArray(Defenders(P)),
+                ["pvpDefenders"] = Arr(Defenders(P)),
                 ["numTrophies"] = P.pvpTrophies,
                 ["pvpDailyKills"] = P.pvpDailyKills,
                 ["pvpChestResetTS"] = P.pvpChestResetTS,
@@ -98,7 +98,7 @@ namespace GameServer
         {
             int min = Math.Max(0, (int?)msg["minRank"] ?? 0);
             int max = (int?)msg["maxRank"] ?? 100;
-            var rows = new JArray();
+            var rows = Arr();
             foreach (JObject user in RankedUsers(Store.Players))
             {
                 int rank = (int)user["rank"];
@@ -176,7 +176,7 @@ namespace GameServer
             P.pvpMatch = new PvpMatch { pvpID = Store.State.nextPvpID++, oppID = oppID };
             var answer = Ok();
             answer["pvpID"] = P.pvpMatch.pvpID;
-            answer["stealTokenCounts"] = new JArray(P.pvpMatch.stolen);
+            answer["stealTokenCounts"] = Arr(P.pvpMatch.stolen);
             return answer;
         }
 
@@ -202,7 +202,7 @@ namespace GameServer
             ResetDailyKills(P);
             P.pvpDailyKills += msg["defeatedUnitIDs"]?.Count() ?? 0;
             long now = PlayerStore.Now();
-            JArray heroes = msg["heroData"] as JArray ?? new JArray(), enemies = msg["enemyData"] as JArray ?? new JArray();
+            JArray heroes = msg["heroData"] as JArray ?? Arr(), enemies = msg["enemyData"] as JArray ?? Arr();
             AddPvpLog(P, new JObject
             {
                 ["status"] = win ? 1 : 0, ["oppID"] = opp.userID, ["username"] = opp.username, ["userlevel"] = AccountLevel(opp),
@@ -230,7 +230,7 @@ namespace GameServer
         JObject PvpGetLogs(JObject msg)
         {
             var answer = Ok();
-            answer["PVPLogs"] = new JArray(P.pvpLogs);
+            answer["PVPLogs"] = Arr(P.pvpLogs);
             return answer;
         }
 
@@ -254,7 +254,7 @@ namespace GameServer
             if (match.stolen >= Property("pvp steal token limit"))
             {
                 var limited = Fail("steal token limit reached", 1);
-                limited["stealTokenCounts"] = new JArray(match.stolen);
+                limited["stealTokenCounts"] = Arr(match.stolen);
                 return limited;
             }
             var answer = Ok();
@@ -272,12 +272,37 @@ namespace GameServer
                 }
             }
             answer["stealTokenResult"] = stolen;
-            answer["stealTokenCounts"] = new JArray(match.stolen);
+            answer["stealTokenCounts"] = Arr(match.stolen);
             answer["itemsAdded"] = ItemsAdded(itemsAdded);
             return answer;
         }
 
         // ---- helpers
+
+        static JArray Arr(params object[] items)
+        {
+            var a = new JArray();
+            foreach (object item in items)
+            {
+                if (item is JToken token)
+                {
+                    a.Add(token);
+                }
+                else if (item is IEnumerable<JToken> tokens)
+                {
+                    foreach (JToken t in tokens) a.Add(t);
+                }
+                else if (item is IEnumerable<int> ints)
+                {
+                    foreach (int i in ints) a.Add(i);
+                }
+                else
+                {
+                    a.Add(item);
+                }
+            }
+            return a;
+        }
 
         void AddPvpLog(Player p, JObject log)
         {
@@ -294,12 +319,12 @@ namespace GameServer
             {
                 ["enemyGuildName"] = guildName ?? string.Empty,
                 ["enemyGuildFlag"] = guildFlag,
-                ["units"] = new JArray(units.Select(u => new JObject
+                ["units"] = Arr(units.Select(u => new JObject
                 {
                     ["unitNumber"] = u["position"], ["classID"] = u["classID"], ["lvl"] = u["level"], ["rank"] = u["rank"],
                     ["awakenedLevel"] = u["awakenedLevel"] ?? 0, ["power"] = u["displayPower"], ["hpPct"] = u["hpRatio"], ["damageDealt"] = u["damage"],
                 })),
-                ["pets"] = new JArray((pets as JArray ?? new JArray()).Select(p => new JObject
+                ["pets"] = Arr((pets as JArray ?? Arr()).Select(p => new JObject
                 {
                     ["attachedUnit"] = p["position"], ["itemID"] = p["itemId"], ["unitID"] = p["unitId"], ["level"] = p["lvl"],
                     ["primaryStat"] = p["primaryStat"], ["secondaryStat"] = p["secondaryStat"], ["tertiaryStat"] = p["tertiaryStat"],
@@ -336,16 +361,16 @@ namespace GameServer
                     ["unitKeys"] = JObject.FromObject(h.unitKeys), ["name"] = h.name,
                 };
             }
-            answer["oppData"] = new JArray(new JObject
+            answer["oppData"] = Arr(new JObject
             {
                 ["userID"] = opp.userID,
                 ["username"] = opp.username,
                 ["level"] = AccountLevel(opp),
                 ["avatarClassID"] = opp.avatarClassID,
                 ["numTrophies"] = opp.pvpTrophies,
-                ["pvpDefenders"] = new JArray(defenders),
+                ["pvpDefenders"] = Arr(defenders),
                 ["units"] = units,
-                ["pets"] = new JArray(),
+                ["pets"] = Arr(),
                 ["guildID"] = 0,
                 ["vipPoints"] = 0,
             });
@@ -362,7 +387,7 @@ namespace GameServer
 
         JArray RankedUsers(IEnumerable<Player> players)
         {
-            var users = new JArray();
+            var users = Arr();
             foreach (Player p in players.OrderByDescending(p => p.pvpTrophies).ThenBy(p => p.userID))
             {
                 users.Add(new JObject
@@ -377,7 +402,7 @@ namespace GameServer
         // The league (bindata/PvpDB tiers) whose trophy range holds the count; 0 for none.
         int PvpTier(int trophies)
         {
-            JToken tier = ((Store.ReadData(Bundles + "bindata/PvpDB.json") as JObject)?["tiers"] as JArray ?? new JArray())
+            JToken tier = ((Store.ReadData(Bundles + "bindata/PvpDB.json") as JObject)?["tiers"] as JArray ?? Arr())
                 .FirstOrDefault(t => trophies >= (int)t["minTrophy"] && trophies <= (int)t["maxTrophy"]);
             return tier == null ? 0 : (int)tier["ID"];
         }

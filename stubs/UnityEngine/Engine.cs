@@ -378,6 +378,8 @@ namespace UnityEngine
         {
             if (afterScene ? afterInitDone : initDone) return;
             if (afterScene) afterInitDone = true; else initDone = true;
+            // The player's runtime has the Windows code pages (GameUtil's 1252); .NET has them from this provider.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             foreach (var t in GameTypes())
                 foreach (var m in t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {

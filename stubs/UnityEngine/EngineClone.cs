@@ -241,13 +241,49 @@ namespace UnityEngine
             {
                 if (p.Name.StartsWith("/"))
                 {
-                    var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    // the nearest object of that name (a blank reference's own object before those of its blanks)
+                    var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
+                        .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
                     if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
-                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
+                    ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
+            }
+        }
+        // A field referring to objects of the prefab is given as their values: a component field as an object
+        // (applied to the object it holds, else to a new child carrying the field's type), an array of them as
+        // an array of objects (a new child each).
+        static void ApplyValues(Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            var plain = (Newtonsoft.Json.Linq.JObject)values.DeepClone();
+            foreach (var f in Fields(c.GetType(), true))
+                if (typeof(Component).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)) plain.Remove(f.Name);
+            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var v = values[f.Name];
+                var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (v == null || !typeof(Component).IsAssignableFrom(elem)) continue;
+                if (v is Newtonsoft.Json.Linq.JObject o && !f.FieldType.IsArray)
+                {
+                    var target = f.GetValue(c) as Component;
+                    if (Object.IsNull(target)) { f.SetValue(c, target = AddComponent(Child(c.go, f.Name), elem)); Fill(target); }
+                    ApplyValues(target, o);
+                }
+                else if (v is Newtonsoft.Json.Linq.JArray a && f.FieldType.IsArray)
+                {
+                    var arr = Array.CreateInstance(elem, a.Count);
+                    for (int i = 0; i < a.Count; i++)
+                    {
+                        var ch = Child(c.go, f.Name + i);
+                        var child = typeof(Transform).IsAssignableFrom(elem) ? ch.transform : AddComponent(ch, elem);
+                        if (!(child is Transform)) { Fill(child); ApplyValues(child, (Newtonsoft.Json.Linq.JObject)a[i]); }
+                        arr.SetValue(child, i);
+                    }
+                    f.SetValue(c, arr);
+                }
             }
         }
         internal static GameObject MakePrefab(string name, Type compType)
