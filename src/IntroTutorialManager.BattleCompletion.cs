@@ -1,9 +1,10 @@
-// Whether the intro battle that LoadIntroBattle set up has been fought to its end.
+// Whether the intro battle that LoadIntroBattle set up has been fought to its end, or skipped.
 public partial class IntroTutorialManager
 {
 	/// <summary>
 	/// True once the battle running is the tutorial's first battle and BattleManager reports it
-	/// over. Before the battle is loaded, or while another battle runs, it is false.
+	/// over, or the player pressed the skip button. Before the battle is loaded, or while another
+	/// battle runs, it is false.
 	/// </summary>
 	private bool CompletedBattleInTutorial()
 	{
@@ -15,6 +16,15 @@ public partial class IntroTutorialManager
 		{
 			return false;
 		}
-		return BattleManager.IsBattleOver();
+		return BattleManager.IsBattleOver() || skipClicked;
+	}
+
+	/// <summary>
+	/// The overlay's skip button (wired in the prefab): the intro battle is left early, as
+	/// "skipClicked also leaves the battle early" says where the tutorial steps wait on it.
+	/// </summary>
+	public void ButtonSkip()
+	{
+		skipClicked = true;
 	}
 }

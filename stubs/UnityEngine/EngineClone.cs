@@ -247,8 +247,26 @@ namespace UnityEngine
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
+                {
                     JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                    FillEntries(c);
+                }
             }
+        }
+        // The entries of a list or array of plain serializable objects that the data gave get their object
+        // references filled too, as the prefab holds them.
+        static void FillEntries(Component c)
+        {
+            foreach (var f in Fields(c.GetType(), true))
+                if (f.GetValue(c) is IList list)
+                    foreach (var e in list)
+                        if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
+                            foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
+                                if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, ef.Name, c.go) is object v)
+                                {
+                                    if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
+                                    ef.SetValue(e, v);
+                                }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
