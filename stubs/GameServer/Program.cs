@@ -3,7 +3,7 @@
 // and the geo-IP address. One plain HTTP listener on 127.0.0.1 that routes by path (the engine
 // stand-in's STANDIN_HOSTS maps the code's fixed hosts here); the files come from the data folder.
 // Usage: GameServer [port] [data folder]; or GAMESERVER_PORT, GAME_DATA; the player's state is kept
-// in GAMESERVER_STATE (default: <temp>/standin/gameserver-player.json).
+// in GAMESERVER_STATE (default: <temp>/standin/gameserver-state.json).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -43,7 +43,7 @@ namespace GameServer
             string statePath = Environment.GetEnvironmentVariable("GAMESERVER_STATE");
             if (string.IsNullOrEmpty(statePath))
             {
-                statePath = Path.Combine(Path.GetTempPath(), "standin", "gameserver-player.json");
+                statePath = Path.Combine(Path.GetTempPath(), "standin", "gameserver-state.json");
             }
             messages = new GameMessages(new PlayerStore(statePath, dataDir));
 
