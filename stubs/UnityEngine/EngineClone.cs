@@ -249,7 +249,10 @@ namespace UnityEngine
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
+                {
                     ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    FillEntries(c);
+                }
             }
         }
         // A field referring to objects of the prefab is given as their values: a component field as an object
@@ -285,6 +288,21 @@ namespace UnityEngine
                     f.SetValue(c, arr);
                 }
             }
+        }
+        // The entries of a list or array of plain serializable objects that the data gave get their object
+        // references filled too, as the prefab holds them.
+        static void FillEntries(Component c)
+        {
+            foreach (var f in Fields(c.GetType(), true))
+                if (f.GetValue(c) is IList list)
+                    foreach (var e in list)
+                        if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
+                            foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
+                                if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, ef.Name, c.go) is object v)
+                                {
+                                    if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
+                                    ef.SetValue(e, v);
+                                }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
