@@ -28,6 +28,7 @@ public sealed class GameRun : IDisposable
         Environment.SetEnvironmentVariable("STANDIN_PLAYERPREFS", Path.Combine(Temp, "prefs.json"));
         Environment.SetEnvironmentVariable("STANDIN_PERSISTENT", Path.Combine(Temp, "persistent"));
         Environment.SetEnvironmentVariable("STANDIN_PREFABS", Path.Combine(DataDir(), "prefabs"));
+        Environment.SetEnvironmentVariable("GAME_RESOURCES", Path.Combine(DataDir(), "Resources"));
         Environment.SetEnvironmentVariable("GAMESERVER_STATE", Path.Combine(Temp, "server.json"));
 
         // The server thread ends with the test process.
@@ -40,19 +41,26 @@ public sealed class GameRun : IDisposable
         StandIn.LoadFirstScene("StartScene");
     }
 
-    // Runs frames until the condition holds (or the time is out); the story's continue is pressed as a
-    // player would.
+    // Runs frames until the condition holds (or the time is out).
     public bool RunUntil(Func<bool> done, double seconds = 60)
     {
         var clock = Stopwatch.StartNew();
         while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
-        {
             StandIn.RunFrame(1f / 30f);
-            var story = UnityEngine.Object.FindObjectOfType<StoryPopup>();
-            if (story != null && story.isActiveAndEnabled)
-                Press(story.transform, "m_ContinueScreenwideButton");
-        }
         return done();
+    }
+
+    // The new player's way to the village, once: the story's lines are tapped on and the intro battle is
+    // fought by the game's own auto battle.
+    public bool ToVillage()
+    {
+        return RunUntil(() =>
+        {
+            var story = UnityEngine.Object.FindObjectOfType<StoryPopup>();
+            if (!InVillage() && story != null && story.isActiveAndEnabled)
+                Press(story.transform, "m_ContinueScreenwideButton");
+            return InVillage();
+        }, 180);
     }
 
     public bool InVillage() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && IntroTutorialManager.IsInitialized();

@@ -14,9 +14,6 @@ public class PvpTests
     public PvpTests(GameRun game)
     {
         this.game = game;
-        // The Resources folder as the README's start names it (the greyscale material of a disabled fight button).
-        if (Environment.GetEnvironmentVariable("GAME_RESOURCES") == null)
-            Environment.SetEnvironmentVariable("GAME_RESOURCES", System.IO.Path.Combine(GameRun.DataDir(), "Resources"));
     }
 
     // Alone, the player gets no opponent. A second account (made through the server stand-in's own messages,
@@ -25,7 +22,7 @@ public class PvpTests
     [Fact]
     public void A_second_account_is_the_opponent_and_a_match_moves_both_sides_trophies()
     {
-        Assert.True(game.RunUntil(game.InVillage, 180));
+        Assert.True(game.ToVillage());
         var store = game.Server.Store;
         int me = BlitzHelper.currentUser.ID;
         Assert.Null(Send(ServerManager.Instance.SendMSG_pvpGetOpponents).oppData);
