@@ -23,13 +23,17 @@ public static class Program
         ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
-        ("LoginScene", new[] { "LoginManager: LoginManager" }),
+        ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The battle's scene, from the "scene_battle" bundle (PreBattleClearManager loads it): its camera and the
         // managers that the scene holds (their Instance/Get is set in Awake).
         ("battle", new[] { "Main Camera: Camera", "BattleManager: BattleManager", "BattleUI: Canvas, CanvasScaler, CanvasGroup, BattleUIManager",
             "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        // A "Parent/Child" entry is a child object of a root (MenuManager's menus, one named for each menu type).
+        ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager",
+            "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
+            "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -38,6 +42,8 @@ public static class Program
         ("PopupCanvas", new[] { "PopupManager" }),
         // StartSceneManager.introTutorialPrefab: the intro tutorial with its scripted steps.
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
+        // The village model ("village model asset name") with its environment.
+        ("village_model", new[] { "VillageEnvironmentManager" }),
         // The intro battle's map (GSMap assetName) and character models (GSCharacter resourceName).
         ("map_2000", new[] { "RailManager" }),
         // CharIndicatorManager.indicatorPrefab: the ring under a character.
@@ -106,13 +112,18 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var go = new GameObject(name);
+        var path = name.Split('/');
+        var go = new GameObject(path[^1]);
+        if (path.Length > 1) go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == path[0]).transform, false);
         if (name == "Main Camera") go.tag = "MainCamera"; // as Unity's scenes hold their camera
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t));
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            // The village scene holds a menu slot for each VillageManager.MenuType (GetMenu indexes them by type).
+            if (typeName == "VillageManager" && type.GetField("m_GameMenus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) is var slots)
+                slots.SetValue(go.GetComponent(type), Array.CreateInstance(slots.FieldType.GetElementType(), Enum.GetValues(type.GetNestedType("MenuType")).Length));
         }
     }
 

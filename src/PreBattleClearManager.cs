@@ -45,6 +45,12 @@ public class PreBattleClearManager : Singleton<PreBattleClearManager>
 
     private IEnumerator LoadBattle()
     {
+        // The intro battle comes straight from the start scene: its one-off setup runs to its end before the
+        // battle scene takes its place (BlitzHelper.startSceneRan), as the village's first entry waits for it.
+        while (!BlitzHelper.startSceneRan)
+        {
+            yield return null;
+        }
         BundleLevelHandle level = DMBundleUtil.LoadLevelAsync(BATTLE_SCENE);
         if (level == null)
         {

@@ -4,9 +4,9 @@
 // and filling a component's serialized reference fields with blank objects of their declared type
 // (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
 // that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
-// name to its serialized fields, applied when the prefab is handed out, as Unity deserializes a prefab (a
-// scene's root objects take <object>.json the same way); a scene's references between its own root objects
-// are linked to them.
+// name to its serialized fields ("/child" keys the same for a child object; "active", "tag", "localPosition" the
+// object's own; null a reference left empty), applied when the prefab is handed out, as Unity deserializes a
+// prefab. A scene's references between its own root objects are linked to them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -149,6 +148,7 @@ namespace UnityEngine
 
         // ---- blank objects for serialized references ----
         // Blank components get their own references filled too, down to two levels, as a scene holds them.
+        static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 3;
         internal static void Fill(Component c, int depth = 0)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
@@ -158,7 +158,7 @@ namespace UnityEngine
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
-                if (depth < 1 && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
+                if (depth < FillDepth && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
@@ -183,16 +183,14 @@ namespace UnityEngine
                 return Activator.CreateInstance(ft, true);
             return null;
         }
-        // A scene's root objects take their data as a prefab does (data/prefabs/<object>.json).
         // A scene wires its own objects to each other: a reference that got a blank component while another root
-        // object of the same scene holds one of that type points at that one (the blank goes), as the scene set it.
+        // object of the same scene holds one of that (game) type points at that one (the blank goes), as the scene set it.
         static readonly HashSet<Object> blanks = new HashSet<Object>();
         internal static void LinkScene(int handle)
         {
-            foreach (var root in Roots().Where(g => g.sceneHandle == handle)) ApplyPrefabData(root, root.objName);
             var held = Roots().Where(g => g.sceneHandle == handle).SelectMany(g => g.comps).Where(c => c is MonoBehaviour && !IsStub(c.GetType())).ToArray();
             foreach (var c in held)
-                foreach (var f in Fields(c.GetType(), true))
+                foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.FieldType)))
                     if (f.GetValue(c) is Component b && blanks.Contains(b) && held.FirstOrDefault(h => h != c && f.FieldType.IsInstanceOfType(h)) is Component h)
                     { f.SetValue(c, h); DestroyNow(b.go); }
             blanks.Clear();
@@ -210,7 +208,7 @@ namespace UnityEngine
             prefabFills++;
             try { return MakePrefab(n, null); } finally { prefabFills--; }
         }
-        // A GameObject field named for a UI part ("mProgressText", "closeButton") carries that part.
+        // A GameObject field named for a UI part ("mProgressText", "closeButton", "m_ButtonStore") carries that part.
         static readonly (string suffix, Type type)[] uiParts =
         {
             ("Text", typeof(UI.Text)), ("Label", typeof(UI.Text)), ("Image", typeof(UI.Image)), ("Icon", typeof(UI.Image)),
@@ -220,7 +218,8 @@ namespace UnityEngine
         {
             var n = field.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9');
             foreach (var (suffix, type) in uiParts)
-                if (n.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { AddComponent(g, type); break; }
+                if (n.EndsWith(suffix, StringComparison.OrdinalIgnoreCase)) { AddComponent(g, type); return g; }
+            if (n.TrimStart('m', '_').StartsWith("Button", StringComparison.Ordinal)) AddComponent(g, typeof(UI.Button)); // "m_ButtonStore"
             return g;
         }
         static GameObject Child(GameObject owner, string name)
@@ -242,53 +241,93 @@ namespace UnityEngine
         }
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
-        static void ApplyPrefabData(GameObject g, string name)
+        internal static void ApplyPrefabData(GameObject g, string name)
         {
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
             if (!File.Exists(file)) return;
-            foreach (var p in JObject.Parse(File.ReadAllText(file)).Properties())
-                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
-                    ApplyValues(c, (JObject)p.Value);
+            ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
-        // A field referring to an object of the prefab is given as that object's values: the object it holds (else a
-        // new child carrying the field's type) takes them, its own references filled; an array, a child each; null: a
-        // reference the prefab leaves empty. "gameObject" is the object's own: {"active": false, "tag": "...",
-        // "<Component>": {values}}; "transform": {"localPosition": {"x":..,"y":..,"z":..}}.
-        static void ApplyValues(Component c, JObject values)
+        // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
+        // same for a child object of that name (a blank reference's object is named after its field).
+        static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
-            if (!IsStub(c.GetType())) JsonUtility.FromJsonOverwrite(values.ToString(), c);
-            Component Part(Component part, Type type, string name, JToken v)
+            foreach (var p in data.Properties())
             {
-                if (Object.IsNull(part)) part = AddComponent(Child(c.go, name), type);
-                Fill(part);
-                ApplyValues(part, (JObject)v);
-                return part;
+                if (p.Name == "active") { g.SetActive((bool)p.Value); continue; }
+                if (p.Name == "tag") { g.tag = (string)p.Value; continue; }
+                if (p.Name == "localPosition") { g.transform.localPosition = p.Value.ToObject<Vector3>(); continue; }
+                if (p.Name.StartsWith("/"))
+                {
+                    // the nearest object of that name (a blank reference's own object before those of its blanks)
+                    var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
+                        .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
+                    if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    continue;
+                }
+                if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
+                {
+                    ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    FillEntries(c);
+                }
             }
+        }
+        // A field referring to objects of the prefab is given as their values: a component field as an object
+        // (applied to the object it holds, else to a new child carrying the field's type), an array of them as
+        // an array of objects (a new child each).
+        static void ApplyValues(Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            var plain = (Newtonsoft.Json.Linq.JObject)values.DeepClone();
+            foreach (var f in Fields(c.GetType(), true))
+                if (typeof(Component).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)) plain.Remove(f.Name);
+            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
             foreach (var f in Fields(c.GetType(), true))
             {
                 var v = values[f.Name];
                 var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-                if (v == null || !typeof(Object).IsAssignableFrom(elem)) continue;
-                if (v.Type == JTokenType.Null)
+                if (v != null && v.Type == Newtonsoft.Json.Linq.JTokenType.Null && typeof(Object).IsAssignableFrom(f.FieldType))
                 {
+                    // a reference the prefab leaves empty: a blank made for it goes
                     if (f.GetValue(c) is Object b && blanks.Contains(b)) DestroyNow(b is Component bc ? bc.go : b);
                     f.SetValue(c, null);
+                    continue;
                 }
-                else if (!typeof(Component).IsAssignableFrom(elem)) continue;
-                else if (v is JArray a && f.FieldType.IsArray)
+                if (v == null || !typeof(Component).IsAssignableFrom(elem)) continue;
+                if (v is Newtonsoft.Json.Linq.JObject o && !f.FieldType.IsArray)
+                {
+                    var target = f.GetValue(c) as Component;
+                    if (Object.IsNull(target)) { f.SetValue(c, target = AddComponent(Child(c.go, f.Name), elem)); Fill(target); }
+                    ApplyValues(target, o);
+                }
+                else if (v is Newtonsoft.Json.Linq.JArray a && f.FieldType.IsArray)
                 {
                     var arr = Array.CreateInstance(elem, a.Count);
-                    for (int i = 0; i < a.Count; i++) arr.SetValue(Part(null, elem, f.Name + i, a[i]), i);
+                    for (int i = 0; i < a.Count; i++)
+                    {
+                        var ch = Child(c.go, f.Name + i);
+                        var child = typeof(Transform).IsAssignableFrom(elem) ? ch.transform : AddComponent(ch, elem);
+                        if (!(child is Transform)) { Fill(child); ApplyValues(child, (Newtonsoft.Json.Linq.JObject)a[i]); }
+                        arr.SetValue(child, i);
+                    }
                     f.SetValue(c, arr);
                 }
-                else if (v is JObject) f.SetValue(c, Part(f.GetValue(c) as Component, elem, f.Name, v));
             }
-            foreach (var p in (values["gameObject"] as JObject)?.Properties() ?? Enumerable.Empty<JProperty>())
-                if (p.Name == "active") c.gameObject.SetActive((bool)p.Value);
-                else if (p.Name == "tag") c.gameObject.tag = (string)p.Value;
-                else if (FindType(p.Name, typeof(Component)) is Type ct) Part(c.gameObject.GetComponent(ct) ?? AddComponent(c.gameObject, ct), ct, p.Name, p.Value);
-            if (values["transform"]?["localPosition"] is JToken position) c.transform.localPosition = position.ToObject<Vector3>();
+        }
+        // The entries of a list or array of plain serializable objects that the data gave get their object
+        // references filled too, as the prefab holds them.
+        static void FillEntries(Component c)
+        {
+            foreach (var f in Fields(c.GetType(), true))
+                if (f.GetValue(c) is IList list)
+                    foreach (var e in list)
+                        if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
+                            foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
+                                if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, ef.Name, c.go) is object v)
+                                {
+                                    if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
+                                    ef.SetValue(e, v);
+                                }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
