@@ -25,7 +25,10 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
+            // The village's menus that the dungeons open (MenuManager finds them by their menu type).
+            "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
+            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon", "MenuManager/Menu_RewardSequence: RewardSequenceScreen" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -95,13 +98,21 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var go = new GameObject(name);
+        // "Parent/Child": a UI object under a root built before it, inactive as a menu waiting in the scene.
+        var slash = name.IndexOf('/');
+        var go = slash > 0 ? new GameObject(name.Substring(slash + 1), typeof(RectTransform)) : new GameObject(name);
+        if (slash > 0)
+        {
+            go.SetActive(false);
+            go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == name.Substring(0, slash)).transform, false);
+        }
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
         }
+        StandIn.ApplyData(go, go.name);
     }
 
     // A button or input by its object's name, or a button by the text on it.

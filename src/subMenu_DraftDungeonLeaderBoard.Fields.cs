@@ -12,7 +12,7 @@ public partial class subMenu_DraftDungeonLeaderBoard
 	[SerializeField]
 	private GameObject ddlp_Original;
 
-	[SerializeField]
+	// Made from guildMemberModifyPrefab by SetUpContextMenu when it is first needed.
 	private GuildMemberModify guildMemberModify;
 
 	[SerializeField]

@@ -154,6 +154,14 @@ namespace UnityEngine
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
                 var cur = f.GetValue(c);
+                // An array of references sized by its initialiser holds, in a scene, an object in each slot.
+                if (cur is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    for (int i = 0; i < arr.Length; i++)
+                        if (Object.IsNull(arr.GetValue(i) as Object) && Blank(f.FieldType.GetElementType(), f.Name + i, c.go) is object e)
+                        {
+                            if (depth < FillDepth && e is Component ec && !(ec is Transform)) Fill(ec, depth + 1);
+                            arr.SetValue(e, i);
+                        }
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
@@ -170,6 +178,12 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
+                // A component field named "...Prefab" is a prefab reference: that prefab's component, not a scene object.
+                if (name.EndsWith("Prefab") && prefabFills == 0 && ft != typeof(Transform))
+                {
+                    prefabFills++;
+                    try { return MakePrefab(ft.Name, ft).GetComponent(ft); } finally { prefabFills--; }
+                }
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
                 return AddComponent(ch, ft);
@@ -226,7 +240,7 @@ namespace UnityEngine
         }
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
-        static void ApplyPrefabData(GameObject g, string name)
+        internal static void ApplyPrefabData(GameObject g, string name)
         {
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
