@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.ScrollRect: keeps its content, viewport, directions, velocity and
+// Stand-in for UnityEngine.UI.ScrollRect: keeps its content, viewport (children made when first asked for), directions, velocity and
 // normalized position; setting a new position raises onValueChanged. Content is not moved: no layout is computed.
 using UnityEngine.Events;
 
@@ -26,16 +26,24 @@ namespace UnityEngine.UI
         private Vector2 m_Velocity;
         private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 
+        // A scroll view as a scene holds it: a viewport child holding the content child, made when first asked for.
         public RectTransform content
         {
-            get { return m_Content; }
+            get { return m_Content != null ? m_Content : (m_Content = Part("Content", viewport)); }
             set { m_Content = value; }
         }
 
         public RectTransform viewport
         {
-            get { return m_Viewport; }
+            get { return m_Viewport != null ? m_Viewport : (m_Viewport = Part("Viewport", transform)); }
             set { m_Viewport = value; }
+        }
+
+        static RectTransform Part(string name, Transform parent)
+        {
+            var part = new GameObject(name, typeof(RectTransform));
+            part.transform.SetParent(parent, false);
+            return (RectTransform)part.transform;
         }
 
         public bool horizontal

@@ -262,8 +262,27 @@ namespace UnityEngine
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
                 {
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                    // In an array of references, {} stands for an object the prefab holds in that slot (null for none).
+                    var slots = ((Newtonsoft.Json.Linq.JObject)p.Value).Properties().Where(f => f.Value is Newtonsoft.Json.Linq.JArray).ToList();
+                    var held = slots.ToDictionary(f => f.Name, f => ((Newtonsoft.Json.Linq.JArray)f.Value).Select(e => e is Newtonsoft.Json.Linq.JObject).ToArray());
+                    var json = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
+                    foreach (var f in slots)
+                        if (Fields(c.GetType(), true).FirstOrDefault(x => x.Name == f.Name) is FieldInfo af && af.FieldType.IsArray && typeof(Object).IsAssignableFrom(af.FieldType.GetElementType()))
+                            json[f.Name] = new Newtonsoft.Json.Linq.JArray(held[f.Name].Select(_ => (object)null));
+                        else held.Remove(f.Name);
+                    JsonUtility.FromJsonOverwrite(json.ToString(), c);
                     FillEntries(c);
+                    foreach (var kv in held)
+                    {
+                        var af = Fields(c.GetType(), true).First(x => x.Name == kv.Key);
+                        var arr = (Array)af.GetValue(c);
+                        for (int i = 0; i < kv.Value.Length; i++)
+                            if (kv.Value[i] && Blank(af.FieldType.GetElementType(), kv.Key + i, c.go) is object e)
+                            {
+                                if (e is Component ec && !(ec is Transform)) Fill(ec, 1);
+                                arr.SetValue(e, i);
+                            }
+                    }
                 }
             }
         }

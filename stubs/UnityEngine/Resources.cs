@@ -70,7 +70,9 @@ namespace UnityEngine
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
             var f = FindFile(Root, path);
-            o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
+            // A material file (.mat) is a Material, whatever type is asked for.
+            var type = f != null && f.EndsWith(".mat") && systemTypeInstance.IsAssignableFrom(typeof(Material)) ? typeof(Material) : systemTypeInstance;
+            o = Make(path, type, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;
         }

@@ -44,6 +44,8 @@ namespace UnityEngine
             var stack = exception.StackTrace ?? "";
             int cut = stack.IndexOf("   at System.Reflection.", StringComparison.Ordinal);
             Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, cut > 0 ? stack.Substring(0, cut).TrimEnd() : stack);
+            // As Unity's console shows it, the exception it was thrown from too.
+            if (exception.InnerException != null) LogException(exception.InnerException);
         }
         public static void LogException(Exception exception, Object context) => LogException(exception);
         public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
