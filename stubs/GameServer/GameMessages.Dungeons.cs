@@ -61,6 +61,8 @@ namespace GameServer
         // Tokens stolen today in dungeon and tower battles, by the target's rarity.
         public long stealTokenDay;
         public int[] stealTokenCounts = new int[0];
+        // The day the daily dungeon's tickets were last topped up.
+        public long dailyTicketDay;
         // The teams shared from the tower, by the floor they climbed.
         public Dictionary<int, JArray> towerTeams = new Dictionary<int, JArray>();
     }
@@ -724,7 +726,7 @@ namespace GameServer
         // ================= the daily dungeon =================
         // The dungeons of DailyDungeon take turns by day (in sortOrder, one a day from the epoch);
         // each day's run starts on the first floor. A floor's battles (DailyDungeonBattle) are
-        // fought in turn, each costing the floor's battleCostItemMpNameID and giving the battle's
+        // fought in turn, each costing the floor's battleCostItemMpNameID (a ticket) and giving the battle's
         // battleRewardItemMpNameID; the floor's last battle leaves its unlockRewardItemMpNameID to claim.
 
         List<JProperty> DailyDungeons()
@@ -768,9 +770,32 @@ namespace GameServer
             return Data("DailyDungeonBattle").Properties().Where(p => (string)p.Value["floorID"] == floorID).OrderBy(p => (int)p.Value["battleIndex"]).Select(p => p.Value).ToList();
         }
 
+        // Each day the daily dungeon's tickets (the item its readout shows, ReadoutEvent) are topped up to the readout's cap.
+        Dictionary<int, int> DailyTickets()
+        {
+            var itemsAdded = new Dictionary<int, int>();
+            long today = PlayerStore.Now() / Day;
+            if (P.dailyTicketDay == today)
+            {
+                return itemsAdded;
+            }
+            P.dailyTicketDay = today;
+            foreach (JToken r in Data("ReadoutEvent").Properties().Select(p => p.Value).Where(r => (string)r["readoutCategory"] == "dailyDungeon"))
+            {
+                int item = (int)r["item_id"];
+                int have = P.items.TryGetValue(item, out int h) ? h : 0;
+                if (have < ((int?)r["cap"] ?? 0))
+                {
+                    ChangeItem(item, (int)r["cap"] - have, itemsAdded);
+                }
+            }
+            return itemsAdded;
+        }
+
         [Message("daily_dungeon.getProgress")]
         JObject DailyGetProgress(JObject msg)
         {
+            var tickets = DailyTickets();
             var progress = new JObject();
             foreach (JProperty d in DailyDungeons())
             {
@@ -784,7 +809,7 @@ namespace GameServer
                     ["endTime"] = run.startTime + Day,
                 };
             }
-            var answer = Ok();
+            var answer = WithRewards(Ok(), tickets, new JObject());
             answer["dailyDungeonInfo"] = new JObject
             {
                 ["weekday"] = (int)DateTimeOffset.FromUnixTimeSeconds(PlayerStore.Now()).UtcDateTime.DayOfWeek,

@@ -16,24 +16,53 @@ public class DungeonTests
         this.game = game;
     }
 
+    // Frames of the game until the condition holds. The managers are driven from the login on, so the
+    // test doesn't need the way to the village (nothing is pressed meanwhile).
+    static bool Frames(System.Func<bool> done, double seconds)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < seconds)
+        {
+            UnityEngine.StandIn.RunFrame(1f / 30f);
+        }
+        return done();
+    }
+
     ServerObj_Response Answer(System.Action<System.Action<ServerObj_Response>> send)
     {
         ServerObj_Response answer = null;
         send(r => answer = r);
-        Assert.True(game.RunUntil(() => answer != null, 10));
+        Assert.True(Frames(() => answer != null, 10));
         return answer;
     }
 
     // Lets the message sent go and its answer come back (a battle's start reaches the server before its end).
-    void Settle()
+    static void Settle()
     {
-        game.RunUntil(() => false, 1);
+        Frames(() => false, 1);
+    }
+
+    // Logged in, with the tower's and the daily dungeon's progress that the login asks for.
+    static bool Ready()
+    {
+        if (!LoginManager.loggedIn || TowerManager.Instance.MonthID <= 0)
+        {
+            return false;
+        }
+        try
+        {
+            return DailyDungeonManager.Instance.GetCurrentDungeon(false) != null;
+        }
+        catch (System.NullReferenceException)
+        {
+            return false;
+        }
     }
 
     [Fact]
     public void DungeonFloorsAreClearedAndKeptByTheServer()
     {
-        Assert.True(game.RunUntil(game.InVillage, 180));
+        Assert.True(Frames(Ready, 180));
         var player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         // The draft dungeon opens at its unlock level: the player is given that level.
         long exp = DB.AccountLevelDB.ExpToLevel(GSLevelUnlock.ByFeature("draft dungeon"));
@@ -42,7 +71,7 @@ public class DungeonTests
         // ---- draft dungeon: two floors of five battles, the first floor's reward claimed between them
         var draft = DraftDungeonManager.Instance;
         draft.Enable();
-        Assert.True(game.RunUntil(() => !draft.IsDisabled(), 10));
+        Assert.True(Frames(() => !draft.IsDisabled(), 10));
         long coins = player.currency[2];
         for (int floor = 0; floor < 2; floor++)
         {
@@ -59,7 +88,7 @@ public class DungeonTests
             {
                 ServerObj_Response claimed = null;
                 Assert.NotNull(draft.ClaimFloorReward(r => claimed = r));
-                Assert.True(game.RunUntil(() => claimed != null, 10));
+                Assert.True(Frames(() => claimed != null, 10));
                 Assert.True(claimed.success);
                 Assert.Equal(-1, player.draftDungeon.rewardFloorIndex);
                 Assert.True(player.currency[2] > coins);
