@@ -25,8 +25,11 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
+        // A "Parent/Child" entry is a child object of a root (MenuManager's menus, one named for each menu type).
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
-            // The village's menus that the dungeons open (MenuManager finds them by their menu type).
+            "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
+            "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
             "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
             "MenuManager/Menu_DailyDungeon: menu_DailyDungeon", "MenuManager/Menu_RewardSequence: RewardSequenceScreen" }),
     };
@@ -98,21 +101,23 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        // "Parent/Child": a UI object under a root built before it, inactive as a menu waiting in the scene.
-        var slash = name.IndexOf('/');
-        var go = slash > 0 ? new GameObject(name.Substring(slash + 1), typeof(RectTransform)) : new GameObject(name);
-        if (slash > 0)
+        var path = name.Split('/');
+        // A child is a UI object, inactive as a menu waiting in the scene until it is opened.
+        var go = path.Length > 1 ? new GameObject(path[^1], typeof(RectTransform)) : new GameObject(path[^1]);
+        if (path.Length > 1)
         {
             go.SetActive(false);
-            go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == name.Substring(0, slash)).transform, false);
+            go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == path[0]).transform, false);
         }
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            // The village scene holds a menu slot for each VillageManager.MenuType (GetMenu indexes them by type).
+            if (typeName == "VillageManager" && type.GetField("m_GameMenus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) is var slots)
+                slots.SetValue(go.GetComponent(type), Array.CreateInstance(slots.FieldType.GetElementType(), Enum.GetValues(type.GetNestedType("MenuType")).Length));
         }
-        StandIn.ApplyData(go, go.name);
     }
 
     // A button or input by its object's name, or a button by the text on it.

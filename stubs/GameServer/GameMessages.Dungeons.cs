@@ -80,18 +80,6 @@ namespace GameServer
         // The server's rules of the schedule and the token steals.
         JObject Rules => (Store.ReadData("server/dungeons.json") as JObject) ?? new JObject();
 
-        int Property(string id)
-        {
-            JToken row = Data("Properties")[id];
-            return row == null ? 0 : (int)Math.Round((double?)row["value"] ?? 0);
-        }
-
-        int PlayerLevel(Player p)
-        {
-            var levels = (Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject();
-            return levels.Properties().Select(l => l.Value).Where(l => (long)l["exp"] <= p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
-        }
-
         int UnlockLevel(string feature)
         {
             return Data("LevelUnlock").Properties().Select(r => r.Value).Where(r => (string)r["feature"] == feature).Select(r => (int)r["level"]).DefaultIfEmpty(0).First();
@@ -365,13 +353,13 @@ namespace GameServer
         [Message("dungeon.getPostLoginDungeonInfo")]
         JObject GetPostLoginDungeonInfo(JObject msg)
         {
-            return PlayerLevel(P) < UnlockLevel("draft dungeon") ? Ok() : WithDungeonInfo();
+            return AccountLevel(P) < UnlockLevel("draft dungeon") ? Ok() : WithDungeonInfo();
         }
 
         [Message("dungeon.getDungeonInfo")]
         JObject GetDungeonInfo(JObject msg)
         {
-            if (PlayerLevel(P) < UnlockLevel("draft dungeon"))
+            if (AccountLevel(P) < UnlockLevel("draft dungeon"))
             {
                 return Fail("draft dungeon locked below level " + UnlockLevel("draft dungeon"));
             }
@@ -619,7 +607,7 @@ namespace GameServer
 
         int TowerStrikes(TowerRecord t)
         {
-            int period = Math.Max(1, Property("tower strike decay period"));
+            int period = Math.Max(1, (int)Property("tower strike decay period"));
             return (int)Math.Ceiling(Math.Max(0, t.strikeCooldownTS - PlayerStore.Now()) / (double)period);
         }
 
@@ -680,7 +668,7 @@ namespace GameServer
             }
             else
             {
-                int period = Math.Max(1, Property("tower strike decay period"));
+                int period = Math.Max(1, (int)Property("tower strike decay period"));
                 t.strikeCooldownTS = Math.Max(t.strikeCooldownTS, PlayerStore.Now()) + period;
             }
             return WithTowerInfo(Rewarded(Ok(), curAdded, itemsAdded));
@@ -698,7 +686,7 @@ namespace GameServer
             {
                 return Fail("no strikes to clear");
             }
-            int cost = Property("tower strike crowns to skip cooldown");
+            int cost = (int)Property("tower strike crowns to skip cooldown");
             if ((P.currency.TryGetValue(1, out long crowns) ? crowns : 0) < cost)
             {
                 return Fail("not enough crowns");

@@ -255,34 +255,51 @@ namespace UnityEngine
             {
                 if (p.Name.StartsWith("/"))
                 {
-                    var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    // the nearest object of that name (a blank reference's own object before those of its blanks)
+                    var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
+                        .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
                     if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
-                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
                 {
-                    // In an array of references, {} stands for an object the prefab holds in that slot (null for none).
-                    var slots = ((Newtonsoft.Json.Linq.JObject)p.Value).Properties().Where(f => f.Value is Newtonsoft.Json.Linq.JArray).ToList();
-                    var held = slots.ToDictionary(f => f.Name, f => ((Newtonsoft.Json.Linq.JArray)f.Value).Select(e => e is Newtonsoft.Json.Linq.JObject).ToArray());
-                    var json = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
-                    foreach (var f in slots)
-                        if (Fields(c.GetType(), true).FirstOrDefault(x => x.Name == f.Name) is FieldInfo af && af.FieldType.IsArray && typeof(Object).IsAssignableFrom(af.FieldType.GetElementType()))
-                            json[f.Name] = new Newtonsoft.Json.Linq.JArray(held[f.Name].Select(_ => (object)null));
-                        else held.Remove(f.Name);
-                    JsonUtility.FromJsonOverwrite(json.ToString(), c);
+                    ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
                     FillEntries(c);
-                    foreach (var kv in held)
+                }
+            }
+        }
+        // A field referring to objects of the prefab is given as their values: a component field as an object
+        // (applied to the object it holds, else to a new child carrying the field's type), an array of them as
+        // an array of objects (a new child each).
+        static void ApplyValues(Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            var plain = (Newtonsoft.Json.Linq.JObject)values.DeepClone();
+            foreach (var f in Fields(c.GetType(), true))
+                if (typeof(Component).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)) plain.Remove(f.Name);
+            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var v = values[f.Name];
+                var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (v == null || !typeof(Component).IsAssignableFrom(elem)) continue;
+                if (v is Newtonsoft.Json.Linq.JObject o && !f.FieldType.IsArray)
+                {
+                    var target = f.GetValue(c) as Component;
+                    if (Object.IsNull(target)) { f.SetValue(c, target = AddComponent(Child(c.go, f.Name), elem)); Fill(target); }
+                    ApplyValues(target, o);
+                }
+                else if (v is Newtonsoft.Json.Linq.JArray a && f.FieldType.IsArray)
+                {
+                    var arr = Array.CreateInstance(elem, a.Count);
+                    for (int i = 0; i < a.Count; i++)
                     {
-                        var af = Fields(c.GetType(), true).First(x => x.Name == kv.Key);
-                        var arr = (Array)af.GetValue(c);
-                        for (int i = 0; i < kv.Value.Length; i++)
-                            if (kv.Value[i] && Blank(af.FieldType.GetElementType(), kv.Key + i, c.go) is object e)
-                            {
-                                if (e is Component ec && !(ec is Transform)) Fill(ec, 1);
-                                arr.SetValue(e, i);
-                            }
+                        var ch = Child(c.go, f.Name + i);
+                        var child = typeof(Transform).IsAssignableFrom(elem) ? ch.transform : AddComponent(ch, elem);
+                        if (!(child is Transform)) { Fill(child); ApplyValues(child, (Newtonsoft.Json.Linq.JObject)a[i]); }
+                        arr.SetValue(child, i);
                     }
+                    f.SetValue(c, arr);
                 }
             }
         }
