@@ -29,7 +29,9 @@ public static class Program
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
             "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
-            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits" }),
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
+            "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
+            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon", "MenuManager/Menu_RewardSequence: RewardSequenceScreen" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -100,8 +102,13 @@ public static class Program
     {
         var name = root.Split(':')[0].Trim();
         var path = name.Split('/');
-        var go = new GameObject(path[^1]);
-        if (path.Length > 1) go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == path[0]).transform, false);
+        // A child is a UI object, inactive as a menu waiting in the scene until it is opened.
+        var go = path.Length > 1 ? new GameObject(path[^1], typeof(RectTransform)) : new GameObject(path[^1]);
+        if (path.Length > 1)
+        {
+            go.SetActive(false);
+            go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == path[0]).transform, false);
+        }
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game");
