@@ -25,7 +25,17 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        // "Parent/Prefab: components" is an instance of that prefab under a root object: the village's menus are
+        // MenuManager's children named by their menu type.
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager",
+            "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
+            "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen" }),
+    };
+
+    // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
+    static readonly (string component, string field, string enumType)[] Slots =
+    {
+        ("VillageManager", "m_GameMenus", "VillageManager+MenuType"),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -69,8 +79,9 @@ public static class Program
                     break;
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
-                    if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
-                    else { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    if (button != null) { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    else if (Tap(Arg(parts, 1))) StandIn.Run(0.5f, FRAME);
+                    else Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     break;
                 case "call":
                     var rest = Arg(parts, 2).Split(' ', 2);
@@ -95,12 +106,26 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
+        var types = root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).ToArray();
+        if (name.Contains('/'))
+        {
+            var (parent, prefab) = (name.Split('/')[0], name.Split('/')[1]);
+            StandIn.RegisterPrefab(prefab, types);
+            var child = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), StandIn.RootObjects(true).First(r => r.name == parent).transform);
+            child.name = prefab;
+            return;
+        }
         var go = new GameObject(name);
-        foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
+        foreach (var typeName in types)
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            foreach (var slot in Slots.Where(x => x.component == typeName))
+            {
+                var f = type.GetField(slot.field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                f.SetValue(go.GetComponent(type), Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(Type.GetType(slot.enumType + ", Game")).Length));
+            }
         }
     }
 
@@ -110,6 +135,19 @@ public static class Program
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
         return all.FirstOrDefault(c => c.gameObject.name == name)
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
+    static bool Tap(string name)
+    {
+        var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
+        if (target == null) return false;
+        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerDownHandler>().ToArray()) c.OnPointerDown(data);
+        foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerUpHandler>().ToArray()) c.OnPointerUp(data);
+        foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().ToArray()) c.OnPointerClick(data);
+        return true;
     }
 
     static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));

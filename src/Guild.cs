@@ -9,7 +9,8 @@ public class Guild
 
 	public GuildInfo guildInfo = new GuildInfo();
 
-	private List<GuildMember> m_Members = new List<GuildMember>();
+	// Null until the members are fetched (menu_GuildMembers fetches them when null).
+	private List<GuildMember> m_Members;
 
 	public List<GuildMember> Members
 	{
@@ -54,12 +55,15 @@ public class Guild
 
 	public GuildMember GetGuildMemberByID(int playerID)
 	{
-		return m_Members.Find(member => member.PlayerID == playerID);
+		return m_Members != null ? m_Members.Find(member => member.PlayerID == playerID) : null;
 	}
 
 	public void RemoveGuildMemberByID(int playerID)
 	{
-		m_Members.RemoveAll(member => member.PlayerID == playerID);
+		if (m_Members != null)
+		{
+			m_Members.RemoveAll(member => member.PlayerID == playerID);
+		}
 	}
 
 	public void UpdateMemberRank(int playerID, int rank)

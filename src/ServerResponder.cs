@@ -2,8 +2,8 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, fills the raid event cache, then hands it
-// to the callers.
+// currencies, items and keys up to what the response says, hands the guild's feeds to GuildManager and
+// the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
     public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
@@ -34,6 +34,37 @@ public class ServerResponder
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
                 }
+            }
+            // The guild's activity log, chat, join requests and developer messages go to GuildManager, which
+            // rebuilds its chat stack from them; the unopened titan chests and the player's guild gifts likewise.
+            if (response.guildActivityLog != null || response.msgs != null || response.joinRequests != null || response.developerMessages != null)
+            {
+                GuildManager guilds = Singleton<GuildManager>.Instance;
+                if (response.guildActivityLog != null)
+                {
+                    guilds.SetActivityLogs(response.guildActivityLog);
+                }
+                if (response.msgs != null)
+                {
+                    guilds.SetChatMessages(response.msgs);
+                }
+                if (response.joinRequests != null)
+                {
+                    guilds.SetJoinRequests(response.joinRequests);
+                }
+                if (response.developerMessages != null)
+                {
+                    guilds.SetDevMessages(response.developerMessages);
+                }
+                guilds.RebuildChatStack();
+            }
+            if (response.guildChests != null)
+            {
+                Singleton<GuildManager>.Instance.SetChests(response.guildChests);
+            }
+            if (response.gGifts != null)
+            {
+                user.SetGuildGifts(response.gGifts);
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -67,7 +68,7 @@ public partial class VillageManager
     public List<string> languages = new List<string>();
     public List<string> languageFlags = new List<string>();
 
-    // Opens the menu of that type (LoadMenuInternal). Returns it as T, after setupCall.
+    // Opens the menu of that type (LoadMenuInternal) and returns it as T; setupCall gets it once it is open.
     private T OpenMenuInternal<T>(MenuType menuType, Action<T> setupCall) where T : GameMenu
     {
         GameMenu menu = LoadMenuInternal(menuType);
@@ -91,9 +92,20 @@ public partial class VillageManager
         T typedMenu = menu as T;
         if (setupCall != null && typedMenu != null)
         {
-            setupCall(typedMenu);
+            StartCoroutine(SetupWhenOpen(typedMenu, setupCall));
         }
         return typedMenu;
+    }
+
+    // A menu is set up once it has run a frame, as an opened menu that loads: by then its Update has found its
+    // canvas group, which the menus' Setup reads.
+    private IEnumerator SetupWhenOpen<T>(T menu, Action<T> setupCall) where T : GameMenu
+    {
+        yield return null;
+        if (menu != null)
+        {
+            setupCall(menu);
+        }
     }
 
     // The menu of that type, ready to open: the one already held, else the one MenuManager holds, or

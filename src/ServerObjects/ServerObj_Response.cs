@@ -107,9 +107,12 @@ namespace ServerObjects
     public GuildInfo guildInfo;
     public GuildInfo[] guildList;
     public List<GuildMemberEntry> guildMembers;
-    public List<GuildActivityLog> guildActivityLog;
-    public List<GuildChatMessage> msgs;
-    public DeveloperMessages developerMessages;
+    public GuildActivityLog[] guildActivityLog;
+    public JoinRequest[] joinRequests;
+    // Each chat message as its own JSON text (GuildManager.SetChatMessages).
+    public string[] msgs;
+    public DeveloperMessages[] developerMessages;
+    public GuildUnopenedChest[] guildChests;
     public List<GuildGift> gGifts;
     public DonationData donationData;
     public List<UserRankUpdate> updatedUsers;

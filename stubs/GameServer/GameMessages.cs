@@ -222,8 +222,12 @@ namespace GameServer
             answer["userData"] = UserData(p);
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
+            AddGuildToLogin(p, answer);
             return answer;
         }
+
+        // The player's guild, its chat timing and his guild gifts (GameMessages.Guilds.cs).
+        partial void AddGuildToLogin(Player p, JObject answer);
 
         static JObject UserData(Player p)
         {

@@ -13,8 +13,8 @@ namespace UnityEngine
 
     public class Canvas : Behaviour
     {
-        private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
-        private Camera m_WorldCamera;
+        [SerializeField] private RenderMode m_RenderMode = RenderMode.ScreenSpaceOverlay;
+        [SerializeField] private Camera m_WorldCamera;
         private float m_ScaleFactor = 1f;
         private int m_SortingOrder;
         private bool m_OverrideSorting;

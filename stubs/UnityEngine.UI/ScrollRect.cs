@@ -17,8 +17,8 @@ namespace UnityEngine.UI
         {
         }
 
-        private RectTransform m_Content;
-        private RectTransform m_Viewport;
+        [SerializeField] private RectTransform m_Content;
+        [SerializeField] private RectTransform m_Viewport;
         private bool m_Horizontal = true;
         private bool m_Vertical = true;
         private MovementType m_MovementType = MovementType.Elastic;

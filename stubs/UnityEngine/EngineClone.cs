@@ -4,8 +4,8 @@
 // and filling a component's serialized reference fields with blank objects of their declared type
 // (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
 // that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
-// name to its serialized fields ("/child" keys the same for a child object), applied when the prefab is handed
-// out, as Unity deserializes a prefab.
+// name to its serialized fields ("/child" keys the same for a child object; a reference given by a prefab's name),
+// applied when the prefab is handed out, as Unity deserializes a prefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -170,6 +170,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
+                if (name.EndsWith("Prefab") && PrefabFor(name)?.GetComponent(ft) is Component pc) return pc; // "guildMemberModifyPrefab"
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
                 return AddComponent(ch, ft);
@@ -181,7 +182,8 @@ namespace UnityEngine
             return null;
         }
         // A GameObject field named after one of the game's components or a registered prefab ("loadingManager",
-        // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further).
+        // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further); so is a component
+        // field named "<component>Prefab".
         static int prefabFills;
         static GameObject PrefabFor(string field)
         {
@@ -233,12 +235,14 @@ namespace UnityEngine
             if (!File.Exists(file)) return;
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
-        // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
-        // same for a child object of that name (a blank reference's object is named after its field).
+        // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
+        // same for a child object of that name (a blank reference's object is named after its field), and
+        // {"active": false} for an object that the prefab holds inactive.
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
+                if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
                 if (p.Name.StartsWith("/"))
                 {
                     var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
@@ -248,10 +252,29 @@ namespace UnityEngine
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
                 {
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                    JsonUtility.FromJsonOverwrite(PrefabRefs(c, (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone()).ToString(), c);
                     FillEntries(c);
                 }
             }
+        }
+        // A reference field, or a list or array of them, given as prefab names points at those prefabs (a component
+        // field at the prefab's component of its type), as the prefab holds them. Returns the data less those fields.
+        static Newtonsoft.Json.Linq.JObject PrefabRefs(Component c, Newtonsoft.Json.Linq.JObject data)
+        {
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var list = f.FieldType.IsArray || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>));
+                var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+                if (!typeof(Object).IsAssignableFrom(et) || !(data[f.Name] is Newtonsoft.Json.Linq.JToken v)) continue;
+                data.Remove(f.Name);
+                var refs = (list ? v.Select(x => (string)x) : new[] { (string)v }).Select(n => n == null ? null
+                    : et == typeof(GameObject) ? MakePrefab(n, null) : (object)(MakePrefab(n, null).GetComponent(et) ?? MakePrefab(n, et).GetComponent(et))).ToArray();
+                if (!list) { f.SetValue(c, refs[0]); continue; }
+                var arr = Array.CreateInstance(et, refs.Length);
+                for (int i = 0; i < refs.Length; i++) arr.SetValue(refs[i], i);
+                f.SetValue(c, f.FieldType.IsArray ? arr : Activator.CreateInstance(f.FieldType, arr));
+            }
+            return data;
         }
         // The entries of a list or array of plain serializable objects that the data gave get their object
         // references filled too, as the prefab holds them.

@@ -43,6 +43,9 @@ namespace UnityEngine
             string name = Path.GetFileName(path);
             if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
                 return file != null ? new TextAsset(file(), name) : null;
+            // An untyped load from a folder of materials ("UI/Materials/x") is a material, as the project files its
+            // assets by kind.
+            if (type == typeof(Object) && file == null && ("/" + path.Replace('\\', '/')).Contains("/Materials/")) return Engine.NewAsset(typeof(Material), name);
             if (type == typeof(Object) || type == typeof(GameObject)) return Engine.MakePrefab(name, null);
             if (typeof(Component).IsAssignableFrom(type))
             {

@@ -33,6 +33,8 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params string[] components) => Engine.prefabs[name] = components;
         public static void LoadFirstScene(string name)
         {
+            // The player's runtime has the Windows code pages (GameUtil reads text as code page 1252).
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             Engine.RunInitializeOnLoad(false);
             SceneManager.LoadNow(name, LoadSceneMode.Single);
             Engine.RunInitializeOnLoad(true);
