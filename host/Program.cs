@@ -144,9 +144,13 @@ public static class Program
             .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
         if (target == null) return false;
         var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-        foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerDownHandler>().ToArray()) c.OnPointerDown(data);
-        foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerUpHandler>().ToArray()) c.OnPointerUp(data);
-        foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().ToArray()) c.OnPointerClick(data);
+        try
+        {
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerDownHandler>().ToArray()) c.OnPointerDown(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerUpHandler>().ToArray()) c.OnPointerUp(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().ToArray()) c.OnPointerClick(data);
+        }
+        catch (Exception e) { Debug.LogException(e); }
         return true;
     }
 

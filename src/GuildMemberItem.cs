@@ -213,7 +213,7 @@ public class GuildMemberItem : MonoBehaviour, IPointerUpHandler
 
     private GSLeaderboardEvent m_OverrideEvent = null;
 
-    protected SpriteLoader m_RankOrderFrame;
+    [SerializeField] protected SpriteLoader m_RankOrderFrame;
 
     public void SetRanking (int rank)
     {

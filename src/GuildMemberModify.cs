@@ -121,9 +121,9 @@ public class GuildMemberModify : MonoBehaviour
 		{
 			// Old profile listeners are removed first, so a new selection never also runs the
 			// previous member's handler.
-			var profileBtn = profileButton.GetComponentInChildren<Button>().onClick;
+			var profileBtn = profileButton.GetComponentInChildren<Button>(true).onClick;
 			profileBtn.RemoveAllListeners();
-			profileButton.GetComponentInChildren<Button>().onClick.AddListener(profilePressed);
+			profileButton.GetComponentInChildren<Button>(true).onClick.AddListener(profilePressed);
 		}
 
 
@@ -136,7 +136,7 @@ public class GuildMemberModify : MonoBehaviour
 
 		if (kickButton != null && kickPressed != null)
 		{
-			kickButton.GetComponentInChildren<Button>().onClick.AddListener(kickPressed);
+			kickButton.GetComponentInChildren<Button>(true).onClick.AddListener(kickPressed);
 		}
 
 		if (promoteButton != null && promotePressed != null)

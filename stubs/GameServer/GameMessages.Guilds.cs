@@ -239,7 +239,10 @@ namespace GameServer
             GuildRecord g = p.guildID != 0 && Guilds.guilds.TryGetValue(p.guildID, out GuildRecord mine) ? mine : null;
             if (g != null)
             {
-                answer["guildInfo"] = GuildInfo(g);
+                // with its members, which the guild's chat and log name by rank from the start
+                JObject info = GuildInfo(g);
+                info["guildMembers"] = Members(g);
+                answer["guildInfo"] = info;
             }
             answer["guild_chat_update_time"] = PropertyInt("guild_chat_update_time");
             answer["guild_activity_log_update_time"] = PropertyInt("guild_activity_log_update_time");
@@ -370,10 +373,10 @@ namespace GameServer
             P.lastSeen = PlayerStore.Now();
             GuildRecord g = MyGuild;
             var answer = Ok();
-            // A player who has lost his guild is told so (errorCode 6); one who never had one is refused.
+            // A player who has lost his guild is told so (errorCode 6); one who never had one gets no guild.
             if (g == null && !P.hadGuild)
             {
-                return Fail("not in a guild");
+                return answer;
             }
             if (g == null)
             {
