@@ -113,7 +113,7 @@ namespace GameServer
         // ServerObjects.GuildRank
         const int Goblin = 0, Officer = 9, ViceLeader = 10, GuildLeader = 11;
         // ChatType of the activity log
-        const int LogShared = 0, LogRankChanged = 3, LogGift = 4, LogDonated = 5, LogKicked = 6, LogTitanLevelUp = 9, LogTitanChanged = 10, LogTeamShare = 12;
+        const int LogShared = 0, LogRankChanged = 3, LogDonated = 5, LogKicked = 6, LogTitanLevelUp = 9, LogTitanChanged = 10, LogTeamShare = 12;
         // GuildInfo.errorCode / the reply's errorCode for a player in no guild
         const int NotInGuild = 6;
 
