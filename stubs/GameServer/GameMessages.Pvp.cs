@@ -137,8 +137,8 @@ namespace GameServer
             {
                 return OpponentAnswer(null);
             }
-            int cost = (int)Math.Ceiling((Math.Pow(P.pvpRefreshCount, Property("pvp refresh cost exponent"))
-                + Property("pvp refresh cost min")) * (1 + (AccountLevel(P) - 1) * Property("pvp refresh cost player level multiplier")));
+            int cost = (int)Math.Ceiling((Math.Pow(P.pvpRefreshCount, PropertyNumber("pvp refresh cost exponent"))
+                + PropertyNumber("pvp refresh cost min")) * (1 + (AccountLevel(P) - 1) * PropertyNumber("pvp refresh cost player level multiplier")));
             long coins = P.currency.TryGetValue(2, out long c) ? c : 0;
             if (coins < cost)
             {
@@ -192,8 +192,8 @@ namespace GameServer
             Player opp = Store.Find(match.oppID);
             bool win = ((int?)msg["win"] ?? 0) == 1;
             Player winner = win ? P : opp, loser = win ? opp : P;
-            double expected = 1 / (1 + Math.Pow(10, (loser.pvpTrophies - winner.pvpTrophies) / Property("pvp trophy rating scale")));
-            int change = Math.Max(1, (int)Math.Round(Property("pvp trophy k factor") * (1 - expected)));
+            double expected = 1 / (1 + Math.Pow(10, (loser.pvpTrophies - winner.pvpTrophies) / PropertyNumber("pvp trophy rating scale")));
+            int change = Math.Max(1, (int)Math.Round(PropertyNumber("pvp trophy k factor") * (1 - expected)));
             int lost = Math.Min(loser.pvpTrophies, change);
             winner.pvpTrophies += change;
             loser.pvpTrophies -= lost;
@@ -251,7 +251,7 @@ namespace GameServer
             {
                 return Fail("unknown hero", 3);
             }
-            if (match.stolen >= Property("pvp steal token limit"))
+            if (match.stolen >= PropertyNumber("pvp steal token limit"))
             {
                 var limited = Fail("steal token limit reached", 1);
                 limited["stealTokenCounts"] = Arr(match.stolen);
@@ -261,7 +261,7 @@ namespace GameServer
             var itemsAdded = new Dictionary<int, int>();
             JToken character = CharacterByClass(opp.units[target].classID);
             int token = (int?)character?["tokenItemID"] ?? 0;
-            bool stolen = token > 0 && random.NextDouble() < Property("pvp steal token chance");
+            bool stolen = token > 0 && random.NextDouble() < PropertyNumber("pvp steal token chance");
             if (stolen)
             {
                 match.stolen++;
@@ -419,22 +419,5 @@ namespace GameServer
             }
         }
 
-        int AccountLevel(Player p)
-        {
-            var levels = (Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject();
-            return levels.Properties().Select(l => l.Value).Where(l => (long)l["exp"] <= p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
-        }
-
-        double Property(string id)
-        {
-            JToken value = (Store.ReadData(Bundles + "gsbindata/Properties.json") as JObject)?[id]?["value"];
-            return value == null ? 0 : double.Parse((string)value, System.Globalization.CultureInfo.InvariantCulture);
-        }
-
-        JToken CharacterByClass(int classID)
-        {
-            return ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value).FirstOrDefault(c => (int)c["classID"] == classID);
-        }
     }
 }
