@@ -2,7 +2,7 @@
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
-//   | wait <seconds> | quit
+//   | mouse <x> <y> (the pointer's screen position: what is dragged follows it) | wait <seconds> | quit
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
 // one of the object's components, with no argument or one of a basic type or enum.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
@@ -25,7 +25,9 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        // Its menus are MenuManager's children named after their menu type ("parent/child"), closed until opened.
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "Canvas: Canvas",
+            "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -36,6 +38,8 @@ public static class Program
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
         // The village model ("village model asset name") with its environment.
         ("village_model", new[] { "VillageEnvironmentManager" }),
+        // menu_HeroSummoner.expandListItemPrefab: a summon key of the summoner's key list.
+        ("ExpandListItem", new[] { "expandListItem_SummonKey" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -77,13 +81,16 @@ public static class Program
                     Console.WriteLine(Call(Arg(parts, 1), rest[0], rest.Length > 1 ? rest[1] : null));
                     StandIn.Run(0.5f, FRAME);
                     break;
+                case "mouse":
+                    StandIn.MoveMouse(parts.Length > 1 && float.TryParse(parts[1], out var mx) ? mx : 0f, parts.Length > 2 && float.TryParse(parts[2], out var my) ? my : 0f);
+                    break;
                 case "type":
                     var input = Find<InputField>(parts.Length > 1 ? parts[1] : "");
                     if (input == null) Console.WriteLine("no active input named '" + Arg(parts, 1) + "'");
                     else { input.ActivateInputField(); input.text = Arg(parts, 2); input.DeactivateInputField(); StandIn.RunFrame(FRAME); }
                     break;
                 default:
-                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, call <object> <Component>.<Method> [argument], wait <seconds>, quit");
+                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, call <object> <Component>.<Method> [argument], mouse <x> <y>, wait <seconds>, quit");
                     break;
             }
             if (Application.quitRequested) { Console.WriteLine("host: the game quit"); return; }
@@ -95,10 +102,16 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var go = new GameObject(name);
+        var slash = name.IndexOf('/');
+        var go = new GameObject(name.Substring(slash + 1));
+        if (slash > 0)
+        {
+            go.SetActive(false);
+            go.transform.SetParent(StandIn.RootObjects(true).Last(r => r.name == name.Substring(0, slash)).transform, false);
+        }
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
-            var type = Type.GetType(typeName + ", Game");
+            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetType("UnityEngine." + typeName);
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
         }
@@ -127,7 +140,8 @@ public static class Program
         var component = objects.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot));
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);
         var methods = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
-            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1)).ToArray();
+            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1))
+            .OrderByDescending(m => Depth(m.DeclaringType)).ToArray(); // a method hidden by one of a derived class: the derived one, as Unity picks
         foreach (var m in methods)
         {
             object[] args = new object[0];
@@ -143,6 +157,8 @@ public static class Program
         }
         return component.GetType().Name + " has no public " + target.Substring(dot + 1) + " taking " + (argument == null ? "no argument" : "'" + argument + "'");
     }
+
+    static int Depth(Type t) => t == null ? 0 : 1 + Depth(t.BaseType);
 
     static void List()
     {

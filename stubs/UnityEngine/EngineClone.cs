@@ -157,7 +157,7 @@ namespace UnityEngine
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
-                if (depth < FillDepth && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
+                if (depth < FillDepth && v is Component vc && !(vc is Transform) && vc.transform.parentT == c.transform) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
@@ -170,6 +170,15 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
+                // A game component that an enclosing object holds is that one (a submenu's menu); one named
+                // "...Prefab" is a prefab (not a live part of the scene), as for GameObject fields.
+                for (var t = owner.transform.parentT; t != null && !IsStub(ft); t = t.parentT)
+                    if (t.go.GetComponent(ft) is Component held) return held;
+                if (name.EndsWith("Prefab") && prefabFills == 0)
+                {
+                    prefabFills++;
+                    try { return MakePrefab(ft.Name, ft).GetComponent(ft); } finally { prefabFills--; }
+                }
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
                 return AddComponent(ch, ft);
@@ -226,19 +235,25 @@ namespace UnityEngine
         }
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
-        static void ApplyPrefabData(GameObject g, string name)
+        internal static void ApplyPrefabData(GameObject g, string name)
         {
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
             if (!File.Exists(file)) return;
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
-        // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
-        // same for a child object of that name (a blank reference's object is named after its field).
+        // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
+        // same for a child object of that name (a blank reference's object is named after its field), and
+        // {"active": false} for an object that the prefab holds inactive (a popup until it is opened).
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
+                if (p.Name == "active")
+                {
+                    g.selfActive = (bool)p.Value;
+                    continue;
+                }
                 if (p.Name.StartsWith("/"))
                 {
                     var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));

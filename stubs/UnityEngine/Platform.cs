@@ -1,4 +1,5 @@
-// Stands in for Unity's device and settings classes: Input (no input device: nothing pressed, no touches),
+// Stands in for Unity's device and settings classes: Input (no input device: nothing pressed, no touches, the
+// pointer where the host puts it),
 // Physics (no colliders, so no hits), SystemInfo, QualitySettings, RenderSettings, LightmapSettings, Gizmos,
 // Graphics, TouchScreenKeyboard, Caching (nothing cached) and LayerMask. They keep what is set.
 using System;
@@ -10,7 +11,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static Vector3 mousePosition => Vector3.zero;
+        // Where the pointer is: the host's typed "mouse x y" (no button is ever down).
+        public static Vector3 mousePosition { get; internal set; }
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => 0;
         public static bool GetMouseButton(int button) => false;

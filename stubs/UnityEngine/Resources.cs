@@ -70,7 +70,11 @@ namespace UnityEngine
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
             var f = FindFile(Root, path);
-            o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
+            // A material's file (.mat) gives a Material, also when no type is asked for.
+            if (f != null && f.EndsWith(".mat", StringComparison.OrdinalIgnoreCase) && systemTypeInstance.IsAssignableFrom(typeof(Material)))
+                o = new Material { objName = Path.GetFileName(path) };
+            else
+                o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;
         }

@@ -51,5 +51,6 @@ namespace UnityEngine
         }
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
         public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
+        public static void MoveMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);
     }
 }
