@@ -12,6 +12,7 @@ public static class ItemManager
 	// The player's items have changed (source names what changed them).
 	public static void ItemsChanged(string source)
 	{
+		summonItemCache.UpdateItems(BlitzHelper.currentUser.items);
 		if (OnItemsUpdate != null && BlitzHelper.currentUser != null)
 		{
 			OnItemsUpdate(BlitzHelper.currentUser.items, source);

@@ -2,7 +2,7 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, fills the raid event cache, then hands it
+// currencies, items, keys and heroes up to what the response says, fills the raid event cache, then hands it
 // to the callers.
 public class ServerResponder
 {
@@ -34,6 +34,11 @@ public class ServerResponder
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
                 }
+            }
+            // Heroes added join the player's heroes before the callers look for them there.
+            if (response.unitsAdded != null && response.unitsAdded.Count > 0)
+            {
+                UnitManager.UnitsAdded(response.unitsAdded, source);
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using ServerObjects;
 
 // The player's heroes (BlitzHelper.currentUser.units): tells the listeners when they change.
 public static class UnitManager
@@ -13,6 +15,29 @@ public static class UnitManager
 		if (BlitzHelper.currentUser == null || !BlitzHelper.currentUser.units.Remove(unitID))
 		{
 			return;
+		}
+		if (OnUnitsUpdate != null)
+		{
+			OnUnitsUpdate(BlitzHelper.currentUser.units.Values.ToArray(), source);
+		}
+	}
+
+	// Heroes the server added (a response's unitsAdded) join the player's heroes.
+	public static void UnitsAdded(Dictionary<int, unitDataObj> added, string source)
+	{
+		List<Character> newUnits = new List<Character>();
+		foreach (unitDataObj unit in added.Values)
+		{
+			Character character = Character.FromCharacter(GSCharacter.ByClassID(unit.classID), unit.exp, unit.rank, unit.unitID, null, unit.unitKeys);
+			if (character != null)
+			{
+				BlitzHelper.currentUser.units[unit.unitID] = character;
+				newUnits.Add(character);
+			}
+		}
+		if (OnNewUnitsAdded != null)
+		{
+			OnNewUnitsAdded(newUnits.ToArray(), source);
 		}
 		if (OnUnitsUpdate != null)
 		{
