@@ -27,7 +27,8 @@ public static class Program
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // Its menus are MenuManager's children named after their menu type ("parent/child"), closed until opened.
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "Canvas: Canvas",
-            "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal" }),
+            "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal",
+            "MenuManager/Menu_Resupply: Menu_Resupply" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.

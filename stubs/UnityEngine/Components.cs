@@ -153,7 +153,8 @@ namespace UnityEngine
         readonly Dictionary<int, object> values = new Dictionary<int, object>();
         int stateHash;
         float stateStart;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+        // An animator holds its controller, as a prefab's does (a blank one: no clips).
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
         public float speed { get; set; } = 1f;
         public bool isInitialized => runtimeAnimatorController != null;
         public AnimatorControllerParameter[] parameters => new AnimatorControllerParameter[0];
