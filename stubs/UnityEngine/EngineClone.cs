@@ -154,6 +154,14 @@ namespace UnityEngine
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
                 var cur = f.GetValue(c);
+                // An array of references sized by its initialiser holds, in a scene, an object in each slot.
+                if (cur is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    for (int i = 0; i < arr.Length; i++)
+                        if (Object.IsNull(arr.GetValue(i) as Object) && Blank(f.FieldType.GetElementType(), f.Name + i, c.go) is object e)
+                        {
+                            if (depth < FillDepth && e is Component ec && !(ec is Transform)) Fill(ec, depth + 1);
+                            arr.SetValue(e, i);
+                        }
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
@@ -170,11 +178,11 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
-                // A game component that an enclosing object holds is that one (a submenu's menu); one named
-                // "...Prefab" is a prefab (not a live part of the scene), as for GameObject fields.
+                // A game component that an enclosing object holds is that one (a submenu's menu); a component
+                // field named "...Prefab" is a prefab reference: that prefab's component, not a scene object.
                 for (var t = owner.transform.parentT; t != null && !IsStub(ft); t = t.parentT)
                     if (t.go.GetComponent(ft) is Component held) return held;
-                if (name.EndsWith("Prefab") && prefabFills == 0)
+                if (name.EndsWith("Prefab") && prefabFills == 0 && ft != typeof(Transform))
                 {
                     prefabFills++;
                     try { return MakePrefab(ft.Name, ft).GetComponent(ft); } finally { prefabFills--; }
@@ -256,14 +264,68 @@ namespace UnityEngine
                 }
                 if (p.Name.StartsWith("/"))
                 {
-                    var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    // the nearest object of that name (a blank reference's own object before those of its blanks)
+                    var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
+                        .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
                     if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
-                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
+                {
+                    ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    FillEntries(c);
+                }
             }
+        }
+        // A field referring to objects of the prefab is given as their values: a component field as an object
+        // (applied to the object it holds, else to a new child carrying the field's type), an array of them as
+        // an array of objects (a new child each).
+        static void ApplyValues(Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            var plain = (Newtonsoft.Json.Linq.JObject)values.DeepClone();
+            foreach (var f in Fields(c.GetType(), true))
+                if (typeof(Component).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)) plain.Remove(f.Name);
+            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var v = values[f.Name];
+                var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (v == null || !typeof(Component).IsAssignableFrom(elem)) continue;
+                if (v is Newtonsoft.Json.Linq.JObject o && !f.FieldType.IsArray)
+                {
+                    var target = f.GetValue(c) as Component;
+                    if (Object.IsNull(target)) { f.SetValue(c, target = AddComponent(Child(c.go, f.Name), elem)); Fill(target); }
+                    ApplyValues(target, o);
+                }
+                else if (v is Newtonsoft.Json.Linq.JArray a && f.FieldType.IsArray)
+                {
+                    var arr = Array.CreateInstance(elem, a.Count);
+                    for (int i = 0; i < a.Count; i++)
+                    {
+                        var ch = Child(c.go, f.Name + i);
+                        var child = typeof(Transform).IsAssignableFrom(elem) ? ch.transform : AddComponent(ch, elem);
+                        if (!(child is Transform)) { Fill(child); ApplyValues(child, (Newtonsoft.Json.Linq.JObject)a[i]); }
+                        arr.SetValue(child, i);
+                    }
+                    f.SetValue(c, arr);
+                }
+            }
+        }
+        // The entries of a list or array of plain serializable objects that the data gave get their object
+        // references filled too, as the prefab holds them.
+        static void FillEntries(Component c)
+        {
+            foreach (var f in Fields(c.GetType(), true))
+                if (f.GetValue(c) is IList list)
+                    foreach (var e in list)
+                        if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
+                            foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
+                                if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, ef.Name, c.go) is object v)
+                                {
+                                    if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
+                                    ef.SetValue(e, v);
+                                }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {

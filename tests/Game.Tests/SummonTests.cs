@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -20,9 +18,7 @@ public class SummonTests
     [Fact]
     public void A_key_summons_a_hero_and_no_key_opens_out_of_keys()
     {
-        Assert.True(game.RunUntil(game.InVillage, 180));
-        // The summoner's key images load the UI's greyscale material from Resources.
-        Environment.SetEnvironmentVariable("GAME_RESOURCES", Path.Combine(GameRun.DataDir(), "Resources"));
+        Assert.True(game.ToVillage());
         GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.userID);
         int keys = player.items[8001];
         Assert.True(keys > 0);
