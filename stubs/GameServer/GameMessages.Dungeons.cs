@@ -607,7 +607,7 @@ namespace GameServer
 
         int TowerStrikes(TowerRecord t)
         {
-            int period = Math.Max(1, (int)Property("tower strike decay period"));
+            int period = Math.Max(1, (int)PropertyNumber("tower strike decay period"));
             return (int)Math.Ceiling(Math.Max(0, t.strikeCooldownTS - PlayerStore.Now()) / (double)period);
         }
 
@@ -668,7 +668,7 @@ namespace GameServer
             }
             else
             {
-                int period = Math.Max(1, (int)Property("tower strike decay period"));
+                int period = Math.Max(1, (int)PropertyNumber("tower strike decay period"));
                 t.strikeCooldownTS = Math.Max(t.strikeCooldownTS, PlayerStore.Now()) + period;
             }
             return WithTowerInfo(Rewarded(Ok(), curAdded, itemsAdded));
@@ -686,7 +686,7 @@ namespace GameServer
             {
                 return Fail("no strikes to clear");
             }
-            int cost = (int)Property("tower strike crowns to skip cooldown");
+            int cost = (int)PropertyNumber("tower strike crowns to skip cooldown");
             if ((P.currency.TryGetValue(1, out long crowns) ? crowns : 0) < cost)
             {
                 return Fail("not enough crowns");
