@@ -25,7 +25,7 @@ namespace GameServer
 
     public partial class GameMessages
     {
-        JObject Rows(string dataSet)
+        JObject Table(string dataSet)
         {
             return (Store.ReadData(Bundles + "gsbindata/" + dataSet + ".json") as JObject) ?? new JObject();
         }
@@ -43,7 +43,7 @@ namespace GameServer
         {
             string keyID = (string)msg["summonKeyID"];
             int q = (int?)msg["q"] ?? 1;
-            JToken key = Rows("SummonKey")[keyID ?? ""];
+            JToken key = Table("SummonKey")[keyID ?? ""];
             if (key == null || q < 1)
             {
                 return Fail("unknown summon key " + keyID);
@@ -53,8 +53,8 @@ namespace GameServer
             {
                 return Fail("not enough of " + keyItem);
             }
-            JObject characters = Rows("Character");
-            var pool = Rows("SummonGroup").Properties().Select(p => p.Value)
+            JObject characters = Table("Character");
+            var pool = Table("SummonGroup").Properties().Select(p => p.Value)
                 .Where(g => (string)g["summonGroupID"] == (string)key["summonGroupID"] && characters[(string)g["characterID"]] != null)
                 .Where(g => (int?)g["owningCondition"] != 1 || Holds((int)characters[(string)g["characterID"]]["classID"]))
                 .ToList();
@@ -129,10 +129,10 @@ namespace GameServer
         JObject GiveFreeKey()
         {
             var answer = Ok();
-            long period = (long?)Rows("Properties")["timed key period seconds"]?["value"] ?? 86400;
+            long period = long.TryParse(Property("timed key period seconds"), out long p) && p > 0 ? p : 86400;
             long now = PlayerStore.Now() / period;
             int freeKey = ResetTimerManager.DAILY_SUMMON_KEY_ID;
-            bool keyInData = Rows("SummonKey").Properties().Any(p => (int?)p.Value["itemID"] == freeKey);
+            bool keyInData = Table("SummonKey").Properties().Any(p => (int?)p.Value["itemID"] == freeKey);
             if (keyInData && P.freeKeyPeriod < now && (!P.items.TryGetValue(freeKey, out int have) || have < 1))
             {
                 P.freeKeyPeriod = now;
@@ -159,7 +159,7 @@ namespace GameServer
             var answer = Ok();
             for (int vm = 0; vm < PortalIDs.Length; vm++)
             {
-                if (Rows("Portal")[PortalIDs[vm]] != null)
+                if (Table("Portal")[PortalIDs[vm]] != null)
                 {
                     answer[vm == 0 ? "portalGacha" : "portalGachaVM"] = PortalAnswer(PortalIDs[vm]);
                 }
@@ -171,7 +171,7 @@ namespace GameServer
         JObject PortalRefresh(JObject msg)
         {
             bool vm = (bool?)msg["vip"] ?? false;
-            JToken portal = Rows("Portal")[PortalIDs[vm ? 1 : 0]];
+            JToken portal = Table("Portal")[PortalIDs[vm ? 1 : 0]];
             if (portal == null)
             {
                 return Fail("no portal " + PortalIDs[vm ? 1 : 0]);
@@ -195,14 +195,14 @@ namespace GameServer
         {
             bool vm = (bool?)msg["vip"] ?? false;
             string portalID = PortalIDs[vm ? 1 : 0];
-            JToken portal = Rows("Portal")[portalID];
+            JToken portal = Table("Portal")[portalID];
             if (portal == null)
             {
                 return Fail("no portal " + portalID);
             }
             bool multi = (bool?)msg["multiPull"] ?? false;
             int pulls = multi ? Math.Max(1, (int?)portal["multiPullAmount"] ?? 1) : 1;
-            JToken token = Rows("Item").Properties().Select(p => p.Value).FirstOrDefault(i => (string)i["name_id"] == (string)portal["currencyItemNameID"]);
+            JToken token = Table("Item").Properties().Select(p => p.Value).FirstOrDefault(i => (string)i["name_id"] == (string)portal["currencyItemNameID"]);
             int tokenItem = token == null ? 0 : (int)token["id"];
             int cost = Math.Max(0, (int?)portal["pullCost"] ?? 1) * pulls;
             if (token == null || !P.items.TryGetValue(tokenItem, out int have) || have < cost)
@@ -210,7 +210,7 @@ namespace GameServer
                 return Fail("not enough portal tokens");
             }
             PortalRecord record = Portal(portalID);
-            var slots = Rows("PortalSlot").Properties().Select(p => p.Value).Where(s => (string)s["portalID"] == portalID).ToList();
+            var slots = Table("PortalSlot").Properties().Select(p => p.Value).Where(s => (string)s["portalID"] == portalID).ToList();
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
             ChangeItem(tokenItem, -cost, itemsAdded);
@@ -246,7 +246,7 @@ namespace GameServer
             {
                 P.portals[portalID] = record = new PortalRecord();
             }
-            JToken portal = Rows("Portal")[portalID];
+            JToken portal = Table("Portal")[portalID];
             long period = Math.Max(1, (long?)portal["autoRefreshPeriod"] ?? 86400);
             if (PlayerStore.Now() >= record.resetAt)
             {
@@ -270,9 +270,9 @@ namespace GameServer
 
         void RollPortal(string portalID, PortalRecord record)
         {
-            int level = PlayerLevel();
-            var slots = Rows("PortalSlot").Properties().Select(p => p.Value).Where(s => (string)s["portalID"] == portalID).ToList();
-            var items = Rows("PortalItem").Properties().Select(p => p.Value)
+            int level = AccountLevel(P);
+            var slots = Table("PortalSlot").Properties().Select(p => p.Value).Where(s => (string)s["portalID"] == portalID).ToList();
+            var items = Table("PortalItem").Properties().Select(p => p.Value)
                 .Where(i => ((int?)i["minPlayerLv"] ?? -1) <= level && (((int?)i["maxPlayerLv"] ?? -1) < 0 || level <= (int)i["maxPlayerLv"])).ToList();
             record.rewardIDs = new string[slots.Count == 0 ? 0 : slots.Max(s => (int)s["index"]) + 1];
             foreach (JToken slot in slots)
@@ -280,13 +280,6 @@ namespace GameServer
                 JToken item = Weighted(items.Where(i => (string)i["slotID"] == (string)slot["slotID"]).ToList(), i => (int?)i["spawnWeight"] ?? 0);
                 record.rewardIDs[(int)slot["index"]] = item == null ? string.Empty : (string)item["giveItemMpNameID"];
             }
-        }
-
-        // The player's level: the highest row of bindata/AccountLevelDB whose experience is reached.
-        int PlayerLevel()
-        {
-            var levels = ((Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject()).Properties().Select(p => p.Value);
-            return levels.Where(l => (long?)l["exp"] <= P.exp).Select(l => (int?)l["level"] ?? 1).DefaultIfEmpty(1).Max();
         }
 
         JToken Weighted(List<JToken> rows, Func<JToken, int> weight)
@@ -312,7 +305,7 @@ namespace GameServer
         // or of its currency.
         void GiveMultipurpose(string mpID, Dictionary<int, int> itemsAdded, JObject unitsAdded)
         {
-            JToken row = Rows("ItemMultipurpose")[mpID ?? ""];
+            JToken row = Table("ItemMultipurpose")[mpID ?? ""];
             if (row == null)
             {
                 return;
@@ -325,12 +318,12 @@ namespace GameServer
                 P.currency[currency] = (P.currency.TryGetValue(currency, out long c) ? c : 0) + count;
                 return;
             }
-            JToken item = Rows("Item").Properties().Select(p => p.Value).FirstOrDefault(i => (string)i["name_id"] == (string)row["item_nameid"]);
+            JToken item = Table("Item").Properties().Select(p => p.Value).FirstOrDefault(i => (string)i["name_id"] == (string)row["item_nameid"]);
             if (item == null)
             {
                 return;
             }
-            JToken hero = Rows("Character").Properties().Select(p => p.Value).FirstOrDefault(h => (int?)h["itemID"] == (int)item["id"]);
+            JToken hero = Table("Character").Properties().Select(p => p.Value).FirstOrDefault(h => (int?)h["itemID"] == (int)item["id"]);
             for (int n = 0; hero != null && n < count; n++)
             {
                 AddHero(unitsAdded, (int)hero["classID"]);
