@@ -49,6 +49,7 @@ public class SummonTests
         Assert.True(game.RunUntil(() => menu.m_OutOfKeysMenu.isActiveAndEnabled, 5));
         menu.CloseMenu();
         Assert.True(game.RunUntil(() => !menu.isActiveAndEnabled, 5));
+        StandIn.MoveMouse(0, 0);
     }
 
     static expandListItem_SummonKey Key(menu_HeroSummoner menu) =>
