@@ -12,7 +12,10 @@ public static class ItemManager
 	// The player's items have changed (source names what changed them).
 	public static void ItemsChanged(string source)
 	{
-		summonItemCache.UpdateItems(BlitzHelper.currentUser.items);
+		if (BlitzHelper.currentUser != null)
+		{
+			summonItemCache.UpdateItems(BlitzHelper.currentUser.items);
+		}
 		if (OnItemsUpdate != null && BlitzHelper.currentUser != null)
 		{
 			OnItemsUpdate(BlitzHelper.currentUser.items, source);
