@@ -2,7 +2,7 @@
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
-//   | wait <seconds> | quit
+//   | mouse <x> <y> (the pointer's screen position: what is dragged follows it) | wait <seconds> | quit
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
 // one of the object's components, with no argument or one of a basic type or enum.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
@@ -27,14 +27,16 @@ public static class Program
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager",
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas",
             "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
             "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
             "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
             "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
             "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
-            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon" }),
+            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
+            "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal",
+            "MenuManager/Menu_Resupply: Menu_Resupply" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
@@ -51,6 +53,8 @@ public static class Program
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
         // The village model ("village model asset name") with its environment.
         ("village_model", new[] { "VillageEnvironmentManager" }),
+        // menu_HeroSummoner.expandListItemPrefab: a summon key of the summoner's key list.
+        ("ExpandListItem", new[] { "expandListItem_SummonKey" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -93,13 +97,16 @@ public static class Program
                     Console.WriteLine(Call(Arg(parts, 1), rest[0], rest.Length > 1 ? rest[1] : null));
                     StandIn.Run(0.5f, FRAME);
                     break;
+                case "mouse":
+                    StandIn.MoveMouse(parts.Length > 1 && float.TryParse(parts[1], out var mx) ? mx : 0f, parts.Length > 2 && float.TryParse(parts[2], out var my) ? my : 0f);
+                    break;
                 case "type":
                     var input = Find<InputField>(parts.Length > 1 ? parts[1] : "");
                     if (input == null) Console.WriteLine("no active input named '" + Arg(parts, 1) + "'");
                     else { input.ActivateInputField(); input.text = Arg(parts, 2); input.DeactivateInputField(); StandIn.RunFrame(FRAME); }
                     break;
                 default:
-                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, call <object> <Component>.<Method> [argument], wait <seconds>, quit");
+                    Console.WriteLine("commands: list, click <button name>, type <input name> <text>, call <object> <Component>.<Method> [argument], mouse <x> <y>, wait <seconds>, quit");
                     break;
             }
             if (Application.quitRequested) { Console.WriteLine("host: the game quit"); return; }
@@ -124,7 +131,7 @@ public static class Program
         var go = new GameObject(name);
         foreach (var typeName in types)
         {
-            var type = Type.GetType(typeName + ", Game");
+            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetType("UnityEngine." + typeName);
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
             foreach (var slot in Slots.Where(x => x.component == typeName))
@@ -175,7 +182,8 @@ public static class Program
         var component = objects.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot));
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);
         var methods = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
-            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1)).ToArray();
+            .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1))
+            .OrderByDescending(m => Depth(m.DeclaringType)).ToArray(); // a method hidden by one of a derived class: the derived one, as Unity picks
         foreach (var m in methods)
         {
             object[] args = new object[0];
@@ -191,6 +199,8 @@ public static class Program
         }
         return component.GetType().Name + " has no public " + target.Substring(dot + 1) + " taking " + (argument == null ? "no argument" : "'" + argument + "'");
     }
+
+    static int Depth(Type t) => t == null ? 0 : 1 + Depth(t.BaseType);
 
     static void List()
     {

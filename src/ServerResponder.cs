@@ -2,7 +2,7 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, hands the guild's feeds to GuildManager and
+// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
 // the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
@@ -34,6 +34,11 @@ public class ServerResponder
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
                 }
+            }
+            // Heroes added join the player's heroes before the callers look for them there.
+            if (response.unitsAdded != null && response.unitsAdded.Count > 0)
+            {
+                UnitManager.UnitsAdded(response.unitsAdded, source);
             }
             // The guild's activity log, chat, join requests and developer messages go to GuildManager, which
             // rebuilds its chat stack from them; the unopened titan chests and the player's guild gifts likewise.

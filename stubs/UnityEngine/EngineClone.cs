@@ -165,7 +165,7 @@ namespace UnityEngine
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
-                if (depth < FillDepth && v is Component vc && !(vc is Transform)) Fill(vc, depth + 1);
+                if (depth < FillDepth && v is Component vc && !(vc is Transform) && vc.transform.parentT == c.transform) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
             }
         }
@@ -178,6 +178,9 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
+                // A game component that an enclosing object holds is that one (a submenu's menu).
+                for (var t = owner.transform.parentT; t != null && !IsStub(ft); t = t.parentT)
+                    if (t.go.GetComponent(ft) is Component held) return held;
                 // A component field named "...Prefab" is a prefab reference: that prefab's component, not a scene object
                 // (the prefab the field names, "guildMemberModifyPrefab", else the prefab of the field's type).
                 if (name.EndsWith("Prefab") && prefabFills == 0 && ft != typeof(Transform))
