@@ -72,7 +72,6 @@ namespace GameServer
                 { "village.consumeUnitEXPItem", ConsumeUnitExpItem },
                 { "village.consumeUnitEXPItemsWithQuantities", ConsumeUnitExpItems },
                 { "village.rankUpUnit", RankUpUnit },
-                { "village.summon", Summon },
                 { "battle.battleStart", BattleStart },
                 { "battle.battleOver", BattleOver },
                 { "battle.quickLoot", QuickLoot },
@@ -697,63 +696,6 @@ namespace GameServer
         {
             int unitID = PlayerStore.AddHero(P, classID, 1, null);
             unitsAdded[unitID.ToString()] = new JObject { ["unitID"] = unitID, ["classID"] = classID, ["exp"] = 0, ["rank"] = 1, ["unitKeys"] = new JObject() };
-        }
-
-        // ---- summoning: a summon key (gsbindata/SummonKey) spends its key item and, for each key,
-        // draws a rarity by the key's chances and a hero of that rarity from the key's summon group
-        // (gsbindata/SummonGroup); any hero of the group when none has the drawn rarity.
-
-        static readonly string[] RarityChances = { "commonChance", "rareChance", "veryRareChance", "epicChance", "legendaryChance" };
-
-        JObject Summon(JObject msg)
-        {
-            string keyID = (string)msg["summonKeyID"];
-            int q = (int?)msg["q"] ?? 1;
-            JToken key = (Store.ReadData(Bundles + "gsbindata/SummonKey.json") as JObject)?[keyID];
-            if (key == null || q < 1)
-            {
-                return Fail("unknown summon key " + keyID);
-            }
-            int keyItem = (int)key["itemID"];
-            if (!P.items.TryGetValue(keyItem, out int have) || have < q)
-            {
-                return Fail("not enough of " + keyItem);
-            }
-            var characters = ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject());
-            var pool = ((Store.ReadData(Bundles + "gsbindata/SummonGroup.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value)
-                .Where(g => (string)g["summonGroupID"] == (string)key["summonGroupID"])
-                .Select(g => characters[(string)g["characterID"]]).Where(c => c != null).ToList();
-            if (pool.Count == 0)
-            {
-                return Fail("summon key " + keyID + " has no heroes");
-            }
-
-            var itemsAdded = new Dictionary<int, int>();
-            ChangeItem(keyItem, -q, itemsAdded);
-            var unitsAdded = new JObject();
-            for (int n = 0; n < q; n++)
-            {
-                double total = RarityChances.Sum(c => (double?)key[c] ?? 0);
-                double roll = random.NextDouble() * total;
-                int rarity = RarityChances.Length;
-                for (int r = 0; r < RarityChances.Length; r++)
-                {
-                    roll -= (double?)key[RarityChances[r]] ?? 0;
-                    if (roll < 0)
-                    {
-                        rarity = r + 1;
-                        break;
-                    }
-                }
-                var ofRarity = pool.Where(c => (int?)c["rarity"] == rarity).ToList();
-                var from = ofRarity.Count > 0 ? ofRarity : pool;
-                AddHero(unitsAdded, (int)from[random.Next(from.Count)]["classID"]);
-            }
-            var answer = Ok();
-            answer["unitsAdded"] = unitsAdded;
-            answer["itemsAdded"] = ItemsAdded(itemsAdded);
-            return answer;
         }
 
         // ---- battles of bindata/BattleDB: a start needs the battle's needKey and owned heroes and
