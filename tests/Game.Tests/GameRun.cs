@@ -51,7 +51,10 @@ public sealed class GameRun : IDisposable
     }
 
     // The new player's way to the village, once: the story's lines are tapped on and the intro battle is
-    // fought by the game's own auto battle.
+    // fought by the game's own auto battle (its button pressed on the player's first turn); how the battle
+    // ended is kept in IntroBattle (won, waves fought, enemies defeated).
+    public (bool won, int waves, int defeated)? IntroBattle;
+
     public bool ToVillage()
     {
         return RunUntil(() =>
@@ -59,6 +62,10 @@ public sealed class GameRun : IDisposable
             var story = UnityEngine.Object.FindObjectOfType<StoryPopup>();
             if (!InVillage() && story != null && story.isActiveAndEnabled)
                 Press(story.transform, "m_ContinueScreenwideButton");
+            if (BattleManager.GetCurrentState() == BattleManager.BattleState.PLAYER_SKILL_SELECTION && !menu_BattleOptions.IsAutoBattleOn())
+                Press(BattleUIManager.Instance().transform, "m_AutoBattleButton");
+            if (IntroBattle == null && BattleManager.IsBattleOver())
+                IntroBattle = (BattleManager.DidPlayerWin(), BattleManager.Instance().currentWave + 1, BattleManager.Instance().defeatedEnemies.Count);
             return InVillage();
         }, 180);
     }

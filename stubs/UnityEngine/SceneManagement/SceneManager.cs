@@ -60,6 +60,7 @@ namespace UnityEngine.SceneManagement
             finally { Engine.batch--; creating = null; }
             // A scene's root objects take their data as a prefab does (data/prefabs/<object>.json).
             foreach (var g in Engine.Roots().Where(g => g.sceneHandle == handle).ToArray()) Engine.ApplyPrefabData(g, g.objName);
+            Engine.LinkScene(handle);
             foreach (var g in Engine.Roots().Where(g => g.sceneHandle == handle).ToArray()) Engine.Activate(g);
         }
     }
