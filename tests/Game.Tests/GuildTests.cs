@@ -22,17 +22,7 @@ public class GuildTests
     [Fact]
     public void A_founded_guild_takes_in_a_second_player_who_asked_to_join()
     {
-        // A player who holds the intro battle's key (151) goes to the village: the account gets it, and the game
-        // starts again if it had logged in without it.
-        Assert.True(game.RunUntil(() => game.Server.Store.Players.Any(), 60));
-        GameServer.Player player = game.Server.Store.Players.First();
-        if (!player.keys.ContainsKey(151))
-        {
-            player.keys[151] = 1;
-            if (BlitzHelper.currentUser != null)
-                StartSceneManager.RestartGame();
-        }
-        Assert.True(game.RunUntil(game.InVillage, 180));
+        Assert.True(game.ToVillage());
         VillageManager.Instance.ButtonGuilds();
         Assert.True(game.RunUntil(() => Open<menu_GuildHub>() != null, 10));
         Frames(1); // set up once open

@@ -41,7 +41,7 @@ public class PvpTests
             arena.StartMatchmaking();
             Assert.True(game.RunUntil(() => VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()?.isActiveAndEnabled == true, 20));
             var versus = VillageManager.Instance.GetMenu<menu_PvpVersusMenu>();
-            Assert.Equal(store.Find(other).username, versus.m_TeamSelect.m_OpponentName.text);
+            Assert.True(game.RunUntil(() => versus.m_TeamSelect.m_OpponentName.text == store.Find(other).username, 5));
 
             int mine = store.Find(me).pvpTrophies;
             Match(other, false, defender);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 [Collection("game")]
@@ -10,13 +11,32 @@ public class StartTests
         this.game = game;
     }
 
-    // From the first scene the game fetches its endpoints, downloads its bundles and game data, and
-    // hands on to the login scene, which creates the account.
+    // A new player: the first scene downloads the game data and hands on to login, which creates the
+    // account; the intro story is read, the intro battle (the battle scene, its map and models, the player's
+    // auto battle) is won through both waves, and the tutorial hands on to the village, where its checkpoint
+    // gives the intro battle's key.
     [Fact]
-    public void First_scene_downloads_the_game_data_and_hands_on_to_login()
+    public void A_new_player_reads_the_story_wins_the_intro_battle_and_enters_the_village()
     {
-        Assert.True(game.RunUntil(() => IntroTutorialManager.Instance != null, 60));
-        Assert.Equal(1, GSStaticData<GSCharacter>.ByID("1").classID);
-        Assert.Single(game.Server.Store.Players);
+        Assert.True(game.ToVillage());
+        Assert.Equal((true, 2, 3), game.IntroBattle);
+        Assert.Null(BattleManager.Instance());
+        Assert.True(game.RunUntil(() => game.Server.Store.Find(BlitzHelper.currentUser.ID).keys.ContainsKey(StartSceneManager.INTRO_BATTLE_KEY), 10));
+    }
+
+    // The same player started again logs in to the village without the intro battle.
+    [Fact]
+    public void A_returning_player_logs_in_straight_to_the_village()
+    {
+        Assert.True(game.ToVillage());
+        int user = BlitzHelper.currentUser.ID;
+        int accounts = game.Server.Store.Players.Count();
+        StartSceneManager.RestartGame();
+        Assert.True(game.RunUntil(() => !game.InVillage(), 10));
+        bool battled = false;
+        Assert.True(game.RunUntil(() => (battled |= BattleManager.Instance() != null) | game.InVillage(), 120));
+        Assert.False(battled);
+        Assert.Equal(user, BlitzHelper.currentUser.ID);
+        Assert.Equal(accounts, game.Server.Store.Players.Count());
     }
 }
