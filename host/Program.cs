@@ -68,6 +68,8 @@ public static class Program
         ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("hero_3", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -172,11 +174,12 @@ public static class Program
         return hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth) && nth > 0 ? (name.Substring(0, hash), nth) : (name, 1);
     }
 
-    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click ("name#2" as above).
     static bool Tap(string name)
     {
+        var (n, nth) = Nth(name);
         var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
-            .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
+            .Where(g => g.name == n && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler)).Skip(nth - 1).FirstOrDefault();
         if (target == null) return false;
         var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
         try

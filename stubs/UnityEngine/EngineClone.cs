@@ -269,8 +269,9 @@ namespace UnityEngine
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
-        // same for a child object of that name (a blank reference's object is named after its field), and
-        // {"active": false} for an object that the prefab holds inactive.
+        // same for a child object of that name (a blank reference's object is named after its field),
+        // {"active": false} for an object that the prefab holds inactive, and {"parent": "panel"} for one it holds
+        // inside a panel of its owner.
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
@@ -278,6 +279,13 @@ namespace UnityEngine
                 if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
                 if (p.Name == "tag") { g.tag = (string)p.Value; continue; }
                 if (p.Name == "localPosition") { g.transform.localPosition = p.Value.ToObject<Vector3>(); continue; }
+                if (p.Name == "parent") // an object the prefab holds inside a panel of its owner (a new one if none)
+                {
+                    var owner = g.transform.parent;
+                    var panel = owner.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == (string)p.Value) ?? Child(owner.gameObject, (string)p.Value).transform;
+                    g.transform.SetParent(panel, false);
+                    continue;
+                }
                 if (p.Name.StartsWith("/"))
                 {
                     // the nearest object of that name (a blank reference's own object before those of its blanks)
