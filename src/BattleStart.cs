@@ -40,9 +40,16 @@ public static class BattleStart
 		PreBattleClearManager.Instance.EnterBattle();
 	}
 
-	// The dungeon's enemies come by battle of the floor, one wave each.
+	// The dungeon's enemies come by battle of the floor, one wave each. The manager makes them all with
+	// the temporary unit id; each gets its own (TEMP_UNIT_ID, TEMP_UNIT_ID - 1 ...), as GSBattleEnemy's
+	// do, since the battle keys its characters and their models by unit id.
 	public static void StartDraftDungeonBattle(List<Character> heroes, Dictionary<int, List<Character>> enemyGroups, string mapID)
 	{
+		int unitID = Character.TEMP_UNIT_ID;
+		foreach (Character enemy in enemyGroups.OrderBy(group => group.Key).SelectMany(group => group.Value))
+		{
+			enemy.unitID = unitID--;
+		}
 		SetupTeams(heroes, enemyGroups);
 		BattleInitData.gameMode = GameMode.DraftDungeon;
 		BattleInitData.SetMap(mapID);

@@ -43,7 +43,8 @@ public partial class menu_DraftDungeonBattleSelect
 	[SerializeField]
 	private Text m_HeroesAvailableText;
 
-	private bool m_LoadFinished;
+	// True until a pick starts loading its hero (SelectCharacter), so Update drafts or spawns only a picked hero.
+	private bool m_LoadFinished = true;
 
 	[SerializeField]
 	private SimpleCharacterPortrait m_NextUp1;

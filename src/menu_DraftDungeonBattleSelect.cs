@@ -149,7 +149,7 @@ public partial class menu_DraftDungeonBattleSelect : MonoBehaviour
 
 		if (m_LoadFinished)
 		{
-			ZoopAnimation.StartZoop(gameObject);
+			ZoopAnimation.StartZoop(gameObject, false);
 		}
 		else
 		{
@@ -329,7 +329,7 @@ public partial class menu_DraftDungeonBattleSelect : MonoBehaviour
 		if (m_SelectAnimationFinished)
 		{
 			LoadingManager.Instance.HideSmallLoad();
-			ZoopAnimation.StartZoop(gameObject);
+			ZoopAnimation.StartZoop(gameObject, false);
 		}
 	}
 
@@ -341,7 +341,7 @@ public partial class menu_DraftDungeonBattleSelect : MonoBehaviour
 		if (m_SelectAnimationFinished)
 		{
 			LoadingManager.Instance.HideSmallLoad();
-			ZoopAnimation.StartZoop(gameObject);
+			ZoopAnimation.StartZoop(gameObject, false);
 		}
 	}
 
