@@ -57,6 +57,7 @@ public sealed class GameRun : IDisposable
 
     public bool ToVillage()
     {
+        int quietFrames = -1;
         return RunUntil(() =>
         {
             var story = UnityEngine.Object.FindObjectOfType<StoryPopup>();
@@ -66,7 +67,15 @@ public sealed class GameRun : IDisposable
                 Press(BattleUIManager.Instance().transform, "m_AutoBattleButton");
             if (IntroBattle == null && BattleManager.IsBattleOver())
                 IntroBattle = (BattleManager.DidPlayerWin(), BattleManager.Instance().currentWave + 1, BattleManager.Instance().defeatedEnemies.Count);
-            return InVillage();
+            // In the village, the conditional tutorials due (the village's own check starts them, one after
+            // another) have run to their end, so that none closes a menu a test opens.
+            if (InVillage() && quietFrames < 0)
+            {
+                quietFrames = 0;
+                IntroTutorialManager.ConditionalTutorialsCheck();
+            }
+            quietFrames = quietFrames < 0 ? -1 : IntroTutorialManager.isTutorial ? 0 : quietFrames + 1;
+            return InVillage() && quietFrames > 30;
         }, 180);
     }
 
