@@ -25,7 +25,9 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        // A "Parent/Child" entry is a child object of a root (MenuManager's menus, one named for each menu type).
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
+            "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections", "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -95,12 +97,17 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var go = new GameObject(name);
+        var path = name.Split('/');
+        var go = new GameObject(path[^1]);
+        if (path.Length > 1) go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == path[0]).transform, false);
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            // The village scene holds a menu slot for each VillageManager.MenuType (GetMenu indexes them by type).
+            if (typeName == "VillageManager" && type.GetField("m_GameMenus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) is var slots)
+                slots.SetValue(go.GetComponent(type), Array.CreateInstance(slots.FieldType.GetElementType(), Enum.GetValues(type.GetNestedType("MenuType")).Length));
         }
     }
 

@@ -1108,7 +1108,7 @@ public partial class VillageManager : MonoBehaviour
 
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
 
-        this.OpenMenu<menu_HeroGrid>(MenuType.Menu_HeroCollection, menu => menu.Setup());
+        this.OpenMenu<menu_HeroGrid>(MenuType.Menu_HeroGrid, menu => menu.Setup());
     }
 
     public void ButtonAwakening()

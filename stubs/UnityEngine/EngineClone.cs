@@ -226,7 +226,7 @@ namespace UnityEngine
         }
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
-        static void ApplyPrefabData(GameObject g, string name)
+        internal static void ApplyPrefabData(GameObject g, string name)
         {
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");
@@ -234,21 +234,58 @@ namespace UnityEngine
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
-        // same for a child object of that name (a blank reference's object is named after its field).
+        // same for a child object of that name (a direct child first; a blank reference's object is named after its field; one missing is
+        // added); "m_IsActive": false keeps the object inactive (a prefab that a field names, not a part of the
+        // scene). An asset field (sprite, material...) or an array of them is given by the assets' names; a component
+        // or GameObject field (or array, list) by object names ("/name": that child, else that object of the whole prefab,
+        // else a child added, with the component).
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
+                if (p.Name == "m_IsActive") { g.SetActive((bool)p.Value); continue; }
                 if (p.Name.StartsWith("/"))
                 {
-                    var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
-                    if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    var child = g.transform.children.Concat(g.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    ApplyComponentData(child != null ? child.gameObject : Child(g, p.Name.Substring(1)), (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                {
+                    var values = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
+                    foreach (var f in Fields(c.GetType(), true).Where(f => values[f.Name] != null).ToArray())
+                    {
+                        var list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                        var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+                        if (!typeof(Object).IsAssignableFrom(et)) continue;
+                        var v = values[f.Name];
+                        // The blank object made for the field gives way to the one named.
+                        var blank = f.GetValue(c) is Component bc ? bc.gameObject : f.GetValue(c) as GameObject;
+                        if (blank != null && blank.objName == f.Name && blank.transform.parentT == g.transform) DestroyNow(blank);
+                        if (!f.FieldType.IsArray && !list) f.SetValue(c, Named(g, et, (string)v));
+                        else
+                        {
+                            var arr = Array.CreateInstance(et, v.Count());
+                            for (int i = 0; i < arr.Length; i++) arr.SetValue(Named(g, et, (string)v[i]), i);
+                            f.SetValue(c, list ? Activator.CreateInstance(f.FieldType, arr) : arr);
+                        }
+                        values.Remove(f.Name);
+                    }
+                    JsonUtility.FromJsonOverwrite(values.ToString(), c);
+                }
             }
+        }
+        static object Named(GameObject g, Type t, string name)
+        {
+            if (name == null || !name.StartsWith("/")) return name == null ? null : NewAsset(t, name);
+            var ch = g.transform.children.Concat(g.GetComponentsInChildren<Transform>(true)).Concat(g.transform.root.GetComponentsInChildren<Transform>(true))
+                .FirstOrDefault(x => x.gameObject.name == name.Substring(1))?.gameObject ?? Child(g, name.Substring(1));
+            if (t == typeof(GameObject)) return ch;
+            if (t == typeof(Transform) || t == typeof(RectTransform)) return ch.transform;
+            var comp = ch.GetComponent(t);
+            if (comp == null && !t.IsAbstract) Fill(comp = AddComponent(ch, t));
+            return comp;
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {

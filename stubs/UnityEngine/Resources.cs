@@ -70,6 +70,8 @@ namespace UnityEngine
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
             var f = FindFile(Root, path);
+            // An untyped load takes the asset's own type: a material file (.mat) is a Material.
+            if (systemTypeInstance == typeof(Object) && f != null && f.EndsWith(".mat")) return cache[key] = Engine.NewAsset(typeof(Material), Path.GetFileName(path));
             o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;

@@ -58,6 +58,8 @@ namespace UnityEngine.SceneManagement
             try { builders[name]?.Invoke(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { Engine.batch--; creating = null; }
+            // A scene's root objects take their data as a prefab does (data/prefabs/<object>.json).
+            foreach (var g in Engine.Roots().Where(g => g.sceneHandle == handle).ToArray()) Engine.ApplyPrefabData(g, g.objName);
             foreach (var g in Engine.Roots().Where(g => g.sceneHandle == handle).ToArray()) Engine.Activate(g);
         }
     }
