@@ -590,7 +590,7 @@ public class Character : GSCharacter
 		{
 			return new Pet[0];
 		}
-		return BlitzHelper.currentUser.pets.Values.Where(pet => pet.equippedTo != null).ToArray();
+		return BlitzHelper.currentUser.pets.Values.Where(pet => pet.unitID > 0 && pet.unitID == unitID).ToArray();
 	}
 
 	// ---- skills ----

@@ -17,8 +17,9 @@ public enum ItemCategory
 	Craft,
 	Currency2,
 	Dice,
-	EXP_POTION,
-	Equipment,
+	// The hero experience potions (LocalUser.ItemCategory.HERO_EXP_ITEM).
+	EXP_POTION = 5,
+	Equipment = 39,
 	Event_Tracked_Item,
 	Experience,
 	Gear,

@@ -35,6 +35,22 @@ public class ServerResponder
                     user.keys[key.keyID] = count + key.quantity;
                 }
             }
+            // The heroes the message changed take the server's experience, rank and upgrades; the
+            // menus that show them hold the same Character objects.
+            if (response.units != null)
+            {
+                foreach (Unit unit in response.units.Values)
+                {
+                    Character character;
+                    if (unit != null && user.units.TryGetValue(unit.unitID, out character))
+                    {
+                        character.exp = unit.exp;
+                        character.rank = unit.rank;
+                        character.upgrades = unit.upgrades;
+                    }
+                }
+                UnitManager.UnitsUpdated(source);
+            }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)
             {

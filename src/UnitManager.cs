@@ -8,6 +8,15 @@ public static class UnitManager
 	// Raised with only the heroes that were added.
 	public static event unitsUpdated OnNewUnitsAdded;
 
+	// The heroes' records changed (ServerResponder).
+	public static void UnitsUpdated(string source)
+	{
+		if (OnUnitsUpdate != null && BlitzHelper.currentUser != null)
+		{
+			OnUnitsUpdate(BlitzHelper.currentUser.units.Values.ToArray(), source);
+		}
+	}
+
 	public static void removeUnit(int unitID, string source)
 	{
 		if (BlitzHelper.currentUser == null || !BlitzHelper.currentUser.units.Remove(unitID))

@@ -18,6 +18,8 @@ namespace ServerObjects
     public itemsAddedObj[] itemsAdded;
     public keyObj[] keysAdded;
     public Dictionary<int, unitDataObj> unitsAdded;
+    // The player's heroes that the message changed (experience, rank, talents, gear), as the login's user data holds them.
+    public Dictionary<int, Unit> units;
     public int[] userExpAdded;
     public Dictionary<int, float> xpMultipliersApplied;
     public Dictionary<int, float> vipXpMultipliersApplied;

@@ -238,6 +238,7 @@ namespace GameServer
                     ["rank"] = kv.Value.rank,
                     ["name"] = kv.Value.name,
                     ["unitKeys"] = JObject.FromObject(kv.Value.unitKeys),
+                    ["upgrades"] = UpgradesJson(p, kv.Key),
                 };
             }
             return new JObject
@@ -249,6 +250,7 @@ namespace GameServer
                 ["currency"] = JObject.FromObject(p.currency),
                 ["items"] = JObject.FromObject(p.items),
                 ["units"] = units,
+                ["pets"] = PetsJson(p),
                 ["keys"] = JObject.FromObject(p.keys),
                 ["stamina"] = JObject.FromObject(p.stamina),
                 ["creationTimestamp"] = p.creationTimestamp,

@@ -125,6 +125,7 @@ namespace GameServer
             {
                 p.stamina[staminaType] = new StaminaRecord { staminaType = staminaType };
             }
+            p.GiveStartPets(start);
             foreach (JObject hero in start["heroes"] ?? new JArray())
             {
                 AddHero(p, (int)hero["classID"], (int?)hero["rank"] ?? 1, (string)hero["name"]);

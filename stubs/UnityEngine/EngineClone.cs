@@ -235,15 +235,14 @@ namespace UnityEngine
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
         // same for a child object of that name (a direct child first; a blank reference's object is named after its field; one missing is
-        // added); "m_IsActive": false keeps the object inactive (a prefab that a field names, not a part of the
-        // scene). An asset field (sprite, material...) or an array of them is given by the assets' names; a component
+        // added); "m_IsPrefab": true takes the object out of the scene as an asset (a prefab that a field names). An asset field (sprite, material...) or an array of them is given by the assets' names; a component
         // or GameObject field (or array, list) by object names ("/name": that child, else that object of the whole prefab,
         // else a child added, with the component).
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
-                if (p.Name == "m_IsActive") { g.SetActive((bool)p.Value); continue; }
+                if (p.Name == "m_IsPrefab") { ToAsset(g); continue; }
                 if (p.Name.StartsWith("/"))
                 {
                     var child = g.transform.children.Concat(g.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
@@ -275,6 +274,11 @@ namespace UnityEngine
                     JsonUtility.FromJsonOverwrite(values.ToString(), c);
                 }
             }
+        }
+        static void ToAsset(GameObject g)
+        {
+            if (g.transform.parentT != null) { g.transform.parentT.children.Remove(g.transform); g.transform.parentT = null; }
+            foreach (var s in Subtree(g)) { s.isAsset = true; all.Remove(s); }
         }
         static object Named(GameObject g, Type t, string name)
         {
