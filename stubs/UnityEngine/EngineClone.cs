@@ -234,14 +234,16 @@ namespace UnityEngine
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
-        // same for a child object of that name (a direct child first; a blank reference's object is named after its field; one missing is
-        // added); "m_IsPrefab": true takes the object out of the scene as an asset (a prefab that a field names). An asset field (sprite, material...) or an array of them is given by the assets' names; a component
-        // or GameObject field (or array, list) by object names ("/name": that child, else that object of the whole prefab,
-        // else a child added, with the component).
+        // same for a child object of that name (a direct child first; one missing is added; a blank reference's object
+        // is named after its field); "m_IsPrefab": true takes the object out of the scene as an asset (a prefab that a
+        // field names); "active": false for an object that the prefab holds inactive. An asset field (sprite, material...) or an array of them is given by the assets' names; a
+        // component or GameObject field (or array, list) by object names ("/name": that child, else that object of the
+        // whole prefab, else a child added, with the component).
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
+                if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
                 if (p.Name == "m_IsPrefab") { ToAsset(g); continue; }
                 if (p.Name.StartsWith("/"))
                 {
@@ -272,6 +274,7 @@ namespace UnityEngine
                         values.Remove(f.Name);
                     }
                     JsonUtility.FromJsonOverwrite(values.ToString(), c);
+                    FillEntries(c);
                 }
             }
         }
@@ -290,6 +293,21 @@ namespace UnityEngine
             var comp = ch.GetComponent(t);
             if (comp == null && !t.IsAbstract) Fill(comp = AddComponent(ch, t));
             return comp;
+        }
+        // The entries of a list or array of plain serializable objects that the data gave get their object
+        // references filled too, as the prefab holds them.
+        static void FillEntries(Component c)
+        {
+            foreach (var f in Fields(c.GetType(), true))
+                if (f.GetValue(c) is IList list)
+                    foreach (var e in list)
+                        if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
+                            foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
+                                if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, ef.Name, c.go) is object v)
+                                {
+                                    if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
+                                    ef.SetValue(e, v);
+                                }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
