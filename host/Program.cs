@@ -27,7 +27,7 @@ public static class Program
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // A "Parent/Child" entry is a child object of a root (MenuManager's menus, one named for each menu type).
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
-            "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections", "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
+            "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections", "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.

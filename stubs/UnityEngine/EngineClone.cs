@@ -236,9 +236,9 @@ namespace UnityEngine
         // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
         // same for a child object of that name (a direct child first; one missing is added; a blank reference's object
         // is named after its field); "m_IsPrefab": true takes the object out of the scene as an asset (a prefab that a
-        // field names); "active": false for an object that the prefab holds inactive. An asset field (sprite, material...) or an array of them is given by the assets' names; a
-        // component or GameObject field (or array, list) by object names ("/name": that child, else that object of the
-        // whole prefab, else a child added, with the component).
+        // field names); "active": false for an object that the prefab holds inactive. A reference field (or array, list)
+        // is given by names: an asset (sprite, material...) or a prefab by its name, an object of the prefab by "/name"
+        // (that child, else that object of the whole prefab, else a child added, with the component).
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
@@ -285,7 +285,9 @@ namespace UnityEngine
         }
         static object Named(GameObject g, Type t, string name)
         {
-            if (name == null || !name.StartsWith("/")) return name == null ? null : NewAsset(t, name);
+            if (name == null) return null;
+            if (!name.StartsWith("/"))
+                return t == typeof(GameObject) ? MakePrefab(name, null) : typeof(Component).IsAssignableFrom(t) ? MakePrefab(name, t).GetComponent(t) : NewAsset(t, name);
             var ch = g.transform.children.Concat(g.GetComponentsInChildren<Transform>(true)).Concat(g.transform.root.GetComponentsInChildren<Transform>(true))
                 .FirstOrDefault(x => x.gameObject.name == name.Substring(1))?.gameObject ?? Child(g, name.Substring(1));
             if (t == typeof(GameObject)) return ch;
