@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
@@ -36,20 +37,26 @@ public class ServerResponder
                 }
             }
             // The heroes the message changed take the server's experience, rank and upgrades; the
-            // menus that show them hold the same Character objects.
+            // menus that show them hold the same Character objects. The heroes' listeners hear of a
+            // new experience, rank or gear; the talents menu refreshes itself.
             if (response.units != null)
             {
+                bool changed = false;
                 foreach (Unit unit in response.units.Values)
                 {
                     Character character;
                     if (unit != null && user.units.TryGetValue(unit.unitID, out character))
                     {
+                        changed |= character.exp != unit.exp || character.rank != unit.rank || GearLevels(character.upgrades) != GearLevels(unit.upgrades);
                         character.exp = unit.exp;
                         character.rank = unit.rank;
                         character.upgrades = unit.upgrades;
                     }
                 }
-                UnitManager.UnitsUpdated(source);
+                if (changed)
+                {
+                    UnitManager.UnitsUpdated(source);
+                }
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)
@@ -66,5 +73,14 @@ public class ServerResponder
         {
             processedCallback(response);
         }
+    }
+
+    static string GearLevels(UnitUpgrade upgrades)
+    {
+        if (upgrades == null || upgrades.upgrades == null || upgrades.upgrades.gear == null)
+        {
+            return string.Empty;
+        }
+        return string.Join(",", upgrades.upgrades.gear.OrderBy(kv => kv.Key).Select(kv => kv.Key + "=" + kv.Value));
     }
 }
