@@ -275,6 +275,7 @@ namespace UnityEngine
                     }
                     JsonUtility.FromJsonOverwrite(values.ToString(), c);
                     FillEntries(c);
+                    Fill(c); // references the data leaves out, as a scene fills them
                 }
             }
         }
