@@ -335,7 +335,8 @@ namespace Core
             m_Downloading.Add(bundle);
         }
 
-        // A bundle nobody holds was only downloaded ahead of use, so it is let go again.
+        // A downloaded bundle stays loaded: menus load assets of the village's queued bundles at once
+        // (DMBundleUtil.LoadAsset, MenuManager's event menus); a release lets it go.
         private void FinishDownload(Bundle bundle)
         {
             UnityWebRequest request = bundle.request;
@@ -357,14 +358,7 @@ namespace Core
                 else
                 {
                     bundle.downloaded = true;
-                    if (bundle.holds.Count > 0 || bundle.persistent)
-                    {
-                        bundle.assetBundle = assetBundle;
-                    }
-                    else
-                    {
-                        assetBundle.Unload(true);
-                    }
+                    bundle.assetBundle = assetBundle;
                 }
             }
             request.Dispose();

@@ -273,6 +273,13 @@ namespace UnityEngine
                         }
                         values.Remove(f.Name);
                     }
+                    // An engine component's reference property (an Animator's controller) the same way.
+                    foreach (var prop in values.Properties().ToArray())
+                        if (c.GetType().GetProperty(prop.Name) is PropertyInfo pi && pi.CanWrite && typeof(Object).IsAssignableFrom(pi.PropertyType) && prop.Value.Type == Newtonsoft.Json.Linq.JTokenType.String)
+                        {
+                            pi.SetValue(c, Named(g, pi.PropertyType, (string)prop.Value));
+                            values.Remove(prop.Name);
+                        }
                     JsonUtility.FromJsonOverwrite(values.ToString(), c);
                     FillEntries(c);
                     Fill(c); // references the data leaves out, as a scene fills them
