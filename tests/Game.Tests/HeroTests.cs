@@ -1,0 +1,41 @@
+using System.Linq;
+using Xunit;
+
+[Collection("game")]
+public class HeroTests
+{
+    readonly GameRun game;
+
+    public HeroTests(GameRun game)
+    {
+        this.game = game;
+    }
+
+    // From the village's hero button to a hero's profile: an experience potion used on the hero is
+    // taken by the server, the hero's experience kept there, and the profile shows the level it reaches.
+    [Fact]
+    public void An_experience_potion_levels_the_hero_up()
+    {
+        Assert.True(game.RunUntil(game.InVillage, 180));
+        VillageManager.Instance.ButtonHeroCollection();
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_Character>() != null, 10));
+        UnityEngine.Object.FindObjectOfType<listItem_Character>().Tapped();
+        menu_HeroCollections menu = null;
+        Assert.True(game.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<menu_HeroCollections>()) != null && menu.m_SelectedUnit.unitID > 0, 10));
+
+        Character hero = menu.m_SelectedUnit;
+        GameServer.Player player = game.Server.Store.Players.Single();
+        int potions = player.items[5001];
+        menu.ButtonTemp_Exp();
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_ExpCrystal>() != null, 10));
+        UnityEngine.Object.FindObjectOfType<listItem_ExpCrystal>().ButtonPressed();
+
+        Assert.True(game.RunUntil(() => player.units[hero.unitID].exp == 100 && menu.txtLvl.text.EndsWith(" 2"), 20));
+        Assert.Equal(potions - 1, player.items[5001]);
+        Assert.Equal(potions - 1, BlitzHelper.currentUser.items[5001]);
+        Assert.Equal(2, BlitzHelper.currentUser.units[hero.unitID].level);
+
+        VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroCollection);
+        Assert.True(game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 10));
+    }
+}
