@@ -27,7 +27,11 @@ public static class Program
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // A "Parent/Child" entry is a child object of a root (MenuManager's menus, one named for each menu type).
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
-            "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections", "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
+            "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
+            "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
+            "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections",
+            "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.

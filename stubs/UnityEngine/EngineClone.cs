@@ -234,8 +234,8 @@ namespace UnityEngine
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
-        // same for a child object of that name (a direct child first; one missing is added; a blank reference's object
-        // is named after its field); "m_IsPrefab": true takes the object out of the scene as an asset (a prefab that a
+        // same for the nearest object of that name (one missing is added; a blank reference's object is named after
+        // its field); "m_IsPrefab": true takes the object out of the scene as an asset (a prefab that a
         // field names); "active": false for an object that the prefab holds inactive. A reference field (or array, list)
         // is given by names: an asset (sprite, material...) or a prefab by its name, an object of the prefab by "/name"
         // (that child, else that object of the whole prefab, else a child added, with the component).
@@ -247,20 +247,23 @@ namespace UnityEngine
                 if (p.Name == "m_IsPrefab") { ToAsset(g); continue; }
                 if (p.Name.StartsWith("/"))
                 {
-                    var child = g.transform.children.Concat(g.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    // the nearest object of that name (a blank reference's own object before those of its blanks)
+                    var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
+                        .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
                     ApplyComponentData(child != null ? child.gameObject : Child(g, p.Name.Substring(1)), (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
-                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
                 {
                     var values = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
                     foreach (var f in Fields(c.GetType(), true).Where(f => values[f.Name] != null).ToArray())
                     {
                         var list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
                         var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
-                        if (!typeof(Object).IsAssignableFrom(et)) continue;
                         var v = values[f.Name];
+                        // Given by name(s); a component given by its values is ApplyValues' part.
+                        if (!typeof(Object).IsAssignableFrom(et) || !(v.Type == Newtonsoft.Json.Linq.JTokenType.String || (v is Newtonsoft.Json.Linq.JArray names && names.All(x => x.Type == Newtonsoft.Json.Linq.JTokenType.String)))) continue;
                         // The blank object made for the field gives way to the one named.
                         var blank = f.GetValue(c) is Component bc ? bc.gameObject : f.GetValue(c) as GameObject;
                         if (blank != null && blank.objName == f.Name && blank.transform.parentT == g.transform) DestroyNow(blank);
@@ -280,7 +283,7 @@ namespace UnityEngine
                             pi.SetValue(c, Named(g, pi.PropertyType, (string)prop.Value));
                             values.Remove(prop.Name);
                         }
-                    JsonUtility.FromJsonOverwrite(values.ToString(), c);
+                    ApplyValues(c, values);
                     FillEntries(c);
                     Fill(c); // references the data leaves out, as a scene fills them
                 }
@@ -303,6 +306,40 @@ namespace UnityEngine
             var comp = ch.GetComponent(t);
             if (comp == null && !t.IsAbstract) Fill(comp = AddComponent(ch, t));
             return comp;
+        }
+        // A field referring to objects of the prefab is given as their values: a component field as an object
+        // (applied to the object it holds, else to a new child carrying the field's type), an array of them as
+        // an array of objects (a new child each).
+        static void ApplyValues(Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            var plain = (Newtonsoft.Json.Linq.JObject)values.DeepClone();
+            foreach (var f in Fields(c.GetType(), true))
+                if (typeof(Component).IsAssignableFrom(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)) plain.Remove(f.Name);
+            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var v = values[f.Name];
+                var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (v == null || !typeof(Component).IsAssignableFrom(elem)) continue;
+                if (v is Newtonsoft.Json.Linq.JObject o && !f.FieldType.IsArray)
+                {
+                    var target = f.GetValue(c) as Component;
+                    if (Object.IsNull(target)) { f.SetValue(c, target = AddComponent(Child(c.go, f.Name), elem)); Fill(target); }
+                    ApplyValues(target, o);
+                }
+                else if (v is Newtonsoft.Json.Linq.JArray a && f.FieldType.IsArray)
+                {
+                    var arr = Array.CreateInstance(elem, a.Count);
+                    for (int i = 0; i < a.Count; i++)
+                    {
+                        var ch = Child(c.go, f.Name + i);
+                        var child = typeof(Transform).IsAssignableFrom(elem) ? ch.transform : AddComponent(ch, elem);
+                        if (!(child is Transform)) { Fill(child); ApplyValues(child, (Newtonsoft.Json.Linq.JObject)a[i]); }
+                        arr.SetValue(child, i);
+                    }
+                    f.SetValue(c, arr);
+                }
+            }
         }
         // The entries of a list or array of plain serializable objects that the data gave get their object
         // references filled too, as the prefab holds them.
