@@ -16,7 +16,7 @@ public class HeroTests
     [Fact]
     public void An_experience_potion_levels_the_hero_up()
     {
-        Assert.True(game.RunUntil(game.InVillage, 180));
+        ToVillage();
         VillageManager.Instance.ButtonHeroCollection();
         Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_Character>() != null, 10));
         UnityEngine.Object.FindObjectOfType<listItem_Character>().Tapped();
@@ -37,5 +37,21 @@ public class HeroTests
 
         VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroCollection);
         Assert.True(game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 10));
+    }
+
+    // The village as a returning player reaches it, whether or not the new player's intro gets there: the
+    // server keeps the intro battle's key and the final tutorial checkpoint's, and the game starts again.
+    void ToVillage()
+    {
+        if (game.InVillage())
+            return;
+        Assert.True(game.RunUntil(() => BlitzHelper.currentUser != null, 60));
+        foreach (GameServer.Player p in game.Server.Store.Players)
+        {
+            p.keys[151] = 1;
+            p.keys[165] = 1;
+        }
+        StartSceneManager.RestartGame();
+        Assert.True(game.RunUntil(game.InVillage, 120));
     }
 }
