@@ -25,13 +25,24 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        // A "Parent/Child" entry is a child object of a root (MenuManager's menus, one named for each menu type).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
+        // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
+        // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager",
+            "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
+            "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
             "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
             "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
+            "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
+            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
             "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections",
             "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
+    };
+
+    // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
+    static readonly (string component, string field, string enumType)[] Slots =
+    {
+        ("VillageManager", "m_GameMenus", "VillageManager+MenuType"),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -75,8 +86,9 @@ public static class Program
                     break;
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
-                    if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
-                    else { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    if (button != null) { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    else if (Tap(Arg(parts, 1))) StandIn.Run(0.5f, FRAME);
+                    else Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     break;
                 case "call":
                     var rest = Arg(parts, 2).Split(' ', 2);
@@ -101,17 +113,27 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var path = name.Split('/');
-        var go = new GameObject(path[^1]);
-        if (path.Length > 1) go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == path[0]).transform, false);
-        foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
+        var types = root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).ToArray();
+        if (name.Contains('/'))
+        {
+            var (parent, prefab) = (name.Split('/')[0], name.Split('/')[1]);
+            StandIn.RegisterPrefab(prefab, types);
+            var child = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), StandIn.RootObjects(true).First(r => r.name == parent).transform);
+            child.name = prefab;
+            child.SetActive(false);
+            return;
+        }
+        var go = new GameObject(name);
+        foreach (var typeName in types)
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
-            // The village scene holds a menu slot for each VillageManager.MenuType (GetMenu indexes them by type).
-            if (typeName == "VillageManager" && type.GetField("m_GameMenus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) is var slots)
-                slots.SetValue(go.GetComponent(type), Array.CreateInstance(slots.FieldType.GetElementType(), Enum.GetValues(type.GetNestedType("MenuType")).Length));
+            foreach (var slot in Slots.Where(x => x.component == typeName))
+            {
+                var f = type.GetField(slot.field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                f.SetValue(go.GetComponent(type), Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(Type.GetType(slot.enumType + ", Game")).Length));
+            }
         }
     }
 
@@ -121,6 +143,23 @@ public static class Program
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
         return all.FirstOrDefault(c => c.gameObject.name == name)
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
+    static bool Tap(string name)
+    {
+        var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
+        if (target == null) return false;
+        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        try
+        {
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerDownHandler>().ToArray()) c.OnPointerDown(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerUpHandler>().ToArray()) c.OnPointerUp(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().ToArray()) c.OnPointerClick(data);
+        }
+        catch (Exception e) { Debug.LogException(e); }
+        return true;
     }
 
     static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));
