@@ -64,14 +64,9 @@ namespace GameServer
             return (Store.ReadData(Bundles + "gsbindata/" + set + ".json") as JObject) ?? new JObject();
         }
 
-        IEnumerable<JToken> Rows(string set)
-        {
-            return Table(set).Properties().Select(p => p.Value);
-        }
-
         JToken CharacterOf(HeroRecord hero)
         {
-            return Rows("Character").FirstOrDefault(c => (int)c["classID"] == hero.classID);
+            return CharacterByClass(hero.classID);
         }
 
         HeroUpgradeRecord UpgradesOf(int unitID)
@@ -485,8 +480,7 @@ namespace GameServer
             }
             var need = new Dictionary<int, int>();
             int coins = 0;
-            JToken dust = Table("Properties")["forge dust itemID"];
-            need[int.Parse((string)dust?["value"] ?? "0")] = (int?)req["requiredForgeDust"] ?? 0;
+            need[(int)PropertyNumber("forge dust itemID")] = (int?)req["requiredForgeDust"] ?? 0;
             string essence = (string)req[((string)character["affinity"]).ToLowerInvariant() + "EssenceItemID"];
             foreach (var part in new[] { ((string)req["slotFragmentItemID"], (int?)req["requiredSlotFragments"] ?? 0), (essence, (int?)req["requiredPropertyEssences"] ?? 0) })
             {
