@@ -279,8 +279,11 @@ namespace UnityEngine
                         var list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
                         var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
                         var v = values[f.Name];
-                        // Given by name(s); a component given by its values is ApplyValues' part.
-                        if (!typeof(Object).IsAssignableFrom(et) || !(v.Type == Newtonsoft.Json.Linq.JTokenType.String || (v is Newtonsoft.Json.Linq.JArray names && names.All(x => x.Type == Newtonsoft.Json.Linq.JTokenType.String)))) continue;
+                        // An asset by its name or an object of the prefab by "/name"; a prefab by its name and a held
+                        // component by its values are ApplyValues' part.
+                        var named = v.Type == Newtonsoft.Json.Linq.JTokenType.String ? new[] { v } : v is Newtonsoft.Json.Linq.JArray names && names.All(x => x.Type == Newtonsoft.Json.Linq.JTokenType.String) ? names.ToArray() : null;
+                        bool asset = et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et);
+                        if (!typeof(Object).IsAssignableFrom(et) || named == null || !(asset || named.All(x => ((string)x).StartsWith("/")))) continue;
                         // The blank object made for the field gives way to the one named.
                         var blank = f.GetValue(c) is Component bc ? bc.gameObject : f.GetValue(c) as GameObject;
                         if (blank != null && blank.objName == f.Name && blank.transform.parentT == g.transform) DestroyNow(blank);
