@@ -3,7 +3,7 @@ using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, hands the guild's feeds to GuildManager and
+// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
 // the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
@@ -35,6 +35,11 @@ public class ServerResponder
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
                 }
+            }
+            // Heroes added join the player's heroes before the callers look for them there.
+            if (response.unitsAdded != null && response.unitsAdded.Count > 0)
+            {
+                UnitManager.UnitsAdded(response.unitsAdded, source);
             }
             // The heroes the message changed take the server's experience, rank and upgrades; the
             // menus that show them hold the same Character objects. The heroes' listeners hear of a

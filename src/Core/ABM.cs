@@ -335,8 +335,8 @@ namespace Core
             m_Downloading.Add(bundle);
         }
 
-        // A downloaded bundle stays loaded: menus load assets of the village's queued bundles at once
-        // (DMBundleUtil.LoadAsset, MenuManager's event menus); a release lets it go.
+        // A downloaded bundle stays loaded, held or not: DMBundleUtil.LoadAsset and MenuManager read the
+        // village's required bundles (downloaded ahead by the start) without holding them.
         private void FinishDownload(Bundle bundle)
         {
             UnityWebRequest request = bundle.request;

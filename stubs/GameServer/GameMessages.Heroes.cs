@@ -59,11 +59,6 @@ namespace GameServer
         const int Coins = 2;
         const int MaxPetsPerHero = 3;
 
-        JObject Table(string set)
-        {
-            return (Store.ReadData(Bundles + "gsbindata/" + set + ".json") as JObject) ?? new JObject();
-        }
-
         JToken CharacterOf(HeroRecord hero)
         {
             return CharacterByClass(hero.classID);
