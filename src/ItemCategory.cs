@@ -1,4 +1,4 @@
-// The item category numbers of the game data (GSItem.category). 3, 4, 10, 11, 26 and 28 are the
+// The item category numbers of the game data (GSItem.category). 3, 4, 5, 10, 11, 26 and 28 are the
 // numbers that the code compares against; the other names of this list number on from 30.
 public enum ItemCategory
 {
