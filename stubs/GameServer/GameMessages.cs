@@ -234,6 +234,7 @@ namespace GameServer
                     ["rank"] = kv.Value.rank,
                     ["name"] = kv.Value.name,
                     ["unitKeys"] = JObject.FromObject(kv.Value.unitKeys),
+                    ["upgrades"] = UpgradesJson(p, kv.Key),
                 };
             }
             return new JObject
@@ -245,6 +246,7 @@ namespace GameServer
                 ["currency"] = JObject.FromObject(p.currency),
                 ["items"] = JObject.FromObject(p.items),
                 ["units"] = units,
+                ["pets"] = PetsJson(p),
                 ["keys"] = JObject.FromObject(p.keys),
                 ["stamina"] = JObject.FromObject(p.stamina),
                 ["creationTimestamp"] = p.creationTimestamp,
