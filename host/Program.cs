@@ -4,7 +4,8 @@
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
 //   | wait <seconds> | quit
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
-// one of the object's components, with no argument or one of a basic type or enum.
+// one of the object's components, with no argument or one of a basic type or enum; <object>#n picks the
+// n-th of several objects of that name (list order).
 // The game's components are found by name in the Game assembly, so that the program builds while some of
 // them are still pending; a scene object whose component isn't built says so on the console.
 using System;
@@ -122,9 +123,11 @@ public static class Program
     {
         var dot = target.LastIndexOf('.');
         if (dot < 1) return "call: give <object> <Component>.<Method> [argument]";
+        var hash = objectName.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(objectName.Substring(hash + 1), out var nth)) objectName = objectName.Substring(0, hash); else nth = 1;
         var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == objectName).ToArray();
         if (objects.Length == 0) return "no active object named '" + objectName + "'";
-        var component = objects.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot));
+        var component = objects.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == target.Substring(0, dot)).Skip(nth - 1).FirstOrDefault();
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);
         var methods = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
             .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1)).ToArray();

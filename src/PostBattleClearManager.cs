@@ -59,6 +59,12 @@ public class PostBattleClearManager : Singleton<PostBattleClearManager>
 
     private IEnumerator LoadVillage()
     {
+        // The village's menus and sprites (the event menus among them) are held before it starts.
+        BundleListHandle villageBundles = MenusABM.Get().LoadBundleList(VillageManager.REQUIRED_BUNDLE_LIST, true);
+        while (!villageBundles.IsDone())
+        {
+            yield return null;
+        }
         BundleLevelHandle level = DMBundleUtil.LoadLevelAsync(VILLAGE_SCENE);
         if (level == null)
         {

@@ -172,7 +172,10 @@ namespace UnityEngine
                 if (ft.IsAbstract) return null;
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
-                return AddComponent(ch, ft);
+                if (typeof(UI.Selectable).IsAssignableFrom(ft)) AddComponent(ch, typeof(UI.Image)); // a UI button carries its Image (its target graphic)
+                var comp = AddComponent(ch, ft);
+                if (comp is UI.Slider slider) { var fill = Child(ch, "Fill"); AddComponent(fill, typeof(UI.Image)); slider.fillRect = fill.transform as RectTransform; } // and a slider its fill
+                return comp;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) { if (ft.IsAbstract) return null; var so = ScriptableObject.CreateInstance(ft); so.objName = name; return so; }
             if (typeof(Object).IsAssignableFrom(ft)) return ft.IsAbstract ? null : NewAsset(ft, name);
@@ -226,7 +229,7 @@ namespace UnityEngine
         }
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
-        static void ApplyPrefabData(GameObject g, string name)
+        internal static void ApplyPrefabData(GameObject g, string name)
         {
             var dir = Environment.GetEnvironmentVariable("STANDIN_PREFABS");
             var file = Path.Combine(string.IsNullOrEmpty(dir) ? Path.Combine("data", "prefabs") : dir, name + ".json");

@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.Resources, AssetBundle, AssetBundleManifest and their requests.
 // Resources reads TextAssets from a folder on disk (GAME_RESOURCES, default ./Resources beside the program):
-// Load<TextAsset>("json/x") reads <root>/json/x.* . Any other asset is a blank object of that name; a
+// Load<TextAsset>("json/x") reads <root>/json/x.* ; an untyped load of a .mat file is a Material. Any other asset is a blank object of that name; a
 // GameObject prefab carries the game's MonoBehaviour whose class has the prefab's name, its serialized
 // references filled with blank objects. An AssetBundle hands out its assets the same way: a bundle's bytes
 // that form a zip archive hold one asset a file (named by the file name without extension, as the game server
@@ -70,6 +70,7 @@ namespace UnityEngine
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
             var f = FindFile(Root, path);
+            if (systemTypeInstance == typeof(Object) && f != null && f.EndsWith(".mat")) systemTypeInstance = typeof(Material); // a material file
             o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;

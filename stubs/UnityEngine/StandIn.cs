@@ -13,7 +13,8 @@
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
-//                                         as a scene would have filled them (two levels deep).
+//                                         as a scene would have filled them (two levels deep), then the
+//                                         object's scene data (data/prefabs/<object name>.json) as for a prefab.
 // Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
 // AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
@@ -50,6 +51,6 @@ namespace UnityEngine
             return frames;
         }
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
-        public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
+        public static T Fill<T>(T component) where T : Component { Engine.Fill(component); Engine.ApplyPrefabData(component.gameObject, component.gameObject.name); return component; }
     }
 }

@@ -1,0 +1,673 @@
+// Stands in for the game server's events: the schedule's events (data/server/schedule.json, their
+// data in gsbindata: ProgressionEvent, ProgressionEventGoal, EventPointRules, LeaderboardEvent,
+// LeaderboardEventReward, DiceEvent, RaidEvent, RaidEventPhase, BountyEvent, ChallengeEvent ...),
+// the players' progress in them, the leaderboards over the kept accounts, the dice, the raid teams
+// and the personal events (GSPersonalEvent) that a player's own deeds start.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public class EventProgressRecord
+    {
+        public long personal;
+        public List<string> collectedGoals = new List<string>();
+        public int actionsUsed;
+        public long actionsResetTS;
+    }
+
+    public partial class Player
+    {
+        // Progression events by event id.
+        public Dictionary<string, EventProgressRecord> eventProgress = new Dictionary<string, EventProgressRecord>();
+        // Leaderboard event id -> the rewards taken ("personal", "guild").
+        public Dictionary<string, List<string>> leaderboardCollected = new Dictionary<string, List<string>>();
+        // Raid event id -> titan phase -> the heroes of the team.
+        public Dictionary<string, Dictionary<string, int[]>> raidTeams = new Dictionary<string, Dictionary<string, int[]>>();
+        // The heroes the dice put in the slots of the team being picked, by slot, with the die used.
+        public Dictionary<int, int[]> rolledHeroes = new Dictionary<int, int[]>();
+        // Personal event id -> when its window started.
+        public Dictionary<string, long> personalEvents = new Dictionary<string, long>();
+    }
+
+    public partial class ServerState
+    {
+        // Raid votes: event id, phase, voter, voted-for user, vote.
+        public List<JObject> raidVotes = new List<JObject>();
+    }
+
+    public partial class GameMessages
+    {
+        const string GS = "bundles/menus/gsbindata/";
+        const long Day = 24 * 60 * 60;
+
+        JObject DataSet(string name)
+        {
+            return Store.ReadData(GS + name + ".json") as JObject ?? new JObject();
+        }
+
+        IEnumerable<JObject> Rows(string name)
+        {
+            return DataSet(name).Properties().Select(p => p.Value).OfType<JObject>();
+        }
+
+        // ---- the schedule: an entry is current while now lies in its main phase; a personal entry's
+        // window is the one the player's own deed started.
+
+        IEnumerable<JObject> Schedule()
+        {
+            return ((Store.ReadData("server/schedule.json") as JObject) ?? new JObject()).Properties().Select(p => p.Value).OfType<JObject>();
+        }
+
+        JObject ScheduleOf(string scheduleItemID)
+        {
+            return Schedule().FirstOrDefault(s => (string)s["scheduleItemID"] == scheduleItemID);
+        }
+
+        // "pre", "main", "post" or "over"; null when the event is not on the schedule.
+        static string PhaseOf(JObject schedule)
+        {
+            if (schedule == null)
+            {
+                return null;
+            }
+            DateTime now = DateTime.UtcNow;
+            DateTime start = ((DateTime)schedule["start"]).ToUniversalTime();
+            DateTime end = ((DateTime)schedule["end"]).ToUniversalTime();
+            if (now < start.AddHours(-((double?)schedule["prePhaseHours"] ?? 0)))
+            {
+                return "future";
+            }
+            if (now < start)
+            {
+                return "pre";
+            }
+            if (now < end)
+            {
+                return "main";
+            }
+            return now < end.AddHours((double?)schedule["postPhaseHours"] ?? 0) ? "post" : "over";
+        }
+
+        // The events of a type that share a linking id.
+        IEnumerable<string> Linked(string linkingId, string eventType)
+        {
+            return Schedule().Where(s => (string)s["linkingId"] == linkingId && (string)s["event_type"] == eventType).Select(s => (string)s["scheduleItemID"]);
+        }
+
+        // A progression event by its id or by the linking id of its schedule (menu_EventProgression
+        // asks by the linking id).
+        string ProgressionEventID(string id)
+        {
+            if (DataSet("ProgressionEvent")[id ?? string.Empty] != null)
+            {
+                return id;
+            }
+            return Linked(id, "ProgressionEvent").FirstOrDefault();
+        }
+
+        EventProgressRecord ProgressOf(Player p, string eventID)
+        {
+            if (!p.eventProgress.TryGetValue(eventID, out EventProgressRecord rec))
+            {
+                rec = new EventProgressRecord();
+                p.eventProgress[eventID] = rec;
+            }
+            return rec;
+        }
+
+        // The player's progress as ProgressionEventProgress reads it: the shared progress is what all
+        // the kept accounts made together; the daily actions start again at UTC midnight.
+        JObject ProgressJson(string eventID)
+        {
+            JToken data = DataSet("ProgressionEvent")[eventID];
+            EventProgressRecord rec = ProgressOf(P, eventID);
+            long now = PlayerStore.Now();
+            if (rec.actionsResetTS <= now)
+            {
+                rec.actionsUsed = 0;
+                rec.actionsResetTS = (now / Day + 1) * Day;
+            }
+            return new JObject
+            {
+                ["eventID"] = eventID,
+                ["personalProgress"] = rec.personal,
+                ["sharedProgress"] = Store.Players.Sum(pl => pl.eventProgress.TryGetValue(eventID, out EventProgressRecord r) ? r.personal : 0),
+                ["dailyActions"] = new JObject
+                {
+                    ["maxDailyActions"] = (int?)data?["maxDailyActions"] ?? 0,
+                    ["actionsUsed"] = rec.actionsUsed,
+                    ["resetTimestamp"] = rec.actionsResetTS,
+                },
+                ["collectedGoals"] = new JArray(rec.collectedGoals),
+            };
+        }
+
+        [Message("event.getProgressForEvent")]
+        JObject GetProgressForEvent(JObject msg)
+        {
+            string eventID = ProgressionEventID((string)msg["eventID"]);
+            if (eventID == null)
+            {
+                return Fail("no progression event " + (string)msg["eventID"]);
+            }
+            var answer = Ok();
+            answer["progressionEventProgress"] = ProgressJson(eventID);
+            return answer;
+        }
+
+        // A goal's reward: a personal goal once its count is reached, a shared one once the event's
+        // main phase is over and everyone's count reached it; each goal once.
+        [Message("event.collectProgressionEventReward")]
+        JObject CollectProgressionReward(JObject msg)
+        {
+            string eventID = ProgressionEventID((string)msg["eventID"]);
+            string goalID = (string)msg["goalID"];
+            JToken goal = DataSet("ProgressionEventGoal")[goalID ?? string.Empty];
+            if (eventID == null || goal == null || (string)goal["progressionEventID"] != eventID)
+            {
+                return Fail("no goal " + goalID + " in event " + (string)msg["eventID"]);
+            }
+            EventProgressRecord rec = ProgressOf(P, eventID);
+            if (rec.collectedGoals.Contains(goalID))
+            {
+                return Fail("goal " + goalID + " already collected");
+            }
+            JObject progress = ProgressJson(eventID);
+            bool shared = (string)goal["goalType"] == "shared";
+            long reached = shared ? (long)progress["sharedProgress"] : rec.personal;
+            if (reached < (long)goal["requiredCount"])
+            {
+                return Fail("goal " + goalID + " not reached: " + reached + " of " + (long)goal["requiredCount"]);
+            }
+            if (shared && PhaseOf(ScheduleOf(eventID)) != "post")
+            {
+                return Fail("shared goal " + goalID + " is given once the event is over");
+            }
+            rec.collectedGoals.Add(goalID);
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            GiveRewardItem((int)goal["rewardItemID"], 1, itemsAdded, unitsAdded);
+            JObject answer = WithRewards(Ok(), itemsAdded, unitsAdded);
+            answer["progressionEventProgress"] = ProgressJson(eventID);
+            return answer;
+        }
+
+        // A reward item: a pack gives its recipe's results (the pack's own id), a hero item the
+        // hero, any other item itself.
+        void GiveRewardItem(int itemID, int count, Dictionary<int, int> itemsAdded, JObject unitsAdded)
+        {
+            JToken item = DataSet("Item")[itemID.ToString()];
+            const int PackCategory = 62;
+            const int UnitCategory = 3;
+            for (int n = 0; n < count; n++)
+            {
+                if ((int?)item?["category"] == PackCategory)
+                {
+                    GiveCraftResults(CraftResults(itemID), itemsAdded, unitsAdded);
+                }
+                else if ((int?)item?["category"] == UnitCategory)
+                {
+                    JToken hero = Rows("Character").FirstOrDefault(c => (int?)c["itemID"] == itemID);
+                    if (hero != null)
+                    {
+                        AddHero(unitsAdded, (int)hero["classID"]);
+                    }
+                }
+                else
+                {
+                    ChangeItem(itemID, 1, itemsAdded);
+                }
+            }
+        }
+
+        // ---- battles: a won battle adds to each current bounty-type progression event the points of
+        // its rules (EnemiesKilled: value per enemy defeated, times the value of each HeroSurvives /
+        // HasHero rule whose hero, intVariable, survived / fought); a raid battle adds the damage dealt
+        // to the raid's progression event.
+
+        [Message("battle.battleOver")]
+        JObject EventBattleOver(JObject msg)
+        {
+            bool won = ((int?)msg["wavesDefeated"] ?? 0) >= 1000 && P.battleOverKey != null && (string)msg["battleOverKey"] == P.battleOverKey;
+            int battleID = P.battleID;
+            JObject answer = BattleOver(msg);
+            if (!(bool)answer["success"])
+            {
+                return answer;
+            }
+            var changed = new JObject();
+            string raidID = (string)msg["eventID"];
+            JToken raid = raidID == null ? null : DataSet("RaidEvent")[raidID];
+            if (raid != null && PhaseOf(ScheduleOf(raidID)) == "main")
+            {
+                foreach (string pe in Linked((string)ScheduleOf(raidID)["linkingId"], "ProgressionEvent"))
+                {
+                    ProgressOf(P, pe).personal += (long)((double?)msg["damageDealt"] ?? 0);
+                    changed[pe] = ProgressJson(pe);
+                }
+            }
+            else if (won)
+            {
+                int defeated = msg["defeatedUnitIDs"]?.Count() ?? 0;
+                var survival = (msg["unitSurvival"] as JArray ?? new JArray()).OfType<JObject>().ToList();
+                foreach (JObject pe in Rows("ProgressionEvent").Where(e => (string)e["progressionType"] == "bounty"))
+                {
+                    string id = (string)pe["id"];
+                    if (PhaseOf(ScheduleOf(id)) != "main")
+                    {
+                        continue;
+                    }
+                    var rules = Rows("EventPointRules").Where(r => (string)r["eventID"] == id && RuleHolds(r, battleID)).ToList();
+                    double points = rules.Where(r => (string)r["rule"] == "EnemiesKilled").Sum(r => ((double?)r["value"] ?? 0) * defeated);
+                    foreach (JObject rule in rules)
+                    {
+                        int classID = (int?)rule["intVariable"] ?? 0;
+                        bool holds = (string)rule["rule"] == "HeroSurvives" ? survival.Any(u => (int?)u["classID"] == classID && ((bool?)u["survived"] ?? false))
+                            : (string)rule["rule"] == "HasHero" && survival.Any(u => (int?)u["classID"] == classID);
+                        points *= holds ? ((double?)rule["value"] ?? 1) : 1;
+                    }
+                    if (points > 0)
+                    {
+                        ProgressOf(P, id).personal += (long)points;
+                        changed[id] = ProgressJson(id);
+                    }
+                }
+            }
+            P.rolledHeroes.Clear();
+            if (changed.Count > 0)
+            {
+                answer["allProgressionEventProgress"] = changed;
+            }
+            return answer;
+        }
+
+        bool RuleHolds(JObject rule, int battleID)
+        {
+            int ruleBattle = (int?)rule["battleID"] ?? 0;
+            int ruleZone = (int?)rule["zoneID"] ?? 0;
+            return (ruleBattle == 0 || ruleBattle == battleID) && (ruleZone == 0 || ruleZone == ((int?)FindBattle(battleID)?["zoneID"] ?? 0));
+        }
+
+        // ---- leaderboards: a leaderboard event ranks the kept accounts by their progress in the
+        // progression events that share its linking id; guilds are ranked by their members' points.
+
+        long PointsOf(Player p, string leaderboardID)
+        {
+            JObject schedule = ScheduleOf(leaderboardID);
+            if (schedule == null)
+            {
+                return 0;
+            }
+            return Linked((string)schedule["linkingId"], "ProgressionEvent")
+                .Sum(pe => p.eventProgress.TryGetValue(pe, out EventProgressRecord r) ? r.personal : 0);
+        }
+
+        // A leaderboard event by its own id or by the id of an event linked to it.
+        string LeaderboardID(string id)
+        {
+            if (DataSet("LeaderboardEvent")[id ?? string.Empty] != null)
+            {
+                return id;
+            }
+            JObject schedule = ScheduleOf(id);
+            return schedule == null ? null : Linked((string)schedule["linkingId"], "LeaderboardEvent").FirstOrDefault();
+        }
+
+        List<JObject> Ranked(string leaderboardID)
+        {
+            var rows = Store.Players.Select(p => new { p, points = PointsOf(p, leaderboardID) })
+                .Where(x => x.points > 0).OrderByDescending(x => x.points).ThenBy(x => x.p.userID).ToList();
+            var accountLevels = ((Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject()).Properties().Select(pr => pr.Value).ToList();
+            return rows.Select((x, i) => new JObject
+            {
+                ["userID"] = x.p.userID,
+                ["username"] = x.p.username,
+                ["level"] = accountLevels.Where(l => (long)l["exp"] <= x.p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max(),
+                ["avatarID"] = x.p.avatarClassID,
+                ["points"] = x.points,
+                ["rank"] = i + 1,
+                ["index"] = i,
+            }).ToList();
+        }
+
+        [Message("event.getLeaderboard")]
+        [Message("event.getLeaderboardInUserRange")]
+        JObject GetEventLeaderboard(JObject msg)
+        {
+            string id = LeaderboardID((string)msg["eventID"]);
+            if (id == null)
+            {
+                return Fail("no leaderboard event " + (string)msg["eventID"]);
+            }
+            int start = Math.Max(0, (int?)msg["startIndex"] ?? 0);
+            var answer = Ok();
+            answer["users"] = new JArray(Ranked(id).Skip(start).Take(100));
+            return answer;
+        }
+
+        // No guild is kept by this stand-in's events: the guild boards list none.
+        [Message("event.getLeaderboardGuild")]
+        [Message("event.getLeaderboardGuildInUserRange")]
+        JObject GetEventGuildLeaderboard(JObject msg)
+        {
+            if (LeaderboardID((string)msg["eventID"]) == null)
+            {
+                return Fail("no leaderboard event " + (string)msg["eventID"]);
+            }
+            var answer = Ok();
+            answer["guilds"] = new JArray();
+            return answer;
+        }
+
+        JObject Ranking(string leaderboardID, string kind)
+        {
+            JObject mine = kind == "personal" ? Ranked(leaderboardID).FirstOrDefault(u => (int)u["userID"] == P.userID) : null;
+            bool rewarded = mine != null && Rows("LeaderboardEventReward").Any(r => (string)r["leaderboardEventID"] == leaderboardID && (string)r["type"] == kind
+                && (int)r["startRank"] <= (int)mine["rank"] && (int)r["endRank"] >= (int)mine["rank"]);
+            return new JObject
+            {
+                ["points"] = mine == null ? 0 : (long)mine["points"],
+                ["rank"] = mine == null ? 0 : (int)mine["rank"],
+                ["isRanked"] = rewarded,
+                ["collected"] = P.leaderboardCollected.TryGetValue(leaderboardID, out List<string> got) && got.Contains(kind),
+            };
+        }
+
+        [Message("event.getLeaderboardRanking")]
+        [Message("event.getLeaderboardPointsAndRank")]
+        JObject GetLeaderboardRanking(JObject msg)
+        {
+            string id = LeaderboardID((string)msg["eventID"]);
+            if (id == null)
+            {
+                return Fail("no leaderboard event " + (string)msg["eventID"]);
+            }
+            var answer = Ok();
+            answer["userRanking"] = Ranking(id, "personal");
+            answer["guildRanking"] = Ranking(id, "guild");
+            answer["rank_info"] = answer["userRanking"].DeepClone();
+            answer["guild_points"] = 0;
+            answer["guild_rank"] = 0;
+            return answer;
+        }
+
+        [Message("event.collectPersonalLeaderboardReward")]
+        JObject CollectPersonalLeaderboardReward(JObject msg)
+        {
+            return CollectLeaderboardReward((string)msg["eventID"], "personal");
+        }
+
+        [Message("event.collectGuildLeaderboardReward")]
+        JObject CollectGuildLeaderboardReward(JObject msg)
+        {
+            return CollectLeaderboardReward((string)msg["eventID"], "guild");
+        }
+
+        // A rank's reward, once the leaderboard's main phase is over.
+        JObject CollectLeaderboardReward(string eventID, string kind)
+        {
+            string id = LeaderboardID(eventID);
+            if (id == null)
+            {
+                return Fail("no leaderboard event " + eventID);
+            }
+            if (PhaseOf(ScheduleOf(id)) != "post")
+            {
+                return Fail("leaderboard " + id + " is not over");
+            }
+            JObject ranking = Ranking(id, kind);
+            if (!(bool)ranking["isRanked"] || (bool)ranking["collected"])
+            {
+                return Fail((bool)ranking["collected"] ? "already collected" : "no " + kind + " rank with a reward");
+            }
+            JToken reward = Rows("LeaderboardEventReward").First(r => (string)r["leaderboardEventID"] == id && (string)r["type"] == kind
+                && (int)r["startRank"] <= (int)ranking["rank"] && (int)r["endRank"] >= (int)ranking["rank"]);
+            if (!P.leaderboardCollected.ContainsKey(id))
+            {
+                P.leaderboardCollected[id] = new List<string>();
+            }
+            P.leaderboardCollected[id].Add(kind);
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            GiveRewardItem((int)reward["itemID"], 1, itemsAdded, unitsAdded);
+            return WithRewards(Ok(), itemsAdded, unitsAdded);
+        }
+
+        [Message("event.getGuildUserPoints")]
+        JObject GetGuildUserPoints(JObject msg)
+        {
+            return Fail("no guild " + (int?)msg["guildID"] + " kept for events");
+        }
+
+        // ---- dice: a die of the current dice event (DiceEventItem) is spent and puts a random owned
+        // hero, not already in the team, in the slot.
+
+        [Message("event.diceRollHero")]
+        JObject DiceRollHero(JObject msg)
+        {
+            int dieItem = (int)msg["usedItemID"];
+            int slot = (int)msg["slot"];
+            bool current = Rows("DiceEvent").Any(d => PhaseOf(ScheduleOf((string)d["id"])) == "main"
+                && (d["itemIDs"] ?? new JArray()).Any(i => (int?)DataSet("DiceEventItem")[(string)i]?["itemID"] == dieItem));
+            if (!current)
+            {
+                return Fail("item " + dieItem + " is no die of a current dice event");
+            }
+            if (!P.items.TryGetValue(dieItem, out int have) || have < 1)
+            {
+                return Fail("not enough of " + dieItem);
+            }
+            var taken = new HashSet<int>(msg["selectedUnitIDs"]?.ToObject<int[]>() ?? new int[0]);
+            foreach (var kv in P.rolledHeroes.Where(kv => kv.Key != slot))
+            {
+                taken.Add(kv.Value[0]);
+            }
+            var pool = P.units.Keys.Where(u => !taken.Contains(u)).ToList();
+            if (pool.Count == 0)
+            {
+                return Fail("no hero left to roll");
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            ChangeItem(dieItem, -1, itemsAdded);
+            int unitID = pool[random.Next(pool.Count)];
+            P.rolledHeroes[slot] = new[] { unitID, dieItem };
+            var answer = Ok();
+            answer["unitID"] = unitID;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            return answer;
+        }
+
+        [Message("event.clearRolledHeroes")]
+        JObject ClearRolledHeroes(JObject msg)
+        {
+            P.rolledHeroes.Clear();
+            return Ok();
+        }
+
+        [Message("event.clearRolledHeroSlot")]
+        JObject ClearRolledHeroSlot(JObject msg)
+        {
+            P.rolledHeroes.Remove((int)msg["slot"]);
+            return Ok();
+        }
+
+        // ---- raids: each player's team for each titan phase of the raid, changeable until the titan
+        // reaches that phase; the phase is the one the raid's progression (everyone's damage) is in.
+
+        string TitanPhase(string raidID)
+        {
+            JObject schedule = ScheduleOf(raidID);
+            string pe = schedule == null ? null : Linked((string)schedule["linkingId"], "ProgressionEvent").FirstOrDefault();
+            long shared = pe == null ? 0 : Store.Players.Sum(pl => pl.eventProgress.TryGetValue(pe, out EventProgressRecord r) ? r.personal : 0);
+            var phases = Rows("RaidEventPhase").Where(ph => (string)ph["eventID"] == raidID)
+                .Select(ph => new { name = (string)ph["phase"], need = (long?)DataSet("ProgressionEventGoal")[(string)ph["progressionEventGoalID"] ?? string.Empty]?["requiredCount"] ?? 0 })
+                .OrderBy(ph => ph.need).ToList();
+            return phases.Count == 0 ? "Invalid" : (phases.FirstOrDefault(ph => shared < ph.need) ?? phases.Last()).name;
+        }
+
+        static readonly string[] TitanPhases = { "Invalid", "Dormant", "Passive", "Awoken", "Enraged" };
+
+        JObject RaidEventData(string raidID)
+        {
+            var teams = new JObject();
+            foreach (Player p in Store.Players)
+            {
+                if (!p.raidTeams.TryGetValue(raidID, out Dictionary<string, int[]> byPhase))
+                {
+                    continue;
+                }
+                foreach (var kv in byPhase)
+                {
+                    var phaseTeams = teams[kv.Key] as JObject ?? new JObject();
+                    teams[kv.Key] = phaseTeams;
+                    phaseTeams[p.userID.ToString()] = new JArray(kv.Value.Where(p.units.ContainsKey).Select(u => new JObject
+                    {
+                        ["userID"] = p.userID,
+                        ["unitID"] = u,
+                        ["classID"] = p.units[u].classID,
+                        ["rank"] = p.units[u].rank,
+                        ["exp"] = p.units[u].exp,
+                        ["unitKeys"] = JObject.FromObject(p.units[u].unitKeys),
+                        ["userName"] = p.username,
+                        ["avatarID"] = p.avatarClassID,
+                    }));
+                }
+            }
+            string phase = TitanPhase(raidID);
+            int next = Store.Players.Where(p => p.userID != P.userID && p.raidTeams.TryGetValue(raidID, out var t) && t.ContainsKey(phase)).Select(p => p.userID).FirstOrDefault();
+            JObject mine = Ranked(LeaderboardID(raidID) ?? string.Empty).FirstOrDefault(u => (int)u["userID"] == P.userID);
+            return new JObject
+            {
+                ["eventID"] = raidID,
+                ["personalRank"] = mine == null ? 0 : (int)mine["rank"],
+                ["guildRank"] = 0,
+                ["boost"] = new JObject { ["eventID"] = raidID, ["currentLevel"] = 0, ["lastLevelTSAsUnixTimestamp"] = 0 },
+                ["teams"] = teams,
+                ["votes"] = new JArray(Store.State.raidVotes.Where(v => (string)v["eventID"] == raidID)),
+                ["nextTeamUserID"] = next,
+                ["teamSkipsLeft"] = 0,
+                ["teamSkipCost"] = 0,
+            };
+        }
+
+        JObject RaidAnswer(string raidID)
+        {
+            if (raidID == null || DataSet("RaidEvent")[raidID] == null)
+            {
+                return Fail("no raid event " + raidID);
+            }
+            var answer = Ok();
+            answer["raidEventData"] = new JObject { [raidID] = RaidEventData(raidID) };
+            return answer;
+        }
+
+        [Message("raidevent.getEventData")]
+        [Message("raidevent.getGuildTeams")]
+        [Message("raidevent.getGuildBoost")]
+        [Message("raidevent.getVotes")]
+        JObject GetRaidEventData(JObject msg)
+        {
+            return RaidAnswer((string)msg["eventID"]);
+        }
+
+        [Message("raidevent.updateUserTeam")]
+        JObject UpdateRaidTeam(JObject msg)
+        {
+            string raidID = (string)msg["eventID"];
+            string phase = (string)msg["phase"];
+            int[] unitIDs = msg["unitIDs"]?.ToObject<int[]>() ?? new int[0];
+            JToken raid = raidID == null ? null : DataSet("RaidEvent")[raidID];
+            if (raid == null)
+            {
+                return Fail("no raid event " + raidID);
+            }
+            string state = PhaseOf(ScheduleOf(raidID));
+            if (Array.IndexOf(TitanPhases, phase) < 1 || !(state == "pre" || (state == "main" && Array.IndexOf(TitanPhases, TitanPhase(raidID)) < Array.IndexOf(TitanPhases, phase))))
+            {
+                return Fail("the team for " + phase + " can no longer be changed");
+            }
+            if (unitIDs.Any(u => !P.units.ContainsKey(u)) || unitIDs.Distinct().Count() != unitIDs.Length || unitIDs.Length > ((int?)raid["UserDonatedHeroes"] ?? 4))
+            {
+                return Fail("heroes not owned or too many");
+            }
+            if (!P.raidTeams.ContainsKey(raidID))
+            {
+                P.raidTeams[raidID] = new Dictionary<string, int[]>();
+            }
+            P.raidTeams[raidID][phase] = unitIDs;
+            Store.State.raidVotes.RemoveAll(v => (string)v["eventID"] == raidID && (string)v["phase"] == phase && (int)v["votedForUserID"] == P.userID);
+            return RaidAnswer(raidID);
+        }
+
+        [Message("raidevent.castVote")]
+        JObject CastRaidVote(JObject msg)
+        {
+            string raidID = (string)msg["eventID"];
+            string phase = (string)msg["phase"];
+            int votedFor = (int)msg["votedForUserID"];
+            Player other = Store.Find(votedFor);
+            if (other == null || !other.raidTeams.TryGetValue(raidID ?? string.Empty, out var t) || !t.ContainsKey(phase ?? string.Empty))
+            {
+                return Fail("no team of " + votedFor + " for " + phase);
+            }
+            Store.State.raidVotes.RemoveAll(v => (string)v["eventID"] == raidID && (string)v["phase"] == phase && (int)v["voterUserID"] == P.userID && (int)v["votedForUserID"] == votedFor);
+            Store.State.raidVotes.Add(new JObject
+            {
+                ["guildID"] = 0,
+                ["eventID"] = raidID,
+                ["phase"] = phase,
+                ["voterUserID"] = P.userID,
+                ["votedForUserID"] = votedFor,
+                ["vote"] = Math.Max(-1, Math.Min(1, (int)msg["vote"])),
+            });
+            return RaidAnswer(raidID);
+        }
+
+        // The raid's data has no boost tiers or team skips: neither can be used.
+        [Message("raidevent.useBoostItem")]
+        JObject UseRaidBoostItem(JObject msg)
+        {
+            return Fail("raid " + (string)msg["eventID"] + " has no boost tiers");
+        }
+
+        [Message("raidevent.skipTeam")]
+        JObject SkipRaidTeam(JObject msg)
+        {
+            return Fail("no team skips left");
+        }
+
+        // ---- personal events: the schedule entries whose linking id names the personal event
+        // (GSPersonalEvent), for the player from the first time it was asked, lasting their
+        // personalDurationHours.
+
+        [Message("village.getPersonalEventSchedule")]
+        JObject GetPersonalEventSchedule(JObject msg)
+        {
+            string id = (string)msg["personalEventID"];
+            if (id == null || DataSet("PersonalEvent")[id] == null)
+            {
+                return Fail("no personal event " + id);
+            }
+            if (!P.personalEvents.TryGetValue(id, out long started))
+            {
+                started = PlayerStore.Now();
+                P.personalEvents[id] = started;
+            }
+            var schedule = new JObject();
+            foreach (JObject entry in Schedule().Where(s => (bool?)s["isPersonal"] == true && (string)s["linkingId"] == id))
+            {
+                var mine = (JObject)entry.DeepClone();
+                DateTime start = DateTimeOffset.FromUnixTimeSeconds(started).UtcDateTime;
+                mine["start"] = start;
+                mine["end"] = start.AddHours((double?)entry["personalDurationHours"] ?? 0);
+                schedule[(string)entry["id"]] = mine;
+            }
+            var answer = Ok();
+            answer["personalEventSchedule"] = schedule;
+            return answer;
+        }
+    }
+}
