@@ -3,9 +3,10 @@
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
 //   | wait <seconds> | quit
+// click taps the screen there: on a button it presses it, elsewhere (an input blocker...) it is a bare tap.
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
-// one of the object's components, with no argument or one of a basic type or enum; <object>#n picks the
-// n-th of several objects of that name (list order).
+// one of the object's components, with no argument or one of a basic type or enum. <name>#n picks the n-th
+// of several objects of that name (list order), for click and call.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
 // them are still pending; a scene object whose component isn't built says so on the console.
 using System;
@@ -17,7 +18,8 @@ public static class Program
 {
     const float FRAME = 1f / 30f;
 
-    // Scene name -> its root objects, each "object name: component, component".
+    // Scene name -> its root objects, each "object name: component, component" ("parent/object name: ..." for a
+    // child of a root made before it).
     static readonly (string scene, string[] roots)[] Scenes =
     {
         ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
@@ -26,7 +28,8 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        // MenuManager's children are the village's own menus, by menu type name.
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "AlertManager: AlertManager", "RewardTooltip: RewardTooltip", "MenuManager/Menu_RewardSequence: RewardSequenceScreen" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -70,8 +73,15 @@ public static class Program
                     break;
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
-                    if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
-                    else { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    var spot = button == null ? StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.gameObject.name == Arg(parts, 1)) : null;
+                    if (button == null && spot == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
+                    else
+                    {
+                        StandIn.Tap();
+                        try { if (button != null) button.Press(); else Console.WriteLine("tapped " + spot.name); }
+                        catch (Exception e) { Debug.LogException(e); } // as Unity logs a handler's exception
+                        StandIn.Run(0.5f, FRAME);
+                    }
                     break;
                 case "call":
                     var rest = Arg(parts, 2).Split(' ', 2);
@@ -96,7 +106,9 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var go = new GameObject(name);
+        var slash = name.IndexOf('/');
+        var go = new GameObject(name.Substring(slash + 1));
+        if (slash > 0) go.transform.SetParent(GameObject.Find(name.Substring(0, slash)).transform, false);
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game");
@@ -105,10 +117,12 @@ public static class Program
         }
     }
 
-    // A button or input by its object's name, or a button by the text on it.
+    // A button or input by its object's name (name#n: the n-th of that name), or a button by the text on it.
     static T Find<T>(string name) where T : Component
     {
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
+        var hash = name.LastIndexOf('#');
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth)) return all.Where(c => c.gameObject.name == name.Substring(0, hash)).Skip(nth - 1).FirstOrDefault();
         return all.FirstOrDefault(c => c.gameObject.name == name)
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
     }

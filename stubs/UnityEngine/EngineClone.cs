@@ -236,12 +236,14 @@ namespace UnityEngine
             if (!File.Exists(file)) return;
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
-        // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
-        // same for a child object of that name (a blank reference's object is named after its field).
+        // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
+        // same for a child object of that name (a blank reference's object is named after its field), and
+        // {"activeSelf": false} for an object saved inactive.
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
+                if (p.Name == "activeSelf") { g.selfActive = (bool)p.Value; continue; }
                 if (p.Name.StartsWith("/"))
                 {
                     var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
@@ -251,7 +253,7 @@ namespace UnityEngine
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
                 {
-                    JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                    if (((Newtonsoft.Json.Linq.JObject)p.Value).Count > 0) JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
                     FillEntries(c);
                 }
             }

@@ -1,4 +1,4 @@
-// Stands in for Unity's device and settings classes: Input (no input device: nothing pressed, no touches),
+// Stands in for Unity's device and settings classes: Input (no input device: nothing pressed, no touches but the host's taps),
 // Physics (no colliders, so no hits), SystemInfo, QualitySettings, RenderSettings, LightmapSettings, Gizmos,
 // Graphics, TouchScreenKeyboard, Caching (nothing cached) and LayerMask. They keep what is set.
 using System;
@@ -14,7 +14,9 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static int touchCount => 0;
         public static bool GetMouseButton(int button) => false;
-        public static bool GetMouseButtonDown(int button) => false;
+        // A tap (StandIn.Tap) is the primary button going down on the next frame.
+        internal static int tapFrame = -1;
+        public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == tapFrame;
         public static bool GetMouseButtonUp(int button) => false;
         public static bool GetKey(KeyCode key) => false;
         public static bool GetKey(string name) => false;

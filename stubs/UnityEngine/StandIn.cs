@@ -5,12 +5,14 @@
 //   StandIn.RegisterPrefab(name, comps) - the game components (class names) that a prefab or asset of that name holds,
 //                                         beside the one whose class has the prefab's name.
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
-//                                         methods before and after it as their load type says.
+//                                         methods before and after it as their load type says (and makes the
+//                                         Windows code pages available, as the player's runtime has them).
 //   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
 //   StandIn.RunFrame(dt)                - one frame: time advances by dt seconds (scaled by Time.timeScale); while an
 //                                         HTTP request is in flight the frame waits for it up to dt (at most 0.1 s) in
 //                                         real time, so that game time doesn't run ahead of the network.
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
+//   StandIn.Tap()                       - a touch on the screen: Input.GetMouseButtonDown(0) holds on the next frame.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
 //                                         as a scene would have filled them (two levels deep), then the
@@ -34,6 +36,7 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params string[] components) => Engine.prefabs[name] = components;
         public static void LoadFirstScene(string name)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); // the player's runtime has the Windows code pages
             Engine.RunInitializeOnLoad(false);
             SceneManager.LoadNow(name, LoadSceneMode.Single);
             Engine.RunInitializeOnLoad(true);
@@ -50,6 +53,7 @@ namespace UnityEngine
             for (float t = 0; t < seconds - 1e-6f; t += deltaTime) { Engine.RunFrame(Math.Min(deltaTime, seconds - t)); frames++; }
             return frames;
         }
+        public static void Tap() => Input.tapFrame = Time.frameCount + 1;
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
         public static T Fill<T>(T component) where T : Component { Engine.Fill(component); Engine.ApplyPrefabData(component.gameObject, component.gameObject.name); return component; }
     }
