@@ -536,13 +536,27 @@ namespace GameServer
                     }));
                 }
             }
+            // The player's own team for each titan phase has the raid's UserDonatedHeroes slots (null
+            // where empty), which the team select fills.
+            int slots = (int?)DataSet("RaidEvent")[raidID]?["UserDonatedHeroes"] ?? 0;
+            foreach (string titanPhase in TitanPhases.Skip(1))
+            {
+                var phaseTeams = teams[titanPhase] as JObject ?? new JObject();
+                teams[titanPhase] = phaseTeams;
+                var mine = phaseTeams[P.userID.ToString()] as JArray ?? new JArray();
+                while (mine.Count < slots)
+                {
+                    mine.Add(JValue.CreateNull());
+                }
+                phaseTeams[P.userID.ToString()] = mine;
+            }
             string phase = TitanPhase(raidID);
             int next = Store.Players.Where(p => p.userID != P.userID && p.raidTeams.TryGetValue(raidID, out var t) && t.ContainsKey(phase)).Select(p => p.userID).FirstOrDefault();
-            JObject mine = Ranked(LeaderboardID(raidID) ?? string.Empty).FirstOrDefault(u => (int)u["userID"] == P.userID);
+            JObject ranked = Ranked(LeaderboardID(raidID) ?? string.Empty).FirstOrDefault(u => (int)u["userID"] == P.userID);
             return new JObject
             {
                 ["eventID"] = raidID,
-                ["personalRank"] = mine == null ? 0 : (int)mine["rank"],
+                ["personalRank"] = ranked == null ? 0 : (int)ranked["rank"],
                 ["guildRank"] = 0,
                 ["boost"] = new JObject { ["eventID"] = raidID, ["currentLevel"] = 0, ["lastLevelTSAsUnixTimestamp"] = 0 },
                 ["teams"] = teams,
