@@ -2,7 +2,7 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, fills the raid event cache, then hands it
+// currencies, items, keys and heroes up to what the response says, fills the raid event cache, then hands it
 // to the callers.
 public class ServerResponder
 {
@@ -34,6 +34,21 @@ public class ServerResponder
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
                 }
+            }
+            // New heroes join the player's units as LoginManager builds them.
+            if (response.unitsAdded != null)
+            {
+                var added = new System.Collections.Generic.List<Character>();
+                foreach (var unit in response.unitsAdded)
+                {
+                    Character character = Character.FromCharacter(GSCharacter.ByClassID(unit.Value.classID), unit.Value.exp, unit.Value.rank, unit.Key, null, unit.Value.unitKeys);
+                    if (character != null)
+                    {
+                        user.units[unit.Key] = character;
+                        added.Add(character);
+                    }
+                }
+                UnitManager.UnitsAdded(added.ToArray(), source);
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -8,6 +8,19 @@ public static class UnitManager
 	// Raised with only the heroes that were added.
 	public static event unitsUpdated OnNewUnitsAdded;
 
+	// The heroes just added to the player's units.
+	public static void UnitsAdded(Character[] newUnits, string source)
+	{
+		if (OnNewUnitsAdded != null)
+		{
+			OnNewUnitsAdded(newUnits, source);
+		}
+		if (OnUnitsUpdate != null && BlitzHelper.currentUser != null)
+		{
+			OnUnitsUpdate(BlitzHelper.currentUser.units.Values.ToArray(), source);
+		}
+	}
+
 	public static void removeUnit(int unitID, string source)
 	{
 		if (BlitzHelper.currentUser == null || !BlitzHelper.currentUser.units.Remove(unitID))

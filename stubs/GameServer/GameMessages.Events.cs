@@ -30,6 +30,10 @@ namespace GameServer
         public Dictionary<int, int[]> rolledHeroes = new Dictionary<int, int[]>();
         // Personal event id -> when its window started.
         public Dictionary<string, long> personalEvents = new Dictionary<string, long>();
+        // Bounty event id -> the enemies defeated in won battles while it ran; its rewards taken
+        // (goal ids, "world").
+        public Dictionary<string, int> bountyKills = new Dictionary<string, int>();
+        public Dictionary<string, List<string>> bountyCollected = new Dictionary<string, List<string>>();
     }
 
     public partial class ServerState
@@ -276,6 +280,14 @@ namespace GameServer
                     }
                 }
             }
+            if (won)
+            {
+                int defeated = msg["defeatedUnitIDs"]?.Count() ?? 0;
+                foreach (string bounty in Rows("BountyEvent").Select(b => (string)b["id"]).Where(b => PhaseOf(ScheduleOf(b)) == "main"))
+                {
+                    P.bountyKills[bounty] = (P.bountyKills.TryGetValue(bounty, out int k) ? k : 0) + defeated;
+                }
+            }
             P.rolledHeroes.Clear();
             if (changed.Count > 0)
             {
@@ -289,6 +301,56 @@ namespace GameServer
             int ruleBattle = (int?)rule["battleID"] ?? 0;
             int ruleZone = (int?)rule["zoneID"] ?? 0;
             return (ruleBattle == 0 || ruleBattle == battleID) && (ruleZone == 0 || ruleZone == ((int?)FindBattle(battleID)?["zoneID"] ?? 0));
+        }
+
+        // ---- bounties: a goal's reward once the player's kills reach it, the world reward once
+        // everyone's kills reach the event's worldGoalNumber; each once.
+
+        [Message("event.collectBountyEventGoalRewards")]
+        JObject CollectBountyGoalReward(JObject msg)
+        {
+            string eventID = (string)msg["eventID"];
+            JToken goal = DataSet("BountyEventGoal")[(string)msg["goalID"] ?? string.Empty];
+            if (goal == null || (string)goal["bountyEventID"] != eventID)
+            {
+                return Fail("no goal " + (string)msg["goalID"] + " in bounty " + eventID);
+            }
+            int kills = P.bountyKills.TryGetValue(eventID, out int k) ? k : 0;
+            return CollectBounty(eventID, (string)goal["id"], kills, (int)goal["killsRequired"], (int)goal["rewardItemID"]);
+        }
+
+        [Message("event.collectBountyEventWorldRewards")]
+        JObject CollectBountyWorldReward(JObject msg)
+        {
+            string eventID = (string)msg["eventID"];
+            JToken bounty = DataSet("BountyEvent")[eventID ?? string.Empty];
+            if (bounty == null)
+            {
+                return Fail("no bounty event " + eventID);
+            }
+            int kills = Store.Players.Sum(p => p.bountyKills.TryGetValue(eventID, out int k) ? k : 0);
+            return CollectBounty(eventID, "world", kills, (int)bounty["worldGoalNumber"], (int)bounty["worldGoalItemID"]);
+        }
+
+        JObject CollectBounty(string eventID, string what, int kills, int required, int rewardItemID)
+        {
+            if (!P.bountyCollected.ContainsKey(eventID))
+            {
+                P.bountyCollected[eventID] = new List<string>();
+            }
+            if (P.bountyCollected[eventID].Contains(what))
+            {
+                return Fail(what + " of " + eventID + " already collected");
+            }
+            if (kills < required)
+            {
+                return Fail(what + " of " + eventID + " not reached: " + kills + " of " + required);
+            }
+            P.bountyCollected[eventID].Add(what);
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            GiveRewardItem(rewardItemID, 1, itemsAdded, unitsAdded);
+            return WithRewards(Ok(), itemsAdded, unitsAdded);
         }
 
         // ---- leaderboards: a leaderboard event ranks the kept accounts by their progress in the
