@@ -28,6 +28,7 @@ public sealed class GameRun : IDisposable
         Environment.SetEnvironmentVariable("STANDIN_PLAYERPREFS", Path.Combine(Temp, "prefs.json"));
         Environment.SetEnvironmentVariable("STANDIN_PERSISTENT", Path.Combine(Temp, "persistent"));
         Environment.SetEnvironmentVariable("STANDIN_PREFABS", Path.Combine(DataDir(), "prefabs"));
+        Environment.SetEnvironmentVariable("GAME_RESOURCES", Path.Combine(DataDir(), "Resources"));
         Environment.SetEnvironmentVariable("GAMESERVER_STATE", Path.Combine(Temp, "server.json"));
 
         // The server thread ends with the test process.
