@@ -18,8 +18,7 @@ public static class Program
 {
     const float FRAME = 1f / 30f;
 
-    // Scene name -> its root objects, each "object name: component, component" ("parent/object name: ..." for a
-    // child of a root made before it).
+    // Scene name -> its root objects, each "object name: component, component".
     static readonly (string scene, string[] roots)[] Scenes =
     {
         ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
@@ -28,8 +27,22 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        // MenuManager's children are the village's own menus, by menu type name.
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "AlertManager: AlertManager", "RewardTooltip: RewardTooltip", "MenuManager/Menu_RewardSequence: RewardSequenceScreen" }),
+        // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
+        // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "RewardTooltip: RewardTooltip",
+            "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
+            "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
+            "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
+            "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
+            "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
+            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon" }),
+    };
+
+    // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
+    static readonly (string component, string field, string enumType)[] Slots =
+    {
+        ("VillageManager", "m_GameMenus", "VillageManager+MenuType"),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -73,15 +86,15 @@ public static class Program
                     break;
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
-                    var spot = button == null ? StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.gameObject.name == Arg(parts, 1)) : null;
-                    if (button == null && spot == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
-                    else
+                    if (button != null)
                     {
                         StandIn.Tap();
-                        try { if (button != null) button.Press(); else Console.WriteLine("tapped " + spot.name); }
+                        try { button.Press(); }
                         catch (Exception e) { Debug.LogException(e); } // as Unity logs a handler's exception
                         StandIn.Run(0.5f, FRAME);
                     }
+                    else if (Tap(Arg(parts, 1))) StandIn.Run(0.5f, FRAME);
+                    else Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     break;
                 case "call":
                     var rest = Arg(parts, 2).Split(' ', 2);
@@ -106,14 +119,27 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        var slash = name.IndexOf('/');
-        var go = new GameObject(name.Substring(slash + 1));
-        if (slash > 0) go.transform.SetParent(GameObject.Find(name.Substring(0, slash)).transform, false);
-        foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
+        var types = root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).ToArray();
+        if (name.Contains('/'))
+        {
+            var (parent, prefab) = (name.Split('/')[0], name.Split('/')[1]);
+            StandIn.RegisterPrefab(prefab, types);
+            var child = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), StandIn.RootObjects(true).First(r => r.name == parent).transform);
+            child.name = prefab;
+            child.SetActive(false);
+            return;
+        }
+        var go = new GameObject(name);
+        foreach (var typeName in types)
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            foreach (var slot in Slots.Where(x => x.component == typeName))
+            {
+                var f = type.GetField(slot.field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                f.SetValue(go.GetComponent(type), Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(Type.GetType(slot.enumType + ", Game")).Length));
+            }
         }
     }
 
@@ -125,6 +151,31 @@ public static class Program
         if (hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth)) return all.Where(c => c.gameObject.name == name.Substring(0, hash)).Skip(nth - 1).FirstOrDefault();
         return all.FirstOrDefault(c => c.gameObject.name == name)
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click; on any
+    // other object just the touch (Input's primary button down on the next frame).
+    static bool Tap(string name)
+    {
+        var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
+        StandIn.Tap();
+        if (target == null)
+        {
+            // elsewhere (an input blocker, a backdrop) a touch is only the touch
+            var spot = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.gameObject.name == name);
+            if (spot != null) Console.WriteLine("tapped " + name);
+            return spot != null;
+        }
+        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        try
+        {
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerDownHandler>().ToArray()) c.OnPointerDown(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerUpHandler>().ToArray()) c.OnPointerUp(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().ToArray()) c.OnPointerClick(data);
+        }
+        catch (Exception e) { Debug.LogException(e); }
+        return true;
     }
 
     static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));

@@ -44,17 +44,10 @@ namespace GameServer
 
     public partial class GameMessages
     {
-        const string GS = "bundles/menus/gsbindata/";
-        const long Day = 24 * 60 * 60;
-
+        // A gsbindata set by name (GS, Day and Rows are the dungeons' and guilds' helpers).
         JObject DataSet(string name)
         {
             return Store.ReadData(GS + name + ".json") as JObject ?? new JObject();
-        }
-
-        IEnumerable<JObject> Rows(string name)
-        {
-            return DataSet(name).Properties().Select(p => p.Value).OfType<JObject>();
         }
 
         // ---- the schedule: an entry is current while now lies in its main phase; a personal entry's
@@ -296,7 +289,7 @@ namespace GameServer
             return answer;
         }
 
-        bool RuleHolds(JObject rule, int battleID)
+        bool RuleHolds(JToken rule, int battleID)
         {
             int ruleBattle = (int?)rule["battleID"] ?? 0;
             int ruleZone = (int?)rule["zoneID"] ?? 0;
@@ -382,12 +375,11 @@ namespace GameServer
         {
             var rows = Store.Players.Select(p => new { p, points = PointsOf(p, leaderboardID) })
                 .Where(x => x.points > 0).OrderByDescending(x => x.points).ThenBy(x => x.p.userID).ToList();
-            var accountLevels = ((Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject()).Properties().Select(pr => pr.Value).ToList();
             return rows.Select((x, i) => new JObject
             {
                 ["userID"] = x.p.userID,
                 ["username"] = x.p.username,
-                ["level"] = accountLevels.Where(l => (long)l["exp"] <= x.p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max(),
+                ["level"] = AccountLevel(x.p),
                 ["avatarID"] = x.p.avatarClassID,
                 ["points"] = x.points,
                 ["rank"] = i + 1,

@@ -4,8 +4,8 @@
 // and filling a component's serialized reference fields with blank objects of their declared type
 // (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
 // that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
-// name to its serialized fields ("/child" keys the same for a child object), applied when the prefab is handed
-// out, as Unity deserializes a prefab.
+// name to its serialized fields ("/child" keys the same for a child object; a reference given by a prefab's name),
+// applied when the prefab is handed out, as Unity deserializes a prefab.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -154,6 +154,14 @@ namespace UnityEngine
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
                 var cur = f.GetValue(c);
+                // An array of references sized by its initialiser holds, in a scene, an object in each slot.
+                if (cur is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
+                    for (int i = 0; i < arr.Length; i++)
+                        if (Object.IsNull(arr.GetValue(i) as Object) && Blank(f.FieldType.GetElementType(), f.Name + i, c.go) is object e)
+                        {
+                            if (depth < FillDepth && e is Component ec && !(ec is Transform)) Fill(ec, depth + 1);
+                            arr.SetValue(e, i);
+                        }
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
                 if (f.FieldType.IsValueType) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
@@ -170,6 +178,14 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
+                // A component field named "...Prefab" is a prefab reference: that prefab's component, not a scene object
+                // (the prefab the field names, "guildMemberModifyPrefab", else the prefab of the field's type).
+                if (name.EndsWith("Prefab") && prefabFills == 0 && ft != typeof(Transform))
+                {
+                    if (PrefabFor(name)?.GetComponent(ft) is Component pc) return pc;
+                    prefabFills++;
+                    try { return MakePrefab(ft.Name, ft).GetComponent(ft); } finally { prefabFills--; }
+                }
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
                 if (typeof(UI.Selectable).IsAssignableFrom(ft)) AddComponent(ch, typeof(UI.Image)); // a UI button carries its Image (its target graphic)
@@ -184,7 +200,8 @@ namespace UnityEngine
             return null;
         }
         // A GameObject field named after one of the game's components or a registered prefab ("loadingManager",
-        // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further).
+        // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further); so is a component
+        // field named "<component>Prefab".
         static int prefabFills;
         static GameObject PrefabFor(string field)
         {
@@ -238,23 +255,74 @@ namespace UnityEngine
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
         // same for a child object of that name (a blank reference's object is named after its field), and
-        // {"activeSelf": false} for an object saved inactive.
+        // {"active": false} for an object that the prefab holds inactive.
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
-                if (p.Name == "activeSelf") { g.selfActive = (bool)p.Value; continue; }
+                if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
                 if (p.Name.StartsWith("/"))
                 {
-                    var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
+                    // the nearest object of that name (a blank reference's own object before those of its blanks)
+                    var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
+                        .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
                     if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
-                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name))
+                foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
                 {
-                    if (((Newtonsoft.Json.Linq.JObject)p.Value).Count > 0) JsonUtility.FromJsonOverwrite(p.Value.ToString(), c);
+                    ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
                     FillEntries(c);
+                }
+            }
+        }
+        // A field referring to objects is given as prefab names (a reference, or a list or array of them: those
+        // prefabs, a component field the prefab's component of its type), or as the values of objects the prefab
+        // holds: a component field as an object (applied to the object it holds, else to a new child carrying the
+        // field's type), an array of them as an array of objects (a new child each).
+        static void ApplyValues(Component c, Newtonsoft.Json.Linq.JObject values)
+        {
+            var plain = (Newtonsoft.Json.Linq.JObject)values.DeepClone();
+            var objects = new List<(FieldInfo, Newtonsoft.Json.Linq.JToken)>();
+            foreach (var f in Fields(c.GetType(), true))
+            {
+                var list = f.FieldType.IsArray || (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>));
+                var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+                if (!typeof(Object).IsAssignableFrom(et) || !(values[f.Name] is Newtonsoft.Json.Linq.JToken v)) continue;
+                plain.Remove(f.Name);
+                if (v.Type == Newtonsoft.Json.Linq.JTokenType.String || (v is Newtonsoft.Json.Linq.JArray names && names.All(x => x.Type == Newtonsoft.Json.Linq.JTokenType.String || x.Type == Newtonsoft.Json.Linq.JTokenType.Null)))
+                {
+                    var refs = (list ? v.Select(x => (string)x) : new[] { (string)v }).Select(n => n == null ? null
+                        : et == typeof(GameObject) ? MakePrefab(n, null) : (object)(MakePrefab(n, null).GetComponent(et) ?? MakePrefab(n, et).GetComponent(et))).ToArray();
+                    if (!list) { f.SetValue(c, refs[0]); continue; }
+                    var arr = Array.CreateInstance(et, refs.Length);
+                    for (int i = 0; i < refs.Length; i++) arr.SetValue(refs[i], i);
+                    f.SetValue(c, f.FieldType.IsArray ? arr : Activator.CreateInstance(f.FieldType, arr));
+                }
+                else if (typeof(Component).IsAssignableFrom(et)) objects.Add((f, v));
+            }
+            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            foreach (var (f, v) in objects)
+            {
+                var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+                if (v is Newtonsoft.Json.Linq.JObject o && !f.FieldType.IsArray)
+                {
+                    var target = f.GetValue(c) as Component;
+                    if (Object.IsNull(target)) { f.SetValue(c, target = AddComponent(Child(c.go, f.Name), elem)); Fill(target); }
+                    ApplyValues(target, o);
+                }
+                else if (v is Newtonsoft.Json.Linq.JArray a && f.FieldType.IsArray)
+                {
+                    var arr = Array.CreateInstance(elem, a.Count);
+                    for (int i = 0; i < a.Count; i++)
+                    {
+                        var ch = Child(c.go, f.Name + i);
+                        var child = typeof(Transform).IsAssignableFrom(elem) ? ch.transform : AddComponent(ch, elem);
+                        if (!(child is Transform)) { Fill(child); ApplyValues(child, (Newtonsoft.Json.Linq.JObject)a[i]); }
+                        arr.SetValue(child, i);
+                    }
+                    f.SetValue(c, arr);
                 }
             }
         }

@@ -5,8 +5,7 @@
 //   StandIn.RegisterPrefab(name, comps) - the game components (class names) that a prefab or asset of that name holds,
 //                                         beside the one whose class has the prefab's name.
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
-//                                         methods before and after it as their load type says (and makes the
-//                                         Windows code pages available, as the player's runtime has them).
+//                                         methods before and after it as their load type says.
 //   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
 //   StandIn.RunFrame(dt)                - one frame: time advances by dt seconds (scaled by Time.timeScale); while an
 //                                         HTTP request is in flight the frame waits for it up to dt (at most 0.1 s) in
@@ -15,8 +14,7 @@
 //   StandIn.Tap()                       - a touch on the screen: Input.GetMouseButtonDown(0) holds on the next frame.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
-//                                         as a scene would have filled them (two levels deep), then the
-//                                         object's scene data (data/prefabs/<object name>.json) as for a prefab.
+//                                         as a scene would have filled them (two levels deep).
 // Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
 // AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
@@ -36,7 +34,8 @@ namespace UnityEngine
         public static void RegisterPrefab(string name, params string[] components) => Engine.prefabs[name] = components;
         public static void LoadFirstScene(string name)
         {
-            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance); // the player's runtime has the Windows code pages
+            // The player's runtime has the Windows code pages (GameUtil reads text as code page 1252).
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
             Engine.RunInitializeOnLoad(false);
             SceneManager.LoadNow(name, LoadSceneMode.Single);
             Engine.RunInitializeOnLoad(true);
@@ -55,6 +54,6 @@ namespace UnityEngine
         }
         public static void Tap() => Input.tapFrame = Time.frameCount + 1;
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
-        public static T Fill<T>(T component) where T : Component { Engine.Fill(component); Engine.ApplyPrefabData(component.gameObject, component.gameObject.name); return component; }
+        public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
     }
 }
