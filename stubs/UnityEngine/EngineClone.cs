@@ -302,7 +302,7 @@ namespace UnityEngine
                 }
                 else if (typeof(Component).IsAssignableFrom(et)) objects.Add((f, v));
             }
-            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            if (plain.Count > 0) JsonUtility.FromJsonOverwrite(plain.ToString(), c); // {} only adds the component (a RectTransform takes no values)
             foreach (var (f, v) in objects)
             {
                 var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;

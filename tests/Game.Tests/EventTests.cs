@@ -20,8 +20,11 @@ public class EventTests
     [Fact]
     public void Won_battle_adds_event_progress_and_the_goal_reached_gives_its_reward()
     {
-        game.RunUntil(game.InVillage, 180);
+        game.ToVillage();
         Assert.NotNull(BlitzHelper.currentUser);
+        // ServerManager refuses more than maxMessagesInABlock messages in minMessageBlockTime (10 s): the
+        // earlier tests' messages leave that window first.
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
         ProgressionEvent harvest = ProgressionEvent.currentEvent;
         Assert.Equal("pe_harvest", harvest.id);
 
