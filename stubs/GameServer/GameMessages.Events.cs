@@ -281,12 +281,40 @@ namespace GameServer
                     P.bountyKills[bounty] = (P.bountyKills.TryGetValue(bounty, out int k) ? k : 0) + defeated;
                 }
             }
+            // A running xp event (its schedule's main phase, or the player's own window of a personal
+            // one, and one of its periods) multiplies the battle's player experience by its BattleXP.
+            double xp = ExpEventMultiplier();
+            if (won && xp > 1 && answer["userExpAdded"] is JArray gained && gained.Count > 0)
+            {
+                long extra = (long)((int)gained[0] * (xp - 1));
+                P.exp += extra;
+                answer["userExpAdded"] = new JArray { (int)gained[0] + extra };
+            }
             P.rolledHeroes.Clear();
             if (changed.Count > 0)
             {
                 answer["allProgressionEventProgress"] = changed;
             }
             return answer;
+        }
+
+        double ExpEventMultiplier()
+        {
+            double multiplier = 1;
+            foreach (JObject schedule in Schedule().Where(e => (string)e["event_type"] == "ExpEvent"))
+            {
+                bool personal = (bool?)schedule["isPersonal"] == true;
+                long start = personal ? (P.personalEvents.TryGetValue((string)schedule["linkingId"] ?? string.Empty, out long s) ? s : -1)
+                    : new DateTimeOffset(((DateTime)schedule["start"]).ToUniversalTime()).ToUnixTimeSeconds();
+                bool running = personal ? start >= 0 && PlayerStore.Now() < start + (long)(((double?)schedule["personalDurationHours"] ?? 0) * 3600) : PhaseOf(schedule) == "main";
+                long elapsed = PlayerStore.Now() - start;
+                string id = (string)schedule["scheduleItemID"];
+                if (running && Rows("ExpEventPeriod").Any(p => (string)p["expEventID"] == id && elapsed >= (int)p["timeOn"] && elapsed < (int)p["timeOff"]))
+                {
+                    multiplier *= (double?)DataSet("ExpEvent")[id]?["BattleXP"] ?? 1;
+                }
+            }
+            return multiplier;
         }
 
         bool RuleHolds(JToken rule, int battleID)
