@@ -2,8 +2,8 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager
-// and the guild gifts to the player, fills the raid event cache, then hands it to the callers.
+// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
+// the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
     public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
@@ -35,20 +35,10 @@ public class ServerResponder
                     user.keys[key.keyID] = count + key.quantity;
                 }
             }
-            // New heroes join the player's units as LoginManager builds them.
-            if (response.unitsAdded != null)
+            // Heroes added join the player's heroes before the callers look for them there.
+            if (response.unitsAdded != null && response.unitsAdded.Count > 0)
             {
-                var added = new System.Collections.Generic.List<Character>();
-                foreach (var unit in response.unitsAdded)
-                {
-                    Character character = Character.FromCharacter(GSCharacter.ByClassID(unit.Value.classID), unit.Value.exp, unit.Value.rank, unit.Key, null, unit.Value.unitKeys);
-                    if (character != null)
-                    {
-                        user.units[unit.Key] = character;
-                        added.Add(character);
-                    }
-                }
-                UnitManager.UnitsAdded(added.ToArray(), source);
+                UnitManager.UnitsAdded(response.unitsAdded, source);
             }
             // The guild's activity log, chat, join requests and developer messages go to GuildManager, which
             // rebuilds its chat stack from them; the unopened titan chests and the player's guild gifts likewise.
