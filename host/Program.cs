@@ -3,10 +3,10 @@
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
 //   | mouse <x> <y> (the pointer's screen position: what is dragged follows it) | wait <seconds> | quit
-// click taps the screen there: on a button it presses it, elsewhere (an input blocker...) it is a bare tap.
+// click taps the screen there (Input sees the primary button go down): on a button it presses it, on an
+// object with pointer handlers it gives them the touch, elsewhere (an input blocker...) it is only the touch.
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
-// one of the object's components, with no argument or one of a basic type or enum. <name>#n picks the n-th
-// of several objects of that name (list order), for click and call.
+// one of the object's components, with no argument or one of a basic type or enum.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
 // them are still pending; a scene object whose component isn't built says so on the console.
 using System;
@@ -26,11 +26,14 @@ public static class Program
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
+        // The battle's scene, from the "scene_battle" bundle (PreBattleClearManager loads it): its camera and the
+        // managers that the scene holds (their Instance/Get is set in Awake).
+        ("battle", new[] { "Main Camera: Camera", "BattleManager: BattleManager", "BattleUI: Canvas, CanvasScaler, CanvasGroup, BattleUIManager",
+            "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas",
-            "RewardTooltip: RewardTooltip",
+        ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas", "RewardTooltip: RewardTooltip",
             "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
             "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
@@ -58,6 +61,15 @@ public static class Program
         ("village_model", new[] { "VillageEnvironmentManager" }),
         // menu_HeroSummoner.expandListItemPrefab: a summon key of the summoner's key list.
         ("ExpandListItem", new[] { "expandListItem_SummonKey" }),
+        // The intro battle's map (GSMap assetName) and character models (GSCharacter resourceName).
+        ("map_2000", new[] { "RailManager" }),
+        // CharIndicatorManager.indicatorPrefab: the ring under a character.
+        ("Indicator", new[] { "CharIndicator", "Billboard" }),
+        // TeamPanel.skillPrefab: a skill of the character shown in the bottom panel.
+        ("Skill", new[] { "TeamPanelSkill" }),
+        ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -138,9 +150,10 @@ public static class Program
             return;
         }
         var go = new GameObject(name);
+        if (name == "Main Camera") go.tag = "MainCamera"; // as Unity's scenes hold their camera
         foreach (var typeName in types)
         {
-            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetType("UnityEngine." + typeName);
+            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t));
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
             foreach (var slot in Slots.Where(x => x.component == typeName))
@@ -151,18 +164,23 @@ public static class Program
         }
     }
 
-    // A button or input by its object's name (name#n: the n-th of that name), or a button by the text on it.
+    // A button or input by its object's name ("name#2": the second of that name, in list order), or a button
+    // by the text on it.
     static T Find<T>(string name) where T : Component
     {
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
-        var hash = name.LastIndexOf('#');
-        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth)) return all.Where(c => c.gameObject.name == name.Substring(0, hash)).Skip(nth - 1).FirstOrDefault();
-        return all.FirstOrDefault(c => c.gameObject.name == name)
+        var (n, nth) = Nth(name);
+        return all.Where(c => c.gameObject.name == n).Skip(nth - 1).FirstOrDefault()
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
     }
 
-    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click; on any
-    // other object just the touch (Input's primary button down on the next frame).
+    static (string, int) Nth(string name)
+    {
+        int hash = name.LastIndexOf('#');
+        return hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth) && nth > 0 ? (name.Substring(0, hash), nth) : (name, 1);
+    }
+
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
     static bool Tap(string name)
     {
         var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
@@ -196,9 +214,8 @@ public static class Program
     {
         var dot = target.LastIndexOf('.');
         if (dot < 1) return "call: give <object> <Component>.<Method> [argument]";
-        var hash = objectName.LastIndexOf('#');
-        if (hash > 0 && int.TryParse(objectName.Substring(hash + 1), out var nth)) objectName = objectName.Substring(0, hash); else nth = 1;
-        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == objectName).ToArray();
+        var (name, nth) = Nth(objectName);
+        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == name).ToArray();
         if (objects.Length == 0) return "no active object named '" + objectName + "'";
         var component = objects.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == target.Substring(0, dot)).Skip(nth - 1).FirstOrDefault();
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);

@@ -1,6 +1,6 @@
 // Stands in for the game server's events: the schedule's events (data/server/schedule.json, their
 // data in gsbindata: ProgressionEvent, ProgressionEventGoal, EventPointRules, LeaderboardEvent,
-// LeaderboardEventReward, DiceEvent, RaidEvent, RaidEventPhase, BountyEvent, ChallengeEvent ...),
+// LeaderboardEventReward, DiceEvent, RaidEvent, RaidEventPhase, BountyEvent, ExpEvent ...),
 // the players' progress in them, the leaderboards over the kept accounts, the dice, the raid teams
 // and the personal events (GSPersonalEvent) that a player's own deeds start.
 using System;
