@@ -192,7 +192,9 @@ namespace UnityEngine
                 }
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
+                if (typeof(UI.Selectable).IsAssignableFrom(ft)) AddComponent(ch, typeof(UI.Image)); // a UI button carries its Image (its target graphic)
                 var blank = AddComponent(ch, ft);
+                if (blank is UI.Slider slider) { var fill = Child(ch, "Fill"); AddComponent(fill, typeof(UI.Image)); slider.fillRect = fill.transform as RectTransform; } // and a slider its fill
                 if (blank != null) blanks.Add(blank);
                 return blank;
             }
@@ -379,7 +381,7 @@ namespace UnityEngine
                 }
                 else if (typeof(Component).IsAssignableFrom(et)) objects.Add((f, v));
             }
-            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            if (plain.Count > 0) JsonUtility.FromJsonOverwrite(plain.ToString(), c); // {} only adds the component (a RectTransform takes no values)
             foreach (var (f, v) in objects)
             {
                 var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
