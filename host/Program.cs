@@ -2,6 +2,7 @@
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
+//   (an object name with spaces in quotes)
 //   | wait <seconds> | quit
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
 // one of the object's components, with no argument or one of a basic type or enum.
@@ -25,7 +26,12 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager" }),
+        // "Parent/Prefab": an instance of that prefab under the scene's root object of that name (MenuManager's
+        // children are the village's menus, one named for each VillageManager.MenuType).
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "AlertManager: AlertManager",
+            "MenuManager/Menu_Shop", "MenuManager/Menu_ShopBuyFailed", "MenuManager/Menu_ShopPackPreview", "MenuManager/Menu_RewardSequence",
+            "MenuManager/Menu_CurrencyFlyer", "MenuManager/Menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns", "MenuManager/Menu_OutOfKitsuneChips",
+            "MenuManager/Menu_FeatureShop" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -36,6 +42,11 @@ public static class Program
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
         // The village model ("village model asset name") with its environment.
         ("village_model", new[] { "VillageEnvironmentManager" }),
+        // The village's menus (MenuManager's children).
+        ("Menu_Shop", new[] { "menu_Shop" }), ("Menu_ShopBuyFailed", new[] { "menu_ShopBuyFailed" }),
+        ("Menu_ShopPackPreview", new[] { "menu_ShopPackPreview" }), ("Menu_RewardSequence", new[] { "RewardSequenceScreen" }),
+        ("Menu_OutOfCoins", new[] { "menu_OutOfCoins" }), ("Menu_OutOfCrowns", new[] { "menu_OutOfCrowns" }),
+        ("Menu_OutOfKitsuneChips", new[] { "menu_OutOfKitsuneChips" }), ("Menu_FeatureShop", new[] { "menu_FeatureShop" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -73,8 +84,11 @@ public static class Program
                     else { button.Press(); StandIn.Run(0.5f, FRAME); }
                     break;
                 case "call":
-                    var rest = Arg(parts, 2).Split(' ', 2);
-                    Console.WriteLine(Call(Arg(parts, 1), rest[0], rest.Length > 1 ? rest[1] : null));
+                    // An object name with spaces goes in quotes: call "name with spaces" Component.Method
+                    var quoted = line.Trim().Substring(4).Trim();
+                    var callee = quoted.StartsWith("\"") && quoted.IndexOf('"', 1) > 0 ? quoted.Substring(1, quoted.IndexOf('"', 1) - 1) : Arg(parts, 1);
+                    var rest = (callee == Arg(parts, 1) ? Arg(parts, 2) : quoted.Substring(callee.Length + 2).Trim()).Split(' ', 2);
+                    Console.WriteLine(Call(callee, rest[0], rest.Length > 1 ? rest[1] : null));
                     StandIn.Run(0.5f, FRAME);
                     break;
                 case "type":
@@ -94,6 +108,15 @@ public static class Program
 
     static void Build(string scene, string root)
     {
+        if (root.IndexOf('/') is int slash && slash > 0)
+        {
+            // A prefab instance, inactive as the scene holds it until the code opens it.
+            var prefab = Resources.Load<GameObject>(root.Substring(slash + 1));
+            prefab.SetActive(false);
+            var parent = StandIn.RootObjects(true).Last(g => g.name == root.Substring(0, slash));
+            UnityEngine.Object.Instantiate(prefab, parent.transform, false).name = prefab.name;
+            return;
+        }
         var name = root.Split(':')[0].Trim();
         var go = new GameObject(name);
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
@@ -101,6 +124,12 @@ public static class Program
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            // The village scene holds one menu slot per VillageManager.MenuType (GetMenu indexes it by type).
+            if (typeName == "VillageManager")
+            {
+                var slots = type.GetField("m_GameMenus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+                slots.SetValue(go.GetComponent(type), Array.CreateInstance(slots.FieldType.GetElementType(), Enum.GetValues(type.GetNestedType("MenuType")).Length));
+            }
         }
     }
 

@@ -80,13 +80,16 @@ public class AnalyticsManager : Singleton<AnalyticsManager>
 		Send("tutorial_step", "step", step, "step_number", stepNumber);
 	}
 
-	// The event's data from name/value pairs, with the area.
+	// The event's data from name/value pairs (a value not given is left out), with the area.
 	private void Send(string eventName, params object[] pairs)
 	{
 		Dictionary<string, object> data = new Dictionary<string, object>();
 		for (int i = 0; i + 1 < pairs.Length; i += 2)
 		{
-			data[(string)pairs[i]] = pairs[i + 1];
+			if (pairs[i + 1] != null)
+			{
+				data[(string)pairs[i]] = pairs[i + 1];
+			}
 		}
 		if (area != null)
 		{

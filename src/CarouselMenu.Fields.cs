@@ -64,7 +64,7 @@ public partial class CarouselMenu
 	[SerializeField]
 	private Vector3 m_TouchPosition;
 
-	private CarouselMenu.Velocity m_Velocity;
+	private CarouselMenu.Velocity m_Velocity = new Velocity(0);
 
 	private List<Velocity> m_VelocityHistory = new List<Velocity>();
 

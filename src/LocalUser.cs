@@ -313,7 +313,8 @@ public class LocalUser
 		}
 	}
 
-	// With doMsg, a player short of the resource is sent to the shop where it is sold.
+	// With doMsg, a player short of the resource is told so by that resource's out-of menu (one of
+	// the village's overlay menus), which offers the missing amount or the shop.
 	public bool UserHasResources(UserResoureType type, int amount, bool doMsg = true)
 	{
 		if (GetResourceAmount(type) >= amount)
@@ -323,7 +324,21 @@ public class LocalUser
 
 		if (doMsg)
 		{
-			VillageManager.Instance.ButtonShopCurrencies(type);
+			switch (type)
+			{
+			case UserResoureType.coins:
+				VillageManager.Instance.OpenMenu<menu_OutOfCoins>(VillageManager.MenuType.Menu_OutOfCoins, menu => menu.Setup(amount));
+				break;
+			case UserResoureType.gold:
+				VillageManager.Instance.OpenMenu<menu_OutOfCrowns>(VillageManager.MenuType.Menu_OutOfCrowns, menu => menu.Setup(amount));
+				break;
+			case UserResoureType.kitsune:
+				VillageManager.Instance.OpenMenu<menu_OutOfKitsuneChips>(VillageManager.MenuType.Menu_OutOfKitsuneChips, menu => menu.Setup(amount));
+				break;
+			case UserResoureType.staminaPVE:
+				VillageManager.Instance.OpenMenu<menu_OutOfPVEStamina>(VillageManager.MenuType.Menu_OutOfPVEStamina, menu => menu.Setup());
+				break;
+			}
 		}
 
 		return false;

@@ -2,8 +2,8 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items and keys up to what the response says, fills the raid event cache, then hands it
-// to the callers.
+// currencies, items and keys up to what the response says, fills the raid event, VIP and gift package
+// caches, then hands it to the callers.
 public class ServerResponder
 {
     public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
@@ -40,6 +40,12 @@ public class ServerResponder
             {
                 RaidEventManager.Instance.UpdateCachedDataFromServer(response.raidEventData);
             }
+            // The player's VIP points and rewards, and the gift packages bought, as the server last told them.
+            if (response.vipData != null)
+            {
+                Singleton<VipManager>.Instance.UpdateCachedDataFromServer(response.vipData, source);
+            }
+            GiftPackageManager.Instance.UpdateCachedDataFromServer(response);
         }
 
         if (callback != null)

@@ -29,6 +29,7 @@ namespace ServerObjects
     public gachaAddedObj gacha;
     public Dictionary<string, gachaObj> gachaItems;
     public GiftPackageData giftPackageData;
+    public VipData vipData;
     public PortalGacha portalGacha;
     public PortalGacha portalGachaVM;
     public PortalGacha portalGachaSummon;

@@ -2,9 +2,13 @@
 // that ConfigurationBuilder collects, products and their metadata, purchase results and reasons.
 // Initialising hands the catalogue's products to OnInitialized (no store is reached, so the metadata
 // is blank). Every purchase the game starts fails as unpaid (OnPurchaseFailed, PaymentDeclined).
-// Only a test's own call to UnityPurchasing.CompletePurchaseForTest raises ProcessPurchase.
+// Only a test's own call to UnityPurchasing.CompletePurchaseForTest raises ProcessPurchase, with a
+// receipt that the store signs; a game server checks a receipt with StandInStoreReceipts.IsIssued, as a
+// real one asks the store whether it issued a purchase.
 using System;
 using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace UnityEngine.Purchasing
 {
@@ -173,14 +177,15 @@ namespace UnityEngine.Purchasing
         }
 
         // For tests only: the store reports a paid purchase of productId to the listener, as it does
-        // after a payment goes through. Nothing in the game or the host calls this.
-        public static PurchaseProcessingResult CompletePurchaseForTest(string productId, string transactionId, string receipt)
+        // after a payment goes through, with the receipt the store signs (StandInStoreReceipts).
+        // Nothing in the game or the host calls this.
+        public static PurchaseProcessingResult CompletePurchaseForTest(string productId, string transactionId)
         {
             Product product = s_Controller?.products.WithID(productId);
             if (product == null)
                 throw new InvalidOperationException("No initialised store has product " + productId);
             product.transactionID = transactionId;
-            product.receipt = receipt;
+            product.receipt = StandInStoreReceipts.Issue(productId, transactionId);
             PurchaseProcessingResult result = s_Controller.listener.ProcessPurchase(new PurchaseEventArgs(product));
             if (result == PurchaseProcessingResult.Pending)
                 s_Controller.pending.Add(product);
@@ -225,6 +230,46 @@ namespace UnityEngine.Purchasing
             {
                 callback?.Invoke(false);
             }
+        }
+    }
+
+    // The receipts of purchases that the stand-in store completed: the store's usual receipt form
+    // ({"Store", "TransactionID", "Payload"}) whose payload names the product and carries the store's
+    // signature of product and transaction. Only the store issues them; a server checks one with
+    // IsIssued before it grants anything.
+    public static class StandInStoreReceipts
+    {
+        const string Store = "StandInStore";
+        static readonly byte[] s_Key = Encoding.UTF8.GetBytes("stand-in store signing key");
+
+        internal static string Issue(string productId, string transactionId)
+        {
+            var payload = new Newtonsoft.Json.Linq.JObject { ["productId"] = productId, ["signature"] = Sign(productId, transactionId) };
+            return new Newtonsoft.Json.Linq.JObject { ["Store"] = Store, ["TransactionID"] = transactionId, ["Payload"] = payload.ToString(Newtonsoft.Json.Formatting.None) }
+                .ToString(Newtonsoft.Json.Formatting.None);
+        }
+
+        // The receipt is one the store issued for that product and transaction.
+        public static bool IsIssued(string receipt, string productId, string transactionId)
+        {
+            try
+            {
+                var r = Newtonsoft.Json.Linq.JObject.Parse(receipt ?? string.Empty);
+                var payload = Newtonsoft.Json.Linq.JObject.Parse((string)r["Payload"] ?? string.Empty);
+                return (string)r["Store"] == Store && (string)r["TransactionID"] == transactionId && !string.IsNullOrEmpty(transactionId)
+                    && (string)payload["productId"] == productId
+                    && CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes((string)payload["signature"] ?? string.Empty), Encoding.ASCII.GetBytes(Sign(productId, transactionId)));
+            }
+            catch (Exception e) when (e is Newtonsoft.Json.JsonException || e is ArgumentException || e is InvalidCastException)
+            {
+                return false;
+            }
+        }
+
+        static string Sign(string productId, string transactionId)
+        {
+            using (var hmac = new HMACSHA256(s_Key))
+                return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(productId + "\n" + transactionId)));
         }
     }
 }
