@@ -26,12 +26,13 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        // "Parent/Prefab": an instance of that prefab under the scene's root object of that name (MenuManager's
-        // children are the village's menus, one named for each VillageManager.MenuType).
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "AlertManager: AlertManager",
-            "MenuManager/Menu_Shop", "MenuManager/Menu_ShopBuyFailed", "MenuManager/Menu_ShopPackPreview", "MenuManager/Menu_RewardSequence",
-            "MenuManager/Menu_CurrencyFlyer", "MenuManager/Menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns", "MenuManager/Menu_OutOfKitsuneChips",
-            "MenuManager/Menu_FeatureShop" }),
+            // The village's menus that the shop opens (MenuManager finds them by their menu type).
+            "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
+            "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
+            "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer", "MenuManager/Menu_OutOfCoins: menu_OutOfCoins",
+            "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns", "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips",
+            "MenuManager/Menu_FeatureShop: menu_FeatureShop" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -42,11 +43,6 @@ public static class Program
         ("IntroTutorial", new[] { "IntroTutorialManager", "TutorialData" }),
         // The village model ("village model asset name") with its environment.
         ("village_model", new[] { "VillageEnvironmentManager" }),
-        // The village's menus (MenuManager's children).
-        ("Menu_Shop", new[] { "menu_Shop" }), ("Menu_ShopBuyFailed", new[] { "menu_ShopBuyFailed" }),
-        ("Menu_ShopPackPreview", new[] { "menu_ShopPackPreview" }), ("Menu_RewardSequence", new[] { "RewardSequenceScreen" }),
-        ("Menu_OutOfCoins", new[] { "menu_OutOfCoins" }), ("Menu_OutOfCrowns", new[] { "menu_OutOfCrowns" }),
-        ("Menu_OutOfKitsuneChips", new[] { "menu_OutOfKitsuneChips" }), ("Menu_FeatureShop", new[] { "menu_FeatureShop" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -108,29 +104,22 @@ public static class Program
 
     static void Build(string scene, string root)
     {
-        if (root.IndexOf('/') is int slash && slash > 0)
-        {
-            // A prefab instance, inactive as the scene holds it until the code opens it.
-            var prefab = Resources.Load<GameObject>(root.Substring(slash + 1));
-            prefab.SetActive(false);
-            var parent = StandIn.RootObjects(true).Last(g => g.name == root.Substring(0, slash));
-            UnityEngine.Object.Instantiate(prefab, parent.transform, false).name = prefab.name;
-            return;
-        }
         var name = root.Split(':')[0].Trim();
-        var go = new GameObject(name);
+        // "Parent/Child": a UI object under a root built before it, inactive as a menu waiting in the scene.
+        var slash = name.IndexOf('/');
+        var go = slash > 0 ? new GameObject(name.Substring(slash + 1), typeof(RectTransform)) : new GameObject(name);
+        if (slash > 0)
+        {
+            go.SetActive(false);
+            go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == name.Substring(0, slash)).transform, false);
+        }
         foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
-            // The village scene holds one menu slot per VillageManager.MenuType (GetMenu indexes it by type).
-            if (typeName == "VillageManager")
-            {
-                var slots = type.GetField("m_GameMenus", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-                slots.SetValue(go.GetComponent(type), Array.CreateInstance(slots.FieldType.GetElementType(), Enum.GetValues(type.GetNestedType("MenuType")).Length));
-            }
         }
+        StandIn.ApplyData(go, go.name);
     }
 
     // A button or input by its object's name, or a button by the text on it.

@@ -14,6 +14,7 @@
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
 //                                         as a scene would have filled them (two levels deep).
+//   StandIn.ApplyData(gameObject, name) - applies the data of STANDIN_PREFABS <name>.json to a scene object.
 // Application.quitRequested tells whether the game called Application.Quit; Application.openedUrls lists OpenURL calls;
 // AndroidJavaObject.calls lists the Java calls asked for.
 // Settings (environment): STANDIN_HOSTS="host=127.0.0.1:8123,..." maps hosts named by the code to this machine
@@ -51,5 +52,7 @@ namespace UnityEngine
         }
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
         public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
+        // The scene data of a scene object, as prefab data is applied to a prefab (STANDIN_PREFABS <name>.json).
+        public static void ApplyData(GameObject g, string name) => Engine.ApplyPrefabData(g, name);
     }
 }
