@@ -21,6 +21,8 @@ namespace GameServer
         public List<string> iapTransactions = new List<string>();
         // Gift packages by id: when each was last bought.
         public Dictionary<string, long> giftPackages = new Dictionary<string, long>();
+        // The daily store event items claimed, by id: the UTC day of the claim.
+        public Dictionary<string, long> dailyStoreClaims = new Dictionary<string, long>();
         // The feature shops by id: their slots and when the next free refresh comes.
         public Dictionary<string, FeatureShopRecord> featureShops = new Dictionary<string, FeatureShopRecord>();
     }
@@ -40,7 +42,7 @@ namespace GameServer
 
     public partial class GameMessages
     {
-        JObject Data(string set)
+        JObject ShopData(string set)
         {
             return (Store.ReadData(Bundles + "gsbindata/" + set + ".json") as JObject) ?? new JObject();
         }
@@ -53,7 +55,7 @@ namespace GameServer
         JObject BuyNonIapItem(JObject msg)
         {
             string storeItemID = (string)msg["storeItemID"];
-            JToken item = Data("StoreItems")[storeItemID ?? string.Empty];
+            JToken item = ShopData("StoreItems")[storeItemID ?? string.Empty];
             if (item != null && ((int?)item["IAPID"] ?? 0) > 0)
             {
                 return Fail("store item " + storeItemID + " is an in-app purchase");
@@ -86,7 +88,7 @@ namespace GameServer
             {
                 return Fail("transaction " + transactionID + " was already granted");
             }
-            JProperty iap = Data("IAP").Properties()
+            JProperty iap = ShopData("IAP").Properties()
                 .FirstOrDefault(p => (string)p.Value["androidProductID"] == productID || (string)p.Value["iosProductID"] == productID);
             if (iap == null)
             {
@@ -95,14 +97,14 @@ namespace GameServer
             int iapID = int.Parse(iap.Name);
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
-            foreach (JToken storeItem in Data("StoreItems").Properties().Select(p => p.Value).Where(s => (int?)s["IAPID"] == iapID))
+            foreach (JToken storeItem in ShopData("StoreItems").Properties().Select(p => p.Value).Where(s => (int?)s["IAPID"] == iapID))
             {
                 GiveCraftResults(CraftResults((int?)storeItem["craftingID"] ?? 0), itemsAdded, unitsAdded);
             }
             P.iapTransactions.Add(transactionID);
             P.vipPoints += (int?)iap.Value["vipPoints"] ?? 0;
             JObject answer = WithRewards(Ok(), itemsAdded, unitsAdded);
-            JProperty package = Data("GiftPackage").Properties().FirstOrDefault(p => (int?)p.Value["iapID"] == iapID);
+            JProperty package = ShopData("GiftPackage").Properties().FirstOrDefault(p => (int?)p.Value["iapID"] == iapID);
             if (package != null)
             {
                 P.giftPackages[package.Name] = PlayerStore.Now();
@@ -127,7 +129,7 @@ namespace GameServer
         JObject PurchaseCustomCoins(JObject msg)
         {
             int amount = (int)msg["amount"];
-            int crowns = (int)Math.Ceiling(amount * PropertyFloat("crowns per coin"));
+            int crowns = (int)Math.Ceiling(amount * ShopPropertyFloat("crowns per coin"));
             long haveCrowns = P.currency.TryGetValue(1, out long c) ? c : 0;
             if (amount < 1 || crowns < 1)
             {
@@ -145,16 +147,272 @@ namespace GameServer
             return answer;
         }
 
-        float PropertyFloat(string id)
+        float ShopPropertyFloat(string id)
         {
-            return float.TryParse((string)Data("Properties")[id]?["value"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : 0f;
+            return float.TryParse((string)ShopData("Properties")[id]?["value"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : 0f;
+        }
+
+        // A daily item of a store event (store.claimDailyStoreItem): its store item's purchase, once a UTC day.
+        [Message("store.claimDailyStoreItem")]
+        JObject ClaimDailyStoreItem(JObject msg)
+        {
+            string eventItemID = (string)msg["storeEventItemID"] ?? string.Empty;
+            JToken eventItem = ShopData("StoreEventItem")[eventItemID];
+            if (eventItem == null)
+            {
+                return Fail("unknown store event item " + eventItemID);
+            }
+            long day = PlayerStore.Now() / 86400;
+            if (P.dailyStoreClaims.TryGetValue(eventItemID, out long claimed) && claimed == day)
+            {
+                return Fail("store event item " + eventItemID + " already claimed today");
+            }
+            JToken storeItem = ShopData("StoreItems")[(string)eventItem["storeItemID"] ?? string.Empty];
+            JObject answer = DoCraft((int?)storeItem?["craftingID"] ?? 0, 1);
+            if ((bool)answer["success"])
+            {
+                P.dailyStoreClaims[eventItemID] = day;
+            }
+            return answer;
+        }
+
+        // ---- feature shops (gsbindata Shop, ShopSlot, ShopItem): each slot holds one of its shop items,
+        // drawn by weight; a free refresh once the shop's refresh period has passed (at once for a new
+        // shop that allows one), a paid refresh for its crowns, coins or refresh items; a slot's item is
+        // bought with the shop's currency item, up to its limit, and gives its multipurpose rows.
+
+        [Message("shop.getShop")]
+        JObject GetShop(JObject msg)
+        {
+            string shopID = (string)msg["shopID"] ?? string.Empty;
+            JToken shop = ShopData("Shop")[shopID];
+            if (shop == null)
+            {
+                return Fail("unknown shop " + shopID);
+            }
+            if (!P.featureShops.TryGetValue(shopID, out FeatureShopRecord record))
+            {
+                record = P.featureShops[shopID] = new FeatureShopRecord();
+                RollShop(shopID, record);
+                record.refreshUnixTimestamp = (int?)shop["allowFreeRefresh"] == 1 ? PlayerStore.Now() : PlayerStore.Now() + ((int?)shop["refreshPeriod"] ?? 0);
+            }
+            else if ((int?)shop["allowFreeRefresh"] != 1 && PlayerStore.Now() >= record.refreshUnixTimestamp)
+            {
+                // A shop without free refreshes gets new items when its period has passed.
+                RollShop(shopID, record);
+                record.refreshUnixTimestamp = PlayerStore.Now() + ((int?)shop["refreshPeriod"] ?? 0);
+            }
+            return WithShop(Ok(), shopID);
+        }
+
+        [Message("shop.freeRefresh")]
+        JObject FreeShopRefresh(JObject msg)
+        {
+            string shopID = (string)msg["shopID"] ?? string.Empty;
+            JToken shop = ShopData("Shop")[shopID];
+            if (shop == null || !P.featureShops.TryGetValue(shopID, out FeatureShopRecord record))
+            {
+                return Fail("unknown shop " + shopID);
+            }
+            if ((int?)shop["allowFreeRefresh"] != 1 || PlayerStore.Now() < record.refreshUnixTimestamp)
+            {
+                return Fail("no free refresh of " + shopID + " yet");
+            }
+            RollShop(shopID, record);
+            record.refreshUnixTimestamp = PlayerStore.Now() + ((int?)shop["refreshPeriod"] ?? 0);
+            return WithShop(Ok(), shopID);
+        }
+
+        [Message("shop.purchaseRefresh")]
+        JObject PurchaseShopRefresh(JObject msg)
+        {
+            string shopID = (string)msg["shopID"] ?? string.Empty;
+            JToken shop = ShopData("Shop")[shopID];
+            if (shop == null || !P.featureShops.TryGetValue(shopID, out FeatureShopRecord record))
+            {
+                return Fail("unknown shop " + shopID);
+            }
+            int crowns = (int?)shop["refreshCrownCost"] ?? 0;
+            int coins = (int?)shop["refreshCoinCost"] ?? 0;
+            int itemCost = (int?)shop["refreshItemCost"] ?? 0;
+            int refreshItem = ShopItemIDByNameID((string)shop["refreshItemNameID"]);
+            if ((crowns > 0 && CurrencyOf(1) < crowns) || (coins > 0 && CurrencyOf(2) < coins)
+                || (itemCost > 0 && (refreshItem == 0 || !P.items.TryGetValue(refreshItem, out int have) || have < itemCost)))
+            {
+                return Fail("not enough to refresh " + shopID);
+            }
+            P.currency[1] = CurrencyOf(1) - Math.Max(0, crowns);
+            P.currency[2] = CurrencyOf(2) - Math.Max(0, coins);
+            var itemsAdded = new Dictionary<int, int>();
+            if (itemCost > 0)
+            {
+                ChangeItem(refreshItem, -itemCost, itemsAdded);
+            }
+            RollShop(shopID, record);
+            return WithShop(WithRewards(Ok(), itemsAdded, new JObject()), shopID);
+        }
+
+        [Message("shop.purchaseItem")]
+        JObject PurchaseShopItem(JObject msg)
+        {
+            string shopItemID = (string)msg["shopItemID"] ?? string.Empty;
+            JToken item = ShopData("ShopItem")[shopItemID];
+            string shopID = (string)item?["shopID"] ?? string.Empty;
+            FeatureShopSlotRecord slot = P.featureShops.TryGetValue(shopID, out FeatureShopRecord record)
+                ? record.slots.FirstOrDefault(s => s.shopItemID == shopItemID) : null;
+            if (item == null || slot == null)
+            {
+                return Fail("shop item " + shopItemID + " is not offered");
+            }
+            if (slot.purchaseCount >= ((int?)item["limit"] ?? 0))
+            {
+                return Fail("shop item " + shopItemID + " sold out");
+            }
+            int currencyItem = ShopItemIDByNameID((string)ShopData("Shop")[shopID]?["currencyItemNameID"]);
+            int cost = (int?)item["shopCurrencyCost"] ?? 0;
+            if (cost > 0 && (currencyItem == 0 || !P.items.TryGetValue(currencyItem, out int have) || have < cost))
+            {
+                return Fail("not enough of " + currencyItem);
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            var curAdded = new JArray();
+            if (cost > 0)
+            {
+                ChangeItem(currencyItem, -cost, itemsAdded);
+            }
+            ShopGiveMultipurpose((string)item["giveItemMpNameID"], itemsAdded, curAdded);
+            slot.purchaseCount++;
+            if ((int?)ShopData("Shop")[shopID]?["autoRefreshOnBuyout"] == 1
+                && record.slots.All(s => s.purchaseCount >= ((int?)ShopData("ShopItem")[s.shopItemID]?["limit"] ?? 0)))
+            {
+                RollShop(shopID, record);
+            }
+            JObject answer = WithShop(WithRewards(Ok(), itemsAdded, new JObject()), shopID);
+            if (curAdded.Count > 0)
+            {
+                answer["curAdded"] = curAdded;
+            }
+            return answer;
+        }
+
+        // Every slot of the shop gets one of its slot's items, drawn by their weights; purchases start over.
+        void RollShop(string shopID, FeatureShopRecord record)
+        {
+            record.slots.Clear();
+            var items = ShopData("ShopItem").Properties().Where(p => (string)p.Value["shopID"] == shopID).ToList();
+            foreach (JToken slot in ShopData("ShopSlot").Properties().Select(p => p.Value)
+                .Where(s => (string)s["shopID"] == shopID).OrderBy(s => (int?)s["index"] ?? 0))
+            {
+                var choices = items.Where(p => (string)p.Value["slotID"] == (string)slot["slotID"]).ToList();
+                int total = choices.Sum(p => Math.Max(0, (int?)p.Value["weight"] ?? 0));
+                if (total <= 0)
+                {
+                    continue;
+                }
+                int roll = random.Next(total);
+                JProperty chosen = choices.First(p => (roll -= Math.Max(0, (int?)p.Value["weight"] ?? 0)) < 0);
+                record.slots.Add(new FeatureShopSlotRecord { slotIndex = (int?)slot["index"] ?? 0, shopItemID = chosen.Name });
+            }
+        }
+
+        JObject WithShop(JObject answer, string shopID)
+        {
+            FeatureShopRecord record = P.featureShops[shopID];
+            answer["shopData"] = new JObject
+            {
+                [shopID] = new JObject
+                {
+                    ["shopID"] = shopID,
+                    ["refreshUnixTimestamp"] = record.refreshUnixTimestamp,
+                    ["slots"] = new JArray(record.slots.Select(s => new JObject { ["slotIndex"] = s.slotIndex, ["shopItemID"] = s.shopItemID, ["purchaseCount"] = s.purchaseCount })),
+                },
+            };
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
+        }
+
+        // The give rows of a multipurpose name (gsbindata ItemMultipurpose): a currency or an item, min to max.
+        void ShopGiveMultipurpose(string nameID, Dictionary<int, int> itemsAdded, JArray curAdded)
+        {
+            foreach (JToken row in ShopData("ItemMultipurpose").Properties().Select(p => p.Value)
+                .Where(r => (string)r["name_id"] == nameID && (int?)r["action_type"] == 2))
+            {
+                int min = (int?)row["min"] ?? 1;
+                int count = random.Next(min, Math.Max(min, (int?)row["max"] ?? min) + 1);
+                int currency = (int?)row["currency_type"] ?? 0;
+                if (IsCurrency(currency))
+                {
+                    P.currency[currency] = CurrencyOf(currency) + count;
+                    curAdded.Add(new JObject { ["amount"] = count, ["currencyType"] = currency });
+                }
+                else if (ShopItemIDByNameID((string)row["item_nameid"]) is int itemID && itemID != 0)
+                {
+                    ChangeItem(itemID, count, itemsAdded);
+                }
+            }
+        }
+
+        int ShopItemIDByNameID(string nameID)
+        {
+            JProperty item = ShopData("Item").Properties().FirstOrDefault(p => !string.IsNullOrEmpty(nameID) && (string)p.Value["name_id"] == nameID);
+            return item == null ? 0 : int.Parse(item.Name);
+        }
+
+        long CurrencyOf(int type)
+        {
+            return P.currency.TryGetValue(type, out long have) ? have : 0;
         }
 
         // ---- VIP: points from in-app purchases; the level is the number of VipTier rows reached
 
+        // VIP rewards (gsbindata VipReward): once the player's points reach one, it gives its multipurpose rows, once.
+        [Message("vip.collectReward")]
+        JObject CollectVipReward(JObject msg)
+        {
+            string rewardID = (string)msg["rewardID"] ?? string.Empty;
+            JToken reward = ShopData("VipReward")[rewardID];
+            if (reward == null || P.vipPoints < ((int?)reward["requiredPoints"] ?? 0) || P.vipCollectedRewards.Contains(rewardID))
+            {
+                return Fail("VIP reward " + rewardID + " can't be collected");
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            var curAdded = new JArray();
+            ShopGiveMultipurpose((string)reward["rewardItemMpNameID"], itemsAdded, curAdded);
+            P.vipCollectedRewards.Add(rewardID);
+            JObject answer = WithRewards(Ok(), itemsAdded, new JObject());
+            if (curAdded.Count > 0)
+            {
+                answer["curAdded"] = curAdded;
+            }
+            answer["vipData"] = VipData();
+            return answer;
+        }
+
+        // The VIP points every player gets once (Properties "vip free points").
+        [Message("vip.giveFreePoints")]
+        JObject GiveFreeVipPoints(JObject msg)
+        {
+            if (P.vipCollectedFreePoints)
+            {
+                return Fail("free VIP points already given");
+            }
+            P.vipPoints += (int)ShopPropertyFloat("vip free points");
+            P.vipCollectedFreePoints = true;
+            var answer = Ok();
+            answer["vipData"] = VipData();
+            return answer;
+        }
+
+        // The gift packages' developer tool is refused, as for any player.
+        [Message("gift_package.devAdvanceOneDay")]
+        JObject DevAdvanceGiftPackageDay(JObject msg)
+        {
+            return Fail("gift_package.devAdvanceOneDay is a developer tool");
+        }
+
         int VipLevel(int points)
         {
-            return Data("VipTier").Properties().Count(p => points >= ((int?)p.Value["requiredPoints"] ?? 0));
+            return ShopData("VipTier").Properties().Count(p => points >= ((int?)p.Value["requiredPoints"] ?? 0));
         }
 
         JObject VipData()
@@ -162,7 +420,7 @@ namespace GameServer
             return new JObject
             {
                 ["points"] = P.vipPoints,
-                ["collectedRewards"] = new JArray(P.vipCollectedRewards),
+                ["collectedRewards"] = JArray.FromObject(P.vipCollectedRewards),
                 ["collectedFreePoints"] = P.vipCollectedFreePoints,
             };
         }

@@ -233,14 +233,14 @@ namespace UnityEngine
             if (!File.Exists(file)) return;
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
-        // {"Component": {fields}} for the object's own components (one it lacks is added), {"active": false} for its
-        // active flag, and {"/child": {...}} the same for a child object of that name (a blank reference's object is
-        // named after its field).
+        // {"Component": {fields}} for the object's own components (one it lacks is added), and {"/child": {...}} the
+        // same for a child object of that name (a blank reference's object is named after its field); "m_IsActive":
+        // false keeps the object inactive.
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
             {
-                if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // the object's own active flag
+                if (p.Name == "m_IsActive") { g.SetActive((bool)p.Value); continue; }
                 if (p.Name.StartsWith("/"))
                 {
                     var child = g.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == p.Name.Substring(1));
