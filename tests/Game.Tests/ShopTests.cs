@@ -1,0 +1,92 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// The shop from the village: a store item bought with the game's currency, and an in-app purchase that the
+// billing stand-in leaves unpaid until the test itself completes it.
+[Collection("game")]
+public class ShopTests
+{
+    readonly GameRun game;
+
+    public ShopTests(GameRun game)
+    {
+        this.game = game;
+    }
+
+    GameServer.Player Player => game.Server.Store.Players.Single(p => p.userID == BlitzHelper.currentUser.userID);
+
+    listItem_Shop ShopItem(int storeItemID) => Object.FindObjectsOfType<listItem_Shop>().FirstOrDefault(i => i.m_StoreObj != null && i.m_StoreObj.ID == storeItemID);
+
+    // A summon key (store item 202) for 20 crowns: the confirm menu's buy sends store.buyNonIAPItem, the
+    // server takes the crowns and gives the key, and the game shows both.
+    [Fact]
+    public void A_store_item_bought_with_crowns_takes_them_and_gives_the_item()
+    {
+        Assert.True(game.RunUntil(game.InVillage, 180));
+        long crowns = Player.currency[1];
+        int keys = Player.items.TryGetValue(8001, out int k) ? k : 0;
+
+        VillageManager.Instance.ButtonShopPacks();
+        Assert.True(game.RunUntil(() => ShopItem(202) != null, 10));
+        ShopItem(202).Button_buy();
+        menu_ShopBuyConfirm confirm = VillageManager.Instance.GetMenu<menu_Shop>().GetConfirmMenu();
+        Assert.Equal(202, confirm.selectedStoreObj.ID);
+        confirm.ButtonOk();
+        Assert.True(game.RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 10));
+
+        Assert.Equal(crowns - 20, Player.currency[1]);
+        Assert.Equal(keys + 1, Player.items[8001]);
+        Assert.Equal(crowns - 20, BlitzHelper.currentUser.currency[1]);
+        Assert.Equal(keys + 1, BlitzHelper.currentUser.items[8001]);
+
+        VillageManager.Instance.CloseAllMenus();
+        game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 5);
+    }
+
+    // The starter pack (IAP 1, store item 204): the player's purchase ends unpaid in the code's failure
+    // popup and gives nothing; only the store's completed purchase (a receipt it signed) gives the pack's
+    // items and VIP points, once; a receipt the store did not issue and dev.buyIAP give nothing.
+    [Fact]
+    public void An_in_app_purchase_gives_its_contents_only_when_the_store_completed_it()
+    {
+        Assert.True(game.RunUntil(game.InVillage, 180));
+        int keys = Player.items.TryGetValue(8001, out int k) ? k : 0;
+        int vip = Player.vipPoints;
+
+        VillageManager.Instance.ButtonShopCurrencies();
+        Assert.True(game.RunUntil(() => ShopItem(204) != null, 10));
+        ShopItem(204).Button_buy();
+        GenericPopup popup = Object.FindObjectOfType<GenericPopup>();
+        Assert.True(popup != null && popup.isActiveAndEnabled);
+        Assert.Contains(popup.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == I2.Loc.ScriptLocalization.TXT_UI_Options_PurchaseIssue);
+        GameRun.Press(popup.transform, "m_OkayButton");
+        game.RunUntil(() => false, 1);
+        Assert.Equal(keys, Player.items.TryGetValue(8001, out k) ? k : 0);
+
+        UnityPurchasing.CompletePurchaseForTest("starter_pack", "test-transaction-1");
+        Assert.True(game.RunUntil(() => Player.iapTransactions.Contains("test-transaction-1"), 10));
+        Assert.Equal(keys + 3, Player.items[8001]);
+        Assert.Equal(vip + 50, Player.vipPoints);
+        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.items[8001] == keys + 3, 5));
+        Assert.Equal(vip + 50, Singleton<VipManager>.Instance.VipPoints);
+
+        // The same transaction again stays pending at the store (the server refuses it).
+        UnityPurchasing.CompletePurchaseForTest("starter_pack", "test-transaction-1");
+        Assert.True(game.RunUntil(() => UnityPurchasing.IsPendingForTest("starter_pack"), 10));
+        ServerObjects.ServerObj_Response forged = null, dev = null;
+        ServerManager.Instance.SendMSG_buyIAP("starter_pack", "{\"Store\":\"StandInStore\",\"TransactionID\":\"t2\"}", "t2", r => forged = r);
+        ServerManager.Instance.SendMSG_buyIAPDev(1, r => dev = r);
+        Assert.True(game.RunUntil(() => forged != null && dev != null, 10));
+        Assert.False(forged.success);
+        Assert.False(dev.success);
+        Assert.Equal(keys + 3, Player.items[8001]);
+        Assert.Equal(new[] { "test-transaction-1" }, Player.iapTransactions);
+
+        // The refusals showed the code's disconnection popup; its okay restarts the game, so it is closed here.
+        popup.Close();
+        VillageManager.Instance.CloseAllMenus();
+        game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 5);
+    }
+}
