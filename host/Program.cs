@@ -26,7 +26,7 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "AlertManager: AlertManager",
+        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager",
             // The village's menus that the shop opens (MenuManager finds them by their menu type).
             "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
             "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
