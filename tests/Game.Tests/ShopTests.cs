@@ -3,8 +3,9 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// The shop from the village: a store item bought with the game's currency, and an in-app purchase that the
-// billing stand-in leaves unpaid until the test itself completes it.
+// The shop's purchases through its managers once the player is logged in (the village's shop menus are
+// run by the typed run): a store item bought with the game's currency, an in-app purchase that the billing
+// stand-in leaves unpaid until the test itself completes it, and a feature shop's refreshes.
 [Collection("game")]
 public class ShopTests
 {
@@ -15,59 +16,54 @@ public class ShopTests
         this.game = game;
     }
 
+    static bool LoggedIn() => LoginManager.loggedIn && BlitzHelper.currentUser != null && Singleton<VALBEVIK.IAPPurchaser>.Instance.IsInitialized();
+
     GameServer.Player Player => game.Server.Store.Players.Single(p => p.userID == BlitzHelper.currentUser.userID);
 
-    listItem_Shop ShopItem(int storeItemID) => Object.FindObjectsOfType<listItem_Shop>().FirstOrDefault(i => i.m_StoreObj != null && i.m_StoreObj.ID == storeItemID);
+    int ServerItems(int itemID) => Player.items.TryGetValue(itemID, out int n) ? n : 0;
 
-    // A summon key (store item 202) for 20 crowns: the confirm menu's buy sends store.buyNonIAPItem, the
-    // server takes the crowns and gives the key, and the game shows both.
+    // A summon key (store item 202) for 20 crowns: store.buyNonIAPItem takes the crowns and gives the key,
+    // on the server and in the game.
     [Fact]
     public void A_store_item_bought_with_crowns_takes_them_and_gives_the_item()
     {
-        Assert.True(game.RunUntil(game.InVillage, 180));
+        Assert.True(game.RunUntil(LoggedIn, 120));
         long crowns = Player.currency[1];
-        int keys = Player.items.TryGetValue(8001, out int k) ? k : 0;
+        int keys = ServerItems(8001);
 
-        VillageManager.Instance.ButtonShopPacks();
-        Assert.True(game.RunUntil(() => ShopItem(202) != null, 10));
-        ShopItem(202).Button_buy();
-        menu_ShopBuyConfirm confirm = VillageManager.Instance.GetMenu<menu_Shop>().GetConfirmMenu();
-        Assert.Equal(202, confirm.selectedStoreObj.ID);
-        confirm.ButtonOk();
-        Assert.True(game.RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 10));
+        bool? bought = null;
+        ShopPurchaseManager.Instance.BuyItem(GSStoreItems.ByID("202"), menu_Shop.StoreCategory.packs, (item, r) => bought = true, (item, r) => bought = false, null);
+        Assert.True(game.RunUntil(() => bought.HasValue, 10));
 
+        Assert.True(bought);
         Assert.Equal(crowns - 20, Player.currency[1]);
-        Assert.Equal(keys + 1, Player.items[8001]);
+        Assert.Equal(keys + 1, ServerItems(8001));
         Assert.Equal(crowns - 20, BlitzHelper.currentUser.currency[1]);
         Assert.Equal(keys + 1, BlitzHelper.currentUser.items[8001]);
-
-        VillageManager.Instance.CloseAllMenus();
-        game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 5);
     }
 
-    // The starter pack (IAP 1, store item 204): the player's purchase ends unpaid in the code's failure
+    // The starter pack (IAP and store item 204): the player's purchase ends unpaid in the code's failure
     // popup and gives nothing; only the store's completed purchase (a receipt it signed) gives the pack's
     // items and VIP points, once; a receipt the store did not issue and dev.buyIAP give nothing.
     [Fact]
     public void An_in_app_purchase_gives_its_contents_only_when_the_store_completed_it()
     {
-        Assert.True(game.RunUntil(game.InVillage, 180));
-        int keys = Player.items.TryGetValue(8001, out int k) ? k : 0;
+        Assert.True(game.RunUntil(LoggedIn, 120));
+        int keys = ServerItems(8001);
         int vip = Player.vipPoints;
 
-        VillageManager.Instance.ButtonShopCurrencies();
-        Assert.True(game.RunUntil(() => ShopItem(204) != null, 10));
-        ShopItem(204).Button_buy();
+        bool? paid = null;
+        ShopPurchaseManager.Instance.BuyIAP(GSStoreItems.ByID("204"), ok => paid = ok);
+        Assert.False(paid);
         GenericPopup popup = Object.FindObjectOfType<GenericPopup>();
-        Assert.True(popup != null && popup.isActiveAndEnabled);
         Assert.Contains(popup.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == I2.Loc.ScriptLocalization.TXT_UI_Options_PurchaseIssue);
         GameRun.Press(popup.transform, "m_OkayButton");
         game.RunUntil(() => false, 1);
-        Assert.Equal(keys, Player.items.TryGetValue(8001, out k) ? k : 0);
+        Assert.Equal(keys, ServerItems(8001));
 
         UnityPurchasing.CompletePurchaseForTest("starter_pack", "test-transaction-1");
         Assert.True(game.RunUntil(() => Player.iapTransactions.Contains("test-transaction-1"), 10));
-        Assert.Equal(keys + 3, Player.items[8001]);
+        Assert.Equal(keys + 3, ServerItems(8001));
         Assert.Equal(vip + 50, Player.vipPoints);
         Assert.True(game.RunUntil(() => BlitzHelper.currentUser.items[8001] == keys + 3, 5));
         Assert.Equal(vip + 50, Singleton<VipManager>.Instance.VipPoints);
@@ -77,16 +73,40 @@ public class ShopTests
         Assert.True(game.RunUntil(() => UnityPurchasing.IsPendingForTest("starter_pack"), 10));
         ServerObjects.ServerObj_Response forged = null, dev = null;
         ServerManager.Instance.SendMSG_buyIAP("starter_pack", "{\"Store\":\"StandInStore\",\"TransactionID\":\"t2\"}", "t2", r => forged = r);
-        ServerManager.Instance.SendMSG_buyIAPDev(1, r => dev = r);
+        ServerManager.Instance.SendMSG_buyIAPDev(204, r => dev = r);
         Assert.True(game.RunUntil(() => forged != null && dev != null, 10));
         Assert.False(forged.success);
         Assert.False(dev.success);
-        Assert.Equal(keys + 3, Player.items[8001]);
+        Assert.Equal(keys + 3, ServerItems(8001));
         Assert.Equal(new[] { "test-transaction-1" }, Player.iapTransactions);
 
         // The refusals showed the code's disconnection popup; its okay restarts the game, so it is closed here.
         popup.Close();
-        VillageManager.Instance.CloseAllMenus();
-        game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 5);
+    }
+
+    // The tower shop (shop.getShop, freeRefresh, purchaseRefresh): a new shop has its free refresh, which
+    // then waits for the shop's period; a paid refresh takes the shop's crown cost.
+    [Fact]
+    public void A_feature_shop_refreshes_free_once_a_period_then_for_crowns()
+    {
+        Assert.True(game.RunUntil(LoggedIn, 120));
+        FeatureShopManager shops = Singleton<FeatureShopManager>.Instance;
+        FeatureShopData shop = null;
+        shops.GetShopData("tower_shop", s => shop = s);
+        Assert.True(game.RunUntil(() => shop != null, 10));
+        Assert.True(shop.FreeRefreshAvailable);
+
+        bool refreshed = false;
+        shops.FreeRefresh("tower_shop", () => refreshed = true);
+        Assert.True(game.RunUntil(() => refreshed, 10));
+        Assert.False(shop.FreeRefreshAvailable);
+
+        long crowns = Player.currency[1];
+        refreshed = false;
+        shops.PurchaseRefresh("tower_shop", () => refreshed = true);
+        Assert.True(game.RunUntil(() => refreshed, 10));
+        Assert.Equal(crowns - GSStaticData<GSShop>.ByID("tower_shop").RefreshCrownCost, Player.currency[1]);
+        Assert.Equal(Player.currency[1], BlitzHelper.currentUser.currency[1]);
+        Assert.Equal(Player.featureShops["tower_shop"].slots.Select(x => x.shopItemID), Enumerable.Range(0, shop.TotalSlots).Select(i => shop.GetSlot(i).ShopItemID));
     }
 }
