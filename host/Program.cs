@@ -2,8 +2,7 @@
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
-//   (an object name with spaces in quotes)
-//   | wait <seconds> | quit
+//   (an object name with spaces in quotes) | wait <seconds> | quit
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
 // one of the object's components, with no argument or one of a basic type or enum.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
@@ -26,13 +25,26 @@ public static class Program
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
+        // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
+        // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager",
-            // The village's menus that the shop opens (MenuManager finds them by their menu type).
+            "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
+            "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
+            "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
+            "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
+            "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
+            "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
             "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
-            "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
-            "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer", "MenuManager/Menu_OutOfCoins: menu_OutOfCoins",
-            "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns", "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips",
-            "MenuManager/Menu_FeatureShop: menu_FeatureShop" }),
+            "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer",
+            "MenuManager/Menu_OutOfCoins: menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns",
+            "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop" }),
+    };
+
+    // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
+    static readonly (string component, string field, string enumType)[] Slots =
+    {
+        ("VillageManager", "m_GameMenus", "VillageManager+MenuType"),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
@@ -76,8 +88,9 @@ public static class Program
                     break;
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
-                    if (button == null) Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
-                    else { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    if (button != null) { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    else if (Tap(Arg(parts, 1))) StandIn.Run(0.5f, FRAME);
+                    else Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     break;
                 case "call":
                     // An object name with spaces goes in quotes: call "name with spaces" Component.Method
@@ -105,21 +118,28 @@ public static class Program
     static void Build(string scene, string root)
     {
         var name = root.Split(':')[0].Trim();
-        // "Parent/Child": a UI object under a root built before it, inactive as a menu waiting in the scene.
-        var slash = name.IndexOf('/');
-        var go = slash > 0 ? new GameObject(name.Substring(slash + 1), typeof(RectTransform)) : new GameObject(name);
-        if (slash > 0)
+        var types = root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).ToArray();
+        if (name.Contains('/'))
         {
-            go.SetActive(false);
-            go.transform.SetParent(StandIn.RootObjects(true).First(r => r.name == name.Substring(0, slash)).transform, false);
+            var (parent, prefab) = (name.Split('/')[0], name.Split('/')[1]);
+            StandIn.RegisterPrefab(prefab, types);
+            var child = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), StandIn.RootObjects(true).First(r => r.name == parent).transform);
+            child.name = prefab;
+            child.SetActive(false);
+            return;
         }
-        foreach (var typeName in root.Substring(name.Length + 1).Split(',', StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()))
+        var go = new GameObject(name);
+        foreach (var typeName in types)
         {
             var type = Type.GetType(typeName + ", Game");
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
+            foreach (var slot in Slots.Where(x => x.component == typeName))
+            {
+                var f = type.GetField(slot.field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                f.SetValue(go.GetComponent(type), Array.CreateInstance(f.FieldType.GetElementType(), Enum.GetValues(Type.GetType(slot.enumType + ", Game")).Length));
+            }
         }
-        StandIn.ApplyData(go, go.name);
     }
 
     // A button or input by its object's name, or a button by the text on it.
@@ -128,6 +148,23 @@ public static class Program
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
         return all.FirstOrDefault(c => c.gameObject.name == name)
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
+    static bool Tap(string name)
+    {
+        var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
+            .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
+        if (target == null) return false;
+        var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        try
+        {
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerDownHandler>().ToArray()) c.OnPointerDown(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerUpHandler>().ToArray()) c.OnPointerUp(data);
+            foreach (var c in target.GetComponents<Component>().OfType<UnityEngine.EventSystems.IPointerClickHandler>().ToArray()) c.OnPointerClick(data);
+        }
+        catch (Exception e) { Debug.LogException(e); }
+        return true;
     }
 
     static string Label(Component c) => c.GetComponentsInChildren<Text>().Select(t => t.text).FirstOrDefault(t => !string.IsNullOrEmpty(t));

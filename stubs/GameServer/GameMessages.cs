@@ -48,9 +48,6 @@ namespace GameServer
                 { "dev.addKeys", AddKeys },
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
                 { "dev.addItem", AddItem },
-                { "dungeon.getPostLoginDungeonInfo", NoProgress },
-                { "daily_dungeon.getProgress", NoProgress },
-                { "tower.getProgress", NoProgress },
                 { "ads.getAdUnits", GetAdUnits },
                 { "daily_reward.getProgress", NoProgress },
                 { "quest.getDailyQuests", NoProgress },
@@ -67,10 +64,6 @@ namespace GameServer
                 { "buddy.getRecommendedFriends", NoOtherPlayers },
                 { "buddy.getFriendshipData", NoOtherPlayers },
                 { "buddy.searchForFriends", NoOtherPlayers },
-                { "pvp.getOpponents", NoOtherPlayers },
-                { "guild.getGuildInfo", NoOtherPlayers },
-                { "pvp.postLogin", NoOtherPlayers },
-                { "pvp.getBrawl", NoOtherPlayers },
                 { "mail.getMail", NoProgress },
                 { "mail.getMailEx", NoProgress },
                 { "cdm.", Report },
@@ -222,8 +215,12 @@ namespace GameServer
             answer["userData"] = UserData(p);
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
+            AddGuildToLogin(p, answer);
             return answer;
         }
+
+        // The player's guild, its chat timing and his guild gifts (GameMessages.Guilds.cs).
+        partial void AddGuildToLogin(Player p, JObject answer);
 
         static JObject UserData(Player p)
         {
@@ -573,6 +570,30 @@ namespace GameServer
                 answer["unitsAdded"] = unitsAdded;
             }
             return answer;
+        }
+
+        // ---- the game data that several areas read
+
+        // A row of gsbindata/Properties: its text, or null; as a number, 0 when missing.
+        string Property(string id) => (string)((Store.ReadData(Bundles + "gsbindata/Properties.json") as JObject)?[id]?["value"]);
+
+        double PropertyNumber(string id)
+        {
+            string value = Property(id);
+            return value == null ? 0 : double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        // The player's account level by bindata/AccountLevelDB (the highest level whose exp is reached).
+        int AccountLevel(Player p)
+        {
+            var levels = (Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject) ?? new JObject();
+            return levels.Properties().Select(l => l.Value).Where(l => (long)l["exp"] <= p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
+        }
+
+        JToken CharacterByClass(int classID)
+        {
+            return ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject())
+                .Properties().Select(p => p.Value).FirstOrDefault(c => (int)c["classID"] == classID);
         }
 
         static bool IsCurrency(int key)

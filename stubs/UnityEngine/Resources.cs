@@ -43,6 +43,9 @@ namespace UnityEngine
             string name = Path.GetFileName(path);
             if (type == typeof(TextAsset) || (type == typeof(Object) && file != null))
                 return file != null ? new TextAsset(file(), name) : null;
+            // An untyped load from a folder of materials ("UI/Materials/x") is a material, as the project files its
+            // assets by kind.
+            if (type == typeof(Object) && file == null && ("/" + path.Replace('\\', '/')).Contains("/Materials/")) return Engine.NewAsset(typeof(Material), name);
             if (type == typeof(Object) || type == typeof(GameObject)) return Engine.MakePrefab(name, null);
             if (typeof(Component).IsAssignableFrom(type))
             {
@@ -70,6 +73,8 @@ namespace UnityEngine
             var key = (path, systemTypeInstance);
             if (cache.TryGetValue(key, out var o) && o) return o;
             var f = FindFile(Root, path);
+            // An untyped load takes the asset's own type: a material file (.mat) is a Material.
+            if (systemTypeInstance == typeof(Object) && f != null && f.EndsWith(".mat")) return cache[key] = Engine.NewAsset(typeof(Material), Path.GetFileName(path));
             o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;
