@@ -129,7 +129,7 @@ namespace GameServer
         JObject PurchaseCustomCoins(JObject msg)
         {
             int amount = (int)msg["amount"];
-            int crowns = (int)Math.Ceiling(amount * ShopPropertyFloat("crowns per coin"));
+            int crowns = (int)Math.Ceiling(amount * PropertyNumber("crowns per coin"));
             long haveCrowns = P.currency.TryGetValue(1, out long c) ? c : 0;
             if (amount < 1 || crowns < 1)
             {
@@ -145,11 +145,6 @@ namespace GameServer
             answer["currency"] = JObject.FromObject(P.currency);
             answer["curAdded"] = new JArray { new JObject { ["amount"] = amount, ["currencyType"] = 2 }, new JObject { ["amount"] = -crowns, ["currencyType"] = 1 } };
             return answer;
-        }
-
-        float ShopPropertyFloat(string id)
-        {
-            return float.TryParse((string)ShopData("Properties")[id]?["value"], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : 0f;
         }
 
         // A daily item of a store event (store.claimDailyStoreItem): its store item's purchase, once a UTC day.
@@ -396,7 +391,7 @@ namespace GameServer
             {
                 return Fail("free VIP points already given");
             }
-            P.vipPoints += (int)ShopPropertyFloat("vip free points");
+            P.vipPoints += (int)PropertyNumber("vip free points");
             P.vipCollectedFreePoints = true;
             var answer = Ok();
             answer["vipData"] = VipData();
