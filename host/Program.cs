@@ -25,10 +25,14 @@ public static class Program
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
+        // The battle's scene, from the "scene_battle" bundle (PreBattleClearManager loads it): its camera and the
+        // managers that the scene holds (their Instance/Get is set in Awake).
+        ("battle", new[] { "Main Camera: Camera", "BattleManager: BattleManager", "BattleUI: Canvas, CanvasScaler, CanvasGroup, BattleUIManager",
+            "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
-        ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas",
+        ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas",
             "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
             "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
@@ -60,6 +64,15 @@ public static class Program
         ("village_model", new[] { "VillageEnvironmentManager" }),
         // menu_HeroSummoner.expandListItemPrefab: a summon key of the summoner's key list.
         ("ExpandListItem", new[] { "expandListItem_SummonKey" }),
+        // The intro battle's map (GSMap assetName) and character models (GSCharacter resourceName).
+        ("map_2000", new[] { "RailManager" }),
+        // CharIndicatorManager.indicatorPrefab: the ring under a character.
+        ("Indicator", new[] { "CharIndicator", "Billboard" }),
+        // TeamPanel.skillPrefab: a skill of the character shown in the bottom panel.
+        ("Skill", new[] { "TeamPanelSkill" }),
+        ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -137,9 +150,10 @@ public static class Program
             return;
         }
         var go = new GameObject(name);
+        if (name == "Main Camera") go.tag = "MainCamera"; // as Unity's scenes hold their camera
         foreach (var typeName in types)
         {
-            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetType("UnityEngine." + typeName);
+            var type = Type.GetType(typeName + ", Game") ?? typeof(Camera).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(Component).IsAssignableFrom(t));
             if (type == null) Console.WriteLine("host: " + scene + ": " + typeName + " is not built yet");
             else StandIn.Fill(go.AddComponent(type));
             foreach (var slot in Slots.Where(x => x.component == typeName))
@@ -150,12 +164,20 @@ public static class Program
         }
     }
 
-    // A button or input by its object's name, or a button by the text on it.
+    // A button or input by its object's name ("name#2": the second of that name, in list order), or a button
+    // by the text on it.
     static T Find<T>(string name) where T : Component
     {
         var all = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<T>()).ToArray();
-        return all.FirstOrDefault(c => c.gameObject.name == name)
+        var (n, nth) = Nth(name);
+        return all.Where(c => c.gameObject.name == n).Skip(nth - 1).FirstOrDefault()
             ?? all.FirstOrDefault(c => string.Equals(Label(c), name, StringComparison.OrdinalIgnoreCase));
+    }
+
+    static (string, int) Nth(string name)
+    {
+        int hash = name.LastIndexOf('#');
+        return hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth) && nth > 0 ? (name.Substring(0, hash), nth) : (name, 1);
     }
 
     // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
@@ -185,9 +207,10 @@ public static class Program
     {
         var dot = target.LastIndexOf('.');
         if (dot < 1) return "call: give <object> <Component>.<Method> [argument]";
-        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == objectName).ToArray();
+        var (name, nth) = Nth(objectName);
+        var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == name).ToArray();
         if (objects.Length == 0) return "no active object named '" + objectName + "'";
-        var component = objects.SelectMany(g => g.GetComponents<Component>()).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot));
+        var component = objects.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == target.Substring(0, dot)).Skip(nth - 1).FirstOrDefault();
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);
         var methods = component.GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public)
             .Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == (argument == null ? 0 : 1))

@@ -4,8 +4,9 @@
 // and filling a component's serialized reference fields with blank objects of their declared type
 // (a blank component's own references too, two levels in all), and a prefab's data where a job needs values
 // that only the prefab holds: STANDIN_PREFABS (default data/prefabs) <prefab>.json maps a component's class
-// name to its serialized fields ("/child" keys the same for a child object; a reference given by a prefab's name),
-// applied when the prefab is handed out, as Unity deserializes a prefab.
+// name to its serialized fields ("/child" keys the same for a child object; "active", "tag", "localPosition" the
+// object's own; a reference given by a prefab's name, or null: left empty), applied when the prefab is handed out,
+// as Unity deserializes a prefab. A scene's references between its own root objects are linked to them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -174,7 +175,7 @@ namespace UnityEngine
             if (ft == typeof(string)) return "";
             if (ft.IsArray) return Array.CreateInstance(ft.GetElementType(), 0);
             if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-            if (ft == typeof(GameObject)) return PrefabFor(name) ?? UiPart(Child(owner, name), name);
+            if (ft == typeof(GameObject)) { var g = PrefabFor(name); if (g == null) blanks.Add(g = UiPart(Child(owner, name), name)); return g; }
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft.IsAbstract) return null;
@@ -191,13 +192,27 @@ namespace UnityEngine
                 }
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
-                return AddComponent(ch, ft);
+                var blank = AddComponent(ch, ft);
+                if (blank != null) blanks.Add(blank);
+                return blank;
             }
             if (typeof(ScriptableObject).IsAssignableFrom(ft)) { if (ft.IsAbstract) return null; var so = ScriptableObject.CreateInstance(ft); so.objName = name; return so; }
             if (typeof(Object).IsAssignableFrom(ft)) return ft.IsAbstract ? null : NewAsset(ft, name);
             if (ft.IsClass && !ft.IsAbstract && SerializableType(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
                 return Activator.CreateInstance(ft, true);
             return null;
+        }
+        // A scene wires its own objects to each other: a reference that got a blank component while another root
+        // object of the same scene holds one of that (game) type points at that one (the blank goes), as the scene set it.
+        static readonly HashSet<Object> blanks = new HashSet<Object>();
+        internal static void LinkScene(int handle)
+        {
+            var held = Roots().Where(g => g.sceneHandle == handle).SelectMany(g => g.comps).Where(c => c is MonoBehaviour && !IsStub(c.GetType())).ToArray();
+            foreach (var c in held)
+                foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.FieldType)))
+                    if (f.GetValue(c) is Component b && blanks.Contains(b) && held.FirstOrDefault(h => h != c && f.FieldType.IsInstanceOfType(h)) is Component h)
+                    { f.SetValue(c, h); DestroyNow(b.go); }
+            blanks.Clear();
         }
         // A GameObject field named after one of the game's components or a registered prefab ("loadingManager",
         // "fooPrefab") is a prefab reference: the blank object is that prefab (not nested further); so is a component
@@ -261,6 +276,8 @@ namespace UnityEngine
             foreach (var p in data.Properties())
             {
                 if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
+                if (p.Name == "tag") { g.tag = (string)p.Value; continue; }
+                if (p.Name == "localPosition") { g.transform.localPosition = p.Value.ToObject<Vector3>(); continue; }
                 if (p.Name.StartsWith("/"))
                 {
                     // the nearest object of that name (a blank reference's own object before those of its blanks)
@@ -291,6 +308,13 @@ namespace UnityEngine
                 var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
                 if (!typeof(Object).IsAssignableFrom(et) || !(values[f.Name] is Newtonsoft.Json.Linq.JToken v)) continue;
                 plain.Remove(f.Name);
+                if (v.Type == Newtonsoft.Json.Linq.JTokenType.Null)
+                {
+                    // a reference the prefab leaves empty: a blank made for it goes
+                    if (f.GetValue(c) is Object b && blanks.Contains(b)) DestroyNow(b is Component bc ? bc.go : b);
+                    f.SetValue(c, null);
+                    continue;
+                }
                 if (v.Type == Newtonsoft.Json.Linq.JTokenType.String || (v is Newtonsoft.Json.Linq.JArray names && names.All(x => x.Type == Newtonsoft.Json.Linq.JTokenType.String || x.Type == Newtonsoft.Json.Linq.JTokenType.Null)))
                 {
                     var refs = (list ? v.Select(x => (string)x) : new[] { (string)v }).Select(n => n == null ? null
@@ -352,7 +376,7 @@ namespace UnityEngine
                 if (t != null) Fill(AddComponent(g, t));
                 if (prefabs.TryGetValue(name, out var held))
                     foreach (var h in held)
-                        if (FindType(h, typeof(MonoBehaviour)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
+                        if (FindType(h, typeof(Component)) is Type ht && g.GetComponent(ht) == null) Fill(AddComponent(g, ht));
                 if (compType != null && !compType.IsAbstract && g.GetComponent(compType) == null) Fill(AddComponent(g, compType));
                 ApplyPrefabData(g, name);
                 return g;
