@@ -3,9 +3,8 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// The shop's purchases through its managers once the player is logged in (the village's shop menus are
-// run by the typed run): a store item bought with the game's currency, an in-app purchase that the billing
-// stand-in leaves unpaid until the test itself completes it, and a feature shop's refreshes.
+// The shop from the village: a store item bought with the game's currency, an in-app purchase that the
+// billing stand-in leaves unpaid until the test itself completes it, and a feature shop's refreshes.
 [Collection("game")]
 public class ShopTests
 {
@@ -16,30 +15,40 @@ public class ShopTests
         this.game = game;
     }
 
-    static bool LoggedIn() => LoginManager.loggedIn && BlitzHelper.currentUser != null && Singleton<VALBEVIK.IAPPurchaser>.Instance.IsInitialized();
-
     GameServer.Player Player => game.Server.Store.Players.Single(p => p.userID == BlitzHelper.currentUser.userID);
 
     int ServerItems(int itemID) => Player.items.TryGetValue(itemID, out int n) ? n : 0;
 
-    // A summon key (store item 202) for 20 crowns: store.buyNonIAPItem takes the crowns and gives the key,
-    // on the server and in the game.
+    static listItem_Shop ShopItem(int storeItemID) => Object.FindObjectsOfType<listItem_Shop>().FirstOrDefault(i => i.m_StoreObj != null && i.m_StoreObj.ID == storeItemID);
+
+    void CloseMenus()
+    {
+        VillageManager.Instance.CloseAllMenus();
+        game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 5);
+    }
+
+    // A summon key (store item 202) for 20 crowns from the shop's packs: the confirm menu's buy sends
+    // store.buyNonIAPItem, which takes the crowns and gives the key, on the server and in the game.
     [Fact]
     public void A_store_item_bought_with_crowns_takes_them_and_gives_the_item()
     {
-        Assert.True(game.RunUntil(LoggedIn, 120));
+        Assert.True(game.ToVillage());
         long crowns = Player.currency[1];
         int keys = ServerItems(8001);
 
-        bool? bought = null;
-        ShopPurchaseManager.Instance.BuyItem(GSStoreItems.ByID("202"), menu_Shop.StoreCategory.packs, (item, r) => bought = true, (item, r) => bought = false, null);
-        Assert.True(game.RunUntil(() => bought.HasValue, 10));
+        VillageManager.Instance.ButtonShopPacks();
+        Assert.True(game.RunUntil(() => ShopItem(202) != null, 10));
+        ShopItem(202).Button_buy();
+        menu_ShopBuyConfirm confirm = VillageManager.Instance.GetMenu<menu_Shop>().GetConfirmMenu();
+        Assert.Equal(202, confirm.selectedStoreObj.ID);
+        confirm.ButtonOk();
+        Assert.True(game.RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 10));
 
-        Assert.True(bought);
         Assert.Equal(crowns - 20, Player.currency[1]);
         Assert.Equal(keys + 1, ServerItems(8001));
         Assert.Equal(crowns - 20, BlitzHelper.currentUser.currency[1]);
         Assert.Equal(keys + 1, BlitzHelper.currentUser.items[8001]);
+        CloseMenus();
     }
 
     // The starter pack (IAP and store item 204): the player's purchase ends unpaid in the code's failure
@@ -48,13 +57,13 @@ public class ShopTests
     [Fact]
     public void An_in_app_purchase_gives_its_contents_only_when_the_store_completed_it()
     {
-        Assert.True(game.RunUntil(LoggedIn, 120));
+        Assert.True(game.ToVillage());
         int keys = ServerItems(8001);
         int vip = Player.vipPoints;
 
-        bool? paid = null;
-        ShopPurchaseManager.Instance.BuyIAP(GSStoreItems.ByID("204"), ok => paid = ok);
-        Assert.False(paid);
+        VillageManager.Instance.ButtonShopCurrencies();
+        Assert.True(game.RunUntil(() => ShopItem(204) != null, 10));
+        ShopItem(204).Button_buy();
         GenericPopup popup = Object.FindObjectOfType<GenericPopup>();
         Assert.Contains(popup.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == I2.Loc.ScriptLocalization.TXT_UI_Options_PurchaseIssue);
         GameRun.Press(popup.transform, "m_OkayButton");
@@ -82,6 +91,7 @@ public class ShopTests
 
         // The refusals showed the code's disconnection popup; its okay restarts the game, so it is closed here.
         popup.Close();
+        CloseMenus();
     }
 
     // The tower shop (shop.getShop, freeRefresh, purchaseRefresh): a new shop has its free refresh, which
@@ -89,7 +99,7 @@ public class ShopTests
     [Fact]
     public void A_feature_shop_refreshes_free_once_a_period_then_for_crowns()
     {
-        Assert.True(game.RunUntil(LoggedIn, 120));
+        Assert.True(game.ToVillage());
         FeatureShopManager shops = Singleton<FeatureShopManager>.Instance;
         FeatureShopData shop = null;
         shops.GetShopData("tower_shop", s => shop = s);
