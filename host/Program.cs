@@ -2,7 +2,8 @@
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
-//   | mouse <x> <y> (the pointer's screen position: what is dragged follows it) | wait <seconds> | quit
+//   (an object name with spaces in quotes) | mouse <x> <y> (the pointer's screen position: what is dragged
+//   follows it) | wait <seconds> | quit
 // click taps the screen there (Input sees the primary button go down): on a button it presses it, on an
 // object with pointer handlers it gives them the touch, elsewhere (an input blocker...) it is only the touch.
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
@@ -44,7 +45,11 @@ public static class Program
             "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal",
             "MenuManager/Menu_Resupply: Menu_Resupply",
             "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections",
-            "MenuManager/Menu_HeroInfo: Menu_HeroInfo" }),
+            "MenuManager/Menu_HeroInfo: Menu_HeroInfo",
+            "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
+            "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer",
+            "MenuManager/Menu_OutOfCoins: menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns",
+            "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
@@ -116,8 +121,11 @@ public static class Program
                     else Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     break;
                 case "call":
-                    var rest = Arg(parts, 2).Split(' ', 2);
-                    Console.WriteLine(Call(Arg(parts, 1), rest[0], rest.Length > 1 ? rest[1] : null));
+                    // An object name with spaces goes in quotes: call "name with spaces" Component.Method
+                    var quoted = line.Trim().Substring(4).Trim();
+                    var callee = quoted.StartsWith("\"") && quoted.IndexOf('"', 1) > 0 ? quoted.Substring(1, quoted.IndexOf('"', 1) - 1) : Arg(parts, 1);
+                    var rest = (callee == Arg(parts, 1) ? Arg(parts, 2) : quoted.Substring(callee.Length + 2).Trim()).Split(' ', 2);
+                    Console.WriteLine(Call(callee, rest[0], rest.Length > 1 ? rest[1] : null));
                     StandIn.Run(0.5f, FRAME);
                     break;
                 case "mouse":
