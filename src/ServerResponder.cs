@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
 // currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
-// the guild gifts to the player, fills the raid event cache, then hands it to the callers.
+// the guild gifts to the player, fills the raid event, VIP and gift package caches, then hands it to the
+// callers.
 public class ServerResponder
 {
     public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
@@ -39,6 +41,28 @@ public class ServerResponder
             if (response.unitsAdded != null && response.unitsAdded.Count > 0)
             {
                 UnitManager.UnitsAdded(response.unitsAdded, source);
+            }
+            // The heroes the message changed take the server's experience, rank and upgrades; the
+            // menus that show them hold the same Character objects. The heroes' listeners hear of a
+            // new experience, rank or gear; the talents menu refreshes itself.
+            if (response.units != null)
+            {
+                bool changed = false;
+                foreach (Unit unit in response.units.Values)
+                {
+                    Character character;
+                    if (unit != null && user.units.TryGetValue(unit.unitID, out character))
+                    {
+                        changed |= character.exp != unit.exp || character.rank != unit.rank || GearLevels(character.upgrades) != GearLevels(unit.upgrades);
+                        character.exp = unit.exp;
+                        character.rank = unit.rank;
+                        character.upgrades = unit.upgrades;
+                    }
+                }
+                if (changed)
+                {
+                    UnitManager.UnitsUpdated(source);
+                }
             }
             // The guild's activity log, chat, join requests and developer messages go to GuildManager, which
             // rebuilds its chat stack from them; the unopened titan chests and the player's guild gifts likewise.
@@ -76,6 +100,12 @@ public class ServerResponder
             {
                 RaidEventManager.Instance.UpdateCachedDataFromServer(response.raidEventData);
             }
+            // The player's VIP points and rewards, and the gift packages bought, as the server last told them.
+            if (response.vipData != null)
+            {
+                Singleton<VipManager>.Instance.UpdateCachedDataFromServer(response.vipData, source);
+            }
+            GiftPackageManager.Instance.UpdateCachedDataFromServer(response);
         }
 
         if (callback != null)
@@ -86,5 +116,14 @@ public class ServerResponder
         {
             processedCallback(response);
         }
+    }
+
+    static string GearLevels(UnitUpgrade upgrades)
+    {
+        if (upgrades == null || upgrades.upgrades == null || upgrades.upgrades.gear == null)
+        {
+            return string.Empty;
+        }
+        return string.Join(",", upgrades.upgrades.gear.OrderBy(kv => kv.Key).Select(kv => kv.Key + "=" + kv.Value));
     }
 }
