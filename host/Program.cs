@@ -66,6 +66,7 @@ public static class Program
         // TeamPanel.skillPrefab: a skill of the character shown in the bottom panel.
         ("Skill", new[] { "TeamPanelSkill" }),
         ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };

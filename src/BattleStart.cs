@@ -57,7 +57,15 @@ public static class BattleStart
 		BattleInitData.pvpID = pvpID;
 		// The trophies before the match, to show what it won or lost.
 		BattleInitData.playerTrophies = BlitzHelper.currentUser != null ? BlitzHelper.currentUser.pvpTrophies : 0;
+		// The ranks of both in the week's brawl before the match, to show how they moved.
+		Brawl brawl = Singleton<BrawlManager>.Instance.GetBrawlCache();
+		BrawlUser player = brawl != null && BlitzHelper.currentUser != null ? brawl.UserByID(BlitzHelper.currentUser.ID) : null;
+		BrawlUser opponent = brawl != null && opponentData != null ? brawl.UserByID(opponentData.userID) : null;
+		BattleInitData.playerBrawlRank = player != null ? player.rank : 0;
+		BattleInitData.opponentBrawlRank = opponent != null ? opponent.rank : 0;
 		BattleInitData.pvpFaked = pvpFaked;
+		// The arena's matches are fought on the map the game data names for them.
+		BattleInitData.SetMap(GSProperties.ByIdAsString("pvp map"));
 		PreBattleClearManager.Instance.EnterBattle();
 	}
 

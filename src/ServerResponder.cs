@@ -2,7 +2,7 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
+// currencies, items, keys, heroes and trophies up to what the response says, hands the guild's feeds to GuildManager and
 // the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
@@ -70,6 +70,11 @@ public class ServerResponder
             if (response.gGifts != null)
             {
                 user.SetGuildGifts(response.gGifts);
+            }
+            // A pvp match's end holds the player's trophies after it: the reward sequence shows them.
+            if (response.numTrophies >= 0)
+            {
+                user.pvpTrophies = response.numTrophies;
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -75,6 +75,8 @@ namespace ServerObjects
     public int refreshCount;
     public int pvpID;
     public int pvpDayKills;
+    // The player's trophies after a pvp match; -1 when the reply doesn't say.
+    public int numTrophies = -1;
     public int[] stealTokenCounts;
     public bool stealTokenResult;
     // The key the server gives a battle it opens; the battle's end is sent with it.

@@ -221,6 +221,7 @@ namespace GameServer
             P.pvpOpponentID = 0;
 
             var answer = Ok();
+            answer["numTrophies"] = P.pvpTrophies;
             answer["pvpDayKills"] = P.pvpDailyKills;
             answer["pvpTier"] = PvpTier(P.pvpTrophies);
             return answer;
@@ -321,13 +322,13 @@ namespace GameServer
                 ["enemyGuildFlag"] = guildFlag,
                 ["units"] = Arr(units.Select(u => new JObject
                 {
-                    ["unitNumber"] = u["position"], ["classID"] = u["classID"], ["lvl"] = u["level"], ["rank"] = u["rank"],
-                    ["awakenedLevel"] = u["awakenedLevel"] ?? 0, ["power"] = u["displayPower"], ["hpPct"] = u["hpRatio"], ["damageDealt"] = u["damage"],
+                    ["unitNumber"] = u["teamPosition"], ["classID"] = u["classID"], ["lvl"] = u["level"], ["rank"] = u["rank"],
+                    ["awakenedLevel"] = u["awakenedLevel"] ?? 0, ["power"] = u["power"], ["hpPct"] = u["hp"], ["damageDealt"] = u["damage"],
                 })),
                 ["pets"] = Arr((pets as JArray ?? Arr()).Select(p => new JObject
                 {
-                    ["attachedUnit"] = p["position"], ["itemID"] = p["itemId"], ["unitID"] = p["unitId"], ["level"] = p["lvl"],
-                    ["primaryStat"] = p["primaryStat"], ["secondaryStat"] = p["secondaryStat"], ["tertiaryStat"] = p["tertiaryStat"],
+                    ["attachedUnit"] = p["team_position"], ["itemID"] = p["id"], ["unitID"] = p["unitId"], ["level"] = p["level"],
+                    ["primaryStat"] = p["type1"], ["secondaryStat"] = p["type2"], ["tertiaryStat"] = p["type3"],
                 })),
                 ["trophies"] = trophies,
                 ["trophyChange"] = change,

@@ -118,6 +118,8 @@ namespace GameServer
                 exp = (long?)start["exp"] ?? 0,
             };
             p.username = (string)start["usernamePrefix"] + p.userID;
+            // Hero ids are unique across the accounts (one table of heroes), as both sides of a match stand in one battle.
+            p.nextUnitID = p.userID * 100000 + 1;
             p.currency = start["currency"]?.ToObject<Dictionary<int, long>>() ?? new Dictionary<int, long>();
             p.items = start["items"]?.ToObject<Dictionary<int, int>>() ?? new Dictionary<int, int>();
             p.keys = start["keys"]?.ToObject<Dictionary<int, int>>() ?? new Dictionary<int, int>();
