@@ -1,7 +1,7 @@
 // The game server's hero sharing (unit_borrowing.*): a player shares heroes in slots, to his friends or to
 // his guildmates (userType 1 and 2), up to gsbindata Properties "max shared units"; he sees the shares of
-// the accounts he is linked to that way and his own, and keeps what he borrowed and asked for. The kept
-// accounts hold no friendships or guilds yet (buddy.*, guild.* answer none), so a player is linked to no one.
+// the accounts he is linked to that way and his own, and keeps what he borrowed and asked for. Guildmates
+// are the members of his guild (guild.*); the kept accounts hold no friendships (buddy.* answers none).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,10 +101,10 @@ namespace GameServer
 
         // ---- helpers
 
-        // The accounts a player shares with as a friend (1) or a guildmate (2): none are kept yet.
+        // The accounts a player shares with: himself, and the members of his guild as guildmates (2).
         static bool SharesWith(Player a, Player b, int userType)
         {
-            return a.userID == b.userID;
+            return a.userID == b.userID || (userType == 2 && a.guildID != 0 && a.guildID == b.guildID);
         }
 
         int MaxSharedUnits()
@@ -135,7 +135,7 @@ namespace GameServer
                 shared[p.userID.ToString()] = Arr(p.sharedUnits.Where(s => s.userType == userType && p.units.ContainsKey(s.unitID)).Select(s => new JObject
                 {
                     ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["vipPoints"] = 0, ["avatarID"] = p.avatarClassID,
-                    ["guildID"] = 0, ["guildName"] = string.Empty, ["guildFlag"] = -1, ["userType"] = userType, ["slot"] = s.slot, ["unitID"] = s.unitID,
+                    ["guildID"] = p.guildID, ["guildName"] = GuildOf(p)?.name ?? string.Empty, ["guildFlag"] = GuildOf(p)?.flag ?? -1, ["userType"] = userType, ["slot"] = s.slot, ["unitID"] = s.unitID,
                     ["classID"] = p.units[s.unitID].classID, ["exp"] = p.units[s.unitID].exp, ["rank"] = p.units[s.unitID].rank,
                     ["unitKeys"] = JObject.FromObject(p.units[s.unitID].unitKeys), ["shareTimestamp"] = s.shareTimestamp,
                 }));

@@ -208,14 +208,14 @@ namespace GameServer
                 ["status"] = win ? 1 : 0, ["oppID"] = opp.userID, ["username"] = opp.username, ["userlevel"] = AccountLevel(opp),
                 ["avatarId"] = opp.avatarClassID, ["vipPoints"] = 0, ["endTime"] = now,
                 ["opponent"] = LogSide(enemies, msg["enemyPets"], (string)msg["enemyGuildName"], (int?)msg["enemyGuildFlag"] ?? -1, opp.pvpTrophies, oppChange),
-                ["player"] = LogSide(heroes, msg["heroPets"], string.Empty, -1, P.pvpTrophies, myChange),
+                ["player"] = LogSide(heroes, msg["heroPets"], GuildOf(P)?.name, GuildOf(P)?.flag ?? -1, P.pvpTrophies, myChange),
             });
             AddPvpLog(opp, new JObject
             {
                 ["status"] = win ? 0 : 1, ["oppID"] = P.userID, ["username"] = P.username, ["userlevel"] = AccountLevel(P),
                 ["avatarId"] = P.avatarClassID, ["vipPoints"] = 0, ["endTime"] = now,
-                ["opponent"] = LogSide(heroes, msg["heroPets"], string.Empty, -1, P.pvpTrophies, myChange),
-                ["player"] = LogSide(enemies, msg["enemyPets"], string.Empty, -1, opp.pvpTrophies, oppChange),
+                ["opponent"] = LogSide(heroes, msg["heroPets"], GuildOf(P)?.name, GuildOf(P)?.flag ?? -1, P.pvpTrophies, myChange),
+                ["player"] = LogSide(enemies, msg["enemyPets"], GuildOf(opp)?.name, GuildOf(opp)?.flag ?? -1, opp.pvpTrophies, oppChange),
             });
             P.pvpMatch = null;
             P.pvpOpponentID = 0;
@@ -372,7 +372,9 @@ namespace GameServer
                 ["pvpDefenders"] = Arr(defenders),
                 ["units"] = units,
                 ["pets"] = Arr(),
-                ["guildID"] = 0,
+                ["guildID"] = opp.guildID,
+                ["guildName"] = GuildOf(opp)?.name ?? string.Empty,
+                ["guildFlag"] = GuildOf(opp)?.flag ?? -1,
                 ["vipPoints"] = 0,
             });
             return answer;
@@ -394,10 +396,15 @@ namespace GameServer
                 users.Add(new JObject
                 {
                     ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["avatarId"] = p.avatarClassID,
-                    ["vipPoints"] = 0, ["rank"] = users.Count + 1, ["trophies"] = p.pvpTrophies, ["guildname"] = string.Empty, ["guildFlag"] = -1,
+                    ["vipPoints"] = 0, ["rank"] = users.Count + 1, ["trophies"] = p.pvpTrophies, ["guildname"] = GuildOf(p)?.name ?? string.Empty, ["guildFlag"] = GuildOf(p)?.flag ?? -1,
                 });
             }
             return users;
+        }
+
+        GuildRecord GuildOf(Player p)
+        {
+            return p.guildID != 0 && Store.State.guilds.TryGetValue(p.guildID, out GuildRecord g) ? g : null;
         }
 
         // The league (bindata/PvpDB tiers) whose trophy range holds the count; 0 for none.

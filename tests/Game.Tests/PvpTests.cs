@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using Core.UI;
 using Newtonsoft.Json.Linq;
-using ServerObjects;
 using Xunit;
 
 [Collection("game")]
@@ -16,80 +16,76 @@ public class PvpTests
         this.game = game;
     }
 
-    // Alone, the player gets no opponent. A second account (made through the server stand-in's own messages,
-    // as a second game sends them) sets its defence; the player meets it in the arena's team select, and the
-    // matches' ends move the trophies of both sides (none below zero) and log the match for both.
+    // Alone in the arena, the player gets the game's "no opponent" popup. A second account (made through the
+    // server stand-in's own messages, as a second game sends them) sets its defence; the player meets it in the
+    // team select, fights it to the end with the game's auto battle, and the battle's end moves the trophies of
+    // both sides, logs the match for both (the battle log menu shows it) and hands the player his new count.
     [Fact]
-    public void A_second_account_is_the_opponent_and_a_match_moves_both_sides_trophies()
+    public void A_match_against_a_second_account_moves_both_sides_trophies_and_logs_it_for_both()
     {
         Assert.True(game.ToVillage());
         var store = game.Server.Store;
         int me = BlitzHelper.currentUser.ID;
-        Assert.Null(Send(ServerManager.Instance.SendMSG_pvpGetOpponents).oppData);
+        VillageManager.Instance.ButtonPvp();
+        var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
+        Assert.True(game.RunUntil(() => arena.isActiveAndEnabled, 5));
+        game.RunUntil(() => false, 1);
+        arena.StartMatchmaking();
+        GenericPopup popup = null;
+        Assert.True(game.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GenericPopup>()) != null
+            && popup.GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == I2.Loc.ScriptLocalization.TXT_SCRIPTS_Connection_NoOpponent), 10));
+        popup.Close();
+        // The manager keeps the answer for the session; the next session asks again.
+        BrawlManager.Instance.ClearCachedOpponent();
 
         var second = new SecondGame();
         int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
-        string pass = (string)store.Find(other).pass;
-        second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = pass });
+        second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
         int defender = store.Find(other).units.Keys.First();
         Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.setPVPDefender", ["defenders"] = new JArray(defender), ["defenderPower"] = new JArray(10) })["success"]);
+        store.Find(other).pvpTrophies = 100;
         try
         {
-            VillageManager.Instance.ButtonPvp();
-            var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
-            game.RunUntil(() => false, 2);
             arena.StartMatchmaking();
-            Assert.True(game.RunUntil(() => VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()?.isActiveAndEnabled == true, 20));
-            var versus = VillageManager.Instance.GetMenu<menu_PvpVersusMenu>();
-            Assert.True(game.RunUntil(() => versus.m_TeamSelect.m_OpponentName.text == store.Find(other).username, 5));
+            menu_PvpVersusMenu versus = null;
+            Assert.True(game.RunUntil(() => (versus = VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()) != null && versus.isActiveAndEnabled
+                && versus.m_TeamSelect.m_OpponentName.text == store.Find(other).username, 20));
+            foreach (var hero in versus.m_TeamSelect.m_ScrollBox.GetComponentsInChildren<ButtonBehaviour>().Where(b => b.gameObject.name == "m_InfoButton").ToArray())
+                hero.FakePress();
+            int mine = store.Find(me).pvpTrophies, theirs = store.Find(other).pvpTrophies;
+            versus.m_TeamSelect.StartBattle();
 
-            int mine = store.Find(me).pvpTrophies;
-            Match(other, false, defender);
-            int theirs = store.Find(other).pvpTrophies;
-            Assert.True(theirs > 0);
-            Assert.Equal(Math.Max(0, mine - theirs), store.Find(me).pvpTrophies);
-            mine = store.Find(me).pvpTrophies;
-            Match(other, true, defender);
-            Assert.True(store.Find(me).pvpTrophies > mine);
-            Assert.True(store.Find(other).pvpTrophies < theirs);
-            Assert.Equal(2, store.Find(me).pvpLogs.Count);
+            Assert.True(game.RunUntil(() =>
+            {
+                if (BattleManager.GetCurrentState() == BattleManager.BattleState.PLAYER_SKILL_SELECTION && !menu_BattleOptions.IsAutoBattleOn())
+                    GameRun.Press(BattleUIManager.Instance().transform, "m_AutoBattleButton");
+                return UnityEngine.Object.FindObjectOfType<RewardSequencePVP2>()?.isActiveAndEnabled == true;
+            }, 120));
+            bool won = BattleManager.DidPlayerWin();
+            int change = won ? store.Find(me).pvpTrophies - mine : store.Find(other).pvpTrophies - theirs;
+            Assert.True(change > 0);
+            Assert.Equal(won ? theirs - change : mine - Math.Min(mine, change), won ? store.Find(other).pvpTrophies : store.Find(me).pvpTrophies);
+            Assert.Equal(store.Find(me).pvpTrophies, BlitzHelper.currentUser.pvpTrophies);
             Assert.Equal(other, (int)store.Find(me).pvpLogs[0]["oppID"]);
             Assert.Equal(me, (int)store.Find(other).pvpLogs[0]["oppID"]);
-            Assert.Equal(1, (int)store.Find(other).pvpLogs[1]["status"]);
+            Assert.Equal(won ? 0 : 1, (int)store.Find(other).pvpLogs[0]["status"]);
 
-            versus.CloseMenu();
-            // Once closed, the arena asks the skill gem tutorial, which reads the intro's hero (class 86) that this
-            // account doesn't hold.
-            try { VillageManager.Instance.GetMenu<menu_Pvp>().CloseMenu(); } catch (NullReferenceException) { }
-            Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Pvp));
+            var sequence = UnityEngine.Object.FindObjectOfType<RewardSequencePVP2>();
+            sequence.ButtonOkay();
+            sequence.ButtonOkay();
+            Assert.True(game.RunUntil(() => game.InVillage() && VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Pvp), 60));
+            VillageManager.Instance.GetMenu<menu_Pvp>().ShowBattleLogs();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<listItem_PvpBattleLog>().Any(row => row.opponentUsername.text == store.Find(other).username), 10));
+            VillageManager.Instance.GetMenu<menu_PvpBattleLogs>().CloseMenu();
+            VillageManager.Instance.GetMenu<menu_Pvp>().CloseMenu();
             game.RunUntil(() => false, 1);
+            Assert.False(VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Pvp));
         }
         finally
         {
             store.State.players.Remove(other);
             store.Save();
         }
-    }
-
-    // A match as the team select opens it and the battle's end reports it (BattleOverManager's pvp end).
-    void Match(int oppID, bool win, int defender)
-    {
-        ServerObj_Response start = Send(cb => ServerManager.Instance.SendMSG_pvpStartMatch(oppID, cb));
-        Assert.True(start.pvpID > 0);
-        var hero = new { classID = BlitzHelper.currentUser.units.Values.First().classID, level = 1, hpRatio = win ? 1f : 0f, displayPower = 10, damage = 5f, rank = 1, position = 0, awakenedLevel = 0 };
-        var enemy = new { classID = game.Server.Store.Find(oppID).units[defender].classID, level = 1, hpRatio = win ? 0f : 1f, displayPower = 10, damage = 5f, rank = 1, position = 0 };
-        ServerObj_Response over = Send(cb => ServerManager.Instance.SendMSG_pvpEndMatch(start.pvpID, oppID, win, new List<object> { hero }, new List<object> { enemy }, null,
-            null, "", -1, new List<object>(), new List<object>(), cb));
-        Assert.True(over.success);
-    }
-
-    ServerObj_Response Send(Action<Action<ServerObj_Response>> send)
-    {
-        ServerObj_Response answer = null;
-        bool done = false;
-        send(r => { answer = r; done = true; });
-        Assert.True(game.RunUntil(() => done, 20));
-        return answer;
     }
 
     // The second game's messages to the server stand-in, as ServerManager posts them (plain).
