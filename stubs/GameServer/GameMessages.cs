@@ -68,10 +68,6 @@ namespace GameServer
                 { "mail.getMailEx", NoProgress },
                 { "cdm.", Report },
                 { "village.craft", Craft },
-                { "store.buyNonIAPItem", BuyStoreItem },
-                { "village.consumeUnitEXPItem", ConsumeUnitExpItem },
-                { "village.consumeUnitEXPItemsWithQuantities", ConsumeUnitExpItems },
-                { "village.rankUpUnit", RankUpUnit },
                 { "battle.battleStart", BattleStart },
                 { "battle.battleOver", BattleOver },
                 { "battle.quickLoot", QuickLoot },
@@ -602,97 +598,7 @@ namespace GameServer
             return key >= 1 && key <= 4;
         }
 
-        // ---- heroes: an experience item (category 2 in gsbindata/Item) gives a hero its row's val0; a rank-up
-        // costs the coins and hero tokens of the gsbindata/CharacterRankUp row for the hero's
-        // rarity and next rank (a row naming the hero's id first, then one naming none).
-
-        const int ExpItemCategory = 2;
-
-        JObject ConsumeUnitExpItem(JObject msg)
-        {
-            return ConsumeExpItems(int.Parse((string)msg["unitID"]), new Dictionary<int, int> { { int.Parse((string)msg["itemID"]), 1 } });
-        }
-
-        JObject ConsumeUnitExpItems(JObject msg)
-        {
-            return ConsumeExpItems(int.Parse((string)msg["unitID"]), msg["items"].ToObject<Dictionary<int, int>>());
-        }
-
-        JObject ConsumeExpItems(int unitID, Dictionary<int, int> use)
-        {
-            if (!P.units.TryGetValue(unitID, out HeroRecord hero))
-            {
-                return Fail("unknown unit " + unitID);
-            }
-            var itemRows = (Store.ReadData(Bundles + "gsbindata/Item.json") as JObject) ?? new JObject();
-            int gained = 0;
-            foreach (var kv in use)
-            {
-                JToken row = itemRows[kv.Key.ToString()];
-                if (row == null || (int?)row["category"] != ExpItemCategory || kv.Value < 1)
-                {
-                    return Fail("not an experience item " + kv.Key);
-                }
-                if (!P.items.TryGetValue(kv.Key, out int have) || have < kv.Value)
-                {
-                    return Fail("not enough of " + kv.Key);
-                }
-                gained += (int)row["val0"] * kv.Value;
-            }
-            var itemsAdded = new Dictionary<int, int>();
-            foreach (var kv in use)
-            {
-                ChangeItem(kv.Key, -kv.Value, itemsAdded);
-            }
-            hero.exp += gained;
-            var answer = Ok();
-            answer["unitID"] = unitID;
-            answer["itemsAdded"] = ItemsAdded(itemsAdded);
-            return answer;
-        }
-
-        JObject RankUpUnit(JObject msg)
-        {
-            int unitID = (int)msg["unitID"];
-            if (!P.units.TryGetValue(unitID, out HeroRecord hero))
-            {
-                return Fail("unknown unit " + unitID);
-            }
-            JToken character = ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value).FirstOrDefault(c => (int)c["classID"] == hero.classID);
-            if (character == null)
-            {
-                return Fail("unknown hero class " + hero.classID);
-            }
-            var rows = ((Store.ReadData(Bundles + "gsbindata/CharacterRankUp.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value)
-                .Where(r => (int?)r["rarity"] == (int?)character["rarity"] && (int?)r["nextRank"] == hero.rank + 1).ToList();
-            JToken cost = rows.FirstOrDefault(r => (string)r["overrideCharacterID"] == (string)character["id"])
-                ?? rows.FirstOrDefault(r => string.IsNullOrEmpty((string)r["overrideCharacterID"]));
-            if (cost == null)
-            {
-                return Fail("no rank above " + hero.rank);
-            }
-            int coins = Math.Max(0, (int?)cost["coinCost"] ?? 0);
-            int tokens = Math.Max(0, (int?)cost["tokenQuantity"] ?? 0);
-            int tokenItem = (int?)character["tokenItemID"] ?? 0;
-            long haveCoins = P.currency.TryGetValue(2, out long c) ? c : 0;
-            int haveTokens = P.items.TryGetValue(tokenItem, out int t) ? t : 0;
-            if (haveCoins < coins || haveTokens < tokens)
-            {
-                return Fail("not enough to rank up");
-            }
-            P.currency[2] = haveCoins - coins;
-            var itemsAdded = new Dictionary<int, int>();
-            if (tokens > 0)
-            {
-                ChangeItem(tokenItem, -tokens, itemsAdded);
-            }
-            hero.rank++;
-            var answer = Ok();
-            answer["unitID"] = unitID;
-            return WithRewards(answer, itemsAdded, new JObject());
-        }
+        // ---- heroes given by rewards
 
         void AddHero(JObject unitsAdded, int classID)
         {

@@ -148,7 +148,7 @@ namespace UnityEngine
 
         // ---- blank objects for serialized references ----
         // Blank components get their own references filled too, down to two levels, as a scene holds them.
-        static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 3;
+        static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 4;
         internal static void Fill(Component c, int depth = 0)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
@@ -295,6 +295,7 @@ namespace UnityEngine
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
                 {
+                    Fill(c); // references the data leaves out, as a scene fills them (the data's own, null included, win)
                     var values = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
                     foreach (var f in Fields(c.GetType(), true).Where(f => values[f.Name] != null).ToArray())
                     {
@@ -327,7 +328,6 @@ namespace UnityEngine
                         }
                     ApplyValues(c, values);
                     FillEntries(c);
-                    Fill(c); // references the data leaves out, as a scene fills them
                 }
             }
         }

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -41,11 +40,10 @@ public sealed class GameRun : IDisposable
         StandIn.LoadFirstScene("StartScene");
     }
 
-    // Runs frames until the condition holds (or the time is out).
+    // Runs frames until the condition holds (or that much game time has passed).
     public bool RunUntil(Func<bool> done, double seconds = 60)
     {
-        var clock = Stopwatch.StartNew();
-        while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+        for (int frame = 0; !done() && frame < seconds * 30; frame++)
             StandIn.RunFrame(1f / 30f);
         return done();
     }
@@ -67,7 +65,27 @@ public sealed class GameRun : IDisposable
             if (IntroBattle == null && BattleManager.IsBattleOver())
                 IntroBattle = (BattleManager.DidPlayerWin(), BattleManager.Instance().currentWave + 1, BattleManager.Instance().defeatedEnemies.Count);
             return InVillage();
-        }, 180);
+        }, 180) && Settled() && Home();
+    }
+
+    // Back at the village's home: every menu closed, as a test found it.
+    bool Home()
+    {
+        VillageManager.Instance.CloseAllMenus();
+        return RunUntil(() => VillageManager.Instance.AtVillageHome(), 10) && Settled();
+    }
+
+    // The village settles: the conditional tutorials whose conditions are met have run (with no steps in the
+    // shipped tutorial data each only records its key, and some close the menus).
+    bool Settled()
+    {
+        for (int quiet = 0, i = 0; quiet < 3 && i < 60; i++)
+        {
+            if (!RunUntil(() => !IntroTutorialManager.isTutorial, 20)) return false;
+            quiet = IntroTutorialManager.ConditionalTutorialsCheck() ? 0 : quiet + 1;
+            RunUntil(() => false, 0.5);
+        }
+        return !IntroTutorialManager.isTutorial;
     }
 
     public bool InVillage() => VillageManager.Instance != null && VillageManager.Instance.IsReady() && IntroTutorialManager.IsInitialized();

@@ -16,7 +16,7 @@ public class HeroTests
     [Fact]
     public void An_experience_potion_levels_the_hero_up()
     {
-        ToVillage();
+        Assert.True(game.ToVillage());
         VillageManager.Instance.ButtonHeroCollection();
         Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_Character>() != null, 10));
         UnityEngine.Object.FindObjectOfType<listItem_Character>().Tapped();
@@ -24,34 +24,20 @@ public class HeroTests
         Assert.True(game.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<menu_HeroCollections>()) != null && menu.m_SelectedUnit.unitID > 0, 10));
 
         Character hero = menu.m_SelectedUnit;
-        GameServer.Player player = game.Server.Store.Players.Single();
-        int potions = player.items[5001];
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        int exp = player.units[hero.unitID].exp;
+        int level = GSLevelExperience.levelFromExperience(hero.rarity, exp + 100);
+        int potions = player.items[5001], held = BlitzHelper.currentUser.items[5001];
         menu.ButtonTemp_Exp();
         Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_ExpCrystal>() != null, 10));
         UnityEngine.Object.FindObjectOfType<listItem_ExpCrystal>().ButtonPressed();
 
-        Assert.True(game.RunUntil(() => player.units[hero.unitID].exp == 100 && menu.txtLvl.text.EndsWith(" 2"), 20));
+        Assert.True(game.RunUntil(() => player.units[hero.unitID].exp == exp + 100 && menu.txtLvl.text.EndsWith(" " + level), 20));
         Assert.Equal(potions - 1, player.items[5001]);
-        Assert.Equal(potions - 1, BlitzHelper.currentUser.items[5001]);
-        Assert.Equal(2, BlitzHelper.currentUser.units[hero.unitID].level);
+        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.items[5001] == held - 1, 5));
+        Assert.Equal(level, BlitzHelper.currentUser.units[hero.unitID].level);
 
         VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroCollection);
         Assert.True(game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 10));
-    }
-
-    // The village as a returning player reaches it, whether or not the new player's intro gets there: the
-    // server keeps the intro battle's key and the final tutorial checkpoint's, and the game starts again.
-    void ToVillage()
-    {
-        if (game.InVillage())
-            return;
-        Assert.True(game.RunUntil(() => BlitzHelper.currentUser != null, 60));
-        foreach (GameServer.Player p in game.Server.Store.Players)
-        {
-            p.keys[151] = 1;
-            p.keys[165] = 1;
-        }
-        StartSceneManager.RestartGame();
-        Assert.True(game.RunUntil(game.InVillage, 120));
     }
 }
