@@ -50,6 +50,10 @@ public class PvpTests
             menu_PvpVersusMenu versus = null;
             Assert.True(game.RunUntil(() => (versus = VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()) != null && versus.isActiveAndEnabled
                 && versus.m_TeamSelect.m_OpponentName.text == store.Find(other).username, 20));
+            // The team select reads the running progression events' progress, which the login's answer doesn't
+            // carry yet; the event menus fetch it so.
+            foreach (var running in GSSchedule.GetPhaseAll<ProgressionEvent>(ScheduleState.MainPhase).Where(e => e.GetProgress() == null))
+                Assert.NotNull(Send<ProgressionEventProgress>(cb => ServerManager.Instance.SendMSG_eventGetProgressionEventProgress(running.id, cb)));
             foreach (var hero in versus.m_TeamSelect.m_ScrollBox.GetComponentsInChildren<ButtonBehaviour>().Where(b => b.gameObject.name == "m_InfoButton").ToArray())
                 hero.FakePress();
             int mine = store.Find(me).pvpTrophies, theirs = store.Find(other).pvpTrophies;
@@ -86,6 +90,15 @@ public class PvpTests
             store.State.players.Remove(other);
             store.Save();
         }
+    }
+
+    T Send<T>(Action<Action<T>> send) where T : class
+    {
+        T answer = null;
+        bool done = false;
+        send(r => { answer = r; done = true; });
+        Assert.True(game.RunUntil(() => done, 20));
+        return answer;
     }
 
     // The second game's messages to the server stand-in, as ServerManager posts them (plain).
