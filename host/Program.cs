@@ -29,7 +29,10 @@ public static class Program
         ("village", new[] { "VillageManager: VillageManager", "MenuManager: MenuManager",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
             "MenuManager/Menu_PvpBattleStats: menu_PvpBattleStats", "MenuManager/Menu_PvpLeaderboard: menu_PvpLeaderboard",
-            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits" }),
+            "MenuManager/Menu_UnitBorrowing: menu_UnitBorrowing", "MenuManager/Menu_ShareUnits: Menu_ShareUnits",
+            "MenuManager/Menu_Mail: menu_Mail", "MenuManager/Menu_DailyGoalsAndAchievements: menu_DailyGoalsAndAchievements",
+            "MenuManager/Menu_SideQuests: menu_SideQuests", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
+            "MenuManager/Menu_ShowRewards: menu_ShowRewards" }),
     };
 
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.

@@ -86,7 +86,7 @@ public class QuestManager : Singleton<QuestManager>
 	// Joining a guild can complete goals: the goals are fetched again.
 	public void OnGuildJoinedOrCreated()
 	{
-		ServerManager.Instance.SendMSG_getDailyQuests(response => UpdateNotifications(GetNewQuests()));
+		RefreshQuestList();
 	}
 
 	// A battle is starting: its damage is counted from nothing.
@@ -206,17 +206,29 @@ public class QuestManager : Singleton<QuestManager>
 		return BlitzHelper.currentUser.activeQuests.Where(q => !string.IsNullOrEmpty(q.achievementID) && q.GetQuestData() != null).ToList();
 	}
 
-	// Fetches the goals again, tells the listeners of new ones, then calls back.
-	public void RefreshQuestList(Action onRefreshed = null)
+	// Fetches the goals again (the reply holds them all), tells the listeners of new ones, then
+	// hands those on.
+	public void RefreshQuestList(Action<List<ActiveQuest>> onRefreshed = null)
 	{
 		ServerManager.Instance.SendMSG_getDailyQuests(response =>
 		{
-			UpdateNotifications(GetNewQuests());
+			TakeQuests(response);
+			List<ActiveQuest> newQuests = GetNewQuests();
+			UpdateNotifications(newQuests);
 			if (onRefreshed != null)
 			{
-				onRefreshed();
+				onRefreshed(newQuests);
 			}
 		});
+	}
+
+	// A successful goal reply holds the player's goals; none comes as null (the game reads [] as null).
+	private void TakeQuests(ServerObjects.ServerObj_Response response)
+	{
+		if (response != null && response.success && BlitzHelper.currentUser != null)
+		{
+			BlitzHelper.currentUser.activeQuests = response.activeQuests ?? new ActiveQuest[0];
+		}
 	}
 
 	// Claims the goal's rewards; the listeners hear of it before the caller gets the response.
@@ -224,6 +236,7 @@ public class QuestManager : Singleton<QuestManager>
 	{
 		ServerManager.Instance.SendMSG_claimQuestReward(activeQuest.ID, response =>
 		{
+			TakeQuests(response);
 			if (onQuestCollected != null)
 			{
 				onQuestCollected(activeQuest);

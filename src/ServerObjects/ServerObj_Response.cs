@@ -52,6 +52,8 @@ namespace ServerObjects
     public DailyDungeonInfo dailyDungeonInfo;
     public DungeonInfo dungeonInfo;
     public TowerProgress towerInfo;
+    // The player's daily goals (quest.getDailyQuests, quest.claimRewards).
+    public ActiveQuest[] activeQuests;
     public List<UserSideQuest> sideQuests;
     public long sideQuestLastRefresh;
 

@@ -157,6 +157,7 @@ namespace GameServer
             if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
             {
                 JObject answer = handler(msg);
+                OnAnswered(cmd, msg, answer);
                 Store.Save();
                 return answer;
             }
@@ -222,8 +223,13 @@ namespace GameServer
             answer["userData"] = UserData(p);
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
+            AddDailyToLogin(p, answer);
             return answer;
         }
+
+        // The player's daily goals (GameMessages.Daily.cs); what a message did, as they count it.
+        partial void AddDailyToLogin(Player p, JObject answer);
+        partial void OnAnswered(string cmd, JObject msg, JObject answer);
 
         static JObject UserData(Player p)
         {
