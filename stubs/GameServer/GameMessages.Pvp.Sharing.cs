@@ -109,7 +109,7 @@ namespace GameServer
 
         int MaxSharedUnits()
         {
-            return (int)Property("max shared units");
+            return (int)PropertyNumber("max shared units");
         }
 
         string Share(int userType, IEnumerable<(int slot, int unitID)> units)
