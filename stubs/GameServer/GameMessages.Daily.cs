@@ -86,20 +86,6 @@ namespace GameServer
 
         JObject DailyConfig => Store.ReadData("server/daily.json") as JObject ?? new JObject();
 
-        // A number of gsbindata/Properties (0 when it is missing).
-        double DailyProperty(string id)
-        {
-            string value = (string)(Store.ReadData(Bundles + "gsbindata/Properties.json") as JObject)?[id]?["value"];
-            return double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double v) ? v : 0;
-        }
-
-        // The player's level: the last row of bindata/AccountLevelDB whose experience he has.
-        int DailyLevel(Player p)
-        {
-            var levels = (Store.ReadData(Bundles + "bindata/AccountLevelDB.json") as JObject ?? new JObject()).Properties().Select(l => l.Value);
-            return levels.Where(l => (long)l["exp"] <= p.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
-        }
-
         static long DayNumber(long offsetSeconds = 0)
         {
             return (PlayerStore.Now() - offsetSeconds) / DaySeconds;
@@ -247,7 +233,7 @@ namespace GameServer
             return (Store.ReadData(Bundles + "bindata/QuestDB.json") as JArray ?? new JArray()).ToList();
         }
 
-        long GoalsOffset => (long)DailyProperty("UTC offset daily goals") * 3600;
+        long GoalsOffset => (long)PropertyNumber("UTC offset daily goals") * 3600;
 
         // Today's goals: drawn afresh on the first ask of a new day.
         List<DailyGoalRecord> DailyGoals(Player p)
@@ -259,7 +245,7 @@ namespace GameServer
             }
             p.dailyGoalsDay = today;
             p.dailyGoals = new List<DailyGoalRecord>();
-            int level = DailyLevel(p);
+            int level = AccountLevel(p);
             var fitting = QuestRows().Where(q => (int?)q["minLvl"] <= level && level <= ((int?)q["maxLvl"] ?? int.MaxValue) && ((int?)q["weight"] ?? 0) > 0);
             foreach (var ofType in fitting.GroupBy(q => (int?)q["type"] ?? 0))
             {
@@ -320,7 +306,7 @@ namespace GameServer
         [Message("quest.setProgress")]
         JObject SetDailyGoalProgress(JObject msg)
         {
-            int tutorialGoal = (int)DailyProperty("tutorial goal id");
+            int tutorialGoal = (int)PropertyNumber("tutorial goal id");
             foreach (JToken q in msg["quests"] as JArray ?? new JArray())
             {
                 DailyGoalRecord goal = DailyGoals(P).FirstOrDefault(g => g.ID == (int?)q["ID"]);
@@ -467,7 +453,7 @@ namespace GameServer
         [Message("quest.refreshSideQuests")]
         JObject RefreshSideQuests(JObject msg)
         {
-            long interval = (long)DailyProperty("side quests refresh interval seconds");
+            long interval = (long)PropertyNumber("side quests refresh interval seconds");
             if (PlayerStore.Now() < P.sideQuestLastRefresh + interval)
             {
                 return Fail("side quests can be refreshed again in " + (P.sideQuestLastRefresh + interval - PlayerStore.Now()) + " seconds");
@@ -533,8 +519,8 @@ namespace GameServer
             {
                 return Fail("no side quest " + id + " under way");
             }
-            double scale = DailyProperty("side quest speed up scale");
-            double exponent = DailyProperty("side quest speed up exponent");
+            double scale = PropertyNumber("side quest speed up scale");
+            double exponent = PropertyNumber("side quest speed up exponent");
             long left = Math.Max(0, quest.endTS - PlayerStore.Now());
             int cost = (int)Math.Ceiling(Math.Max(1, scale * Math.Pow(left, exponent)));
             long crowns = P.currency.TryGetValue(1, out long c) ? c : 0;
