@@ -541,11 +541,15 @@ namespace GameServer
         {
             int id = (int)msg["userSideQuestID"];
             SideQuestRecord quest = P.sideQuests.FirstOrDefault(q => q.ID == id);
-            if (quest == null || quest.complete != 0 || quest.endTS > PlayerStore.Now())
+            if (quest == null || quest.endTS > PlayerStore.Now())
             {
                 return Fail("side quest " + id + " is not at its end");
             }
-            EndSideQuest(quest);
+            // A quest hurried to its end is complete already (its frame still asks once its time is up).
+            if (quest.complete == 0)
+            {
+                EndSideQuest(quest);
+            }
             return SideQuestsAnswer(P.sideQuests);
         }
 
