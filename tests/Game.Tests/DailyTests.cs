@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using ServerObjects;
+using UnityEngine;
+using Xunit;
+
+[Collection("game")]
+public class DailyTests
+{
+    readonly GameRun game;
+
+    public DailyTests(GameRun game)
+    {
+        this.game = game;
+    }
+
+    // The day's reward is claimed from the mail menu's daily rewards; the claimed day is not offered again and
+    // the server refuses a second claim of it the same day.
+    [Fact]
+    public void The_days_reward_is_claimed_once()
+    {
+        Assert.True(game.RunUntil(() => game.Server.Store.Players.Any(), 60));
+        GameServer.Player player = game.Server.Store.Players.First();
+        if (!player.keys.ContainsKey(151))
+        {
+            player.keys[151] = 1;
+            if (BlitzHelper.currentUser != null)
+                StartSceneManager.RestartGame();
+        }
+        Assert.True(game.RunUntil(game.InVillage, 180));
+        Assert.True(game.RunUntil(() => DailyRewardsManager.GetDailyRewardsResponse() != null, 20));
+
+        // A cycle with a day to claim today (the first week, else the month), as the server gave it.
+        DailyRewardProgress cycle = DailyRewardsManager.GetDailyRewardsResponse().dailyLoginRewards
+            .OrderBy(c => c.resetType).First(c => c.daysToClaim != null && c.daysToClaim.Count > 0);
+        int day = cycle.daysToClaim[0];
+        if (Open<menu_Mail>() == null)
+            VillageManager.Instance.ButtonMail();
+        Assert.True(game.RunUntil(() => Open<menu_Mail>() != null && Items(cycle).Any(), 20));
+        long coins = player.currency[2];
+        Items(cycle).First(i => i.GetDay() == day).OnCollectButtonClicked();
+
+        GameServer.DailyRewardRecord record = player.dailyRewards[cycle.resetType];
+        Assert.True(game.RunUntil(() => record.claimed == day && Open<RewardSequenceScreen>() != null, 20));
+        Assert.True(player.currency[2] > coins);
+        Open<RewardSequenceScreen>().SkipButtonPressed();
+        Assert.True(game.RunUntil(() => Open<RewardSequenceScreen>() == null, 10));
+
+        // Again the same day: the item offers nothing, and the server refuses the day.
+        coins = player.currency[2];
+        Items(cycle).First(i => i.GetDay() == day).OnCollectButtonClicked();
+        game.RunUntil(() => false, 2);
+        Assert.Equal(day, record.claimed);
+        Assert.Equal(coins, player.currency[2]);
+        JObject again = Send(player.sessionID, new JObject { ["cmd"] = "daily_reward.claimReward", ["dailyRewardID"] = cycle.dailyRewardID, ["day"] = day });
+        Assert.False((bool)again["success"]);
+        Assert.Equal(coins, player.currency[2]);
+
+        Open<menu_Mail>().CloseMenu();
+        Assert.True(game.RunUntil(() => Open<menu_Mail>() == null, 10));
+    }
+
+    // The reward list items of the menu of that cycle (the week's or the month's).
+    static IEnumerable<listItem_DailyRewards> Items(DailyRewardProgress cycle)
+    {
+        menu_Mail mail = Open<menu_Mail>();
+        menu_DailyRewards list = cycle.resetType == DailyRewardsManager.RESET_TYPE_WEEK ? mail.m_DailyRewardsWeek : mail.m_DailyRewardsMonth;
+        return list.GetComponentsInChildren<listItem_DailyRewards>(true);
+    }
+
+    static T Open<T>() where T : GameMenu
+    {
+        return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(m => m.isActiveAndEnabled);
+    }
+
+    // A message to the server stand-in as ServerManager posts it (plain, the session in its header).
+    static JObject Send(string session, JObject msg)
+    {
+        using (var http = new HttpClient())
+        {
+            string host = Environment.GetEnvironmentVariable("STANDIN_HOSTS").Split(',')[0].Split('=')[1];
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + host + "/game")
+            {
+                Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["json"] = msg.ToString() }),
+            };
+            request.Headers.Add("X-DALNELIO-SESSIONID", session);
+            return JObject.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
+        }
+    }
+}
