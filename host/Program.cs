@@ -36,6 +36,7 @@ public static class Program
             "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
             "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
             "MenuManager/Menu_Mail: menu_Mail", "MenuManager/Menu_DailyGoalsAndAchievements: menu_DailyGoalsAndAchievements",
+            "MenuManager/Menu_DailyQuests: menu_DailyGoalsAndAchievements",
             "MenuManager/Menu_SideQuests: menu_SideQuests",
             "MenuManager/Menu_ShowRewards: menu_ShowRewards" }),
     };
