@@ -31,15 +31,19 @@ public class DailyTests
                 StartSceneManager.RestartGame();
         }
         Assert.True(game.RunUntil(game.InVillage, 180));
-        Assert.True(game.RunUntil(() => DailyRewardsManager.GetDailyRewardsResponse() != null, 20));
+        // The village's checks done (mail, news, the day's rewards), the mail menu opens as a player would
+        // (for a new player it opens by itself with the first week's reward) and gets its rewards again.
+        Assert.True(game.RunUntil(() => MailManager.GetMail() != null && NewsManager.GetNews() != null, 20));
+        game.RunUntil(() => false, 2);
+        if (Open<menu_Mail>() == null)
+            VillageManager.Instance.ButtonMail();
+        Assert.True(game.RunUntil(() => Open<menu_Mail>() != null, 20));
+        game.RunUntil(() => false, 2);
 
         // A cycle with a day to claim today (the first week, else the month), as the server gave it.
         DailyRewardProgress cycle = DailyRewardsManager.GetDailyRewardsResponse().dailyLoginRewards
             .OrderBy(c => c.resetType).First(c => c.daysToClaim != null && c.daysToClaim.Count > 0);
         int day = cycle.daysToClaim[0];
-        if (Open<menu_Mail>() == null)
-            VillageManager.Instance.ButtonMail();
-        Assert.True(game.RunUntil(() => Open<menu_Mail>() != null && Items(cycle).Any(), 20));
         long coins = player.currency[2];
         Items(cycle).First(i => i.GetDay() == day).OnCollectButtonClicked();
 
