@@ -2,7 +2,7 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
+// currencies, items, keys, heroes and daily goals up to what the response says, hands the guild's feeds to GuildManager and
 // the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
@@ -70,6 +70,12 @@ public class ServerResponder
             if (response.gGifts != null)
             {
                 user.SetGuildGifts(response.gGifts);
+            }
+            // The player's daily goals, when what the reply answers moved them on.
+            if (response.activeQuests != null)
+            {
+                user.activeQuests = response.activeQuests;
+                QuestManager.Instance.UpdateNotifications(QuestManager.Instance.GetNewQuests());
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -353,50 +353,57 @@ namespace GameServer
             return WithRewards(answer, itemsAdded, unitsAdded);
         }
 
-        // What a message the player sent did, as the goals count it (only answers with success).
+        // What a message the player sent did, as the goals count it (only answers with success); an answer
+        // that moved a goal carries the player's goals.
         partial void OnAnswered(string cmd, JObject msg, JObject answer)
         {
             if (answer["success"]?.Type != JTokenType.Boolean || !(bool)answer["success"])
             {
                 return;
             }
+            bool moved = false;
             switch (cmd)
             {
                 case "battle.battleOver":
-                    if (((int?)msg["wavesDefeated"] ?? 0) >= 1000)
-                    {
-                        CountGoal(WinBattleGoal, 1);
-                    }
+                    moved = ((int?)msg["wavesDefeated"] ?? 0) >= 1000 && CountGoal(WinBattleGoal, 1);
                     break;
                 case "battle.quickLoot":
-                    CountGoal(WinBattleGoal, 1);
+                    moved = CountGoal(WinBattleGoal, 1);
                     break;
                 case "village.summon":
-                    CountGoal(SummonGoal, (int?)msg["q"] ?? 1);
+                    moved = CountGoal(SummonGoal, (int?)msg["q"] ?? 1);
                     break;
                 case "village.rankUpUnit":
-                    CountGoal(RankupHeroGoal, 1);
+                    moved = CountGoal(RankupHeroGoal, 1);
                     break;
                 case "village.consumeUnitEXPItem":
-                    CountGoal(UseExpGoal, 1);
+                    moved = CountGoal(UseExpGoal, 1);
                     break;
                 case "village.consumeUnitEXPItemsWithQuantities":
-                    CountGoal(UseExpGoal, msg["items"]?.ToObject<Dictionary<int, int>>()?.Values.Sum() ?? 0);
+                    moved = CountGoal(UseExpGoal, msg["items"]?.ToObject<Dictionary<int, int>>()?.Values.Sum() ?? 0);
                     break;
+            }
+            if (moved)
+            {
+                answer["activeQuests"] = ActiveQuests(P);
             }
         }
 
-        void CountGoal(int goalType, int amount)
+        bool CountGoal(int goalType, int amount)
         {
             var rows = QuestRows();
+            bool moved = false;
             foreach (DailyGoalRecord goal in DailyGoals(P).Where(g => !g.collected))
             {
                 JToken row = rows.FirstOrDefault(q => (int)q["ID"] == goal.questID);
-                if (row != null && (int?)row["goalType"] == goalType)
+                int num = (int?)row?["num"] ?? 1;
+                if (row != null && (int?)row["goalType"] == goalType && goal.count < num && amount > 0)
                 {
-                    goal.count = Math.Min((int?)row["num"] ?? 1, goal.count + amount);
+                    goal.count = Math.Min(num, goal.count + amount);
+                    moved = true;
                 }
             }
+            return moved;
         }
 
         // ---- side quests
