@@ -452,7 +452,7 @@ namespace GameServer
         {
             if (P.sideQuestOffers.Count == 0)
             {
-                DrawSideQuestOffers();
+                DrawSideQuestOffers(false);
             }
             return SideQuestsAnswer(P.sideQuestOffers);
         }
@@ -465,17 +465,21 @@ namespace GameServer
             {
                 return Fail("side quests can be refreshed again in " + (P.sideQuestLastRefresh + interval - PlayerStore.Now()) + " seconds");
             }
-            DrawSideQuestOffers();
+            DrawSideQuestOffers(true);
             return SideQuestsAnswer(P.sideQuestOffers);
         }
 
-        void DrawSideQuestOffers()
+        // New offers; a refresh the player asks for starts the wait till the next.
+        void DrawSideQuestOffers(bool refresh)
         {
             var rows = SideQuestRows();
             int count = Math.Min(rows.Count, (int?)DailyConfig["sideQuestOffers"] ?? 3);
             P.sideQuestOffers = rows.OrderBy(r => random.Next()).Take(count)
                 .Select(r => new SideQuestRecord { ID = P.nextSideQuestID++, sideQuestID = (int)r["ID"] }).ToList();
-            P.sideQuestLastRefresh = PlayerStore.Now();
+            if (refresh)
+            {
+                P.sideQuestLastRefresh = PlayerStore.Now();
+            }
         }
 
         [Message("quest.acceptSideQuest")]
