@@ -22,15 +22,8 @@ public class DailyTests
     [Fact]
     public void The_days_reward_is_claimed_once()
     {
-        Assert.True(game.RunUntil(() => game.Server.Store.Players.Any(), 60));
-        GameServer.Player player = game.Server.Store.Players.First();
-        if (!player.keys.ContainsKey(151))
-        {
-            player.keys[151] = 1;
-            if (BlitzHelper.currentUser != null)
-                StartSceneManager.RestartGame();
-        }
-        Assert.True(game.RunUntil(game.InVillage, 180));
+        Assert.True(game.ToVillage());
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.userID);
         // The village's checks done (mail, news, the day's rewards), the mail menu opens as a player would
         // (for a new player it opens by itself with the first week's reward) and gets its rewards again.
         Assert.True(game.RunUntil(() => MailManager.GetMail() != null && NewsManager.GetNews() != null, 20));
