@@ -192,7 +192,9 @@ namespace UnityEngine
                 }
                 var ch = Child(owner, name);
                 if (ft == typeof(Transform)) return ch.transform;
+                if (typeof(UI.Selectable).IsAssignableFrom(ft)) AddComponent(ch, typeof(UI.Image)); // a UI button carries its Image (its target graphic)
                 var blank = AddComponent(ch, ft);
+                if (blank is UI.Slider slider) { var fill = Child(ch, "Fill"); AddComponent(fill, typeof(UI.Image)); slider.fillRect = fill.transform as RectTransform; } // and a slider its fill
                 if (blank != null) blanks.Add(blank);
                 return blank;
             }
@@ -269,8 +271,11 @@ namespace UnityEngine
             ApplyComponentData(g, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file)));
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
-        // same for a child object of that name (a blank reference's object is named after its field), and
-        // {"active": false} for an object that the prefab holds inactive.
+        // same for the nearest object of that name (one missing is added; a blank reference's object is named after
+        // its field), {"active": false} for an object that the prefab holds inactive, and "m_IsPrefab": true to take
+        // the object out of the scene as an asset (a prefab that a field names). A reference field (or array, list)
+        // may be given by names: an asset (sprite, material...) or a prefab by its name, an object of the prefab by
+        // "/name" (that child, else that object of the whole prefab, else a child added, with the component).
         static void ApplyComponentData(GameObject g, Newtonsoft.Json.Linq.JObject data)
         {
             foreach (var p in data.Properties())
@@ -278,21 +283,71 @@ namespace UnityEngine
                 if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
                 if (p.Name == "tag") { g.tag = (string)p.Value; continue; }
                 if (p.Name == "localPosition") { g.transform.localPosition = p.Value.ToObject<Vector3>(); continue; }
+                if (p.Name == "m_IsPrefab") { ToAsset(g); continue; }
                 if (p.Name.StartsWith("/"))
                 {
                     // the nearest object of that name (a blank reference's own object before those of its blanks)
                     var child = g.GetComponentsInChildren<Transform>(true).Where(t => t.gameObject.name == p.Name.Substring(1))
                         .OrderBy(t => { int d = 0; for (var x = t; x != null && x != g.transform; x = x.parent) d++; return d; }).FirstOrDefault();
-                    if (child != null) ApplyComponentData(child.gameObject, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    ApplyComponentData(child != null ? child.gameObject : Child(g, p.Name.Substring(1)), (Newtonsoft.Json.Linq.JObject)p.Value);
                     continue;
                 }
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
                 {
-                    ApplyValues(c, (Newtonsoft.Json.Linq.JObject)p.Value);
+                    var values = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
+                    foreach (var f in Fields(c.GetType(), true).Where(f => values[f.Name] != null).ToArray())
+                    {
+                        var list = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                        var et = f.FieldType.IsArray ? f.FieldType.GetElementType() : list ? f.FieldType.GetGenericArguments()[0] : f.FieldType;
+                        var v = values[f.Name];
+                        // An asset by its name or an object of the prefab by "/name"; a prefab by its name and a held
+                        // component by its values are ApplyValues' part.
+                        var named = v.Type == Newtonsoft.Json.Linq.JTokenType.String ? new[] { v } : v is Newtonsoft.Json.Linq.JArray names && names.All(x => x.Type == Newtonsoft.Json.Linq.JTokenType.String) ? names.ToArray() : null;
+                        bool asset = et != typeof(GameObject) && !typeof(Component).IsAssignableFrom(et);
+                        if (!typeof(Object).IsAssignableFrom(et) || named == null || !(asset || named.All(x => ((string)x).StartsWith("/")))) continue;
+                        // The blank object made for the field gives way to the one named.
+                        var blank = f.GetValue(c) is Component bc ? bc.gameObject : f.GetValue(c) as GameObject;
+                        if (blank != null && blank.objName == f.Name && blank.transform.parentT == g.transform) DestroyNow(blank);
+                        if (!f.FieldType.IsArray && !list) f.SetValue(c, Named(g, et, (string)v));
+                        else
+                        {
+                            var arr = Array.CreateInstance(et, v.Count());
+                            for (int i = 0; i < arr.Length; i++) arr.SetValue(Named(g, et, (string)v[i]), i);
+                            f.SetValue(c, list ? Activator.CreateInstance(f.FieldType, arr) : arr);
+                        }
+                        values.Remove(f.Name);
+                    }
+                    // An engine component's reference property (an Animator's controller) the same way.
+                    foreach (var prop in values.Properties().ToArray())
+                        if (c.GetType().GetProperty(prop.Name) is PropertyInfo pi && pi.CanWrite && typeof(Object).IsAssignableFrom(pi.PropertyType) && prop.Value.Type == Newtonsoft.Json.Linq.JTokenType.String)
+                        {
+                            pi.SetValue(c, Named(g, pi.PropertyType, (string)prop.Value));
+                            values.Remove(prop.Name);
+                        }
+                    ApplyValues(c, values);
                     FillEntries(c);
+                    Fill(c); // references the data leaves out, as a scene fills them
                 }
             }
+        }
+        static void ToAsset(GameObject g)
+        {
+            if (g.transform.parentT != null) { g.transform.parentT.children.Remove(g.transform); g.transform.parentT = null; }
+            foreach (var s in Subtree(g)) { s.isAsset = true; all.Remove(s); }
+        }
+        static object Named(GameObject g, Type t, string name)
+        {
+            if (name == null) return null;
+            if (!name.StartsWith("/"))
+                return t == typeof(GameObject) ? MakePrefab(name, null) : typeof(Component).IsAssignableFrom(t) ? MakePrefab(name, t).GetComponent(t) : NewAsset(t, name);
+            var ch = g.transform.children.Concat(g.GetComponentsInChildren<Transform>(true)).Concat(g.transform.root.GetComponentsInChildren<Transform>(true))
+                .FirstOrDefault(x => x.gameObject.name == name.Substring(1))?.gameObject ?? Child(g, name.Substring(1));
+            if (t == typeof(GameObject)) return ch;
+            if (t == typeof(Transform) || t == typeof(RectTransform)) return ch.transform;
+            var comp = ch.GetComponent(t);
+            if (comp == null && !t.IsAbstract) Fill(comp = AddComponent(ch, t));
+            return comp;
         }
         // A field referring to objects is given as prefab names (a reference, or a list or array of them: those
         // prefabs, a component field the prefab's component of its type), or as the values of objects the prefab
@@ -326,7 +381,7 @@ namespace UnityEngine
                 }
                 else if (typeof(Component).IsAssignableFrom(et)) objects.Add((f, v));
             }
-            JsonUtility.FromJsonOverwrite(plain.ToString(), c);
+            if (plain.Count > 0) JsonUtility.FromJsonOverwrite(plain.ToString(), c); // {} only adds the component (a RectTransform takes no values)
             foreach (var (f, v) in objects)
             {
                 var elem = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
