@@ -55,7 +55,7 @@ namespace ServerObjects
     public DailyDungeonInfo dailyDungeonInfo;
     public DungeonInfo dungeonInfo;
     public TowerProgress towerInfo;
-    // The player's daily goals (quest.getDailyQuests, quest.claimRewards).
+    // The player's daily goals (quest.getDailyQuests, quest.claimRewards, an answer that moved them).
     public ActiveQuest[] activeQuests;
     public List<UserSideQuest> sideQuests;
     public long sideQuestLastRefresh;
