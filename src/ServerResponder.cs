@@ -3,7 +3,7 @@ using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys, heroes and trophies up to what the response says, hands the guild's feeds to GuildManager and
+// currencies, items, keys, heroes, trophies and daily goals up to what the response says, hands the guild's feeds to GuildManager and
 // the guild gifts to the player, fills the raid event, VIP and gift package caches, then hands it to the
 // callers.
 public class ServerResponder
@@ -99,6 +99,12 @@ public class ServerResponder
             if (response.numTrophies >= 0)
             {
                 user.pvpTrophies = response.numTrophies;
+            }
+            // The player's daily goals, when what the reply answers moved them on.
+            if (response.activeQuests != null)
+            {
+                user.activeQuests = response.activeQuests;
+                QuestManager.Instance.UpdateNotifications(QuestManager.Instance.GetNewQuests());
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

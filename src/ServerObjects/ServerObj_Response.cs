@@ -55,6 +55,8 @@ namespace ServerObjects
     public DailyDungeonInfo dailyDungeonInfo;
     public DungeonInfo dungeonInfo;
     public TowerProgress towerInfo;
+    // The player's daily goals (quest.getDailyQuests, quest.claimRewards, an answer that moved them).
+    public ActiveQuest[] activeQuests;
     public List<UserSideQuest> sideQuests;
     public long sideQuestLastRefresh;
 

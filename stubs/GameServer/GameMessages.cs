@@ -49,23 +49,16 @@ namespace GameServer
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
                 { "dev.addItem", AddItem },
                 { "ads.getAdUnits", GetAdUnits },
-                { "daily_reward.getProgress", NoProgress },
-                { "quest.getDailyQuests", NoProgress },
-                { "quest.getSideQuests", NoProgress },
                 { "user.changeName", ChangeName },
                 { "user.changeAvatar", ChangeAvatar },
                 { "user.linkAccount", LinkAccount },
                 { "user.checkForlinkedAccount", CheckForLinkedAccount },
                 { "user.removeSocialLink", RemoveSocialLink },
-                { "news.getNews", GetNews },
-                { "news.setReadFlag", SetNewsRead },
                 { "buddy.getFriends", NoOtherPlayers },
                 { "buddy.getFriendRequests", NoOtherPlayers },
                 { "buddy.getRecommendedFriends", NoOtherPlayers },
                 { "buddy.getFriendshipData", NoOtherPlayers },
                 { "buddy.searchForFriends", NoOtherPlayers },
-                { "mail.getMail", NoProgress },
-                { "mail.getMailEx", NoProgress },
                 { "cdm.", Report },
                 { "village.craft", Craft },
                 { "battle.battleStart", BattleStart },
@@ -145,6 +138,7 @@ namespace GameServer
             if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
             {
                 JObject answer = handler(msg);
+                OnAnswered(cmd, msg, answer);
                 Store.Save();
                 return answer;
             }
@@ -211,11 +205,15 @@ namespace GameServer
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
             AddGuildToLogin(p, answer);
+            AddDailyToLogin(p, answer);
             return answer;
         }
 
         // The player's guild, its chat timing and his guild gifts (GameMessages.Guilds.cs).
         partial void AddGuildToLogin(Player p, JObject answer);
+        // The player's daily goals (GameMessages.Daily.cs); what a message did, as they count it.
+        partial void AddDailyToLogin(Player p, JObject answer);
+        partial void OnAnswered(string cmd, JObject msg, JObject answer);
 
         static JObject UserData(Player p)
         {
@@ -314,13 +312,7 @@ namespace GameServer
             return answer;
         }
 
-        // ---- what the start asks after login; the kept player has no dungeon, tower, reward,
-        // quest progress or mail, no ads are filled
-
-        JObject NoProgress(JObject msg)
-        {
-            return Ok();
-        }
+        // ---- ads: none are filled
 
         JObject GetAdUnits(JObject msg)
         {
@@ -388,14 +380,7 @@ namespace GameServer
             return Ok();
         }
 
-        // ---- news: the items of data/server/news.json (none when it is missing); read flags are kept
-
-        JObject GetNews(JObject msg)
-        {
-            var answer = Ok();
-            answer["news"] = Store.ReadData("server/news.json") as JArray ?? new JArray();
-            return answer;
-        }
+        // ---- news: read flags are kept (GameMessages.Daily.cs answers the news)
 
         JObject SetNewsRead(JObject msg)
         {
