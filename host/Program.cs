@@ -49,7 +49,11 @@ public static class Program
             "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
             "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer",
             "MenuManager/Menu_OutOfCoins: menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns",
-            "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop" }),
+            "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop",
+            "MenuManager/Menu_Mail: menu_Mail", "MenuManager/Menu_DailyGoalsAndAchievements: menu_DailyGoalsAndAchievements",
+            "MenuManager/Menu_DailyQuests: menu_DailyGoalsAndAchievements",
+            "MenuManager/Menu_SideQuests: menu_SideQuests",
+            "MenuManager/Menu_ShowRewards: menu_ShowRewards" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
@@ -75,6 +79,7 @@ public static class Program
         // TeamPanel.skillPrefab: a skill of the character shown in the bottom panel.
         ("Skill", new[] { "TeamPanelSkill" }),
         ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),

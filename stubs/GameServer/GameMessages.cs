@@ -49,29 +49,18 @@ namespace GameServer
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
                 { "dev.addItem", AddItem },
                 { "ads.getAdUnits", GetAdUnits },
-                { "daily_reward.getProgress", NoProgress },
-                { "quest.getDailyQuests", NoProgress },
-                { "quest.getSideQuests", NoProgress },
                 { "user.changeName", ChangeName },
                 { "user.changeAvatar", ChangeAvatar },
                 { "user.linkAccount", LinkAccount },
                 { "user.checkForlinkedAccount", CheckForLinkedAccount },
                 { "user.removeSocialLink", RemoveSocialLink },
-                { "news.getNews", GetNews },
-                { "news.setReadFlag", SetNewsRead },
                 { "buddy.getFriends", NoOtherPlayers },
                 { "buddy.getFriendRequests", NoOtherPlayers },
                 { "buddy.getRecommendedFriends", NoOtherPlayers },
                 { "buddy.getFriendshipData", NoOtherPlayers },
                 { "buddy.searchForFriends", NoOtherPlayers },
-                { "mail.getMail", NoProgress },
-                { "mail.getMailEx", NoProgress },
                 { "cdm.", Report },
                 { "village.craft", Craft },
-                { "store.buyNonIAPItem", BuyStoreItem },
-                { "village.consumeUnitEXPItem", ConsumeUnitExpItem },
-                { "village.consumeUnitEXPItemsWithQuantities", ConsumeUnitExpItems },
-                { "village.rankUpUnit", RankUpUnit },
                 { "battle.battleStart", BattleStart },
                 { "battle.battleOver", BattleOver },
                 { "battle.quickLoot", QuickLoot },
@@ -149,6 +138,7 @@ namespace GameServer
             if (cmd != null && (handlers.TryGetValue(cmd, out var handler) || handlers.TryGetValue(cmd.Substring(0, cmd.IndexOf('.') + 1), out handler)))
             {
                 JObject answer = handler(msg);
+                OnAnswered(cmd, msg, answer);
                 Store.Save();
                 return answer;
             }
@@ -215,11 +205,15 @@ namespace GameServer
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
             AddGuildToLogin(p, answer);
+            AddDailyToLogin(p, answer);
             return answer;
         }
 
         // The player's guild, its chat timing and his guild gifts (GameMessages.Guilds.cs).
         partial void AddGuildToLogin(Player p, JObject answer);
+        // The player's daily goals (GameMessages.Daily.cs); what a message did, as they count it.
+        partial void AddDailyToLogin(Player p, JObject answer);
+        partial void OnAnswered(string cmd, JObject msg, JObject answer);
 
         static JObject UserData(Player p)
         {
@@ -318,13 +312,7 @@ namespace GameServer
             return answer;
         }
 
-        // ---- what the start asks after login; the kept player has no dungeon, tower, reward,
-        // quest progress or mail, no ads are filled
-
-        JObject NoProgress(JObject msg)
-        {
-            return Ok();
-        }
+        // ---- ads: none are filled
 
         JObject GetAdUnits(JObject msg)
         {
@@ -392,14 +380,7 @@ namespace GameServer
             return Ok();
         }
 
-        // ---- news: the items of data/server/news.json (none when it is missing); read flags are kept
-
-        JObject GetNews(JObject msg)
-        {
-            var answer = Ok();
-            answer["news"] = Store.ReadData("server/news.json") as JArray ?? new JArray();
-            return answer;
-        }
+        // ---- news: read flags are kept (GameMessages.Daily.cs answers the news)
 
         JObject SetNewsRead(JObject msg)
         {
@@ -602,97 +583,7 @@ namespace GameServer
             return key >= 1 && key <= 4;
         }
 
-        // ---- heroes: an experience item (category 2 in gsbindata/Item) gives a hero its row's val0; a rank-up
-        // costs the coins and hero tokens of the gsbindata/CharacterRankUp row for the hero's
-        // rarity and next rank (a row naming the hero's id first, then one naming none).
-
-        const int ExpItemCategory = 2;
-
-        JObject ConsumeUnitExpItem(JObject msg)
-        {
-            return ConsumeExpItems(int.Parse((string)msg["unitID"]), new Dictionary<int, int> { { int.Parse((string)msg["itemID"]), 1 } });
-        }
-
-        JObject ConsumeUnitExpItems(JObject msg)
-        {
-            return ConsumeExpItems(int.Parse((string)msg["unitID"]), msg["items"].ToObject<Dictionary<int, int>>());
-        }
-
-        JObject ConsumeExpItems(int unitID, Dictionary<int, int> use)
-        {
-            if (!P.units.TryGetValue(unitID, out HeroRecord hero))
-            {
-                return Fail("unknown unit " + unitID);
-            }
-            var itemRows = (Store.ReadData(Bundles + "gsbindata/Item.json") as JObject) ?? new JObject();
-            int gained = 0;
-            foreach (var kv in use)
-            {
-                JToken row = itemRows[kv.Key.ToString()];
-                if (row == null || (int?)row["category"] != ExpItemCategory || kv.Value < 1)
-                {
-                    return Fail("not an experience item " + kv.Key);
-                }
-                if (!P.items.TryGetValue(kv.Key, out int have) || have < kv.Value)
-                {
-                    return Fail("not enough of " + kv.Key);
-                }
-                gained += (int)row["val0"] * kv.Value;
-            }
-            var itemsAdded = new Dictionary<int, int>();
-            foreach (var kv in use)
-            {
-                ChangeItem(kv.Key, -kv.Value, itemsAdded);
-            }
-            hero.exp += gained;
-            var answer = Ok();
-            answer["unitID"] = unitID;
-            answer["itemsAdded"] = ItemsAdded(itemsAdded);
-            return answer;
-        }
-
-        JObject RankUpUnit(JObject msg)
-        {
-            int unitID = (int)msg["unitID"];
-            if (!P.units.TryGetValue(unitID, out HeroRecord hero))
-            {
-                return Fail("unknown unit " + unitID);
-            }
-            JToken character = ((Store.ReadData(Bundles + "gsbindata/Character.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value).FirstOrDefault(c => (int)c["classID"] == hero.classID);
-            if (character == null)
-            {
-                return Fail("unknown hero class " + hero.classID);
-            }
-            var rows = ((Store.ReadData(Bundles + "gsbindata/CharacterRankUp.json") as JObject) ?? new JObject())
-                .Properties().Select(p => p.Value)
-                .Where(r => (int?)r["rarity"] == (int?)character["rarity"] && (int?)r["nextRank"] == hero.rank + 1).ToList();
-            JToken cost = rows.FirstOrDefault(r => (string)r["overrideCharacterID"] == (string)character["id"])
-                ?? rows.FirstOrDefault(r => string.IsNullOrEmpty((string)r["overrideCharacterID"]));
-            if (cost == null)
-            {
-                return Fail("no rank above " + hero.rank);
-            }
-            int coins = Math.Max(0, (int?)cost["coinCost"] ?? 0);
-            int tokens = Math.Max(0, (int?)cost["tokenQuantity"] ?? 0);
-            int tokenItem = (int?)character["tokenItemID"] ?? 0;
-            long haveCoins = P.currency.TryGetValue(2, out long c) ? c : 0;
-            int haveTokens = P.items.TryGetValue(tokenItem, out int t) ? t : 0;
-            if (haveCoins < coins || haveTokens < tokens)
-            {
-                return Fail("not enough to rank up");
-            }
-            P.currency[2] = haveCoins - coins;
-            var itemsAdded = new Dictionary<int, int>();
-            if (tokens > 0)
-            {
-                ChangeItem(tokenItem, -tokens, itemsAdded);
-            }
-            hero.rank++;
-            var answer = Ok();
-            answer["unitID"] = unitID;
-            return WithRewards(answer, itemsAdded, new JObject());
-        }
+        // ---- heroes given by rewards
 
         void AddHero(JObject unitsAdded, int classID)
         {
