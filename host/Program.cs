@@ -82,7 +82,6 @@ public static class Program
         ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
-        ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("hero_3", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };
 

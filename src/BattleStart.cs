@@ -139,6 +139,8 @@ public static class BattleStart
 			: enemyWaves.OrderBy(wave => wave.Key).Select(wave => wave.Value.ToArray()).ToList();
 		BattleInitData.enemyReinforcements = new List<Character[]>();
 		BattleInitData.battleCanceled = false;
+		// No match of an earlier arena battle: StartMultBattle sets its own after this.
+		BattleInitData.pvpID = 0;
 		BattleInitData.opponentGuildTitanInfo = null;
 		BattleInitData.friendshipCombosDone = 0;
 
