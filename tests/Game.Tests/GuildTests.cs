@@ -16,13 +16,16 @@ public class GuildTests
         this.game = game;
     }
 
-    // The player founds a private guild in the guild hub; a second account asks to join it as its game would
-    // (user.create, user.login, guild_list.search, guild.guildJoinRequest); the leader's guild menu shows the
-    // request and accepts it.
+    // The player founds a request-only guild in the guild hub (its creation cost taken); a second account asks
+    // to join it as its game would (user.create, user.login, guild_list.search, guild.guildJoinRequest); the
+    // leader's guild menu shows the request and accepts it.
     [Fact]
     public void A_founded_guild_takes_in_a_second_player_who_asked_to_join()
     {
         Assert.True(game.ToVillage());
+        GameServer.Player leader = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        Assert.Equal(0, leader.guildID);
+        long coins = leader.currency[2];
         VillageManager.Instance.ButtonGuilds();
         Assert.True(game.RunUntil(() => Open<menu_GuildHub>() != null, 10));
         Frames(1); // set up once open
@@ -36,16 +39,17 @@ public class GuildTests
         Frames(6); // past GuildManager's 5 s reuse of the village's guild info
         hub.GuildCreateClick();
         Assert.True(game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20));
-        GameServer.Player leader = game.Server.Store.Players.Single(p => p.userID == BlitzHelper.currentUser.ID);
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[leader.guildID];
+        Assert.Equal((int)GuildType.Private, guild.guildType);
         Assert.Equal((int)ServerObjects.GuildRank.GuildLeader, guild.members[leader.userID].rank);
+        Assert.Equal(coins - GSProperties.ByIdAsInt("guild creation cost"), leader.currency[2]);
 
         using (var http = new HttpClient())
         {
             JObject created = Send(http, null, new JObject { ["cmd"] = "user.create" }, out _);
             Send(http, null, new JObject { ["cmd"] = "user.login", ["userID"] = created["userID"], ["pass"] = created["pass"] }, out string session);
             JObject found = Send(http, session, new JObject { ["cmd"] = "guild_list.search", ["nameSearch"] = "Testf" }, out _);
-            Assert.Equal(guild.guildID, (int)found["guildList"][0]["guildID"]);
+            Assert.Contains(found["guildList"], g => (int)g["guildID"] == guild.guildID);
             Assert.True((bool)Send(http, session, new JObject { ["cmd"] = "guild.guildJoinRequest", ["guildID"] = guild.guildID }, out _)["success"]);
             int second = (int)created["userID"];
 
