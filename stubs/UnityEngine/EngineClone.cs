@@ -272,7 +272,8 @@ namespace UnityEngine
         }
         // {"Component": {fields}} for the object's own components (one it lacks is added), {"/child": {...}} the
         // same for the nearest object of that name (one missing is added; a blank reference's object is named after
-        // its field), {"active": false} for an object that the prefab holds inactive, and "m_IsPrefab": true to take
+        // its field), {"active": false} for an object that the prefab holds inactive, {"parent": "panel"} for one it
+        // holds inside a panel of its owner, and "m_IsPrefab": true to take
         // the object out of the scene as an asset (a prefab that a field names). A reference field (or array, list)
         // may be given by names: an asset (sprite, material...) or a prefab by its name, an object of the prefab by
         // "/name" (that child, else that object of the whole prefab, else a child added, with the component).
@@ -283,6 +284,13 @@ namespace UnityEngine
                 if (p.Name == "active") { g.SetActive((bool)p.Value); continue; } // an object the prefab holds inactive
                 if (p.Name == "tag") { g.tag = (string)p.Value; continue; }
                 if (p.Name == "localPosition") { g.transform.localPosition = p.Value.ToObject<Vector3>(); continue; }
+                if (p.Name == "parent") // an object the prefab holds inside a panel of its owner (a new one if none)
+                {
+                    var owner = g.transform.parent;
+                    var panel = owner.GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t.gameObject.name == (string)p.Value) ?? Child(owner.gameObject, (string)p.Value).transform;
+                    g.transform.SetParent(panel, false);
+                    continue;
+                }
                 if (p.Name == "m_IsPrefab") { ToAsset(g); continue; }
                 if (p.Name.StartsWith("/"))
                 {
