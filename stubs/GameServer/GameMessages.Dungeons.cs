@@ -640,9 +640,14 @@ namespace GameServer
                 return Fail("three strikes: wait or clear them");
             }
             int[] units = msg["unitIDs"]?.ToObject<int[]>() ?? new int[0];
-            if (units.Length == 0 || units.Any(u => !P.units.ContainsKey(u)))
+            if (units.Length + ((msg["borrowedUnitIDs"] as JObject)?.Count ?? 0) == 0 || units.Any(u => !P.units.ContainsKey(u)))
             {
                 return Fail("heroes not owned");
+            }
+            string notBorrowed = BorrowUnits(msg["borrowedUnitIDs"] as JObject, 1);
+            if (notBorrowed != null)
+            {
+                return Fail(notBorrowed);
             }
             t.battleFloorIndex = floor;
             return WithTowerInfo(Ok());

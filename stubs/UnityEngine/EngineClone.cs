@@ -413,20 +413,23 @@ namespace UnityEngine
                 }
             }
         }
-        // The entries of a list or array of plain serializable objects that the data gave get their object
-        // references filled too, as the prefab holds them.
+        // The entries of a list or array of plain serializable objects (or one such object: its blanks are named
+        // "field.entryField") of a component the data names get their object references filled too, as the prefab
+        // holds them.
         static void FillEntries(Component c)
         {
             foreach (var f in Fields(c.GetType(), true))
-                if (f.GetValue(c) is IList list)
-                    foreach (var e in list)
-                        if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
-                            foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
-                                if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, ef.Name, c.go) is object v)
-                                {
-                                    if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
-                                    ef.SetValue(e, v);
-                                }
+            {
+                var list = f.GetValue(c) as IList;
+                foreach (var e in list ?? new[] { f.GetValue(c) })
+                    if (e != null && !(e is Object) && !(e is string) && e.GetType().IsClass && !IsStub(e.GetType()))
+                        foreach (var ef in Fields(e.GetType(), true).Where(x => typeof(Object).IsAssignableFrom(x.FieldType)))
+                            if (Object.IsNull(ef.GetValue(e) as Object) && Blank(ef.FieldType, list == null ? f.Name + "." + ef.Name : ef.Name, c.go) is object v)
+                            {
+                                if (v is Component vc && !(vc is Transform)) Fill(vc, 1);
+                                ef.SetValue(e, v);
+                            }
+            }
         }
         internal static GameObject MakePrefab(string name, Type compType)
         {
