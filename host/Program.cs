@@ -40,7 +40,7 @@ public static class Program
             "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
             "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
             "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal",
-            "MenuManager/Menu_Resupply: Menu_Resupply" }),
+            "MenuManager/Menu_Resupply: Menu_Resupply", "MenuManager/Menu_Map: menu_Map" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
@@ -66,6 +66,7 @@ public static class Program
         // TeamPanel.skillPrefab: a skill of the character shown in the bottom panel.
         ("Skill", new[] { "TeamPanelSkill" }),
         ("hero_1", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };

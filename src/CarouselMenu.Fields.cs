@@ -59,12 +59,12 @@ public partial class CarouselMenu
 
 	public float m_SpacingAdjustment;
 
-	private bool m_Stopped;
+	private bool m_Stopped = true;
 
 	[SerializeField]
 	private Vector3 m_TouchPosition;
 
-	private CarouselMenu.Velocity m_Velocity;
+	private CarouselMenu.Velocity m_Velocity = new Velocity(0);
 
 	private List<Velocity> m_VelocityHistory = new List<Velocity>();
 

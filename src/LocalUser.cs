@@ -112,6 +112,18 @@ public class LocalUser
 		this.units = units;
 		this.keys = keys;
 		this.stamina = stamina;
+		// What the server counts as used of each stamina (1: PvE, 2: quick loot) and the seconds since:
+		// the managers regenerate from there.
+		DB.AccountLevelObj level = DB.AccountLevelDB.GetAccountLevelData(GetLevel());
+		DataUsedStamina used;
+		if (stamina != null && level != null && stamina.TryGetValue(1, out used))
+		{
+			Singleton<StaminaManager>.Instance.UpdateStamina(level.maxStamPVE - used.amountUsed, DBTimeHelper.GetCurrentDBTimestamp() - used.elapsedTime, "login");
+		}
+		if (stamina != null && level != null && stamina.TryGetValue(2, out used))
+		{
+			Singleton<QuickLootStaminaManager>.Instance.UpdateQuickLootStamina(level.maxStamQuickLoot - used.amountUsed, DBTimeHelper.GetCurrentDBTimestamp() - used.elapsedTime, "login");
+		}
 		this.pets = pets;
 		this.pvpDefenders = pvpDefenders;
 		this.numTrophies = numTrophies;
@@ -308,6 +320,9 @@ public class LocalUser
 		case UserResoureType.staminaPVE:
 			// Stamina regenerates in fractions; only whole points can be spent.
 			return (long)Singleton<StaminaManager>.Instance.GetStamina();
+		case UserResoureType.kitsune:
+			// The quick-loot stamina (the loot tokens), in whole points likewise.
+			return (long)Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina();
 		default:
 			return 0;
 		}

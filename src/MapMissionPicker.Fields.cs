@@ -36,7 +36,7 @@ public partial class MapMissionPicker
 	[SerializeField]
 	private MapMissionPanel m_MissionPanelPrefab;
 
-	private MapMissionPanel[] m_MissionPanels;
+	private MapMissionPanel[] m_MissionPanels = new MapMissionPanel[0];
 
 	private System.Action<int> m_MissionSelectAction;
 

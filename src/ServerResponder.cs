@@ -2,7 +2,7 @@ using System;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys and heroes up to what the response says, hands the guild's feeds to GuildManager and
+// currencies, items, keys, stamina, experience and heroes up to what the response says, hands the guild's feeds to GuildManager and
 // the guild gifts to the player, fills the raid event cache, then hands it to the callers.
 public class ServerResponder
 {
@@ -33,6 +33,22 @@ public class ServerResponder
                     int count;
                     user.keys.TryGetValue(key.keyID, out count);
                     user.keys[key.keyID] = count + key.quantity;
+                }
+            }
+            // The stamina left counts from now; the experience gained adds to the player's level.
+            if (response.stamina >= 0)
+            {
+                Singleton<StaminaManager>.Instance.UpdateStamina(response.stamina, DBTimeHelper.GetCurrentDBTimestamp(), source);
+            }
+            if (response.quickLootStamina >= 0)
+            {
+                Singleton<QuickLootStaminaManager>.Instance.UpdateQuickLootStamina(response.quickLootStamina, DBTimeHelper.GetCurrentDBTimestamp(), source);
+            }
+            if (response.userExpAdded != null)
+            {
+                foreach (int exp in response.userExpAdded)
+                {
+                    LevelManager.AddExp(exp);
                 }
             }
             // Heroes added join the player's heroes before the callers look for them there.

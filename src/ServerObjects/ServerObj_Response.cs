@@ -22,8 +22,9 @@ namespace ServerObjects
     public Dictionary<int, float> xpMultipliersApplied;
     public Dictionary<int, float> vipXpMultipliersApplied;
     public int lootTokensAdded;
+    // The stamina and the quick-loot stamina the player has now; -1 when the response doesn't tell.
     public int stamina = -1;
-    public int quickLootStamina;
+    public int quickLootStamina = -1;
     public int unitID;
 
     public gachaAddedObj gacha;

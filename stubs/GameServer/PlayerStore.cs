@@ -25,7 +25,9 @@ namespace GameServer
     {
         public int staminaType;
         public int amountUsed;
-        public long elapsedTime;
+        // When amountUsed was counted (server time; 0: never); the game reads the seconds since as elapsedTime.
+        public long usedAt;
+        public long elapsedTime => usedAt > 0 ? PlayerStore.Now() - usedAt : 0;
     }
 
     public partial class Player
