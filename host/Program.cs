@@ -2,7 +2,10 @@
 // loads with the root objects that scene holds, loads the first scene and runs the engine stand-in's
 // frame loop, reading typed commands from standard input in place of touch:
 //   list | click <button name> | type <input name> <text> | call <object> <Component>.<Method> [argument]
-//   | mouse <x> <y> (the pointer's screen position: what is dragged follows it) | wait <seconds> | quit
+//   (an object name with spaces in quotes) | mouse <x> <y> (the pointer's screen position: what is dragged
+//   follows it) | wait <seconds> | quit
+// click taps the screen there (Input sees the primary button go down): on a button it presses it, on an
+// object with pointer handlers it gives them the touch, elsewhere (an input blocker...) it is only the touch.
 // call presses a handler that Unity's editor would wire in a prefab (a persistent call): a public method of
 // one of the object's components, with no argument or one of a basic type or enum.
 // The game's components are found by name in the Game assembly, so that the program builds while some of
@@ -31,7 +34,7 @@ public static class Program
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
-        ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas",
+        ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas", "RewardTooltip: RewardTooltip",
             "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
             "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
@@ -40,7 +43,14 @@ public static class Program
             "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
             "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
             "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal",
-            "MenuManager/Menu_Resupply: Menu_Resupply", "MenuManager/Menu_Map: menu_Map" }),
+            "MenuManager/Menu_Resupply: Menu_Resupply",
+            "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections",
+            "MenuManager/Menu_HeroInfo: Menu_HeroInfo",
+            "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
+            "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer",
+            "MenuManager/Menu_OutOfCoins: menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns",
+            "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop",
+            "MenuManager/Menu_Map: menu_Map" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
@@ -102,13 +112,22 @@ public static class Program
                     break;
                 case "click":
                     var button = Find<Button>(Arg(parts, 1));
-                    if (button != null) { button.Press(); StandIn.Run(0.5f, FRAME); }
+                    if (button != null)
+                    {
+                        StandIn.Tap();
+                        try { button.Press(); }
+                        catch (Exception e) { Debug.LogException(e); } // as Unity logs a handler's exception
+                        StandIn.Run(0.5f, FRAME);
+                    }
                     else if (Tap(Arg(parts, 1))) StandIn.Run(0.5f, FRAME);
                     else Console.WriteLine("no active button named '" + Arg(parts, 1) + "'");
                     break;
                 case "call":
-                    var rest = Arg(parts, 2).Split(' ', 2);
-                    Console.WriteLine(Call(Arg(parts, 1), rest[0], rest.Length > 1 ? rest[1] : null));
+                    // An object name with spaces goes in quotes: call "name with spaces" Component.Method
+                    var quoted = line.Trim().Substring(4).Trim();
+                    var callee = quoted.StartsWith("\"") && quoted.IndexOf('"', 1) > 0 ? quoted.Substring(1, quoted.IndexOf('"', 1) - 1) : Arg(parts, 1);
+                    var rest = (callee == Arg(parts, 1) ? Arg(parts, 2) : quoted.Substring(callee.Length + 2).Trim()).Split(' ', 2);
+                    Console.WriteLine(Call(callee, rest[0], rest.Length > 1 ? rest[1] : null));
                     StandIn.Run(0.5f, FRAME);
                     break;
                 case "mouse":
@@ -178,7 +197,14 @@ public static class Program
     {
         var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
             .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
-        if (target == null) return false;
+        StandIn.Tap();
+        if (target == null)
+        {
+            // elsewhere (an input blocker, a backdrop) a touch is only the touch
+            var spot = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).FirstOrDefault(t => t.gameObject.name == name);
+            if (spot != null) Console.WriteLine("tapped " + name);
+            return spot != null;
+        }
         var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
         try
         {

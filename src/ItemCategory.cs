@@ -1,4 +1,4 @@
-// The item category numbers of the game data (GSItem.category). 3, 4, 10, 11, 26 and 28 are the
+// The item category numbers of the game data (GSItem.category). 3, 4, 5, 10, 11, 26 and 28 are the
 // numbers that the code compares against; the other names of this list number on from 30.
 public enum ItemCategory
 {
@@ -18,8 +18,9 @@ public enum ItemCategory
 	Craft,
 	Currency2,
 	Dice,
-	EXP_POTION,
-	Equipment,
+	// The hero experience potions (LocalUser.ItemCategory.HERO_EXP_ITEM).
+	EXP_POTION = 5,
+	Equipment = 39,
 	Event_Tracked_Item,
 	Experience,
 	Gear,

@@ -18,6 +18,8 @@ namespace ServerObjects
     public itemsAddedObj[] itemsAdded;
     public keyObj[] keysAdded;
     public Dictionary<int, unitDataObj> unitsAdded;
+    // The player's heroes that the message changed (experience, rank, talents, gear), as the login's user data holds them.
+    public Dictionary<int, Unit> units;
     public int[] userExpAdded;
     public Dictionary<int, float> xpMultipliersApplied;
     public Dictionary<int, float> vipXpMultipliersApplied;
@@ -30,6 +32,7 @@ namespace ServerObjects
     public gachaAddedObj gacha;
     public Dictionary<string, gachaObj> gachaItems;
     public GiftPackageData giftPackageData;
+    public VipData vipData;
     public PortalGacha portalGacha;
     public PortalGacha portalGachaVM;
     public PortalGacha portalGachaSummon;

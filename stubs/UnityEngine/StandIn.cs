@@ -12,6 +12,7 @@
 //                                         HTTP request is in flight the frame waits for it up to dt (at most 0.1 s) in
 //                                         real time, so that game time doesn't run ahead of the network.
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
+//   StandIn.Tap()                       - a touch on the screen: Input.GetMouseButtonDown(0) holds on the next frame.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
 //                                         as a scene would have filled them (two levels deep).
@@ -52,6 +53,7 @@ namespace UnityEngine
             for (float t = 0; t < seconds - 1e-6f; t += deltaTime) { Engine.RunFrame(Math.Min(deltaTime, seconds - t)); frames++; }
             return frames;
         }
+        public static void Tap() => Input.tapFrame = Time.frameCount + 1;
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
         public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
         public static void MoveMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);
