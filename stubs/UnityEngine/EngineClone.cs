@@ -149,11 +149,12 @@ namespace UnityEngine
         // ---- blank objects for serialized references ----
         // Blank components get their own references filled too, down to two levels, as a scene holds them.
         static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 3;
-        internal static void Fill(Component c, int depth = 0)
+        internal static void Fill(Component c, int depth = 0, Newtonsoft.Json.Linq.JObject data = null)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
+                if (data?[f.Name]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) continue; // a reference the prefab data leaves empty
                 var cur = f.GetValue(c);
                 // An array of references sized by its initialiser holds, in a scene, an object in each slot.
                 if (cur is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
@@ -327,7 +328,7 @@ namespace UnityEngine
                         }
                     ApplyValues(c, values);
                     FillEntries(c);
-                    Fill(c); // references the data leaves out, as a scene fills them
+                    Fill(c, 0, (Newtonsoft.Json.Linq.JObject)p.Value); // references the data leaves out, as a scene fills them
                 }
             }
         }
