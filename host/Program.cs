@@ -195,8 +195,9 @@ public static class Program
     // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
     static bool Tap(string name)
     {
+        var (n, nth) = Nth(name);
         var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
-            .FirstOrDefault(g => g.name == name && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler));
+            .Where(g => g.name == n && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler)).Skip(nth - 1).FirstOrDefault();
         StandIn.Tap();
         if (target == null)
         {
