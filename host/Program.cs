@@ -50,7 +50,7 @@ public static class Program
             "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer",
             "MenuManager/Menu_OutOfCoins: menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns",
             "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop",
-            "MenuManager/Menu_Map: menu_Map" }),
+            "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.

@@ -770,7 +770,7 @@ public partial class VillageManager : MonoBehaviour
 
     void quicklootStaminaUpdated(float before, float after, string source)
     {
-        m_villageMain.QuicklootStaminaUpdated(Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina(), "quickLootStaminaUpdated");
+        m_villageMain.QuicklootStaminaUpdated(after, "quickLootStaminaUpdated");
     }
 
     void unitsUpdated(Character[] newUnits, string source)
