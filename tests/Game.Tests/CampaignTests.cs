@@ -14,7 +14,7 @@ public class CampaignTests
     // A battle of the map, from its team select (a hero tapped in), started on the server (its stamina spent)
     // and won by the auto battle through BattleManager: battleOver's rewards from the battle's data (coins in
     // the reward's range, the stamina cost as player experience, the win key that opens the next battle) are
-    // kept by the server and by the game; the stamina left is the same on both sides.
+    // kept by the server and by the game.
     [Fact]
     public void A_map_battle_is_won_and_its_rewards_kept()
     {
@@ -42,13 +42,14 @@ public class CampaignTests
                 .GetComponentsInChildren<Core.UI.ButtonBehaviour>().First(b => b.name == "m_InfoButton").FakePress();
         Assert.True(game.RunUntil(() => map.heroPicker.GetSelectedUnits().Any(u => u > 0), 5));
 
+        // The player's first map battle: his stamina is full, and the battle's cost is what the server counts
+        // as used and what the game has left of its maximum.
         long exp = player.exp, coins = player.currency[2];
-        float stamina = Singleton<StaminaManager>.Instance.GetStamina();
+        Assert.Equal(0, player.stamina[1].amountUsed);
         map.heroPicker.ButtonFight();
         Assert.True(game.RunUntil(() => BattleManager.Instance() != null && BattleOverManager.Get() != null, 30));
-        int left = (int)Singleton<StaminaManager>.Instance.GetStamina();
-        Assert.InRange(stamina - battle.staminaCost - left, 0f, 1f);
-        Assert.Equal(Singleton<StaminaManager>.Instance.GetStaminaMax() - left, player.stamina[1].amountUsed);
+        Assert.Equal(battle.staminaCost, player.stamina[1].amountUsed);
+        Assert.Equal(Singleton<StaminaManager>.Instance.GetStaminaMax() - battle.staminaCost, (int)Singleton<StaminaManager>.Instance.GetStamina());
         Assert.True(game.RunUntil(() =>
         {
             if (BattleManager.GetCurrentState() == BattleManager.BattleState.PLAYER_SKILL_SELECTION && !menu_BattleOptions.IsAutoBattleOn())
