@@ -50,6 +50,10 @@ public static class Program
             "MenuManager/Menu_ShopPackPreview: menu_ShopPackPreview", "MenuManager/Menu_CurrencyFlyer: Menu_CurrencyFlyer",
             "MenuManager/Menu_OutOfCoins: menu_OutOfCoins", "MenuManager/Menu_OutOfCrowns: menu_OutOfCrowns",
             "MenuManager/Menu_OutOfKitsuneChips: menu_OutOfKitsuneChips", "MenuManager/Menu_FeatureShop: menu_FeatureShop",
+            "MenuManager/Menu_Mail: menu_Mail", "MenuManager/Menu_DailyGoalsAndAchievements: menu_DailyGoalsAndAchievements",
+            "MenuManager/Menu_DailyQuests: menu_DailyGoalsAndAchievements",
+            "MenuManager/Menu_SideQuests: menu_SideQuests",
+            "MenuManager/Menu_ShowRewards: menu_ShowRewards",
             "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina" }),
     };
 

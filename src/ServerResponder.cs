@@ -3,9 +3,9 @@ using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys, stamina, experience and heroes up to what the response says, hands the guild's
-// feeds to GuildManager and the guild gifts to the player, fills the raid event, VIP and gift package caches,
-// then hands it to the callers.
+// currencies, items, keys, stamina, experience, heroes, trophies and daily goals up to what the response says,
+// hands the guild's feeds to GuildManager and the guild gifts to the player, fills the raid event, VIP and gift
+// package caches, then hands it to the callers.
 public class ServerResponder
 {
     public void ProcessWWWResponse(string source, string responseString, ServerObj_Response response, Action<string> callback, Action<ServerObj_Response> processedCallback)
@@ -110,6 +110,17 @@ public class ServerResponder
             if (response.gGifts != null)
             {
                 user.SetGuildGifts(response.gGifts);
+            }
+            // A pvp match's end holds the player's trophies after it: the reward sequence shows them.
+            if (response.numTrophies >= 0)
+            {
+                user.pvpTrophies = response.numTrophies;
+            }
+            // The player's daily goals, when what the reply answers moved them on.
+            if (response.activeQuests != null)
+            {
+                user.activeQuests = response.activeQuests;
+                QuestManager.Instance.UpdateNotifications(QuestManager.Instance.GetNewQuests());
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -148,13 +148,12 @@ namespace UnityEngine
 
         // ---- blank objects for serialized references ----
         // Blank components get their own references filled too, down to two levels, as a scene holds them.
-        static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 3;
-        internal static void Fill(Component c, int depth = 0, Newtonsoft.Json.Linq.JObject data = null)
+        static readonly int FillDepth = int.TryParse(Environment.GetEnvironmentVariable("STANDIN_FILLDEPTH"), out var fd) ? fd : 4;
+        internal static void Fill(Component c, int depth = 0)
         {
             if (Object.IsNull(c) || IsStub(c.GetType())) return;
             foreach (var f in Fields(c.GetType(), true).Where(x => !IsStub(x.DeclaringType)).ToArray())
             {
-                if (data?[f.Name]?.Type == Newtonsoft.Json.Linq.JTokenType.Null) continue; // a reference the prefab data leaves empty
                 var cur = f.GetValue(c);
                 // An array of references sized by its initialiser holds, in a scene, an object in each slot.
                 if (cur is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType()))
@@ -296,6 +295,7 @@ namespace UnityEngine
                 if (!g.comps.Any(c => c.GetType().Name == p.Name) && FindType(p.Name, typeof(Component)) is Type t) Fill(AddComponent(g, t));
                 foreach (var c in g.comps.Where(c => c.GetType().Name == p.Name).ToArray())
                 {
+                    Fill(c); // references the data leaves out, as a scene fills them (the data's own, null included, win)
                     var values = (Newtonsoft.Json.Linq.JObject)p.Value.DeepClone();
                     foreach (var f in Fields(c.GetType(), true).Where(f => values[f.Name] != null).ToArray())
                     {
@@ -328,7 +328,6 @@ namespace UnityEngine
                         }
                     ApplyValues(c, values);
                     FillEntries(c);
-                    Fill(c, 0, (Newtonsoft.Json.Linq.JObject)p.Value); // references the data leaves out, as a scene fills them
                 }
             }
         }
