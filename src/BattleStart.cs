@@ -102,6 +102,8 @@ public static class BattleStart
 		SetupTeams(heroes, GSBattleEnemy.GetBattleEnemies(battleID));
 		BattleInitData.gameMode = gameMode;
 		BattleInitData.eventID = eventID;
+		// A battle of the list is no match against another player (the last one's id is not kept).
+		BattleInitData.pvpID = 0;
 		BattleInitData.SetBattleID(battleID);
 		BattleInitData.battleHasBeenBeatenBefore = BattleDB.BattleIsBeaten(battleID);
 

@@ -42,14 +42,16 @@ public class CampaignTests
                 .GetComponentsInChildren<Core.UI.ButtonBehaviour>().First(b => b.name == "m_InfoButton").FakePress();
         Assert.True(game.RunUntil(() => map.heroPicker.GetSelectedUnits().Any(u => u > 0), 5));
 
-        // The player's first map battle: his stamina is full, and the battle's cost is what the server counts
-        // as used and what the game has left of its maximum.
+        // The battle's cost is taken from the stamina the server counts (its account level's maximum less what
+        // is used, regenerating by the clock); what is left is the same on both sides.
         long exp = player.exp, coins = player.currency[2];
-        Assert.Equal(0, player.stamina[1].amountUsed);
+        int max = Singleton<StaminaManager>.Instance.GetStaminaMax();
+        double before = System.Math.Min(max, max - player.stamina[1].amountUsed + player.stamina[1].elapsedTime * GSProperties.ByIdAsFloat("stamina regeneration per second"));
         map.heroPicker.ButtonFight();
         Assert.True(game.RunUntil(() => BattleManager.Instance() != null && BattleOverManager.Get() != null, 30));
-        Assert.Equal(battle.staminaCost, player.stamina[1].amountUsed);
-        Assert.Equal(Singleton<StaminaManager>.Instance.GetStaminaMax() - battle.staminaCost, (int)Singleton<StaminaManager>.Instance.GetStamina());
+        int left = (int)Singleton<StaminaManager>.Instance.GetStamina();
+        Assert.InRange(left, (int)System.Math.Floor(before - battle.staminaCost), (int)System.Math.Floor(before - battle.staminaCost) + 1);
+        Assert.Equal(max - left, player.stamina[1].amountUsed);
         Assert.True(game.RunUntil(() =>
         {
             if (BattleManager.GetCurrentState() == BattleManager.BattleState.PLAYER_SKILL_SELECTION && !menu_BattleOptions.IsAutoBattleOn())

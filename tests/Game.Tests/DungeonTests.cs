@@ -65,7 +65,7 @@ public class DungeonTests
         Assert.True(Frames(Ready, 180));
         var player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         // The draft dungeon opens at its unlock level: the player is given that level.
-        long exp = DB.AccountLevelDB.ExpToLevel(GSLevelUnlock.ByFeature("draft dungeon"));
+        long exp = BlitzHelper.currentUser.exp + DB.AccountLevelDB.ExpToLevel(GSLevelUnlock.ByFeature("draft dungeon"));
         player.exp = BlitzHelper.currentUser.exp = exp;
 
         // ---- draft dungeon: two floors of five battles, the first floor's reward claimed between them
