@@ -83,6 +83,7 @@ public static class Program
         ("hero_2", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_101", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
         ("enemy_102", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
+        ("hero_3", new[] { "BattleChar", "DeathEffects2", "Animator", "CapsuleCollider" }),
     };
 
     // Registers the scenes and prefabs with the engine stand-in (the tests call it too).
@@ -196,7 +197,7 @@ public static class Program
         return hash > 0 && int.TryParse(name.Substring(hash + 1), out var nth) && nth > 0 ? (name.Substring(0, hash), nth) : (name, 1);
     }
 
-    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click.
+    // A touch on an object that takes pointer events itself (a list row, a tooltip): down, up, click ("name#2" as above).
     static bool Tap(string name)
     {
         var (n, nth) = Nth(name);
