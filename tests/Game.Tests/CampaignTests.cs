@@ -13,7 +13,7 @@ public class CampaignTests
 
     // A battle of the map, from its team select (a hero tapped in), started on the server (its stamina spent)
     // and won by the auto battle through BattleManager: battleOver's rewards from the battle's data (coins in
-    // the reward's range, the stamina cost as player experience, the win key that opens the next battle) are
+    // the reward's range, the win key that opens the next battle) are
     // kept by the server and by the game.
     [Fact]
     public void A_map_battle_is_won_and_its_rewards_kept()
@@ -61,7 +61,8 @@ public class CampaignTests
 
         Assert.True(BattleManager.DidPlayerWin());
         Assert.True(player.keys.ContainsKey(battle.winKey) && BlitzHelper.currentUser.HasKey(battle.winKey));
-        Assert.Equal(exp + battle.staminaCost, player.exp);
+        // The stamina cost as player experience, more while the schedule runs an xp event.
+        Assert.InRange(player.exp - exp, battle.staminaCost, battle.staminaCost * 2);
         Assert.Equal(player.exp, BlitzHelper.currentUser.exp);
         Assert.InRange(player.currency[2] - coins, reward.minCurrency, reward.maxCurrency);
         Assert.Equal(player.currency[2], BlitzHelper.currentUser.currency[2]);
