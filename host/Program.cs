@@ -53,7 +53,8 @@ public static class Program
             "MenuManager/Menu_Mail: menu_Mail", "MenuManager/Menu_DailyGoalsAndAchievements: menu_DailyGoalsAndAchievements",
             "MenuManager/Menu_DailyQuests: menu_DailyGoalsAndAchievements",
             "MenuManager/Menu_SideQuests: menu_SideQuests",
-            "MenuManager/Menu_ShowRewards: menu_ShowRewards" }),
+            "MenuManager/Menu_ShowRewards: menu_ShowRewards",
+            "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.

@@ -59,7 +59,7 @@ public partial class CarouselMenu
 
 	public float m_SpacingAdjustment;
 
-	private bool m_Stopped;
+	private bool m_Stopped = true;
 
 	[SerializeField]
 	private Vector3 m_TouchPosition;
