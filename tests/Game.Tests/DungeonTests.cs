@@ -38,7 +38,8 @@ public class DungeonTests
         menu.ButtonBattle();
         var picker = menu.GetComponentInChildren<subMenu_TowerHeroPicker>();
         var hero = BlitzHelper.currentUser.units.Values.OrderByDescending(u => u.displayPower).First();
-        picker.ButtonUnitSelected(hero, 0);
+        if (!picker.GetSelectedUnits().Contains(hero.unitID)) // a tower floor's restricted slot may hold it already
+            picker.ButtonUnitSelected(hero, 0);
         picker.ButtonFight();
         Assert.True(game.RunUntil(() =>
         {
