@@ -1363,7 +1363,7 @@ public partial class subMenu_HeroPicker : SubMenu
         for (int i = 0; i < units.Count; ++i)
         {
             var unit = units[i];
-            MapHeroPanelData data = new MapHeroPanelData(m_HeroPanelData.Count + (DiceEvent.currentEvent != null ? 2 : 0), unit, ButtonUnitSelected, UnitDragStartEvent, UnitHoldEvent);
+            MapHeroPanelData data = new MapHeroPanelData(m_HeroPanelData.Count + (DiceEvent.currentEvent != null && m_DiceStringIDs.Count > 0 ? 2 : 0), unit, ButtonUnitSelected, UnitDragStartEvent, UnitHoldEvent);
             data.SetupType = MapHeroPanelData.SetupFunction.Advanced;
 
             // In live monster form, IsHeroInAwaySideQuest will always evaluate to false because the unit to be checked is the same as the one in the monster form.
