@@ -127,8 +127,8 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 	}
 
 	/// <summary>
-	/// Only the Advanced setup type configures the panel. Every other type falls through and only
-	/// logs a warning.
+	/// The Advanced and Item setup types configure the panel. Every other type falls through and
+	/// only logs a warning.
 	/// </summary>
 	public void Setup(MapHeroPanelData data)
 	{
@@ -144,8 +144,10 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 			// ignored.
 			SetSelected(data.Selected);
 			return;
-		case MapHeroPanelData.SetupFunction.Simple:
 		case MapHeroPanelData.SetupFunction.Item:
+			SetupAsItem(data.Index, data.ItemID, data.ItemStringID, data.ItemCount, data.Picker, data.UnitSelectedAction, data.UnitDragAction);
+			return;
+		case MapHeroPanelData.SetupFunction.Simple:
 		default:
 			break;
 		}

@@ -1421,16 +1421,16 @@ public partial class subMenu_HeroPicker : SubMenu
         if (DiceEvent.currentEvent != null)
         {
             // Each die is placed at the front, gold last so it ends up first; the index each one
-            // is built with is its position before the inserts.
-            MapHeroPanelData dataWhiteDice = new MapHeroPanelData(m_HeroPanelData.Count, WHITE_DICE_ID, m_DiceStringIDs[WHITE_DICE_ID], m_WhiteDice, this, ButtonUnitSelected, UnitDragStartEvent);
+            // is built with is its position after both inserts.
+            MapHeroPanelData dataWhiteDice = new MapHeroPanelData(1, WHITE_DICE_ID, m_DiceStringIDs[WHITE_DICE_ID], m_WhiteDice, this, ButtonUnitSelected, UnitDragStartEvent);
             dataWhiteDice.SetupType = MapHeroPanelData.SetupFunction.Item;
             m_HeroPanelData.Insert(0, dataWhiteDice);
 
-            MapHeroPanelData dataGoldDice = new MapHeroPanelData(m_HeroPanelData.Count, GOLD_DICE_ID, m_DiceStringIDs[GOLD_DICE_ID], m_GoldDice, this, ButtonUnitSelected, UnitDragStartEvent);
+            MapHeroPanelData dataGoldDice = new MapHeroPanelData(0, GOLD_DICE_ID, m_DiceStringIDs[GOLD_DICE_ID], m_GoldDice, this, ButtonUnitSelected, UnitDragStartEvent);
             dataGoldDice.SetupType = MapHeroPanelData.SetupFunction.Item;
             m_HeroPanelData.Insert(0, dataGoldDice);
 
-            m_ScrollBox.InsertRange(0, new MapHeroPanelData[] { dataWhiteDice, dataGoldDice }, m_UnitPanelPrefab.gameObject, false);
+            m_ScrollBox.InsertRange(0, new MapHeroPanelData[] { dataGoldDice, dataWhiteDice }, m_UnitPanelPrefab.gameObject, false);
         }
 
         if (DiceEvent.currentEvent != null && validCount <= 0)

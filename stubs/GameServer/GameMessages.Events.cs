@@ -142,6 +142,22 @@ namespace GameServer
             };
         }
 
+        // The login carries the player's progress in each progression event of the schedule that has
+        // begun (LoginManager reads allProgressionEventProgress; the team select reads it per hero).
+        partial void AddEventsToLogin(Player p, JObject answer)
+        {
+            var all = new JObject();
+            foreach (string id in Rows("ProgressionEvent").Select(e => (string)e["id"]))
+            {
+                string phase = PhaseOf(ScheduleOf(id));
+                if (phase == "pre" || phase == "main" || phase == "post")
+                {
+                    all[id] = ProgressJson(id);
+                }
+            }
+            answer["allProgressionEventProgress"] = all;
+        }
+
         [Message("event.getProgressForEvent")]
         JObject GetProgressForEvent(JObject msg)
         {
@@ -266,9 +282,14 @@ namespace GameServer
                             : (string)rule["rule"] == "HasHero" && survival.Any(u => (int?)u["classID"] == classID);
                         points *= holds ? ((double?)rule["value"] ?? 1) : 1;
                     }
-                    if (points > 0)
+                    // An event with daily actions counts each battle that adds to it as one, and
+                    // adds nothing once the day's are spent.
+                    int max = (int?)pe["maxDailyActions"] ?? 0;
+                    EventProgressRecord rec = ProgressOf(P, id);
+                    if (points > 0 && (max == 0 || (int)ProgressJson(id)["dailyActions"]["actionsUsed"] < max))
                     {
-                        ProgressOf(P, id).personal += (long)points;
+                        rec.personal += (long)points;
+                        rec.actionsUsed += max > 0 ? 1 : 0;
                         changed[id] = ProgressJson(id);
                     }
                 }

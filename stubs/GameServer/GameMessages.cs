@@ -206,6 +206,7 @@ namespace GameServer
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
             AddGuildToLogin(p, answer);
             AddDailyToLogin(p, answer);
+            AddEventsToLogin(p, answer);
             return answer;
         }
 
@@ -213,6 +214,8 @@ namespace GameServer
         partial void AddGuildToLogin(Player p, JObject answer);
         // The player's daily goals (GameMessages.Daily.cs); what a message did, as they count it.
         partial void AddDailyToLogin(Player p, JObject answer);
+        // The player's progress in the schedule's progression events (GameMessages.Events.cs).
+        partial void AddEventsToLogin(Player p, JObject answer);
         partial void OnAnswered(string cmd, JObject msg, JObject answer);
 
         static JObject UserData(Player p)
