@@ -58,4 +58,36 @@ public class EventTests
         VillageManager.TryGetMenu<menu_EventProgression>()?.CloseMenu();
         VillageManager.TryGetMenu<menu_EventRaid>()?.CloseMenu();
     }
+
+    // A die of the running dice event, tapped in the map's team select, is rolled on the server: the die is
+    // spent there and the hero it rolled stands in the slot the tap filled.
+    [Fact]
+    public void A_die_tapped_in_the_team_select_rolls_a_hero_into_the_team()
+    {
+        Assert.True(game.ToVillage());
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        int gold = subMenu_HeroPicker.GOLD_DICE_ID;
+        player.items[gold] = 1;
+        BlitzHelper.currentUser.items[gold] = 1;
+        menu_Map map = null;
+        Assert.True(game.RunUntil(() =>
+        {
+            map = VillageManager.Instance.GetMenu<menu_Map>();
+            if (map == null || !map.isActiveAndEnabled)
+                VillageManager.Instance.ButtonMap();
+            else if (!map.heroPicker.isActiveAndEnabled && map.GetBattleID() > 0 && !IntroTutorialManager.isTutorial)
+                map.ButtonOpenHeroPicker();
+            return map != null && map.isActiveAndEnabled && map.heroPicker.isActiveAndEnabled;
+        }, 60));
+        for (int slot = 0; slot < 4; slot++)
+            map.heroPicker.ButtonClearSlot(slot);
+
+        MapHeroPanel die = map.heroPicker.GetComponentsInChildren<MapHeroPanel>().First(p => p.GetItemID() == gold);
+        die.GetComponentsInChildren<Core.UI.ButtonBehaviour>().First(b => b.name == "m_InfoButton").FakePress();
+        Assert.True(game.RunUntil(() => player.rolledHeroes.ContainsKey(0) && map.heroPicker.GetSelectedUnits()[0] > 0, 10));
+        Assert.Equal(0, player.items[gold]);
+        Assert.Equal(player.rolledHeroes[0][0], map.heroPicker.GetSelectedUnits()[0]);
+        VillageManager.Instance.CloseAllMenus();
+    }
 }
