@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using ServerObjects;
 using UnityEngine;
@@ -52,7 +51,7 @@ public class DailyTests
         game.RunUntil(() => false, 2);
         Assert.Equal(day, record.claimed);
         Assert.Equal(coins, player.currency[2]);
-        JObject again = Send(player.sessionID, new JObject { ["cmd"] = "daily_reward.claimReward", ["dailyRewardID"] = cycle.dailyRewardID, ["day"] = day });
+        JObject again = new ServerClient(player.sessionID).Send(new JObject { ["cmd"] = "daily_reward.claimReward", ["dailyRewardID"] = cycle.dailyRewardID, ["day"] = day });
         Assert.False((bool)again["success"]);
         Assert.Equal(coins, player.currency[2]);
 
@@ -71,20 +70,5 @@ public class DailyTests
     static T Open<T>() where T : GameMenu
     {
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(m => m.isActiveAndEnabled);
-    }
-
-    // A message to the server stand-in as ServerManager posts it (plain, the session in its header).
-    static JObject Send(string session, JObject msg)
-    {
-        using (var http = new HttpClient())
-        {
-            string host = Environment.GetEnvironmentVariable("STANDIN_HOSTS").Split(',')[0].Split('=')[1];
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://" + host + "/game")
-            {
-                Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["json"] = msg.ToString() }),
-            };
-            request.Headers.Add("X-DALNELIO-SESSIONID", session);
-            return JObject.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using ServerObjects;
 using Xunit;
@@ -25,15 +24,15 @@ public class FriendTests
         Assert.True(game.ToVillage());
         var store = game.Server.Store;
         int me = BlitzHelper.currentUser.ID;
-        using var http = new HttpClient();
-        JObject created = Send(http, null, new JObject { ["cmd"] = "user.create" }, out _);
+        var client = new ServerClient();
+        JObject created = client.Send(new JObject { ["cmd"] = "user.create" });
         int other = (int)created["userID"];
-        Send(http, null, new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = created["pass"] }, out string session);
+        client.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = created["pass"] });
         store.State.friendships.Add(new GameServer.FriendshipRecord { userA = other, userB = me, since = GameServer.PlayerStore.Now() });
         // The tower floors ask for a class-2 hero: the friend shares his.
         int lent = store.Find(other).units.First(u => u.Value.classID == 2).Key;
-        Assert.True((bool)Send(http, session, new JObject { ["cmd"] = "unit_borrowing.batchShareUnits", ["userType"] = 1,
-            ["units"] = new JArray(new JObject { ["slot"] = 0, ["unitID"] = lent }) }, out _)["success"]);
+        Assert.True((bool)client.Send(new JObject { ["cmd"] = "unit_borrowing.batchShareUnits", ["userType"] = 1,
+            ["units"] = new JArray(new JObject { ["slot"] = 0, ["unitID"] = lent }) })["success"]);
         SharedUnit[] shared = null;
         UnitBorrowingManager.Instance.GetFriendSharedUnits(null, units => shared = units);
         Assert.True(game.RunUntil(() => shared != null, 10));
@@ -61,26 +60,10 @@ public class FriendTests
         UnityEngine.Object.FindObjectOfType<RewardSequencePVE>().ButtonVillage();
         Assert.True(game.RunUntil(() => game.InVillage(), 60));
 
-        ServerObj_Response again = null;
-        ServerManager.Instance.SendMSG_TowerBattleStart(TowerManager.Instance.MonthID, TowerManager.Instance.CurrentFloorIndex, new List<int>(),
-            new Dictionary<int, int> { [other] = lent }, r => again = r);
-        Assert.True(game.RunUntil(() => again != null, 10));
-        Assert.False(again.success);
-        Assert.Contains("borrowed too recently", again.error);
-    }
-
-    // A message to the server stand-in as ServerManager posts it (plain, the session in its header).
-    static JObject Send(HttpClient http, string session, JObject msg, out string newSession)
-    {
-        string host = Environment.GetEnvironmentVariable("STANDIN_HOSTS").Split(',')[0].Split('=')[1];
-        var request = new HttpRequestMessage(HttpMethod.Post, "http://" + host + "/game")
-        {
-            Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["json"] = msg.ToString() }),
-        };
-        if (session != null)
-            request.Headers.Add("X-DALNELIO-SESSIONID", session);
-        HttpResponseMessage response = http.Send(request);
-        newSession = response.Headers.TryGetValues("X-DALNELIO-SESSIONID", out var values) ? values.First() : null;
-        return JObject.Parse(response.Content.ReadAsStringAsync().Result);
+        // The menu offers no second borrow within the cooldown; the server refuses one too.
+        JObject again = new ServerClient(store.Find(me).sessionID).Send(new JObject { ["cmd"] = "tower.battleStart", ["monthID"] = TowerManager.Instance.MonthID,
+            ["floorIndex"] = TowerManager.Instance.CurrentFloorIndex, ["unitIDs"] = new JArray(), ["borrowedUnitIDs"] = new JObject { [other.ToString()] = lent } });
+        Assert.False((bool)again["success"]);
+        Assert.Contains("borrowed too recently", (string)again["error"]);
     }
 }

@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using Newtonsoft.Json.Linq;
 using UnityEngine.UI;
 using Xunit;
 
@@ -128,6 +131,34 @@ public sealed class GameRun : IDisposable
             if (Directory.Exists(Path.Combine(dir.FullName, "data", "endpoints")))
                 return Path.Combine(dir.FullName, "data");
         throw new DirectoryNotFoundException("data folder");
+    }
+}
+
+// Another game's messages to the server stand-in, as ServerManager posts them (plain, the session in its
+// header): a second account, or the player's own session where a test asks what the game's menus never send.
+public sealed class ServerClient
+{
+    static readonly HttpClient http = new HttpClient();
+    string session;
+
+    public ServerClient(string session = null)
+    {
+        this.session = session;
+    }
+
+    public JObject Send(JObject msg)
+    {
+        string host = Environment.GetEnvironmentVariable("STANDIN_HOSTS").Split(',')[0].Split('=')[1];
+        var request = new HttpRequestMessage(HttpMethod.Post, "http://" + host + "/game")
+        {
+            Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["json"] = msg.ToString() }),
+        };
+        if (session != null)
+            request.Headers.Add("X-DALNELIO-SESSIONID", session);
+        HttpResponseMessage response = http.Send(request);
+        if (response.Headers.TryGetValues("X-DALNELIO-SESSIONID", out var values))
+            session = values.First();
+        return JObject.Parse(response.Content.ReadAsStringAsync().Result);
     }
 }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -44,13 +43,13 @@ public class GuildTests
         Assert.Equal((int)ServerObjects.GuildRank.GuildLeader, guild.members[leader.userID].rank);
         Assert.Equal(coins - GSProperties.ByIdAsInt("guild creation cost"), leader.currency[2]);
 
-        using (var http = new HttpClient())
         {
-            JObject created = Send(http, null, new JObject { ["cmd"] = "user.create" }, out _);
-            Send(http, null, new JObject { ["cmd"] = "user.login", ["userID"] = created["userID"], ["pass"] = created["pass"] }, out string session);
-            JObject found = Send(http, session, new JObject { ["cmd"] = "guild_list.search", ["nameSearch"] = "Testf" }, out _);
+            var client = new ServerClient();
+            JObject created = client.Send(new JObject { ["cmd"] = "user.create" });
+            client.Send(new JObject { ["cmd"] = "user.login", ["userID"] = created["userID"], ["pass"] = created["pass"] });
+            JObject found = client.Send(new JObject { ["cmd"] = "guild_list.search", ["nameSearch"] = "Testf" });
             Assert.Contains(found["guildList"], g => (int)g["guildID"] == guild.guildID);
-            Assert.True((bool)Send(http, session, new JObject { ["cmd"] = "guild.guildJoinRequest", ["guildID"] = guild.guildID }, out _)["success"]);
+            Assert.True((bool)client.Send(new JObject { ["cmd"] = "guild.guildJoinRequest", ["guildID"] = guild.guildID })["success"]);
             int second = (int)created["userID"];
 
             Frames(6);
@@ -81,20 +80,5 @@ public class GuildTests
     {
         for (float t = 0; t < seconds; t += 1f / 30f)
             StandIn.RunFrame(1f / 30f);
-    }
-
-    // A message to the server stand-in as ServerManager posts it (plain, the session in its header).
-    static JObject Send(HttpClient http, string session, JObject msg, out string newSession)
-    {
-        string host = Environment.GetEnvironmentVariable("STANDIN_HOSTS").Split(',')[0].Split('=')[1];
-        var request = new HttpRequestMessage(HttpMethod.Post, "http://" + host + "/game")
-        {
-            Content = new FormUrlEncodedContent(new Dictionary<string, string> { ["json"] = msg.ToString() }),
-        };
-        if (session != null)
-            request.Headers.Add("X-DALNELIO-SESSIONID", session);
-        HttpResponseMessage response = http.Send(request);
-        newSession = response.Headers.TryGetValues("X-DALNELIO-SESSIONID", out var values) ? values.First() : null;
-        return JObject.Parse(response.Content.ReadAsStringAsync().Result);
     }
 }

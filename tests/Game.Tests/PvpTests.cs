@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using Core.UI;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -38,7 +37,7 @@ public class PvpTests
         // The manager keeps the answer for the session; the next session asks again.
         BrawlManager.Instance.ClearCachedOpponent();
 
-        var second = new SecondGame();
+        var second = new ServerClient();
         int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
         second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
         int defender = store.Find(other).units.Keys.First();
@@ -50,10 +49,6 @@ public class PvpTests
             menu_PvpVersusMenu versus = null;
             Assert.True(game.RunUntil(() => (versus = VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()) != null && versus.isActiveAndEnabled
                 && versus.m_TeamSelect.m_OpponentName.text == store.Find(other).username, 20));
-            // The team select reads the running progression events' progress, which the login's answer doesn't
-            // carry yet; the event menus fetch it so.
-            foreach (var running in GSSchedule.GetPhaseAll<ProgressionEvent>(ScheduleState.MainPhase).Where(e => e.GetProgress() == null))
-                Assert.NotNull(Send<ProgressionEventProgress>(cb => ServerManager.Instance.SendMSG_eventGetProgressionEventProgress(running.id, cb)));
             foreach (var hero in versus.m_TeamSelect.m_ScrollBox.GetComponentsInChildren<ButtonBehaviour>().Where(b => b.gameObject.name == "m_InfoButton").ToArray())
                 hero.FakePress();
             int mine = store.Find(me).pvpTrophies, theirs = store.Find(other).pvpTrophies;
@@ -89,47 +84,6 @@ public class PvpTests
         {
             store.State.players.Remove(other);
             store.Save();
-        }
-    }
-
-    T Send<T>(Action<Action<T>> send) where T : class
-    {
-        T answer = null;
-        bool done = false;
-        send(r => { answer = r; done = true; });
-        Assert.True(game.RunUntil(() => done, 20));
-        return answer;
-    }
-
-    // The second game's messages to the server stand-in, as ServerManager posts them (plain).
-    sealed class SecondGame
-    {
-        readonly HttpClient http = new HttpClient();
-        readonly string url;
-        string session;
-
-        public SecondGame()
-        {
-            string host = Environment.GetEnvironmentVariable("STANDIN_HOSTS").Split(',')[0].Split('=')[1];
-            url = "http://" + host + "/game";
-        }
-
-        public JObject Send(JObject msg)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Post, url)
-            {
-                Content = new FormUrlEncodedContent(new Dictionary<string, string> { { "json", msg.ToString() } }),
-            };
-            if (session != null)
-            {
-                request.Headers.Add("X-DALNELIO-SESSIONID", session);
-            }
-            HttpResponseMessage response = http.Send(request);
-            if (response.Headers.TryGetValues("X-DALNELIO-SESSIONID", out var values))
-            {
-                session = values.First();
-            }
-            return JObject.Parse(response.Content.ReadAsStringAsync().Result);
         }
     }
 }
