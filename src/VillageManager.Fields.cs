@@ -68,7 +68,7 @@ public partial class VillageManager
     public List<string> languages = new List<string>();
     public List<string> languageFlags = new List<string>();
 
-    // Opens the menu of that type (LoadMenuInternal) and returns it as T; setupCall gets it once it is open.
+    // Opens the menu of that type (LoadMenuInternal) and returns it as T; setupCall gets it once it is open (SetupWhenOpen).
     private T OpenMenuInternal<T>(MenuType menuType, Action<T> setupCall) where T : GameMenu
     {
         GameMenu menu = LoadMenuInternal(menuType);
@@ -92,13 +92,21 @@ public partial class VillageManager
         T typedMenu = menu as T;
         if (setupCall != null && typedMenu != null)
         {
-            StartCoroutine(SetupWhenOpen(typedMenu, setupCall));
+            if (typedMenu.GetComponent<CanvasGroup>() != null)
+            {
+                StartCoroutine(SetupWhenOpen(typedMenu, setupCall));
+            }
+            else
+            {
+                setupCall(typedMenu);
+            }
         }
         return typedMenu;
     }
 
-    // A menu is set up once it has run a frame, as an opened menu that loads: by then its Update has found its
-    // canvas group, which the menus' Setup reads.
+    // A menu with a canvas group is set up once it has run a frame: by then its Update (GameMenu's) has found
+    // the canvas group, which such menus' Setup reads (menu_GuildHub, menu_GuildMembers). A menu without one
+    // is set up at once, before its first Update, which reads what the Setup sets (EventMenu's event).
     private IEnumerator SetupWhenOpen<T>(T menu, Action<T> setupCall) where T : GameMenu
     {
         yield return null;
