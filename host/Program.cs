@@ -43,7 +43,7 @@ public static class Program
             "MenuManager/Menu_DraftDungeon: menu_DraftDungeon", "MenuManager/Menu_Tower: menu_Tower",
             "MenuManager/Menu_DailyDungeon: menu_DailyDungeon",
             "MenuManager/Menu_HeroSummoner: menu_HeroSummoner", "MenuManager/Menu_GachaPortal: menu_GachaPortal",
-            "MenuManager/Menu_Resupply: Menu_Resupply",
+            "MenuManager/Menu_Resupply: Menu_Resupply", "MenuManager/Menu_EventGachaBox: menu_GachaBox", "MenuManager/Menu_EventTieredGacha: Menu_TieredGacha",
             "VillageEffects: VillageEffects", "Canvas:", "MenuManager/Menu_HeroGrid: menu_HeroGrid", "MenuManager/Menu_HeroCollection: menu_HeroCollections",
             "MenuManager/Menu_HeroInfo: Menu_HeroInfo",
             "MenuManager/Menu_Shop: menu_Shop", "MenuManager/Menu_ShopBuyFailed: menu_ShopBuyFailed",
