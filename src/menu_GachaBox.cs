@@ -401,8 +401,6 @@ public partial class menu_GachaBox : GameMenu, IGameMenu
 
                 Singleton<LoadingManager>.Instance.DisableInputBlocker();
 
-                m_PurchaseButton.interactable = m_PullsRemaining > 0;
-
                 if (respObj.gacha == null)
                 {
                     Debug.LogError("menu_GachaBox.PurchaseSucceeded: Null gacha object on server response object for craft with id \"" + m_StoreObject.craftingID + "\", on store object with id \"" + m_StoreObject.ID + "\" from gacha box with id \"" + m_GachaBox.id);
@@ -412,6 +410,8 @@ public partial class menu_GachaBox : GameMenu, IGameMenu
                     --m_PullsRemaining;
                     UpdateGachaRewardBox(respObj);
                 }
+
+                m_PurchaseButton.interactable = m_PullsRemaining > 0;
             });
         });
     }
