@@ -80,6 +80,9 @@ public static class BattleStart
 	{
 		SetupVersus(heroes, enemies, stealTokenCounts, opponentData);
 		BattleInitData.gameMode = GameMode.Tournament;
+		// The tournament's trophies and rank before the match, to show how they moved.
+		BattleInitData.playerTrophies = TournamentEvent.currentState != null ? TournamentEvent.currentState.personalTrophies : 0;
+		BattleInitData.playerBrawlRank = TournamentEvent.currentState != null ? TournamentEvent.currentState.personalRank : 0;
 		BattleInitData.SetMap(mapID);
 		PreBattleClearManager.Instance.EnterBattle();
 	}

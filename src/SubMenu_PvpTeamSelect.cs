@@ -676,7 +676,7 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
 				//Copy the units and clamp the power to the max the player should have access to for the match
 				//Additionally, post-process the awakening powerups as those are separate.
-				Character fakeUnit = Character.FromCharacter(gsCharacter, Mathf.Min(c.GetExperience(), levelCap), rankCap);
+				Character fakeUnit = Character.FromCharacter(gsCharacter, Mathf.Min(c.GetExperience(), levelCap), rankCap, c.unitID);
 				// Awakening keys are added from index 1 up to awakenedLevel, one key per level
 				// reached.
 				for( int j = 1; j <= c.awakenedLevel; ++j )
