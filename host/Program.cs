@@ -19,7 +19,8 @@ public static class Program
 {
     const float FRAME = 1f / 30f;
 
-    // Scene name -> its root objects, each "object name: component, component".
+    // Scene name -> its root objects, each "object name: component, component". The battle and the village hold
+    // the shared tooltip (a non-embedded Tooltip on its own canvas, which Tooltip.Get() hands out).
     static readonly (string scene, string[] roots)[] Scenes =
     {
         ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
@@ -30,11 +31,13 @@ public static class Program
         // The battle's scene, from the "scene_battle" bundle (PreBattleClearManager loads it): its camera and the
         // managers that the scene holds (their Instance/Get is set in Awake).
         ("battle", new[] { "Main Camera: Camera", "BattleManager: BattleManager", "BattleUI: Canvas, CanvasScaler, CanvasGroup, BattleUIManager",
-            "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager" }),
+            "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager",
+            "Tooltip: RectTransform, Canvas, Tooltip" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
         ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas", "RewardTooltip: RewardTooltip",
+            "Tooltip: RectTransform, Canvas, Tooltip",
             "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
             "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
