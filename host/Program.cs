@@ -66,6 +66,14 @@ public static class Program
         ("VillageManager", "m_GameMenus", "VillageManager+MenuType"),
     };
 
+    // Serialized references that the game's scenes and prefabs leave empty (no blank object is made for them):
+    // a tooltip button's own tooltip is an optional override of the scene's shared one (Tooltip.Get()), which a
+    // prefab can't point at.
+    static readonly (string component, string field)[] Empty =
+    {
+        ("TooltipButton", "m_UseSpecificTooltip"),
+    };
+
     // Prefab name (as Resources or a bundle loads it) -> the game components it holds.
     static readonly (string prefab, string[] components)[] Prefabs =
     {
@@ -94,6 +102,8 @@ public static class Program
     {
         foreach (var (prefab, components) in Prefabs)
             StandIn.RegisterPrefab(prefab, components);
+        foreach (var (component, field) in Empty)
+            StandIn.RegisterEmpty(component, field);
         foreach (var (scene, roots) in Scenes)
             StandIn.RegisterScene(scene, () => { foreach (var r in roots) Build(scene, r); });
     }

@@ -5,6 +5,8 @@
 //   StandIn.RegisterPrefab(name, comps) - the components (class names: the game's, or the engine's such as Animator)
 //                                         that a prefab or asset of that name holds,
 //                                         beside the one whose class has the prefab's name.
+//   StandIn.RegisterEmpty(comp, field)  - a serialized reference of that (game) component that the scenes and prefabs
+//                                         leave empty: it gets no blank object.
 //   StandIn.LoadFirstScene(name)        - loads the first scene at once, running the [RuntimeInitializeOnLoadMethod]
 //                                         methods before and after it as their load type says.
 //   StandIn.Pause(paused)               - sends OnApplicationFocus / OnApplicationPause to the behaviours.
@@ -33,6 +35,7 @@ namespace UnityEngine
     {
         public static void RegisterScene(string name, Action build) => SceneManager.Register(name, build);
         public static void RegisterPrefab(string name, params string[] components) => Engine.prefabs[name] = components;
+        public static void RegisterEmpty(string component, string field) => Engine.emptyFields.Add((component, field));
         public static void LoadFirstScene(string name)
         {
             // The player's runtime has the Windows code pages (GameUtil reads text as code page 1252).
