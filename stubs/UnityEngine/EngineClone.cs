@@ -164,7 +164,7 @@ namespace UnityEngine
                             arr.SetValue(e, i);
                         }
                 if (cur is Object o ? !Object.IsNull(o) : cur != null) continue;
-                if (f.FieldType.IsValueType || emptyFields.Contains((c.GetType().Name, f.Name))) continue;
+                if (f.FieldType.IsValueType || emptyFields.Contains((f.DeclaringType.Name, f.Name))) continue;
                 var v = Blank(f.FieldType, f.Name, c.go);
                 if (depth < FillDepth && v is Component vc && !(vc is Transform) && vc.transform.parentT == c.transform) Fill(vc, depth + 1);
                 if (v != null) f.SetValue(c, v);
@@ -261,7 +261,8 @@ namespace UnityEngine
             o.objName = name;
             return o;
         }
-        // (component, field): a reference that the scenes and prefabs leave empty, as the host registers it (StandIn.RegisterEmpty).
+        // (component, field): a reference that the scenes and prefabs leave empty (in that class and those derived from it), as
+        // the host registers it (StandIn.RegisterEmpty).
         internal static readonly HashSet<(string, string)> emptyFields = new HashSet<(string, string)>();
         // Prefab name -> the game components it holds, as the host registers them (StandIn.RegisterPrefab).
         internal static readonly Dictionary<string, string[]> prefabs = new Dictionary<string, string[]>();
