@@ -242,6 +242,8 @@ namespace GameServer
                 ["keys"] = JObject.FromObject(p.keys),
                 ["stamina"] = JObject.FromObject(p.stamina),
                 ["creationTimestamp"] = p.creationTimestamp,
+                ["tiered_gacahs"] = new JObject(p.tieredGachas.Select(kv => new JProperty(kv.Key,
+                    new JObject { ["num_completed"] = kv.Value.num_completed, ["positions"] = new JArray(kv.Value.positions) }))),
             };
         }
 
