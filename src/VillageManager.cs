@@ -528,6 +528,7 @@ public partial class VillageManager : MonoBehaviour
         UnitManager.OnUnitsUpdate += unitsUpdated;
         ItemManager.OnItemsUpdate += itemsUpdated;
         QuickLootStaminaManager.OnQuickLootStaminaUpdate += quicklootStaminaUpdated;
+        StaminaManager.OnStaminaUpdate += staminaUpdated;
 
         // Update managers at least once
         CurrencyUpdated(0, 0, null);
@@ -746,6 +747,7 @@ public partial class VillageManager : MonoBehaviour
         UnitManager.OnUnitsUpdate -= unitsUpdated;
         ItemManager.OnItemsUpdate -= itemsUpdated;
         QuickLootStaminaManager.OnQuickLootStaminaUpdate -= quicklootStaminaUpdated;
+        StaminaManager.OnStaminaUpdate -= staminaUpdated;
         firstSessionVillageLoad = false;
         // Prevent Singleton Issues
         s_Instance = null;
