@@ -27,6 +27,12 @@ public static class Program
         ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
+        // The developer's scenes: the dev start (LoginManager.DevStart) holds DevStartManager and DevTutorialProgress (which
+        // finds DevStartManager); the battle tester (DevStartManager.BattleTesterButton) holds BattleTesterSceneManager;
+        // the Android test scene (DevStartManager.AndroidTestScene) holds nothing that the code finds.
+        ("TestBattleSetup", new[] { "DevStartManager: DevStartManager", "DevTutorialProgress: DevTutorialProgress" }),
+        ("BattleTester", new[] { "BattleTesterSceneManager: BattleTesterSceneManager" }),
+        ("Example", new string[0]),
         ("LoginScene", new[] { "LoginManager: LoginManager", "SafeZoneManager: SafeZoneManager" }),
         // The battle's scene, from the "scene_battle" bundle (PreBattleClearManager loads it): its camera and the
         // managers that the scene holds (their Instance/Get is set in Awake).
@@ -57,7 +63,13 @@ public static class Program
             "MenuManager/Menu_DailyQuests: menu_DailyGoalsAndAchievements",
             "MenuManager/Menu_SideQuests: menu_SideQuests",
             "MenuManager/Menu_ShowRewards: menu_ShowRewards",
-            "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina" }),
+            "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina",
+            // The developer menus (no MenuType: a dev button opens one with its GameMenu.OpenMenu).
+            "MenuManager/Menu_DevItemsAndCurrency: menu_DevItemsAndCurrency", "MenuManager/Menu_DevTalents: menu_DevTalents",
+            "MenuManager/Menu_DevGear: menu_DevGear", "MenuManager/Menu_DevVip: menu_DevVip", "MenuManager/Menu_DevAdUnits: menu_DevAdUnits",
+            "MenuManager/Menu_DevDebugLogs: menu_DevDebugLogs", "MenuManager/Menu_DevLifetimeAwards: menu_DevLifetimeAwards",
+            "MenuManager/Menu_DevHelpshift: menu_DevHelpshift", "MenuManager/Menu_DevPurchasing: menu_DevPurchasing",
+            "MenuManager/Menu_DevWeChat: menu_DevWeChat" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.
@@ -247,6 +259,8 @@ public static class Program
         if (dot < 1) return "call: give <object> <Component>.<Method> [argument]";
         var (name, nth) = Nth(objectName);
         var objects = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject).Where(g => g.name == name).ToArray();
+        // none active: an inactive one, as a persistent call reaches an inactive target (a dev menu waiting to be opened)
+        if (objects.Length == 0) objects = StandIn.RootObjects(true).SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Where(g => g.name == name).ToArray();
         if (objects.Length == 0) return "no active object named '" + objectName + "'";
         var component = objects.SelectMany(g => g.GetComponents<Component>()).Where(c => c.GetType().Name == target.Substring(0, dot)).Skip(nth - 1).FirstOrDefault();
         if (component == null) return "'" + objectName + "' has no component " + target.Substring(0, dot);

@@ -398,11 +398,20 @@ namespace GameServer
             return answer;
         }
 
-        // The gift packages' developer tool is refused, as for any player.
+        // The gift packages' developer tool: a bought package's purchase goes back one day (a day of its daily
+        // crowns passes); it buys nothing.
         [Message("gift_package.devAdvanceOneDay")]
         JObject DevAdvanceGiftPackageDay(JObject msg)
         {
-            return Fail("gift_package.devAdvanceOneDay is a developer tool");
+            string id = (string)msg["giftPackageID"] ?? string.Empty;
+            if (!P.giftPackages.ContainsKey(id))
+            {
+                return Fail("gift package " + id + " not bought");
+            }
+            P.giftPackages[id] -= 86400;
+            var answer = Ok();
+            answer["giftPackageData"] = new JObject { ["giftPackages"] = JObject.FromObject(P.giftPackages), ["refreshMail"] = false };
+            return answer;
         }
 
         int VipLevel(int points)
