@@ -46,10 +46,21 @@ public class PreBattleClearManager : Singleton<PreBattleClearManager>
     private IEnumerator LoadBattle()
     {
         // The intro battle comes straight from the start scene: its one-off setup runs to its end before the
-        // battle scene takes its place (BlitzHelper.startSceneRan), as the village's first entry waits for it.
-        while (!BlitzHelper.startSceneRan)
+        // battle scene takes its place (BlitzHelper.startSceneRan), as the village's first entry waits for it; the
+        // battle tester's scene has loaded what its battle reads itself and runs no start scene.
+        while (!BlitzHelper.startSceneRan && !BattleInitData.isBattleTest)
         {
             yield return null;
+        }
+        // The battle tester's picks all carry the temporary unit id (listItem_BattleTesterHeroSelect): each gets its
+        // own (TEMP_UNIT_ID, TEMP_UNIT_ID - 1 ...), as the battle keys its characters and their models by unit id.
+        if (BattleInitData.isBattleTest)
+        {
+            int unitID = Character.TEMP_UNIT_ID;
+            foreach (Character character in BattleInitData.heroes.Concat(BattleInitData.enemies.SelectMany(wave => wave)))
+            {
+                character.unitID = unitID--;
+            }
         }
         BundleLevelHandle level = DMBundleUtil.LoadLevelAsync(BATTLE_SCENE);
         if (level == null)

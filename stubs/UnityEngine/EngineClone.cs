@@ -195,6 +195,7 @@ namespace UnityEngine
                 if (typeof(UI.Selectable).IsAssignableFrom(ft)) AddComponent(ch, typeof(UI.Image)); // a UI button carries its Image (its target graphic)
                 var blank = AddComponent(ch, ft);
                 if (blank is UI.Slider slider) { var fill = Child(ch, "Fill"); AddComponent(fill, typeof(UI.Image)); slider.fillRect = fill.transform as RectTransform; } // and a slider its fill
+                if (blank is UI.Dropdown dropdown) dropdown.captionText = (UI.Text)AddComponent(Child(ch, "Label"), typeof(UI.Text)); // and a dropdown its caption
                 if (blank != null) blanks.Add(blank);
                 return blank;
             }
