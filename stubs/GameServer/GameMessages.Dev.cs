@@ -61,7 +61,7 @@ namespace GameServer
         [Message("vip.resetRewards")]
         JObject DevResetVipRewards(JObject msg)
         {
-            P.vipCollectedRewards.Clear();
+            P.vipCollectedRewards?.Clear();
             var answer = Ok();
             answer["vipData"] = VipData();
             return answer;
