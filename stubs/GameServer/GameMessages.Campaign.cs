@@ -65,6 +65,7 @@ namespace GameServer
             }
             JObject answer = BattleRewards(battle, Ok(), false);
             answer["quickLootStamina"] = (int)Stamina(QuickLootStamina);
+            KeepQuickLoot(answer);
             return answer;
         }
 

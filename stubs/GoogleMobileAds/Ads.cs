@@ -1,8 +1,12 @@
 // Stand-in for the Google Mobile Ads SDK for Unity (GoogleMobileAds.Api): MobileAds, AdRequest,
-// BannerView, InterstitialAd, RewardBasedVideoAd and their event arguments. Every load fails with
-// "No fill" through the ad's OnAdFailedToLoad event; nothing ever loads, opens or rewards.
+// BannerView, InterstitialAd, RewardBasedVideoAd and their event arguments. Every load succeeds
+// (OnAdLoaded on the next frame, as the SDK calls back later). A rewarded video shown plays to its end
+// at once: on the next frame it raises OnAdOpening, OnAdStarted, OnAdRewarded and OnAdClosed, and is
+// no longer loaded until the next LoadAd. An interstitial shown opens and closes on the next frame;
+// a banner shows nothing.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
@@ -34,8 +38,8 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; }
-        public double Amount { get; }
+        public string Type { get; internal set; }
+        public double Amount { get; internal set; }
     }
 
     public static class MobileAds
@@ -46,10 +50,12 @@ namespace GoogleMobileAds.Api
         {
         }
 
-        internal static AdFailedToLoadEventArgs NoFill(string adUnitId)
+        // Runs what the SDK reports later on the engine's next frame.
+        internal static void NextFrame(Action report)
         {
-            Requests.Add(adUnitId);
-            return new AdFailedToLoadEventArgs { Message = "No fill" };
+            var op = new AsyncOperation();
+            op.onFinish = report;
+            Engine.AddPending(op, () => true);
         }
     }
 
@@ -70,7 +76,8 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            OnAdFailedToLoad?.Invoke(this, MobileAds.NoFill(adUnitId));
+            MobileAds.Requests.Add(adUnitId);
+            MobileAds.NextFrame(() => OnAdLoaded?.Invoke(this, EventArgs.Empty));
         }
 
         public void Show()
@@ -93,6 +100,7 @@ namespace GoogleMobileAds.Api
     public class InterstitialAd
     {
         readonly string adUnitId;
+        bool loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -107,16 +115,27 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            OnAdFailedToLoad?.Invoke(this, MobileAds.NoFill(adUnitId));
+            MobileAds.Requests.Add(adUnitId);
+            MobileAds.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
         }
 
         public bool IsLoaded()
         {
-            return false;
+            return loaded;
         }
 
         public void Show()
         {
+            if (!loaded)
+            {
+                return;
+            }
+            loaded = false;
+            MobileAds.NextFrame(() =>
+            {
+                OnAdOpening?.Invoke(this, EventArgs.Empty);
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
         }
 
         public void Destroy()
@@ -127,6 +146,8 @@ namespace GoogleMobileAds.Api
     public class RewardBasedVideoAd
     {
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
+
+        bool loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -142,16 +163,29 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            OnAdFailedToLoad?.Invoke(this, MobileAds.NoFill(adUnitId));
+            MobileAds.Requests.Add(adUnitId);
+            MobileAds.NextFrame(() => { loaded = true; OnAdLoaded?.Invoke(this, EventArgs.Empty); });
         }
 
         public bool IsLoaded()
         {
-            return false;
+            return loaded;
         }
 
         public void Show()
         {
+            if (!loaded)
+            {
+                return;
+            }
+            loaded = false;
+            MobileAds.NextFrame(() =>
+            {
+                OnAdOpening?.Invoke(this, EventArgs.Empty);
+                OnAdStarted?.Invoke(this, EventArgs.Empty);
+                OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+                OnAdClosed?.Invoke(this, EventArgs.Empty);
+            });
         }
     }
 }
