@@ -48,7 +48,6 @@ namespace GameServer
                 { "dev.addKeys", AddKeys },
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
                 { "dev.addItem", AddItem },
-                { "ads.getAdUnits", GetAdUnits },
                 { "user.changeName", ChangeName },
                 { "user.changeAvatar", ChangeAvatar },
                 { "user.linkAccount", LinkAccount },
@@ -309,15 +308,6 @@ namespace GameServer
             P.items[itemID] = have + quantity;
             var answer = Ok();
             answer["itemsAdded"] = new JArray { new JObject { ["itemID"] = itemID, ["quantity"] = quantity } };
-            return answer;
-        }
-
-        // ---- ads: none are filled
-
-        JObject GetAdUnits(JObject msg)
-        {
-            var answer = Ok();
-            answer["adUnits"] = new JObject();
             return answer;
         }
 
