@@ -64,6 +64,7 @@ public static class Program
             "MenuManager/Menu_SideQuests: menu_SideQuests",
             "MenuManager/Menu_ShowRewards: menu_ShowRewards",
             "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina",
+            "AdMobButton: AdMobButton", "MenuManager/Menu_AdmobPopUp: menu_AdMobViewer",
             // The developer menus (no MenuType: a dev button opens one with its GameMenu.OpenMenu).
             "MenuManager/Menu_DevItemsAndCurrency: menu_DevItemsAndCurrency", "MenuManager/Menu_DevTalents: menu_DevTalents",
             "MenuManager/Menu_DevGear: menu_DevGear", "MenuManager/Menu_DevVip: menu_DevVip", "MenuManager/Menu_DevAdUnits: menu_DevAdUnits",
