@@ -685,12 +685,19 @@ public partial class ServerManager : MonoBehaviour
     #region store
     public void SendMSG_dev_addCurrency(int currencyType, int i)
     {
-
+        Dictionary<string, object> keyVals = new Dictionary<string, object>();
+        keyVals.Add("cmd", "dev.addCurrency");
+        keyVals.Add("currencyType", currencyType);
+        keyVals.Add("quantity", i);
+        string sendString = GenerateSendJson(keyVals); SendHTTPMessage("json", sendString, "devtool");
     }
 
     public void SendMSG_dev_emptyCurrency(int currencyType)
     {
-
+        Dictionary<string, object> keyVals = new Dictionary<string, object>();
+        keyVals.Add("cmd", "dev.emptyCurrency");
+        keyVals.Add("currencyType", currencyType);
+        string sendString = GenerateSendJson(keyVals); SendHTTPMessage("json", sendString, "devtool");
     }
 
     ////////////
@@ -812,6 +819,10 @@ public partial class ServerManager : MonoBehaviour
 
     public void SendMSG_addItems(List<AddItemObj> additems, Action<ServerObj_Response> processedCallback = null)
     {
+        Dictionary<string, object> keyVals = new Dictionary<string, object>();
+        keyVals.Add("cmd", "dev.addItems");
+        keyVals.Add("items", additems);
+        string sendString = GenerateSendJson(keyVals); SendHTTPMessage("json", sendString, "devtool", processedCallback);
     }
 
 

@@ -32,6 +32,63 @@ namespace GameServer
             return answer;
         }
 
+        // menu_DevGear's add: several items at once, each as dev.addItem takes it; nothing changes if one fails.
+        [Message("dev.addItems")]
+        JObject DevAddItems(JObject msg)
+        {
+            var items = (msg["items"] as JArray ?? new JArray()).Select(i => ((int?)i["itemID"] ?? 0, (int?)i["quantity"] ?? 0)).ToList();
+            foreach (var (itemID, quantity) in items)
+            {
+                if (!Rows("Item").Any(i => (string)i["id"] == itemID.ToString()))
+                {
+                    return Fail("no item " + itemID);
+                }
+                if ((P.items.TryGetValue(itemID, out int h) ? h : 0) + quantity < 0)
+                {
+                    return Fail("not enough of " + itemID);
+                }
+            }
+            var added = new JArray();
+            foreach (var (itemID, quantity) in items)
+            {
+                P.items[itemID] = (P.items.TryGetValue(itemID, out int h) ? h : 0) + quantity;
+                added.Add(new JObject { ["itemID"] = itemID, ["quantity"] = quantity });
+            }
+            var answer = Ok();
+            answer["itemsAdded"] = added;
+            return answer;
+        }
+
+        // menu_DevItemsAndCurrency's coins and crowns: the amount added (a negative one down to none at most),
+        // or the currency emptied; the answer holds the new totals.
+        [Message("dev.addCurrency")]
+        JObject DevAddCurrency(JObject msg)
+        {
+            int type = (int?)msg["currencyType"] ?? 0;
+            if (!IsCurrency(type))
+            {
+                return Fail("no currency " + type);
+            }
+            P.currency[type] = System.Math.Max(0, (P.currency.TryGetValue(type, out long c) ? c : 0) + ((long?)msg["quantity"] ?? 0));
+            var answer = Ok();
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
+        }
+
+        [Message("dev.emptyCurrency")]
+        JObject DevEmptyCurrency(JObject msg)
+        {
+            int type = (int?)msg["currencyType"] ?? 0;
+            if (!IsCurrency(type))
+            {
+                return Fail("no currency " + type);
+            }
+            P.currency[type] = 0;
+            var answer = Ok();
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
+        }
+
         // The hero's talents back to none, without the refund talent.refundTalents gives.
         [Message("talent.devResetTalents")]
         JObject DevResetTalents(JObject msg)
