@@ -47,7 +47,6 @@ namespace GameServer
                 { "dev.addKey", AddKey },
                 { "dev.addKeys", AddKeys },
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
-                { "dev.addItem", AddItem },
                 { "user.changeName", ChangeName },
                 { "user.changeAvatar", ChangeAvatar },
                 { "user.linkAccount", LinkAccount },
@@ -294,21 +293,6 @@ namespace GameServer
         JObject AddKeysWithQuantities(JObject msg)
         {
             return KeysAdded(msg["keys"].ToObject<Dictionary<int, int>>());
-        }
-
-        JObject AddItem(JObject msg)
-        {
-            int itemID = (int)msg["itemID"];
-            int quantity = (int)msg["quantity"];
-            int have = P.items.TryGetValue(itemID, out int h) ? h : 0;
-            if (have + quantity < 0)
-            {
-                return Fail("not enough of " + itemID);
-            }
-            P.items[itemID] = have + quantity;
-            var answer = Ok();
-            answer["itemsAdded"] = new JArray { new JObject { ["itemID"] = itemID, ["quantity"] = quantity } };
-            return answer;
         }
 
         // ---- the player's own account
