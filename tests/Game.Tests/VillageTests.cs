@@ -30,7 +30,7 @@ public class VillageTests
             MenuType.Menu_TieredGacha, // nothing opens it (the tiered gacha opens as Menu_EventTieredGacha)
             MenuType.Menu_EventNews, // its menu_News is another version's class, left out of the build
             MenuType.Menu_EventChallenge, // no challenge event in the shipped schedule, so the events bundle holds no such menu
-            MenuType.Menu_AccountName, MenuType.Menu_Options, MenuType.Menu_Options02, MenuType.Menu_PlayerProfile, // #24's menus
+            MenuType.Menu_AccountName, MenuType.Menu_Options, MenuType.Menu_Options02, MenuType.Menu_PlayerProfile, // #24's menus: not in the village scene until that job lands
         };
         var open = new Dictionary<MenuType, Action>
         {
