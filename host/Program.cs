@@ -57,7 +57,9 @@ public static class Program
             "MenuManager/Menu_DailyQuests: menu_DailyGoalsAndAchievements",
             "MenuManager/Menu_SideQuests: menu_SideQuests",
             "MenuManager/Menu_ShowRewards: menu_ShowRewards",
-            "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina" }),
+            "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina",
+            "MenuManager/Menu_PlayerProfile: menu_PlayerProfile", "MenuManager/Menu_AccountName: menu_AccountName",
+            "MenuManager/Menu_Options02: menu_Options02" }),
     };
 
     // Arrays that a scene object holds with one slot per value of an enum: VillageManager's menus by MenuType.

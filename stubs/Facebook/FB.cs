@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): FB, its delegates, ILoginResult, AccessToken.
-// Initialises, never logs in: a log-in attempt comes back cancelled and no access token is set.
+// Initialises, not logged in at the start: a log-in the player asks for succeeds as one local user, whose
+// id is the setting STANDIN_FACEBOOK_ID (default "fb-local-user"), and sets the access token.
 using System.Collections.Generic;
 
 namespace Facebook.Unity
@@ -21,9 +22,9 @@ namespace Facebook.Unity
 
     public sealed class AccessToken
     {
-        public static AccessToken CurrentAccessToken { get; }
+        public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string UserId { get; }
+        public string UserId { get; internal set; }
     }
 
     public static class FB
@@ -50,12 +51,13 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             if (permissions != null) AskedPermissions.AddRange(permissions);
+            AccessToken.CurrentAccessToken = new AccessToken { UserId = System.Environment.GetEnvironmentVariable("STANDIN_FACEBOOK_ID") ?? "fb-local-user" };
             callback?.Invoke(new LoginResult());
         }
 
         sealed class LoginResult : ILoginResult
         {
-            public bool Cancelled => true;
+            public bool Cancelled => false;
         }
     }
 }

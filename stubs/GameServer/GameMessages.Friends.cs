@@ -2,7 +2,9 @@
 // accounts, kept in ServerState. A player finds others by user id or name (searchForFriends) or among the
 // accounts seen last (getRecommendedFriends), asks one (sendFriendRequest) and the other accepts or
 // rejects; each side's list is limited by gsbindata Properties "buddy max friends" plus the highest VIP
-// benefit MaxFriendCount his VIP points reach (VipBenefit, VipTier). Friend coins are not exchanged here.
+// benefit MaxFriendCount his VIP points reach (VipBenefit, VipTier). Friend coins: a player sends each
+// friend one coin a day (UTC); the friend collects what he was sent as the item named "Friend Coin"
+// (gsbindata Item), one item a coin, kept in ServerState until collected.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,10 +26,19 @@ namespace GameServer
         public long ts;
     }
 
+    public class FriendCoinRecord
+    {
+        public int fromUserID;
+        public int toUserID;
+        public long sentAt;
+        public bool collected;
+    }
+
     public partial class ServerState
     {
         public List<FriendshipRecord> friendships = new List<FriendshipRecord>();
         public List<FriendRequestRecord> friendRequests = new List<FriendRequestRecord>();
+        public List<FriendCoinRecord> friendCoins = new List<FriendCoinRecord>();
     }
 
     public partial class GameMessages
@@ -160,7 +171,105 @@ namespace GameServer
             return Ok();
         }
 
+        // ---- friend coins
+
+        [Message("buddy.sendFriendCoin")]
+        JObject SendFriendCoin(JObject msg)
+        {
+            Player other = Store.Find((int?)msg["friendUserID"] ?? 0);
+            if (other == null || Friendship(P, other) == null)
+            {
+                return NotAFriend(msg);
+            }
+            if (!CoinSendable(P, other))
+            {
+                return Fail("a coin was sent to " + other.username + " today");
+            }
+            SendCoin(P, other);
+            return Ok();
+        }
+
+        [Message("buddy.sendAllFriendCoins")]
+        JObject SendAllFriendCoins(JObject msg)
+        {
+            foreach (Player other in FriendPlayers(P).Where(o => CoinSendable(P, o)).ToList())
+            {
+                SendCoin(P, other);
+            }
+            return Ok();
+        }
+
+        [Message("buddy.collectFriendCoin")]
+        JObject CollectFriendCoin(JObject msg)
+        {
+            Player other = Store.Find((int?)msg["friendUserID"] ?? 0);
+            if (other == null || Friendship(P, other) == null)
+            {
+                return NotAFriend(msg);
+            }
+            var coins = Store.State.friendCoins.Where(c => c.toUserID == P.userID && c.fromUserID == other.userID && !c.collected).ToList();
+            if (coins.Count == 0)
+            {
+                return Fail("no coin from " + other.username + " to collect");
+            }
+            return CollectCoins(coins);
+        }
+
+        [Message("buddy.collectAllFriendCoins")]
+        JObject CollectAllFriendCoins(JObject msg)
+        {
+            var friends = new HashSet<int>(FriendPlayers(P).Select(o => o.userID));
+            return CollectCoins(Store.State.friendCoins.Where(c => c.toUserID == P.userID && friends.Contains(c.fromUserID) && !c.collected).ToList());
+        }
+
+        // A message about one who is no longer a friend names him in friendsToRemove (FriendManager drops him).
+        JObject NotAFriend(JObject msg)
+        {
+            var answer = Fail("user " + msg["friendUserID"] + " is not a friend");
+            answer["friendsToRemove"] = new JArray((int?)msg["friendUserID"] ?? 0);
+            return answer;
+        }
+
+        bool CoinSendable(Player from, Player to)
+        {
+            return !Store.State.friendCoins.Any(c => c.fromUserID == from.userID && c.toUserID == to.userID && c.sentAt / DaySeconds == DayNumber());
+        }
+
+        bool CoinCollectable(Player by, Player from)
+        {
+            return Store.State.friendCoins.Any(c => c.fromUserID == from.userID && c.toUserID == by.userID && !c.collected);
+        }
+
+        void SendCoin(Player from, Player to)
+        {
+            Store.State.friendCoins.Add(new FriendCoinRecord { fromUserID = from.userID, toUserID = to.userID, sentAt = PlayerStore.Now() });
+        }
+
+        JObject CollectCoins(List<FriendCoinRecord> coins)
+        {
+            var answer = Ok();
+            if (coins.Count == 0)
+            {
+                return answer;
+            }
+            int coinItem = Rows("Item").Where(i => (string)i["name_id"] == "Friend Coin").Select(i => (int)i["id"]).FirstOrDefault();
+            if (coinItem == 0)
+            {
+                return Fail("no Friend Coin item in the data");
+            }
+            coins.ForEach(c => c.collected = true);
+            P.items[coinItem] = (P.items.TryGetValue(coinItem, out int have) ? have : 0) + coins.Count;
+            answer["itemsAdded"] = new JArray(new JObject { ["itemID"] = coinItem, ["quantity"] = coins.Count });
+            return answer;
+        }
+
         // ---- helpers
+
+        IEnumerable<Player> FriendPlayers(Player p)
+        {
+            return Store.State.friendships.Where(f => f.userA == p.userID || f.userB == p.userID)
+                .Select(f => Store.Find(f.userA == p.userID ? f.userB : f.userA)).Where(o => o != null);
+        }
 
         FriendshipRecord Friendship(Player a, Player b)
         {
@@ -188,8 +297,7 @@ namespace GameServer
 
         JArray FriendsOf(Player p)
         {
-            return new JArray(Store.State.friendships.Where(f => f.userA == p.userID || f.userB == p.userID)
-                .Select(f => Store.Find(f.userA == p.userID ? f.userB : f.userA)).Where(o => o != null).Select(o => FriendJson(o, Friendship(p, o))));
+            return new JArray(FriendPlayers(p).Select(o => FriendJson(o, Friendship(p, o))));
         }
 
         JArray RequestsTo(Player p)
@@ -213,7 +321,8 @@ namespace GameServer
                 ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["lastActiveTS"] = p.lastSeen,
                 ["avatarClassID"] = p.avatarClassID, ["guildId"] = p.guildID, ["guildName"] = g?.name ?? string.Empty, ["guildFlag"] = g?.flag ?? 0,
                 ["vipPoints"] = p.vipPoints, ["elapsedSecsSinceFriends"] = f == null ? 0 : PlayerStore.Now() - f.since,
-                ["collectable"] = false, ["sendable"] = false,
+                // The coin flags are the asking player's (P) towards this friend.
+                ["collectable"] = f != null && CoinCollectable(P, p), ["sendable"] = f != null && CoinSendable(P, p),
             };
         }
     }

@@ -22,7 +22,7 @@ namespace UnityEngine.UI
         public OnValidateInput onValidateInput;
 
         private string m_Text = string.Empty;
-        private Text m_TextComponent;
+        [SerializeField] private Text m_TextComponent;
         private bool m_AllowInput;
         private bool m_ReadOnly;
         private OnChangeEvent m_OnValueChanged = new OnChangeEvent();
