@@ -66,4 +66,55 @@ public class FriendTests
         Assert.False((bool)again["success"]);
         Assert.Contains("borrowed too recently", (string)again["error"]);
     }
+
+    // Another account asks the player to be friends; the player accepts in the friends menu's requests tab, and
+    // the two exchange friend coins (one a day each way; collected as the Friend Coin item).
+    [Fact]
+    public void A_friend_request_is_accepted_in_the_friends_menu_and_friend_coins_go_both_ways()
+    {
+        Assert.True(game.ToVillage());
+        var store = game.Server.Store;
+        int me = BlitzHelper.currentUser.ID;
+        var client = new ServerClient();
+        JObject created = client.Send(new JObject { ["cmd"] = "user.create" });
+        int other = (int)created["userID"];
+        client.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = created["pass"] });
+        Assert.True((bool)client.Send(new JObject { ["cmd"] = "buddy.sendFriendRequest", ["friendUserID"] = me })["success"]);
+
+        bool done = false;
+        FriendManager.Instance.GetFriendRequests(() => done = true);
+        Assert.True(game.RunUntil(() => done && FriendManager.Instance.IsRequestPending(other), 10));
+        // The first visit's conditional tutorial may close the menus: the menu is opened again.
+        menu_Friends menu = null;
+        Assert.True(game.RunUntil(() =>
+        {
+            menu = VillageManager.Instance.GetMenu<menu_Friends>();
+            if (menu == null) VillageManager.Instance.ButtonFriends();
+            return menu != null && menu.isActiveAndEnabled;
+        }, 10));
+        Assert.True(GameRun.Press(menu.transform, "m_RequestsButton.m_Button"));
+        bool accepted = false;
+        Assert.True(game.RunUntil(() => accepted = accepted || GameRun.Press(menu.transform, "m_AcceptFriendRequestButton"), 5));
+        Assert.True(game.RunUntil(() => store.State.friendships.Any(f => f.userA == other && f.userB == me), 10));
+        Assert.True(FriendManager.Instance.IsUserFriend(other));
+
+        Assert.True((bool)client.Send(new JObject { ["cmd"] = "buddy.sendFriendCoin", ["friendUserID"] = me })["success"]);
+        Assert.False((bool)client.Send(new JObject { ["cmd"] = "buddy.sendFriendCoin", ["friendUserID"] = me })["success"]);
+        done = false;
+        FriendManager.Instance.GetFriends(() => done = true);
+        Assert.True(game.RunUntil(() => done, 10));
+        FriendManager.Instance.TryGetFriend(other, out Friend friend);
+        Assert.True(friend.CanCollectFriendCoin() && friend.CanSendFriendCoin());
+        int coins = BlitzHelper.currentUser.items.TryGetValue(9851, out int c) ? c : 0;
+        done = false;
+        FriendManager.Instance.CollectFriendCoin(other, () => done = true);
+        Assert.True(game.RunUntil(() => done, 10));
+        Assert.Equal(coins + 1, BlitzHelper.currentUser.items[9851]);
+        Assert.Equal(coins + 1, store.Find(me).items[9851]);
+        done = false;
+        FriendManager.Instance.SendFriendCoin(other, () => done = true);
+        Assert.True(game.RunUntil(() => done, 10));
+        Assert.Contains(store.State.friendCoins, f => f.fromUserID == me && f.toUserID == other && !f.collected);
+        VillageManager.Instance.CloseAllMenus();
+    }
 }
