@@ -64,6 +64,8 @@ public static class Program
             "MenuManager/Menu_SideQuests: menu_SideQuests",
             "MenuManager/Menu_ShowRewards: menu_ShowRewards",
             "MenuManager/Menu_Map: menu_Map", "MenuManager/Menu_OutOfPVEStamina: menu_OutOfPVEStamina",
+            "MenuManager/Menu_PlayerProfile: menu_PlayerProfile", "MenuManager/Menu_AccountName: menu_AccountName",
+            "MenuManager/Menu_Options02: menu_Options02",
             "AdMobButton: AdMobButton", "MenuManager/Menu_AdmobPopUp: menu_AdMobViewer",
             // The developer menus (no MenuType: a dev button opens one with its GameMenu.OpenMenu).
             "MenuManager/Menu_DevItemsAndCurrency: menu_DevItemsAndCurrency", "MenuManager/Menu_DevTalents: menu_DevTalents",
