@@ -47,11 +47,6 @@ namespace GameServer
                 { "dev.addKey", AddKey },
                 { "dev.addKeys", AddKeys },
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
-                { "user.changeName", ChangeName },
-                { "user.changeAvatar", ChangeAvatar },
-                { "user.linkAccount", LinkAccount },
-                { "user.checkForlinkedAccount", CheckForLinkedAccount },
-                { "user.removeSocialLink", RemoveSocialLink },
                 { "cdm.", Report },
                 { "village.craft", Craft },
                 { "battle.battleStart", BattleStart },
@@ -293,65 +288,6 @@ namespace GameServer
         JObject AddKeysWithQuantities(JObject msg)
         {
             return KeysAdded(msg["keys"].ToObject<Dictionary<int, int>>());
-        }
-
-        // ---- the player's own account
-
-        JObject ChangeName(JObject msg)
-        {
-            string name = ((string)msg["userName"] ?? string.Empty).Trim();
-            if (name.Length == 0)
-            {
-                return Fail("invalid name");
-            }
-            P.username = name;
-            return Ok();
-        }
-
-        JObject ChangeAvatar(JObject msg)
-        {
-            int classID = (int)msg["classID"];
-            if (!P.units.Values.Any(u => u.classID == classID))
-            {
-                return Fail("hero not owned");
-            }
-            P.avatarClassID = classID;
-            return Ok();
-        }
-
-        // A platform account links to the kept player; asking about a linked platform account
-        // names the player it is linked to.
-        JObject LinkAccount(JObject msg)
-        {
-            P.links[(string)msg["platform"]] = (string)msg["platformUserID"];
-            return Ok();
-        }
-
-        JObject CheckForLinkedAccount(JObject msg)
-        {
-            var answer = Ok();
-            string platform = (string)msg["platform"];
-            if (P.links.TryGetValue(platform, out string id) && id == (string)msg["platformID"])
-            {
-                answer["accountConflicts"] = new JObject
-                {
-                    ["userID"] = P.userID,
-                    ["username"] = P.username,
-                    ["platform"] = platform,
-                    ["platformID"] = id,
-                };
-            }
-            return answer;
-        }
-
-        JObject RemoveSocialLink(JObject msg)
-        {
-            if ((int)msg["userID"] != P.userID || (string)msg["password"] != P.pass)
-            {
-                return Fail("wrong user id or password");
-            }
-            P.links.Remove((string)msg["platform"]);
-            return Ok();
         }
 
         // ---- news: read flags are kept (GameMessages.Daily.cs answers the news)
