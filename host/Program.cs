@@ -147,7 +147,9 @@ public static class Program
                     var button = Find<Button>(Arg(parts, 1));
                     if (button != null)
                     {
-                        StandIn.Tap();
+                        // the finger goes down on the button first, and the click comes after
+                        StandIn.Tap(button.gameObject);
+                        StandIn.RunFrame(FRAME);
                         try { button.Press(); }
                         catch (Exception e) { Debug.LogException(e); } // as Unity logs a handler's exception
                         StandIn.Run(0.5f, FRAME);
@@ -231,7 +233,7 @@ public static class Program
         var (n, nth) = Nth(name);
         var target = StandIn.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>()).Select(t => t.gameObject)
             .Where(g => g.name == n && g.GetComponents<Component>().Any(c => c is UnityEngine.EventSystems.IEventSystemHandler)).Skip(nth - 1).FirstOrDefault();
-        StandIn.Tap();
+        StandIn.Tap(target);
         if (target == null)
         {
             // elsewhere (an input blocker, a backdrop) a touch is only the touch

@@ -93,14 +93,25 @@ namespace GameServer
             {
                 return answer;
             }
-            GuildRecord g = GuildOf(p);
             var strongest = p.units.OrderByDescending(u => u.Value.rank).ThenByDescending(u => u.Value.exp).ToList();
             var favorites = p.pvpDefenders.Where(p.units.ContainsKey).Select(id => new KeyValuePair<int, HeroRecord>(id, p.units[id])).ToList();
             if (favorites.Count == 0)
             {
                 favorites = strongest.Take(ProfileFavorites).ToList();
             }
-            answer["stats"] = new JObject
+            answer["stats"] = ProfileStats(p);
+            answer["favoriteHeroes"] = new JArray(favorites.Select(ProfileHero));
+            answer["heroes"] = new JArray(p.units.Select(ProfileHero));
+            answer["totalHeroes"] = p.units.Values.Select(u => u.classID).Distinct().Count();
+            return answer;
+        }
+
+        // The player's profile stats, as user.getProfile and the login give them.
+        JObject ProfileStats(Player p)
+        {
+            GuildRecord g = GuildOf(p);
+            var strongest = p.units.OrderByDescending(u => u.Value.rank).ThenByDescending(u => u.Value.exp).ToList();
+            return new JObject
             {
                 ["name"] = p.username, ["level"] = AccountLevel(p), ["vipPoints"] = p.vipPoints, ["avatarClassID"] = p.avatarClassID,
                 ["isOnline"] = PlayerStore.Now() - p.lastSeen < OnlineSeconds,
@@ -111,10 +122,6 @@ namespace GameServer
                 ["strongestHeroUnitID"] = strongest.Count > 0 ? strongest[0].Key : 0,
                 ["lifetimeAwards"] = new JArray(),
             };
-            answer["favoriteHeroes"] = new JArray(favorites.Select(ProfileHero));
-            answer["heroes"] = new JArray(p.units.Select(ProfileHero));
-            answer["totalHeroes"] = p.units.Values.Select(u => u.classID).Distinct().Count();
-            return answer;
         }
 
         static JObject ProfileHero(KeyValuePair<int, HeroRecord> u)

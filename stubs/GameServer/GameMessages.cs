@@ -190,6 +190,7 @@ namespace GameServer
             answer["DBTime"] = PlayerStore.Now();
             answer["newDevice"] = false;
             answer["userData"] = UserData(p);
+            answer["stats"] = ProfileStats(p);
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
             AddGuildToLogin(p, answer);

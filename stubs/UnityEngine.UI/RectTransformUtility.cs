@@ -67,6 +67,10 @@ namespace UnityEngine
 
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
+            if (Time.frameCount == Input.tapFrame && Input.tapTarget != null && rect != null && Input.tapTarget.IsChildOf(rect))
+            {
+                return true;
+            }
             Vector2 localPoint;
             if (!ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out localPoint))
             {

@@ -18,6 +18,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) => false;
         // A tap (StandIn.Tap) is the primary button going down on the next frame.
         internal static int tapFrame = -1;
+        internal static Transform tapTarget;
         public static bool GetMouseButtonDown(int button) => button == 0 && Time.frameCount == tapFrame;
         public static bool GetMouseButtonUp(int button) => false;
         public static bool GetKey(KeyCode key) => false;

@@ -56,7 +56,8 @@ namespace UnityEngine
             for (float t = 0; t < seconds - 1e-6f; t += deltaTime) { Engine.RunFrame(Math.Min(deltaTime, seconds - t)); frames++; }
             return frames;
         }
-        public static void Tap() => Input.tapFrame = Time.frameCount + 1;
+        // A tap on an object (a button the host presses) lands inside that object's rect and its parents'.
+        public static void Tap(GameObject on = null) { Input.tapFrame = Time.frameCount + 1; Input.tapTarget = on != null ? on.transform : null; }
         public static GameObject[] RootObjects(bool includeInactive = false) => Engine.Roots().Where(g => includeInactive || g.activeSelf).ToArray();
         public static T Fill<T>(T component) where T : Component { Engine.Fill(component); return component; }
         public static void MoveMouse(float x, float y) => Input.mousePosition = new Vector3(x, y, 0f);
