@@ -48,7 +48,6 @@ namespace GameServer
                 { "dev.addKeys", AddKeys },
                 { "dev.addKeysWithQuantities", AddKeysWithQuantities },
                 { "cdm.", Report },
-                { "village.craft", Craft },
                 { "battle.battleStart", BattleStart },
                 { "battle.battleOver", BattleOver },
                 { "battle.quickLoot", QuickLoot },
