@@ -12,6 +12,7 @@ namespace GameServer
     public partial class GameMessages
     {
         const int PveStamina = 1;
+        const int StaminaItemCategory = 91; // ItemCategory.staminaItem
         const int QuickLootStamina = 2;
 
         // A battle of bindata/BattleDB: open once the player holds its needKey, with heroes he owns and
@@ -161,6 +162,18 @@ namespace GameServer
             return type == PveStamina
                 ? ((int?)level?["maxStamPVE"] ?? 0, PropertyNumber("stamina regeneration per second"))
                 : ((int?)level?["maxStamQuickLoot"] ?? 0, PropertyNumber("quick loot stamina regeneration per second"));
+        }
+
+        // A stamina item (ItemCategory.staminaItem, the out-of-stamina menu's refill) is not kept: it fills the PvE
+        // stamina by its val0 at once.
+        bool GiveStaminaItem(int itemID, int count)
+        {
+            JToken item = ((Store.ReadData(Bundles + "gsbindata/Item.json") as JObject) ?? new JObject())[itemID.ToString()];
+            if ((int?)item?["category"] != StaminaItemCategory)
+            {
+                return false;
+            }
+            return SpendStamina(PveStamina, -((int?)item["val0"] ?? 0) * count);
         }
 
         StaminaRecord StaminaOf(int type)

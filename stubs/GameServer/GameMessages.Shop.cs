@@ -68,6 +68,8 @@ namespace GameServer
             if ((bool)answer["success"])
             {
                 answer["vipData"] = VipData();
+                // The stamina after it (a refill fills it).
+                answer["stamina"] = (int)Stamina(PveStamina);
             }
             return answer;
         }

@@ -335,7 +335,8 @@ namespace GameServer
         {
             string storeItemID = (string)msg["storeItemID"];
             JObject item = (Store.ReadData(Bundles + "gsbindata/StoreItems.json") as JObject)?[storeItemID] as JObject;
-            if (item == null || (bool?)item["visible"] == false)
+            // An item the shop doesn't list (visible false) is still sold where the game offers it: the stamina refill.
+            if (item == null)
             {
                 return Fail("unknown store item " + storeItemID);
             }
@@ -434,7 +435,7 @@ namespace GameServer
                         AddHero(unitsAdded, classID);
                     }
                 }
-                else
+                else if (!GiveStaminaItem(itemID, count))
                 {
                     ChangeItem(itemID, count, itemsAdded);
                 }
