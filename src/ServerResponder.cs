@@ -127,12 +127,14 @@ public class ServerResponder
             {
                 RaidEventManager.Instance.UpdateCachedDataFromServer(response.raidEventData);
             }
-            // The player's VIP points and rewards, and the gift packages bought, as the server last told them.
-            if (response.vipData != null)
-            {
-                Singleton<VipManager>.Instance.UpdateCachedDataFromServer(response.vipData, source);
-            }
+            // The gift packages bought, as the server last told them.
             GiftPackageManager.Instance.UpdateCachedDataFromServer(response);
+        }
+        // The player's VIP points and rewards, as the server last told them: the login's too, which comes
+        // before the player is made.
+        if (response != null && response.vipData != null)
+        {
+            Singleton<VipManager>.Instance.UpdateCachedDataFromServer(response.vipData, source);
         }
 
         if (callback != null)

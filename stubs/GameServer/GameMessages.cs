@@ -190,6 +190,8 @@ namespace GameServer
             answer["newDevice"] = false;
             answer["userData"] = UserData(p);
             answer["stats"] = ProfileStats(p);
+            // The kept VIP points and rewards (GameMessages.Shop.cs), which the game takes from an answer's vipData.
+            answer["vipData"] = VipData();
             // The event schedule is the server's own set: data/server/schedule.json.
             answer["eventData"] = new JObject { ["schedule"] = Store.ReadData("server/schedule.json") as JObject ?? new JObject() };
             AddGuildToLogin(p, answer);
