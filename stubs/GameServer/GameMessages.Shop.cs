@@ -101,7 +101,7 @@ namespace GameServer
             var unitsAdded = new JObject();
             foreach (JToken storeItem in ShopData("StoreItems").Properties().Select(p => p.Value).Where(s => (int?)s["IAPID"] == iapID))
             {
-                GiveCraftResults(CraftResults((int?)storeItem["craftingID"] ?? 0), itemsAdded, unitsAdded);
+                GiveCraftResults(RecipeResults((int?)storeItem["craftingID"] ?? 0), itemsAdded, unitsAdded);
             }
             P.iapTransactions.Add(transactionID);
             P.vipPoints += (int?)iap.Value["vipPoints"] ?? 0;

@@ -2,7 +2,7 @@
 // level's rewards (menu_UserLevelPopup: village.craft with the level's craftingID, source "userLevelUp").
 // A level of bindata/AccountLevelDB is claimed once the player's experience has reached it: its recipe
 // gives its rows of gsbindata/CraftingItem and the level's keyID, which tells the game the level is
-// shown. Any other recipe is the plain craft (DoCraft in GameMessages.cs).
+// shown. Any other recipe is the plain craft (DoCraft in GameMessages.cs, which refuses an in-app product's).
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;

@@ -324,7 +324,9 @@ namespace GameServer
         // ---- crafting and the store: a recipe (craftingID) costs its rows of
         // bindata/CraftingDB_Requirements (a currency id 1-4 or an item id, and an amount) and gives
         // its rows of gsbindata/CraftingItem (an item, min to max of it, at a chance); an item that
-        // a hero of gsbindata/Character is made from gives that hero.
+        // a hero of gsbindata/Character is made from gives that hero. The recipe of a store item sold
+        // for money (gsbindata/StoreItems with an IAPID) is an in-app product's: only store.buyIAP gives
+        // it, for the store's receipt; the craft refuses it and every other reward gives none of it.
 
         const string Bundles = "bundles/menus/";
 
@@ -364,6 +366,10 @@ namespace GameServer
 
         JObject DoCraft(int craftingID, int qty)
         {
+            if (IsInAppRecipe(craftingID))
+            {
+                return Fail("recipe " + craftingID + " is an in-app product's: only the store's purchase gives it");
+            }
             var costs = ((Store.ReadData(Bundles + "bindata/CraftingDB_Requirements.json") as JArray) ?? new JArray())
                 .Where(r => (int)r["craftingID"] == craftingID).ToList();
             var results = CraftResults(craftingID);
@@ -406,8 +412,19 @@ namespace GameServer
 
         List<JToken> CraftResults(int craftingID)
         {
+            return IsInAppRecipe(craftingID) ? new List<JToken>() : RecipeResults(craftingID);
+        }
+
+        List<JToken> RecipeResults(int craftingID)
+        {
             return ((Store.ReadData(Bundles + "gsbindata/CraftingItem.json") as JObject) ?? new JObject())
                 .Properties().Select(p => p.Value).Where(r => (int)r["craftingID"] == craftingID).ToList();
+        }
+
+        bool IsInAppRecipe(int craftingID)
+        {
+            return craftingID > 0 && ((Store.ReadData(Bundles + "gsbindata/StoreItems.json") as JObject) ?? new JObject())
+                .Properties().Any(p => ((int?)p.Value["IAPID"] ?? 0) > 0 && (int?)p.Value["craftingID"] == craftingID);
         }
 
         void GiveCraftResults(List<JToken> results, Dictionary<int, int> itemsAdded, JObject unitsAdded)

@@ -4,7 +4,8 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 // The shop from the village: a store item bought with the game's currency, an in-app purchase that the
-// billing stand-in leaves unpaid until the test itself completes it, and a feature shop's refreshes.
+// billing stand-in leaves unpaid until the test itself completes it (and that no craft gives), and a
+// feature shop's refreshes.
 [Collection("game")]
 public class ShopTests
 {
@@ -91,6 +92,28 @@ public class ShopTests
 
         // The refusals showed the code's disconnection popup; its okay restarts the game, so it is closed here.
         popup.Close();
+        CloseMenus();
+    }
+
+    // The starter pack's recipe (204, an in-app product's) asked of village.craft three times: refused
+    // with the server's reason, and nothing given or taken, on the server or in the game.
+    [Fact]
+    public void The_craft_refuses_an_in_app_product_s_recipe()
+    {
+        Assert.True(game.ToVillage());
+        int keys = ServerItems(8001), gems = ServerItems(5001);
+        long crowns = Player.currency[1];
+
+        ServerObjects.ServerObj_Response answer = null;
+        ServerManager.Instance.SendMSG_villageCraft(204, "test", processedCallback: r => answer = r, qty: 3);
+        Assert.True(game.RunUntil(() => answer != null, 10));
+        Assert.False(answer.success);
+        Assert.Contains("in-app product", answer.error);
+        Assert.Equal((keys, gems, crowns), (ServerItems(8001), ServerItems(5001), Player.currency[1]));
+        Assert.Equal(keys, BlitzHelper.currentUser.items[8001]);
+
+        // The refusal showed the code's disconnection popup; its okay restarts the game, so it is closed here.
+        Object.FindObjectOfType<GenericPopup>().Close();
         CloseMenus();
     }
 
