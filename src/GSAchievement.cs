@@ -28,6 +28,8 @@ public class GSAchievement : GSStaticData<GSAchievement>
 		var ach = data[achievementID];
 		QuestDB.QuestDaily daily = new QuestDB.QuestDaily();
 		daily.goalType = ach.goalType;
+		daily.name = ach.name;
+		daily.description = ach.description;
 		daily.num = ach.num;
 		daily.reqProperty = ach.reqProperty;
 		daily.reqClass = ach.reqClass;

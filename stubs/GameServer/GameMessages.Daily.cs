@@ -8,6 +8,9 @@
 //   type of bindata/QuestDB that fits the player's level, drawn by weight; what the player does
 //   (battles won, summons, rank-ups, experience items used: the messages that do it, answered with
 //   success) moves them on; a completed goal gives its reward items once;
+// - achievements: every record of gsbindata/Achievement, kept for good beside the goals (same list,
+//   same claim, an achievementID instead of a questID); the same messages move those of their goal
+//   type on, and a reached one gives the reward items of daily.json's "achievementRewards" once;
 // - side quests: offers drawn from bindata/SideQuestDB ("sideQuestOffers" of daily.json of them, new
 //   ones on a refresh once Properties "side quests refresh interval seconds" have passed); an accepted
 //   quest runs its duration with the heroes sent, is won at the chance the team's power gives against
@@ -40,6 +43,14 @@ namespace GameServer
         public bool collected;
     }
 
+    public class AchievementRecord
+    {
+        public int ID;
+        public string achievementID;
+        public int count;
+        public bool collected;
+    }
+
     public class SideQuestRecord
     {
         public int ID;
@@ -67,6 +78,7 @@ namespace GameServer
         public List<DailyGoalRecord> dailyGoals = new List<DailyGoalRecord>();
         public long dailyGoalsDay = -1;
         public int nextDailyGoalID = 1;
+        public List<AchievementRecord> achievements = new List<AchievementRecord>();
         public List<SideQuestRecord> sideQuests = new List<SideQuestRecord>();
         public List<SideQuestRecord> sideQuestOffers = new List<SideQuestRecord>();
         public long sideQuestLastRefresh;
@@ -269,10 +281,47 @@ namespace GameServer
             return rows[rows.Count - 1];
         }
 
+        JObject AchievementRows()
+        {
+            return Store.ReadData(Bundles + "gsbindata/Achievement.json") as JObject ?? new JObject();
+        }
+
+        // The player's achievements: one record for each of the data's, made when first asked for
+        // (ids from the goals' own counter, as the client tells them apart by ID).
+        List<AchievementRecord> Achievements(Player p)
+        {
+            foreach (JProperty row in AchievementRows().Properties())
+            {
+                if (!p.achievements.Any(a => a.achievementID == row.Name))
+                {
+                    p.achievements.Add(new AchievementRecord { ID = p.nextDailyGoalID++, achievementID = row.Name });
+                }
+            }
+            return p.achievements;
+        }
+
+        int AchievementNum(AchievementRecord a)
+        {
+            return Math.Max(1, (int?)AchievementRows()[a.achievementID]?["num"] ?? 1);
+        }
+
         JArray ActiveQuests(Player p)
         {
             var rows = QuestRows();
             var list = new JArray();
+            // An achievement as the game makes one a quest (Achievement.ActiveQuestFromAchievement): no
+            // quest row, no end.
+            foreach (AchievementRecord a in Achievements(p).Where(a => !a.collected && AchievementRows()[a.achievementID] != null))
+            {
+                list.Add(new JObject
+                {
+                    ["ID"] = a.ID,
+                    ["questID"] = -1,
+                    ["achievementID"] = a.achievementID,
+                    ["expireTs"] = int.MaxValue,
+                    ["progress"] = Math.Min(1f, (float)a.count / AchievementNum(a)),
+                });
+            }
             foreach (DailyGoalRecord goal in DailyGoals(p).Where(g => !g.collected))
             {
                 int num = Math.Max(1, (int?)rows.FirstOrDefault(q => (int)q["ID"] == goal.questID)?["num"] ?? 1);
@@ -326,6 +375,11 @@ namespace GameServer
         JObject ClaimDailyGoal(JObject msg)
         {
             int id = (int)msg["userQuestDailyID"];
+            AchievementRecord achievement = Achievements(P).FirstOrDefault(a => a.ID == id && !a.collected);
+            if (achievement != null)
+            {
+                return ClaimAchievement(achievement);
+            }
             DailyGoalRecord goal = DailyGoals(P).FirstOrDefault(g => g.ID == id);
             JToken row = goal == null ? null : QuestRows().FirstOrDefault(q => (int)q["ID"] == goal.questID);
             if (goal == null || goal.collected || row == null)
@@ -353,8 +407,36 @@ namespace GameServer
             return WithRewards(answer, itemsAdded, unitsAdded);
         }
 
-        // What a message the player sent did, as the goals count it (only answers with success); an answer
-        // that moved a goal carries the player's goals.
+        JObject ClaimAchievement(AchievementRecord achievement)
+        {
+            if (achievement.count < AchievementNum(achievement))
+            {
+                return Fail("achievement " + achievement.achievementID + " is not reached (" + achievement.count + "/" + AchievementNum(achievement) + ")");
+            }
+            int[] rewardItemIDs = DailyConfig["achievementRewards"]?[achievement.achievementID]?.ToObject<int[]>() ?? new int[0];
+            if (rewardItemIDs.Length == 0)
+            {
+                return Fail("achievement " + achievement.achievementID + " has no reward");
+            }
+            achievement.collected = true;
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            var curAdded = new JArray();
+            foreach (int itemID in rewardItemIDs)
+            {
+                GiveRewardItem(itemID, 1, itemsAdded, unitsAdded, curAdded);
+            }
+            var answer = Ok();
+            if (curAdded.Count > 0)
+            {
+                answer["curAdded"] = curAdded;
+            }
+            answer["activeQuests"] = ActiveQuests(P);
+            return WithRewards(answer, itemsAdded, unitsAdded);
+        }
+
+        // What a message the player sent did, as the goals and achievements count it (only answers with
+        // success); an answer that moved one carries the player's goals.
         partial void OnAnswered(string cmd, JObject msg, JObject answer)
         {
             if (answer["success"]?.Type != JTokenType.Boolean || !(bool)answer["success"])
@@ -400,6 +482,14 @@ namespace GameServer
                 if (row != null && (int?)row["goalType"] == goalType && goal.count < num && amount > 0)
                 {
                     goal.count = Math.Min(num, goal.count + amount);
+                    moved = true;
+                }
+            }
+            foreach (AchievementRecord a in Achievements(P).Where(a => !a.collected && amount > 0))
+            {
+                if ((int?)AchievementRows()[a.achievementID]?["goalType"] == goalType && a.count < AchievementNum(a))
+                {
+                    a.count = Math.Min(AchievementNum(a), a.count + amount);
                     moved = true;
                 }
             }
