@@ -59,6 +59,42 @@ public class DailyTests
         Assert.True(game.RunUntil(() => Open<menu_Mail>() == null, 10));
     }
 
+    // A reached achievement is claimed from the achievements tab for its reward; the server refuses one not reached.
+    [Fact]
+    public void A_reached_achievement_is_claimed()
+    {
+        Assert.True(game.ToVillage());
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.userID);
+        // The experience items' achievement reached (as using them counts it), the goals fetched again.
+        GameServer.AchievementRecord reached = player.achievements.First(a => a.achievementID == "ach_use_exp");
+        reached.count = GSAchievement.ByID(reached.achievementID).num;
+        QuestManager.Instance.RefreshQuestList();
+        Assert.True(game.RunUntil(() => QuestManager.Instance.GetVisibleAchievements().Any(q => q.ID == reached.ID && q.IsComplete()), 10));
+
+        VillageManager.Instance.ButtonDailyQusts();
+        Assert.True(game.RunUntil(() => Open<menu_DailyGoalsAndAchievements>() != null, 10));
+        Assert.True(GameRun.Press(Open<menu_DailyGoalsAndAchievements>().transform, "m_AchievementsTabButton"));
+        listItem_DailyQuest item = null;
+        Assert.True(game.RunUntil(() => (item = Open<menu_DailyGoalsAndAchievements>().GetComponentsInChildren<listItem_DailyQuest>()
+            .FirstOrDefault(i => i.GetActiveQuest()?.ID == reached.ID)) != null, 5));
+        long crowns = player.currency[1];
+        item.m_CollectButton.Press();
+        Assert.True(game.RunUntil(() => reached.collected && !QuestManager.Instance.GetVisibleAchievements().Any(q => q.ID == reached.ID), 10));
+        Assert.True(player.currency[1] > crowns);
+        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.currency[1] == player.currency[1], 5));
+
+        // One not reached: refused, nothing given.
+        GameServer.AchievementRecord unreached = player.achievements.First(a => a.count < GSAchievement.ByID(a.achievementID).num);
+        crowns = player.currency[1];
+        JObject refused = new ServerClient(player.sessionID).Send(new JObject { ["cmd"] = "quest.claimRewards", ["userQuestDailyID"] = unreached.ID });
+        Assert.False((bool)refused["success"]);
+        Assert.False(unreached.collected);
+        Assert.Equal(crowns, player.currency[1]);
+
+        Open<menu_DailyGoalsAndAchievements>().CloseMenu();
+        Assert.True(game.RunUntil(() => Open<menu_DailyGoalsAndAchievements>() == null, 10));
+    }
+
     // The reward list items of the menu of that cycle (the week's or the month's).
     static IEnumerable<listItem_DailyRewards> Items(DailyRewardProgress cycle)
     {
