@@ -1,7 +1,10 @@
 // Stands in for Unity's scene components that draw, animate or play sound (Camera, Renderer, SpriteRenderer,
 // ParticleSystem, Animator, Animation, AudioSource...): plain components that keep what is set. Nothing is
 // drawn or played. The Animator keeps its parameters and a current state whose normalizedTime runs with
-// Time at its speed (no clips exist here, so a state lasts one second).
+// Time at its speed (no clips exist here, so a state lasts one second). The prefab data may give it the clips
+// whose animation events a job waits for (m_Clips: a state's or trigger's name, its length, its events): a
+// state played or a trigger set raises its clip's events at the clip's end, in order, on the animated object's
+// components, as Unity's SendMessage of an AnimationEvent does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -166,8 +169,8 @@ namespace UnityEngine
             foreach (var b in Encoding.UTF8.GetBytes(name ?? "")) c = crc[(c ^ b) & 0xFF] ^ (c >> 8);
             return (int)(c ^ 0xFFFFFFFFu);
         }
-        public void SetTrigger(string name) => values[StringToHash(name)] = true;
-        public void SetTrigger(int id) => values[id] = true;
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(int id) { values[id] = true; Enter(id, 0f); }
         public void SetBool(string name, bool v) => values[StringToHash(name)] = v;
         public void SetBool(int id, bool v) => values[id] = v;
         public bool GetBool(string name) => GetBool(StringToHash(name));
@@ -182,10 +185,43 @@ namespace UnityEngine
         public void Play(string stateName) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), -1, 0f);
         public void Play(string stateName, int layer) => Play(stateName, layer, 0f);
         public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName.Substring(stateName.LastIndexOf('.') + 1)), layer, normalizedTime);
-        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { stateHash = stateNameHash; stateStart = Time.time - normalizedTime; }
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { stateHash = stateNameHash; stateStart = Time.time - normalizedTime; Enter(stateNameHash, normalizedTime); }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { hash = stateHash, len = 1f, norm = (Time.time - stateStart) * speed };
         public bool IsInTransition(int layerIndex) => false;
-        public void Update(float deltaTime) => stateStart -= deltaTime;
+        public void Update(float deltaTime) { stateStart -= deltaTime; due -= deltaTime; }
+
+        // A clip of the prefab data: the state that plays it or the trigger that leads to it, its length, its events.
+        [Serializable] public class Clip { public string name = ""; public float length = 1f; public ClipEvent[] events = new ClipEvent[0]; }
+        [Serializable] public class ClipEvent { public string functionName = ""; public int intParameter; public string stringParameter; }
+        public Clip[] m_Clips = new Clip[0];
+        Clip playing;
+        float due;
+        static readonly List<Animator> running = new List<Animator>();
+        void Enter(int hash, float normalizedTime)
+        {
+            playing = m_Clips.FirstOrDefault(c => StringToHash(c.name) == hash);
+            if (playing == null) return;
+            due = Time.time + playing.length * (1f - normalizedTime) / (speed > 0f ? speed : 1f);
+            if (!running.Contains(this)) running.Add(this);
+        }
+        // Each frame: the clips that reached their end while their animator plays raise their events.
+        internal static void RaiseEvents()
+        {
+            foreach (var a in running.ToArray())
+            {
+                if (Object.IsNull(a) || a.playing == null) { running.Remove(a); continue; }
+                if (!a.isActiveAndEnabled || Time.time < a.due) continue;
+                var clip = a.playing;
+                a.playing = null;
+                running.Remove(a);
+                foreach (var e in clip.events)
+                {
+                    var receivers = a.gameObject.GetComponents<MonoBehaviour>().Where(b => Engine.HasMethod(b, e.functionName)).ToArray();
+                    if (receivers.Length == 0) Debug.LogError("'" + a.gameObject.name + "' AnimationEvent '" + e.functionName + "' on animation '" + clip.name + "' has no receiver!");
+                    foreach (var b in receivers) Engine.CallNamed(b, e.functionName, e.stringParameter ?? (object)e.intParameter);
+                }
+            }
+        }
     }
 
     public class StateMachineBehaviour : ScriptableObject

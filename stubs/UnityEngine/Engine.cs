@@ -409,6 +409,7 @@ namespace UnityEngine
                 foreach (var b in behaviours)
                     if (b.started && b.isActiveAndEnabled) Call(b, "Update");
                 RunInvokes();
+                Animator.RaiseEvents();
                 RunCoroutines(false, frame);
                 foreach (var b in behaviours)
                     if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
