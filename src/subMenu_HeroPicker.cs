@@ -1118,7 +1118,7 @@ public partial class subMenu_HeroPicker : SubMenu
                         // previous position.
                         m_FriendIcons[i].transform.position = m_HeroObjects[i].transform.position + collider.bounds.size.y * Vector3.up + UNIT_FRIEND_HEART_OFFSET * Vector3.forward;
                     }
-                    m_FriendIcons[i].GetComponentInChildren<Text>().text = BlitzHelper.currentUser.GetFriendshipLevel(BlitzHelper.currentUser.units[m_SelectedUnits[i]].classID, BlitzHelper.currentUser.units[m_SelectedUnits[selectionIndex]].classID).ToString();
+                    m_FriendIcons[i].GetComponentInChildren<Text>(true).text = BlitzHelper.currentUser.GetFriendshipLevel(BlitzHelper.currentUser.units[m_SelectedUnits[i]].classID, BlitzHelper.currentUser.units[m_SelectedUnits[selectionIndex]].classID).ToString();
                     m_FriendIcons[i].gameObject.SetActive(true);
                 }
             }
