@@ -23,7 +23,8 @@ public static class Program
     // the shared tooltip (a non-embedded Tooltip on its own canvas, which Tooltip.Get() hands out).
     static readonly (string scene, string[] roots)[] Scenes =
     {
-        ("StartScene", new[] { "StartSceneManager: StartSceneManager" }),
+        // The start scene's debug box is a root object of its own (DebugCanvasManager keeps it with DontDestroyOnLoad).
+        ("StartScene", new[] { "StartSceneManager: StartSceneManager", "debugCanvas: DebugCanvasManager" }),
         ("real_start_scene", new[] { "StartSceneManager: StartSceneManager" }),
         ("SocialAccountCheck", new[] { "SocialAccountCheck: SocialAccountCheckManager" }),
         ("CustomSettings", new string[0]),
