@@ -61,7 +61,14 @@ namespace UnityEngine
                 foreach (var x in (IList)v) n.Add(CopyValue(x, map, depth));
                 return n;
             }
-            if (v is Events.UnityEventBase) return Activator.CreateInstance(t, true);
+            if (v is Events.UnityEventBase ue) // the listeners added at run time stay behind; the prefab's calls are copied
+            {
+                var ne = (Events.UnityEventBase)Activator.CreateInstance(t, true);
+                foreach (var p in ue.m_PersistentCalls)
+                    ne.m_PersistentCalls.Add(new Events.UnityEventBase.PersistentCall { m_Target = p.m_Target, m_TargetAssemblyTypeName = p.m_TargetAssemblyTypeName,
+                        m_MethodName = p.m_MethodName, m_BoolArgument = p.m_BoolArgument, target = (Object)CopyValue(p.target, map, depth) });
+                return ne;
+            }
             if (depth > 7 || !SerializableType(t)) return v;
             var copy = NewPlain(t);
             CopyFields(v, copy, map, !IsStub(t), depth + 1);
@@ -340,8 +347,27 @@ namespace UnityEngine
                         }
                     ApplyValues(c, values);
                     FillEntries(c);
+                    LinkCalls(c, g, 0);
                 }
             }
+        }
+        // The persistent calls of a component's events (in its fields, lists and plain entries) get their targets.
+        static void LinkCalls(object v, GameObject g, int depth)
+        {
+            if (v == null || depth > 4 || v is string || (v is Object && depth > 0) || v.GetType().IsValueType) return;
+            if (v is Events.UnityEventBase ue)
+            {
+                foreach (var p in ue.m_PersistentCalls.Where(x => Object.IsNull(x.target)))
+                {
+                    var obj = string.IsNullOrEmpty(p.m_Target) ? g : g.transform.root.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.gameObject.name == p.m_Target.TrimStart('/'))?.gameObject;
+                    if (obj == null) continue;
+                    p.target = p.m_TargetAssemblyTypeName == "GameObject" || p.m_TargetAssemblyTypeName == "" ? obj : (Object)obj.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == p.m_TargetAssemblyTypeName);
+                }
+                return;
+            }
+            if (v is IList list) { foreach (var e in list) LinkCalls(e, g, depth + 1); return; }
+            if (IsStub(v.GetType()) && depth > 0) return;
+            foreach (var f in Fields(v.GetType(), true)) LinkCalls(f.GetValue(v), g, depth + 1);
         }
         static void ToAsset(GameObject g)
         {

@@ -69,8 +69,9 @@ public class PvpTests
             Assert.Equal(me, (int)store.Find(other).pvpLogs[0]["oppID"]);
             Assert.Equal(won ? 0 : 1, (int)store.Find(other).pvpLogs[0]["status"]);
 
+            // The result screen's sequences raise its events: the new trophy count shows, and one okay leaves.
             var sequence = UnityEngine.Object.FindObjectOfType<RewardSequencePVP2>();
-            sequence.ButtonOkay();
+            Assert.True(game.RunUntil(() => sequence.m_PlayerTrophyText.text == store.Find(me).pvpTrophies.ToString(), 5));
             sequence.ButtonOkay();
             Assert.True(game.RunUntil(() => game.InVillage() && VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_Pvp), 60));
             VillageManager.Instance.GetMenu<menu_Pvp>().ShowBattleLogs();

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.Events: UnityAction delegates and UnityEvent / UnityEvent<T...> with listeners
-// added at run time (AddListener, RemoveListener, RemoveAllListeners, Invoke).
+// added at run time (AddListener, RemoveListener, RemoveAllListeners, Invoke), and a UnityEvent's persistent
+// calls as a prefab's data gives them (an animation sequence's events: m_PersistentCalls).
 using System;
 using System.Collections.Generic;
 
@@ -19,6 +20,23 @@ namespace UnityEngine.Events
         protected void Remove(Delegate d) { int i = calls.LastIndexOf(d); if (i >= 0) calls.RemoveAt(i); }
         protected Delegate[] Snapshot() => calls.ToArray();
         public void RemoveAllListeners() => calls.Clear();
+
+        // A call the prefab holds: its object ("/name": that object of the prefab; empty: the one the data is on), the
+        // class of the component there that takes it (GameObject: the object), the method and its bool argument, if any.
+        // The engine links the target when it applies the prefab's data and remaps it when the prefab is copied.
+        [Serializable]
+        public class PersistentCall
+        {
+            public string m_Target = "", m_TargetAssemblyTypeName = "", m_MethodName = "";
+            public bool m_BoolArgument;
+            [NonSerialized] internal Object target;
+        }
+        [SerializeField] internal List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+        protected void InvokePersistent()
+        {
+            foreach (var p in m_PersistentCalls.ToArray())
+                if (!Object.IsNull(p.target)) Engine.CallNamed(p.target, p.m_MethodName, p.m_BoolArgument);
+        }
     }
 
     [Serializable]
@@ -26,7 +44,7 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
         public void RemoveListener(UnityAction call) => Remove(call);
-        public void Invoke() { foreach (UnityAction c in Snapshot()) c(); }
+        public void Invoke() { foreach (UnityAction c in Snapshot()) c(); InvokePersistent(); }
     }
     [Serializable]
     public class UnityEvent<T0> : UnityEventBase
