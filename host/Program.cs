@@ -68,6 +68,8 @@ public static class Program
             "MenuManager/Menu_PlayerProfile: menu_PlayerProfile", "MenuManager/Menu_AccountName: menu_AccountName",
             "MenuManager/Menu_Options02: menu_Options02", "MenuManager/Menu_Options: lorvoVio.menu_Options",
             "AdMobButton: AdMobButton", "MenuManager/Menu_AdmobPopUp: menu_AdMobViewer",
+            // the coins that fly from a guild donation (DonationsPopup) or a friend's coin to the top bar
+            "CurrencyExplosionManager: CurrencyExplosionManager", "CurrencyIcon: UI.UITranslateToAnimationHandler, Image",
             // The developer menus (no MenuType: a dev button opens one with its GameMenu.OpenMenu).
             "MenuManager/Menu_DevItemsAndCurrency: menu_DevItemsAndCurrency", "MenuManager/Menu_DevTalents: menu_DevTalents",
             "MenuManager/Menu_DevGear: menu_DevGear", "MenuManager/Menu_DevVip: menu_DevVip", "MenuManager/Menu_DevAdUnits: menu_DevAdUnits",
