@@ -401,6 +401,8 @@ namespace GameServer
             {
                 answer["gGifts"] = Gifts(P);
             }
+            // Developer messages are posted to guilds by the studio's own tools, which are no part of the game:
+            // no message that the game sends posts one, so a guild holds none and the list is empty.
             if ((bool?)msg["getDeveloperMessages"] == true)
             {
                 answer["developerMessages"] = new JArray();
@@ -714,6 +716,7 @@ namespace GameServer
 
             GuildTitanRecord titan = g.titans[g.titanID];
             int before = titan.level;
+            int floorBefore = ChestFloor(titan.exp);
             titan.exp += points;
             var levels = Rows("GuildTitanLevels").OrderBy(l => (int)l["level"]).ToList();
             titan.level = levels.Where(l => (int)l["exp_required"] <= titan.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
@@ -721,12 +724,13 @@ namespace GameServer
             {
                 Log(g, LogTitanLevelUp, null, g.titanID.ToString(), titan.level.ToString());
             }
-            // Each points_per_chest of exp since the last chest brings every member a chest of the titan.
-            int perChest = levels.Where(l => (int)l["level"] == titan.level).Select(l => (int)l["points_per_chest"]).FirstOrDefault();
-            bool chest = perChest > 0 && titan.exp - titan.expAtLastChest >= perChest;
+            // A donation that fills the titan's bar (points_per_chest of its level, counted from the level's
+            // exp_required, as menu_Guild's bar counts them) brings every member a chest of the titan.
+            int floorAfter = ChestFloor(titan.exp);
+            bool chest = floorAfter > floorBefore;
             if (chest)
             {
-                titan.expAtLastChest = titan.exp;
+                titan.expAtLastChest = floorAfter;
                 foreach (int member in g.members.Keys)
                 {
                     Store.Find(member)?.guildChests.Add(new GuildChestRecord { titanID = g.titanID, titanExp = titan.exp });
@@ -740,6 +744,16 @@ namespace GameServer
                 ["chestAdded"] = chest, ["chestTitanID"] = g.titanID, ["chestTitanExp"] = titan.exp,
             };
             return answer;
+        }
+
+        // The start of the chest's stretch that the exp is in: the highest level reached, then its points_per_chest
+        // steps from the level's exp_required (menu_Guild.GetDonationXPFloor).
+        int ChestFloor(int exp)
+        {
+            JToken level = Rows("GuildTitanLevels").OrderBy(l => (int)l["level"]).TakeWhile(l => (int)l["exp_required"] <= exp).LastOrDefault();
+            int start = level == null ? 0 : (int)level["exp_required"];
+            int step = level == null ? 0 : (int)level["points_per_chest"];
+            return step > 0 ? start + (exp - start) / step * step : start;
         }
 
         [Message("guild.openChest")]

@@ -70,6 +70,52 @@ public class GuildTests
         }
     }
 
+    // The player founds a guild with titan 295 and donates his hero 1's tokens to it from the guild menu's donation
+    // popup (a hero picked, the donate button held): the titan takes each token's points (GuildDonation by the hero's
+    // rarity), the player its coins, and the bar's filled stretch brings him the titan's chest.
+    [Fact]
+    public void Hero_tokens_donated_to_the_titan_give_it_exp_the_donor_coins_and_a_chest()
+    {
+        Assert.True(game.ToVillage());
+        GameServer.Player p = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        VillageManager.Instance.ButtonGuilds();
+        Assert.True(game.RunUntil(() => Open<menu_GuildHub>() != null, 10));
+        Frames(1);
+        Open<menu_GuildHub>().guildNameInput.text = "Titanfeeders";
+        Open<menu_GuildHub>().SwitchGod();
+        Assert.True(game.RunUntil(() => Open<menu_GuildGods>() != null, 10));
+        Frames(1);
+        Open<menu_GuildGods>().ChooseTitanClick(295);
+        Frames(6);
+        Open<menu_GuildHub>().GuildCreateClick();
+        Assert.True(game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20));
+        GameServer.GuildRecord guild = game.Server.Store.State.guilds[p.guildID];
+        long coins = p.currency[2];
+
+        Open<menu_Guild>().DonateTokenClick();
+        DonationsPopup popup = Open<menu_Guild>().donateTokenGO;
+        GSCharacter hero = popup.GetUnits()[0].character; // the most tokens first
+        int tokens = p.items[hero.tokenItemID];
+        popup.MoveDonator(hero.classID);
+        popup.DonateHeld();
+        Frames(tokens * 0.1f + 1);
+        popup.DonateReleased();
+        Assert.True(game.RunUntil(() => guild.titans[295].exp > 0, 10));
+        GSGuildDonation perToken = GSGuildDonation.ByRarity((int)hero.rarity);
+        Assert.Equal((int)perToken.points * tokens, guild.titans[295].exp);
+        Assert.Equal(coins + perToken.coinReward * tokens, p.currency[2]);
+        Assert.Equal(0, p.items.TryGetValue(hero.tokenItemID, out int left) ? left : 0);
+        Assert.Single(p.guildChests);
+        Assert.True(game.RunUntil(() => Singleton<GuildManager>.Instance.ChestCount == 1, 5));
+
+        // The village as it was: the popup and menu closed, the player out of the guild.
+        popup.Close();
+        Open<menu_Guild>().CloseMenu();
+        Singleton<GuildManager>.Instance.Leave(resp => { });
+        Assert.True(game.RunUntil(() => p.guildID == 0, 10));
+        BlitzHelper.currentUser.guild = null;
+    }
+
     static T Open<T>() where T : GameMenu
     {
         return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(m => m.isActiveAndEnabled);
