@@ -214,7 +214,8 @@ public class Effect
 
 	public bool isTitanEffect
 	{
-		get { return caster != null && sourceSkill != null && sourceSkill == caster.titanPassiveBonusSkill; }
+		// By id, as for the pet: BattleCharacter.ApplyTitanEffects makes the titan's skill anew on each passive pass.
+		get { return caster != null && sourceSkill != null && caster.titanPassiveBonusSkill != null && sourceSkill.id == caster.titanPassiveBonusSkill.id; }
 	}
 
 	protected bool DoText { get { return isVisible; } }

@@ -722,7 +722,7 @@ namespace GameServer
             titan.level = levels.Where(l => (int)l["exp_required"] <= titan.exp).Select(l => (int)l["level"]).DefaultIfEmpty(1).Max();
             if (titan.level != before)
             {
-                Log(g, LogTitanLevelUp, null, g.titanID.ToString(), titan.level.ToString());
+                Log(g, LogTitanLevelUp, P, g.titanID.ToString(), titan.level.ToString());
             }
             // A donation that fills the titan's bar (points_per_chest of its level, counted from the level's
             // exp_required, as menu_Guild's bar counts them) brings every member a chest of the titan.
