@@ -389,6 +389,12 @@ namespace UnityEngine
                 }
         }
 
+        static void FlushDestroys()
+        {
+            foreach (var d in destroyQueue.ToArray())
+                if (Time.time >= d.at) { destroyQueue.Remove(d); if (!Object.IsNull(d.obj)) DestroyNow(d.obj); }
+        }
+
         // ---- the frame ----
         static bool inFrame;
         internal static void RunFrame(float dt)
@@ -397,6 +403,9 @@ namespace UnityEngine
             inFrame = true;
             try
             {
+                // What a host command destroyed between frames (a touch, which Unity handles inside a frame) is gone
+                // at that frame's end, before the next frame's Updates.
+                FlushDestroys();
                 Time.unscaledDeltaValue = dt;
                 Time.unscaledValue += dt;
                 Time.deltaValue = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
@@ -414,8 +423,7 @@ namespace UnityEngine
                 foreach (var b in behaviours)
                     if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
                 RunCoroutines(true, frame);
-                foreach (var d in destroyQueue.ToArray())
-                    if (Time.time >= d.at) { destroyQueue.Remove(d); if (!Object.IsNull(d.obj)) DestroyNow(d.obj); }
+                FlushDestroys();
                 SceneManager.ProcessPending();
             }
             finally { inFrame = false; }

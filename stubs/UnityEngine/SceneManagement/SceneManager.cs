@@ -50,7 +50,12 @@ namespace UnityEngine.SceneManagement
         {
             if (!Known(name)) return;
             if (mode == LoadSceneMode.Single)
-                foreach (var g in Engine.Roots().Where(g => g.sceneHandle != DontDestroyHandle).ToArray()) Engine.DestroyNow(g);
+            {
+                // The old scene's objects are all disabled before any of them is destroyed, as Unity unloads a scene.
+                var old = Engine.Roots().Where(g => g.sceneHandle != DontDestroyHandle).ToArray();
+                foreach (var g in old) Engine.Deactivate(g);
+                foreach (var g in old) Engine.DestroyNow(g);
+            }
             int handle = nextHandle++;
             if (mode == LoadSceneMode.Single) active = handle;
             creating = handle;
