@@ -1,5 +1,7 @@
 // The item category numbers of the game data (GSItem.category). 3, 4, 5, 10, 11, 26 and 28 are the
-// numbers that the code compares against; the other names of this list number on from 30.
+// numbers that the code compares against; the other names of this list number on from 30. The names
+// that listItem_HorizontalReward draws by (hero, currencytype, currencyamount, multipurpose, lootbox)
+// are the data's hero, hero token, currency, multipurpose and pack categories.
 public enum ItemCategory
 {
 	NONE = 0,
@@ -63,13 +65,13 @@ public enum ItemCategory
 	awakeGem,
 	buff,
 	craftfeature,
-	currencyamount,
-	currencytype,
-	giveItem,
-	hero,
-	lootbox,
-	multipurpose,
-	pet,
+	currencyamount = Currency,
+	currencytype = UnitPiece,
+	giveItem = 84,
+	hero = Unit,
+	lootbox = Pack,
+	multipurpose = MultipurposeItem,
+	pet = 88,
 	petEgg,
 	sku,
 	staminaItem,

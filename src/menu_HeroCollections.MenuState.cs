@@ -1,4 +1,5 @@
-// The hero collection's tabs, in tab order from PROFILE.
+// The hero collection's tabs, in tab order from PROFILE: the pet bar opens state 5 (PETS) and the
+// talent tab state 6 (TALENTS).
 public partial class menu_HeroCollections
 {
 	public enum MenuState
@@ -8,7 +9,7 @@ public partial class menu_HeroCollections
 		STATS,
 		GEAR,
 		SKILLS,
-		TALENTS,
-		PETS
+		PETS,
+		TALENTS
 	}
 }
