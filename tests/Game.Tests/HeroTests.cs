@@ -40,4 +40,26 @@ public class HeroTests
         VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroCollection);
         Assert.True(game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 10));
     }
+
+    // The hero menu's states as its callers number them: a pet preview of the bottom bar opens the
+    // pets (state 5), the talent tab the talents (state 6).
+    [Fact]
+    public void The_pet_preview_opens_the_pets_and_the_talent_tab_the_talents()
+    {
+        Assert.True(game.ToVillage());
+        VillageManager.Instance.ButtonHeroCollection();
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_Character>() != null, 10));
+        UnityEngine.Object.FindObjectOfType<listItem_Character>().Tapped();
+        menu_HeroCollections menu = null;
+        Assert.True(game.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<menu_HeroCollections>()) != null && menu.m_SelectedUnit.unitID > 0, 10));
+
+        Assert.True(GameRun.Press(menu.m_BottomBar.transform, "m_Button"));
+        Assert.True(game.RunUntil(() => menu.m_submenu_Pets.gameObject.activeSelf, 5));
+        Assert.False(menu.m_SubMenuTalents.gameObject.activeSelf);
+
+        menu.m_TalentTab.OnClicked();
+        Assert.True(menu.m_SubMenuTalents.gameObject.activeSelf);
+        Assert.False(menu.m_submenu_Pets.gameObject.activeSelf);
+        VillageManager.Instance.CloseAllMenus();
+    }
 }
