@@ -52,6 +52,8 @@ public class HeroTests
         UnityEngine.Object.FindObjectOfType<listItem_Character>().Tapped();
         menu_HeroCollections menu = null;
         Assert.True(game.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<menu_HeroCollections>()) != null && menu.m_SelectedUnit.unitID > 0, 10));
+        // The talent tab opens for a hero whose affinity has a talent tree.
+        menu.HeroSelected(BlitzHelper.currentUser.units.Values.First(u => GSTalentPreset.GetTalentTree(u.affinity) != null));
 
         Assert.True(GameRun.Press(menu.m_BottomBar.transform, "m_Button"));
         Assert.True(game.RunUntil(() => menu.m_submenu_Pets.gameObject.activeSelf, 5));
