@@ -435,6 +435,20 @@ public class LocalUser
 		progressionEventProgress[progress.eventID] = progress;
 	}
 
+	// The server's progress in each bounty it names: the goals' lookup is built from its items.
+	public void UpdateBountyEventProgress(Dictionary<string, BountyEventProgress> progress)
+	{
+		if (progress == null)
+		{
+			return;
+		}
+		foreach (KeyValuePair<string, BountyEventProgress> eventProgress in progress)
+		{
+			eventProgress.Value.Initialize();
+			bountyEventProgress[eventProgress.Key] = eventProgress.Value;
+		}
+	}
+
 	public BountyEventGoalProgress GetBountyEventGoalProgress(string eventID, string goalID)
 	{
 		BountyEventProgress progress = null;

@@ -91,6 +91,7 @@ public partial class LoginManager : MonoBehaviour
         public ServerObjects.profileStatsObj stats;
         public ServerObjects.GGifts gGifts;
         public ServerObjects.ProgressionEvents allProgressionEventProgress;
+        public Dictionary<string, BountyEventProgress> allBountyEventProgress;
     }
 
     private class aUser
@@ -503,6 +504,7 @@ public partial class LoginManager : MonoBehaviour
                                                     profileStats,
                                                     tgProgsDict,
                                                     logObj.gGifts);
+            BlitzHelper.currentUser.UpdateBountyEventProgress(logObj.allBountyEventProgress);
             ELog.setUserID(BlitzHelper.currentUser.ID);
             BuglyAgent.SetUserId(BlitzHelper.currentUser.ID.ToString());
 

@@ -3,7 +3,7 @@ using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys, stamina, experience, heroes, trophies and daily goals up to what the response says,
+// currencies, items, keys, stamina, experience, heroes, trophies, daily goals and bounty progress up to what the response says,
 // hands the guild's feeds to GuildManager and the guild gifts to the player, fills the raid event, VIP and gift
 // package caches, then hands it to the callers.
 public class ServerResponder
@@ -121,6 +121,11 @@ public class ServerResponder
             {
                 user.activeQuests = response.activeQuests;
                 QuestManager.Instance.UpdateNotifications(QuestManager.Instance.GetNewQuests());
+            }
+            // The bounties' kills and rewards taken, which the bounty menu reads.
+            if (response.allBountyEventProgress != null)
+            {
+                user.UpdateBountyEventProgress(response.allBountyEventProgress);
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

@@ -63,6 +63,8 @@ namespace ServerObjects
 
     public Dictionary<string, ProgressionEventProgress> allProgressionEventProgress;
     public ProgressionEventProgress progressionEventProgress;
+    // The player's progress in the bounties the answer changed (the login's: every bounty begun).
+    public Dictionary<string, BountyEventProgress> allBountyEventProgress;
     public EventProgress eventProgress;
     public Dictionary<string, RaidEventData> raidEventData;
     public Dictionary<string, GSSchedule> personalEventSchedule;

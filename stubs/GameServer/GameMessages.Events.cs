@@ -156,6 +156,7 @@ namespace GameServer
                 }
             }
             answer["allProgressionEventProgress"] = all;
+            answer["allBountyEventProgress"] = BountyProgress(Rows("BountyEvent").Select(b => (string)b["id"]));
         }
 
         [Message("event.getProgressForEvent")]
@@ -297,9 +298,14 @@ namespace GameServer
             if (won)
             {
                 int defeated = msg["defeatedUnitIDs"]?.Count() ?? 0;
-                foreach (string bounty in Rows("BountyEvent").Select(b => (string)b["id"]).Where(b => PhaseOf(ScheduleOf(b)) == "main"))
+                var bounties = Rows("BountyEvent").Select(b => (string)b["id"]).Where(b => PhaseOf(ScheduleOf(b)) == "main").ToList();
+                foreach (string bounty in bounties)
                 {
                     P.bountyKills[bounty] = (P.bountyKills.TryGetValue(bounty, out int k) ? k : 0) + defeated;
+                }
+                if (bounties.Count > 0)
+                {
+                    answer["allBountyEventProgress"] = BountyProgress(bounties);
                 }
             }
             // A running xp event (its schedule's main phase, or the player's own window of a personal
@@ -392,7 +398,43 @@ namespace GameServer
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
             GiveRewardItem(rewardItemID, 1, itemsAdded, unitsAdded);
-            return WithRewards(Ok(), itemsAdded, unitsAdded);
+            JObject answer = WithRewards(Ok(), itemsAdded, unitsAdded);
+            answer["allBountyEventProgress"] = BountyProgress(new[] { eventID });
+            return answer;
+        }
+
+        // The player's progress in each bounty of the schedule that has begun, as BountyEventProgress reads
+        // it: everyone's kills against the world goal, and one entry a goal with the player's kills and
+        // whether its reward was taken.
+        JObject BountyProgress(IEnumerable<string> eventIDs)
+        {
+            var all = new JObject();
+            foreach (string id in eventIDs)
+            {
+                JToken bounty = DataSet("BountyEvent")[id];
+                string phase = PhaseOf(ScheduleOf(id));
+                if (bounty == null || !(phase == "pre" || phase == "main" || phase == "post"))
+                {
+                    continue;
+                }
+                int kills = P.bountyKills.TryGetValue(id, out int k) ? k : 0;
+                List<string> collected = P.bountyCollected.TryGetValue(id, out List<string> c) ? c : new List<string>();
+                all[id] = new JObject
+                {
+                    ["worldKills"] = Store.Players.Sum(p => p.bountyKills.TryGetValue(id, out int pk) ? pk : 0),
+                    ["requiredKills"] = (int)bounty["worldGoalNumber"],
+                    ["collectedWorldReward"] = collected.Contains("world") ? 1 : 0,
+                    ["items"] = new JArray(Rows("BountyEventGoal").Where(g => (string)g["bountyEventID"] == id).Select(g => new JObject
+                    {
+                        ["ID"] = (int)g["goalIndex"],
+                        ["eventID"] = id,
+                        ["goalID"] = (string)g["id"],
+                        ["kills"] = kills,
+                        ["collected"] = collected.Contains((string)g["id"]) ? 1 : 0,
+                    })),
+                };
+            }
+            return all;
         }
 
         // ---- leaderboards: a leaderboard event ranks the kept accounts by their progress in the

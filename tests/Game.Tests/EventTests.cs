@@ -28,6 +28,8 @@ public class EventTests
         ProgressionEvent harvest = ProgressionEvent.currentEvent;
         Assert.Equal("pe_harvest", harvest.id);
 
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        long had = player.eventProgress.TryGetValue("pe_harvest", out GameServer.EventProgressRecord rec) ? rec.personal : 0;
         ServerObj_Response start = null, over = null, reward = null;
         ServerManager.Instance.SendMSG_battleStart(1, BlitzHelper.currentUser.units.Keys.ToList(), r => start = r);
         Assert.True(game.RunUntil(() => start != null));
@@ -41,7 +43,7 @@ public class EventTests
         }
         ServerManager.Instance.SendMSG_battleOver(true, new FriendshipObj[0], null, enemies, 1, r => over = r);
         Assert.True(game.RunUntil(() => over != null));
-        long progress = over.allProgressionEventProgress["pe_harvest"].PersonalProgress;
+        long progress = over.allProgressionEventProgress["pe_harvest"].PersonalProgress - had;
         Assert.True(progress >= 30 && progress < 60);
 
         ServerManager.Instance.SendMSG_eventCollectProgressionReward(harvest.id, "harvest_p1", r => reward = r);
@@ -50,7 +52,6 @@ public class EventTests
         Assert.Contains(reward.itemsAdded, i => i.itemID == 501 && i.quantity == 2);
         Assert.True(reward.progressionEventProgress.IsGoalCollected("harvest_p1"));
 
-        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         Assert.Equal(new[] { "harvest_p1" }, player.eventProgress["pe_harvest"].collectedGoals);
         Assert.Equal(2, player.items[501]);
         Assert.Equal(1, player.items[502]);
@@ -88,6 +89,44 @@ public class EventTests
         Assert.True(game.RunUntil(() => player.rolledHeroes.ContainsKey(0) && map.heroPicker.GetSelectedUnits()[0] > 0, 10));
         Assert.Equal(0, player.items[gold]);
         Assert.Equal(player.rolledHeroes[0][0], map.heroPicker.GetSelectedUnits()[0]);
+        VillageManager.Instance.CloseAllMenus();
+    }
+    // Two won battles while the bounty runs add their defeated enemies to the player's kills, which the
+    // answers carry into the bounty menu; the goal reached (5 kills) is collected from the menu's tooltip,
+    // once: a second collect is refused.
+    [Fact]
+    public void Won_battles_raise_the_bounty_kills_and_its_goal_is_collected_once()
+    {
+        Assert.True(game.ToVillage());
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
+        BountyEvent bounty = BountyEvent.currentEvent;
+        int before = bounty.kills;
+        for (int battle = 0; battle < 2; battle++)
+        {
+            ServerObj_Response start = null, over = null;
+            ServerManager.Instance.SendMSG_battleStart(1, BlitzHelper.currentUser.units.Keys.ToList(), r => start = r);
+            Assert.True(game.RunUntil(() => start != null));
+            BattleInitData.battleOverKey = start.battleOverKey;
+            var enemies = Enumerable.Range(0, 3).Select(i => new GameObject("enemy").AddComponent<BattleCharacter>()).ToList();
+            enemies.ForEach(e => e.character = new Character { battleEnemyID = "enemy" });
+            ServerManager.Instance.SendMSG_battleOver(true, new FriendshipObj[0], null, enemies, 1, r => over = r);
+            Assert.True(game.RunUntil(() => over != null));
+        }
+        Assert.Equal(before + 6, bounty.kills);
+
+        bounty.BadgeClicked();
+        menu_EventBounty menu = null;
+        Assert.True(game.RunUntil(() => (menu = VillageManager.TryGetMenu<menu_EventBounty>()) != null && menu.isActiveAndEnabled, 10));
+        Assert.Equal("x" + bounty.kills, menu.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "m_CollectedBountyText").text);
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        menu.ButtonDismissTooltip();
+        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.GetBountyEventGoalProgress(bounty.id, "wolves_1").IsGoalRewardCollected(), 10));
+        Assert.Contains("wolves_1", player.bountyCollected[bounty.id]);
+
+        ServerObj_Response again = null;
+        ServerManager.Instance.SendMSG_eventCollectBountyEventGoalRewards(bounty.id, "wolves_1", r => again = r);
+        Assert.True(game.RunUntil(() => again != null));
+        Assert.False(again.success);
         VillageManager.Instance.CloseAllMenus();
     }
 }
