@@ -38,7 +38,7 @@ public static class Program
         // managers that the scene holds (their Instance/Get is set in Awake).
         ("battle", new[] { "Main Camera: Camera", "BattleManager: BattleManager", "BattleUI: Canvas, CanvasScaler, CanvasGroup, BattleUIManager",
             "BattleOverManager: BattleOverManager", "DialogueManager: DialogueManager", "BattleTextManager: BattleTextManager",
-            "Tooltip: RectTransform, Canvas, Tooltip" }),
+            "Tooltip: RectTransform, Canvas, Tooltip", "IntroManager: IntroManager" }),
         // The village's scene, from the "scene_village" bundle (PostBattleClearManager loads it).
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.

@@ -48,7 +48,8 @@ public class GSBattleEnemy : GSStaticData<GSBattleEnemy>
 			return null;
 		}
 
-		Character character = Character.FromCharacter(staticCharacter, enemy.exp, enemy.rank + rankBonus, Character.TEMP_UNIT_ID, null, null);
+		// isBoss holds the enemy's BattleInitChar.BossType (a raid's titan: RAID).
+		Character character = Character.FromCharacter(staticCharacter, enemy.exp, enemy.rank + rankBonus, Character.TEMP_UNIT_ID, null, null, -1f, (BattleInitChar.BossType)enemy.isBoss);
 		character.battleEnemyID = enemyID;
 		return character;
 	}

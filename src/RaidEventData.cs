@@ -91,6 +91,9 @@ public class RaidEventData
 	{
 		PersonalRank = fromServer.PersonalRank;
 		GuildRank = fromServer.GuildRank;
+		NextAvailableTeamUserID = fromServer.NextAvailableTeamUserID;
+		TeamSkipsLeft = fromServer.TeamSkipsLeft;
+		TeamSkipCost = fromServer.TeamSkipCost;
 		if (fromServer.BoostData != null)
 		{
 			BoostData = fromServer.BoostData;

@@ -1,5 +1,6 @@
 // The game server's campaign messages (stand-in): a battle of the map started (its stamina spent), the
-// quick loot of a battle won before (for quick-loot stamina) and a token stolen in such a battle. The
+// quick loot of a battle won before (for quick-loot stamina) and a token stolen in such a battle; a raid's
+// titan battle is started by the raid's handler (GameMessages.Events.cs). The
 // battle's end is battle.battleOver in GameMessages.cs (a win's rewards from the battle's reward data,
 // nothing for a loss). Stamina (type 1: PvE, type 2: quick loot) is the account level's maximum of
 // bindata/AccountLevelDB less what is used, which regenerates at the Properties' rate by the server's clock.
@@ -25,6 +26,12 @@ namespace GameServer
             if (battle == null)
             {
                 return Fail("unknown battle " + battleID);
+            }
+            // A raid's titan battle is the raid's (GameMessages.Events.cs): its ticket, not stamina.
+            string raidID = RaidOfBattle(battleID);
+            if (raidID != null)
+            {
+                return RaidBattleStart(msg, raidID);
             }
             int needKey = (int?)battle["needKey"] ?? 0;
             if (needKey > 0 && !P.keys.ContainsKey(needKey))

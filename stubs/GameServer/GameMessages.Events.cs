@@ -1,8 +1,9 @@
 // Stands in for the game server's events: the schedule's events (data/server/schedule.json, their
 // data in gsbindata: ProgressionEvent, ProgressionEventGoal, EventPointRules, LeaderboardEvent,
 // LeaderboardEventReward, DiceEvent, RaidEvent, RaidEventPhase, BountyEvent, ExpEvent ...),
-// the players' progress in them, the leaderboards over the kept accounts, the dice, the raid teams
-// and the personal events (GSPersonalEvent) that a player's own deeds start.
+// the players' progress in them (the bounties' kills), the leaderboards over the kept accounts and
+// their guilds, the dice, the raid teams of a guild and the raid's battles (a ticket each, the titan's
+// damage kept), and the personal events (GSPersonalEvent) that a player's own deeds start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,6 +35,8 @@ namespace GameServer
         // (goal ids, "world").
         public Dictionary<string, int> bountyKills = new Dictionary<string, int>();
         public Dictionary<string, List<string>> bountyCollected = new Dictionary<string, List<string>>();
+        // The raid whose battle the player has under way (battle.battleStart of a titan phase's battle).
+        public string raidBattle;
     }
 
     public partial class ServerState
@@ -247,21 +250,25 @@ namespace GameServer
         {
             bool won = ((int?)msg["wavesDefeated"] ?? 0) >= 1000 && P.battleOverKey != null && (string)msg["battleOverKey"] == P.battleOverKey;
             int battleID = P.battleID;
+            string raidID = P.raidBattle;
             JObject answer = BattleOver(msg);
             if (!(bool)answer["success"])
             {
                 return answer;
             }
+            P.raidBattle = null;
             var changed = new JObject();
-            string raidID = (string)msg["eventID"];
-            JToken raid = raidID == null ? null : DataSet("RaidEvent")[raidID];
-            if (raid != null && PhaseOf(ScheduleOf(raidID)) == "main")
+            // A raid battle's end (the battle started as the raid's, the message naming the raid) adds the
+            // titan's damage to the raid's progression event: the player's damage, and with everyone's the
+            // titan's phase; the answer carries the raid's data (the ranks) as raidevent.getEventData does.
+            if (raidID != null && (string)msg["eventID"] == raidID)
             {
                 foreach (string pe in Linked((string)ScheduleOf(raidID)["linkingId"], "ProgressionEvent"))
                 {
-                    ProgressOf(P, pe).personal += (long)((double?)msg["damageDealt"] ?? 0);
+                    ProgressOf(P, pe).personal += (long)Math.Max(0, (double?)msg["damageDealt"] ?? 0);
                     changed[pe] = ProgressJson(pe);
                 }
+                answer["raidEventData"] = new JObject { [raidID] = RaidEventData(raidID) };
             }
             else if (won)
             {
@@ -295,7 +302,7 @@ namespace GameServer
                     }
                 }
             }
-            if (won)
+            if (won && raidID == null)
             {
                 int defeated = msg["defeatedUnitIDs"]?.Count() ?? 0;
                 var bounties = Rows("BountyEvent").Select(b => (string)b["id"]).Where(b => PhaseOf(ScheduleOf(b)) == "main").ToList();
@@ -655,10 +662,65 @@ namespace GameServer
 
         static readonly string[] TitanPhases = { "Invalid", "Dormant", "Passive", "Awoken", "Enraged" };
 
+        // A raid is fought by a guild: its members' teams are the ones the player sees and fights beside.
+        bool SameGuild(Player other)
+        {
+            return other.userID == P.userID || (P.guildID != 0 && other.guildID == P.guildID);
+        }
+
+        // The guild mate whose team for the titan's phase the player fights beside: the first (by user id)
+        // with heroes in it.
+        Player NextRaidTeamOwner(string raidID, string phase)
+        {
+            return Store.Players.Where(p => p.userID != P.userID && SameGuild(p) && p.raidTeams.TryGetValue(raidID, out var t)
+                && t.TryGetValue(phase, out int[] team) && team.Any(p.units.ContainsKey)).OrderBy(p => p.userID).FirstOrDefault();
+        }
+
+        // The raid whose current titan phase is fought in this battle (RaidEventPhase's battleID), while
+        // the raid's main phase runs; null for any other battle.
+        string RaidOfBattle(int battleID)
+        {
+            return Rows("RaidEventPhase").Where(ph => (int?)ph["battleID"] == battleID && PhaseOf(ScheduleOf((string)ph["eventID"])) == "main"
+                && TitanPhase((string)ph["eventID"]) == (string)ph["phase"]).Select(ph => (string)ph["eventID"]).FirstOrDefault();
+        }
+
+        // A raid battle (battle.battleStart of the titan phase's battle): the player's own heroes and those
+        // of the guild mate's team he fights beside; it spends one of the raid's daily action items (the
+        // raid ticket, RaidEvent's DailyActionItemID), no stamina.
+        JObject RaidBattleStart(JObject msg, string raidID)
+        {
+            int battleID = (int)msg["battleID"];
+            int[] unitIDs = msg["unitIDs"]?.ToObject<int[]>() ?? new int[0];
+            string phase = TitanPhase(raidID);
+            Player ally = NextRaidTeamOwner(raidID, phase);
+            int[] allyUnits = ally == null ? new int[0] : ally.raidTeams[raidID][phase];
+            if (!unitIDs.Any(P.units.ContainsKey) || unitIDs.Any(u => !P.units.ContainsKey(u) && !allyUnits.Contains(u)))
+            {
+                return Fail("heroes neither the player's nor in his guild ally's team for " + phase);
+            }
+            int ticket = (int?)DataSet("RaidEvent")[raidID]?["DailyActionItemID"] ?? 0;
+            if (ticket > 0 && (!P.items.TryGetValue(ticket, out int have) || have < 1))
+            {
+                return Fail("no raid ticket (item " + ticket + ")");
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            if (ticket > 0)
+            {
+                ChangeItem(ticket, -1, itemsAdded);
+            }
+            P.battleOverKey = Guid.NewGuid().ToString("N");
+            P.battleID = battleID;
+            P.raidBattle = raidID;
+            var answer = Ok();
+            answer["battleOverKey"] = P.battleOverKey;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            return answer;
+        }
+
         JObject RaidEventData(string raidID)
         {
             var teams = new JObject();
-            foreach (Player p in Store.Players)
+            foreach (Player p in Store.Players.Where(SameGuild))
             {
                 if (!p.raidTeams.TryGetValue(raidID, out Dictionary<string, int[]> byPhase))
                 {
@@ -696,7 +758,7 @@ namespace GameServer
                 phaseTeams[P.userID.ToString()] = mine;
             }
             string phase = TitanPhase(raidID);
-            int next = Store.Players.Where(p => p.userID != P.userID && p.raidTeams.TryGetValue(raidID, out var t) && t.ContainsKey(phase)).Select(p => p.userID).FirstOrDefault();
+            int next = NextRaidTeamOwner(raidID, phase)?.userID ?? 0;
             JObject ranked = Ranked(LeaderboardID(raidID) ?? string.Empty).FirstOrDefault(u => (int)u["userID"] == P.userID);
             return new JObject
             {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ServerObjects;
 using UnityEngine;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [Collection("game")]
@@ -128,5 +129,77 @@ public class EventTests
         Assert.True(game.RunUntil(() => again != null));
         Assert.False(again.success);
         VillageManager.Instance.CloseAllMenus();
+    }
+    // Two players in one guild: the mate's team for the titan's next phase is kept by the server; once the
+    // titan reaches that phase (the first battle's damage), the player's raid battle takes his own heroes
+    // and the mate's team (as the fight menu passes them to BattleStart), spends a raid ticket and no
+    // stamina, and its end keeps the titan's damage, which the mate sees. A hero of nobody's team is refused.
+    [Fact]
+    public void A_raid_battle_beside_a_guild_mates_team_spends_a_ticket_and_keeps_the_damage()
+    {
+        Assert.True(game.ToVillage());
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
+        var mate = new ServerClient();
+        JObject created = mate.Send(new JObject { ["cmd"] = "user.create" });
+        JObject login = mate.Send(new JObject { ["cmd"] = "user.login", ["userID"] = created["userID"], ["pass"] = created["pass"] });
+        int guildID = (int)mate.Send(new JObject { ["cmd"] = "guild.create", ["name"] = "Titanfolk", ["titanID"] = 295 })["guildInfo"]["guildID"];
+        int[] mateUnits = ((JObject)login["userData"]["units"]).Properties().Select(p => int.Parse(p.Name)).ToArray();
+        RaidEvent raid = RaidEvent.currentEvent;
+        ServerObj_Response joined = null;
+        Singleton<GuildManager>.Instance.GuildJoinOpen(guildID, r => joined = r);
+        Assert.True(game.RunUntil(() => joined != null) && joined.success);
+
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        player.items[raid.DailyActionItemID] = 2;
+        BlitzHelper.currentUser.items[raid.DailyActionItemID] = 2;
+        string next = GSRaidEventPhase.ByEventID(raid.id).First(p => p.Phase > raid.GetCurrentPhase().Phase).Phase.ToString();
+        Assert.True((bool)mate.Send(new JObject { ["cmd"] = "raidevent.updateUserTeam", ["eventID"] = raid.id, ["phase"] = next, ["unitIDs"] = new JArray(mateUnits) })["success"]);
+        List<int> own = BlitzHelper.currentUser.units.Keys.Take(2).ToList();
+        Assert.NotNull(RaidBattle(raid, own, 300));
+        ProgressionEventProgress titan = null;
+        ServerManager.Instance.SendMSG_eventGetProgressionEventProgress(raid.GetLinkedProgressionEventID(), p => titan = p);
+        Assert.True(game.RunUntil(() => titan != null));
+        Assert.Equal(next, raid.GetCurrentPhase().Phase.ToString());
+
+        RaidEventData data = null;
+        Singleton<RaidEventManager>.Instance.GetEventData(raid.id, d => data = d);
+        Assert.True(game.RunUntil(() => data != null));
+        Character[] allies = data.GetNextAvailableTeam((GSRaidEventPhase.TitanPhase)System.Enum.Parse(typeof(GSRaidEventPhase.TitanPhase), next)).Select(u => u.ToCharacter()).ToArray();
+        Assert.Equal(mateUnits.OrderBy(u => u), allies.Select(c => c.unitID).OrderBy(u => u));
+        long progress = player.eventProgress[raid.GetLinkedProgressionEventID()].personal;
+        int stamina = player.stamina[1].amountUsed;
+        Assert.Null(RaidBattle(raid, own.Concat(new[] { 1 }).ToList(), 0));
+        ServerObj_Response over = RaidBattle(raid, own.Concat(allies.Select(c => c.unitID)).ToList(), 250);
+        Assert.Equal(0, player.items[raid.DailyActionItemID]);
+        Assert.Equal(0, BlitzHelper.currentUser.items[raid.DailyActionItemID]);
+        Assert.Equal(stamina, player.stamina[1].amountUsed);
+        Assert.Equal(progress + 250, player.eventProgress[raid.GetLinkedProgressionEventID()].personal);
+        JObject seen = mate.Send(new JObject { ["cmd"] = "event.getProgressForEvent", ["eventID"] = raid.GetLinkedProgressionEventID() });
+        Assert.True((long)seen["progressionEventProgress"]["sharedProgress"] >= progress + 250);
+
+        ServerObj_Response left = null;
+        Singleton<GuildManager>.Instance.Leave(r => left = r);
+        Assert.True(game.RunUntil(() => left != null));
+        BlitzHelper.currentUser.guild = null;
+        game.Server.Store.State.guilds.Remove(guildID);
+        game.Server.Store.State.players.Remove((int)created["userID"]);
+    }
+
+    // The raid phase's battle opened by the server for these heroes and ended with this much damage to the
+    // titan, as the raid's battle screen reports it (always a win); null when the server refuses the start.
+    ServerObj_Response RaidBattle(RaidEvent raid, List<int> unitIDs, float damage)
+    {
+        ServerObj_Response start = null, over = null;
+        GameMode mode = BattleInitData.gameMode;
+        BattleInitData.gameMode = GameMode.RaidEvent;
+        BattleInitData.eventID = raid.id;
+        BattleStart.BattleStartAuthentication(raid.GetCurrentPhase().BattleID, unitIDs, r => start = r);
+        Assert.True(game.RunUntil(() => start != null));
+        if (!start.success)
+            return null;
+        ServerManager.Instance.SendMSG_battleOver(true, new FriendshipObj[0], null, new List<BattleCharacter>(), 1, r => over = r, damage);
+        Assert.True(game.RunUntil(() => over != null));
+        BattleInitData.gameMode = mode;
+        return over;
     }
 }
