@@ -445,7 +445,7 @@ namespace GameServer
         }
 
         // ---- leaderboards: a leaderboard event ranks the kept accounts by their progress in the
-        // progression events that share its linking id; guilds are ranked by their members' points.
+        // progression events that share its linking id; the kept guilds are ranked by their members' points.
 
         long PointsOf(Player p, string leaderboardID)
         {
@@ -473,12 +473,39 @@ namespace GameServer
         {
             var rows = Store.Players.Select(p => new { p, points = PointsOf(p, leaderboardID) })
                 .Where(x => x.points > 0).OrderByDescending(x => x.points).ThenBy(x => x.p.userID).ToList();
+            return rows.Select((x, i) => UserRow(x.p, x.points, i)).ToList();
+        }
+
+        // A player's leaderboard row: his guild's name and flag with his points.
+        JObject UserRow(Player p, long points, int index)
+        {
+            GuildRecord g = GuildOf(p);
+            return new JObject
+            {
+                ["userID"] = p.userID,
+                ["username"] = p.username,
+                ["level"] = AccountLevel(p),
+                ["avatarID"] = p.avatarClassID,
+                ["guildName"] = g?.name ?? string.Empty,
+                ["guildFlagID"] = g?.flag ?? 0,
+                ["points"] = points,
+                ["rank"] = index + 1,
+                ["index"] = index,
+            };
+        }
+
+        // The kept guilds ranked by the points their members made in the leaderboard's events.
+        List<JObject> RankedGuilds(string leaderboardID)
+        {
+            var rows = Store.State.guilds.Values
+                .Select(g => new { g, points = g.members.Keys.Select(Store.Find).Where(p => p != null).Sum(p => PointsOf(p, leaderboardID)) })
+                .Where(x => x.points > 0).OrderByDescending(x => x.points).ThenBy(x => x.g.guildID).ToList();
             return rows.Select((x, i) => new JObject
             {
-                ["userID"] = x.p.userID,
-                ["username"] = x.p.username,
-                ["level"] = AccountLevel(x.p),
-                ["avatarID"] = x.p.avatarClassID,
+                ["guildID"] = x.g.guildID,
+                ["name"] = x.g.name,
+                ["level"] = x.g.titans.TryGetValue(x.g.titanID, out GuildTitanRecord t) ? t.level : 1,
+                ["flag"] = x.g.flag,
                 ["points"] = x.points,
                 ["rank"] = i + 1,
                 ["index"] = i,
@@ -500,23 +527,26 @@ namespace GameServer
             return answer;
         }
 
-        // No guild is kept by this stand-in's events: the guild boards list none.
         [Message("event.getLeaderboardGuild")]
         [Message("event.getLeaderboardGuildInUserRange")]
         JObject GetEventGuildLeaderboard(JObject msg)
         {
-            if (LeaderboardID((string)msg["eventID"]) == null)
+            string id = LeaderboardID((string)msg["eventID"]);
+            if (id == null)
             {
                 return Fail("no leaderboard event " + (string)msg["eventID"]);
             }
+            int start = Math.Max(0, (int?)msg["startIndex"] ?? 0);
             var answer = Ok();
-            answer["guilds"] = new JArray();
+            answer["guilds"] = new JArray(RankedGuilds(id).Skip(start).Take(100));
             return answer;
         }
 
+        // The player's row (personal) or his guild's (guild) on the leaderboard.
         JObject Ranking(string leaderboardID, string kind)
         {
-            JObject mine = kind == "personal" ? Ranked(leaderboardID).FirstOrDefault(u => (int)u["userID"] == P.userID) : null;
+            JObject mine = kind == "personal" ? Ranked(leaderboardID).FirstOrDefault(u => (int)u["userID"] == P.userID)
+                : RankedGuilds(leaderboardID).FirstOrDefault(g => P.guildID != 0 && (int)g["guildID"] == P.guildID);
             bool rewarded = mine != null && Rows("LeaderboardEventReward").Any(r => (string)r["leaderboardEventID"] == leaderboardID && (string)r["type"] == kind
                 && (int)r["startRank"] <= (int)mine["rank"] && (int)r["endRank"] >= (int)mine["rank"]);
             return new JObject
@@ -541,8 +571,8 @@ namespace GameServer
             answer["userRanking"] = Ranking(id, "personal");
             answer["guildRanking"] = Ranking(id, "guild");
             answer["rank_info"] = answer["userRanking"].DeepClone();
-            answer["guild_points"] = 0;
-            answer["guild_rank"] = 0;
+            answer["guild_points"] = answer["guildRanking"]["points"];
+            answer["guild_rank"] = answer["guildRanking"]["rank"];
             return answer;
         }
 
@@ -588,10 +618,20 @@ namespace GameServer
             return WithRewards(Ok(), itemsAdded, unitsAdded);
         }
 
+        // A guild's members with their points on the leaderboard (the guild members menu of an event).
         [Message("event.getGuildUserPoints")]
         JObject GetGuildUserPoints(JObject msg)
         {
-            return Fail("no guild " + (int?)msg["guildID"] + " kept for events");
+            string id = LeaderboardID((string)msg["eventID"]);
+            if (id == null || !Store.State.guilds.TryGetValue((int?)msg["guildID"] ?? 0, out GuildRecord g))
+            {
+                return Fail(id == null ? "no leaderboard event " + (string)msg["eventID"] : "no guild " + (int?)msg["guildID"]);
+            }
+            var members = g.members.Keys.Select(Store.Find).Where(p => p != null).Select(p => new { p, points = PointsOf(p, id) })
+                .OrderByDescending(x => x.points).ThenBy(x => x.p.userID).ToList();
+            var answer = Ok();
+            answer["users"] = new JArray(members.Select((x, i) => UserRow(x.p, x.points, i)));
+            return answer;
         }
 
         // ---- dice: a die of the current dice event (DiceEventItem) is spent and puts a random owned
@@ -759,12 +799,12 @@ namespace GameServer
             }
             string phase = TitanPhase(raidID);
             int next = NextRaidTeamOwner(raidID, phase)?.userID ?? 0;
-            JObject ranked = Ranked(LeaderboardID(raidID) ?? string.Empty).FirstOrDefault(u => (int)u["userID"] == P.userID);
+            string board = LeaderboardID(raidID) ?? string.Empty;
             return new JObject
             {
                 ["eventID"] = raidID,
-                ["personalRank"] = ranked == null ? 0 : (int)ranked["rank"],
-                ["guildRank"] = 0,
+                ["personalRank"] = (int)Ranking(board, "personal")["rank"],
+                ["guildRank"] = (int)Ranking(board, "guild")["rank"],
                 ["boost"] = new JObject { ["eventID"] = raidID, ["currentLevel"] = 0, ["lastLevelTSAsUnixTimestamp"] = 0 },
                 ["teams"] = teams,
                 ["votes"] = new JArray(Store.State.raidVotes.Where(v => (string)v["eventID"] == raidID)),

@@ -174,6 +174,7 @@ public class EventTests
         Assert.Equal(0, BlitzHelper.currentUser.items[raid.DailyActionItemID]);
         Assert.Equal(stamina, player.stamina[1].amountUsed);
         Assert.Equal(progress + 250, player.eventProgress[raid.GetLinkedProgressionEventID()].personal);
+        Assert.True(over.raidEventData[raid.id].GuildRank > 0);
         JObject seen = mate.Send(new JObject { ["cmd"] = "event.getProgressForEvent", ["eventID"] = raid.GetLinkedProgressionEventID() });
         Assert.True((long)seen["progressionEventProgress"]["sharedProgress"] >= progress + 250);
 
