@@ -121,14 +121,17 @@ public class EventTests
         Assert.Equal("x" + bounty.kills, menu.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "m_CollectedBountyText").text);
         GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         menu.ButtonDismissTooltip();
-        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.GetBountyEventGoalProgress(bounty.id, "wolves_1").IsGoalRewardCollected(), 10));
+        Assert.True(game.RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 10));
+        Assert.True(BlitzHelper.currentUser.GetBountyEventGoalProgress(bounty.id, "wolves_1").IsGoalRewardCollected());
         Assert.Contains("wolves_1", player.bountyCollected[bounty.id]);
 
         ServerObj_Response again = null;
         ServerManager.Instance.SendMSG_eventCollectBountyEventGoalRewards(bounty.id, "wolves_1", r => again = r);
         Assert.True(game.RunUntil(() => again != null));
         Assert.False(again.success);
+        CloseErrorPopup();
         VillageManager.Instance.CloseAllMenus();
+        LetTheMessageWindowPass();
     }
     // Two players in one guild: the mate's team for the titan's next phase is kept by the server; once the
     // titan reaches that phase (the first battle's damage), the player's raid battle takes his own heroes
@@ -169,6 +172,7 @@ public class EventTests
         long progress = player.eventProgress[raid.GetLinkedProgressionEventID()].personal;
         int stamina = player.stamina[1].amountUsed;
         Assert.Null(RaidBattle(raid, own.Concat(new[] { 1 }).ToList(), 0));
+        CloseErrorPopup();
         ServerObj_Response over = RaidBattle(raid, own.Concat(allies.Select(c => c.unitID)).ToList(), 250);
         Assert.Equal(0, player.items[raid.DailyActionItemID]);
         Assert.Equal(0, BlitzHelper.currentUser.items[raid.DailyActionItemID]);
@@ -184,6 +188,23 @@ public class EventTests
         BlitzHelper.currentUser.guild = null;
         game.Server.Store.State.guilds.Remove(guildID);
         game.Server.Store.State.players.Remove((int)created["userID"]);
+        LetTheMessageWindowPass();
+    }
+
+    // ServerManager counts its messages over the last minMessageBlockTime of the clock, which the frames run
+    // well ahead of: the next tests start with these messages out of that window.
+    void LetTheMessageWindowPass()
+    {
+        System.DateTime until = System.DateTime.Now.AddSeconds(GSProperties.ByIdAsInt("minMessageBlockTime"));
+        game.RunUntil(() => System.DateTime.Now >= until, 3600);
+    }
+
+    // The server's refusal, shown by ServerManager in its error popup, closed.
+    void CloseErrorPopup()
+    {
+        GenericPopup popup = null;
+        Assert.True(game.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GenericPopup>()) != null, 5));
+        popup.Close();
     }
 
     // The raid phase's battle opened by the server for these heroes and ended with this much damage to the
