@@ -1,8 +1,9 @@
 // Stands in for the game server's events: the schedule's events (data/server/schedule.json, their
 // data in gsbindata: ProgressionEvent, ProgressionEventGoal, EventPointRules, LeaderboardEvent,
 // LeaderboardEventReward, DiceEvent, RaidEvent, RaidEventPhase, BountyEvent, ExpEvent ...),
-// the players' progress in them, the leaderboards over the kept accounts, the dice, the raid teams
-// and the personal events (GSPersonalEvent) that a player's own deeds start.
+// the players' progress in them (the bounties' kills), the leaderboards over the kept accounts and
+// their guilds, the dice, the raid teams of a guild and the raid's battles (a ticket each, the titan's
+// damage kept), and the personal events (GSPersonalEvent) that a player's own deeds start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,6 +35,8 @@ namespace GameServer
         // (goal ids, "world").
         public Dictionary<string, int> bountyKills = new Dictionary<string, int>();
         public Dictionary<string, List<string>> bountyCollected = new Dictionary<string, List<string>>();
+        // The raid whose battle the player has under way (battle.battleStart of a titan phase's battle).
+        public string raidBattle;
     }
 
     public partial class ServerState
@@ -156,6 +159,7 @@ namespace GameServer
                 }
             }
             answer["allProgressionEventProgress"] = all;
+            answer["allBountyEventProgress"] = BountyProgress(Rows("BountyEvent").Select(b => (string)b["id"]));
         }
 
         [Message("event.getProgressForEvent")]
@@ -246,21 +250,25 @@ namespace GameServer
         {
             bool won = ((int?)msg["wavesDefeated"] ?? 0) >= 1000 && P.battleOverKey != null && (string)msg["battleOverKey"] == P.battleOverKey;
             int battleID = P.battleID;
+            string raidID = P.raidBattle;
             JObject answer = BattleOver(msg);
             if (!(bool)answer["success"])
             {
                 return answer;
             }
+            P.raidBattle = null;
             var changed = new JObject();
-            string raidID = (string)msg["eventID"];
-            JToken raid = raidID == null ? null : DataSet("RaidEvent")[raidID];
-            if (raid != null && PhaseOf(ScheduleOf(raidID)) == "main")
+            // A raid battle's end (the battle started as the raid's, the message naming the raid) adds the
+            // titan's damage to the raid's progression event: the player's damage, and with everyone's the
+            // titan's phase; the answer carries the raid's data (the ranks) as raidevent.getEventData does.
+            if (raidID != null && (string)msg["eventID"] == raidID)
             {
                 foreach (string pe in Linked((string)ScheduleOf(raidID)["linkingId"], "ProgressionEvent"))
                 {
-                    ProgressOf(P, pe).personal += (long)((double?)msg["damageDealt"] ?? 0);
+                    ProgressOf(P, pe).personal += (long)Math.Max(0, (double?)msg["damageDealt"] ?? 0);
                     changed[pe] = ProgressJson(pe);
                 }
+                answer["raidEventData"] = new JObject { [raidID] = RaidEventData(raidID) };
             }
             else if (won)
             {
@@ -294,12 +302,17 @@ namespace GameServer
                     }
                 }
             }
-            if (won)
+            if (won && raidID == null)
             {
                 int defeated = msg["defeatedUnitIDs"]?.Count() ?? 0;
-                foreach (string bounty in Rows("BountyEvent").Select(b => (string)b["id"]).Where(b => PhaseOf(ScheduleOf(b)) == "main"))
+                var bounties = Rows("BountyEvent").Select(b => (string)b["id"]).Where(b => PhaseOf(ScheduleOf(b)) == "main").ToList();
+                foreach (string bounty in bounties)
                 {
                     P.bountyKills[bounty] = (P.bountyKills.TryGetValue(bounty, out int k) ? k : 0) + defeated;
+                }
+                if (bounties.Count > 0)
+                {
+                    answer["allBountyEventProgress"] = BountyProgress(bounties);
                 }
             }
             // A running xp event (its schedule's main phase, or the player's own window of a personal
@@ -392,11 +405,47 @@ namespace GameServer
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
             GiveRewardItem(rewardItemID, 1, itemsAdded, unitsAdded);
-            return WithRewards(Ok(), itemsAdded, unitsAdded);
+            JObject answer = WithRewards(Ok(), itemsAdded, unitsAdded);
+            answer["allBountyEventProgress"] = BountyProgress(new[] { eventID });
+            return answer;
+        }
+
+        // The player's progress in each bounty of the schedule that has begun, as BountyEventProgress reads
+        // it: everyone's kills against the world goal, and one entry a goal with the player's kills and
+        // whether its reward was taken.
+        JObject BountyProgress(IEnumerable<string> eventIDs)
+        {
+            var all = new JObject();
+            foreach (string id in eventIDs)
+            {
+                JToken bounty = DataSet("BountyEvent")[id];
+                string phase = PhaseOf(ScheduleOf(id));
+                if (bounty == null || !(phase == "pre" || phase == "main" || phase == "post"))
+                {
+                    continue;
+                }
+                int kills = P.bountyKills.TryGetValue(id, out int k) ? k : 0;
+                List<string> collected = P.bountyCollected.TryGetValue(id, out List<string> c) ? c : new List<string>();
+                all[id] = new JObject
+                {
+                    ["worldKills"] = Store.Players.Sum(p => p.bountyKills.TryGetValue(id, out int pk) ? pk : 0),
+                    ["requiredKills"] = (int)bounty["worldGoalNumber"],
+                    ["collectedWorldReward"] = collected.Contains("world") ? 1 : 0,
+                    ["items"] = new JArray(Rows("BountyEventGoal").Where(g => (string)g["bountyEventID"] == id).Select(g => new JObject
+                    {
+                        ["ID"] = (int)g["goalIndex"],
+                        ["eventID"] = id,
+                        ["goalID"] = (string)g["id"],
+                        ["kills"] = kills,
+                        ["collected"] = collected.Contains((string)g["id"]) ? 1 : 0,
+                    })),
+                };
+            }
+            return all;
         }
 
         // ---- leaderboards: a leaderboard event ranks the kept accounts by their progress in the
-        // progression events that share its linking id; guilds are ranked by their members' points.
+        // progression events that share its linking id; the kept guilds are ranked by their members' points.
 
         long PointsOf(Player p, string leaderboardID)
         {
@@ -424,12 +473,39 @@ namespace GameServer
         {
             var rows = Store.Players.Select(p => new { p, points = PointsOf(p, leaderboardID) })
                 .Where(x => x.points > 0).OrderByDescending(x => x.points).ThenBy(x => x.p.userID).ToList();
+            return rows.Select((x, i) => UserRow(x.p, x.points, i)).ToList();
+        }
+
+        // A player's leaderboard row: his guild's name and flag with his points.
+        JObject UserRow(Player p, long points, int index)
+        {
+            GuildRecord g = GuildOf(p);
+            return new JObject
+            {
+                ["userID"] = p.userID,
+                ["username"] = p.username,
+                ["level"] = AccountLevel(p),
+                ["avatarID"] = p.avatarClassID,
+                ["guildName"] = g?.name ?? string.Empty,
+                ["guildFlagID"] = g?.flag ?? 0,
+                ["points"] = points,
+                ["rank"] = index + 1,
+                ["index"] = index,
+            };
+        }
+
+        // The kept guilds ranked by the points their members made in the leaderboard's events.
+        List<JObject> RankedGuilds(string leaderboardID)
+        {
+            var rows = Store.State.guilds.Values
+                .Select(g => new { g, points = g.members.Keys.Select(Store.Find).Where(p => p != null).Sum(p => PointsOf(p, leaderboardID)) })
+                .Where(x => x.points > 0).OrderByDescending(x => x.points).ThenBy(x => x.g.guildID).ToList();
             return rows.Select((x, i) => new JObject
             {
-                ["userID"] = x.p.userID,
-                ["username"] = x.p.username,
-                ["level"] = AccountLevel(x.p),
-                ["avatarID"] = x.p.avatarClassID,
+                ["guildID"] = x.g.guildID,
+                ["name"] = x.g.name,
+                ["level"] = x.g.titans.TryGetValue(x.g.titanID, out GuildTitanRecord t) ? t.level : 1,
+                ["flag"] = x.g.flag,
                 ["points"] = x.points,
                 ["rank"] = i + 1,
                 ["index"] = i,
@@ -451,23 +527,26 @@ namespace GameServer
             return answer;
         }
 
-        // No guild is kept by this stand-in's events: the guild boards list none.
         [Message("event.getLeaderboardGuild")]
         [Message("event.getLeaderboardGuildInUserRange")]
         JObject GetEventGuildLeaderboard(JObject msg)
         {
-            if (LeaderboardID((string)msg["eventID"]) == null)
+            string id = LeaderboardID((string)msg["eventID"]);
+            if (id == null)
             {
                 return Fail("no leaderboard event " + (string)msg["eventID"]);
             }
+            int start = Math.Max(0, (int?)msg["startIndex"] ?? 0);
             var answer = Ok();
-            answer["guilds"] = new JArray();
+            answer["guilds"] = new JArray(RankedGuilds(id).Skip(start).Take(100));
             return answer;
         }
 
+        // The player's row (personal) or his guild's (guild) on the leaderboard.
         JObject Ranking(string leaderboardID, string kind)
         {
-            JObject mine = kind == "personal" ? Ranked(leaderboardID).FirstOrDefault(u => (int)u["userID"] == P.userID) : null;
+            JObject mine = kind == "personal" ? Ranked(leaderboardID).FirstOrDefault(u => (int)u["userID"] == P.userID)
+                : RankedGuilds(leaderboardID).FirstOrDefault(g => P.guildID != 0 && (int)g["guildID"] == P.guildID);
             bool rewarded = mine != null && Rows("LeaderboardEventReward").Any(r => (string)r["leaderboardEventID"] == leaderboardID && (string)r["type"] == kind
                 && (int)r["startRank"] <= (int)mine["rank"] && (int)r["endRank"] >= (int)mine["rank"]);
             return new JObject
@@ -492,8 +571,8 @@ namespace GameServer
             answer["userRanking"] = Ranking(id, "personal");
             answer["guildRanking"] = Ranking(id, "guild");
             answer["rank_info"] = answer["userRanking"].DeepClone();
-            answer["guild_points"] = 0;
-            answer["guild_rank"] = 0;
+            answer["guild_points"] = answer["guildRanking"]["points"];
+            answer["guild_rank"] = answer["guildRanking"]["rank"];
             return answer;
         }
 
@@ -539,10 +618,20 @@ namespace GameServer
             return WithRewards(Ok(), itemsAdded, unitsAdded);
         }
 
+        // A guild's members with their points on the leaderboard (the guild members menu of an event).
         [Message("event.getGuildUserPoints")]
         JObject GetGuildUserPoints(JObject msg)
         {
-            return Fail("no guild " + (int?)msg["guildID"] + " kept for events");
+            string id = LeaderboardID((string)msg["eventID"]);
+            if (id == null || !Store.State.guilds.TryGetValue((int?)msg["guildID"] ?? 0, out GuildRecord g))
+            {
+                return Fail(id == null ? "no leaderboard event " + (string)msg["eventID"] : "no guild " + (int?)msg["guildID"]);
+            }
+            var members = g.members.Keys.Select(Store.Find).Where(p => p != null).Select(p => new { p, points = PointsOf(p, id) })
+                .OrderByDescending(x => x.points).ThenBy(x => x.p.userID).ToList();
+            var answer = Ok();
+            answer["users"] = new JArray(members.Select((x, i) => UserRow(x.p, x.points, i)));
+            return answer;
         }
 
         // ---- dice: a die of the current dice event (DiceEventItem) is spent and puts a random owned
@@ -613,10 +702,65 @@ namespace GameServer
 
         static readonly string[] TitanPhases = { "Invalid", "Dormant", "Passive", "Awoken", "Enraged" };
 
+        // A raid is fought by a guild: its members' teams are the ones the player sees and fights beside.
+        bool SameGuild(Player other)
+        {
+            return other.userID == P.userID || (P.guildID != 0 && other.guildID == P.guildID);
+        }
+
+        // The guild mate whose team for the titan's phase the player fights beside: the first (by user id)
+        // with heroes in it.
+        Player NextRaidTeamOwner(string raidID, string phase)
+        {
+            return Store.Players.Where(p => p.userID != P.userID && SameGuild(p) && p.raidTeams.TryGetValue(raidID, out var t)
+                && t.TryGetValue(phase, out int[] team) && team.Any(p.units.ContainsKey)).OrderBy(p => p.userID).FirstOrDefault();
+        }
+
+        // The raid whose current titan phase is fought in this battle (RaidEventPhase's battleID), while
+        // the raid's main phase runs; null for any other battle.
+        string RaidOfBattle(int battleID)
+        {
+            return Rows("RaidEventPhase").Where(ph => (int?)ph["battleID"] == battleID && PhaseOf(ScheduleOf((string)ph["eventID"])) == "main"
+                && TitanPhase((string)ph["eventID"]) == (string)ph["phase"]).Select(ph => (string)ph["eventID"]).FirstOrDefault();
+        }
+
+        // A raid battle (battle.battleStart of the titan phase's battle): the player's own heroes and those
+        // of the guild mate's team he fights beside; it spends one of the raid's daily action items (the
+        // raid ticket, RaidEvent's DailyActionItemID), no stamina.
+        JObject RaidBattleStart(JObject msg, string raidID)
+        {
+            int battleID = (int)msg["battleID"];
+            int[] unitIDs = msg["unitIDs"]?.ToObject<int[]>() ?? new int[0];
+            string phase = TitanPhase(raidID);
+            Player ally = NextRaidTeamOwner(raidID, phase);
+            int[] allyUnits = ally == null ? new int[0] : ally.raidTeams[raidID][phase];
+            if (!unitIDs.Any(P.units.ContainsKey) || unitIDs.Any(u => !P.units.ContainsKey(u) && !allyUnits.Contains(u)))
+            {
+                return Fail("heroes neither the player's nor in his guild ally's team for " + phase);
+            }
+            int ticket = (int?)DataSet("RaidEvent")[raidID]?["DailyActionItemID"] ?? 0;
+            if (ticket > 0 && (!P.items.TryGetValue(ticket, out int have) || have < 1))
+            {
+                return Fail("no raid ticket (item " + ticket + ")");
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            if (ticket > 0)
+            {
+                ChangeItem(ticket, -1, itemsAdded);
+            }
+            P.battleOverKey = Guid.NewGuid().ToString("N");
+            P.battleID = battleID;
+            P.raidBattle = raidID;
+            var answer = Ok();
+            answer["battleOverKey"] = P.battleOverKey;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            return answer;
+        }
+
         JObject RaidEventData(string raidID)
         {
             var teams = new JObject();
-            foreach (Player p in Store.Players)
+            foreach (Player p in Store.Players.Where(SameGuild))
             {
                 if (!p.raidTeams.TryGetValue(raidID, out Dictionary<string, int[]> byPhase))
                 {
@@ -654,13 +798,13 @@ namespace GameServer
                 phaseTeams[P.userID.ToString()] = mine;
             }
             string phase = TitanPhase(raidID);
-            int next = Store.Players.Where(p => p.userID != P.userID && p.raidTeams.TryGetValue(raidID, out var t) && t.ContainsKey(phase)).Select(p => p.userID).FirstOrDefault();
-            JObject ranked = Ranked(LeaderboardID(raidID) ?? string.Empty).FirstOrDefault(u => (int)u["userID"] == P.userID);
+            int next = NextRaidTeamOwner(raidID, phase)?.userID ?? 0;
+            string board = LeaderboardID(raidID) ?? string.Empty;
             return new JObject
             {
                 ["eventID"] = raidID,
-                ["personalRank"] = ranked == null ? 0 : (int)ranked["rank"],
-                ["guildRank"] = 0,
+                ["personalRank"] = (int)Ranking(board, "personal")["rank"],
+                ["guildRank"] = (int)Ranking(board, "guild")["rank"],
                 ["boost"] = new JObject { ["eventID"] = raidID, ["currentLevel"] = 0, ["lastLevelTSAsUnixTimestamp"] = 0 },
                 ["teams"] = teams,
                 ["votes"] = new JArray(Store.State.raidVotes.Where(v => (string)v["eventID"] == raidID)),

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ServerObjects;
 using UnityEngine;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [Collection("game")]
@@ -28,6 +29,8 @@ public class EventTests
         ProgressionEvent harvest = ProgressionEvent.currentEvent;
         Assert.Equal("pe_harvest", harvest.id);
 
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        long had = player.eventProgress.TryGetValue("pe_harvest", out GameServer.EventProgressRecord rec) ? rec.personal : 0;
         ServerObj_Response start = null, over = null, reward = null;
         ServerManager.Instance.SendMSG_battleStart(1, BlitzHelper.currentUser.units.Keys.ToList(), r => start = r);
         Assert.True(game.RunUntil(() => start != null));
@@ -41,7 +44,7 @@ public class EventTests
         }
         ServerManager.Instance.SendMSG_battleOver(true, new FriendshipObj[0], null, enemies, 1, r => over = r);
         Assert.True(game.RunUntil(() => over != null));
-        long progress = over.allProgressionEventProgress["pe_harvest"].PersonalProgress;
+        long progress = over.allProgressionEventProgress["pe_harvest"].PersonalProgress - had;
         Assert.True(progress >= 30 && progress < 60);
 
         ServerManager.Instance.SendMSG_eventCollectProgressionReward(harvest.id, "harvest_p1", r => reward = r);
@@ -50,7 +53,6 @@ public class EventTests
         Assert.Contains(reward.itemsAdded, i => i.itemID == 501 && i.quantity == 2);
         Assert.True(reward.progressionEventProgress.IsGoalCollected("harvest_p1"));
 
-        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         Assert.Equal(new[] { "harvest_p1" }, player.eventProgress["pe_harvest"].collectedGoals);
         Assert.Equal(2, player.items[501]);
         Assert.Equal(1, player.items[502]);
@@ -89,5 +91,137 @@ public class EventTests
         Assert.Equal(0, player.items[gold]);
         Assert.Equal(player.rolledHeroes[0][0], map.heroPicker.GetSelectedUnits()[0]);
         VillageManager.Instance.CloseAllMenus();
+    }
+    // Two won battles while the bounty runs add their defeated enemies to the player's kills, which the
+    // answers carry into the bounty menu; the goal reached (5 kills) is collected from the menu's tooltip,
+    // once: a second collect is refused.
+    [Fact]
+    public void Won_battles_raise_the_bounty_kills_and_its_goal_is_collected_once()
+    {
+        Assert.True(game.ToVillage());
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
+        BountyEvent bounty = BountyEvent.currentEvent;
+        int before = bounty.kills;
+        for (int battle = 0; battle < 2; battle++)
+        {
+            ServerObj_Response start = null, over = null;
+            ServerManager.Instance.SendMSG_battleStart(1, BlitzHelper.currentUser.units.Keys.ToList(), r => start = r);
+            Assert.True(game.RunUntil(() => start != null));
+            BattleInitData.battleOverKey = start.battleOverKey;
+            var enemies = Enumerable.Range(0, 3).Select(i => new GameObject("enemy").AddComponent<BattleCharacter>()).ToList();
+            enemies.ForEach(e => e.character = new Character { battleEnemyID = "enemy" });
+            ServerManager.Instance.SendMSG_battleOver(true, new FriendshipObj[0], null, enemies, 1, r => over = r);
+            Assert.True(game.RunUntil(() => over != null));
+        }
+        Assert.Equal(before + 6, bounty.kills);
+
+        bounty.BadgeClicked();
+        menu_EventBounty menu = null;
+        Assert.True(game.RunUntil(() => (menu = VillageManager.TryGetMenu<menu_EventBounty>()) != null && menu.isActiveAndEnabled, 10));
+        Assert.Equal("x" + bounty.kills, menu.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "m_CollectedBountyText").text);
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        menu.ButtonDismissTooltip();
+        Assert.True(game.RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_RewardSequence), 10));
+        Assert.True(BlitzHelper.currentUser.GetBountyEventGoalProgress(bounty.id, "wolves_1").IsGoalRewardCollected());
+        Assert.Contains("wolves_1", player.bountyCollected[bounty.id]);
+
+        ServerObj_Response again = null;
+        ServerManager.Instance.SendMSG_eventCollectBountyEventGoalRewards(bounty.id, "wolves_1", r => again = r);
+        Assert.True(game.RunUntil(() => again != null));
+        Assert.False(again.success);
+        CloseErrorPopup();
+        VillageManager.Instance.CloseAllMenus();
+        LetTheMessageWindowPass();
+    }
+    // Two players in one guild: the mate's team for the titan's next phase is kept by the server; once the
+    // titan reaches that phase (the first battle's damage), the player's raid battle takes his own heroes
+    // and the mate's team (as the fight menu passes them to BattleStart), spends a raid ticket and no
+    // stamina, and its end keeps the titan's damage, which the mate sees. A hero of nobody's team is refused.
+    [Fact]
+    public void A_raid_battle_beside_a_guild_mates_team_spends_a_ticket_and_keeps_the_damage()
+    {
+        Assert.True(game.ToVillage());
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
+        var mate = new ServerClient();
+        JObject created = mate.Send(new JObject { ["cmd"] = "user.create" });
+        JObject login = mate.Send(new JObject { ["cmd"] = "user.login", ["userID"] = created["userID"], ["pass"] = created["pass"] });
+        int guildID = (int)mate.Send(new JObject { ["cmd"] = "guild.create", ["name"] = "Titanfolk", ["titanID"] = 295 })["guildInfo"]["guildID"];
+        int[] mateUnits = ((JObject)login["userData"]["units"]).Properties().Select(p => int.Parse(p.Name)).ToArray();
+        RaidEvent raid = RaidEvent.currentEvent;
+        ServerObj_Response joined = null;
+        Singleton<GuildManager>.Instance.GuildJoinOpen(guildID, r => joined = r);
+        Assert.True(game.RunUntil(() => joined != null) && joined.success);
+
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        player.items[raid.DailyActionItemID] = 2;
+        BlitzHelper.currentUser.items[raid.DailyActionItemID] = 2;
+        string next = GSRaidEventPhase.ByEventID(raid.id).First(p => p.Phase > raid.GetCurrentPhase().Phase).Phase.ToString();
+        Assert.True((bool)mate.Send(new JObject { ["cmd"] = "raidevent.updateUserTeam", ["eventID"] = raid.id, ["phase"] = next, ["unitIDs"] = new JArray(mateUnits) })["success"]);
+        List<int> own = BlitzHelper.currentUser.units.Keys.Take(2).ToList();
+        Assert.NotNull(RaidBattle(raid, own, 300));
+        ProgressionEventProgress titan = null;
+        ServerManager.Instance.SendMSG_eventGetProgressionEventProgress(raid.GetLinkedProgressionEventID(), p => titan = p);
+        Assert.True(game.RunUntil(() => titan != null));
+        Assert.Equal(next, raid.GetCurrentPhase().Phase.ToString());
+
+        RaidEventData data = null;
+        Singleton<RaidEventManager>.Instance.GetEventData(raid.id, d => data = d);
+        Assert.True(game.RunUntil(() => data != null));
+        Character[] allies = data.GetNextAvailableTeam((GSRaidEventPhase.TitanPhase)System.Enum.Parse(typeof(GSRaidEventPhase.TitanPhase), next)).Select(u => u.ToCharacter()).ToArray();
+        Assert.Equal(mateUnits.OrderBy(u => u), allies.Select(c => c.unitID).OrderBy(u => u));
+        long progress = player.eventProgress[raid.GetLinkedProgressionEventID()].personal;
+        int stamina = player.stamina[1].amountUsed;
+        Assert.Null(RaidBattle(raid, own.Concat(new[] { 1 }).ToList(), 0));
+        CloseErrorPopup();
+        ServerObj_Response over = RaidBattle(raid, own.Concat(allies.Select(c => c.unitID)).ToList(), 250);
+        Assert.Equal(0, player.items[raid.DailyActionItemID]);
+        Assert.Equal(0, BlitzHelper.currentUser.items[raid.DailyActionItemID]);
+        Assert.Equal(stamina, player.stamina[1].amountUsed);
+        Assert.Equal(progress + 250, player.eventProgress[raid.GetLinkedProgressionEventID()].personal);
+        Assert.True(over.raidEventData[raid.id].GuildRank > 0);
+        JObject seen = mate.Send(new JObject { ["cmd"] = "event.getProgressForEvent", ["eventID"] = raid.GetLinkedProgressionEventID() });
+        Assert.True((long)seen["progressionEventProgress"]["sharedProgress"] >= progress + 250);
+
+        ServerObj_Response left = null;
+        Singleton<GuildManager>.Instance.Leave(r => left = r);
+        Assert.True(game.RunUntil(() => left != null));
+        BlitzHelper.currentUser.guild = null;
+        game.Server.Store.State.guilds.Remove(guildID);
+        game.Server.Store.State.players.Remove((int)created["userID"]);
+        LetTheMessageWindowPass();
+    }
+
+    // ServerManager counts its messages over the last minMessageBlockTime of the clock, which the frames run
+    // well ahead of: the next tests start with these messages out of that window.
+    void LetTheMessageWindowPass()
+    {
+        System.DateTime until = System.DateTime.Now.AddSeconds(GSProperties.ByIdAsInt("minMessageBlockTime"));
+        game.RunUntil(() => System.DateTime.Now >= until, 3600);
+    }
+
+    // The server's refusal, shown by ServerManager in its error popup, closed.
+    void CloseErrorPopup()
+    {
+        GenericPopup popup = null;
+        Assert.True(game.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GenericPopup>()) != null, 5));
+        popup.Close();
+    }
+
+    // The raid phase's battle opened by the server for these heroes and ended with this much damage to the
+    // titan, as the raid's battle screen reports it (always a win); null when the server refuses the start.
+    ServerObj_Response RaidBattle(RaidEvent raid, List<int> unitIDs, float damage)
+    {
+        ServerObj_Response start = null, over = null;
+        GameMode mode = BattleInitData.gameMode;
+        BattleInitData.gameMode = GameMode.RaidEvent;
+        BattleInitData.eventID = raid.id;
+        BattleStart.BattleStartAuthentication(raid.GetCurrentPhase().BattleID, unitIDs, r => start = r);
+        Assert.True(game.RunUntil(() => start != null));
+        if (!start.success)
+            return null;
+        ServerManager.Instance.SendMSG_battleOver(true, new FriendshipObj[0], null, new List<BattleCharacter>(), 1, r => over = r, damage);
+        Assert.True(game.RunUntil(() => over != null));
+        BattleInitData.gameMode = mode;
+        return over;
     }
 }
