@@ -70,7 +70,7 @@ namespace GameServer
             {
                 return null;
             }
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTimeOffset.FromUnixTimeSeconds(PlayerStore.Now()).UtcDateTime;
             DateTime start = ((DateTime)schedule["start"]).ToUniversalTime();
             DateTime end = ((DateTime)schedule["end"]).ToUniversalTime();
             if (now < start.AddHours(-((double?)schedule["prePhaseHours"] ?? 0)))
@@ -396,7 +396,8 @@ namespace GameServer
         }
 
         // ---- leaderboards: a leaderboard event ranks the kept accounts by their progress in the
-        // progression events that share its linking id; guilds are ranked by their members' points.
+        // progression events (and their trophies in the tournament) that share its linking id; guilds
+        // are ranked by their members' points.
 
         long PointsOf(Player p, string leaderboardID)
         {
@@ -406,7 +407,8 @@ namespace GameServer
                 return 0;
             }
             return Linked((string)schedule["linkingId"], "ProgressionEvent")
-                .Sum(pe => p.eventProgress.TryGetValue(pe, out EventProgressRecord r) ? r.personal : 0);
+                .Sum(pe => p.eventProgress.TryGetValue(pe, out EventProgressRecord r) ? r.personal : 0)
+                + (Linked((string)schedule["linkingId"], "TournamentEvent").Contains(p.tournament?.eventID) ? p.tournament.trophies : 0);
         }
 
         // A leaderboard event by its own id or by the id of an event linked to it.

@@ -4,7 +4,11 @@
 // trophies first. A match's end moves the trophies of both sides by their difference (gsbindata
 // Properties "pvp trophy k factor" and "pvp trophy rating scale", as a rating) and logs it for both.
 // The week's brawl is the accounts of the player's league (bindata/PvpDB tiers by trophies), ranked by
-// trophies; the world ranking is every account.
+// trophies; the world ranking is every account. Each account keeps its trophies of each week it fought in
+// (attacking or defending); once such a week is over, pvp.getEndedBrawl reports it once: its league as it
+// stood at the week's end, the player's final rank, and the rank's reward (gsbindata TournamentWeekReward:
+// an item, coins, crowns), handed out with it. No season is in the data (BigTournamentWeekReward is empty),
+// so no season ends.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,8 +23,18 @@ namespace GameServer
         public int stolen;
     }
 
+    // What an account did in one brawl week: its trophies before the week's first match and after its last.
+    public class PvpWeekRecord
+    {
+        public long week;
+        public int startTrophies;
+        public int trophies;
+        public bool collected;
+    }
+
     public partial class Player
     {
+        public List<PvpWeekRecord> pvpWeeks = new List<PvpWeekRecord>();
         public int pvpTrophies;
         public List<int> pvpDefenders = new List<int>();
         public int pvpDailyKills;
@@ -79,17 +93,49 @@ namespace GameServer
                 ["secondsUntilEnd"] = (week + 1) * PvpWeek - PlayerStore.Now(),
                 ["users"] = users,
             };
-            answer["hasEndedBrawl"] = false;
+            answer["hasEndedBrawl"] = EndedWeek(P) != null;
             answer["pvpTier"] = tier;
             return answer;
         }
 
-        // No brawl of the player's has ended with rewards kept for him.
+        // The player's earliest ended week not yet reported, with its rewards: given once.
         [Message("pvp.getEndedBrawl")]
         JObject PvpGetEndedBrawl(JObject msg)
         {
+            PvpWeekRecord ended = EndedWeek(P);
+            if (ended == null)
+            {
+                return Fail("no ended week's rewards left for this player");
+            }
+            long week = ended.week;
+            int tier = PvpTier(ended.trophies);
+            var users = RankedUsers(Store.Players.Where(p => p.creationTimestamp < (week + 1) * PvpWeek && PvpTier(TrophiesAtWeekEnd(p, week)) == tier),
+                p => TrophiesAtWeekEnd(p, week));
+            int rank = (int)users.First(u => (int)u["userID"] == P.userID)["rank"];
+            ended.collected = true;
+            var itemsAdded = new Dictionary<int, int>();
+            var curAdded = Arr();
+            JToken reward = Rows("TournamentWeekReward").FirstOrDefault(r => (int)r["tier"] == tier && (int)r["rankMin"] <= rank && rank <= (int)r["rankMax"]);
+            if (reward != null)
+            {
+                GiveItem((int?)reward["itemID"] ?? 0, 1, curAdded, itemsAdded);
+                GiveCurrency(2, (int?)reward["coins"] ?? 0, curAdded);
+                GiveCurrency(1, (int?)reward["crowns"] ?? 0, curAdded);
+            }
             var answer = Ok();
             answer["week"] = PlayerStore.Now() / PvpWeek;
+            answer["endedBrawl"] = new JObject
+            {
+                ["tier"] = tier,
+                ["week"] = week,
+                ["start"] = week * PvpWeek,
+                ["end"] = (week + 1) * PvpWeek,
+                ["secondsUntilEnd"] = 0,
+                ["users"] = users,
+            };
+            answer["curAdded"] = curAdded;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            answer["currency"] = JObject.FromObject(P.currency);
             return answer;
         }
 
@@ -115,7 +161,7 @@ namespace GameServer
         [Message("pvp.claimBigBrawlRewards")]
         JObject PvpClaimSeasonRewards(JObject msg)
         {
-            return Fail("no season has ended for this player");
+            return Fail("no season in the data (BigTournamentWeekReward is empty): no season has ended for this player");
         }
 
         // The opponent offered stays until a refresh or a match; none when no other account has heroes.
@@ -195,8 +241,8 @@ namespace GameServer
             double expected = 1 / (1 + Math.Pow(10, (loser.pvpTrophies - winner.pvpTrophies) / PropertyNumber("pvp trophy rating scale")));
             int change = Math.Max(1, (int)Math.Round(PropertyNumber("pvp trophy k factor") * (1 - expected)));
             int lost = Math.Min(loser.pvpTrophies, change);
-            winner.pvpTrophies += change;
-            loser.pvpTrophies -= lost;
+            NoteWeek(winner, winner.pvpTrophies + change);
+            NoteWeek(loser, loser.pvpTrophies - lost);
             int myChange = win ? change : -lost, oppChange = win ? -lost : change;
 
             ResetDailyKills(P);
@@ -206,14 +252,14 @@ namespace GameServer
             AddPvpLog(P, new JObject
             {
                 ["status"] = win ? 1 : 0, ["oppID"] = opp.userID, ["username"] = opp.username, ["userlevel"] = AccountLevel(opp),
-                ["avatarId"] = opp.avatarClassID, ["vipPoints"] = 0, ["endTime"] = now,
+                ["avatarId"] = opp.avatarClassID, ["vipPoints"] = opp.vipPoints, ["endTime"] = now,
                 ["opponent"] = LogSide(enemies, msg["enemyPets"], (string)msg["enemyGuildName"], (int?)msg["enemyGuildFlag"] ?? -1, opp.pvpTrophies, oppChange),
                 ["player"] = LogSide(heroes, msg["heroPets"], GuildOf(P)?.name, GuildOf(P)?.flag ?? -1, P.pvpTrophies, myChange),
             });
             AddPvpLog(opp, new JObject
             {
                 ["status"] = win ? 0 : 1, ["oppID"] = P.userID, ["username"] = P.username, ["userlevel"] = AccountLevel(P),
-                ["avatarId"] = P.avatarClassID, ["vipPoints"] = 0, ["endTime"] = now,
+                ["avatarId"] = P.avatarClassID, ["vipPoints"] = P.vipPoints, ["endTime"] = now,
                 ["opponent"] = LogSide(heroes, msg["heroPets"], GuildOf(P)?.name, GuildOf(P)?.flag ?? -1, P.pvpTrophies, myChange),
                 ["player"] = LogSide(enemies, msg["enemyPets"], GuildOf(opp)?.name, GuildOf(opp)?.flag ?? -1, opp.pvpTrophies, oppChange),
             });
@@ -371,11 +417,11 @@ namespace GameServer
                 ["numTrophies"] = opp.pvpTrophies,
                 ["pvpDefenders"] = Arr(defenders),
                 ["units"] = units,
-                ["pets"] = Arr(),
+                ["pets"] = Arr(opp.pets.Values.Where(pet => defenders.Contains(pet.unitID)).Select(pet => PetJson(pet, Store))),
                 ["guildID"] = opp.guildID,
                 ["guildName"] = GuildOf(opp)?.name ?? string.Empty,
                 ["guildFlag"] = GuildOf(opp)?.flag ?? -1,
-                ["vipPoints"] = 0,
+                ["vipPoints"] = opp.vipPoints,
             });
             return answer;
         }
@@ -388,15 +434,17 @@ namespace GameServer
                 .Take(MaxDefenders).Select(u => u.Key).ToList();
         }
 
-        JArray RankedUsers(IEnumerable<Player> players)
+        // Ranked by their trophies (now, or as trophiesOf gives them).
+        JArray RankedUsers(IEnumerable<Player> players, Func<Player, int> trophiesOf = null)
         {
+            trophiesOf = trophiesOf ?? (p => p.pvpTrophies);
             var users = Arr();
-            foreach (Player p in players.OrderByDescending(p => p.pvpTrophies).ThenBy(p => p.userID))
+            foreach (Player p in players.OrderByDescending(trophiesOf).ThenBy(p => p.userID))
             {
                 users.Add(new JObject
                 {
                     ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["avatarId"] = p.avatarClassID,
-                    ["vipPoints"] = 0, ["rank"] = users.Count + 1, ["trophies"] = p.pvpTrophies, ["guildname"] = GuildOf(p)?.name ?? string.Empty, ["guildFlag"] = GuildOf(p)?.flag ?? -1,
+                    ["vipPoints"] = p.vipPoints, ["rank"] = users.Count + 1, ["trophies"] = trophiesOf(p), ["guildname"] = GuildOf(p)?.name ?? string.Empty, ["guildFlag"] = GuildOf(p)?.flag ?? -1,
                 });
             }
             return users;
@@ -413,6 +461,33 @@ namespace GameServer
             JToken tier = ((Store.ReadData(Bundles + "bindata/PvpDB.json") as JObject)?["tiers"] as JArray ?? Arr())
                 .FirstOrDefault(t => trophies >= (int)t["minTrophy"] && trophies <= (int)t["maxTrophy"]);
             return tier == null ? 0 : (int)tier["ID"];
+        }
+
+        // A match's trophies, kept as the account's count of this week.
+        static void NoteWeek(Player p, int trophies)
+        {
+            long week = PlayerStore.Now() / PvpWeek;
+            PvpWeekRecord record = p.pvpWeeks.FirstOrDefault(w => w.week == week);
+            if (record == null)
+            {
+                record = new PvpWeekRecord { week = week, startTrophies = p.pvpTrophies };
+                p.pvpWeeks.Add(record);
+            }
+            p.pvpTrophies = record.trophies = trophies;
+        }
+
+        // The earliest week the account fought in that is over and not yet reported (in a league).
+        PvpWeekRecord EndedWeek(Player p)
+        {
+            long now = PlayerStore.Now() / PvpWeek;
+            return p.pvpWeeks.Where(w => w.week < now && !w.collected && PvpTier(w.trophies) > 0).OrderBy(w => w.week).FirstOrDefault();
+        }
+
+        // The trophies at a week's end: after the last match up to then, else before the next one.
+        static int TrophiesAtWeekEnd(Player p, long week)
+        {
+            PvpWeekRecord last = p.pvpWeeks.Where(w => w.week <= week).OrderBy(w => w.week).LastOrDefault();
+            return last?.trophies ?? p.pvpWeeks.Where(w => w.week > week).OrderBy(w => w.week).FirstOrDefault()?.startTrophies ?? p.pvpTrophies;
         }
 
         // The day's kills count from the day's start (UTC); the chest resets at its end.

@@ -4,8 +4,11 @@
 // the arena's defence). Tickets (the event's stamina item) are filled up to stamina_max once a UTC day
 // while the main phase runs; a match takes one. A won match brings "tournament event win trophies"
 // plus "tournament event kill trophies" a defeated enemy, a lost one the kills only; a lost attack is a
-// won defence for the defender. A guild's trophies are its members' sum. Rewards come with the post
-// phase's leaderboards, which are not kept here.
+// won defence for the defender. A guild's trophies are its members' sum. Once the main phase is over
+// (the post phase), the personal and the guild rank's rewards are those of the LeaderboardEvent that
+// shares the tournament's linking id (gsbindata LeaderboardEventReward, personal and guild rows), for a
+// player who fought the event's minimum_fights; each is collected once (kept with the leaderboard's
+// collected rewards, which the event.* messages read too).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -85,10 +88,10 @@ namespace GameServer
             {
                 ["personalTrophies"] = t.trophies,
                 ["personalRank"] = TournamentRank(eventID, P),
-                ["personalRewardAvailable"] = false,
+                ["personalRewardAvailable"] = TournamentRewardLeft(eventID, "personal"),
                 ["guildTrophies"] = guildAt < 0 ? 0 : guilds[guildAt].points,
                 ["guildRank"] = guildAt + 1,
-                ["guildRewardAvailable"] = false,
+                ["guildRewardAvailable"] = TournamentRewardLeft(eventID, "guild"),
                 ["matchesPlayed"] = t.matchesPlayed,
                 ["winStreak"] = t.winStreak,
                 ["opponentRank"] = opp == null ? 0 : TournamentRank(eventID, opp),
@@ -165,6 +168,7 @@ namespace GameServer
                         ["unitKeys"] = JObject.FromObject(h.unitKeys), ["name"] = h.name,
                     };
                 }
+                side["pets"] = Arr(opp.pets.Values.Where(pet => defenders.Contains(pet.unitID)).Select(pet => PetJson(pet, Store)));
             }
             return answer;
         }
@@ -257,7 +261,7 @@ namespace GameServer
                 Player p = board[i];
                 users.Add(new JObject
                 {
-                    ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["avatarID"] = p.avatarClassID, ["vipPoints"] = 0,
+                    ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["avatarID"] = p.avatarClassID, ["vipPoints"] = p.vipPoints,
                     ["guildName"] = GuildOf(p)?.name ?? string.Empty, ["guildFlagID"] = GuildOf(p)?.flag ?? -1,
                     ["points"] = p.tournament.trophies, ["rank"] = i + 1, ["rankDelta"] = 0, ["index"] = i,
                 });
@@ -292,12 +296,78 @@ namespace GameServer
             return answer;
         }
 
-        // The leaderboards' rewards are handed out after the main phase; none is kept for a player here.
         [Message("tournament.collectPersonalReward")]
-        [Message("tournament.collectGuildReward")]
-        JObject TournamentCollectReward(JObject msg)
+        JObject TournamentCollectPersonalReward(JObject msg)
         {
-            return Fail("no tournament reward to collect");
+            return TournamentCollectReward("personal");
+        }
+
+        [Message("tournament.collectGuildReward")]
+        JObject TournamentCollectGuildReward(JObject msg)
+        {
+            return TournamentCollectReward("guild");
+        }
+
+        // The rank's reward, once the main phase is over; once.
+        JObject TournamentCollectReward(string kind)
+        {
+            var (schedule, _, phase) = Tournament();
+            if (phase != "post")
+            {
+                return Fail("no tournament is over", 1);
+            }
+            string eventID = (string)schedule["scheduleItemID"];
+            var (leaderboardID, reward) = TournamentReward(eventID, kind);
+            if (reward == null)
+            {
+                return Fail("no " + kind + " rank with a reward in " + eventID, 2);
+            }
+            if (TournamentRewardCollected(leaderboardID, kind))
+            {
+                return Fail("the " + kind + " reward of " + eventID + " is already collected", 3);
+            }
+            if (!P.leaderboardCollected.ContainsKey(leaderboardID))
+            {
+                P.leaderboardCollected[leaderboardID] = new List<string>();
+            }
+            P.leaderboardCollected[leaderboardID].Add(kind);
+            var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
+            GiveRewardItem((int)reward["itemID"], 1, itemsAdded, unitsAdded);
+            var answer = WithRewards(Ok(), itemsAdded, unitsAdded);
+            answer["tournamentEvent"] = TournamentState(eventID);
+            return answer;
+        }
+
+        // The linked leaderboard and the reward row of the player's (or his guild's) rank; none before
+        // the event's minimum fights.
+        (string leaderboardID, JToken reward) TournamentReward(string eventID, string kind)
+        {
+            string leaderboardID = Linked((string)ScheduleOf(eventID)?["linkingId"], "LeaderboardEvent").FirstOrDefault();
+            TournamentRecord t = TournamentOf(P, eventID);
+            if (leaderboardID == null || t.matchesPlayed < ((int?)DataSet("TournamentEvent")[eventID]?["minimum_fights"] ?? 1))
+            {
+                return (leaderboardID, null);
+            }
+            int rank = kind == "personal" ? TournamentRank(eventID, P) : TournamentGuildBoard(eventID).FindIndex(x => x.guild.guildID == P.guildID) + 1;
+            JToken reward = rank == 0 ? null : Rows("LeaderboardEventReward").FirstOrDefault(r => (string)r["leaderboardEventID"] == leaderboardID && (string)r["type"] == kind
+                && (int)r["startRank"] <= rank && rank <= (int)r["endRank"]);
+            return (leaderboardID, reward);
+        }
+
+        bool TournamentRewardCollected(string leaderboardID, string kind)
+        {
+            return P.leaderboardCollected.TryGetValue(leaderboardID, out List<string> got) && got.Contains(kind);
+        }
+
+        bool TournamentRewardLeft(string eventID, string kind)
+        {
+            if (PhaseOf(ScheduleOf(eventID)) != "post")
+            {
+                return false;
+            }
+            var (leaderboardID, reward) = TournamentReward(eventID, kind);
+            return reward != null && !TournamentRewardCollected(leaderboardID, kind);
         }
 
         // As the arena's: a hero of the team steals a token of an opposing defender's hero (its

@@ -101,9 +101,13 @@ namespace GameServer
             return Program.ReadJson(Path.Combine(dataDir, file));
         }
 
+        // The server's clock: the real time moved by GAMESERVER_CLOCK_OFFSET seconds (0 when unset), so
+        // that a week's or an event's end can be reached without waiting.
+        public static long ClockOffset = long.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_CLOCK_OFFSET"), out long offset) ? offset : 0;
+
         public static long Now()
         {
-            return DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockOffset;
         }
 
         // A new account takes the next user id. Its start (resources, heroes, keys) comes from
