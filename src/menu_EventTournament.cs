@@ -34,6 +34,7 @@ public partial class menu_EventTournament : EventMenu<TournamentEvent> {
         // A player counts as ranked only after playing at least minimum_fights matches; rank,
         // trophies and the post-phase description all depend on this flag.
         m_Ranked = state.matchesPlayed >= m_Event.minimum_fights;
+        m_showingMainPhase = m_Event.schedule.state == ScheduleState.MainPhase;
 
         float bestMultiplier = 0f;
         string tooltipText = "";

@@ -4,11 +4,12 @@
 // the arena's defence). Tickets (the event's stamina item) are filled up to stamina_max once a UTC day
 // while the main phase runs; a match takes one. A won match brings "tournament event win trophies"
 // plus "tournament event kill trophies" a defeated enemy, a lost one the kills only; a lost attack is a
-// won defence for the defender. A guild's trophies are its members' sum. Once the main phase is over
-// (the post phase), the personal and the guild rank's rewards are those of the LeaderboardEvent that
-// shares the tournament's linking id (gsbindata LeaderboardEventReward, personal and guild rows), for a
-// player who fought the event's minimum_fights; each is collected once (kept with the leaderboard's
-// collected rewards, which the event.* messages read too).
+// won defence for the defender. A guild's trophies are its members' sum. The personal and the guild
+// rank's rewards are those of the LeaderboardEvent that shares the tournament's linking id (gsbindata
+// LeaderboardEventReward, personal and guild rows), for a player who fought the event's minimum_fights;
+// the state's reward flags tell that the rank held earns one, which is collected once the main phase is
+// over (the post phase), once (kept with the leaderboard's collected rewards, which the event.* messages
+// read too).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -360,12 +361,10 @@ namespace GameServer
             return P.leaderboardCollected.TryGetValue(leaderboardID, out List<string> got) && got.Contains(kind);
         }
 
+        // The rank held earns a reward not yet collected (the menu asks for it once the main phase is over,
+        // with the flags it last read).
         bool TournamentRewardLeft(string eventID, string kind)
         {
-            if (PhaseOf(ScheduleOf(eventID)) != "post")
-            {
-                return false;
-            }
             var (leaderboardID, reward) = TournamentReward(eventID, kind);
             return reward != null && !TournamentRewardCollected(leaderboardID, kind);
         }
