@@ -86,4 +86,55 @@ public class PvpTests
             store.Save();
         }
     }
+
+    // A second account attacks the player and loses: a match of this week for both. With the server's clock
+    // moved past the week's end (and the game's clock taken from it, as at a login) the arena opens the ended
+    // week's panel with the player's final rank, and the rank's reward of the data (gsbindata
+    // TournamentWeekReward) is handed out with it, once: the next ask is refused.
+    [Fact]
+    public void An_ended_week_shows_the_players_rank_and_hands_out_its_reward_once()
+    {
+        Assert.True(game.ToVillage());
+        var store = game.Server.Store;
+        int me = BlitzHelper.currentUser.ID;
+        var second = new ServerClient();
+        int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
+        second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
+        long offset = GameServer.PlayerStore.ClockOffset;
+        var placement = DB.PvpDB.s_PlacementMatchkeys.Where(k => !BlitzHelper.currentUser.keys.ContainsKey(k)).ToList();
+        try
+        {
+            second.Send(new JObject { ["cmd"] = "pvp.getOpponents" });
+            int pvpID = (int)second.Send(new JObject { ["cmd"] = "pvp.startMatch", ["oppID"] = me })["pvpID"];
+            Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.matchOver", ["pvpID"] = pvpID, ["oppID"] = me, ["win"] = 0 })["success"]);
+            foreach (int key in placement)
+                BlitzHelper.currentUser.keys[key] = 1;
+            long coins = store.Find(me).currency[2], crowns = store.Find(me).currency[1];
+            int tier = BlitzHelper.currentUser.Stats.pvpTier;
+            GameServer.PlayerStore.ClockOffset += 7 * 24 * 3600;
+            DBTimeHelper.SetLoginTime(GameServer.PlayerStore.Now());
+
+            VillageManager.Instance.ButtonPvp();
+            var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
+            Assert.True(game.RunUntil(() => arena.subMenuTournamentEnd.isActiveAndEnabled, 10));
+            int rank = int.Parse(arena.subMenuTournamentEnd.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "rankNumberText").text);
+            var reward = GSTournamentWeekReward.GetTournamentRewards(tier).First(r => r.rankMin <= rank && rank <= r.rankMax);
+            Assert.Equal(coins + reward.coins, store.Find(me).currency[2]);
+            Assert.Equal(crowns + reward.crowns, store.Find(me).currency[1]);
+            Assert.False((bool)new ServerClient(store.Find(me).sessionID).Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" })["success"]);
+            Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" })["success"]);
+            Assert.False((bool)second.Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" })["success"]);
+        }
+        finally
+        {
+            GameServer.PlayerStore.ClockOffset = offset;
+            DBTimeHelper.SetLoginTime(GameServer.PlayerStore.Now());
+            foreach (int key in placement)
+                BlitzHelper.currentUser.keys.Remove(key);
+            VillageManager.Instance.CloseAllMenus();
+            game.RunUntil(() => false, 1);
+            store.State.players.Remove(other);
+            store.Save();
+        }
+    }
 }
