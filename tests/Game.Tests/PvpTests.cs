@@ -88,9 +88,9 @@ public class PvpTests
     }
 
     // A second account attacks the player and loses: a match of this week for both. With the server's clock
-    // moved past the week's end (and the game's clock taken from it, as at a login) the arena opens the ended
-    // week's panel with the player's final rank, and the rank's reward of the data (gsbindata
-    // TournamentWeekReward) is handed out with it, once: the next ask is refused.
+    // moved past the week's end, the brawl fetched again tells of the ended week and the arena opens its panel
+    // with the player's final rank; the rank's reward of the data (gsbindata TournamentWeekReward) is handed
+    // out with it, once: the next ask is refused.
     [Fact]
     public void An_ended_week_shows_the_players_rank_and_hands_out_its_reward_once()
     {
@@ -112,7 +112,9 @@ public class PvpTests
             long coins = store.Find(me).currency[2], crowns = store.Find(me).currency[1];
             int tier = BlitzHelper.currentUser.Stats.pvpTier;
             GameServer.PlayerStore.ClockOffset += 7 * 24 * 3600;
-            DBTimeHelper.SetLoginTime(GameServer.PlayerStore.Now());
+            bool fetched = false;
+            BrawlManager.Instance.GetBrawl(brawl => fetched = true, null, true);
+            Assert.True(game.RunUntil(() => fetched && BrawlManager.Instance.AreBrawlRewardsReady(), 10));
 
             VillageManager.Instance.ButtonPvp();
             var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
@@ -128,11 +130,11 @@ public class PvpTests
         finally
         {
             GameServer.PlayerStore.ClockOffset = offset;
-            DBTimeHelper.SetLoginTime(GameServer.PlayerStore.Now());
             foreach (int key in placement)
                 BlitzHelper.currentUser.keys.Remove(key);
             VillageManager.Instance.CloseAllMenus();
             game.RunUntil(() => false, 1);
+            BrawlManager.Instance.ClearCachedOpponent();
             store.State.players.Remove(other);
             store.Save();
         }
