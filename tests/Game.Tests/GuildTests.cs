@@ -35,7 +35,7 @@ public class GuildTests
         Assert.True(game.RunUntil(() => Open<menu_GuildGods>() != null, 10));
         Frames(1);
         Open<menu_GuildGods>().ChooseTitanClick(295);
-        Frames(6); // past GuildManager's 5 s reuse of the village's guild info
+        Frames(9); // past GuildManager's 5 s reuse of the guild info that the hub may ask for as the titans' menu closes
         hub.GuildCreateClick();
         Assert.True(game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20));
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[leader.guildID];
