@@ -7,8 +7,13 @@
 // trophies; the world ranking is every account. Each account keeps its trophies of each week it fought in
 // (attacking or defending); once such a week is over, pvp.getEndedBrawl reports it once: its league as it
 // stood at the week's end, the player's final rank, and the rank's reward (gsbindata TournamentWeekReward:
-// an item, coins, crowns), handed out with it. No season is in the data (BigTournamentWeekReward is empty),
-// so no season ends.
+// an item, coins, crowns), handed out with it. The seasons are data/server/pvp.json's (ID, StartWeek,
+// WeeksPerSeason: its weeks, the last of them the big brawl); an account stands in a season it fought in,
+// ranked among those who did by its trophies at the season's end (so far, while it runs). The brawl carries
+// the season running, or first the earliest ended one the player fought in and has not collected, whose
+// rank is then final (isRanked); pvp.getEndedBrawl tells of that one too, and pvp.claimBigBrawlRewards
+// hands out its rank's reward once (gsbindata BigTournamentWeekReward: the season's first row, in the
+// data's order, whose rankMin is at least the rank or is 0, as the game reads it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,6 +40,7 @@ namespace GameServer
     public partial class Player
     {
         public List<PvpWeekRecord> pvpWeeks = new List<PvpWeekRecord>();
+        public List<int> pvpSeasonsCollected = new List<int>();
         public int pvpTrophies;
         public List<int> pvpDefenders = new List<int>();
         public int pvpDailyKills;
@@ -93,19 +99,36 @@ namespace GameServer
                 ["secondsUntilEnd"] = (week + 1) * PvpWeek - PlayerStore.Now(),
                 ["users"] = users,
             };
+            JObject season = EndedSeason(P) ?? Seasons().FirstOrDefault(s => (long)s["StartWeek"] <= week && week < SeasonEnd(s));
+            if (season != null)
+            {
+                answer["brawl"]["season"] = SeasonJson(season, P);
+            }
             answer["hasEndedBrawl"] = EndedWeek(P) != null;
             answer["pvpTier"] = tier;
             return answer;
         }
 
-        // The player's earliest ended week not yet reported, with its rewards: given once.
+        // The player's earliest ended week not yet reported, with its rewards: given once; and the earliest
+        // ended season whose rewards are not yet collected.
         [Message("pvp.getEndedBrawl")]
         JObject PvpGetEndedBrawl(JObject msg)
         {
             PvpWeekRecord ended = EndedWeek(P);
+            JObject season = EndedSeason(P);
+            if (ended == null && season == null)
+            {
+                return Fail("no ended week's or season's rewards left for this player");
+            }
+            var answer = Ok();
+            answer["week"] = PlayerStore.Now() / PvpWeek;
+            if (season != null)
+            {
+                answer["season"] = SeasonJson(season, P);
+            }
             if (ended == null)
             {
-                return Fail("no ended week's rewards left for this player");
+                return answer;
             }
             long week = ended.week;
             int tier = PvpTier(ended.trophies);
@@ -122,8 +145,6 @@ namespace GameServer
                 GiveCurrency(2, (int?)reward["coins"] ?? 0, curAdded);
                 GiveCurrency(1, (int?)reward["crowns"] ?? 0, curAdded);
             }
-            var answer = Ok();
-            answer["week"] = PlayerStore.Now() / PvpWeek;
             answer["endedBrawl"] = new JObject
             {
                 ["tier"] = tier,
@@ -133,6 +154,7 @@ namespace GameServer
                 ["secondsUntilEnd"] = 0,
                 ["users"] = users,
             };
+            answer["rank_info"] = new JObject { ["points"] = ended.trophies, ["rank"] = rank, ["isRanked"] = true, ["collected"] = false };
             answer["curAdded"] = curAdded;
             answer["itemsAdded"] = ItemsAdded(itemsAdded);
             answer["currency"] = JObject.FromObject(P.currency);
@@ -145,7 +167,8 @@ namespace GameServer
             int min = Math.Max(0, (int?)msg["minRank"] ?? 0);
             int max = (int?)msg["maxRank"] ?? 100;
             var rows = Arr();
-            foreach (JObject user in RankedUsers(Store.Players))
+            JObject season = Seasons().FirstOrDefault(s => (int)s["ID"] == ((int?)msg["seasonID"] ?? 0) && SeasonEnd(s) <= PlayerStore.Now() / PvpWeek);
+            foreach (JObject user in season != null ? SeasonUsers(season) : RankedUsers(Store.Players))
             {
                 int rank = (int)user["rank"];
                 if (rank > min && rank <= Math.Max(max, min + 1))
@@ -161,7 +184,26 @@ namespace GameServer
         [Message("pvp.claimBigBrawlRewards")]
         JObject PvpClaimSeasonRewards(JObject msg)
         {
-            return Fail("no season in the data (BigTournamentWeekReward is empty): no season has ended for this player");
+            JObject season = EndedSeason(P);
+            if (season == null)
+            {
+                return Fail("no ended season's rewards left for this player");
+            }
+            int id = (int)season["ID"];
+            int rank = (int)SeasonUsers(season).First(u => (int)u["userID"] == P.userID)["rank"];
+            P.pvpSeasonsCollected.Add(id);
+            var itemsAdded = new Dictionary<int, int>();
+            var curAdded = Arr();
+            JToken reward = Rows("BigTournamentWeekReward").FirstOrDefault(r => (int)r["seasonID"] == id && (rank <= (int)r["rankMin"] || (int)r["rankMin"] == 0));
+            if (reward != null)
+            {
+                GiveItem((int)reward["itemID"], 1, curAdded, itemsAdded);
+            }
+            var answer = Ok();
+            answer["curAdded"] = curAdded;
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
         }
 
         // The opponent offered stays until a refresh or a match; none when no other account has heroes.
@@ -481,6 +523,54 @@ namespace GameServer
         {
             long now = PlayerStore.Now() / PvpWeek;
             return p.pvpWeeks.Where(w => w.week < now && !w.collected && PvpTier(w.trophies) > 0).OrderBy(w => w.week).FirstOrDefault();
+        }
+
+        // The seasons of data/server/pvp.json.
+        List<JObject> Seasons()
+        {
+            return ((Store.ReadData("server/pvp.json") as JObject)?["seasons"] as JArray ?? Arr()).Cast<JObject>().ToList();
+        }
+
+        // The week after the season's last.
+        static long SeasonEnd(JObject season)
+        {
+            return (long)season["StartWeek"] + (long)season["WeeksPerSeason"];
+        }
+
+        static bool FoughtIn(Player p, JObject season)
+        {
+            return p.pvpWeeks.Any(w => w.week >= (long)season["StartWeek"] && w.week < SeasonEnd(season));
+        }
+
+        // The earliest season over that the account fought in and has not collected.
+        JObject EndedSeason(Player p)
+        {
+            long now = PlayerStore.Now() / PvpWeek;
+            return Seasons().Where(s => SeasonEnd(s) <= now && FoughtIn(p, s) && !p.pvpSeasonsCollected.Contains((int)s["ID"]))
+                .OrderBy(s => (long)s["StartWeek"]).FirstOrDefault();
+        }
+
+        // Those who fought in the season, by their trophies at its end (at this week's, while it runs).
+        JArray SeasonUsers(JObject season)
+        {
+            long week = Math.Min(SeasonEnd(season) - 1, PlayerStore.Now() / PvpWeek);
+            return RankedUsers(Store.Players.Where(p => FoughtIn(p, season)), p => TrophiesAtWeekEnd(p, week));
+        }
+
+        // The season as the game reads it, with the player's standing in it: final once it is over.
+        JObject SeasonJson(JObject season, Player p)
+        {
+            var json = new JObject { ["ID"] = season["ID"], ["StartWeek"] = season["StartWeek"], ["WeeksPerSeason"] = season["WeeksPerSeason"] };
+            JToken me = FoughtIn(p, season) ? SeasonUsers(season).First(u => (int)u["userID"] == p.userID) : null;
+            if (me != null)
+            {
+                json["RankInfo"] = new JObject
+                {
+                    ["points"] = me["trophies"], ["rank"] = me["rank"],
+                    ["isRanked"] = SeasonEnd(season) <= PlayerStore.Now() / PvpWeek, ["collected"] = p.pvpSeasonsCollected.Contains((int)season["ID"]),
+                };
+            }
+            return json;
         }
 
         // The trophies at a week's end: after the last match up to then, else before the next one.

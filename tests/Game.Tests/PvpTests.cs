@@ -140,4 +140,44 @@ public class PvpTests
             store.Save();
         }
     }
+
+    // Two accounts fight a match in the season that runs now (data/server/pvp.json); past its last week, the
+    // brawl carries it with each one's final rank, and the season's claim hands out that rank's reward of the
+    // data (BigTournamentWeekReward, as the game's season screen reads it) once: the next claim is refused.
+    [Fact]
+    public void An_ended_season_hands_out_its_ranks_reward_once()
+    {
+        Assert.True(game.ToVillage());
+        var store = game.Server.Store;
+        ServerClient first = new ServerClient(), second = new ServerClient();
+        int one = (int)first.Send(new JObject { ["cmd"] = "user.create" })["userID"];
+        int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
+        first.Send(new JObject { ["cmd"] = "user.login", ["userID"] = one, ["pass"] = store.Find(one).pass });
+        second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
+        long offset = GameServer.PlayerStore.ClockOffset;
+        try
+        {
+            int pvpID = (int)second.Send(new JObject { ["cmd"] = "pvp.startMatch", ["oppID"] = one })["pvpID"];
+            Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.matchOver", ["pvpID"] = pvpID, ["oppID"] = one, ["win"] = 1 })["success"]);
+            var season = (JObject)first.Send(new JObject { ["cmd"] = "pvp.getBrawl" })["brawl"]["season"];
+            Assert.False((bool)season["RankInfo"]["isRanked"]);
+            long end = ((long)season["StartWeek"] + (long)season["WeeksPerSeason"]) * 7 * 24 * 3600;
+            GameServer.PlayerStore.ClockOffset += end - GameServer.PlayerStore.Now() + 60;
+
+            var rankInfo = first.Send(new JObject { ["cmd"] = "pvp.getBrawl" })["brawl"]["season"]["RankInfo"];
+            Assert.True((bool)rankInfo["isRanked"]);
+            int item = GSBigTournamentWeekReward.GetRewardsForSeason((int)season["ID"]).GetRewardIDForRank((int)rankInfo["rank"]);
+            int held = store.Find(one).items.TryGetValue(item, out int n) ? n : 0;
+            Assert.True((bool)first.Send(new JObject { ["cmd"] = "pvp.claimBigBrawlRewards" })["success"]);
+            Assert.Equal(held + 1, store.Find(one).items[item]);
+            Assert.False((bool)first.Send(new JObject { ["cmd"] = "pvp.claimBigBrawlRewards" })["success"]);
+        }
+        finally
+        {
+            GameServer.PlayerStore.ClockOffset = offset;
+            store.State.players.Remove(one);
+            store.State.players.Remove(other);
+            store.Save();
+        }
+    }
 }
