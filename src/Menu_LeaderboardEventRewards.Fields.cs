@@ -7,9 +7,9 @@ using UnityEngine.UI;
 // scene or prefab fills, and the state the class keeps between calls.
 public partial class Menu_LeaderboardEventRewards
 {
-	private static readonly string GUILD_STATE;
+	private static readonly string GUILD_STATE = "guild";
 
-	private static readonly string PERSONAL_STATE;
+	private static readonly string PERSONAL_STATE = "personal";
 
 	[SerializeField]
 	private Transform m_ActiveTabParent;
