@@ -4,16 +4,17 @@
 // trophies first. A match's end moves the trophies of both sides by their difference (gsbindata
 // Properties "pvp trophy k factor" and "pvp trophy rating scale", as a rating) and logs it for both.
 // The week's brawl is the accounts of the player's league (bindata/PvpDB tiers by trophies), ranked by
-// trophies; the world ranking is every account. Each account keeps its trophies of each week it fought in
-// (attacking or defending); once such a week is over, pvp.getEndedBrawl reports it once: its league as it
-// stood at the week's end, the player's final rank, and the rank's reward (gsbindata TournamentWeekReward:
-// an item, coins, crowns), handed out with it. The seasons are data/server/pvp.json's (ID, StartWeek,
-// WeeksPerSeason: its weeks, the last of them the big brawl); an account stands in a season it fought in,
-// ranked among those who did by its trophies at the season's end (so far, while it runs). The brawl carries
-// the season running, or first the earliest ended one the player fought in and has not collected, whose
-// rank is then final (isRanked); pvp.getEndedBrawl tells of that one too, and pvp.claimBigBrawlRewards
-// hands out its rank's reward once (gsbindata BigTournamentWeekReward: the season's first row, in the
-// data's order, whose rankMin is at least the rank or is 0, as the game reads it).
+// trophies; the world ranking is every account (an ended season's: those who stood in it). Each account
+// keeps its trophies of each week it fought in (attacking or defending); once such a week is over,
+// pvp.getEndedBrawl reports it once: its league as it stood at the week's end, the player's final rank,
+// and the rank's reward (gsbindata TournamentWeekReward: an item, coins, crowns), handed out with it.
+// The seasons are data/server/pvp.json's (ID, StartWeek, WeeksPerSeason: its weeks, the last of them
+// the big brawl); an account stands in a season it fought in, ranked among those who did by its trophies
+// at the season's end (so far, while it runs). The brawl carries the season running, or first the
+// earliest ended one the player fought in and has not collected, whose rank is then final (isRanked);
+// pvp.getEndedBrawl tells of that one too, and pvp.claimBigBrawlRewards hands out its rank's reward once
+// (gsbindata BigTournamentWeekReward: the season's first row, in the data's order, whose rankMin is at
+// least the rank or is 0, as the game reads it).
 using System;
 using System.Collections.Generic;
 using System.Linq;
