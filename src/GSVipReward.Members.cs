@@ -37,9 +37,11 @@ public partial class GSVipReward
 		}
 	}
 
+	// The tier whose row of the VIP track (VipTierWidget: the tier to the next) holds the reward: a tier's
+	// reward ends the row of the tier below it; null for the row below the first tier.
 	public GSVipTier GetTier()
 	{
-		return IsTierReward ? GSVipTier.GetTierForPoints(RequiredPoints) : null;
+		return GSVipTier.GetTierForPoints(RequiredPoints - 1);
 	}
 
 	public string GetAboveProgressBarText()

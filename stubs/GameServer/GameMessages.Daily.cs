@@ -132,7 +132,7 @@ namespace GameServer
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
             var curAdded = new JArray();
-            if (!GiveRewardItem((int?)row["itemID"] ?? 0, 1, itemsAdded, unitsAdded, curAdded))
+            if (!GiveRewardItem((int?)row["itemID"] ?? 0, 1, itemsAdded, unitsAdded, curAdded, vipDaily: true))
             {
                 return Fail("daily reward " + dailyRewardID + " day " + day + " has no item to give");
             }
@@ -197,8 +197,9 @@ namespace GameServer
 
         // An item as a reward: a currency item (gsbindata/Item category 10) gives its currency amount
         // (its gsbindata/ItemAttributes row: val1 the currency, val2 the amount), a pack its recipe's
-        // results, a hero item the hero, any other the item.
-        bool GiveRewardItem(int itemID, int count, Dictionary<int, int> itemsAdded, JObject unitsAdded, JArray curAdded)
+        // results, a hero item the hero, any other the item. The daily login's coins and crowns (vipDaily) come
+        // times the player's VIP benefit DailyLoginCoins / DailyLoginCrowns (its floatVariable), as the day shows it.
+        bool GiveRewardItem(int itemID, int count, Dictionary<int, int> itemsAdded, JObject unitsAdded, JArray curAdded, bool vipDaily = false)
         {
             JToken item = (Store.ReadData(Bundles + "gsbindata/Item.json") as JObject)?[itemID.ToString()];
             if (item == null || count < 1)
@@ -212,6 +213,8 @@ namespace GameServer
                     .Properties().Select(a => a.Value).FirstOrDefault(a => (int?)a["item_id"] == itemID);
                 int type = (int?)attributes?["val1"] ?? 0;
                 int amount = ((int?)attributes?["val2"] ?? 0) * count;
+                float times = vipDaily && (type == 1 || type == 2) ? (float?)VipBenefitOf(type == 2 ? "DailyLoginCoins" : "DailyLoginCrowns")?["floatVariable"] ?? 0 : 0;
+                amount = times > 0 ? (int)(amount * times) : amount;
                 if (!IsCurrency(type) || amount <= 0)
                 {
                     return false;

@@ -562,7 +562,7 @@ namespace GameServer
         }
 
         // ================= the tower =================
-        // A month's climb: the floors of TowerFloor by index, from the first each month. A lost
+        // A month's climb: the floors of TowerFloor by index, from the first each month (or the VIP tier's skip). A lost
         // battle is a strike: strikes run off one per "tower strike decay period" (Properties), kept
         // as the time they are all gone; crowns ("tower strike crowns to skip cooldown") clear them.
 
@@ -590,13 +590,19 @@ namespace GameServer
             {
                 ["monthID"] = t.monthID,
                 ["floorIndex"] = t.floorIndex,
-                // No skipping ahead: the kept player climbs from the floor reached.
-                ["skipToFloorIndex"] = t.floorIndex,
+                ["skipToFloorIndex"] = TowerSkipFloor(t),
                 ["firstDayTs"] = first.ToUnixTimeSeconds(),
                 ["endTS"] = first.AddMonths(1).ToUnixTimeSeconds(),
                 ["strikeCooldownTS"] = t.strikeCooldownTS,
                 ["locked"] = false,
             };
+        }
+
+        // The floor the player may skip to: the tier's VIP benefit MaxTowerFloorSkipCount (its intVariable, the
+        // floors skipped from the first) while he is below it; else the floor reached (no skip).
+        int TowerSkipFloor(TowerRecord t)
+        {
+            return Math.Max(t.floorIndex, (int?)VipBenefitOf("MaxTowerFloorSkipCount")?["intVariable"] ?? 0);
         }
 
         JObject WithTowerInfo(JObject answer)
@@ -631,7 +637,7 @@ namespace GameServer
             {
                 return Fail("month " + msg["monthID"] + " is over");
             }
-            if (floor != t.floorIndex || TowerFloor(floor) == null)
+            if ((floor != t.floorIndex && floor != TowerSkipFloor(t)) || TowerFloor(floor) == null)
             {
                 return Fail("tower floor " + (floor + 1) + " is not the next");
             }

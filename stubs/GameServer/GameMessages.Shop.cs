@@ -2,7 +2,7 @@
 // purchases (granted only for a receipt that the billing stand-in issued), the feature shops and their
 // refreshes, coins bought with crowns, and VIP points and rewards. Everything is computed from the
 // request, the kept player and the game data that the game reads (gsbindata StoreItems, IAP,
-// IAPDataAndroid, Shop, ShopSlot, ShopItem, ItemMultipurpose, VipTier, VipReward, GiftPackage,
+// IAPDataAndroid, Shop, ShopSlot, ShopItem, ItemMultipurpose, VipTier, VipReward, VipBenefit, GiftPackage,
 // Properties; bindata CraftingDB_Requirements).
 using System;
 using System.Collections.Generic;
@@ -419,6 +419,17 @@ namespace GameServer
         int VipLevel(int points)
         {
             return ShopData("VipTier").Properties().Count(p => points >= ((int?)p.Value["requiredPoints"] ?? 0));
+        }
+
+        // The player's VIP benefit of a type (gsbindata VipBenefit "benefit"): the row of the highest VipTier his
+        // points reach, as GSVipBenefit.GetHighestBenefitOfType picks it; null below its first tier.
+        JToken VipBenefitOf(string type)
+        {
+            JObject tiers = ShopData("VipTier");
+            return ShopData("VipBenefit").Properties().Select(p => p.Value)
+                .Where(b => (string)b["benefit"] == type && tiers[(string)b["vipTierID"] ?? string.Empty] != null)
+                .Select(b => (row: b, points: (int?)tiers[(string)b["vipTierID"]]["requiredPoints"] ?? 0))
+                .Where(b => P.vipPoints >= b.points).OrderBy(b => b.points).Select(b => b.row).LastOrDefault();
         }
 
         JObject VipData()

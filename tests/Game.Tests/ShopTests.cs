@@ -142,4 +142,37 @@ public class ShopTests
         Assert.Equal(Player.currency[1], BlitzHelper.currentUser.currency[1]);
         Assert.Equal(Player.featureShops["tower_shop"].slots.Select(x => x.shopItemID), Enumerable.Range(0, shop.TotalSlots).Select(i => shop.GetSlot(i).ShopItemID));
     }
+
+    // A reached VIP tier's reward (VipReward: its multipurpose items) is collected once through VipManager; a
+    // second collect of it and an unreached tier's are refused by the manager's own check (nothing sent) and by
+    // the server.
+    [Fact]
+    public void A_reached_vip_tier_s_reward_is_collected_once()
+    {
+        Assert.True(game.ToVillage());
+        VipManager vip = Singleton<VipManager>.Instance;
+        ServerObjects.ServerObj_Response answer = null;
+        ServerManager.Instance.SendMSG_GiveVipPoints(50 - vip.VipPoints, r => answer = r);
+        Assert.True(game.RunUntil(() => answer != null && vip.VipPoints == 50, 10));
+        int exp = ServerItems(5001);
+
+        answer = null;
+        vip.CollectReward("vip_tier_1", r => answer = r);
+        Assert.True(game.RunUntil(() => answer != null, 10));
+        Assert.True(answer.success);
+        Assert.Equal(exp + 5, ServerItems(5001));
+        Assert.Equal(exp + 5, BlitzHelper.currentUser.items[5001]);
+        Assert.True(vip.IsRewardCollected("vip_tier_1"));
+
+        foreach (string id in new[] { "vip_tier_1", "vip_tier_2" })
+        {
+            answer = new ServerObjects.ServerObj_Response();
+            vip.CollectReward(id, r => answer = r);
+            Assert.Null(answer);
+            var refused = new ServerClient(Player.sessionID).Send(new Newtonsoft.Json.Linq.JObject { ["cmd"] = "vip.collectReward", ["rewardID"] = id });
+            Assert.False((bool)refused["success"]);
+        }
+        Assert.Equal(exp + 5, ServerItems(5001));
+        Assert.Equal(new[] { "vip_tier_1" }, Player.vipCollectedRewards);
+    }
 }
