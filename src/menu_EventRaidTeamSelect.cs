@@ -653,11 +653,10 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private void UpdateUserTeam(GSRaidEventPhase.TitanPhase phase)
 	{
-		// The array is sized by the number of phase entries in m_SelectedUserHeroes, not by the
-		// slot count of this phase's list, so the loop reads one slot per non-Invalid phase. Every
-		// slot read must hold a character; callers only reach this when TeamIsFull(phase) is true.
-		int[] array = new int[this.m_SelectedUserHeroes.Count];
+		// One unit a slot of this phase's list. Every slot read must hold a character; callers only
+		// reach this when TeamIsFull(phase) is true.
 		List<listItem_SelectedRaidEventHero> list = this.m_SelectedUserHeroes[phase];
+		int[] array = new int[list.Count];
 		for (int i = 0; i < array.Length; i++)
 		{
 			array[i] = list[i].Character.unitID;

@@ -3,7 +3,9 @@
 // LeaderboardEventReward, DiceEvent, RaidEvent, RaidEventPhase, BountyEvent, ExpEvent ...),
 // the players' progress in them (the bounties' kills), the leaderboards over the kept accounts and
 // their guilds, the dice, the raid teams of a guild and the raid's battles (a ticket each, the titan's
-// damage kept), and the personal events (GSPersonalEvent) that a player's own deeds start.
+// damage kept; the guild's boost from the rage potions, the team skips of data/server/raid.json, the
+// tickets given back at the daily reset), the arena challenge's item for PvP kills, and the personal
+// events (GSPersonalEvent) that a player's own deeds start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,12 +39,30 @@ namespace GameServer
         public Dictionary<string, List<string>> bountyCollected = new Dictionary<string, List<string>>();
         // The raid whose battle the player has under way (battle.battleStart of a titan phase's battle).
         public string raidBattle;
+        // Raid event id -> the team skips of the day and the mate whose team the player fights beside.
+        public Dictionary<string, RaidSkipRecord> raidSkips = new Dictionary<string, RaidSkipRecord>();
+    }
+
+    public class RaidSkipRecord
+    {
+        public int used;
+        public long resetTS;
+        public int teamUserID;
+    }
+
+    // A raid's boost (RaidEventBoostData): its level and when it was last raised.
+    public class RaidBoostRecord
+    {
+        public int level;
+        public long lastLevelTS;
     }
 
     public partial class ServerState
     {
         // Raid votes: event id, phase, voter, voted-for user, vote.
         public List<JObject> raidVotes = new List<JObject>();
+        // "raid id/guild id" (a player without a guild: "raid id/u user id") -> the guild's boost.
+        public Dictionary<string, RaidBoostRecord> raidBoosts = new Dictionary<string, RaidBoostRecord>();
     }
 
     public partial class GameMessages
@@ -119,8 +139,10 @@ namespace GameServer
         }
 
         // The player's progress as ProgressionEventProgress reads it: the shared progress is what all
-        // the kept accounts made together; the daily actions start again at UTC midnight.
-        JObject ProgressJson(string eventID)
+        // the kept accounts made together; the daily actions start again at UTC midnight, and an event
+        // whose actions are an item (the raid's tickets, dailyActionItemID) has it back up to its
+        // maxDailyActions then.
+        JObject ProgressJson(string eventID, Dictionary<int, int> itemsAdded = null)
         {
             JToken data = DataSet("ProgressionEvent")[eventID];
             EventProgressRecord rec = ProgressOf(P, eventID);
@@ -129,6 +151,12 @@ namespace GameServer
             {
                 rec.actionsUsed = 0;
                 rec.actionsResetTS = (now / Day + 1) * Day;
+                int ticket = (int?)data?["dailyActionItemID"] ?? 0;
+                int have = P.items.TryGetValue(ticket, out int n) ? n : 0;
+                if (ticket > 0 && have < ((int?)data["maxDailyActions"] ?? 0))
+                {
+                    ChangeItem(ticket, (int)data["maxDailyActions"] - have, itemsAdded ?? new Dictionary<int, int>());
+                }
             }
             return new JObject
             {
@@ -160,6 +188,8 @@ namespace GameServer
             }
             answer["allProgressionEventProgress"] = all;
             answer["allBountyEventProgress"] = BountyProgress(Rows("BountyEvent").Select(b => (string)b["id"]));
+            // The tickets given back at the day's reset.
+            answer["userData"]["items"] = JObject.FromObject(p.items);
         }
 
         [Message("event.getProgressForEvent")]
@@ -170,8 +200,10 @@ namespace GameServer
             {
                 return Fail("no progression event " + (string)msg["eventID"]);
             }
+            var itemsAdded = new Dictionary<int, int>();
             var answer = Ok();
-            answer["progressionEventProgress"] = ProgressJson(eventID);
+            answer["progressionEventProgress"] = ProgressJson(eventID, itemsAdded);
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
             return answer;
         }
 
@@ -710,12 +742,62 @@ namespace GameServer
             return other.userID == P.userID || (P.guildID != 0 && other.guildID == P.guildID);
         }
 
-        // The guild mate whose team for the titan's phase the player fights beside: the first (by user id)
-        // with heroes in it.
-        Player NextRaidTeamOwner(string raidID, string phase)
+        // The guild mates with heroes in their team for the titan's phase, by user id.
+        List<Player> RaidTeamOwners(string raidID, string phase)
         {
             return Store.Players.Where(p => p.userID != P.userID && SameGuild(p) && p.raidTeams.TryGetValue(raidID, out var t)
-                && t.TryGetValue(phase, out int[] team) && team.Any(p.units.ContainsKey)).OrderBy(p => p.userID).FirstOrDefault();
+                && t.TryGetValue(phase, out int[] team) && team.Any(p.units.ContainsKey)).OrderBy(p => p.userID).ToList();
+        }
+
+        // The guild mate whose team for the titan's phase the player fights beside: the one his last team
+        // skip moved to, else the first (by user id).
+        Player NextRaidTeamOwner(string raidID, string phase)
+        {
+            List<Player> owners = RaidTeamOwners(raidID, phase);
+            return owners.FirstOrDefault(p => p.userID == RaidSkips(raidID).teamUserID) ?? owners.FirstOrDefault();
+        }
+
+        // The day's team skips (data/server/raid.json's teamSkips: perDay, coinCost), counted again from
+        // UTC midnight.
+        JObject TeamSkipRules => (Store.ReadData("server/raid.json") as JObject)?["teamSkips"] as JObject ?? new JObject();
+
+        RaidSkipRecord RaidSkips(string raidID)
+        {
+            if (!P.raidSkips.TryGetValue(raidID, out RaidSkipRecord rec))
+            {
+                P.raidSkips[raidID] = rec = new RaidSkipRecord();
+            }
+            long now = PlayerStore.Now();
+            if (rec.resetTS <= now)
+            {
+                rec.used = 0;
+                rec.resetTS = (now / Day + 1) * Day;
+            }
+            return rec;
+        }
+
+        // ---- the raid's boost: kept for the player's guild; its level falls one step each decayPeriod of
+        // the level's tier (gsbindata/RaidEventBoostTier), as RaidEventBoostData reads it.
+
+        string RaidBoostKey(string raidID) => raidID + "/" + (P.guildID != 0 ? P.guildID.ToString() : "u" + P.userID);
+
+        RaidBoostRecord RaidBoost(string raidID)
+        {
+            RaidBoostRecord boost = Store.State.raidBoosts.TryGetValue(RaidBoostKey(raidID), out RaidBoostRecord kept) ? kept : new RaidBoostRecord();
+            var tiers = Rows("RaidEventBoostTier").Where(t => (string)t["eventID"] == raidID).ToList();
+            long now = PlayerStore.Now();
+            while (boost.level > 0)
+            {
+                JToken tier = tiers.FirstOrDefault(t => (int)t["minLevel"] <= boost.level && boost.level <= (int)t["maxLevel"]);
+                long next = boost.lastLevelTS + ((long?)tier?["decayPeriod"] ?? 0);
+                if (tier == null || next > now)
+                {
+                    break;
+                }
+                boost.level--;
+                boost.lastLevelTS = next;
+            }
+            return boost;
         }
 
         // The raid whose current titan phase is fought in this battle (RaidEventPhase's battleID), while
@@ -770,8 +852,11 @@ namespace GameServer
                 }
                 foreach (var kv in byPhase)
                 {
-                    var phaseTeams = teams[kv.Key] as JObject ?? new JObject();
-                    teams[kv.Key] = phaseTeams;
+                    // A phase's object is set once: set again, the kept one would be a copy.
+                    if (!(teams[kv.Key] is JObject phaseTeams))
+                    {
+                        teams[kv.Key] = phaseTeams = new JObject();
+                    }
                     phaseTeams[p.userID.ToString()] = new JArray(kv.Value.Where(p.units.ContainsKey).Select(u => new JObject
                     {
                         ["userID"] = p.userID,
@@ -790,8 +875,10 @@ namespace GameServer
             int slots = (int?)DataSet("RaidEvent")[raidID]?["UserDonatedHeroes"] ?? 0;
             foreach (string titanPhase in TitanPhases.Skip(1))
             {
-                var phaseTeams = teams[titanPhase] as JObject ?? new JObject();
-                teams[titanPhase] = phaseTeams;
+                if (!(teams[titanPhase] is JObject phaseTeams))
+                {
+                    teams[titanPhase] = phaseTeams = new JObject();
+                }
                 var mine = phaseTeams[P.userID.ToString()] as JArray ?? new JArray();
                 while (mine.Count < slots)
                 {
@@ -807,12 +894,12 @@ namespace GameServer
                 ["eventID"] = raidID,
                 ["personalRank"] = (int)Ranking(board, "personal")["rank"],
                 ["guildRank"] = (int)Ranking(board, "guild")["rank"],
-                ["boost"] = new JObject { ["eventID"] = raidID, ["currentLevel"] = 0, ["lastLevelTSAsUnixTimestamp"] = 0 },
+                ["boost"] = new JObject { ["eventID"] = raidID, ["currentLevel"] = RaidBoost(raidID).level, ["lastLevelTSAsUnixTimestamp"] = RaidBoost(raidID).lastLevelTS },
                 ["teams"] = teams,
                 ["votes"] = new JArray(Store.State.raidVotes.Where(v => (string)v["eventID"] == raidID)),
                 ["nextTeamUserID"] = next,
-                ["teamSkipsLeft"] = 0,
-                ["teamSkipCost"] = 0,
+                ["teamSkipsLeft"] = Math.Max(0, ((int?)TeamSkipRules["perDay"] ?? 0) - RaidSkips(raidID).used),
+                ["teamSkipCost"] = (int?)TeamSkipRules["coinCost"] ?? 0,
             };
         }
 
@@ -889,17 +976,90 @@ namespace GameServer
             return RaidAnswer(raidID);
         }
 
-        // The raid's data has no boost tiers or team skips: neither can be used.
+        // A rage potion (an item of category 28) raises the guild's boost by its val0 levels, up to the
+        // raid's highest tier; the potion is spent.
         [Message("raidevent.useBoostItem")]
         JObject UseRaidBoostItem(JObject msg)
         {
-            return Fail("raid " + (string)msg["eventID"] + " has no boost tiers");
+            string raidID = (string)msg["eventID"];
+            int itemID = (int)msg["itemID"];
+            JToken item = DataSet("Item")[itemID.ToString()];
+            int max = Rows("RaidEventBoostTier").Where(t => (string)t["eventID"] == raidID).Select(t => (int)t["maxLevel"]).DefaultIfEmpty(0).Max();
+            if (raidID == null || DataSet("RaidEvent")[raidID] == null || PhaseOf(ScheduleOf(raidID)) != "main")
+            {
+                return Fail("no running raid event " + raidID);
+            }
+            if ((int?)item?["category"] != 28 || !P.items.TryGetValue(itemID, out int have) || have < 1)
+            {
+                return Fail("no rage potion " + itemID);
+            }
+            RaidBoostRecord boost = RaidBoost(raidID);
+            if (boost.level >= max)
+            {
+                return Fail("the raid's boost is at its highest level");
+            }
+            var itemsAdded = new Dictionary<int, int>();
+            ChangeItem(itemID, -1, itemsAdded);
+            boost.level = Math.Min(max, boost.level + Math.Max(1, (int)item["val0"]));
+            boost.lastLevelTS = PlayerStore.Now();
+            Store.State.raidBoosts[RaidBoostKey(raidID)] = boost;
+            JObject answer = RaidAnswer(raidID);
+            answer["itemsAdded"] = ItemsAdded(itemsAdded);
+            return answer;
         }
 
+        // A team skip moves the player to the next guild mate's team for the phase (after the last, the
+        // first again), spending one of the day's skips and its coins.
         [Message("raidevent.skipTeam")]
         JObject SkipRaidTeam(JObject msg)
         {
-            return Fail("no team skips left");
+            string raidID = (string)msg["eventID"];
+            if (raidID == null || DataSet("RaidEvent")[raidID] == null)
+            {
+                return Fail("no raid event " + raidID);
+            }
+            RaidSkipRecord skips = RaidSkips(raidID);
+            int cost = (int?)TeamSkipRules["coinCost"] ?? 0;
+            List<Player> owners = RaidTeamOwners(raidID, (string)msg["phase"] ?? TitanPhase(raidID));
+            Player current = NextRaidTeamOwner(raidID, (string)msg["phase"] ?? TitanPhase(raidID));
+            if (skips.used >= ((int?)TeamSkipRules["perDay"] ?? 0))
+            {
+                return Fail("no team skips left");
+            }
+            if (owners.Count < 2)
+            {
+                return Fail("no other guild mate's team to skip to");
+            }
+            const int Coins = 2;
+            long coins = P.currency.TryGetValue(Coins, out long c) ? c : 0;
+            if (coins < cost)
+            {
+                return Fail("not enough coins for a team skip: " + coins + " of " + cost);
+            }
+            P.currency[Coins] = coins - cost;
+            skips.used++;
+            skips.teamUserID = (owners.FirstOrDefault(p => p.userID > current.userID) ?? owners[0]).userID;
+            JObject answer = RaidAnswer(raidID);
+            answer["currency"] = JObject.FromObject(P.currency);
+            return answer;
+        }
+
+        // ---- the arena challenge: while it runs, each PvP kill of the day up to its kill_max gives one of its
+        // event_item (for its store: ArenaChallengeButtons' gacha box); the day's kills are the PvP day's
+        // (pvpDailyKills, this match's already counted). The items given, as pvp.matchOver's itemsAdded.
+        JArray ArenaChallengeKills(int kills)
+        {
+            var itemsAdded = new Dictionary<int, int>();
+            foreach (JObject arena in Rows("ArenaChallengeEvent").OfType<JObject>().Where(e => PhaseOf(ScheduleOf((string)e["id"])) == "main"))
+            {
+                int max = (int?)arena["kill_max"] ?? 0;
+                int given = Math.Min(P.pvpDailyKills, max) - Math.Min(Math.Max(0, P.pvpDailyKills - kills), max);
+                if (given > 0)
+                {
+                    ChangeItem((int)arena["event_item"], given, itemsAdded);
+                }
+            }
+            return ItemsAdded(itemsAdded);
         }
 
         // ---- personal events: the schedule entries whose linking id names the personal event

@@ -313,6 +313,7 @@ namespace GameServer
             answer["numTrophies"] = P.pvpTrophies;
             answer["pvpDayKills"] = P.pvpDailyKills;
             answer["pvpTier"] = PvpTier(P.pvpTrophies);
+            answer["itemsAdded"] = ArenaChallengeKills(msg["defeatedUnitIDs"]?.Count() ?? 0);
             return answer;
         }
 
