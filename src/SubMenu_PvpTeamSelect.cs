@@ -278,6 +278,7 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 			}
 
 			Character enemyCharacter = Character.FromCharacter(gsc, adjustedLV, adjustedRank, unit.unitID, unit.upgrades, unit.unitKeys );
+			enemyCharacter.OverridePet(m_CachedOppData[0].pets == null ? null : m_CachedOppData[0].pets.FirstOrDefault(pet => pet != null && pet.unitID == unit.unitID));
 			m_EnemyPanels[m_EnemyUnits.Count].gameObject.SetActive(true);
 			// Power is rounded once and used for both the label and the total, so the total always
 			// matches the sum of the shown numbers.

@@ -7,7 +7,8 @@
 // trophies; the world ranking is every account (an ended season's: those who stood in it). Each account
 // keeps its trophies of each week it fought in (attacking or defending); once such a week is over,
 // pvp.getEndedBrawl reports it once: its league as it stood at the week's end, the player's final rank,
-// and the rank's reward (gsbindata TournamentWeekReward: an item, coins, crowns), handed out with it.
+// and the rank's reward (gsbindata TournamentWeekReward: an item, coins, crowns), handed out with it; a
+// rank-1 row without an item gives the league's hero of the week (pvp.json's weekHeroes, sent with the brawl).
 // The seasons are data/server/pvp.json's (ID, StartWeek, WeeksPerSeason: its weeks, the last of them
 // the big brawl); an account stands in a season it fought in, ranked among those who did by its trophies
 // at the season's end (so far, while it runs). The brawl carries the season running, or first the
@@ -107,6 +108,7 @@ namespace GameServer
             }
             answer["hasEndedBrawl"] = EndedWeek(P) != null;
             answer["pvpTier"] = tier;
+            answer["weekHeroRewardIDs"] = WeekHeroes();
             return answer;
         }
 
@@ -138,11 +140,17 @@ namespace GameServer
             int rank = (int)users.First(u => (int)u["userID"] == P.userID)["rank"];
             ended.collected = true;
             var itemsAdded = new Dictionary<int, int>();
+            var unitsAdded = new JObject();
             var curAdded = Arr();
             JToken reward = Rows("TournamentWeekReward").FirstOrDefault(r => (int)r["tier"] == tier && (int)r["rankMin"] <= rank && rank <= (int)r["rankMax"]);
             if (reward != null)
             {
                 GiveItem((int?)reward["itemID"] ?? 0, 1, curAdded, itemsAdded);
+                JToken hero = (int?)reward["itemID"] > 0 || (int)reward["rankMax"] != 1 ? null : Data("Character")[(string)WeekHeroes()[tier.ToString()] ?? string.Empty];
+                if (hero != null)
+                {
+                    GiveCraftResults(new List<JToken> { new JObject { ["itemID"] = hero["itemID"] } }, itemsAdded, unitsAdded);
+                }
                 GiveCurrency(2, (int?)reward["coins"] ?? 0, curAdded);
                 GiveCurrency(1, (int?)reward["crowns"] ?? 0, curAdded);
             }
@@ -157,9 +165,7 @@ namespace GameServer
             };
             answer["rank_info"] = new JObject { ["points"] = ended.trophies, ["rank"] = rank, ["isRanked"] = true, ["collected"] = false };
             answer["curAdded"] = curAdded;
-            answer["itemsAdded"] = ItemsAdded(itemsAdded);
-            answer["currency"] = JObject.FromObject(P.currency);
-            return answer;
+            return WithRewards(answer, itemsAdded, unitsAdded);
         }
 
         [Message("pvp.getBigBrawlRankings")]
@@ -524,6 +530,13 @@ namespace GameServer
         {
             long now = PlayerStore.Now() / PvpWeek;
             return p.pvpWeeks.Where(w => w.week < now && !w.collected && PvpTier(w.trophies) > 0).OrderBy(w => w.week).FirstOrDefault();
+        }
+
+        // Each league's hero of the week (tier: character ID), data/server/pvp.json's: the rank-1 reward row
+        // without an item gives it.
+        JObject WeekHeroes()
+        {
+            return (Store.ReadData("server/pvp.json") as JObject)?["weekHeroes"] as JObject ?? new JObject();
         }
 
         // The seasons of data/server/pvp.json.

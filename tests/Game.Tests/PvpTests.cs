@@ -180,4 +180,83 @@ public class PvpTests
             store.Save();
         }
     }
+    // The league's rank-1 row without an item shows the week's hero that the brawl names (the server's PvP
+    // data); at the week's end the account ranked first in it is given that hero.
+    [Fact]
+    public void The_weeks_rank_1_shows_and_is_given_the_leagues_hero()
+    {
+        Assert.True(game.ToVillage());
+        var store = game.Server.Store;
+        ServerClient first = new ServerClient(), second = new ServerClient();
+        int one = (int)first.Send(new JObject { ["cmd"] = "user.create" })["userID"];
+        int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
+        first.Send(new JObject { ["cmd"] = "user.login", ["userID"] = one, ["pass"] = store.Find(one).pass });
+        second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
+        long offset = GameServer.PlayerStore.ClockOffset;
+        try
+        {
+            VillageManager.Instance.ButtonPvp();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<listItem_PvpTournyWeekReward>().Where(row => row.txtRankRange.text == "1")
+                .SelectMany(row => row.GetComponentsInChildren<listItem_HorizontalReward>()).Any(tile => tile.heroParent.activeSelf), 10));
+            GSItem hero = VillageManager.Instance.GetMenu<menu_Pvp>().AddHeroReward();
+
+            store.Find(one).pvpTrophies = 990;
+            int pvpID = (int)second.Send(new JObject { ["cmd"] = "pvp.startMatch", ["oppID"] = one })["pvpID"];
+            Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.matchOver", ["pvpID"] = pvpID, ["oppID"] = one, ["win"] = 0 })["success"]);
+            GameServer.PlayerStore.ClockOffset += 7 * 24 * 3600;
+            var ended = first.Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" });
+            Assert.Equal(1, (int)ended["rank_info"]["rank"]);
+            int unitID = (int)((JProperty)ended["unitsAdded"].First).Value["unitID"];
+            Assert.Equal(hero.ID, GSCharacter.ByClassID(store.Find(one).units[unitID].classID).itemID);
+        }
+        finally
+        {
+            GameServer.PlayerStore.ClockOffset = offset;
+            VillageManager.Instance.CloseAllMenus();
+            game.RunUntil(() => false, 1);
+            store.State.players.Remove(one);
+            store.State.players.Remove(other);
+            store.Save();
+        }
+    }
+
+    // A second account wears its pet on its defending hero: the team select's versus panel shows it on that
+    // opponent's hero, and the opponent's unit (as the battle's end reports the opponent's pets) wears it.
+    [Fact]
+    public void The_opponents_pet_shows_on_the_versus_panel()
+    {
+        Assert.True(game.ToVillage());
+        var store = game.Server.Store;
+        var second = new ServerClient();
+        int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
+        second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
+        int defender = store.Find(other).units.Keys.First();
+        var pet = store.Find(other).pets.Values.First();
+        Assert.True((bool)second.Send(new JObject { ["cmd"] = "village.equipPetMulti", ["petID"] = pet.petID, ["unitID"] = defender })["success"]);
+        Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.setPVPDefender", ["defenders"] = new JArray(defender), ["defenderPower"] = new JArray(10) })["success"]);
+        store.Find(other).pvpTrophies = BlitzHelper.currentUser.pvpTrophies;
+        BrawlManager.Instance.ClearCachedOpponent();
+        try
+        {
+            VillageManager.Instance.ButtonPvp();
+            var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
+            Assert.True(game.RunUntil(() => arena.isActiveAndEnabled, 5));
+            arena.StartMatchmaking();
+            menu_PvpVersusMenu versus = null;
+            Assert.True(game.RunUntil(() => (versus = VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()) != null && versus.isActiveAndEnabled
+                && versus.m_TeamSelect.m_OpponentName.text == store.Find(other).username, 20));
+            MapHeroPanel panel = versus.m_TeamSelect.m_EnemyPanels[0];
+            Assert.True(panel.m_PetContainer.activeSelf);
+            Assert.Equal(pet.itemID, panel.GetCharacter().activePet.itemID);
+            Assert.Equal(defender, panel.GetCharacter().activePet.unitID);
+        }
+        finally
+        {
+            VillageManager.Instance.CloseAllMenus();
+            game.RunUntil(() => false, 1);
+            BrawlManager.Instance.ClearCachedOpponent();
+            store.State.players.Remove(other);
+            store.Save();
+        }
+    }
 }
