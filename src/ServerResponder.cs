@@ -3,7 +3,7 @@ using System.Linq;
 using ServerObjects;
 
 // Takes a successful server response (ServerManager.WWWResponseReceived): brings the player's
-// currencies, items, keys, stamina, experience, heroes, trophies, daily goals and bounty progress up to what the response says,
+// currencies, items, keys, stamina, experience, heroes, trophies, daily goals, bounty and progression events' progress up to what the response says,
 // hands the guild's feeds to GuildManager and the guild gifts to the player, fills the raid event, VIP and gift
 // package caches, then hands it to the callers.
 public class ServerResponder
@@ -126,6 +126,14 @@ public class ServerResponder
             if (response.allBountyEventProgress != null)
             {
                 user.UpdateBountyEventProgress(response.allBountyEventProgress);
+            }
+            // The progression events' progress (a raid's after its battle), which the raid's menus and trackers read.
+            if (response.allProgressionEventProgress != null)
+            {
+                foreach (ProgressionEventProgress progress in response.allProgressionEventProgress.Values)
+                {
+                    user.UpdateProgressionEventProgress(progress);
+                }
             }
             // RaidEventManager's callbacks read its cache, which must hold the reply by then.
             if (response.raidEventData != null)

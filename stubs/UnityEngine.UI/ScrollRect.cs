@@ -22,7 +22,7 @@ namespace UnityEngine.UI
         private bool m_Horizontal = true;
         private bool m_Vertical = true;
         private MovementType m_MovementType = MovementType.Elastic;
-        private Vector2 m_NormalizedPosition;
+        private Vector2 m_NormalizedPosition = new Vector2(0, 1); // at the content's start: its left (x 0) and its top (y 1)
         private Vector2 m_Velocity;
         private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
 

@@ -50,7 +50,19 @@ public class DungeonTests
         Assert.Equal(floor + 1, player.tower.floorIndex);
         Assert.Equal(floor + 1, tower.CurrentFloorIndex);
         UnityEngine.Object.FindObjectOfType<RewardSequencePVE>().ButtonVillage();
-        Assert.True(game.RunUntil(() => game.InVillage() && VillageManager.Instance.GetMenu<menu_Tower>()?.isActiveAndEnabled == true, 60));
+        // The village opens the progression event's menu first while a reached goal waits to be collected (the
+        // earlier tests' battles): closed, the tower's menu follows.
+        bool closed = false;
+        Assert.True(game.RunUntil(() =>
+        {
+            menu_EventProgression queued = VillageManager.TryGetMenu<menu_EventProgression>();
+            if (!closed && queued != null && queued.isActiveAndEnabled)
+            {
+                queued.CloseMenu();
+                closed = true;
+            }
+            return game.InVillage() && VillageManager.Instance.GetMenu<menu_Tower>()?.isActiveAndEnabled == true;
+        }, 60));
         VillageManager.Instance.GetMenu<menu_Tower>().CloseMenu();
 
         // A lost battle: the floor stays, a strike is kept until the decay period has run.

@@ -224,4 +224,21 @@ public class EventTests
         BattleInitData.gameMode = mode;
         return over;
     }
+
+    // A raid battle's answer carries the raid's progress: the player's cache, which the result screen and the
+    // raid menu read, holds the server's total and the player's points after the battle.
+    [Fact]
+    public void A_raid_battles_answer_brings_the_raids_progress_to_the_player()
+    {
+        Assert.True(game.ToVillage());
+        game.RunUntil(() => false, GSProperties.ByIdAsInt("minMessageBlockTime"));
+        RaidEvent raid = RaidEvent.currentEvent;
+        string id = raid.GetLinkedProgressionEventID();
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        player.items[raid.DailyActionItemID] = 1;
+        Assert.NotNull(RaidBattle(raid, BlitzHelper.currentUser.units.Keys.Take(2).ToList(), 40));
+        Assert.Equal(game.Server.Store.Players.Sum(p => p.eventProgress.TryGetValue(id, out var r) ? r.personal : 0), raid.GetCurrentProgress());
+        Assert.Equal(player.eventProgress[id].personal, raid.GetCurrentProgressionEventProgress().PersonalProgress);
+        LetTheMessageWindowPass();
+    }
 }
