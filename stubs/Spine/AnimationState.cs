@@ -1,6 +1,6 @@
 // Stands in for the Spine runtime's animation state (Spine): tracks of queued animations whose time runs
 // on as the state is updated; a non-looping animation raises Complete when its time runs out and the
-// next queued one follows. Nothing is drawn or posed, and with no timeline data no Event is raised.
+// next queued one follows, after the events of its data (prefab data's clips) are raised. Nothing is drawn or posed.
 using System.Collections.Generic;
 
 namespace Spine
@@ -12,6 +12,8 @@ namespace Spine
 
         internal string name;
         public float duration;
+        // The names of its timeline's events, raised as it ends.
+        internal string[] events = new string[0];
 
         public Animation(string name, float duration)
         {
@@ -99,6 +101,7 @@ namespace Spine
                     if (entry.loop ? count > (int)(before / entry.endTime) : !entry.completed)
                     {
                         entry.completed = true;
+                        foreach (var name in entry.animation.events) Event?.Invoke(this, i, new Event { Data = new EventData { name = name } });
                         Complete?.Invoke(this, i, count);
                     }
                 }

@@ -1,5 +1,6 @@
 // Stands in for the Spine runtime's skeleton and its data (Spine): the skin that is set, and the
-// animations asked for by name (with no data shipped, each lasts Animation.DefaultDuration); a
+// animations asked for by name (those that prefab data gives, with their length and events; any other lasts
+// Animation.DefaultDuration); a
 // skeleton has no slots to find, so Slot and Attachment are only the types the code names.
 using System.Collections.Generic;
 
@@ -8,6 +9,14 @@ namespace Spine
     public class SkeletonData
     {
         readonly Dictionary<string, Animation> animations = new Dictionary<string, Animation>();
+
+        public SkeletonData() { }
+
+        // The animations that the skeleton's data asset holds, as prefab data gives them (SkeletonGraphic's m_Clips).
+        internal SkeletonData(Unity.SkeletonGraphic.Clip[] clips)
+        {
+            foreach (var c in clips) animations[c.name] = new Animation(c.name, c.length) { events = c.events };
+        }
 
         public Animation FindAnimation(string animationName)
         {

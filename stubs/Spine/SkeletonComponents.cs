@@ -1,7 +1,7 @@
 // Stands in for Spine's Unity components (Spine.Unity): SkeletonRenderer, SkeletonAnimation and
 // SkeletonGraphic draw nothing; they keep the skeleton, skin, animation and time scale that the code
 // sets and run their animation state on the engine stand-in's frames. With no skeleton data shipped,
-// each skeleton starts from empty data.
+// each skeleton starts from empty data (a SkeletonGraphic's from the clips of its prefab data).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -69,6 +69,10 @@ namespace Spine.Unity
 
     public class SkeletonGraphic : MaskableGraphic
     {
+        // The animations of its skeleton data, as prefab data gives them: a name, its length and the names of its
+        // timeline's events ("m_Clips": [{"name": "A", "length": 1, "events": ["E"]}]).
+        [System.Serializable] public class Clip { public string name = ""; public float length = 1f; public string[] events = new string[0]; }
+        public Clip[] m_Clips = new Clip[0];
         public string initialSkinName = "default";
         public string startingAnimation;
         public bool startingLoop;
@@ -85,7 +89,7 @@ namespace Spine.Unity
         public void Initialize(bool overwrite)
         {
             if (state != null && !overwrite) return;
-            skeleton = new Skeleton(new SkeletonData());
+            skeleton = new Skeleton(new SkeletonData(m_Clips));
             if (!string.IsNullOrEmpty(initialSkinName)) skeleton.SetSkin(initialSkinName);
             state = new Spine.AnimationState(skeleton.data);
             if (!string.IsNullOrEmpty(startingAnimation)) state.SetAnimation(0, startingAnimation, startingLoop);
