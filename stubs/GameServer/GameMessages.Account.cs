@@ -1,7 +1,7 @@
 // The game server's account messages, not rebuilt: the player's name (free once, or for gsbindata Properties
 // "rename player cost crowns"; 4 to 12 characters matching "name validation regex", as the game's name
 // menus check), his avatar (a hero class he owns), the profile others see (user.getProfile, from the kept
-// account: level, VIP, guild, trophies and league, heroes), the sign-in accounts linked to him (user.* and
+// account: level, VIP, guild, trophies and league, heroes, the lifetime awards its final ranks reached), the sign-in accounts linked to him (user.* and
 // facebook.*: one platform id names at most one account; linking it elsewhere takes it over) and the
 // feedback he sends, kept in ServerState.
 using System;
@@ -25,6 +25,12 @@ namespace GameServer
     public partial class ServerState
     {
         public List<FeedbackRecord> feedback = new List<FeedbackRecord>();
+    }
+
+    public partial class Player
+    {
+        public int pvpHighestTrophies;
+        public List<JObject> lifetimeAwards = new List<JObject>();
     }
 
     public partial class GameMessages
@@ -116,12 +122,21 @@ namespace GameServer
                 ["name"] = p.username, ["level"] = AccountLevel(p), ["vipPoints"] = p.vipPoints, ["avatarClassID"] = p.avatarClassID,
                 ["isOnline"] = PlayerStore.Now() - p.lastSeen < OnlineSeconds,
                 ["guildId"] = p.guildID, ["guildName"] = g?.name ?? string.Empty, ["guildFlag"] = g?.flag ?? 0,
-                // The kept account holds its trophies only: they are its highest known too.
-                ["trophies"] = p.pvpTrophies, ["highestTrophies"] = p.pvpTrophies, ["pvpTier"] = PvpTier(p.pvpTrophies),
+                ["trophies"] = p.pvpTrophies, ["highestTrophies"] = Math.Max(p.pvpHighestTrophies, p.pvpTrophies), ["pvpTier"] = PvpTier(p.pvpTrophies),
                 ["strongestHeroClassID"] = strongest.Count > 0 ? strongest[0].Value.classID : 0,
                 ["strongestHeroUnitID"] = strongest.Count > 0 ? strongest[0].Key : 0,
-                ["lifetimeAwards"] = new JArray(),
+                ["lifetimeAwards"] = new JArray(p.lifetimeAwards),
             };
+        }
+
+        // A competition's final rank kept as a lifetime award where gsbindata LifetimeAward has a row of its
+        // linking id that the rank reaches (at most its minRank).
+        void KeepLifetimeAward(string linkingID, int rank)
+        {
+            if (rank > 0 && Rows("LifetimeAward").Any(r => (string)r["linkingID"] == linkingID && rank <= (int)r["minRank"]))
+            {
+                P.lifetimeAwards.Add(new JObject { ["linkingID"] = linkingID, ["rank"] = rank, ["timestamp"] = PlayerStore.Now() });
+            }
         }
 
         static JObject ProfileHero(KeyValuePair<int, HeroRecord> u)

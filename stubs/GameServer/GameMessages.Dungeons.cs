@@ -261,16 +261,16 @@ namespace GameServer
             return d;
         }
 
-        static JObject DungeonPlayer(Player p, int floor, int battle)
+        JObject DungeonPlayer(Player p, int floor, int battle)
         {
             return new JObject
             {
                 ["userID"] = p.userID,
                 ["username"] = p.username,
                 ["avatarClassID"] = p.avatarClassID,
-                ["vipPoints"] = 0,
-                ["guildname"] = string.Empty,
-                ["guildFlag"] = 0,
+                ["vipPoints"] = p.vipPoints,
+                ["guildname"] = GuildOf(p)?.name ?? string.Empty,
+                ["guildFlag"] = GuildOf(p)?.flag ?? 0,
                 ["deepestFloorIndex"] = floor,
                 ["deepestBattleIndex"] = battle,
             };

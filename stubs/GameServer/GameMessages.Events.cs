@@ -525,7 +525,7 @@ namespace GameServer
             }
             int start = Math.Max(0, (int?)msg["startIndex"] ?? 0);
             var answer = Ok();
-            answer["users"] = new JArray(Ranked(id).Skip(start).Take(100));
+            answer["users"] = new JArray(Ranked(id).Skip(start).Take(100).Select(u => WithRankDelta(id, u, "userID")));
             return answer;
         }
 
@@ -540,7 +540,7 @@ namespace GameServer
             }
             int start = Math.Max(0, (int?)msg["startIndex"] ?? 0);
             var answer = Ok();
-            answer["guilds"] = new JArray(RankedGuilds(id).Skip(start).Take(100));
+            answer["guilds"] = new JArray(RankedGuilds(id).Skip(start).Take(100).Select(g => WithRankDelta(id, g, "guildID")));
             return answer;
         }
 

@@ -168,7 +168,17 @@ namespace GameServer
                 ["points"] = g.members.Values.Sum(m => m.pointsDonated),
                 ["level"] = titan.level,
                 ["titanList"] = titanList,
+                ["donationBonus"] = DonationBonus(),
             };
+        }
+
+        // The titan's donation bonus (a server rule): each UTC day the next visible hero with a token (gsbindata
+        // Character, by class) in turn; donations of its token pay double coins until the day ends.
+        JObject DonationBonus()
+        {
+            var heroes = Rows("Character").Where(h => (bool?)h["visible"] == true && (int?)h["tokenItemID"] > 0).OrderBy(h => (int)h["classID"]).ToList();
+            long now = PlayerStore.Now(), day = 24 * 3600;
+            return heroes.Count == 0 ? null : new JObject { ["itemID"] = heroes[(int)(now / day % heroes.Count)]["tokenItemID"], ["timeRemaining"] = (now / day + 1) * day - now };
         }
 
         JArray Members(GuildRecord g)
@@ -709,7 +719,8 @@ namespace GameServer
             var itemsAdded = new Dictionary<int, int>();
             ChangeItem(itemID, -quantity, itemsAdded);
             int points = (int)((double)donation["points"] * quantity);
-            long coins = (long)((double?)donation["coinReward"] ?? 0) * quantity;
+            JObject bonus = DonationBonus();
+            long coins = (long)((double?)donation["coinReward"] ?? 0) * quantity * ((int?)bonus?["itemID"] == itemID ? 2 : 1);
             P.currency[2] = (P.currency.TryGetValue(2, out long c) ? c : 0) + coins;
             g.members[P.userID].pointsDonated += points;
             Log(g, LogDonated, P, itemID.ToString(), quantity.ToString(), (string)hero["id"]);
@@ -739,7 +750,7 @@ namespace GameServer
             var answer = WithRewards(Ok(), itemsAdded, new JObject());
             answer["donationData"] = new JObject
             {
-                ["points"] = points, ["coins"] = coins, ["exp"] = titan.exp, ["itemID"] = itemID, ["quantity"] = quantity, ["rarity"] = (int)hero["rarity"],
+                ["points"] = points, ["coins"] = coins, ["exp"] = titan.exp, ["itemID"] = itemID, ["quantity"] = quantity, ["rarity"] = (int)hero["rarity"], ["donationBonus"] = bonus,
                 ["titan"] = new JObject { ["guildID"] = g.guildID, ["id"] = g.titanID, ["titanID"] = g.titanID, ["exp"] = titan.exp, ["level"] = titan.level, ["expAtLastChest"] = titan.expAtLastChest },
                 ["chestAdded"] = chest, ["chestTitanID"] = g.titanID, ["chestTitanExp"] = titan.exp,
             };

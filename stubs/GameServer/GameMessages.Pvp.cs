@@ -15,7 +15,7 @@
 // earliest ended one the player fought in and has not collected, whose rank is then final (isRanked);
 // pvp.getEndedBrawl tells of that one too, and pvp.claimBigBrawlRewards hands out its rank's reward once
 // (gsbindata BigTournamentWeekReward: the season's first row, in the data's order, whose rankMin is at
-// least the rank or is 0, as the game reads it).
+// least the rank or is 0, as the game reads it) and keeps the rank's lifetime award.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -64,6 +64,8 @@ namespace GameServer
         const int MaxPvpLogs = 30;
         const long PvpWeek = 7 * 24 * 3600;
         const long PvpDay = 24 * 3600;
+        // The season's lifetime awards' linking id (gsbindata LifetimeAward).
+        const string PvpSeasonAward = "pvp_season";
 
         [Message("pvp.postLogin")]
         JObject PvpPostLogin(JObject msg)
@@ -199,6 +201,7 @@ namespace GameServer
             int id = (int)season["ID"];
             int rank = (int)SeasonUsers(season).First(u => (int)u["userID"] == P.userID)["rank"];
             P.pvpSeasonsCollected.Add(id);
+            KeepLifetimeAward(PvpSeasonAward, rank);
             var itemsAdded = new Dictionary<int, int>();
             var curAdded = Arr();
             JToken reward = Rows("BigTournamentWeekReward").FirstOrDefault(r => (int)r["seasonID"] == id && (rank <= (int)r["rankMin"] || (int)r["rankMin"] == 0));
@@ -522,6 +525,7 @@ namespace GameServer
                 record = new PvpWeekRecord { week = week, startTrophies = p.pvpTrophies };
                 p.pvpWeeks.Add(record);
             }
+            p.pvpHighestTrophies = Math.Max(p.pvpHighestTrophies, Math.Max(p.pvpTrophies, trophies));
             p.pvpTrophies = record.trophies = trophies;
         }
 

@@ -9,7 +9,8 @@
 // LeaderboardEventReward, personal and guild rows), for a player who fought the event's minimum_fights;
 // the state's reward flags tell that the rank held earns one, which is collected once the main phase is
 // over (the post phase), once (kept with the leaderboard's collected rewards, which the event.* messages
-// read too).
+// read too). The personal reward keeps the rank's lifetime award. A board's row tells its rank's change since the
+// player last saw it (also the event boards').
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,6 +34,8 @@ namespace GameServer
     public partial class Player
     {
         public TournamentRecord tournament = new TournamentRecord();
+        // The rank each board's row had when this player was last shown it ("<board>/<row>").
+        public Dictionary<string, int> boardRanks = new Dictionary<string, int>();
     }
 
     public partial class GameMessages
@@ -264,7 +267,7 @@ namespace GameServer
                 {
                     ["userID"] = p.userID, ["username"] = p.username, ["level"] = AccountLevel(p), ["avatarID"] = p.avatarClassID, ["vipPoints"] = p.vipPoints,
                     ["guildName"] = GuildOf(p)?.name ?? string.Empty, ["guildFlagID"] = GuildOf(p)?.flag ?? -1,
-                    ["points"] = p.tournament.trophies, ["rank"] = i + 1, ["rankDelta"] = 0, ["index"] = i,
+                    ["points"] = p.tournament.trophies, ["rank"] = i + 1, ["rankDelta"] = RankDelta(schedule["scheduleItemID"] + "/user/" + p.userID, i + 1), ["index"] = i,
                 });
             }
             var answer = Ok();
@@ -289,12 +292,27 @@ namespace GameServer
                 guilds.Add(new JObject
                 {
                     ["guildID"] = g.guildID, ["name"] = g.name, ["level"] = g.titans.TryGetValue(g.titanID, out GuildTitanRecord titan) ? titan.level : 1, ["flag"] = g.flag,
-                    ["points"] = board[i].points, ["rank"] = i + 1, ["rankDelta"] = 0, ["index"] = i,
+                    ["points"] = board[i].points, ["rank"] = i + 1, ["rankDelta"] = RankDelta(schedule["scheduleItemID"] + "/guild/" + g.guildID, i + 1), ["index"] = i,
                 });
             }
             var answer = Ok();
             answer["guilds"] = guilds;
             return answer;
+        }
+
+        // A board row's change since the player was last shown it (the rank now less the rank then: negative
+        // is up; 0 the first time), kept for the next time.
+        int RankDelta(string row, int rank)
+        {
+            int delta = P.boardRanks.TryGetValue(row, out int last) ? rank - last : 0;
+            P.boardRanks[row] = rank;
+            return delta;
+        }
+
+        JObject WithRankDelta(string board, JObject row, string idKey)
+        {
+            row["rankDelta"] = RankDelta(board + "/" + idKey + row[idKey], (int)row["rank"]);
+            return row;
         }
 
         [Message("tournament.collectPersonalReward")]
@@ -332,6 +350,10 @@ namespace GameServer
                 P.leaderboardCollected[leaderboardID] = new List<string>();
             }
             P.leaderboardCollected[leaderboardID].Add(kind);
+            if (kind == "personal")
+            {
+                KeepLifetimeAward((string)schedule["linkingId"], TournamentRank(eventID, P));
+            }
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
             GiveRewardItem((int)reward["itemID"], 1, itemsAdded, unitsAdded);

@@ -72,7 +72,7 @@ public class GuildTests
 
     // The player founds a guild with titan 295 and donates his hero 1's tokens to it from the guild menu's donation
     // popup (a hero picked, the donate button held): the titan takes each token's points (GuildDonation by the hero's
-    // rarity), the player its coins, and the bar's filled stretch brings him the titan's chest.
+    // rarity), the player its coins (double for the day's bonus hero), and the bar's filled stretch brings him the titan's chest.
     [Fact]
     public void Hero_tokens_donated_to_the_titan_give_it_exp_the_donor_coins_and_a_chest()
     {
@@ -94,7 +94,7 @@ public class GuildTests
 
         Open<menu_Guild>().DonateTokenClick();
         DonationsPopup popup = Open<menu_Guild>().donateTokenGO;
-        GSCharacter hero = popup.GetUnits()[0].character; // the most tokens first
+        GSCharacter hero = popup.GetUnits().Select(u => u.character).OrderByDescending(c => p.items.TryGetValue(c.tokenItemID, out int n) ? n : 0).First(); // the most tokens
         int tokens = p.items[hero.tokenItemID];
         popup.MoveDonator(hero.classID);
         popup.DonateHeld();
@@ -103,7 +103,7 @@ public class GuildTests
         Assert.True(game.RunUntil(() => guild.titans[295].exp > 0, 10));
         GSGuildDonation perToken = GSGuildDonation.ByRarity((int)hero.rarity);
         Assert.Equal((int)perToken.points * tokens, guild.titans[295].exp);
-        Assert.Equal(coins + perToken.coinReward * tokens, p.currency[2]);
+        Assert.Equal(coins + perToken.coinReward * tokens * (BlitzHelper.currentUser.guild.guildInfo.donationBonus.itemID == hero.tokenItemID ? 2 : 1), p.currency[2]);
         Assert.Equal(0, p.items.TryGetValue(hero.tokenItemID, out int left) ? left : 0);
         Assert.Single(p.guildChests);
         Assert.True(game.RunUntil(() => Singleton<GuildManager>.Instance.ChestCount == 1, 5));
