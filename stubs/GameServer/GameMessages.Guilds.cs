@@ -4,7 +4,8 @@
 // "guild creation cost" (coins) to found one, "guild_validation_regex" and 4 to 15 characters for a name
 // (as GuildCreateClick tells the errors apart), "guild max members", titans (GuildTitan: unlock cost;
 // GuildTitanLevels: exp per level and points per chest; GuildTitanReward: a chest's pack per titan
-// level), donations (GuildDonation: points and coins per token of a hero's rarity) and gifts (GuildGifts:
+// level), donations (GuildDonation: points and coins per token of a hero's rarity; the day's bonus hero's
+// tokens pay double coins) and gifts (GuildGifts:
 // the pack a gift gives; "guild_first_gift" is the gift a player's first guild brings him). A pack gives
 // the results of the recipe of its own id (CraftingItem).
 using System;
