@@ -4,7 +4,8 @@
 // "guild creation cost" (coins) to found one, "guild_validation_regex" and 4 to 15 characters for a name
 // (as GuildCreateClick tells the errors apart), "guild max members", titans (GuildTitan: unlock cost;
 // GuildTitanLevels: exp per level and points per chest; GuildTitanReward: a chest's pack per titan
-// level), donations (GuildDonation: points and coins per token of a hero's rarity) and gifts (GuildGifts:
+// level), donations (GuildDonation: points and coins per token of a hero's rarity; the day's bonus hero's
+// tokens pay double coins) and gifts (GuildGifts:
 // the pack a gift gives; "guild_first_gift" is the gift a player's first guild brings him). A pack gives
 // the results of the recipe of its own id (CraftingItem).
 using System;
@@ -168,7 +169,17 @@ namespace GameServer
                 ["points"] = g.members.Values.Sum(m => m.pointsDonated),
                 ["level"] = titan.level,
                 ["titanList"] = titanList,
+                ["donationBonus"] = DonationBonus(),
             };
+        }
+
+        // The titan's donation bonus (a server rule): each UTC day the next visible hero with a token (gsbindata
+        // Character, by class) in turn; donations of its token pay double coins until the day ends.
+        JObject DonationBonus()
+        {
+            var heroes = Rows("Character").Where(h => (bool?)h["visible"] == true && (int?)h["tokenItemID"] > 0).OrderBy(h => (int)h["classID"]).ToList();
+            long now = PlayerStore.Now(), day = 24 * 3600;
+            return heroes.Count == 0 ? null : new JObject { ["itemID"] = heroes[(int)(now / day % heroes.Count)]["tokenItemID"], ["timeRemaining"] = (now / day + 1) * day - now };
         }
 
         JArray Members(GuildRecord g)
@@ -709,7 +720,8 @@ namespace GameServer
             var itemsAdded = new Dictionary<int, int>();
             ChangeItem(itemID, -quantity, itemsAdded);
             int points = (int)((double)donation["points"] * quantity);
-            long coins = (long)((double?)donation["coinReward"] ?? 0) * quantity;
+            JObject bonus = DonationBonus();
+            long coins = (long)((double?)donation["coinReward"] ?? 0) * quantity * ((int?)bonus?["itemID"] == itemID ? 2 : 1);
             P.currency[2] = (P.currency.TryGetValue(2, out long c) ? c : 0) + coins;
             g.members[P.userID].pointsDonated += points;
             Log(g, LogDonated, P, itemID.ToString(), quantity.ToString(), (string)hero["id"]);
@@ -739,7 +751,7 @@ namespace GameServer
             var answer = WithRewards(Ok(), itemsAdded, new JObject());
             answer["donationData"] = new JObject
             {
-                ["points"] = points, ["coins"] = coins, ["exp"] = titan.exp, ["itemID"] = itemID, ["quantity"] = quantity, ["rarity"] = (int)hero["rarity"],
+                ["points"] = points, ["coins"] = coins, ["exp"] = titan.exp, ["itemID"] = itemID, ["quantity"] = quantity, ["rarity"] = (int)hero["rarity"], ["donationBonus"] = bonus,
                 ["titan"] = new JObject { ["guildID"] = g.guildID, ["id"] = g.titanID, ["titanID"] = g.titanID, ["exp"] = titan.exp, ["level"] = titan.level, ["expAtLastChest"] = titan.expAtLastChest },
                 ["chestAdded"] = chest, ["chestTitanID"] = g.titanID, ["chestTitanExp"] = titan.exp,
             };
