@@ -270,7 +270,7 @@ namespace GameServer
                 ["avatarClassID"] = p.avatarClassID,
                 ["vipPoints"] = p.vipPoints,
                 ["guildname"] = GuildOf(p)?.name ?? string.Empty,
-                ["guildFlag"] = GuildOf(p)?.flag ?? 0,
+                ["guildFlag"] = GuildOf(p)?.flag ?? -1,
                 ["deepestFloorIndex"] = floor,
                 ["deepestBattleIndex"] = battle,
             };
