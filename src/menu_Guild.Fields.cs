@@ -16,6 +16,9 @@ public partial class menu_Guild
 		OnlyActivities,
 	}
 
+	// Hides the menu by alpha while the titan gods menu is open (Update).
+	public new CanvasGroup canvasGroup;
+
 	public Text guildName;
 	public SpriteSwapper guildFlag;
 	public Text memberCountText;
