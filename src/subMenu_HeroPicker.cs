@@ -1418,7 +1418,7 @@ public partial class subMenu_HeroPicker : SubMenu
         int validCount = CountValidHeroes();
 
         // Insert dice into hero roster
-        if (DiceEvent.currentEvent != null)
+        if (DiceEvent.currentEvent != null && m_DiceStringIDs.Count > 0)
         {
             // Each die is placed at the front, gold last so it ends up first; the index each one
             // is built with is its position after both inserts.
