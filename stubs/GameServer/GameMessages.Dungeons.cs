@@ -752,9 +752,10 @@ namespace GameServer
             long start = DailyStart(turn, dungeons.Count);
             if (!P.dailyDungeons.TryGetValue(dungeonID, out DailyDungeonRecord run) || run.startTime != start)
             {
-                // A reward left from the dungeon's last day stays to be claimed.
+                // A reward left from the dungeon's last day stays to be claimed, with the floor reached above it
+                // (the menu and the claim take the floor below floorIndex).
                 bool reward = run != null && run.floorRewardAvailable;
-                P.dailyDungeons[dungeonID] = run = new DailyDungeonRecord { startTime = start, floorRewardAvailable = reward };
+                P.dailyDungeons[dungeonID] = run = new DailyDungeonRecord { startTime = start, floorRewardAvailable = reward, floorIndex = reward ? run.floorIndex : 0 };
             }
             return run;
         }
