@@ -44,7 +44,7 @@ public static class Program
         // "Parent/Prefab: components" is an instance of that prefab under a root object, inactive as a menu waiting in
         // the scene until it is opened: the village's menus are MenuManager's children named by their menu type.
         ("village", new[] { "Main Camera: Camera", "VillageManager: VillageManager", "MenuManager: MenuManager", "CameraManager: CameraManager", "AlertManager: AlertManager", "Canvas: Canvas", "RewardTooltip: RewardTooltip",
-            "Tooltip: RectTransform, Canvas, Tooltip",
+            "Tooltip: RectTransform, Canvas, Tooltip", "EventSystem: EventSystem",
             "MenuManager/Menu_GuildHub: menu_GuildHub", "MenuManager/Menu_Guild: menu_Guild", "MenuManager/Menu_GuildMembers: menu_GuildMembers",
             "MenuManager/Menu_GuildGods: menu_GuildGods", "MenuManager/Menu_GuildGifts: menu_GuildGifts", "MenuManager/Menu_RewardSequence: RewardSequenceScreen",
             "MenuManager/Menu_Pvp: menu_Pvp", "MenuManager/Menu_PvpVersusMenu: menu_PvpVersusMenu", "MenuManager/Menu_PvpBattleLogs: menu_PvpBattleLogs",
@@ -245,6 +245,7 @@ public static class Program
             if (spot != null) Console.WriteLine("tapped " + name);
             return spot != null;
         }
+        StandIn.RunFrame(FRAME); // the finger's down frame comes before the row's up and click, as a button's does
         var data = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
         try
         {
