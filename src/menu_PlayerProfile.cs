@@ -251,7 +251,7 @@ public partial class menu_PlayerProfile : GameMenu, IGameMenu
 					
 					// The player's own profile, or a profile in the same guild, opens the full
 					// guild menu. Any other guild opens its member list.
-					if (m_IsLocalUser || guild.guildInfo.guildID == BlitzHelper.currentUser.guild.guildInfo.guildID) {
+					if (m_IsLocalUser || (BlitzHelper.currentUser.guild != null && guild.guildInfo.guildID == BlitzHelper.currentUser.guild.guildInfo.guildID)) {
 						VillageManager.Instance.OpenMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild, delegate(menu_Guild menu) {
 							menu.Setup(OnGuildMenuClosed);
 							// The profile is hidden, not closed, so OnGuildMenuClosed can show it
