@@ -86,7 +86,7 @@ public class GuildTests
         Assert.True(game.RunUntil(() => Open<menu_GuildGods>() != null, 10));
         Frames(1);
         Open<menu_GuildGods>().ChooseTitanClick(295);
-        Frames(6);
+        Frames(9); // past GuildManager's 5 s reuse of the guild info, as above
         Open<menu_GuildHub>().GuildCreateClick();
         Assert.True(game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20));
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[p.guildID];
