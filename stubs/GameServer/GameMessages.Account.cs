@@ -174,6 +174,8 @@ namespace GameServer
             var answer = Ok();
             if (linked != null)
             {
+                // The recovery popup restarts as the linked account with this account's password (AccountRecoveryPopup.ButtonRestartOkay).
+                if (linked != P && !linked.recoveryPasses.Contains(P.pass)) linked.recoveryPasses.Add(P.pass);
                 answer["accountConflicts"] = new JObject
                 {
                     ["userID"] = linked.userID, ["username"] = linked.username, ["level"] = AccountLevel(linked),

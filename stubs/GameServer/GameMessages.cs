@@ -176,7 +176,7 @@ namespace GameServer
         {
             newSession = null;
             Player p = Store.Find((int?)msg["userID"] ?? 0);
-            if (p == null || (string)msg["pass"] != p.pass)
+            if (p == null || ((string)msg["pass"] != p.pass && !p.recoveryPasses.Contains((string)msg["pass"])))
             {
                 return Fail("wrong user id or password");
             }

@@ -47,6 +47,8 @@ namespace GameServer
         public Dictionary<string, JToken> qualifiers = new Dictionary<string, JToken>();
         public int avatarClassID;
         public Dictionary<string, string> links = new Dictionary<string, string>();
+        // Passwords of the accounts whose platform sign-in found this account linked (the recovery popup logs in with them).
+        public List<string> recoveryPasses = new List<string>();
         public List<string> newsRead = new List<string>();
         public Dictionary<string, int> storePurchases = new Dictionary<string, int>();
         public string battleOverKey;
