@@ -74,7 +74,7 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        internal Sprite() { }
+        internal Sprite() { texture = new Texture2D(1, 1); } // a blank sprite (missing art) is on a blank texture: in Unity every sprite has one
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
