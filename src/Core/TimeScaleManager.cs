@@ -85,16 +85,17 @@ namespace Core
             }
         }
 
-        // Pauses nest: the game runs again once every Pause has had its UnPause.
+        // A pause is one switch, not nested: UnPause resumes the game whoever paused it (the flee
+        // popup's close resumes what the battle options paused, and their cancel pauses again).
         public void Pause()
         {
-            ++s_PauseCount;
+            s_PauseCount = 1;
             Apply();
         }
 
         public void UnPause()
         {
-            s_PauseCount = Mathf.Max(0, s_PauseCount - 1);
+            s_PauseCount = 0;
             Apply();
         }
 
