@@ -239,6 +239,7 @@ namespace GameServer
                 ["creationTimestamp"] = p.creationTimestamp,
                 ["tiered_gacahs"] = new JObject(p.tieredGachas.Select(kv => new JProperty(kv.Key,
                     new JObject { ["num_completed"] = kv.Value.num_completed, ["positions"] = new JArray(kv.Value.positions) }))),
+                ["dailyShopHero"] = DailyShopHeroJson(p),
             };
         }
 

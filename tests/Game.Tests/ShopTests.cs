@@ -39,6 +39,7 @@ public class ShopTests
 
         VillageManager.Instance.ButtonShopPacks();
         Assert.True(game.RunUntil(() => ShopItem(202) != null, 10));
+        game.RunUntil(() => false, 1.5); // the daily hero deals' reveal locks the shop's taps for 1.3 s
         ShopItem(202).Button_buy();
         menu_ShopBuyConfirm confirm = VillageManager.Instance.GetMenu<menu_Shop>().GetConfirmMenu();
         Assert.Equal(202, confirm.selectedStoreObj.ID);
