@@ -1,4 +1,4 @@
-// The game server's account messages, not rebuilt: the player's name (free once, or for gsbindata Properties
+// The game server's account messages, not rebuilt: the player's name (free from the account name menu, the profile's for gsbindata Properties
 // "rename player cost crowns"; 4 to 12 characters matching "name validation regex", as the game's name
 // menus check), his avatar (a hero class he owns), the profile others see (user.getProfile, from the kept
 // account: level, VIP, guild, trophies and league, heroes, the lifetime awards its final ranks reached), the sign-in accounts linked to him (user.* and
