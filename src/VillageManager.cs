@@ -767,7 +767,7 @@ public partial class VillageManager : MonoBehaviour
 
     void staminaUpdated(float before, float after, string source)
     {
-        m_villageMain.StaminaUpdated(Singleton<StaminaManager>.Instance.GetStamina(), Singleton<StaminaManager>.Instance.GetStaminaMax());
+        m_villageMain.StaminaUpdated(after, Singleton<StaminaManager>.Instance.GetStaminaMax());
     }
 
     void quicklootStaminaUpdated(float before, float after, string source)
