@@ -791,7 +791,7 @@ public partial class BattleUIManager : MonoBehaviour
 							, TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros));
 					progressTextBuilder.Append("</color>   ");
 				}
-				progressTextBuilder.Append(LocUtil.Localize(Singleton<DraftDungeonManager>.Instance.GetCurrentFloor()?.floorName));
+				progressTextBuilder.Append(LocUtil.Localize(Singleton<DraftDungeonManager>.Instance.GetCurrentFloor().floorName));
 				battleOptionsMenu.SetProgressText(progressTextBuilder.ToString());
 			}
 		}
