@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.InputField: setting text to a new value raises onValueChanged and shows it
+// Stand-in for UnityEngine.UI.InputField: setting text to a new value (each character through onValidateInput, where one is set) raises onValueChanged and shows it
 // in textComponent. A click or ActivateInputField starts an edit; DeactivateInputField ends it and raises
 // onEndEdit. No keyboard is read: the host program sets text.
 using UnityEngine.Events;
@@ -16,7 +16,7 @@ namespace UnityEngine.UI
         {
         }
 
-        // Checks each typed character; no keyboard is read here, so it is only kept.
+        // Checks each character of a text set, as Unity's InputField does: one it answers '\0' to is dropped.
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
 
         public OnValidateInput onValidateInput;
@@ -61,6 +61,19 @@ namespace UnityEngine.UI
                 if (m_Text == newText)
                 {
                     return;
+                }
+                if (onValidateInput != null)
+                {
+                    string set = newText;
+                    newText = string.Empty;
+                    foreach (char c in set)
+                    {
+                        char kept = onValidateInput(newText, newText.Length, c);
+                        if (kept != '\0')
+                        {
+                            newText += kept;
+                        }
+                    }
                 }
                 m_Text = newText;
                 if (m_TextComponent != null)
