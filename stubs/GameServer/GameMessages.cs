@@ -262,7 +262,9 @@ namespace GameServer
         {
             long amount = long.Parse((string)msg["amount"]);
             P.exp += amount;
-            return Ok();
+            var answer = Ok();
+            answer["userExpAdded"] = new JArray { amount };
+            return answer;
         }
 
         JObject KeysAdded(IEnumerable<KeyValuePair<int, int>> added)
