@@ -286,6 +286,7 @@ namespace GameServer
             {
                 p.guildID = 0;
                 p.guildChests.Clear();
+                p.guildGifts.Clear();
             }
             if (g.members.Count == 0)
             {
