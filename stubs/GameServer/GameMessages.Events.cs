@@ -245,7 +245,7 @@ namespace GameServer
         }
 
         // A reward item: a pack gives its recipe's results (the pack's own id), a hero item the
-        // hero, any other item itself.
+        // hero (its tokens if held), any other item itself.
         void GiveRewardItem(int itemID, int count, Dictionary<int, int> itemsAdded, JObject unitsAdded)
         {
             JToken item = DataSet("Item")[itemID.ToString()];
@@ -260,7 +260,7 @@ namespace GameServer
                 else if ((int?)item?["category"] == UnitCategory)
                 {
                     JToken hero = Rows("Character").FirstOrDefault(c => (int?)c["itemID"] == itemID);
-                    if (hero != null)
+                    if (hero != null && !HeldHeroTokens(itemID, (int)hero["classID"], itemsAdded))
                     {
                         AddHero(unitsAdded, (int)hero["classID"]);
                     }

@@ -452,7 +452,10 @@ namespace GameServer
                 {
                     for (int h = 0; h < count; h++)
                     {
-                        AddHero(unitsAdded, classID);
+                        if (!HeldHeroTokens(itemID, classID, itemsAdded))
+                        {
+                            AddHero(unitsAdded, classID);
+                        }
                     }
                 }
                 else if (!GiveStaminaItem(itemID, count))
@@ -460,6 +463,20 @@ namespace GameServer
                     ChangeItem(itemID, count, itemsAdded);
                 }
             }
+        }
+
+        // A hero item of a hero the player holds gives the hero's tokens: the heroPiecesMin of the summon group of
+        // the key that the item's ItemAttributes name (stringValA), as the event's reward tooltip shows it.
+        bool HeldHeroTokens(int itemID, int classID, Dictionary<int, int> itemsAdded)
+        {
+            JToken key = Table("SummonKey")[Rows("ItemAttributes").Where(a => (int?)a["item_id"] == itemID).Select(a => (string)a["stringValA"]).LastOrDefault(s => !string.IsNullOrEmpty(s)) ?? ""];
+            JToken group = key == null ? null : Rows("SummonGroup").FirstOrDefault(g => (string)g["summonGroupID"] == (string)key["summonGroupID"]);
+            if (group == null || !Holds(classID))
+            {
+                return false;
+            }
+            ChangeItem((int)Rows("Character").First(c => (int?)c["classID"] == classID)["tokenItemID"], (int?)group["heroPiecesMin"] ?? 0, itemsAdded);
+            return true;
         }
 
         // Items spent are told as negative itemsAdded, as ServerResponder adds them up.
