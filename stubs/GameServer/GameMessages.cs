@@ -468,7 +468,7 @@ namespace GameServer
         }
 
         // A hero item of a hero the player holds gives the hero's tokens: the heroPiecesMin of the summon group of
-        // the key that the item's ItemAttributes name (stringValA), as the event's reward tooltip shows it.
+        // the key that the item's ItemAttributes name (the last stringValA; the first row names the hero), as the event's reward tooltip shows it.
         bool HeldHeroTokens(int itemID, int classID, Dictionary<int, int> itemsAdded)
         {
             JToken key = Table("SummonKey")[Rows("ItemAttributes").Where(a => (int?)a["item_id"] == itemID).Select(a => (string)a["stringValA"]).LastOrDefault(s => !string.IsNullOrEmpty(s)) ?? ""];
