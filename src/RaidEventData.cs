@@ -130,11 +130,13 @@ public class RaidEventData
 	}
 
 	// Teams for a phase may be changed until the phase begins: until the event's main phase for
-	// the first titan phase, and not at all once the titan has reached the phase.
+	// the first titan phase, and not at all once the titan has reached the phase. A damage-driven
+	// event's one team may be changed while the event runs, in the team select's titan phases
+	// (which have no Invalid slots).
 	public int GetSecondsToTeamSelectLockdown(GSRaidEventPhase.TitanPhase phase)
 	{
 		RaidEvent raidEvent = Event;
-		if (raidEvent == null)
+		if (raidEvent == null || (raidEvent.PhaseDriver == GSRaidEventPhase.PhaseDriver.Damage && phase == GSRaidEventPhase.TitanPhase.Invalid))
 		{
 			return 0;
 		}
@@ -144,7 +146,7 @@ public class RaidEventData
 			return (int)(DBTimeHelper.ConvertToTimestamp(raidEvent.schedule.start) - DBTimeHelper.GetCurrentDBTimestamp());
 		}
 
-		if (raidEvent.schedule.state != ScheduleState.MainPhase || GetCurrentTitanPhase() >= phase)
+		if (raidEvent.schedule.state != ScheduleState.MainPhase || (raidEvent.PhaseDriver != GSRaidEventPhase.PhaseDriver.Damage && GetCurrentTitanPhase() >= phase))
 		{
 			return 0;
 		}
@@ -241,10 +243,17 @@ public class RaidEventData
 		m_Votes.Add(RaidEventVote.Create(guildID, EventID, phase, voterUserID, votedForUserID, vote));
 	}
 
+	// A damage-driven event's teams have no titan phase: they are kept under Invalid.
 	public Dictionary<int, List<RaidEventUnitData>> GetGuildTeamsByPhase(GSRaidEventPhase.TitanPhase phase)
 	{
 		Dictionary<int, List<RaidEventUnitData>> teams = null;
-		return m_Teams != null && m_Teams.TryGetValue(phase, out teams) ? teams : new Dictionary<int, List<RaidEventUnitData>>();
+		return m_Teams != null && m_Teams.TryGetValue(TeamPhase(phase), out teams) ? teams : new Dictionary<int, List<RaidEventUnitData>>();
+	}
+
+	private GSRaidEventPhase.TitanPhase TeamPhase(GSRaidEventPhase.TitanPhase phase)
+	{
+		RaidEvent raidEvent = Event;
+		return raidEvent != null && raidEvent.PhaseDriver == GSRaidEventPhase.PhaseDriver.Damage ? GSRaidEventPhase.TitanPhase.Invalid : phase;
 	}
 
 	// Every member's heroes over all phases.
@@ -274,10 +283,17 @@ public class RaidEventData
 		return all;
 	}
 
+	// The user's slots: the event's UserDonatedHeroes, null where empty (the team select fills them).
 	public RaidEventUnitData[] GetSelectedUserTeam(GSRaidEventPhase.TitanPhase phase)
 	{
 		List<RaidEventUnitData> team = null;
-		return GetGuildTeamsByPhase(phase).TryGetValue(BlitzHelper.currentUser.ID, out team) ? team.ToArray() : new RaidEventUnitData[0];
+		RaidEventUnitData[] slots = new RaidEventUnitData[Event != null ? Event.UserDonatedHeroes : 0];
+		if (GetGuildTeamsByPhase(phase).TryGetValue(BlitzHelper.currentUser.ID, out team))
+		{
+			team.CopyTo(0, slots, 0, System.Math.Min(team.Count, slots.Length));
+		}
+
+		return slots;
 	}
 
 	public RaidEventUnitData[] GetSelectedUserTeam()
@@ -306,6 +322,7 @@ public class RaidEventData
 			team.Add(unitData);
 		}
 
+		phase = TeamPhase(phase);
 		if (!m_Teams.ContainsKey(phase))
 		{
 			m_Teams[phase] = new Dictionary<int, List<RaidEventUnitData>>();

@@ -721,7 +721,8 @@ namespace GameServer
         }
 
         // ---- raids: each player's team for each titan phase of the raid, changeable until the titan
-        // reaches that phase; the phase is the one the raid's progression (everyone's damage) is in.
+        // reaches that phase (a damage-driven raid's one team: while the raid runs); the phase is the one
+        // the raid's progression (everyone's damage) is in.
 
         string TitanPhase(string raidID)
         {
@@ -736,6 +737,13 @@ namespace GameServer
 
         static readonly string[] TitanPhases = { "Invalid", "Dormant", "Passive", "Awoken", "Enraged" };
 
+        // The phase a team is kept under: a damage-driven raid's (RaidEvent's PhaseDriver, Damage when unset, as
+        // the game reads it) one team has no titan phase and is kept under Invalid; a time-driven raid's under its phase.
+        string TeamPhase(string raidID, string phase)
+        {
+            return ((string)DataSet("RaidEvent")[raidID]?["PhaseDriver"] ?? "Damage") == "Damage" ? "Invalid" : phase;
+        }
+
         // A raid is fought by a guild: its members' teams are the ones the player sees and fights beside.
         bool SameGuild(Player other)
         {
@@ -746,7 +754,7 @@ namespace GameServer
         List<Player> RaidTeamOwners(string raidID, string phase)
         {
             return Store.Players.Where(p => p.userID != P.userID && SameGuild(p) && p.raidTeams.TryGetValue(raidID, out var t)
-                && t.TryGetValue(phase, out int[] team) && team.Any(p.units.ContainsKey)).OrderBy(p => p.userID).ToList();
+                && t.TryGetValue(TeamPhase(raidID, phase), out int[] team) && team.Any(p.units.ContainsKey)).OrderBy(p => p.userID).ToList();
         }
 
         // The guild mate whose team for the titan's phase the player fights beside: the one his last team
@@ -815,7 +823,7 @@ namespace GameServer
         {
             int battleID = (int)msg["battleID"];
             int[] unitIDs = msg["unitIDs"]?.ToObject<int[]>() ?? new int[0];
-            string phase = TitanPhase(raidID);
+            string phase = TeamPhase(raidID, TitanPhase(raidID));
             Player ally = NextRaidTeamOwner(raidID, phase);
             int[] allyUnits = ally == null ? new int[0] : ally.raidTeams[raidID][phase];
             if (!unitIDs.Any(P.units.ContainsKey) || unitIDs.Any(u => !P.units.ContainsKey(u) && !allyUnits.Contains(u)))
@@ -866,25 +874,11 @@ namespace GameServer
                         ["exp"] = p.units[u].exp,
                         ["unitKeys"] = JObject.FromObject(p.units[u].unitKeys),
                         ["userName"] = p.username,
+                        ["userLevel"] = AccountLevel(p),
+                        ["vipPoints"] = p.vipPoints,
                         ["avatarID"] = p.avatarClassID,
                     }));
                 }
-            }
-            // The player's own team for each titan phase has the raid's UserDonatedHeroes slots (null
-            // where empty), which the team select fills.
-            int slots = (int?)DataSet("RaidEvent")[raidID]?["UserDonatedHeroes"] ?? 0;
-            foreach (string titanPhase in TitanPhases.Skip(1))
-            {
-                if (!(teams[titanPhase] is JObject phaseTeams))
-                {
-                    teams[titanPhase] = phaseTeams = new JObject();
-                }
-                var mine = phaseTeams[P.userID.ToString()] as JArray ?? new JArray();
-                while (mine.Count < slots)
-                {
-                    mine.Add(JValue.CreateNull());
-                }
-                phaseTeams[P.userID.ToString()] = mine;
             }
             string phase = TitanPhase(raidID);
             int next = NextRaidTeamOwner(raidID, phase)?.userID ?? 0;
@@ -935,10 +929,11 @@ namespace GameServer
                 return Fail("no raid event " + raidID);
             }
             string state = PhaseOf(ScheduleOf(raidID));
-            if (Array.IndexOf(TitanPhases, phase) < 1 || !(state == "pre" || (state == "main" && Array.IndexOf(TitanPhases, TitanPhase(raidID)) < Array.IndexOf(TitanPhases, phase))))
+            if (Array.IndexOf(TitanPhases, phase) < 1 || !(state == "pre" || (state == "main" && (TeamPhase(raidID, phase) == "Invalid" || Array.IndexOf(TitanPhases, TitanPhase(raidID)) < Array.IndexOf(TitanPhases, phase)))))
             {
                 return Fail("the team for " + phase + " can no longer be changed");
             }
+            phase = TeamPhase(raidID, phase);
             if (unitIDs.Any(u => !P.units.ContainsKey(u)) || unitIDs.Distinct().Count() != unitIDs.Length || unitIDs.Length > ((int?)raid["UserDonatedHeroes"] ?? 4))
             {
                 return Fail("heroes not owned or too many");

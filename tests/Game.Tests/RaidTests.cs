@@ -32,7 +32,7 @@ public class RaidTests
         Assert.Equal("raid_titan_boost_1", GSRaidEventBoostTier.GetTierForLevel(raid.id, boost.GetCurrentLevel()).BoostStaticSkill.skillID);
     }
 
-    // Two guild mates with teams for each titan phase: the player fights beside the first; a team skip
+    // Two guild mates with their raid teams set: the player fights beside the first; a team skip
     // moves him to the second, spending one of the day's skips and its coins.
     [Fact]
     public void A_team_skip_moves_to_the_next_mates_team_for_its_coins()
@@ -49,7 +49,7 @@ public class RaidTests
             guildID = guildID == 0 ? (int)mate.Send(new JObject { ["cmd"] = "guild.create", ["name"] = "Skippers", ["titanID"] = 295 })["guildInfo"]["guildID"]
                 : (int)mate.Send(new JObject { ["cmd"] = "guild.joinOpenGuild", ["guildID"] = guildID })["joinedGuildID"];
             GameServer.Player p = game.Server.Store.Find((int)created["userID"]);
-            p.raidTeams[raid.id] = new[] { "Dormant", "Passive", "Awoken", "Enraged" }.ToDictionary(ph => ph, ph => p.units.Keys.ToArray());
+            Assert.True((bool)mate.Send(new JObject { ["cmd"] = "raidevent.updateUserTeam", ["eventID"] = raid.id, ["phase"] = "Dormant", ["unitIDs"] = new JArray(p.units.Keys) })["success"]);
         }
         int[] mateIDs = game.Server.Store.Players.Where(p => p.guildID == guildID).Select(p => p.userID).OrderBy(u => u).ToArray();
         ServerObjects.ServerObj_Response joined = null;
