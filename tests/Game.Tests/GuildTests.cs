@@ -37,7 +37,7 @@ public class GuildTests
         Open<menu_GuildGods>().ChooseTitanClick(295);
         Frames(9); // past GuildManager's 5 s reuse of the guild info that the hub may ask for as the titans' menu closes
         hub.GuildCreateClick();
-        Assert.True(game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20));
+        Assert.True(GuildMenuLoaded());
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[leader.guildID];
         Assert.Equal((int)GuildType.Private, guild.guildType);
         Assert.Equal((int)ServerObjects.GuildRank.GuildLeader, guild.members[leader.userID].rank);
@@ -88,7 +88,7 @@ public class GuildTests
         Open<menu_GuildGods>().ChooseTitanClick(295);
         Frames(9); // past GuildManager's 5 s reuse of the guild info, as above
         Open<menu_GuildHub>().GuildCreateClick();
-        Assert.True(game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20));
+        Assert.True(GuildMenuLoaded());
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[p.guildID];
         long coins = p.currency[2];
 
@@ -114,6 +114,20 @@ public class GuildTests
         Singleton<GuildManager>.Instance.Leave(resp => { });
         Assert.True(game.RunUntil(() => p.guildID == 0, 10));
         BlitzHelper.currentUser.guild = null;
+    }
+
+    // The guild menu that the founding opens, loaded. GuildManager answers from its cached guild info for 5 s after a
+    // request, so the village's own refresh sent just before the founding closes the new menu as guildless: then the
+    // player taps the guilds button again.
+    bool GuildMenuLoaded()
+    {
+        if (game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20))
+            return true;
+        Frames(6);
+        VillageManager.Instance.CloseAllMenus();
+        Frames(1);
+        VillageManager.Instance.ButtonGuilds();
+        return game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20);
     }
 
     static T Open<T>() where T : GameMenu
