@@ -52,9 +52,16 @@ public class GuildTests
             Assert.True((bool)client.Send(new JObject { ["cmd"] = "guild.guildJoinRequest", ["guildID"] = guild.guildID })["success"]);
             int second = (int)created["userID"];
 
-            Frames(6);
-            Open<menu_Guild>().LoadGuildData();
-            Assert.True(game.RunUntil(() => Open<menu_Guild>().GetComponentInChildren<GuildJoinRequestObject>() != null, 10));
+            // The menu loads again past GuildManager's 5 s reuse of its cached guild info (a refresh of the menu's own may
+            // have been sent in the meantime, without the requests: then once more).
+            bool listed = false;
+            for (int tries = 0; tries < 3 && !listed; tries++)
+            {
+                Frames(6);
+                Open<menu_Guild>().LoadGuildData();
+                listed = game.RunUntil(() => Open<menu_Guild>().GetComponentInChildren<GuildJoinRequestObject>() != null, 3);
+            }
+            Assert.True(listed);
             Open<menu_Guild>().GetComponentInChildren<GuildJoinRequestObject>().JoinButtonClicked();
             Assert.True(game.RunUntil(() => guild.members.ContainsKey(second), 10));
             Assert.Equal(guild.guildID, game.Server.Store.Find(second).guildID);
