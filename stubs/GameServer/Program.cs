@@ -24,6 +24,10 @@ namespace GameServer
         // The message handlers of the running server (for a test that runs it in its own process).
         public static GameMessages Messages => messages;
 
+        // Set once the listener listens (or could not): a test that runs the server in its own process connects only then,
+        // since .NET's listener on Linux fails on a connection that comes in while Start() runs.
+        public static readonly System.Threading.ManualResetEventSlim Started = new System.Threading.ManualResetEventSlim();
+
         public static int Main(string[] args)
         {
             string portText = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAMESERVER_PORT");
@@ -57,6 +61,10 @@ namespace GameServer
             {
                 Console.Error.WriteLine("GameServer: cannot listen on 127.0.0.1:" + port + ": " + e.Message);
                 return 1;
+            }
+            finally
+            {
+                Started.Set();
             }
             Console.WriteLine("GameServer: listening on http://127.0.0.1:" + port + "/ with data from " + dataDir);
 

@@ -354,6 +354,11 @@ namespace UnityEngine
         // work: a background task (an HTTP request) that the frame waits for, at most the frame's own length
         // in real time, so that game time doesn't run ahead of the network.
         internal static void AddPending(AsyncOperation op, Func<bool> ready, System.Threading.Tasks.Task work = null) => pendingOps.Add((op, ready, work));
+        internal static bool AwaitRequests(double maxSeconds)
+        {
+            var working = pendingOps.Where(p => p.work != null && !p.work.IsCompleted).Select(p => p.work).ToArray();
+            return working.Length == 0 || System.Threading.Tasks.Task.WaitAll(working, TimeSpan.FromSeconds(maxSeconds));
+        }
         static void PollOps(float dt)
         {
             var working = pendingOps.Where(p => p.work != null && !p.work.IsCompleted).Select(p => p.work).ToArray();

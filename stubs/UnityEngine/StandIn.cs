@@ -14,6 +14,8 @@
 //                                         HTTP request is in flight the frame waits for it up to dt (at most 0.1 s) in
 //                                         real time, so that game time doesn't run ahead of the network.
 //   StandIn.Run(seconds, dt)            - frames of dt until that many seconds have passed.
+//   StandIn.AwaitRequests(maxSeconds)   - waits in real time (at most that long) for the HTTP requests in flight, so that
+//                                         their answers come on the next frame however long the server takes.
 //   StandIn.Tap()                       - a touch on the screen: Input.GetMouseButtonDown(0) holds on the next frame.
 //   StandIn.RootObjects(includeInactive)- the root GameObjects of the loaded scenes and of DontDestroyOnLoad.
 //   StandIn.Fill(component)             - fills the component's serialized reference fields with blank objects,
@@ -50,6 +52,7 @@ namespace UnityEngine
             Engine.Broadcast("OnApplicationPause", paused);
         }
         public static void RunFrame(float deltaTime = 1f / 60f) => Engine.RunFrame(deltaTime);
+        public static bool AwaitRequests(double maxSeconds) => Engine.AwaitRequests(maxSeconds);
         public static int Run(float seconds, float deltaTime = 1f / 60f)
         {
             int frames = 0;

@@ -36,18 +36,22 @@ public sealed class GameRun : IDisposable
         // The server thread ends with the test process.
         var server = new Thread(() => GameServer.Program.Main(new[] { port.ToString(), DataDir() })) { IsBackground = true };
         server.Start();
-        WaitForListener(port);
+        GameServer.Program.Started.Wait(TimeSpan.FromSeconds(60));
         Server = GameServer.Program.Messages;
 
         global::Program.Register();
         StandIn.LoadFirstScene("StartScene");
     }
 
-    // Runs frames until the condition holds (or that much game time has passed).
+    // Runs frames until the condition holds (or that much game time has passed). Before each frame the server's answers
+    // to the requests in flight are waited for, so that each comes on the frame after its request, however busy the machine.
     public bool RunUntil(Func<bool> done, double seconds = 60)
     {
         for (int frame = 0; !done() && frame < seconds * 30; frame++)
+        {
+            StandIn.AwaitRequests(30);
             StandIn.RunFrame(1f / 30f);
+        }
         return done();
     }
 
@@ -55,6 +59,7 @@ public sealed class GameRun : IDisposable
     // fought by the game's own auto battle (its button pressed on the player's first turn); how the battle
     // ended is kept in IntroBattle (won, waves fought, enemies defeated).
     public (bool won, int waves, int defeated)? IntroBattle;
+    bool visited;
 
     public bool ToVillage()
     {
@@ -67,13 +72,24 @@ public sealed class GameRun : IDisposable
                 Press(BattleUIManager.Instance().transform, "m_AutoBattleButton");
             if (IntroBattle == null && BattleManager.IsBattleOver())
                 IntroBattle = (BattleManager.DidPlayerWin(), BattleManager.Instance().currentWave + 1, BattleManager.Instance().defeatedEnemies.Count);
+            // A battle that a test left, over and answered: back to the village, as its end screen's village button goes.
+            if (visited && !InVillage() && BattleOverManager.Get() != null && BattleOverManager.Get().BattleOverResponseReceived && PostBattleClearManager.Instance.IsDone())
+                PostBattleClearManager.Instance.EnterVillage();
+            visited |= InVillage();
             return InVillage();
         }, 180) && Settled() && Home();
     }
 
-    // Back at the village's home: every menu closed, as a test found it.
+    // Back at the village's home, whatever the test before left: every menu closed, the player in no guild.
     bool Home()
     {
+        if (Server.Store.Find(BlitzHelper.currentUser.ID).guildID != 0)
+        {
+            ServerObjects.ServerObj_Response left = null;
+            Singleton<GuildManager>.Instance.Leave(r => left = r);
+            RunUntil(() => left != null, 10);
+            BlitzHelper.currentUser.guild = null;
+        }
         VillageManager.Instance.CloseAllMenus();
         return RunUntil(() => VillageManager.Instance.AtVillageHome(), 10) && Settled();
     }
@@ -114,15 +130,6 @@ public sealed class GameRun : IDisposable
         int port = ((IPEndPoint)l.LocalEndpoint).Port;
         l.Stop();
         return port;
-    }
-
-    static void WaitForListener(int port)
-    {
-        for (int i = 0; i < 100; i++)
-        {
-            try { using (new TcpClient("127.0.0.1", port)) return; }
-            catch (SocketException) { Thread.Sleep(50); }
-        }
     }
 
     public static string DataDir()

@@ -143,9 +143,8 @@ public class GuildTests
     }
 
     // Game time passes frame by frame.
-    static void Frames(float seconds)
+    void Frames(float seconds)
     {
-        for (float t = 0; t < seconds; t += 1f / 30f)
-            StandIn.RunFrame(1f / 30f);
+        game.RunUntil(() => false, seconds);
     }
 }
