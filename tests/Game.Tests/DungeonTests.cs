@@ -69,7 +69,7 @@ public class DungeonTests
         tower.StartBattle(tower.CurrentFloorIndex, new System.Collections.Generic.List<Character> { hero });
         game.RunUntil(() => false, 1);
         Assert.True(Answer(cb => tower.EndBattle(false, cb)).success);
-        Assert.Equal(1, tower.StrikeCount);
+        Assert.True(GameRun.ByTheClock(() => tower.StrikeCount == 1));
         Assert.Equal(floor + 1, player.tower.floorIndex);
         Assert.True(player.tower.strikeCooldownTS > GameServer.PlayerStore.Now());
     }

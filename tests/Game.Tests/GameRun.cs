@@ -55,6 +55,15 @@ public sealed class GameRun : IDisposable
         return done();
     }
 
+    // The game's clock (DBTimeHelper) may run a second behind the server's, whose times are whole seconds: what the game
+    // reads from it against a server time is waited for in real time, at most two seconds.
+    public static bool ByTheClock(Func<bool> done)
+    {
+        for (int i = 0; i < 20 && !done(); i++)
+            Thread.Sleep(100);
+        return done();
+    }
+
     // The new player's way to the village, once: the story's lines are tapped on and the intro battle is
     // fought by the game's own auto battle (its button pressed on the player's first turn); how the battle
     // ended is kept in IntroBattle (won, waves fought, enemies defeated).

@@ -128,7 +128,7 @@ public class ShopTests
         FeatureShopData shop = null;
         shops.GetShopData("tower_shop", s => shop = s);
         Assert.True(game.RunUntil(() => shop != null, 10));
-        Assert.True(shop.FreeRefreshAvailable);
+        Assert.True(GameRun.ByTheClock(() => shop.FreeRefreshAvailable));
 
         bool refreshed = false;
         shops.FreeRefresh("tower_shop", () => refreshed = true);
