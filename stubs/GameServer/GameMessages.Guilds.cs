@@ -463,7 +463,7 @@ namespace GameServer
             {
                 return Fail("guild is full");
             }
-            if (Level(P) < g.minPlayerLevel)
+            if (type == 0 && Level(P) < g.minPlayerLevel) // a private guild's request is the leader's to accept or reject
             {
                 return Fail("below the guild's level");
             }

@@ -2,8 +2,7 @@
 // last set (pvp.setPVPDefender: the team it last attacked with) or, before it set one, with its
 // strongest heroes (rank, then experience); its opponents are the other accounts, the one nearest in
 // trophies first. A match's end moves the trophies of both sides by their difference (gsbindata
-// Properties "pvp trophy k factor" and "pvp trophy rating scale", as a rating) and logs it for both;
-// the attacker's first matches give bindata/PvpDB's placement match keys as they start, one a match, in turn.
+// Properties "pvp trophy k factor" and "pvp trophy rating scale", as a rating) and logs it for both.
 // The week's brawl is the accounts of the player's league (bindata/PvpDB tiers by trophies), ranked by
 // trophies; the world ranking is every account (an ended season's: those who stood in it). Each account
 // keeps its trophies of each week it fought in (attacking or defending); once such a week is over,
@@ -276,13 +275,6 @@ namespace GameServer
             var answer = Ok();
             answer["pvpID"] = P.pvpMatch.pvpID;
             answer["stealTokenCounts"] = Arr(P.pvpMatch.stolen);
-            int placementKey = ((Store.ReadData(Bundles + "bindata/PvpDB.json") as JObject)?["placementMatchKeys"] as JArray ?? Arr())
-                .Select(k => (int)k).FirstOrDefault(k => !P.keys.ContainsKey(k));
-            if (placementKey > 0)
-            {
-                P.keys[placementKey] = 1;
-                answer["keysAdded"] = new JArray { new JObject { ["keyID"] = placementKey, ["quantity"] = 1 } };
-            }
             return answer;
         }
 
