@@ -44,7 +44,8 @@ public sealed class GameRun : IDisposable
     }
 
     // Runs frames until the condition holds (or that much game time has passed). Before each frame the server's answers
-    // to the requests in flight are waited for, so that each comes on the frame after its request, however busy the machine.
+    // to the requests in flight are waited for, so that each comes on the frame after its request, however busy the machine;
+    // and after the last, so that the test reads and sets the server's state while its thread is idle.
     public bool RunUntil(Func<bool> done, double seconds = 60)
     {
         for (int frame = 0; !done() && frame < seconds * 30; frame++)
@@ -52,6 +53,7 @@ public sealed class GameRun : IDisposable
             StandIn.AwaitRequests(30);
             StandIn.RunFrame(1f / 30f);
         }
+        StandIn.AwaitRequests(30);
         return done();
     }
 
