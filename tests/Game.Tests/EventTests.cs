@@ -192,11 +192,11 @@ public class EventTests
     }
 
     // ServerManager counts its messages over the last minMessageBlockTime of the clock, which the frames run
-    // well ahead of: the next tests start with these messages out of that window.
+    // well ahead of: the next tests start with these messages out of that window. No frames run meanwhile, so the
+    // game's own timers stand where they would on any machine.
     void LetTheMessageWindowPass()
     {
-        System.DateTime until = System.DateTime.Now.AddSeconds(GSProperties.ByIdAsInt("minMessageBlockTime"));
-        game.RunUntil(() => System.DateTime.Now >= until, 3600);
+        System.Threading.Thread.Sleep(System.TimeSpan.FromSeconds(GSProperties.ByIdAsInt("minMessageBlockTime")));
     }
 
     // The server's refusal, shown by ServerManager in its error popup, closed.

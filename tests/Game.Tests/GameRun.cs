@@ -91,9 +91,12 @@ public sealed class GameRun : IDisposable
         }, 180) && Settled() && Home();
     }
 
-    // Back at the village's home, whatever the test before left: every menu closed, the player in no guild.
+    // Back at the village's home, whatever the test before left: every popup and menu closed (a popup's okay may restart
+    // the game), the player in no guild.
     bool Home()
     {
+        foreach (var popup in UnityEngine.Object.FindObjectsOfType<GenericPopup>())
+            popup.Close();
         if (Server.Store.Find(BlitzHelper.currentUser.ID).guildID != 0)
         {
             ServerObjects.ServerObj_Response left = null;

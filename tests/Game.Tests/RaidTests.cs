@@ -79,7 +79,6 @@ public class RaidTests
         game.Server.Store.State.guilds.Remove(guildID);
         foreach (int id in mateIDs)
             game.Server.Store.State.players.Remove(id);
-        System.DateTime until = System.DateTime.Now.AddSeconds(GSProperties.ByIdAsInt("minMessageBlockTime"));
-        game.RunUntil(() => System.DateTime.Now >= until, 3600);
+        System.Threading.Thread.Sleep(System.TimeSpan.FromSeconds(GSProperties.ByIdAsInt("minMessageBlockTime"))); // as EventTests.LetTheMessageWindowPass
     }
 }
