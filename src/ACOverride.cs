@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// Base for scripted action overrides; character and targets come from overrideActionController,
 /// while ac is the controller that started the action.
 /// </summary>
-public abstract class ACOverride : MonoBehaviour {
+public abstract partial class ACOverride : MonoBehaviour {
     [NonSerialized]
     public ActionController overrideActionController;
 
