@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-public class AccountRecoveryPopup : MonoBehaviour
+public partial class AccountRecoveryPopup : MonoBehaviour
 {
    [SerializeField]
    private GameObject m_LayoutAccountFound;
