@@ -253,8 +253,8 @@ public partial class ActionController: MonoBehaviour
     }
 
     /// <summary>
-    /// Only index 0 is ever requested by doIndividualActions, so only the first target is hit in
-    /// the non-projectile individual mode.
+    /// doIndividualActions requests every index in turn, so each target is hit in the
+    /// non-projectile individual mode.
     /// </summary>
     private IEnumerator doIndividualAction(int i)
     {
@@ -431,7 +431,10 @@ public partial class ActionController: MonoBehaviour
         }
         else
         {
-            yield return doIndividualAction(0);
+            for (int i = 0; i < targetChars.Count; i++)
+            {
+                yield return doIndividualAction(i);
+            }
         }
     }
 
