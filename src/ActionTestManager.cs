@@ -649,12 +649,12 @@ public class ActionTestManager : MonoBehaviour
 		{
 			return;
 		}
-		// The count is read once because Destroy takes effect only at end of frame; GetChild(0)
-		// therefore returns the same child on every pass.
+		// The count is read once because Destroy takes effect only at end of frame; each child
+		// is therefore reached by its own index.
 		int waitingForYou = m_TriggerSection.childCount;
 		for(int i = 0; i < waitingForYou; ++i)
 		{
-			Destroy(m_TriggerSection.GetChild(0).gameObject);
+			Destroy(m_TriggerSection.GetChild(i).gameObject);
 		}
 
 		Animator animator = m_Testers[m_MainTesterIndex].m_ActiveCharacter.GetComponentInChildren<Animator>();
