@@ -121,8 +121,8 @@ public partial class AdManager : Singleton<AdManager>
     }
 
     /// <summary>
-    /// RewardBasedVideoAd.Instance is one shared object. Each call adds every handler again, so
-    /// they then fire once per call.
+    /// RewardBasedVideoAd.Instance is one shared object. Each call removes every handler before
+    /// adding it, so they fire once however often this is called.
     /// </summary>
     public void InitRewardedVideo()
     {
@@ -137,18 +137,25 @@ public partial class AdManager : Singleton<AdManager>
         this.m_RewardedVideo = RewardBasedVideoAd.Instance;
 
         // Called when an ad request has successfully loaded.
+        this.m_RewardedVideo.OnAdLoaded -= this.HandleRewardBasedVideoLoaded;
         this.m_RewardedVideo.OnAdLoaded += this.HandleRewardBasedVideoLoaded;
         // Called when an ad request failed to load.
+        this.m_RewardedVideo.OnAdFailedToLoad -= this.HandleRewardBasedVideoFailedToLoad;
         this.m_RewardedVideo.OnAdFailedToLoad += this.HandleRewardBasedVideoFailedToLoad;
         // Called when an ad is shown.
+        this.m_RewardedVideo.OnAdOpening -= this.HandleRewardBasedVideoOpened;
         this.m_RewardedVideo.OnAdOpening += this.HandleRewardBasedVideoOpened;
         // Called when the ad starts to play.
+        this.m_RewardedVideo.OnAdStarted -= this.HandleRewardBasedVideoStarted;
         this.m_RewardedVideo.OnAdStarted += this.HandleRewardBasedVideoStarted;
         // Called when the user should be rewarded for watching a video.
+        this.m_RewardedVideo.OnAdRewarded -= this.HandleRewardBasedVideoRewarded;
         this.m_RewardedVideo.OnAdRewarded += this.HandleRewardBasedVideoRewarded;
         // Called when the ad is closed.
+        this.m_RewardedVideo.OnAdClosed -= this.HandleRewardBasedVideoClosed;
         this.m_RewardedVideo.OnAdClosed += this.HandleRewardBasedVideoClosed;
         // Called when the ad click caused the user to leave the application.
+        this.m_RewardedVideo.OnAdLeavingApplication -= this.HandleRewardBasedVideoLeftApplication;
         this.m_RewardedVideo.OnAdLeavingApplication += this.HandleRewardBasedVideoLeftApplication;
 
         this.RequestRewardedVideo();
