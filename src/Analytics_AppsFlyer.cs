@@ -21,8 +21,8 @@ public class Analytics_AppsFlyer : Singleton<Analytics_AppsFlyer>
         }
 
         Dictionary<string, string> eventValues = new Dictionary<string, string>();
-        // price.ToString() uses the device's current culture for the decimal separator.
-        eventValues.Add("af_revenue", price.ToString()); // Required Parameter
+        // price is formatted with the invariant culture, so the decimal separator is always a period.
+        eventValues.Add("af_revenue", price.ToString(System.Globalization.CultureInfo.InvariantCulture)); // Required Parameter
         eventValues.Add("af_content_type", productName);
         eventValues.Add("af_content_id", productId);
         eventValues.Add("af_currency", currency); // Required Parameter
