@@ -12,6 +12,9 @@ public partial class AndroidBackButton : MonoBehaviour
 
     static AndroidBackButton() { m_Stack = new List<int>(); }
 
+    // Frame in which the back key last clicked a button, so a single release clicks only one.
+    private static int s_BackKeyHandledFrame = -1;
+
     void Initialize()
     {
         // Newest enabled button goes to the front, so index 0 is the one the back key presses.
@@ -76,8 +79,9 @@ public partial class AndroidBackButton : MonoBehaviour
         }
 
         // Only the front entry reacts, so one key press clicks one button.
-        if (Input.GetKeyUp(KeyCode.Escape) && m_Stack[0] == GetInstanceID())
+        if (Input.GetKeyUp(KeyCode.Escape) && m_Stack[0] == GetInstanceID() && s_BackKeyHandledFrame != Time.frameCount)
         {
+            s_BackKeyHandledFrame = Time.frameCount;
             m_Button.onClick.Invoke();
         }
     }
