@@ -253,7 +253,7 @@ namespace AssetBundles
                     instanceExceptions = exceptionMap[abm.abmName];
                 }
             
-                abm.UnloadAllExcept(instanceExceptions, true);
+                abm.UnloadAllExcept(instanceExceptions, unloadAssets);
             }
         }
         
