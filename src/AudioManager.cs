@@ -33,7 +33,8 @@ public partial class AudioManager : Singleton<AudioManager>
 
 		// The mixer runs on unscaled time so that snapshot fades still finish while Time.timeScale
 		// is slowed or zero.
-		Mixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
+		if( Mixer != null )
+			Mixer.updateMode = AudioMixerUpdateMode.UnscaledTime;
 
 		DontDestroyOnLoad(this.gameObject);
         // This must be set before SetGameState, because SetGameState returns early while
@@ -299,6 +300,7 @@ public partial class AudioManager : Singleton<AudioManager>
 		
 		// The state timer is reset even when the request matched no case or changed nothing.
 		m_stateTime = 0.0f;
+		m_gameStateParam = param;
 	}
 
 	public void SetGroundType( GroundType type )
