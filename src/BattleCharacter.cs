@@ -427,7 +427,7 @@ public partial class BattleCharacter : MonoBehaviour
 					// Takes the longest silence on the character plus one. The +1 covers the
 					// duration reduction that happens before this unit acts, so the silence still
 					// lasts through its own turn.
-					activeSkills[i].silenceDurationRemaining = (ObscuredInt)(Mathf.Max((int)activeSkills[i].silenceDurationRemaining, silences[p].durationRemaining) + 1);
+					activeSkills[i].silenceDurationRemaining = (ObscuredInt)Mathf.Max((int)activeSkills[i].silenceDurationRemaining, silences[p].durationRemaining + 1);
 				}
 
 				activeSkills[i].lockDurationRemaining = 0;
@@ -437,7 +437,7 @@ public partial class BattleCharacter : MonoBehaviour
 					if (lockouts[p].LocksSkill(activeSkills[i]))
 					{
 						// Same rule as silence, but only lockouts that target this skill count.
-						activeSkills[i].lockDurationRemaining = (ObscuredInt)(Mathf.Max((int)activeSkills[i].lockDurationRemaining, lockouts[p].durationRemaining) + 1);
+						activeSkills[i].lockDurationRemaining = (ObscuredInt)Mathf.Max((int)activeSkills[i].lockDurationRemaining, lockouts[p].durationRemaining + 1);
 					}
 				}
 			}
