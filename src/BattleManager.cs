@@ -69,6 +69,8 @@ public partial class BattleManager : MonoBehaviour
     /// Index of the next reinforcement in this wave's queue. Reset to 0 at each wave start.
     /// </summary>
     public ObscuredInt reinforcementIndex;
+
+    private bool waveEndStoryPlayed;
     
     #endregion //Variables
 
@@ -140,9 +142,11 @@ public partial class BattleManager : MonoBehaviour
             return 0;
         }
         // Counts reinforcements not yet deployed this wave plus living enemies. With 4 queued,
-        // reinforcementIndex 1 and 2 alive, this gives 3 + 2 = 5. enemyReinforcements is indexed
-        // by currentWave with no bounds check, unlike PostTurnPhase.
-        int num = BattleInitData.enemyReinforcements[Instance().currentWave].Length - Instance().reinforcementIndex;
+        // reinforcementIndex 1 and 2 alive, this gives 3 + 2 = 5. A wave with no reinforcement
+        // entry counts no reinforcements, as in PostTurnPhase.
+        int num = Instance().currentWave < BattleInitData.enemyReinforcements.Count
+            ? BattleInitData.enemyReinforcements[Instance().currentWave].Length - Instance().reinforcementIndex
+            : 0;
         foreach (BattleCharacter battleCharacter in Instance().characterManager.enemies[Instance().currentWave].Values)
         {
             if (!battleCharacter.character.isDead)
@@ -310,6 +314,7 @@ public partial class BattleManager : MonoBehaviour
     private IEnumerator WaitForWaveEndStory()
     {
         bool hasStory = StoryDB.BattleWaveHasPreCutscene(BattleInitData.GetBattleID(), currentWave, 1);
+        this.waveEndStoryPlayed = hasStory;
         if (hasStory)
         {
             yield return StartCoroutine(PlayStory(StoryDB.GetStoryEntry(BattleInitData.GetBattleID(), currentWave, 1)));
@@ -896,8 +901,8 @@ public partial class BattleManager : MonoBehaviour
             Str.Add("DEBUG.BattleManager.GeneralLogs: Check for battle end story.\n");
         }
         // The end story plays only on a win, using the last wave's after-wave entry.
-        // WaitForWaveEndStory may already have played that same entry.
-        if (win)
+        // It is skipped if WaitForWaveEndStory already played that same entry.
+        if (win && !this.waveEndStoryPlayed)
         {
             bool hasStory = StoryDB.BattleWaveHasPreCutscene(BattleInitData.GetBattleID(), this.currentWave, 1);
             if (hasStory)
