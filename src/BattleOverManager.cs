@@ -377,9 +377,17 @@ public class BattleOverManager : MonoBehaviour
 	
 	private void TournamentBattleOver(bool playerWin, List<BattleCharacter> usedHeroes, List<BattleCharacter> defeatedEnemies)
 	{
-		// The response is used without a null or success check.
+		// A failed or missing response shows an error popup and sends the player to the village.
 		ServerManager.Instance.SendMSG_tournamentEndMatch(BattleInitData.pvpOpponentData.userID, playerWin, defeatedEnemies.Count, delegate(ServerObj_Response resp)
 		{
+			if (resp == null || !resp.success)
+			{
+				PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_Connection_ErrorCompletingBattle, ScriptLocalization.TXT_SCRIPTS_Connection_IssueFinalizingBattle, delegate ()
+				{
+					Singleton<PostBattleClearManager>.Instance.EnterVillage();
+				});
+				return;
+			}
 			BattleOverData.AddRewardsFromResponse(resp);
 			if (playerWin)
 			{
