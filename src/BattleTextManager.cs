@@ -345,8 +345,9 @@ public partial class BattleTextManager : MonoBehaviour
             return false;
         }
         // Only short-term queues are checked, so text parked but not yet triggered is not
-        // reported. A queue that exists but is empty still counts as queued.
-        return s_Singleton.FindQueueIndex(queueID, s_Singleton.m_ShortTermQueues) >= 0;
+        // reported. A queue that exists but is empty does not count as queued.
+        int queueIndex = s_Singleton.FindQueueIndex(queueID, s_Singleton.m_ShortTermQueues);
+        return queueIndex >= 0 && s_Singleton.m_ShortTermQueues[queueIndex].m_QueuedText.Count > 0;
     }
 
     // Clears all current text. Ignores queue.
