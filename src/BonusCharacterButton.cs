@@ -213,13 +213,12 @@ public partial class BonusCharacterButton : MonoBehaviour
             DB.PvpDB.pvpTier tierInfo = DB.PvpDB.GetPVPTier( brawlTierId );
             if ( i < m_BrawlTierRules.Count - 1 )
             {
-                // Every line uses the value of m_Rule, which is the first rule passed to
-                // SetupAsBrawlTier, not the rule of the tier being listed.
-                Core.Str.AddLine( string.Format( format, tierInfo.localizedNameToLower, m_Rule.Value * 100 ) );
+                // Every line uses the value of the rule of the tier being listed.
+                Core.Str.AddLine( string.Format( format, tierInfo.localizedNameToLower, m_BrawlTierRules[i].Value * 100 ) );
             }
             else
             {
-                Core.Str.Add( string.Format( format, tierInfo.localizedNameToLower, m_Rule.Value + 1 ) );
+                Core.Str.Add( string.Format( format, tierInfo.localizedNameToLower, m_BrawlTierRules[i].Value * 100 ) );
             }
         }
 
