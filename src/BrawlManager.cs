@@ -115,11 +115,12 @@ public partial class BrawlManager : Singleton<BrawlManager>
 
                 if (resp == null)
                 {
-                    if (this.onComplete != null)
+                    Action<Brawl> queued = this.onComplete;
+                    // Cleared before invoking so each queued callback runs exactly once.
+                    this.onComplete = null;
+                    if (queued != null)
                     {
-                        this.onComplete(null);
-                        // Cleared after invoking so each queued callback runs exactly once.
-                        this.onComplete = null;
+                        queued(null);
                     }
 
                     Debug.LogError("SendMSG_pvpGetBrawl respsonse was null");
@@ -128,10 +129,11 @@ public partial class BrawlManager : Singleton<BrawlManager>
 
                 if (resp.brawl == null)
                 {
-                    if(this.onComplete != null)
+                    Action<Brawl> queued = this.onComplete;
+                    this.onComplete = null;
+                    if(queued != null)
                     {
-                        this.onComplete(null);
-                        this.onComplete = null;
+                        queued(null);
                     }
                     return;
                 }
@@ -158,10 +160,11 @@ public partial class BrawlManager : Singleton<BrawlManager>
                 // matches the fresh data.
                 UpdateOpponentInternal(onUpdateOpponent, forced);
 
-                if (this.onComplete != null)
+                Action<Brawl> callbacks = this.onComplete;
+                this.onComplete = null;
+                if (callbacks != null)
                 {
-                    this.onComplete(brawl);
-                    this.onComplete = null;
+                    callbacks(brawl);
                 }
             });
         }
@@ -169,10 +172,11 @@ public partial class BrawlManager : Singleton<BrawlManager>
         {
             UpdateOpponentInternal(onUpdateOpponent, forced);
 
-            if (this.onComplete != null)
+            Action<Brawl> callbacks = this.onComplete;
+            this.onComplete = null;
+            if (callbacks != null)
             {
-                this.onComplete(brawl);
-                this.onComplete = null;
+                callbacks(brawl);
             }
         }
     }
