@@ -697,6 +697,7 @@ public partial class CameraMovementController : MonoBehaviour
             return;
         }
 
+        float originFOV = m_FOVBlend != null ? m_FOVBlend.CalculateFOV() : m_CurrentFOV;
         if (ease == null)
         {
             m_FOVBlend = new CameraFOVBlend(duration);
@@ -706,8 +707,9 @@ public partial class CameraMovementController : MonoBehaviour
             m_FOVBlend = new CameraFOVBlend(duration, ease);
         }
 
-        // Starts from the camera's real FOV, which may be mid-blend, so a new blend does not jump.
-        m_FOVBlend.m_OriginFOV = m_Camera.fieldOfView;
+        // Starts from the FOV currently shown before aspect correction, which may be mid-blend, so a
+        // new blend does not jump.
+        m_FOVBlend.m_OriginFOV = originFOV;
         m_FOVBlend.m_TargetFOV = fov;
         m_CurrentFOV = fov;
 
@@ -752,8 +754,11 @@ public partial class CameraMovementController : MonoBehaviour
     // -------------------------------------------------------------------------------------------------------------- //
     private void OnDestroy() 
     {
-        // Clears the singleton even when a copy rejected in Awake is destroyed.
-        s_Singleton = null;    
+        // Clears the singleton only when the registered controller itself is destroyed.
+        if (s_Singleton == this)
+        {
+            s_Singleton = null;
+        }
     }
 
     // -------------------------------------------------------------------------------------------------------------- //
