@@ -262,7 +262,7 @@ public partial class CharacterMovementController : MonoBehaviour
 		// Update ends the movement on the next frame.
 		if(mMoving || mSegmentIndex >= mRail.GetSegmentCount())
 		{
-			mPositionIndex = 0;
+			mPositionIndex = mSegmentIndex < mRail.GetSegmentCount() ? mRail.GetActiveSegment(mSegmentIndex).points.Length : 0;
 			mTotalDuration = 0;
 			mCurrentDuration = 0;
 			mMoving = true;
@@ -470,7 +470,7 @@ public partial class CharacterMovementController : MonoBehaviour
 				                       mFormationBlendAlpha);
 			}
 
-			if(mCharacters[i].mTransform == null) { return; }/* Safety net for race conditions when loading game. */
+			if(mCharacters[i].mTransform == null) { continue; }/* Safety net for race conditions when loading game. */
 			
 			Vector3 toFormation = position - mCharacters[i].mTransform.position;
 			// Members ahead of their spot only slide sideways toward it, so nobody walks backwards
