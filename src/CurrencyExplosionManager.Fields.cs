@@ -5,8 +5,7 @@ using UnityEngine;
 // in CurrencyExplosionManager.cs).
 public partial class CurrencyExplosionManager
 {
-    // Past this many icons in flight, the one at this index is finished at once (the list always
-    // holds it then).
+    // Past this many icons in flight, the oldest one is finished at once.
     private const int MAX_EXPLOSION_COUNT = 7;
 
     private static CurrencyExplosionManager s_Singleton;

@@ -83,7 +83,7 @@ public partial class CurrencyExplosionManager : MonoBehaviour
 
             if (m_IconExplosionList.Count > MAX_EXPLOSION_COUNT)
             {
-                m_IconExplosionList[7].ForceAllEvents();
+                m_IconExplosionList[0].ForceAllEvents();
             }
 
             animationHandler = Instantiate(handler);
