@@ -247,11 +247,11 @@ namespace DB
 			}
 
 
-			// Unlike BattleWaveHasPreCutscene, this skips the key checks and the storyEntry null
-			// check, so it can return a story that the check method reports as absent.
+			// Like BattleWaveHasPreCutscene, this applies the key checks and the storyEntry null
+			// check, so it returns the same story that the check method reports.
 			foreach (BattleStory b in s_BattleStorys)
 			{
-				if (b.battleID == battleID && b.group == group && b.spawnOn == beforeAfter)
+				if (b.battleID == battleID && b.group == group && b.spawnOn == beforeAfter && b.storyEntry != null && b.ValidateKeys())
 				{
 					return b;
 				}
