@@ -171,13 +171,21 @@ namespace DB
 
     private void OnDisable()
     {
-      // DetachChildren only unparents the rows and does not destroy them.
-      m_ScrollingPanelParent.transform.DetachChildren();
+      // The rows are destroyed and then unparented from the list.
+      DestroyRows();
       m_HeroPieces.Clear();
 
       // This is the counterpart of the lock taken in Setup; it reopens the map carousel.
       m_MenuMap.m_LocationCarousel.Unlock();
       m_MenuMap.m_CarouselReady = true;
+    }
+
+    private void DestroyRows()
+    {
+      foreach (Transform row in m_ScrollingPanelParent.transform)
+        if (row.gameObject != m_GenericItemPanel && row.gameObject != m_HeroPiecePanel)
+          Destroy(row.gameObject);
+      m_ScrollingPanelParent.transform.DetachChildren();
     }
 
     private void Update()
@@ -363,7 +371,7 @@ namespace DB
       m_TapToClose.SetActive (false);
       m_QuickLootPopUp.SetActive (true);
       // Rows are cleared before Setup rebuilds them, so the list does not show duplicates.
-      m_ScrollingPanelParent.transform.DetachChildren();
+      DestroyRows();
       m_HeroPieces.Clear();
       
       Setup();
