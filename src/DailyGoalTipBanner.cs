@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Tip banner for the current daily goal quest; it shows only while the unlock key is owned, the
 /// stop key is not, and the player is below the stop level.
 /// </summary>
-public class DailyGoalTipBanner : MonoBehaviour
+public partial class DailyGoalTipBanner : MonoBehaviour
 {
     [SerializeField]
     private Animator m_Animator;
