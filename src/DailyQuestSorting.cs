@@ -14,7 +14,7 @@ public class DailyQuestSorting
 		// priority decides.
 		if (x.questID == menu_DailyGoalsAndAchievements.TutorialGoalID)
 		{
-			return -1;
+			return (y.questID == menu_DailyGoalsAndAchievements.TutorialGoalID) ? 0 : -1;
 		}
 		if (y.questID == menu_DailyGoalsAndAchievements.TutorialGoalID)
 		{
