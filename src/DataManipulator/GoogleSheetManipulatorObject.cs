@@ -17,6 +17,7 @@ namespace DataManipulator
         {
             if (sets != null)
             {
+                dataDict.Clear();
                 for (int i = 0; i < sets.sheets.Count; i++)
                 {
                     // Add throws if a title is already present in dataDict, so titles must be
