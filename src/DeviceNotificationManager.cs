@@ -208,6 +208,7 @@ public class DeviceNotificationManager : Singleton<DeviceNotificationManager>
 							{
 								// Higher priority so we can cancel the existing notification and reschedule it after our new one.
 								CancelNotification(existingNotification.id);
+								ScheduleLocalNotificationAndroid(GSNotifications.GetTypeByString(existingNotification.type), existingNotification, periodSeconds + minimumPeriod);
 
 								// Scans again after cancelling, since the stored times have
 								// changed and another clash may remain.
@@ -317,6 +318,7 @@ public class DeviceNotificationManager : Singleton<DeviceNotificationManager>
 			return;
 		}
 
+		PlayerPrefs.SetInt(NOTIFICATION_DELAYED_CANCEL_PREFKEY_PREFIX + staticNotification.id, 0);
 		// The ID's hash code is the platform notification ID, and CancelLocalNotification uses the
 		// same hash to find it.
 		LocalNotification.SendNotification(staticNotification.id.GetHashCode(), periodSeconds * 1000L, staticNotification.localizedHeaderText, staticNotification.localizedDisplayText, ColorConstants.androidNotificationColor, false, true, true, string.Empty, null, "Dark Moon", new LocalNotification.Action[0]);
