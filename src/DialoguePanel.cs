@@ -72,9 +72,9 @@ public partial class DialoguePanel : MonoBehaviour
 
 		m_FadingOut = true;
 		// Starts the fade-out at the matching alpha when a fade-in is interrupted. With 0.5 second
-		// durations, a fade-in at 0.2 seconds (alpha 0.4) resumes fading out at 0.6 seconds, which
+		// durations, a fade-in at 0.2 seconds (alpha 0.4) resumes fading out at 0.3 seconds, which
 		// is also alpha 0.4.
-		m_FadeTimer = 1.0f - Mathf.Clamp01(m_FadeTimer / FADE_OUT_DURATION);
+		m_FadeTimer = (1.0f - Mathf.Clamp01(m_FadeTimer / FADE_IN_DURATION)) * FADE_OUT_DURATION;
 	}
 
 	private void SetTeam(bool playerTeam)
