@@ -10,14 +10,18 @@ public partial class DonationListItem : MonoBehaviour, ScrollBox2ListItem<Donati
 
     public void Init(GSCharacter chara, DonationsPopup controller, Character charaInstance, bool bonus)
     {
-        // With no character instance, the previous instance and power readout stay as they were,
-        // so Rank may come from an earlier character.
+        // With no character instance, the instance is cleared and the power readout hidden,
+        // so Rank counts as 1.
+        m_CharacterInstance = charaInstance;
         if (charaInstance != null)
         {
-            m_CharacterInstance = charaInstance;
             float displayPower = charaInstance.displayPower;
             m_PowerReadout.transform.parent.gameObject.SetActive(true);
             m_PowerReadout.text = GameUtil.FormatNumber(Mathf.RoundToInt(displayPower));
+        }
+        else
+        {
+            m_PowerReadout.transform.parent.gameObject.SetActive(false);
         }
 
         m_Controller = controller;
