@@ -62,15 +62,18 @@ public class DonationListItem : MonoBehaviour, ScrollBox2ListItem<DonationItemDa
     /// Initializes the list item with the given character data.
     public void Init(GSCharacter chara, DonationsPopup controller, Character charaInstance, bool bonus)
     {
-        // With no instance, the previous instance and power readout are left as they were, so
-        // reused items keep stale values.
+        // With no instance, the power readout is hidden.
+        m_CharacterInstance = charaInstance;
         if (charaInstance != null)
         {
-            m_CharacterInstance = charaInstance;
             float power = charaInstance.displayPower;
             m_PowerReadout.transform.parent.gameObject.SetActive(true);
             // Power is rounded before formatting, e.g. 1234.6 shows "1 235".
             m_PowerReadout.text = GameUtil.FormatNumber(Mathf.RoundToInt(power));
+        }
+        else
+        {
+            m_PowerReadout.transform.parent.gameObject.SetActive(false);
         }
         m_Controller = controller;
         ReInit(chara, bonus);
