@@ -70,6 +70,10 @@ public partial class DonationsPopup : MonoBehaviour
 		{
 			this.waitingForServerResponse = true;
 			this.SendDonation(false);
+			if (this.m_CurrentDonations > 0)
+			{
+				this.waitingForServerResponse = false;
+			}
 		}
 		else
 		{
@@ -408,7 +412,10 @@ public partial class DonationsPopup : MonoBehaviour
 				if (response.donationData != null)
 				{
 					menu_Guild menu_Guild = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
-					menu_Guild.cachedDonationPoints += response.donationData.points;
+					if (menu_Guild != null)
+					{
+						menu_Guild.cachedDonationPoints += response.donationData.points;
+					}
 					if (response.donationData.chestAdded)
 					{
 						GuildUnopenedChest guildUnopenedChest = new GuildUnopenedChest();
@@ -421,16 +428,25 @@ public partial class DonationsPopup : MonoBehaviour
 					if (BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl != response.donationData.titan.level)
 					{
 						BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl = response.donationData.titan.level;
-						menu_Guild.titanLevelText.text = "Lv " + response.donationData.titan.level;
-						menu_Guild.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, true, false);
+						if (menu_Guild != null)
+						{
+							menu_Guild.titanLevelText.text = "Lv " + response.donationData.titan.level;
+							menu_Guild.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, true, false);
+						}
 						this.titanLevelledUp = true;
-						menu_Guild.SetTitanBonusText(menu_Guild.titanBonusText, BlitzHelper.currentUser.guild.guildInfo.guildTitanID, BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl);
+						if (menu_Guild != null)
+						{
+							menu_Guild.SetTitanBonusText(menu_Guild.titanBonusText, BlitzHelper.currentUser.guild.guildInfo.guildTitanID, BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl);
+						}
 					}
-					else
+					else if (menu_Guild != null)
 					{
 						menu_Guild.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, false, false);
 					}
-					menu_Guild.SetTitanXPBar(response.donationData.titan.level, response.donationData.titan.exp);
+					if (menu_Guild != null)
+					{
+						menu_Guild.SetTitanXPBar(response.donationData.titan.level, response.donationData.titan.exp);
+					}
 					AnalyticsManager.Instance.GuildDonate(response.donationData);
 					QuestManager.Instance.OnGuildDonated();
 				}
