@@ -84,9 +84,9 @@ public partial class DraftDungeonPlayerPanel : MonoBehaviour
             // Hides cards from the end; for a 3-card stack and 2 players, the last 2 are hidden
             // and 1 remains.
             var length = m_Stack.Length - (count - 1);
-            for (int i = 0; i < length; i++)
+            for (int i = 0; i < m_Stack.Length; i++)
             {
-                m_Stack[m_Stack.Length - i - 1].gameObject.SetActive(false);
+                m_Stack[m_Stack.Length - i - 1].gameObject.SetActive(i >= length);
             }
         }
         else
