@@ -163,6 +163,8 @@ public partial class EndpointManager : Singleton<EndpointManager>
             {
                 onError(www.error);
             }
+            onComplete(url, null);
+            yield break;
         }
         var endpointsObj = JsonConvert.DeserializeObject<EndpointsObject>(www.text);
         if (endpointsObj == null)
