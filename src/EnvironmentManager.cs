@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Sets up the environment's renderers, fog, lightmaps and map specific settings
 /// </summary>
-public class EnvironmentManager : MonoBehaviour
+public partial class EnvironmentManager : MonoBehaviour
 {
     /// <summary>
     /// Ambient light is forced to black at zero intensity, so stage lighting comes only from the
@@ -13,7 +13,7 @@ public class EnvironmentManager : MonoBehaviour
     private static readonly Color AMBIENT_COLOR = Color.black;
 
     [System.Serializable]
-    public class Lightmap
+    public partial class Lightmap
     {
         public Texture2D m_Far;
         public Texture2D m_Near;
