@@ -6,7 +6,7 @@ using System.Linq;
 using DB;
 using Core;
 
-public class EventChallengeTooltip : MonoBehaviour
+public partial class EventChallengeTooltip : MonoBehaviour
 {
 	public GameObject heroPieceBG;
 	public SpriteSwapper heroImage;
