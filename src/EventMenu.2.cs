@@ -64,7 +64,10 @@ public class EventMenu : GameMenu
 	{
 		UpdateTimer(eventItem.schedule);
 
-		m_Background.gameObject.SetActive(true);
+		if (m_Background != null)
+		{
+			m_Background.gameObject.SetActive(true);
+		}
 
 		if (eventItem.schedule.storyId != -1 && eventItem.schedule.state == ScheduleState.MainPhase)
 		{
