@@ -713,7 +713,10 @@ public partial class EventMenu<T> : GameMenu, IGameMenu where T : class, ISchedu
             m_TimerTooltip.SetTooltip("EventOver");
         }
 
-        DesaturateActionButtonForState(ScheduleState.PostPhase);
+        if (m_ActionButton != null)
+        {
+            DesaturateActionButtonForState(ScheduleState.PostPhase);
+        }
     }
 
     /// <summary>
