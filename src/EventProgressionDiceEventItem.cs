@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// One row in the dice event list, showing an item's multiplier and opening its tooltip when
 /// tapped.
 /// </summary>
-public class EventProgressionDiceEventItem : MonoBehaviour
+public partial class EventProgressionDiceEventItem : MonoBehaviour
 {
 	[SerializeField]
 	private SpriteSwapper m_ItemImage;
