@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Builds one dice item row per event item by cloning a template that lives in the scene.
 /// </summary>
-public class EventProgressionDiceEventTracker : MonoBehaviour
+public partial class EventProgressionDiceEventTracker : MonoBehaviour
 {
 	[SerializeField]
 	private GameObject m_ExampleDiceItem;
