@@ -139,7 +139,7 @@ public partial class EventRaidRageBoostMeter : MonoBehaviour
 				result += adjustedVal;
 
 				m_Multiplier.text = String.Format("{0}x", m_BoostTiers[i].Multiplier.ToString());
-				m_DecaySeconds = RaidEventManager.Instance.GetCachedBoost(m_Event.id).GetSecondsUntilMultiplierDecay();
+				m_DecaySeconds = progress == null ? 0 : progress.GetSecondsUntilMultiplierDecay();
 				m_DecayTimer.text = TimeStringConverter.SecToString(m_DecaySeconds, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 				// Resetting the timer here starts the next 10 second interval. If no tier matches,
 				// this does not run and Refresh repeats every frame.
