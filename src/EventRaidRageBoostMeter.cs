@@ -164,7 +164,7 @@ public class EventRaidRageBoostMeter : MonoBehaviour
 
                 // Multiplier, decay time and refresh timer change only when the level falls inside
                 // a tier; otherwise the previous text stays.
-                m_DecaySeconds = Singleton<RaidEventManager>.Instance.GetCachedBoost(m_Event.id).GetSecondsUntilMultiplierDecay();
+                m_DecaySeconds = boostData != null ? boostData.GetSecondsUntilMultiplierDecay() : 0;
                 m_DecayTimer.text = TimeStringConverter.SecToString(m_DecaySeconds, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
                 // Setting the timer to the interval makes the next Update refresh again, so while
                 // a tier matches, the slider is re-read every frame.
