@@ -2,7 +2,7 @@ using UnityEngine;
 
 using Facebook.Unity;
 
-public class FacebookManager : MonoBehaviour 
+public partial class FacebookManager : MonoBehaviour 
 {
     public static readonly string s_PLAYERPREFS_SHOULD_USE_RECOVERY_BUTTON = "SHOULD_USE_RECOVERY_BUTTON";
     public GameObject SocialRecoveryPrefab;
