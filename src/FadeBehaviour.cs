@@ -232,7 +232,7 @@ public partial class FadeBehaviour : MonoBehaviour
 
         public void CopySetup(FadeTarget target)
         {
-            if (GetOriginalMaterial() == null)
+            if (target == null || target.GetOriginalMaterial() == null)
             {
                 Setup();
                 return;
@@ -472,6 +472,7 @@ public partial class FadeBehaviour : MonoBehaviour
             {
                 // Clamp01 keeps the value in 0 to 1 before the curve is applied.
                 ratio = Mathf.Pow(Mathf.Clamp01(ratio), CURVE_EXPONENT);
+                m_Target.ApplyShader(Mathf.Min(m_StartColor.a, m_Details.GetEndColor().a));
                 m_Target.GetMaterial().color = Color.Lerp(m_StartColor, m_Details.GetEndColor(), ratio);
             }
             else if (!m_Stage1Complete)
