@@ -34,7 +34,7 @@ public partial class FeatureShopManager : Singleton<FeatureShopManager> {
       // Linear scan of the shop's slots; the first slot with a matching item ID wins.
       for(int i = 0; i < shopData.TotalSlots; ++i) {
          FeatureShopSlotData slot = shopData.GetSlot(i);
-         if(slot.ShopItemID == shopItemID) {
+         if(slot != null && slot.ShopItemID == shopItemID) {
             slotData = slot;
             return true;
          }
