@@ -20,8 +20,11 @@ public class GSGuildGifts : GSStaticData<GSGuildGifts> {
 	public static GSGuildGifts ByNameId(string nameid)
 	{
 		if (data != null) {
-			// Built only while empty, so it refills after data changes only if something empties
-			// it.
+			// Rebuilt whenever the data object differs from the one last indexed.
+			if (!ReferenceEquals (s_IndexedData, data)) {
+				s_ByNameId.Clear ();
+				s_IndexedData = data;
+			}
 			if (s_ByNameId.Count <= 0) {
 				foreach (var gearData in data.Values) {
 					// The first record per name_id is kept and later duplicates are ignored.
@@ -42,4 +45,5 @@ public class GSGuildGifts : GSStaticData<GSGuildGifts> {
     #endregion
 
     private static Dictionary<string, GSGuildGifts> s_ByNameId = new Dictionary<string, GSGuildGifts>();
+    private static object s_IndexedData;
 }
