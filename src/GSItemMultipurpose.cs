@@ -127,8 +127,8 @@ public class GSItemMultipurpose : GSStaticData<GSItemMultipurpose> {
 			{
 				foreach (GSItemMultipurpose gsItemMultipurpose in GSStaticData<GSItemMultipurpose>.data.Values) 
 				{
-					// Rows without a name_id are left out here but are still indexed by
-					// ActionByNameID.
+					// Rows without a name_id are left out here; rows with an empty name_id are
+					// still indexed by ActionByNameID.
 					if (!string.IsNullOrEmpty(gsItemMultipurpose.name_id))
 					{
 						if (s_ByNameId.ContainsKey(gsItemMultipurpose.name_id))
@@ -167,6 +167,7 @@ public class GSItemMultipurpose : GSStaticData<GSItemMultipurpose> {
 			{
 				foreach (GSItemMultipurpose gsItemMultipurpose in GSStaticData<GSItemMultipurpose>.data.Values) 
 				{
+					if (gsItemMultipurpose.name_id == null) continue;
 					if (s_ActionByNameId.ContainsKey(gsItemMultipurpose.name_id))
 					{
 						if (s_ActionByNameId[gsItemMultipurpose.name_id].ContainsKey(gsItemMultipurpose.action_type))
