@@ -37,8 +37,8 @@ public class GSPortal : GSStaticData<GSPortal>
 	public static GSPortal GetPortal(string portalID)
 	{
 		// Returns null before PostRuntimeFillComplete has run, and again after ClearStaticCache,
-		// because s_Portals is null then and this lookup would throw.
-		if (s_Portals.ContainsKey(portalID))
+		// because s_Portals is null then.
+		if (s_Portals != null && s_Portals.ContainsKey(portalID))
 		{
 			return s_Portals[portalID];
 		}
