@@ -95,9 +95,8 @@ public class GSSchedule : GSStaticData<GSSchedule>
 				continue;
 			}
 
-			// This dereferences currentUser without the null check used for playerLevel, so
-			// keyRequired above zero assumes a logged-in user.
-			if (schedule.keyRequired > 0 && !BlitzHelper.currentUser.HasKey(schedule.keyRequired))
+			// With no logged-in user, a schedule with keyRequired above zero is skipped.
+			if (schedule.keyRequired > 0 && (BlitzHelper.currentUser == null || !BlitzHelper.currentUser.HasKey(schedule.keyRequired)))
 			{
 				// User doesn't have the required key(s).
 				continue;
