@@ -62,6 +62,8 @@ public class GSShopItem : GSStaticData<GSShopItem>
 
 	public static GSShopItem[] ByShopID( string shopID )
 	{
+		InitByShopID();
+
 		List<GSShopItem> shopItemList = null;
 		// An unknown shop leaves the list null, which gives an empty array rather than null.
 		s_ByShopID.TryGetValue( shopID, out shopItemList );
@@ -72,6 +74,8 @@ public class GSShopItem : GSStaticData<GSShopItem>
 
 	public static GSShopItem[] BySlotID( string shopID, string slotID )
 	{
+		InitBySlotID();
+
 		Dictionary<string, List<GSShopItem>> bySlotID = null;
 		// Without this early return an unknown shop would reach the slot lookup with a null
 		// dictionary.
