@@ -1,8 +1,8 @@
 /// <summary>
-/// The generic argument is GSBigTournamentWeekReward rather than this type, so the inherited data
-/// and lookups hold that type.
+/// The generic argument is this type, so the inherited data
+/// and lookups hold this type.
 /// </summary>
-public class GSTournamentWeekHeroReward : GSStaticData<GSBigTournamentWeekReward>
+public class GSTournamentWeekHeroReward : GSStaticData<GSTournamentWeekHeroReward>
 {
 	public int tier;
 	public int summonKeyID;
