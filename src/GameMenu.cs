@@ -4,7 +4,7 @@ using UnityEngine;
 /// Base for village menus: opens and closes with the zoop animation and reports closing to
 /// VillageManager.
 /// </summary>
-public class GameMenu : MonoBehaviour {
+public partial class GameMenu : MonoBehaviour {
 
     [System.NonSerialized]
     public VillageManager.MenuType m_MenuType;
