@@ -48,13 +48,13 @@ public static class GameUtil
                 // A curve with no keys leaves the result at 0.
                 for (int keyIndex = 0; keyIndex < minMaxCurve.curve.keys.Length; keyIndex++)
                 {
-                    longestDuration = Mathf.Max(longestDuration, minMaxCurve.curve.keys[keyIndex].value);
+                    longestDuration = Mathf.Max(longestDuration, minMaxCurve.curve.keys[keyIndex].value * minMaxCurve.curveMultiplier);
                 }
                 break;
             case ParticleSystemCurveMode.TwoCurves:
                 for (int keyIndex = 0; keyIndex < minMaxCurve.curveMax.keys.Length; keyIndex++)
                 {
-                    longestDuration = Mathf.Max(longestDuration, minMaxCurve.curveMax.keys[keyIndex].value);
+                    longestDuration = Mathf.Max(longestDuration, minMaxCurve.curveMax.keys[keyIndex].value * minMaxCurve.curveMultiplier);
                 }
                 break;
             default:

@@ -14,6 +14,7 @@ namespace UnityEngine
             public float constantMax { get; set; }
             public AnimationCurve curve { get; set; }
             public AnimationCurve curveMax { get => curve; set => curve = value; }
+            public float curveMultiplier { get; set; }
             public MinMaxCurve(float constant) { mode = ParticleSystemCurveMode.Constant; constantMax = constant; curve = null; }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
