@@ -3,7 +3,7 @@ using System;
 
 using ServerObjects;
 
-public class GiftPackageManager : Singleton<GiftPackageManager>
+public partial class GiftPackageManager : Singleton<GiftPackageManager>
 {
     private Dictionary<string, int> m_PurchaseTimestamps; // { giftPackageID : purchaseTimestamp }
 
