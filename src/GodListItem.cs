@@ -148,8 +148,12 @@ public partial class GodListItem : MonoBehaviour
             {
                 if (resp.success)
                 {
-                    // Adds the titan locally at level 1 so the ContainsKey test in SelectTitan
+                    // Adds the titan locally at level 1 (making the list if the guild had none) so the ContainsKey test in SelectTitan
                     // treats it as owned without refetching the guild.
+                    if (BlitzHelper.currentUser.guild.guildInfo.titanList == null)
+                    {
+                        BlitzHelper.currentUser.guild.guildInfo.titanList = new System.Collections.Generic.Dictionary<int, ServerObjects.TitanListData>();
+                    }
                     BlitzHelper.currentUser.guild.guildInfo.titanList.Add(titanId, new ServerObjects.TitanListData(
                             BlitzHelper.currentUser.guild.guildInfo.guildID, 0, titanId,
                             0, 1, 0)
