@@ -29,9 +29,9 @@ public class GuildActivityObject : GuildChatObject
 
         if (m_Rank != null){
             m_Rank.gameObject.SetActive(message.rank);
-            // Throws if the logged user is no longer a guild member, since the member lookup
-            // result is not null-checked.
-            m_Rank.text = menu_Guild.GetRankStringForRank(BlitzHelper.currentUser.guild.GetGuildMemberByID(m_GuildActivityLog.userID).MemberRank);
+            // Shows no rank if the logged user is no longer a guild member.
+            var member = BlitzHelper.currentUser.guild.GetGuildMemberByID(m_GuildActivityLog.userID);
+            m_Rank.text = member != null ? menu_Guild.GetRankStringForRank(member.MemberRank) : string.Empty;
         }
 
         if (m_Sprite != null && !string.IsNullOrEmpty(message.image)){
