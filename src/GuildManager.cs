@@ -344,10 +344,10 @@ public class GuildManager : Singleton<GuildManager>
             chatEntry.m_ChatType = ChatType.joinRequested;
             chatEntry.m_id = pair.Key;
             // Join requests carry an elapsed time, not a timestamp, so one is made by adding
-            // elapsedTime seconds to the local clock and converting ticks to seconds. For example,
+            // elapsedTime seconds to the current UTC time and converting to seconds since the Unix epoch. For example,
             // elapsedTime -60 puts the request one minute before now on the same seconds scale,
             // which lets it sort among the server timestamps.
-            chatEntry.m_ts = (long)TimeSpan.FromTicks((DateTime.Now.AddSeconds(pair.Value.elapsedTime)).Ticks).TotalSeconds;
+            chatEntry.m_ts = (long)(DateTime.UtcNow.AddSeconds(pair.Value.elapsedTime) - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
             chatEntry.m_UserId = pair.Value.userID;
             m_ChatStack.Add(chatEntry);
         }
