@@ -35,7 +35,7 @@ public partial class HealthBarBehaviour : MonoBehaviour
         // Heals are capped at the missing health, so health never goes past the max.
         amount = Mathf.Min(mMaximumHealth - mCurrentHealth, amount);
 
-        mPercentHealthGained = Mathf.Max(amount / mMaximumHealth, (mPercentHealthGained + amount) / mMaximumHealth);
+        mPercentHealthGained = Mathf.Max(amount / mMaximumHealth, mPercentHealthGained + amount / mMaximumHealth);
 
         // A pending loss animation is netted against this gain; whichever side stays positive
         // keeps animating and the other is set to -1, which is idle.
@@ -60,7 +60,7 @@ public partial class HealthBarBehaviour : MonoBehaviour
         // Damage is capped at the current health, so health never goes below zero.
         amount = Mathf.Min(mCurrentHealth, amount);
 
-        mPercentHealthLost = Mathf.Max(amount / mMaximumHealth, (mPercentHealthLost + amount) / mMaximumHealth);
+        mPercentHealthLost = Mathf.Max(amount / mMaximumHealth, mPercentHealthLost + amount / mMaximumHealth);
 
         if (mPercentHealthGained > 0.0f)
         {
