@@ -17,14 +17,14 @@ public class HeroTalentTab : MonoBehaviour
         gameObject.SetActive(m_SelectedCharacter.rarity > Character.Rarity.Epic);
 
         TalentTree talentTree = GSTalentPreset.GetTalentTree(m_SelectedCharacter.affinity);
+        m_TalentMenuUnlocked = false;
 
         if(talentTree == null)
         {
             return;
         }
 
-        // Unlocking is never reset, so a later hero without a tree keeps the earlier hero's
-        // unlocked state.
+        // Unlocked only when the selected hero's affinity has a talent tree.
         m_TalentMenuUnlocked = true;
     }
 
