@@ -18,6 +18,7 @@ public class HeroWindow : MonoBehaviour
     /// -1 means no load is in progress; Update shows the spinner while the key is 0 or above.
     /// </summary>
     int m_CurrentLoadKey = -1;
+    int m_NextLoadKey;
     int m_ClassID;
 
     public virtual void LoadHero(GSCharacter character)
@@ -26,7 +27,7 @@ public class HeroWindow : MonoBehaviour
 
         // Each call takes a new key; a callback holding an older key is discarded in
         // OnHeroInstantiated.
-        m_CurrentLoadKey++;
+        m_CurrentLoadKey = m_NextLoadKey++;
 
         if(m_HeroObject != null)
         {
