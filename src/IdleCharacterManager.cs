@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class IdleCharacterManager : MonoBehaviour
+public partial class IdleCharacterManager : MonoBehaviour
 {
     private static IdleCharacterManager s_Singleton = null;
 
