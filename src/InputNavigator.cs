@@ -18,10 +18,16 @@ public partial class InputNavigator : MonoBehaviour
         {
             Selectable next = null;
 
+            // Nothing is selected, so there is nothing to move from.
+            if (system.currentSelectedGameObject == null)
+            {
+                return;
+            }
+
             // Shift+Tab moves up through the navigation, Tab alone moves down.
             if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
             {
-                // Throws if nothing is selected or if the selected object has no Selectable.
+                // Throws if the selected object has no Selectable.
                 next = system.currentSelectedGameObject.GetComponent<Selectable>().FindSelectableOnUp();
             }
             else
