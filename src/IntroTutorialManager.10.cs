@@ -93,7 +93,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
 
     private IEnumerator Start() {
         bool inVillage = GameStateManager.GetGameState() == GameState.Village;
-        Debug.Log($"{nameof(IntroTutorialManager)}.{nameof(Start)}. OriginalScene: {TutorialData.Instance.originalScene}, currentScene: {GameStateManager.GetGameState()}.");
+        Debug.Log($"{nameof(IntroTutorialManager)}.{nameof(Start)}. OriginalScene: {TutorialData.Instance?.originalScene}, currentScene: {GameStateManager.GetGameState()}.");
         while (TutorialData.Instance == null) {
             Debug.Log($"[INTRO TUTORIAL MANAGER] Data has not been generated.");
             yield return null;
@@ -122,8 +122,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
         // The story enumerator is started as a coroutine and then yielded on, so Start resumes
         // only after the story has finished.
         IEnumerator story = TutorialData.Instance.introStory.LoadStory(this.gameObject.transform, savedIntroProgress);
-        StartCoroutine(story);
-        yield return story;
+        yield return StartCoroutine(story);
         // The intro battle is loaded until its key is held, and the village logic waits until that
         // battle counts as completed.
         if (!BlitzHelper.currentUser.HasKey(StartSceneManager.INTRO_BATTLE_KEY)) {
