@@ -359,7 +359,7 @@ public partial class IntroTutorialManager : MonoBehaviour
         if (UserHasConditionalCompletionKey(ConditionalTutType.SKILL_GEM)) return false;
 
         // If unit 86 already holds key 101 the tutorial is recorded as done and never shown.
-        if (BlitzHelper.currentUser.GetUnitByClassID(86).unitKeys.ContainsKey(101))
+        if (BlitzHelper.currentUser.GetUnitByClassID(86) != null && BlitzHelper.currentUser.GetUnitByClassID(86).unitKeys.ContainsKey(101))
         {
             //Gem Skill 1
             AddTutorialKey(ConditionalTutType.SKILL_GEM);
