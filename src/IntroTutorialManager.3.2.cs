@@ -400,8 +400,9 @@ public partial class IntroTutorialManager : MonoBehaviour {
 		}
 
 		// If the unit of class 86 already holds unit key 101, the tutorial is recorded as done
-		// without being shown. GetUnitByClassID is not null-checked here.
-		if (BlitzHelper.currentUser.GetUnitByClassID (86).unitKeys.ContainsKey (101)) {
+		// without being shown. A user without the class 86 unit skips this check.
+		Character skillGemUnit = BlitzHelper.currentUser.GetUnitByClassID (86);
+		if (skillGemUnit != null && skillGemUnit.unitKeys.ContainsKey (101)) {
 			AddTutorialKey (ConditionalTutType.SKILL_GEM);
 			return false;
 		}
