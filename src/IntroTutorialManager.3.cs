@@ -247,7 +247,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
 		// The key goes to the server and is also added locally with value 1, so later checks in
 		// this session see the tutorial as done without waiting for a server reply.
 		ServerManager.Instance.SendMSG_addKey(conditonalTutDoneKeys[tutType], isPermanent: false);
-		BlitzHelper.currentUser.keys.Add(conditonalTutDoneKeys[tutType], 1); //add the event for local grace period
+		BlitzHelper.currentUser.keys[conditonalTutDoneKeys[tutType]] = 1; //add the event for local grace period
 	}
 
 	private void PointText(string text, Vector2 textBoxPosition) {
