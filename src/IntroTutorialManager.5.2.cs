@@ -102,7 +102,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
 
 		// The other skill button is disabled and greyed out while waiting for the selection
 
-		GameObject iconGo = BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[1].mIconMask.gameObject;
+		GameObject iconGo = BattleUIManager.Instance().skillSelectionPanel.mSkillButtons[skillIndex].mIconMask.gameObject;
 		CreateGlowAndArrowHighlight(true, iconGo);
 
 		
