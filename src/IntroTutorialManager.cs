@@ -759,6 +759,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 			while (menuMapRef == null)
 			{
 				menuMapRef = VillageManager.TryGetMenu<menu_Map>();
+				yield return null;
 			}
 
 			// A forceMissionIndex of 0 or less leaves mission choice free. A positive value pins
