@@ -32,7 +32,7 @@ public class JSONManager : Singleton<JSONManager> {
 			Debug.LogWarning ("JSON file " + filename + " was not loaded yet! loading local file");
 
 			//this is a failsafe, loading should be done somewhere else!
-			loadJSONFile(filename, true, -1, false, null, false);
+			loadJSONFile(filename, true, -1, downloadsInProgress.Contains(filename), null, false);
 		}
 
 		return loadedJSONs[filename].json;
