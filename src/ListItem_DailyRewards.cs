@@ -254,10 +254,10 @@ public class listItem_DailyRewards : MonoBehaviour
 
                     if (tip != null)
                     {
-                        // This overwrites the tooltip's text with its formatted result, so the
-                        // placeholders are used up after the first format. Listeners are also
+                        // This overwrites the tooltip's text with its formatted result, always
+                        // formatted from the original template. Listeners are also
                         // added on every call and never removed.
-                        tip.localizedInfoText = string.Format(tip.localizedInfoText, benefit.FloatVariable,
+                        tip.localizedInfoText = string.Format(TipTemplate(tip), benefit.FloatVariable,
                             Singleton<VipManager>.Instance.GetCurrentTierLevel());
                         m_VipIcon.onClick.AddListener(() => { VIPTooltip(tip); });
                     }
@@ -277,7 +277,7 @@ public class listItem_DailyRewards : MonoBehaviour
                         {
                             // The sorted index starts at 0, so adding 1 turns it into the tier
                             // number players see. For example, index 2 is shown as tier 3.
-                            tip.localizedInfoText = string.Format(tip.localizedInfoText, tier.GetSortedIndex() + 1,
+                            tip.localizedInfoText = string.Format(TipTemplate(tip), tier.GetSortedIndex() + 1,
                                 benefit.FloatVariable);
 
                             m_VipIcon.onClick.AddListener(() => { VIPTooltip(tip); });
@@ -298,7 +298,7 @@ public class listItem_DailyRewards : MonoBehaviour
 
                     if (tip != null)
                     {
-                        tip.localizedInfoText = string.Format(tip.localizedInfoText, benefit.FloatVariable,
+                        tip.localizedInfoText = string.Format(TipTemplate(tip), benefit.FloatVariable,
                             Singleton<VipManager>.Instance.GetCurrentTierLevel());
                         m_VipIcon.onClick.AddListener(() => { VIPTooltip(tip); });
                     }
@@ -316,7 +316,7 @@ public class listItem_DailyRewards : MonoBehaviour
 
                         if (tip != null)
                         {
-                            tip.localizedInfoText = string.Format(tip.localizedInfoText, tier.GetSortedIndex() + 1,
+                            tip.localizedInfoText = string.Format(TipTemplate(tip), tier.GetSortedIndex() + 1,
                                 benefit.FloatVariable);
                             m_VipIcon.onClick.AddListener(() => { VIPTooltip(tip); });
                             m_VipIcon.image.color = VipInactiveColor;
@@ -325,6 +325,19 @@ public class listItem_DailyRewards : MonoBehaviour
                 }
             }
         }
+    }
+
+    private static readonly Dictionary<GSTooltip, string> s_TipTemplates = new Dictionary<GSTooltip, string>();
+
+    private static string TipTemplate(GSTooltip tip)
+    {
+        string template;
+        if (!s_TipTemplates.TryGetValue(tip, out template))
+        {
+            template = tip.localizedInfoText;
+            s_TipTemplates[tip] = template;
+        }
+        return template;
     }
 
     void VIPTooltip(GSTooltip tooltip)
