@@ -34,7 +34,7 @@ public partial class LoadMapFromBundle : MonoBehaviour
         // The RailManager is disabled on the prefab itself, so the spawned copy starts with it
         // off.
         mapPrefab.gameObject.GetComponent<RailManager>().enabled = false;
-        Instantiate(mapPrefab, transform.rotation * transform.position, transform.rotation);
+        Instantiate(mapPrefab, transform.position, transform.rotation);
     }
 
 }
