@@ -188,7 +188,7 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 			bool bHasActiveQuestsSetup = false;
 			int secondsUntilEarliestQuestExpires = int.MaxValue;
 			
-			if (DBTimeHelper.initialized)
+			if (DBTimeHelper.initialized && BlitzHelper.currentUser != null)
 			{
 				if (BlitzHelper.currentUser.activeQuests != null && BlitzHelper.currentUser.activeQuests.Length > 0)
 				{
@@ -226,7 +226,7 @@ public class LocalNotificationManager : Singleton<LocalNotificationManager>
 			{
 				//determine whether any of the users quests are completed but not yet claimed.
 				bool bUnclaimedQuestsFound = false;
-				for(int i = 0; i < BlitzHelper.currentUser.activeQuests.Length; i++)
+				for(int i = 0; BlitzHelper.currentUser.activeQuests != null && i < BlitzHelper.currentUser.activeQuests.Length; i++)
 				{
 					if(BlitzHelper.currentUser.activeQuests[i].progress >= 1)
 					{
