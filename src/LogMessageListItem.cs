@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class LogMessageListItem : MonoBehaviour, ScrollBox2ListItem<menu_DevDebugLogs.LogMessage>, ScrollBox2ListItem
+public partial class LogMessageListItem : MonoBehaviour, ScrollBox2ListItem<menu_DevDebugLogs.LogMessage>, ScrollBox2ListItem
 {
 	[SerializeField]
 	private Button m_Button;
