@@ -55,8 +55,13 @@ public class LoopAddonOnBattleChar : StateMachineBehaviour
         m_AddonHandlers.Clear();
     }
 
+    public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        OnStateUpdate();
+    }
+
     /// <summary>
-    /// Not Unity's OnStateUpdate override signature, so Unity does not call this itself.
+    /// Not Unity's OnStateUpdate override signature; the override above calls it each frame.
     /// </summary>
     private void OnStateUpdate()
     {
