@@ -68,8 +68,8 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 		if(m_Character != null && !Core.Util.Approximately(m_Character.displayPower, m_Power))
 			UpdatePower();
 
-		// stopUpdate is set once the quest timer reaches zero, so the timer text is never
-		// rewritten after that.
+		// stopUpdate is set once the quest timer reaches zero, so the timer text is not
+		// rewritten after that until the panel is bound to a quest again.
 		if (!stopUpdate) UpdateTimeRemaining();
 		
 		if( isLocked ) return;
@@ -196,6 +196,7 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 
 		// Set Up simple portion
 		SimpleSetUp(character.classID, character.displayPower, index);
+		m_UnitID = character.unitID;
 
 		if(m_Data != null && m_Data.OverridePowerLevels)
 			SetLevel(m_Data.OverriddenRarity, m_Data.OverriddenLevel, m_Data.OverriddenMaxLevel);
@@ -325,7 +326,7 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 		else
 		{
 			//Otherwise it opens a tooltip describing the item.
-			m_UnitSelectedAction = (character, itemId) => Tooltip.Get().OpenTooltip("Item" + itemId + "TT");
+			m_UnitSelectedAction = (character, itemId) => Tooltip.Get().OpenTooltip("Item" + m_ItemID + "TT");
 			m_UnitDragAction = null;
 
 			m_ItemHoldAction = (itemId) => Tooltip.Get().OpenTooltip("Item" + itemId + "TT");
@@ -351,11 +352,11 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 
 		m_Selected.SetActive(false);
 
+		AssignInputActions();
+
 		// A stack with zero or fewer items is locked and greyed out straight away.
 		if(m_ItemCount <= 0)
 			DisableItem();
-
-		AssignInputActions();
 	}
 
 	public void SetLevel(int rarity, int level, bool max)
@@ -541,6 +542,7 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 	public void AwayOnQuest(UserSideQuest userSideQuest)
 	{
 		currentUserSideQuest = userSideQuest;
+		stopUpdate = false;
 		if(currentUserSideQuest != null) Unselect();
 		SetAvailable(currentUserSideQuest == null);
 	}
@@ -557,7 +559,7 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 		// Timer
 		awayOnQuest.SetActive(!enable);
 		timerText.gameObject.SetActive(!enable);
-		powerArea.SetActive(enable);
+		powerArea.SetActive(enable && (m_Data == null || !m_Data.OverridePowerLevels));
 	}
 
 	private void UpdateTimeRemaining()
