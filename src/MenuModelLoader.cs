@@ -156,8 +156,16 @@ public partial class MenuModelLoader : MonoBehaviour
                 int classID = m_Queue.Dequeue();
                 if (m_Handles.ContainsKey(classID))
                 {
-                    // Each dequeue starts a fresh load for its class ID and replaces the stored
-                    // handle.
+                    // A class whose asset is already loaded keeps its handle. Otherwise the old
+                    // handle is released and a fresh load replaces it.
+                    if (m_Handles[classID] != null)
+                    {
+                        if (m_Handles[classID].GetAsset() != null)
+                        {
+                            continue;
+                        }
+                        m_Handles[classID].Unload();
+                    }
                     m_Handles[classID] = DMBundleUtil.LoadAssetAsyncSlow<GameObject>(GSCharacter.ByClassID(classID).resourceName);
                     break;
                 }
