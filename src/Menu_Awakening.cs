@@ -257,19 +257,20 @@ public class Menu_Awakening : GameMenu
 	}
 
 	/// <summary>
-	/// Skipped entirely when VillageManager is gone, so the item and unit handlers stay subscribed
-	/// then.
+	/// The item and unit handlers are always removed; the rest is skipped when VillageManager is
+	/// gone.
 	/// </summary>
 	void OnDisable()
 	{
+		ItemManager.OnItemsUpdate -= ItemsUpdated;
+		UnitManager.OnUnitsUpdate -= UnitsUpdated;
+
 		if(VillageManager.Instance == null)
 		{
 			return;
 		}
 
 		VillageManager.Instance.m_assetHandler.SetSceneLightMapsToVillage();
-		ItemManager.OnItemsUpdate -= ItemsUpdated;
-		UnitManager.OnUnitsUpdate -= UnitsUpdated;
 
 		foreach(int classID in m_LoadedUnits)
 		{
@@ -306,9 +307,9 @@ public class Menu_Awakening : GameMenu
 			Destroy(m_AwakeningFX);
 		}
 		m_AwakeningFX = GameObject.Instantiate(m_AwakeningFXPrefab) as GameObject;
-		// Parents to the loaded hero model, the locator's first child; throws if the model is not
-		// in place yet.
-		m_AwakeningFX.transform.parent = m_HeroLocator.GetChild(0);
+		// Parents to the hero locator, where the model is (re)loaded; SetSelected clears it with the
+		// model.
+		m_AwakeningFX.transform.parent = m_HeroLocator;
 		m_AwakeningFX.transform.localPosition = Vector3.zero;
 		m_AwakeningFX.transform.rotation = Quaternion.LookRotation((-Camera.main.transform.forward),Vector3.up);
 
@@ -383,8 +384,10 @@ public class Menu_Awakening : GameMenu
 		
 		if(m_HeroLocator.childCount > 0)
 		{
-			foreach(Transform child in m_HeroLocator)
+			for(int i = m_HeroLocator.childCount - 1; i >= 0; i--)
 			{
+				Transform child = m_HeroLocator.GetChild(i);
+				child.SetParent(null);
 				Destroy(child.gameObject);
 			}
 		}
@@ -451,6 +454,11 @@ public class Menu_Awakening : GameMenu
 		int choosenAwakeningID = AwakenDB.GetAwakeningCraftingID(unit.classID, unit.awakenedLevel + 1);
 
 		m_AwakeningStats.SetStats(unit, true);
+
+		foreach(GameObject go in m_HiddenObjects)
+		{
+			go.SetActive(false);
+		}
 		
 		// The final argument is passed through to the server call unchanged.
 		ServerManager.Instance.SendMSG_villageCraft(choosenAwakeningID, "awakening", unitID, (ServerObjects.ServerObj_Response respObj) =>
@@ -472,12 +480,14 @@ public class Menu_Awakening : GameMenu
 					onHeroesAwakened(1, unit);
 				}
 			}
+			else
+			{
+				foreach(GameObject go in m_HiddenObjects)
+				{
+					go.SetActive(true);
+				}
+			}
 		}, 1);
-
-		foreach(GameObject go in m_HiddenObjects)
-		{
-			go.SetActive(false);
-		}
 	}
 
 	/// <summary>
