@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// This class is used to Play Shower of Currency that flies over to the Coin/Crown symbol in the store and Stamina
 /// </summary>
-public class Menu_CurrencyFlyer : GameMenu, IGameMenu
+public partial class Menu_CurrencyFlyer : GameMenu, IGameMenu
 {
     //Server/Reward varibles
     ServerObjects.ServerObj_Response servResponse;
