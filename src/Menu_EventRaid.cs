@@ -216,14 +216,17 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 		if (goalsToCollect.Count > 0)
 			StartCoroutine(CollectRewardsSequence(goalsToCollect));
 
-		m_CurrentTitanPhase = EventData.GetCurrentTitanPhase();
+		if (EventData != null)
+		{
+			m_CurrentTitanPhase = EventData.GetCurrentTitanPhase();
 
-		m_MainPhaseEditTeamButton.gameObject.SetActive(EventData.CanEditTeamForAnyPhase());
-		CheckForLeaderboardRewards();
+			m_MainPhaseEditTeamButton.gameObject.SetActive(EventData.CanEditTeamForAnyPhase());
+			CheckForLeaderboardRewards();
 
-		TimeSpan timeToPhaseEnd = EventData.GetTimeToPhaseEnd(m_CurrentTitanPhase);
-		int seconds = (int)timeToPhaseEnd.TotalSeconds;
-		UpdatePhaseTimerText(seconds);
+			TimeSpan timeToPhaseEnd = EventData.GetTimeToPhaseEnd(m_CurrentTitanPhase);
+			int seconds = (int)timeToPhaseEnd.TotalSeconds;
+			UpdatePhaseTimerText(seconds);
+		}
 	}
 
 	protected override void SetupPrePhase()
@@ -570,10 +573,13 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 
 		Singleton<RaidEventManager>.Instance.GetEventData(m_Event.id, (RaidEventData data) =>
 		{
+			m_RefreshingEventData = false;
+
+			if (data == null)
+				return;
+
 			Refresh(data);
 			m_CurrentTitanPhase = m_EventData.GetCurrentTitanPhase();
-
-			m_RefreshingEventData = false;
 
 			if (m_ProgressionEvent != null)
 				m_BattleTracker.SetupWithAnimation(m_ProgressionEvent, m_CurrentTitanPhase);
@@ -796,6 +802,7 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 
 	private void RefreshAfterRaidEventStart(RaidEventData data)
 	{
+		m_EventData = data;
 		if (m_EventData != null)
 		{
 			m_YourRank.text = m_EventData.PersonalRank <= 0 ? "-" : m_EventData.PersonalRank.ToString();
