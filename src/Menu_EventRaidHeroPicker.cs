@@ -457,7 +457,7 @@ public partial class Menu_EventRaidHeroPicker : GameMenu, IGameMenu
                   m_Titan.Unselect();
                   
                   bossPanelFound = true;
-                } else if(i <= m_EnemyPanels.Length) {
+                } else if(panelIndex < m_EnemyPanels.Length) {
                   m_EnemyPanels[panelIndex].m_CharacterPortrait.m_RarityImage.gameObject.SetActive(true);
                   m_EnemyPanels[panelIndex].AdvancedSetUp(i, characterList[i], null, null, OnPlayerUnitHold);
                   m_EnemyPanels[panelIndex].m_HeroPower.transform.parent.gameObject.SetActive(true);
@@ -485,6 +485,7 @@ public partial class Menu_EventRaidHeroPicker : GameMenu, IGameMenu
   private void SetRaidAllies() {
     GSRaidEventPhase.TitanPhase currenttPhase = m_RaidEventData.GetCurrentTitanPhase();
     RaidEventUnitData[] team = m_RaidEventData.GetNextAvailableTeam(currenttPhase);
+    Array.Clear(m_AllyUnits, 0, m_AllyUnits.Length);
     if(team != null) {
       // Bounded by both the panel count and MAX_ALLY_UNITS (3). Any panel without a matching team
       // member is hidden.
