@@ -334,6 +334,7 @@ public partial class Menu_LeaderboardEventRewards : GameMenu, IGameMenu
 	{
 		m_ChestIsDespawned = false;
 		m_InCollectSequence = false;
+		m_CollectRewardResponse = null;
 
 		// As long as there are both personal and guild rankings that were not yet collected.
 		if (m_State == GUILD_STATE && m_PersonalRanking.IsRanked && !m_PersonalRanking.Collected)
