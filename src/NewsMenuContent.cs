@@ -71,8 +71,8 @@ public abstract class NewsMenuContent : MonoBehaviour
             m_Foreground.gameObject.SetActive(false);
         }
 
-        //Show info button if there is no tooltip text
-        if (m_Content.moreInfoText == null)
+        //Show info button if there is tooltip text
+        if (!string.IsNullOrEmpty(m_Content.moreInfoText))
         {
             m_InfoButton.gameObject.SetActive(true);
         }
