@@ -68,8 +68,8 @@ public class NewsMenuSocial : MonoBehaviour
     }
 
     /// <summary>
-    /// Only non-empty links are added, so the list can be shorter than three. Entry i is the i-th
-    /// non-empty link, not necessarily link i+1.
+    /// Empty links are kept as empty entries, so the list always has three. Entry i is always
+    /// link i+1.
     /// </summary>
     private List<string> GetLinks()
     {
@@ -79,13 +79,25 @@ public class NewsMenuSocial : MonoBehaviour
         {
             links.Add(m_SocialItem.buttonLink01);
         }
+        else
+        {
+            links.Add(string.Empty);
+        }
         if (!string.IsNullOrEmpty(m_SocialItem.buttonLink02))
         {
             links.Add(m_SocialItem.buttonLink02);
         }
+        else
+        {
+            links.Add(string.Empty);
+        }
         if (!string.IsNullOrEmpty(m_SocialItem.buttonLink03))
         {
             links.Add(m_SocialItem.buttonLink03);
+        }
+        else
+        {
+            links.Add(string.Empty);
         }
 
         return links;
@@ -111,6 +123,7 @@ public class NewsMenuSocial : MonoBehaviour
                 }
                 else
                 {
+                    m_ButtonImages[index].gameObject.SetActive(true);
                     m_ButtonImages[index].SetSprite(m_SocialItem.buttonImage01, false);
                     m_ButtonHeaders[index].text = LocUtil.Localize(m_SocialItem.buttonHeader01);
                     m_ButtonDescriptions[index].text = LocUtil.Localize(m_SocialItem.buttonDescription01);
@@ -123,6 +136,7 @@ public class NewsMenuSocial : MonoBehaviour
                 }
                 else
                 {
+                    m_ButtonImages[index].gameObject.SetActive(true);
                     m_ButtonImages[index].SetSprite(m_SocialItem.buttonImage02, false);
                     m_ButtonHeaders[index].text = LocUtil.Localize(m_SocialItem.buttonHeader02);
                     m_ButtonDescriptions[index].text = LocUtil.Localize(m_SocialItem.buttonDescription02);
@@ -135,6 +149,7 @@ public class NewsMenuSocial : MonoBehaviour
                 }
                 else
                 {
+                    m_ButtonImages[index].gameObject.SetActive(true);
                     m_ButtonImages[index].SetSprite(m_SocialItem.buttonImage03, false);
                     m_ButtonHeaders[index].text = LocUtil.Localize(m_SocialItem.buttonHeader03);
                     m_ButtonDescriptions[index].text = LocUtil.Localize(m_SocialItem.buttonDescription03);
