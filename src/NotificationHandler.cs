@@ -263,9 +263,9 @@ public partial class NotificationHandler : MonoBehaviour
 			}
 		}
 
-		// With no custom badge, both prefab badges are created; assigning only one custom badge
-		// leaves the other null.
-		if (this.m_CustomNewNotification == null && this.m_CustomActionAvailableNotification == null)
+		// With no custom badge and an alert manager present, both prefab badges are created;
+		// assigning only one custom badge leaves the other null.
+		if (this.m_CustomNewNotification == null && this.m_CustomActionAvailableNotification == null && AlertManager.Get() != null)
 		{
 			this.m_NewNotification = UnityEngine.Object.Instantiate(AlertManager.Get().m_NewNotificationPrefab) as GameObject;
 			var rectTransform = this.m_NewNotification.GetComponent<RectTransform>();
