@@ -168,8 +168,7 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 		if (notificationTime.Hour < m_RestrictionEnd) {
 			newDelay += (m_RestrictionEnd - notificationTime.Hour) * 3600;
 		} else if (notificationTime.Hour >= m_RestrictionStart) {
-			newDelay -= (notificationTime.Hour - m_RestrictionStart) * 3600;
-			newDelay -= (notificationTime.Minute) * 60;
+			newDelay += (24 - notificationTime.Hour + m_RestrictionEnd) * 3600;
 		}
 		return newDelay;
 	}
