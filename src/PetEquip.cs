@@ -37,6 +37,7 @@ public partial class PetEquip : MonoBehaviour
         {
             global::UnityEngine.Debug.LogError( "PetEquip.playSmoke() Pet didn't load properly"  );
         }
+        loadingSmoke = false;
 	}
 	
 	public void removeSmoke()
