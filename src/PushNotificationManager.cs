@@ -128,6 +128,8 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 	}
     private void ScheduleNotifiationAndroid(RichIOSNotificationType notificationType, GSRichIOSNotification staticNotification, int periodSeconds)
     {
+        // Clears any pending delayed cancel before sending the notification.
+        PlayerPrefs.SetInt(PushNotificationManager.NOTIFICATION_DELAYED_CANCEL_PREFKEY_PREFIX + staticNotification.id, 0);
         // The local notification ID is the string hash of the template ID. Cancel uses the same
         // hash, so the two must stay matched.
         LocalNotification.SendNotification(staticNotification.id.GetHashCode(), periodSeconds * 1000L, I2.Loc.ScriptLocalization.TXT_UI_GameName_DarkMoon, staticNotification.localizedDisplayText,
