@@ -132,7 +132,7 @@ public class RaidEventBoostData
 		{
 			//Since we are just testing #s against zero and to boost level #s
 			//we are going to use decay at the base level to determine remaining time
-			int levelsToDecay = currentLevel - boostTier.MinLevel - 1; //inclusive
+			int levelsToDecay = currentLevel - boostTier.MinLevel; //inclusive
 			// If secondsUntilDecay is -1 because no decay is pending, this sum carries the -1 with
 			// it.
 			secondsUntilDecay += boostTier.DecayPeriod * levelsToDecay;
