@@ -57,7 +57,7 @@ public class RemoveEffectsEffect : ModifyEffectsEffect
 			{
 				hitNumber = -1;
 			}
-			effect.PlayRemovedText(this.effectType.localizedDisplayName, hitNumber);
+			effect.PlayRemovedText(this.effectType != null ? this.effectType.localizedDisplayName : string.Empty, hitNumber);
 		}
 	}
 
