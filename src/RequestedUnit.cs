@@ -149,6 +149,10 @@ public class RequestedUnit
         // passes the rule.
         SharedUnit[] sharedUnits = Singleton<UnitBorrowingManager>.Instance.GetCachedLocalUserSharedUnits(m_UserType);
         CharacterRestriction restriction = GetRestriction();
+        if(null == restriction)
+        {
+            return false;
+        }
         for(int i = 0; i < sharedUnits.Length; ++i)
         {
             if(false == restriction.IsCharacterRestricted(sharedUnits[i].ToCharacter()))
