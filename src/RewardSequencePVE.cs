@@ -156,8 +156,8 @@ public partial class RewardSequencePVE : MonoBehaviour
             }
         }
 
-        // Friendship is summed over every class per outer key, so classFriendship holds one total
-        // per key; for example gains of 3 and 5 under one key give 8.
+        // Friendship is summed per class ID over every player key, so classFriendship holds one
+        // total per class; for example gains of 3 and 5 under one class give 8.
         Dictionary<int, int> classFriendship = new Dictionary<int, int>();
         {
             int friendshipTarget = 0;
@@ -168,10 +168,10 @@ public partial class RewardSequencePVE : MonoBehaviour
                     foreach (int classID in BattleOverData.classFriendshipGained[playerUID].Keys)
                     {
                         friendshipTarget += BattleOverData.classFriendshipGained[playerUID][classID];
-                        if (!classFriendship.ContainsKey(playerUID))
-                            classFriendship.Add(playerUID, BattleOverData.classFriendshipGained[playerUID][classID]);
+                        if (!classFriendship.ContainsKey(classID))
+                            classFriendship.Add(classID, BattleOverData.classFriendshipGained[playerUID][classID]);
                         else
-                            classFriendship[playerUID] += BattleOverData.classFriendshipGained[playerUID][classID];
+                            classFriendship[classID] += BattleOverData.classFriendshipGained[playerUID][classID];
                     }
                 }
             }
@@ -317,11 +317,11 @@ public partial class RewardSequencePVE : MonoBehaviour
                 }
 
                 Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_battlechest_appear");
-            }
 
-            // This runs even in PvP, where mChestInstance may not have been assigned here.
-            mChestInstance.transform.position = mManager.map.GetCurrentEnemyControllerOrientation().GetPosition();
-            mChestInstance.transform.rotation = Quaternion.LookRotation(-Camera.main.transform.forward, Vector3.up);
+                // The new chest is placed at the current enemy and turned toward the camera.
+                mChestInstance.transform.position = mManager.map.GetCurrentEnemyControllerOrientation().GetPosition();
+                mChestInstance.transform.rotation = Quaternion.LookRotation(-Camera.main.transform.forward, Vector3.up);
+            }
         }
     }
 
