@@ -246,7 +246,7 @@ public partial class RewardSequenceRaidEvent : MonoBehaviour
         m_CurrentProgress = Mathf.FloorToInt(Mathf.Lerp(m_InitialProgress, m_FinalProgress, percent) + Core.Util.EPSILON);
 
         // There was a phase transition, update it.
-        if (m_CurrentProgress > m_CurrentRaidEventPhaseGoal.requiredCount)
+        if (m_CurrentRaidEventPhaseGoal != null && m_CurrentProgress > m_CurrentRaidEventPhaseGoal.requiredCount)
         {
             UpdatePhase();
         }
