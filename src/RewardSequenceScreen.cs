@@ -345,7 +345,7 @@ public partial class RewardSequenceScreen : GameMenu
                 GSItem itemData = ItemDB.GetItem(item.itemID);
                 // Category 11 marks hero tokens. DoItems skips this category, so each item shows
                 // in only one of the two passes.
-                if (itemData.category == 11)
+                if (itemData != null && itemData.category == 11)
                 {
                     GSCharacter c = GSCharacter.ByTokenID(itemData.ID);
                     if (c != null)
