@@ -50,9 +50,8 @@ public partial class RewardTooltip : MonoBehaviour
 
 		for (int i=0; i < items.Count; i++) 
 		{
-			// A fixed quantity of 1 leaves the min/max quantities at their defaults, since the
-			// single-quantity constructor sets neither.
-			RewardTTItem qcItem = new RewardTTItem(items[i], 1);
+			// A fixed quantity of 1 is given as both the min and max quantity.
+			RewardTTItem qcItem = new RewardTTItem(items[i], 1, 1);
 			rewardItems.Add(qcItem);
 		}
 
