@@ -226,13 +226,13 @@ public partial class RewardXPBar : MonoBehaviour
 
 		// The epsilon lets a value landing exactly on the threshold count as a level-up despite
 		// float error. Only one level is advanced per frame.
-		if(currentValue - m_CurrentLevelTotalXP + Util.EPSILON >= m_LevelUpXP)
+		if(m_LevelUpXP > 0 && currentValue - m_CurrentLevelTotalXP + Util.EPSILON >= m_LevelUpXP)
 		{
 			LevelUp();
 		}
 
 		currentValue -= m_CurrentLevelTotalXP;
-		float currentFill = currentValue / m_LevelUpXP;
+		float currentFill = m_LevelUpXP > 0 ? currentValue / m_LevelUpXP : 1.0f;
 		m_GainedXPBar.fillAmount = currentFill;
 
 		PositionTickFXAnchor();
