@@ -90,6 +90,7 @@ public class SafeZoneManager : MonoBehaviour
         }
 
         m_Ratio = ratio;
+        m_Zone = null;
         int trunkatedRatio = (int)(ratio * 100);
         SafeZone zone = new SafeZone();
 
