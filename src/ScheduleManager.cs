@@ -52,6 +52,12 @@ public partial class ScheduleManager : MonoBehaviour {
 		// rather than up to a second late.
 		DateTime currentDate = DBTimeHelper.GetCurrentDBDateTime().AddSeconds(1);
 
+		if (BlitzHelper.currentUser != null && m_NextStartingSchedulables.Count == 0)
+			FindNextStartingSchedulables();
+
+		if (BlitzHelper.currentUser != null && m_NextEndingSchedulables.Count == 0)
+			FindNextEndingSchedulables();
+
 		if (m_NextStartingSchedulables.Count > 0 && currentDate >= m_NextStartingSchedulables[0].schedule.start) {
 
 			if (OnEventsStarted != null) {
@@ -79,6 +85,9 @@ public partial class ScheduleManager : MonoBehaviour {
 
 	private void FindNextStartingSchedulables() {
 
+		bool hadGroup = m_NextStartingSchedulables.Count > 0;
+		var lastStart = hadGroup ? m_NextStartingSchedulables[0].schedule.start : DBTimeHelper.GetCurrentDBDateTime();
+
 		m_NextStartingSchedulables.Clear();
 
 		List<ISchedulable> events = GSSchedule.GetSchedulablesForCurrentDate();
@@ -87,7 +96,7 @@ public partial class ScheduleManager : MonoBehaviour {
 		for (int i = 0; i < events.Count; i++) {
 
 			// Events that already started are skipped, so only future starts are tracked.
-			if (events[i].schedule.start < now)
+			if (events[i].schedule.start < now || (hadGroup && events[i].schedule.start <= lastStart))
 				continue;
 
 			// Keeps every event sharing the earliest start time; for example, three events at
