@@ -70,6 +70,7 @@ public partial class ScrollBox : MonoBehaviour {
     public void AddValueChangedListener(System.Action<Vector2> listener) 
     {
         // Listeners are wrapped in a new lambda, so they cannot be removed one at a time later.
+        Initialize();
         m_ScrollRect.onValueChanged.AddListener((Vector2 vec) => {
             listener(vec);
         });
@@ -92,12 +93,12 @@ public partial class ScrollBox : MonoBehaviour {
             return;
         }
         // Offset is the fraction of the list after the entry, so entry 2 of 10 gives 0.8;
-        // horizontally half the viewport-to-content width ratio is then added, which can push the
-        // value above 1.
+        // horizontally the fraction before the entry is used instead, less half the
+        // viewport-to-content width ratio, kept within 0..1.
         float offset = Mathf.Clamp((1 - (i / (float)GetCount())), 0, 1);
 
         if (m_ScrollDirection == ScrollDirection.horizontal) {
-            offset += ((GetComponent<RectTransform>().sizeDelta.x / m_ContentBox.sizeDelta.x) / 2);
+            offset = Mathf.Clamp01((1 - offset) - ((GetComponent<RectTransform>().sizeDelta.x / m_ContentBox.sizeDelta.x) / 2));
             m_ScrollRect.horizontalNormalizedPosition = offset;
         }
         else if (m_ScrollDirection == ScrollDirection.vertical) {
@@ -263,15 +264,17 @@ public partial class ScrollBox : MonoBehaviour {
             }
            
             // Tracks the furthest x reached in either direction, since position.x only grows here.
-            if ((position.x > 0 && position.x > maxSize.x) ||
-                (position.x < 0 && position.x < maxSize.x)) {
-                maxSize.x = position.x;
+            float reachX = position.x + (m_FillType == FillType.TtoB_LtoR ? elemsize.x * contentList[i].localScale.x : 0);
+            if ((reachX > 0 && reachX > maxSize.x) ||
+                (reachX < 0 && reachX < maxSize.x)) {
+                maxSize.x = reachX;
             }
             
-            if (Mathf.Abs(position.y) > maxSize.y) {
-                // Height is the distance reached plus this entry's height, because position.y
-                // already points below it.
-                maxSize.y = Mathf.Abs(position.y) + Mathf.Abs(elemsize.y);
+            float reachY = Mathf.Abs(position.y) + Mathf.Abs(elemsize.y);
+            if (reachY > maxSize.y) {
+                // Height is the distance reached plus this entry's height, and grows whenever
+                // that bottom goes lower.
+                maxSize.y = reachY;
             }
             clamp_index++;
         }
