@@ -126,8 +126,8 @@ public class ScrollBox : MonoBehaviour
 
     public void AddValueChangedListener(Action<Vector2> listener)
     {
-        // Uses m_ScrollRect without initializing, so this only works after Awake or another call
-        // has set it up.
+        // Initializes first so a listener can be added before Awake, like the mutators.
+        Initialize();
         m_ScrollRect.onValueChanged.AddListener((vec) =>
         {
             listener(vec);
@@ -150,12 +150,12 @@ public class ScrollBox : MonoBehaviour
         if (i < 0 || i >= GetCount())
             return;
         
-        // Maps the index to a reversed fraction: item 2 of 10 gives 0.8, then half the
-        // view-to-content width ratio is added.
+        // Maps the index to a reversed fraction: item 2 of 10 gives 0.8; the horizontal branch
+        // flips it back and subtracts half the view-to-content width ratio.
         float normVal = Mathf.Clamp(1 - (float)i / (float)GetCount(), 0f, 1f);
         if (m_ScrollDirection == ScrollDirection.horizontal)
         {
-            normVal += GetComponent<RectTransform>().sizeDelta.x / m_ContentBox.sizeDelta.x * 0.5f;
+            normVal = Mathf.Clamp01(1f - normVal - GetComponent<RectTransform>().sizeDelta.x / m_ContentBox.sizeDelta.x * 0.5f);
             
             m_ScrollRect.horizontalNormalizedPosition = normVal;
         }
@@ -343,12 +343,15 @@ public class ScrollBox : MonoBehaviour
             }
 
             // update contentBox dimensions
-            if((itemPos.x > 0.0f && itemPos.x > contentBoxSize.x) || (itemPos.x < 0.0f && itemPos.x < contentBoxSize.x))
-                contentBoxSize.x = itemPos.x;
+            // Column fill has not moved x past the current column, so its width is added here.
+            float itemRight = m_FillType == FillType.TtoB_LtoR ? itemPos.x + itemDim.x * contentList[i].localScale.x : itemPos.x;
+            if((itemRight > 0.0f && itemRight > contentBoxSize.x) || (itemRight < 0.0f && itemRight < contentBoxSize.x))
+                contentBoxSize.x = itemRight;
             // Height is the furthest line start plus the current item's height, and only grows
-            // when a new line goes lower.
-            if(Mathf.Abs(itemPos.y) > contentBoxSize.y)
-                contentBoxSize.y = Mathf.Abs(itemPos.y) + Mathf.Abs(itemDim.y);
+            // when that bottom goes lower.
+            float itemBottom = Mathf.Abs(itemPos.y) + Mathf.Abs(itemDim.y);
+            if(itemBottom > contentBoxSize.y)
+                contentBoxSize.y = itemBottom;
 
             // Counted after the wrap checks, so the current item always belongs to the line it was
             // placed on.
