@@ -76,7 +76,7 @@ public partial class ScrollBox2 : MonoBehaviour
                     var lastInternal = listItem.dataSource;
                     if (lastInternal.animated)
                     {
-                        var dataIndex = m_Data.IndexOf(lastInternal);
+                        var dataIndex = m_Data.IndexOf(lastInternal) - m_Data.FindIndex(d => d.timeAdded == lastInternal.timeAdded);
                         // The stagger spreads the batch by data index: with 5 added, index 2
                         // starts at 2/4 = 0.5 of the spread, shaped by the curve exponent before
                         // scaling.
@@ -304,7 +304,11 @@ public partial class ScrollBox2 : MonoBehaviour
             return;
         }
 
+        CleanUpAllListItems();
         m_Data.RemoveAll(match => predicate.Invoke(match.externalData));
+        CalculatePositionsAndContentSize();
+        UpdateAndClearIndices();
+        UpdateVisiblePositions();
     }
 
     public void RemoveAll<T>(Predicate<T> predicate) where T : ScrollBox2DataSource
@@ -314,6 +318,7 @@ public partial class ScrollBox2 : MonoBehaviour
             return;
         }
 
+        CleanUpAllListItems();
         m_Data.RemoveAll(match =>
         {
             try
@@ -326,6 +331,9 @@ public partial class ScrollBox2 : MonoBehaviour
                 return false;
             }
         });
+        CalculatePositionsAndContentSize();
+        UpdateAndClearIndices();
+        UpdateVisiblePositions();
     }
 
     public void RemoveAt(int index)
@@ -388,6 +396,13 @@ public partial class ScrollBox2 : MonoBehaviour
         {
             if (scrollBoxItem != null)
             {
+                foreach (var pooledItem in scrollBoxItem)
+                {
+                    if (pooledItem != null && pooledItem.rectTransform != null)
+                    {
+                        Destroy(pooledItem.rectTransform.gameObject);
+                    }
+                }
                 scrollBoxItem.Clear();
             }
         }
@@ -470,7 +485,7 @@ public partial class ScrollBox2 : MonoBehaviour
             case LayoutType.Vertical:
                 // Target distance is measured from the content box's far edge, minus one item
                 // height.
-                var destination = m_ContentBoxSize.y - m_Data[adjustedIndex].position.Value.y - m_ContentSize.y;
+                var destination = m_ContentBoxSize.y - m_Data[index].position.Value.y - m_ContentSize.y;
                 var currentTopOffsetFromZero = Mathf.Abs(m_ScrollRect.content.GetDistanceFromBottom()) + m_RectTransform.rect.height * 0.5f;
                 var neededNegativeOffset = currentTopOffsetFromZero - destination;
                 // The offset is divided by the scrollable range, content height minus viewport
@@ -619,9 +634,8 @@ public partial class ScrollBox2 : MonoBehaviour
         {
             try
             {
-                // The cast goes through object because the data source and list item types are
-                // unrelated at compile time.
-                var matchAsT = (T) (object) match.externalData;
+                // The cast goes through object so any list item component type can be tested.
+                var matchAsT = (T) (object) match.listItem.externalListItem;
                 return predicate.Invoke(matchAsT);
             }
             catch
