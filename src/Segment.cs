@@ -44,7 +44,7 @@ public partial class Segment : MonoBehaviour
 
 		// The last waypoint is added twice: once as its pulled-back control point in the loop and
 		// again here at its true transform position.
-		if (mWaypoints.Length > 1)
+		if (mWaypoints.Length > 1 && mWaypoints[mWaypoints.Length-1] != null)
 		{
 			mWaypoints[mWaypoints.Length-1].splineIndex = points.Count;
 			mSplineMap.Add(points.Count, mWaypoints.Length-1);
