@@ -267,7 +267,8 @@ public class ShopPurchaseManager : Singleton<ShopPurchaseManager>
                     }
 				});
 			});
-			menuShop.Setup(menuShop.CurrentMenuState, false, true, LocalUser.UserResoureType.none);
+			if (menuShop != null)
+				menuShop.Setup(menuShop.CurrentMenuState, false, true, LocalUser.UserResoureType.none);
 		}
 		else if (menuShop != null && menuShop.CurrentMenuState != menu_Shop.StoreCategory.currencies)
 		{
