@@ -115,8 +115,9 @@ public class ShopPurchaseManager : Singleton<ShopPurchaseManager>
                 });
             });
             // This lambda's menu parameter shadows the outer shop menu, so this call runs on the
-            // shop, not the reward screen. A null shop menu throws here.
-            menu.Setup(menu.CurrentMenuState, false, true);
+            // shop, not the reward screen. It is skipped when the shop menu is null.
+            if (menu != null)
+                menu.Setup(menu.CurrentMenuState, false, true);
         }
         else if (menu != null && menu.CurrentMenuState != menu_Shop.StoreCategory.currencies)
         {
