@@ -27,10 +27,10 @@ public partial class SideQuestListItem : MonoBehaviour {
         currentSideQuest = SideQuestDB.GetSideQuestById(userSidequest.sideQuestID);
         currentUserQuest = userSidequest;
 
-		// Only logged; the next lines still dereference currentSideQuest and throw if the lookup
-		// failed.
+		// Logged, and the rest of the setup is skipped if the lookup failed.
 		if(currentSideQuest == null) {
 			Debug.LogError("quest is null userSideQuest.ID" + userSidequest.ID + " userSidequest.sideQuestID" + userSidequest.sideQuestID);
+			return;
 		}
 
 		sideQuestID = userSidequest.sideQuestID;
