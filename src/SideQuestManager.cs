@@ -94,11 +94,14 @@ public partial class SideQuestManager : Singleton<SideQuestManager>
 
     private void handleSideQuestToPickFrom(ServerObj_Response resp)
     {
-        userSideQuestsToPickFrom = resp.sideQuests;
-        cacheExpireTimeToPickFrom = DBTimeHelper.GetCurrentDBTimestamp() + cacheDurationToPickFrom;
         updatingToPickFrom = false;
-        // Last refresh time plus the configured interval, the same sum RefreshTimer stores.
-        refreshSecondsRemaining = resp.sideQuestLastRefresh + GSProperties.ByIdAsInt("side quests refresh interval seconds");
+        if (resp != null)
+        {
+            userSideQuestsToPickFrom = resp.sideQuests;
+            cacheExpireTimeToPickFrom = DBTimeHelper.GetCurrentDBTimestamp() + cacheDurationToPickFrom;
+            // Last refresh time plus the configured interval, the same sum RefreshTimer stores.
+            refreshSecondsRemaining = resp.sideQuestLastRefresh + GSProperties.ByIdAsInt("side quests refresh interval seconds");
+        }
         if (onCompleteToPickFrom != null)
         {
             onCompleteToPickFrom(userSideQuestsToPickFrom);
