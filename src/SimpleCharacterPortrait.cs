@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// - Max Level Image (used to show when a character is already max level)
 /// - Desaturator - used when the character is currently selected or is invisible)
 /// </summary>
-public class SimpleCharacterPortrait : MonoBehaviour
+public partial class SimpleCharacterPortrait : MonoBehaviour
 {
     public SpriteSwapper m_CharacterImage;
     public SpriteSwapper m_RarityImage;
