@@ -270,7 +270,7 @@ public partial class SkillInfoPopup : listItem_Skill
     /// </summary>
     private void OnCurrencyUpdated(long crownChange, long coinChange, string source)
     {
-        SetUpgradeAvailable(CanAffordUpgrade());
+        SetUpgradeAvailable(m_IsAvailable);
     }
     
     private void OnEnable()
