@@ -104,7 +104,7 @@ public partial class SkillManager : MonoBehaviour
             if (!actionController.processors[i].WasEvaded())
             {
                 //true means this is when a character gets hit. Some spawn variants may want to occur on impact.
-                actionController.processors[i].processEverything(battleCharacter, targetBattleCharacters[i], actionControllerPrefab.actionSetup.getHitTrigger == getHitTriggerType.getHit);
+                actionController.processors[i].processEverything(battleCharacter, targetBattleCharacters[i], actionController.actionSetup.getHitTrigger == getHitTriggerType.getHit);
             }
         }
 
