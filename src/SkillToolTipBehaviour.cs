@@ -68,15 +68,17 @@ public class SkillToolTipBehaviour : MonoBehaviour
 			skillCooldownText.gameObject.SetActive(false);
 		}
 		
+		canvasGroup.DOKill();
 		canvasGroup.alpha = 1f;
         // This works far better than the Tween + Bounce easing
         // The problem with the tween is that it actually pushes the dexcription text
         // to the middle before starting animating the scale because the animation
         // isn't pure scale, it animates the size of the background to be bigger
         // this is a cleaner looking solution.
+        boxTransform.DOKill(true);
         Vector3 origScale = boxTransform.localScale;
-        // Shrinks to a quarter and tweens back to the stored scale; if a new show starts
-        // mid-tween, the stored scale is the partly shrunk one.
+        // Shrinks to a quarter and tweens back to the stored scale; a tween still running
+        // from an earlier show is completed first, so the stored scale is the full one.
         boxTransform.localScale *= 0.25f;
         boxTransform.DOScale(origScale, bloopDuration).SetEase(bloopEase, bloopOvershoot);
 	}
@@ -137,10 +139,12 @@ public class SkillToolTipBehaviour : MonoBehaviour
 
 		// The canvas group is looked up again from the parent, replacing the one cached in Awake,
 		// so later fades act on this group.
+		canvasGroup.DOKill();
 		canvasGroup = boxTransform.GetComponentInParent<CanvasGroup>();
 		canvasGroup.alpha = 1f;
 
         // This double scales because we're not using tween means of changing scale (and looking bouncey)
+        boxTransform.DOKill(true);
         Vector3 origScale = boxTransform.localScale;
         boxTransform.localScale *= 0.25f;
         // Runs on unscaled time so the tooltip still animates when the time scale is zero.
