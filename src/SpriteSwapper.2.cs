@@ -5,6 +5,8 @@ using UnityEngine.U2D;
 
 public partial class SpriteSwapper : MonoBehaviour
 {
+    private bool sizeRestrictedPending;
+
 	// ------------------------------------------------------------------------
     public static void SetSpritesLoaded(bool loaded)
 	{
@@ -39,16 +41,20 @@ public partial class SpriteSwapper : MonoBehaviour
         {
             if ( null == subAsset || Str.IsEmpty(subAsset) )
             {
-                SetSpriteInternal(currentSprite);
+                SetSpriteInternal(currentSprite, sizeRestrictedPending);
             }
             else
             {
-                SetSpriteMultipleInternal(currentSprite, subAsset);
+                SetSpriteMultipleInternal(currentSprite, subAsset, sizeRestrictedPending);
             }
         }
         else if ( !Str.IsEmpty(currentSprite) && !Str.IsEmpty(subAsset) )
         {
-            SetSpriteMultipleInternal(currentSprite, subAsset);
+            SetSpriteMultipleInternal(currentSprite, subAsset, sizeRestrictedPending);
+            if ( !s_SpritesLoaded )
+            {
+                spriteSwapped = false;
+            }
         }
     }
 
@@ -61,11 +67,11 @@ public partial class SpriteSwapper : MonoBehaviour
         {
             if ( null == subAsset || Str.IsEmpty(subAsset) )
             {
-                SetSpriteInternal(currentSprite);
+                SetSpriteInternal(currentSprite, sizeRestrictedPending);
             }
             else 
             {
-                SetSpriteMultipleInternal(currentSprite, subAsset);
+                SetSpriteMultipleInternal(currentSprite, subAsset, sizeRestrictedPending);
             }
         }
     }
@@ -75,6 +81,7 @@ public partial class SpriteSwapper : MonoBehaviour
     {
         currentSprite       = s;
         nativeSize          = setNativeSize;
+        sizeRestrictedPending = false;
 
         if ( s_SpritesLoaded )
         {
@@ -98,6 +105,7 @@ public partial class SpriteSwapper : MonoBehaviour
     {
         currentSprite = s;
         nativeSize = setNativeSize;
+        sizeRestrictedPending = true;
 
         if (s_SpritesLoaded)
         {
