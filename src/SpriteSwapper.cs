@@ -53,7 +53,7 @@ public class SpriteSwapper : MonoBehaviour
 				SetSpriteMultipleInternal( currentSprite, subAsset );
 		}
         //prevents flashing sprites off when turning this off and on again after they were already loaded.
-        else if (!Str.IsEmpty(currentSprite) && !Str.IsEmpty(subAsset))
+        else if (s_SpritesLoaded && !Str.IsEmpty(currentSprite) && !Str.IsEmpty(subAsset))
         {
             SetSpriteMultipleInternal(currentSprite, subAsset);
         }
