@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class StaminaBox : MonoBehaviour {
+public partial class StaminaBox : MonoBehaviour {
 	[SerializeField] private Text txtStam;
 	[SerializeField] private Text txtStamTimer;
 	
