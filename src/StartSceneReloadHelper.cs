@@ -6,7 +6,7 @@ using DG.Tweening;
 /**
  * Script to reload start scene into a fresh state, to patch some issues caused by memory management
 **/
-public class StartSceneReloadHelper : MonoBehaviour 
+public partial class StartSceneReloadHelper : MonoBehaviour 
 {
     int countdown = 1;
 
