@@ -14,12 +14,11 @@ public class StealTokenEffect : Effect
         status = Status.WaitingForServer;
         switch( BattleInitData.gameMode )
         {
-            // DailyDungeon calls the tower message and Tower calls the daily-dungeon message; the
-            // mode-to-message pairing is as written.
-            case GameMode.DailyDungeon : ServerManager.Instance.SendMSG_stealTokenTower( caster.character.unitID, applyTo.character.id, StealTokenResponse );
+            // DailyDungeon calls the daily-dungeon message and Tower calls the tower message.
+            case GameMode.DailyDungeon : ServerManager.Instance.SendMSG_stealTokenDailyDungeon( caster.character.unitID, applyTo.character.id, StealTokenResponse );
             break;
             
-            case GameMode.Tower : ServerManager.Instance.SendMSG_stealTokenDailyDungeon( caster.character.unitID, applyTo.character.id, StealTokenResponse );
+            case GameMode.Tower : ServerManager.Instance.SendMSG_stealTokenTower( caster.character.unitID, applyTo.character.id, StealTokenResponse );
             break;
             
             case GameMode.DraftDungeon : ServerManager.Instance.SendMSG_stealTokenDraftDungeon( caster.character.unitID, applyTo.character.id, StealTokenResponse );
