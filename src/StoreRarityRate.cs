@@ -16,8 +16,8 @@ public class RarityRate {
 	public int Cost(int classID){
 		float boughtQ = BlitzHelper.currentUser.dailyShopHero.GetBoughtQ(classID);
 		float maxQ = GSStoreHeroRarityDayLimit.ByRarity(m_rarity).maxQ;
-		// maxQ of 1 divides by zero, and boughtQ beyond maxQ-1 pushes the cost past m_costMax.
-		float expPct = Mathf.Pow(boughtQ/(maxQ-1),m_costExp);
+		// maxQ of 1 or less gives m_costBase, and boughtQ beyond maxQ-1 pushes the cost past m_costMax.
+		float expPct = maxQ > 1 ? Mathf.Pow(boughtQ/(maxQ-1),m_costExp) : 0f;
 		int cost = (int)(expPct*(m_costMax-m_costBase)+m_costBase);
 		return cost;
 	}
