@@ -7,7 +7,7 @@ using DB;
 /// Shows VIP points as progress from the current tier's threshold to the next one; call Setup
 /// whenever the tiers or points may have changed.
 /// </summary>
-public class StoreVipWidget : MonoBehaviour
+public partial class StoreVipWidget : MonoBehaviour
 {
 	[SerializeField]
 	private Slider m_Slider;
