@@ -168,10 +168,10 @@ public partial class StoryPopup : MonoBehaviour {
 					}
 
 					m_Orientations[ x ].m_RootGameObject.SetActive( true );
-				} else if ( m_Orientations[ x ].m_RootGameObject.activeSelf && m_Orientations[ x ].m_Avatar != null ) {
+				} else if ( m_Orientations[ x ].m_RootGameObject.activeSelf ) {
 					// we only want to disable ones that are active to fix macroautocontinue.
 					m_Orientations[ x ].m_RootGameObject.SetActive( false );
-					m_Orientations[ x ].m_Avatar.UnloadSprite();
+					if ( m_Orientations[ x ].m_Avatar != null ) m_Orientations[ x ].m_Avatar.UnloadSprite();
 				}
 			}
 			#endregion
