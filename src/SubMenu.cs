@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 /// <summary>
 /// Base for sub-menus that join the village menu stack while enabled and leave it when disabled.
 /// </summary>
-public class SubMenu : MonoBehaviour, IGameMenu
+public partial class SubMenu : MonoBehaviour, IGameMenu
 {
 
     /// <summary>
