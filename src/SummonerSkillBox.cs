@@ -3,7 +3,7 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 
 //---
-public class SummonerSkillBox : MonoBehaviour
+public partial class SummonerSkillBox : MonoBehaviour
 {
     #region Inspector Data
 
