@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class TalentRow : MonoBehaviour
+public partial class TalentRow : MonoBehaviour
 {
     // Serialized variables
     [SerializeField] private Image m_Connector = null;
