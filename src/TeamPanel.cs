@@ -121,9 +121,10 @@ public partial class TeamPanel : MonoBehaviour
 		{
 			if (rememberedBattleCharacter != battleCharacter)
 			{
+				BattleCharacter characterToReselect = rememberedBattleCharacter;
 				ZoopAnimation.StartZoop(mainPanel, false, delegate 
 				{
-					Select(rememberedBattleCharacter);
+					Select(characterToReselect);
 					rememberedBattleCharacter = null;
 				});
 			}
