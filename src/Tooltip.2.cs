@@ -67,17 +67,23 @@ public partial class Tooltip : MonoBehaviour
     // ------------------------------------------------------------------------
 	public void OpenTooltip( string tooltipID, float duration ) 
 	{
-		// The timer is set before opening, and CloseTooltip does not clear it because it runs only
-		// when there is no earlier tooltip to close, so the duration stays in effect.
-		m_TooltipTimer = duration;
+		// The timer is set after opening, since CloseTooltip clears it, and only if this tooltip
+		// is the one now shown.
 		OpenTooltip(tooltipID);
+		if (m_CurrentTooltip != null && m_CurrentTooltip.id == tooltipID)
+		{
+			m_TooltipTimer = duration;
+		}
 	}
 
 	//---------------------------------------------------------------------------------------------
 	public void OpenTooltip( GSTooltip tooltip, float duration )
 	{
-		m_TooltipTimer = duration;
 		OpenTooltip(tooltip);
+		if (m_CurrentTooltip != null && m_CurrentTooltip == tooltip)
+		{
+			m_TooltipTimer = duration;
+		}
 	}
 
     // ------------------------------------------------------------------------
@@ -248,6 +254,7 @@ public partial class Tooltip : MonoBehaviour
         }
 
         m_QuantityText.gameObject.SetActive(!Str.IsEmpty(tooltip.quantityText));
+        m_QuantityText.text = tooltip.quantityText;
         m_Image.gameObject.SetActive(true);
 
         m_Image.SetSprite(tooltip.image);
@@ -262,6 +269,7 @@ public partial class Tooltip : MonoBehaviour
         }
 
         m_QuantityText.gameObject.SetActive(!Str.IsEmpty(tooltip.quantityText));
+        m_QuantityText.text = tooltip.quantityText;
         m_HeroToken.gameObject.SetActive(true);
 
         // The quantity text and token frame stay visible even when the character lookup fails.
