@@ -88,17 +88,22 @@ public class Tooltip : MonoBehaviour
 
     public void OpenTooltip(string tooltipID, float duration)
     {
-        // The timer is set before opening, but OpenTooltip(GSTooltip) calls CloseTooltip, which
-        // resets it to null. So it survives only if CanBeShown fails first, and then it stays set
-        // for the next open.
-        m_TooltipTimer = duration;
+        // The timer is set after opening, since CloseTooltip clears it, and only if this tooltip
+        // is the one now shown.
         OpenTooltip(tooltipID);
+        if (m_CurrentTooltip != null && m_CurrentTooltip.id == tooltipID)
+        {
+            m_TooltipTimer = duration;
+        }
     }
 
     public void OpenTooltip(GSTooltip tooltip, float duration)
     {
-        m_TooltipTimer = duration;
         OpenTooltip(tooltip);
+        if (m_CurrentTooltip == tooltip)
+        {
+            m_TooltipTimer = duration;
+        }
     }
 
     public void CloseTooltip()
@@ -257,8 +262,8 @@ public class Tooltip : MonoBehaviour
             return;
         }
 
-        // Only the visibility of the quantity text is set here; its content is never assigned in
-        // this class.
+        // The quantity text is shown only when the tooltip has one, and is given its content here.
+        m_QuantityText.text = tooltip.quantityText;
         m_QuantityText.gameObject.SetActive(!Str.IsEmpty(tooltip.quantityText));
         m_Image.gameObject.SetActive(true);
         m_Image.SetSprite(tooltip.image, false);
@@ -271,6 +276,7 @@ public class Tooltip : MonoBehaviour
             return;
         }
 
+        m_QuantityText.text = tooltip.quantityText;
         m_QuantityText.gameObject.SetActive(!Str.IsEmpty(tooltip.quantityText));
         m_HeroToken.gameObject.SetActive(true);
         GSCharacter character = GSCharacter.ByID(tooltip.heroToken);
