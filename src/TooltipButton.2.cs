@@ -179,9 +179,9 @@ public partial class TooltipButton : MonoBehaviour, IPointerDownHandler, IPointe
 			}
 			else
 			{
-				// This logs only when a specific tooltip is assigned and Tooltip.Get() returns
+				// This logs only when no specific tooltip is assigned and Tooltip.Get() returns
 				// null.
-				if (m_UseSpecificTooltip && Tooltip.Get() == null)
+				if (m_UseSpecificTooltip == null && Tooltip.Get() == null)
 				{
 					Debug.LogError("TooltipButton.OnPointerUp: No tooltip to open.");
 				}
