@@ -82,6 +82,10 @@ public class Tooltip_Rarities : MonoBehaviour
             {
                 m_TextRarities[i-1].CrossFadeAlpha(0.4f, 0f, true);
             }
+            else
+            {
+                m_TextRarities[i-1].CrossFadeAlpha(1f, 0f, true);
+            }
         }
     }
 
