@@ -58,7 +58,7 @@ public class TransferEffectsEffect : ModifyEffectsEffect
                 hitNumber = -1;
             }
             
-            effect.PlayRemovedText( effectType.localizedDisplayName, hitNumber );
+            effect.PlayRemovedText( effectType != null ? effectType.localizedDisplayName : string.Empty, hitNumber );
         }
     }
     
