@@ -262,13 +262,15 @@ public partial class UIAnimationSequence : MonoBehaviour
 			TrackEntry currentTrack = m_SpineSequence[index].m_Target.AnimationState.GetCurrent(0);
 			// Durations are divided by timeScale: a 2 s clip at timeScale 2 adds 1 s. The total is
 			// measured from the current sequence time.
-			float animationDuration = m_Timer + currentTrack.Animation.Duration / (float)m_SpineSequence[index].m_Target.timeScale;
+			float previousDuration = currentTrack.Animation.Duration;
+			float animationDuration = m_Timer + previousDuration / (float)m_SpineSequence[index].m_Target.timeScale;
 			foreach (UIAnimationSequence.SpineSequenceElement.AddedAnimationInfo addedAnim in m_SpineSequence[index].m_AddedAnimations)
 			{
-				// Each added clip is queued with a delay measured from the sequence timer, which
-				// is not relative to the previous entry.
-				TrackEntry entry = m_SpineSequence[index].m_Target.AnimationState.AddAnimation(0, addedAnim.m_AnimationName, addedAnim.m_Loop, animationDuration + addedAnim.m_TimingOffest);
-				animationDuration += entry.Animation.Duration / (float)m_SpineSequence[index].m_Target.timeScale;
+				// Each added clip is queued with a delay relative to the previous entry, in the
+				// track's own time, which timeScale already scales.
+				TrackEntry entry = m_SpineSequence[index].m_Target.AnimationState.AddAnimation(0, addedAnim.m_AnimationName, addedAnim.m_Loop, previousDuration + addedAnim.m_TimingOffest);
+				previousDuration = entry.Animation.Duration;
+				animationDuration += previousDuration / (float)m_SpineSequence[index].m_Target.timeScale;
 			}
 
 			// The sequence only ends once the longest Spine chain, fade or cross-fade has
@@ -289,14 +291,17 @@ public partial class UIAnimationSequence : MonoBehaviour
 			}
 
 			TrackEntry currentTrack = m_SpineSequence[index].m_AltTarget.state.SetAnimation(0, m_SpineSequence[index].m_InitialAnimationName, false);
-			float animationDuration = m_Timer + currentTrack.Animation.Duration / (float)m_SpineSequence[index].m_AltTarget.timeScale;
+			float previousDuration = currentTrack.Animation.Duration;
+			float animationDuration = m_Timer + previousDuration / (float)m_SpineSequence[index].m_AltTarget.timeScale;
 			foreach (UIAnimationSequence.SpineSequenceElement.AddedAnimationInfo addedAnim in m_SpineSequence[index].m_AddedAnimations)
 			{
-				var entry = m_SpineSequence[index].m_AltTarget.state.AddAnimation(0, addedAnim.m_AnimationName, addedAnim.m_Loop, animationDuration + addedAnim.m_TimingOffest);
-				animationDuration += entry.Animation.Duration / (float)m_SpineSequence[index].m_AltTarget.timeScale;
+				var entry = m_SpineSequence[index].m_AltTarget.state.AddAnimation(0, addedAnim.m_AnimationName, addedAnim.m_Loop, previousDuration + addedAnim.m_TimingOffest);
+				previousDuration = entry.Animation.Duration;
+				animationDuration += previousDuration / (float)m_SpineSequence[index].m_AltTarget.timeScale;
 			}
 
 			m_Duration = Mathf.Max(m_Duration, animationDuration);
+			m_SpineSequence[index].m_AltTarget.state.Event -= OnSpineEvent;
 			m_SpineSequence[index].m_AltTarget.state.Event += OnSpineEvent;
 		}
 	}
