@@ -228,7 +228,8 @@ public class UIButtonBloop : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 				m_BloopOut = false;
 				m_Timer = 0f;
 
-				foreach(var onComplete in m_OnComplete)
+				int completedCount = m_OnComplete.Count;
+				foreach(var onComplete in m_OnComplete.GetRange(0, completedCount))
 				{
 					if(onComplete != null)
 					{
@@ -236,7 +237,7 @@ public class UIButtonBloop : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
 					}
 				}
 				// Callbacks run once, on the frame the release ends, and are then dropped.
-				m_OnComplete.Clear();
+				m_OnComplete.RemoveRange(0, completedCount);
 			}
 		}
 	}
