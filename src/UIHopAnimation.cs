@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [RequireComponent(typeof(RectTransform))]
-public class UIHopAnimation : MonoBehaviour
+public partial class UIHopAnimation : MonoBehaviour
 {
 	public bool m_Loop = true;
 	public bool m_AnimateOnAwake = true;
