@@ -41,7 +41,7 @@ public partial class UIPositionFromFillAmount : MonoBehaviour
 		// Offset along the fill, e.g. a 300 wide horizontal image at 0.5 fill puts the marker 150
 		// from the origin.
 		m_RectTransform.anchoredPosition = (m_Target.fillMethod != Image.FillMethod.Horizontal) ? 
-										new Vector2(m_RectTransform.anchoredPosition.x, targetTransform.rect.height * m_Target.fillAmount) :
-										new Vector2(targetTransform.rect.width * m_Target.fillAmount, m_RectTransform.anchoredPosition.y);
+										new Vector2(m_RectTransform.anchoredPosition.x, targetTransform.rect.height * m_Target.fillAmount * (m_Target.fillOrigin == 1 ? -1f : 1f)) :
+										new Vector2(targetTransform.rect.width * m_Target.fillAmount * (m_Target.fillOrigin == 1 ? -1f : 1f), m_RectTransform.anchoredPosition.y);
 	}
 }
