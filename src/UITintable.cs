@@ -122,7 +122,7 @@ public partial class UITintable : MonoBehaviour
     public void SetTint(Color tintColor)
     {
         m_Fading = false;
-        ApplyTint(tintColor);
+        ApplyTint(new Color(tintColor.r, tintColor.g, tintColor.b, 1f));
         SetAlpha(tintColor.a);
     }
 
