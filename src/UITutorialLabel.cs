@@ -51,6 +51,7 @@ public partial class UITutorialLabel : MonoBehaviour
 
         if (timer < m_LingerDuration)
         {
+            m_CanvasGroup.alpha = 1.0f;
             return;
         }
         timer -= m_LingerDuration;
