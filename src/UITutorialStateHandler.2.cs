@@ -55,6 +55,10 @@ public partial class UITutorialStateHandler : MonoBehaviour
 	{
 		if (indicated)
 		{
+			if (m_Indicator != null)
+			{
+				Object.Destroy(m_Indicator);
+			}
 			m_Indicator = UITutorialIndicator.CreateArrowIndicator(base.transform, m_IndicatorOffset, text);
 		}
 		else if (m_Indicator != null)
