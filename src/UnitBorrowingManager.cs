@@ -790,9 +790,9 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
       }
       else
       {
-        // Users seen for the first time take the server array as is. Null entries are not removed
-        // on this path.
+        // Users seen for the first time take the server array, with null entries removed.
         value = new List<SharedUnit>(userUnits.Value);
+        value.RemoveAll((SharedUnit match) => match == null);
         m_SharedUnits.Add(userUnits.Key, value);
       }
     }
