@@ -15,7 +15,8 @@ public class UpdateTimeScale : StateMachineBehaviour {
 
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
-        // The time event ends on exit whatever resetTimeScaleOnStateExit holds.
-        TimeScaleManager.EndTimeEvent(m_TimeEventHandle);
+        // The time event ends on exit when resetTimeScaleOnStateExit is set.
+        if (resetTimeScaleOnStateExit)
+            TimeScaleManager.EndTimeEvent(m_TimeEventHandle);
     }
 }
