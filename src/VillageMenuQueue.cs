@@ -6,7 +6,7 @@ using UnityEngine;
 /// Holds village menus waiting to open. Update opens at most one per call, lowest priority number
 /// first, and only while nothing is loading and no menu is open.
 /// </summary>
-public class VillageMenuQueue
+public partial class VillageMenuQueue
 {
 	public class MenuBase
 	{
@@ -24,7 +24,7 @@ public class VillageMenuQueue
 		}
 	}
 
-	public class Menu<T> : MenuBase where T : GameMenu
+	public partial class Menu<T> : MenuBase where T : GameMenu
 	{
 		public Action<T> m_OnOpen = null;
 
