@@ -7,7 +7,7 @@ using Spine.Unity;
 /// One marker on the tier bar. It shows a tier's number and required points, or the min (0) or max
 /// end. It also serves as the reward widget for that tier's reward.
 /// </summary>
-public class VipLevelWidget : MonoBehaviour, IVipRewardWidget
+public partial class VipLevelWidget : MonoBehaviour, IVipRewardWidget
 {
 	[SerializeField] private Button		m_Button;
 	[SerializeField] private Text		m_LevelText;
