@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Benefit panel for one tier. A null tier stands for the level below the first tier. It shows a
 /// min-level description instead of benefits and hides the info button.
 /// </summary>
-public class VipTierDetailsWidget : MonoBehaviour
+public partial class VipTierDetailsWidget : MonoBehaviour
 {
 	[SerializeField] private Text		m_HeaderText;
 	[SerializeField] private Button		m_InfoButton;
