@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// non-tier rewards inside that span and the tier details. A null tier means the span from 0 to the
 /// first tier.
 /// </summary>
-public class VipTierWidget : MonoBehaviour
+public partial class VipTierWidget : MonoBehaviour
 {
 	[SerializeField] private VipLevelWidget m_LeftHandTierLevelWidget;
 	[SerializeField] private VipLevelWidget m_RightHandTierLevelWidget;
