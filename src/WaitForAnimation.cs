@@ -28,8 +28,7 @@ public class WaitForAnimation : StateMachineBehaviour
             return;
         }
 
-        // elapsedTime is never reset, so a reused behaviour instance carries time over between
-        // entries.
+        // elapsedTime is reset in OnStateEnter, so each entry times its own wait.
         elapsedTime = elapsedTime + Time.deltaTime;
 
         // Ends the wait at the cap or, for a non-looping clip, once its length has passed.
@@ -50,6 +49,7 @@ public class WaitForAnimation : StateMachineBehaviour
 
     private void OnStateEnter(Animator animator, AnimatorStateInfo animatorStateInfo, int layerIndex)
     {
+        elapsedTime = 0;
         if (startWaitOnStateEnter)
         {
             waiting = true;
