@@ -153,10 +153,18 @@ public partial class ZoopAnimation : MonoBehaviour
   public void ZoopEvent(bool active, float zoopDuration, float zoopScale, AnimationCurve curve, bool forceReAnimate)
   {
     // A repeat request for the state already being animated toward is ignored; a non-forced
-    // request for the state the object is already in is ignored too, so no fade or callback runs.
+    // request for the state the object is already in is ignored too, so no fade runs and any
+    // stored callback fires at once.
     if ((m_IsZooping && m_ActiveAfterZoop == active) ||
        (!forceReAnimate && !m_IsZooping && gameObject.activeSelf == active))
     {
+      if (!m_IsZooping && m_OnComplete != null)
+      {
+        Action onComplete = m_OnComplete;
+        m_OnComplete = null;
+        onComplete();
+      }
+
       return;
     }
 
