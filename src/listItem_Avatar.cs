@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// GameObject.
 /// </summary>
 [RequireComponent(typeof(Button))]
-public class listItem_Avatar : MonoBehaviour
+public partial class listItem_Avatar : MonoBehaviour
 {
 	[SerializeField]
 	private SimpleCharacterPortrait	m_CharacterPortrait;
