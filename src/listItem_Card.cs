@@ -108,6 +108,10 @@ public partial class listItem_Card : MonoBehaviour
 
     private void GachaCallback(ServerObj_Response respObj)
     {
+        if (respObj == null || !respObj.success)
+        {
+            Singleton<LoadingManager>.Instance.DisableInputBlocker();
+        }
         if (respObj != null)
         {
             if (respObj.success)
