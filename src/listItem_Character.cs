@@ -1,5 +1,6 @@
 using DB;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -29,6 +30,7 @@ public class listItem_Character : MonoBehaviour, ScrollBox2ListItem<HeroGridData
 
     private string m_CurrentTimerTime;
     private HeroGridData m_HeroGridData;
+    private List<GameObject> m_KeyInstances = new List<GameObject>();
 
     /// <summary>
     /// Entry point from the scroll list. A non-null Character picks the unlocked path, otherwise
@@ -61,6 +63,9 @@ public class listItem_Character : MonoBehaviour, ScrollBox2ListItem<HeroGridData
         // can read m_StaticCharacter in either mode.
         m_StaticCharacter = c;
         m_NotificationFlag.gameObject.SetActive(false);
+        rankProgressBar.transform.parent.gameObject.SetActive(true);
+        m_LimitedTimeTimer.transform.parent.gameObject.SetActive(false);
+        m_ObtainFromKey.transform.parent.gameObject.SetActive(false);
         characterPortrait.InitializeCharacter(c);
         tooltipButton.SetTooltip("HeroTokenLocked");
         heroPiecesText.text = GetHeroPiecesText(m_Character.classID, m_Character.rank);
@@ -200,6 +205,11 @@ public class listItem_Character : MonoBehaviour, ScrollBox2ListItem<HeroGridData
                 gameObject.SetActive(true);
                 LocUtil.AssignText(m_NotificationText, I2.Loc.ScriptLocalization.TXT_SCRIPTS_ListItemCharacter_InKeys);
                 m_ObtainFromKey.transform.parent.gameObject.SetActive(true);
+                foreach (GameObject oldInstance in m_KeyInstances)
+                {
+                    Destroy(oldInstance);
+                }
+                m_KeyInstances.Clear();
                 var keys = GSSummonKey.KeysThatSummonHero(c.id);
 
                 int keysAdded = 0;
@@ -225,6 +235,8 @@ public class listItem_Character : MonoBehaviour, ScrollBox2ListItem<HeroGridData
                         // Clones the template key icon into the same parent. The template is
                         // turned off after the loop, so only the clones stay visible.
                         GameObject instance = Instantiate<GameObject>(m_ObtainFromKey);
+                        instance.SetActive(true);
+                        m_KeyInstances.Add(instance);
                         instance.transform.SetParent(m_ObtainFromKey.transform.parent);
                         SpriteSwapper ss = instance.GetComponent<SpriteSwapper>();
                         if(ss != null && item != null)
