@@ -73,8 +73,8 @@ public partial class listItem_Character : MonoBehaviour, ScrollBox2ListItem<Hero
 		// Setup and disable the static visuals
 		NotificationHandler.HideNotificationObjects(gameObject);
 
-		// m_Character is not cleared here, so after reuse it can still hold an earlier playable
-		// hero; Tapped never reads it because m_OnTapUnlocked is null.
+		// m_Character is cleared here so that a reused item does not keep an earlier playable hero.
+		m_Character = null;
 		m_StaticCharacter = gsCharacter;
 
 		m_OnTapLocked = onTap;
