@@ -32,7 +32,7 @@ public class PetItemData : ScrollBox2DataSource
 #endregion
 
 #region ListItem
-public class listItem_CollectionPet : MonoBehaviour, ScrollBox2ListItem<PetItemData>
+public partial class listItem_CollectionPet : MonoBehaviour, ScrollBox2ListItem<PetItemData>
 {
     [SerializeField] private Button m_Button;
     [SerializeField] private SpriteSwapper m_PetImage;
