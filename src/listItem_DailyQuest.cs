@@ -182,9 +182,9 @@ public partial class listItem_DailyQuest : MonoBehaviour, ScrollBox2ListItem<Dai
 		for (int i = 0; i < m_Rewards.Length; ++i)
 		{
 			listItem_DailyQuestReward rewardIcon = m_Rewards[i];
-			// rewardItems.Count is the bound, but flattened entries are indexed; one item can
-			// flatten into several entries, so they can shift.
-			if (i < rewardItems.Count)
+			// rewardsFlattened.Count is the bound, since flattened entries are indexed; one item can
+			// flatten into several entries or none.
+			if (i < rewardsFlattened.Count)
 			{
 				ItemCategory rewardType = (ItemCategory)rewardsFlattened[i].item.category;
 				if(rewardType != ItemCategory.Key) //Some daily quests reward free keys, but we shouldnt show them
