@@ -306,6 +306,15 @@ public partial class BattleOverManager : MonoBehaviour
     {
         ServerManager.Instance.SendMSG_tournamentEndMatch(BattleInitData.pvpOpponentData.userID, playerWin, defeatedEnemies.Count, (resp) =>
             {
+                if (resp == null || !resp.success)
+                {
+                    PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_Connection_ErrorCompletingBattle, ScriptLocalization.TXT_SCRIPTS_Connection_IssueFinalizingBattle, () =>
+                    {
+                        Singleton<PostBattleClearManager>.Instance.EnterVillage();
+                    });
+                    return;
+                }
+
                 BattleOverData.AddRewardsFromResponse(resp);
 
                 if (playerWin)
