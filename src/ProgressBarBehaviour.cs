@@ -33,7 +33,7 @@ public partial class ProgressBarBehaviour : MonoBehaviour
         // Clamped so the fill never exceeds mMaximumFill.
         amount = Mathf.Min(mMaximumFill - mCurrentFill, amount);
         // Pending fill as a fraction of the maximum; -1 means idle.
-        mPercentFilled = Mathf.Max(amount / mMaximumFill, (mPercentFilled + amount) / mMaximumFill);
+        mPercentFilled = Mathf.Max(amount / mMaximumFill, mPercentFilled + amount / mMaximumFill);
 
         // A pending drain is netted against the new fill; whichever is left stays pending, the
         // other becomes -1.
@@ -56,7 +56,7 @@ public partial class ProgressBarBehaviour : MonoBehaviour
     {
         // Clamped so the fill never goes below zero.
         amount = Mathf.Min(mCurrentFill, amount);
-        mPercentDrained = Mathf.Max(amount / mMaximumFill, (mPercentDrained + amount) / mMaximumFill);
+        mPercentDrained = Mathf.Max(amount / mMaximumFill, mPercentDrained + amount / mMaximumFill);
 
         if (mPercentFilled > 0)
         {
