@@ -285,9 +285,8 @@ public partial class IntroTutorialManager : MonoBehaviour
         // The server is told first; then the key goes into the local keys so later checks see it
         // without waiting for a reply.
         ServerManager.Instance.SendMSG_addKey(conditonalTutDoneKeys[tutType], false);
-        // Add throws if the key id is already present, even with count 0, since
-        // UserHasConditionalCompletionKey treats a 0 count as missing.
-        BlitzHelper.currentUser.keys.Add(conditonalTutDoneKeys[tutType], 1);
+        // Set rather than added, since a key stored with count 0 is already present.
+        BlitzHelper.currentUser.keys[conditonalTutDoneKeys[tutType]] = 1;
     }
 
     // Has the tutorial for the conditional met its start conditions?
