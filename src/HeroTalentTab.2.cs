@@ -17,14 +17,14 @@ public partial class HeroTalentTab : MonoBehaviour
         // exists.
         gameObject.SetActive(m_SelectedCharacter.rarity >= Character.Rarity.rare);
         TalentTree talentTree = GSTalentPreset.GetTalentTree(m_SelectedCharacter.affinity);
+        m_TalentMenuUnlocked = false;
 
         if (talentTree == null)
         {
             return;
         }
 
-        // The flag is never cleared here, so once any hero with a tree is selected it stays true
-        // for later heroes.
+        // Unlocked only when the selected hero's affinity has a talent tree.
         m_TalentMenuUnlocked = true;
     }
 
