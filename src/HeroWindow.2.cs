@@ -9,7 +9,7 @@ public partial class HeroWindow : MonoBehaviour
 
         // Each load gets a new key; a model that arrives under an older key is destroyed, so only
         // the latest request is shown.
-        m_CurrentLoadKey++;
+        m_CurrentLoadKey = m_NextLoadKey++;
         if (m_HeroObject != null)
         {
             GameObject.Destroy(m_HeroObject);
