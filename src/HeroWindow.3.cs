@@ -9,7 +9,7 @@ public partial class HeroWindow : MonoBehaviour
         Debug.Log("[HERO WINDOW TEST] loading character: " + character.id);
 
         // start new load key
-        m_CurrentLoadKey++;
+        m_CurrentLoadKey = m_NextLoadKey++;
 
         // destroy current hero
         if (m_HeroObject != null)
