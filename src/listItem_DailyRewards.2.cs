@@ -163,9 +163,8 @@ public partial class listItem_DailyRewards : MonoBehaviour
         GSTooltip tip = GSStaticData<GSTooltip>.ByID(GSVipBenefitData.ByBenefitType(GSVipBenefit.BenefitType.DailyLoginCoins).ActiveBenefitTooltipID);
         if (tip != null)
         {
-          // The shared tooltip text is formatted in place, which replaces its placeholders. A
-          // second row using the same tooltip formats text that is already filled.
-          tip.localizedInfoText = string.Format(tip.localizedInfoText, (object) benefitOfType.FloatVariable, (object) Singleton<VipManager>.Instance.GetCurrentTierLevel());
+          // The shared tooltip text is formatted in place, always from the original template.
+          tip.localizedInfoText = string.Format(TipTemplate(tip), (object) benefitOfType.FloatVariable, (object) Singleton<VipManager>.Instance.GetCurrentTierLevel());
           // Listeners are only ever added here, never removed, so calling Setup again on the same
           // row adds more tooltip handlers.
           this.m_VipIcon.onClick.AddListener((UnityAction) (() => this.VIPTooltip(tip)));
@@ -186,7 +185,7 @@ public partial class listItem_DailyRewards : MonoBehaviour
           {
             // The tier's sorted index is zero-based, so it is shifted by one to give the displayed
             // tier number.
-            tip.localizedInfoText = string.Format(tip.localizedInfoText, (object) (gsVipTier.GetSortedIndex() + 1), (object) benefitOfType.FloatVariable);
+            tip.localizedInfoText = string.Format(TipTemplate(tip), (object) (gsVipTier.GetSortedIndex() + 1), (object) benefitOfType.FloatVariable);
             this.m_VipIcon.onClick.AddListener((UnityAction) (() => this.VIPTooltip(tip)));
             ((Graphic) ((Selectable) this.m_VipIcon).image).color = this.VipInactiveColor;
           }
@@ -204,7 +203,7 @@ public partial class listItem_DailyRewards : MonoBehaviour
         GSTooltip tip = GSStaticData<GSTooltip>.ByID(GSVipBenefitData.ByBenefitType(GSVipBenefit.BenefitType.DailyLoginCrowns).ActiveBenefitTooltipID);
         if (tip != null)
         {
-          tip.localizedInfoText = string.Format(tip.localizedInfoText, (object) benefitOfType.FloatVariable, (object) Singleton<VipManager>.Instance.GetCurrentTierLevel());
+          tip.localizedInfoText = string.Format(TipTemplate(tip), (object) benefitOfType.FloatVariable, (object) Singleton<VipManager>.Instance.GetCurrentTierLevel());
           this.m_VipIcon.onClick.AddListener((UnityAction) (() => this.VIPTooltip(tip)));
         }
       }
@@ -219,7 +218,7 @@ public partial class listItem_DailyRewards : MonoBehaviour
         GSVipTier gsVipTier = GSStaticData<GSVipTier>.ByID(benefitOfType.VipTierID);
         if (tip == null)
           return;
-        tip.localizedInfoText = string.Format(tip.localizedInfoText, (object) (gsVipTier.GetSortedIndex() + 1), (object) benefitOfType.FloatVariable);
+        tip.localizedInfoText = string.Format(TipTemplate(tip), (object) (gsVipTier.GetSortedIndex() + 1), (object) benefitOfType.FloatVariable);
         this.m_VipIcon.onClick.AddListener((UnityAction) (() => this.VIPTooltip(tip)));
         ((Graphic) ((Selectable) this.m_VipIcon).image).color = this.VipInactiveColor;
       }
