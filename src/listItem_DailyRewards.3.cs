@@ -210,10 +210,9 @@ public partial class listItem_DailyRewards : MonoBehaviour
 
                     if (tooltip != null)
                     {
-                        // Overwrites the shared tooltip text with the formatted string. A second
-                        // format on the same GSTooltip instance finds no placeholders left, so it
-                        // keeps the first values.
-                        tooltip.localizedInfoText = string.Format(tooltip.localizedInfoText, coinBenefit.FloatVariable, Singleton<VipManager>.Instance.GetCurrentTierLevel());
+                        // Overwrites the shared tooltip text with the formatted string, always
+                        // formatted from the original template.
+                        tooltip.localizedInfoText = string.Format(TipTemplate(tooltip), coinBenefit.FloatVariable, Singleton<VipManager>.Instance.GetCurrentTierLevel());
 
                         // Listeners are added and never removed, so running this twice on one item
                         // opens the tooltip twice per click.
@@ -238,7 +237,7 @@ public partial class listItem_DailyRewards : MonoBehaviour
                         {
                             // GetSortedIndex is zero-based, so +1 gives the tier number shown to
                             // the player, e.g. index 2 becomes tier 3.
-                            tooltip.localizedInfoText = string.Format(tooltip.localizedInfoText, requiredTier.GetSortedIndex() + 1, coinBenefit.FloatVariable);
+                            tooltip.localizedInfoText = string.Format(TipTemplate(tooltip), requiredTier.GetSortedIndex() + 1, coinBenefit.FloatVariable);
 
                             m_VipIcon.onClick.AddListener(() => VIPTooltip(tooltip));
                             m_VipIcon.image.color = VipInactiveColor;
@@ -262,7 +261,7 @@ public partial class listItem_DailyRewards : MonoBehaviour
 
                     if (tooltip != null)
                     {
-                        tooltip.localizedInfoText = string.Format(tooltip.localizedInfoText, crownBenefit.FloatVariable, Singleton<VipManager>.Instance.GetCurrentTierLevel());
+                        tooltip.localizedInfoText = string.Format(TipTemplate(tooltip), crownBenefit.FloatVariable, Singleton<VipManager>.Instance.GetCurrentTierLevel());
 
                         m_VipIcon.onClick.AddListener(() => VIPTooltip(tooltip));
                     }
@@ -283,7 +282,7 @@ public partial class listItem_DailyRewards : MonoBehaviour
 
                         if (tooltip != null)
                         {
-                            tooltip.localizedInfoText = string.Format(tooltip.localizedInfoText, requiredTier.GetSortedIndex() + 1, crownBenefit.FloatVariable);
+                            tooltip.localizedInfoText = string.Format(TipTemplate(tooltip), requiredTier.GetSortedIndex() + 1, crownBenefit.FloatVariable);
 
                             m_VipIcon.onClick.AddListener(() => VIPTooltip(tooltip));
                             m_VipIcon.image.color = VipInactiveColor;
