@@ -490,9 +490,9 @@ public partial class menu_BattleOptions : MonoBehaviour
 		if (tooltip != null) {
 			GSVipBenefit benefit = GSVipBenefit.GetHighestBenefitOfType(GSVipBenefit.BenefitType.BattleSpeed, Singleton<VipManager>.Instance.VipPoints);
 			if (benefit != null) {
-				// Formatting overwrites the tooltip's own text, so the placeholders are gone after
-				// the first call and later calls show the first values.
-				tooltip.localizedInfoText = string.Format(tooltip.localizedInfoText,benefit.IntVariable,Singleton<VipManager>.Instance.GetCurrentTierLevel ());
+				// Formatting overwrites the tooltip's own text, so it is formatted from the
+				// unformatted localized text each time.
+				tooltip.localizedInfoText = string.Format(LocUtil.Localize(tooltip.infoText),benefit.IntVariable,Singleton<VipManager>.Instance.GetCurrentTierLevel ());
 				Tooltip.Get ().OpenTooltip (tooltip);
 			}
 		}
