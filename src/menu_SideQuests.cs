@@ -373,7 +373,7 @@ public partial class menu_SideQuests : GameMenu, IGameMenu
                     DB.SideQuestDB.SideQuest sideQuestDB = DB.SideQuestDB.GetSideQuestById(sideQuest.sideQuestID);
                     // A quest of type 4 anywhere in the list hides the refresh control for the
                     // whole list.
-                    if(sideQuestDB.type == 4)
+                    if(sideQuestDB != null && sideQuestDB.type == 4)
                     {
                         ignoreRefresh = true;
                     }
