@@ -182,11 +182,11 @@ public partial class BonusCharacterButton : MonoBehaviour
 			DB.PvpDB.pvpTier pVPTier = DB.PvpDB.GetPVPTier(intVariable);
 			if (i < m_BrawlTierRules.Count - 1)
 			{
-				Core.Str.AddLine(string.Format(arg, pVPTier.localizedNameToLower, m_Rule.Value * 100f));
+				Core.Str.AddLine(string.Format(arg, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
 			}
 			else
 			{
-				Core.Str.Add(string.Format(arg, pVPTier.localizedNameToLower, m_Rule.Value + 1f));
+				Core.Str.Add(string.Format(arg, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
 			}
 		}
 		return Core.Str.Finish();
