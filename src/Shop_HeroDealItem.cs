@@ -183,12 +183,16 @@ public class Shop_HeroDealItem : MonoBehaviour
         m_ItemSelectedCallBack = onItemSelected;
         m_PlayIntroAnimation = playIntroAnim;
         m_IntroAnimationTimer = -intoDelay;
+        m_IntroAnimationDone = false;
+        m_AvatarAnimationDone = false;
+        m_AnimationEnded = false;
 
         m_NewHeroSkeletonGraphic.gameObject.SetActive(false);
 
         m_ProgressBar.SetCurrentFill(0f);
 
         m_IsLocked = false;
+        m_Desaturator.SetGreyscaled(false);
         m_LockContainer.SetActive(false);
 
         m_RarityText.text = m_Character.localizedDisplayRarity.ToUpper();
