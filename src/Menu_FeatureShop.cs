@@ -207,6 +207,8 @@ public class menu_FeatureShop : GameMenu, IGameMenu
         for (int i = 0; i < m_ShopData.TotalSlots; i++)
         {
             RectTransform shopPage = GetShopPage(i);
+            if (m_ShopData.GetSlot(i) == null)
+                continue;
 
             GameObject listItem = Instantiate(m_StoreItemExample, shopPage, false);
             listItem_FeatureShopSlot itemSlot = listItem.GetComponent<listItem_FeatureShopSlot>();
