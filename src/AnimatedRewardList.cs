@@ -69,7 +69,7 @@ public partial class AnimatedRewardList : MonoBehaviour
             foreach (int itemID in BattleOverData.itemsGained.Keys)
             {
                 GSItem itemObj = DB.ItemDB.GetItem(itemID);
-                if (itemObj.category == 11)
+                if (itemObj != null && itemObj.category == 11)
                 {
                     rewardCount++;
                     // The counter keeps rising past the cap so that the full total is logged and
@@ -100,7 +100,7 @@ public partial class AnimatedRewardList : MonoBehaviour
             foreach (int itemID in BattleOverData.itemsGained.Keys)
             {
                 GSItem itemObj = DB.ItemDB.GetItem(itemID);
-                if (itemObj.category != 11)
+                if (itemObj != null && itemObj.category != 11)
                 {
                     rewardCount++;
                     if (rewardCount > MAX_ITEM_REWARDS)
