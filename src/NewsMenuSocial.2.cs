@@ -23,9 +23,7 @@ public partial class NewsMenuSocial : MonoBehaviour
 		// Header and subheader both show the localized title.
 		m_SubheaderText.text = LocUtil.Localize(m_SocialItem.title);
 		m_Buttonlinks = GetLinks();
-		// Links are packed by GetLinks, skipping empty ones, so button i gets the i-th non-empty
-		// link rather than link i. Example: only link 2 and 3 set gives button 0 link 2, button 1
-		// link 3, and button 2 no link.
+		// GetLinks keeps empty links as empty entries, so button i gets link i+1.
 		for (int i = 0; i < m_LinkedButtons.Count; i++)
 		{
 			// Cleared first so re-initializing never leaves an old link attached.
@@ -38,8 +36,7 @@ public partial class NewsMenuSocial : MonoBehaviour
 					OpenLink(link);
 				});
 			}
-			// Button visuals come from the matching numbered fields, independent of the packed
-			// link order.
+			// Button visuals come from the matching numbered fields, as the links do.
 			SetupButton(i);
 		}
 	}
@@ -51,13 +48,25 @@ public partial class NewsMenuSocial : MonoBehaviour
 		{
 			list.Add(m_SocialItem.buttonLink01);
 		}
+		else
+		{
+			list.Add(string.Empty);
+		}
 		if (!string.IsNullOrEmpty(m_SocialItem.buttonLink02))
 		{
 			list.Add(m_SocialItem.buttonLink02);
 		}
+		else
+		{
+			list.Add(string.Empty);
+		}
 		if (!string.IsNullOrEmpty(m_SocialItem.buttonLink03))
 		{
 			list.Add(m_SocialItem.buttonLink03);
+		}
+		else
+		{
+			list.Add(string.Empty);
 		}
 		return list;
 	}
@@ -81,6 +90,7 @@ public partial class NewsMenuSocial : MonoBehaviour
 				m_ButtonImages[index].gameObject.SetActive(false);
 				break;
 			}
+			m_ButtonImages[index].gameObject.SetActive(true);
 			m_ButtonImages[index].SetSprite(m_SocialItem.buttonImage01, false);
 			m_ButtonHeaders[index].text = LocUtil.Localize(m_SocialItem.buttonHeader01);
 			m_ButtonDescriptions[index].text = LocUtil.Localize(m_SocialItem.buttonDescription01);
@@ -91,6 +101,7 @@ public partial class NewsMenuSocial : MonoBehaviour
 				m_ButtonImages[index].gameObject.SetActive(false);
 				break;
 			}
+			m_ButtonImages[index].gameObject.SetActive(true);
 			m_ButtonImages[index].SetSprite(m_SocialItem.buttonImage02, false);
 			m_ButtonHeaders[index].text = LocUtil.Localize(m_SocialItem.buttonHeader02);
 			m_ButtonDescriptions[index].text = LocUtil.Localize(m_SocialItem.buttonDescription02);
@@ -101,6 +112,7 @@ public partial class NewsMenuSocial : MonoBehaviour
 				m_ButtonImages[index].gameObject.SetActive(false);
 				break;
 			}
+			m_ButtonImages[index].gameObject.SetActive(true);
 			m_ButtonImages[index].SetSprite(m_SocialItem.buttonImage03, false);
 			m_ButtonHeaders[index].text = LocUtil.Localize(m_SocialItem.buttonHeader03);
 			m_ButtonDescriptions[index].text = LocUtil.Localize(m_SocialItem.buttonDescription03);
