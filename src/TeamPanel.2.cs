@@ -71,10 +71,11 @@ public partial class TeamPanel : MonoBehaviour
     {
       if (rememberedBattleCharacter != battleCharacter)
       {
-        // The remembered character is cleared inside the callback because Select still needs it
-        // when the zoom-out ends.
+        // The remembered character is captured now, as the plain more-info button may clear it
+        // before the zoom-out ends.
+        BattleCharacter characterToReselect = rememberedBattleCharacter;
         ZoopAnimation.StartZoop(mainPanel, false, () => {
-          Select(rememberedBattleCharacter);
+          Select(characterToReselect);
           rememberedBattleCharacter = null;
         });
       }
