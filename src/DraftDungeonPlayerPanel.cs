@@ -147,12 +147,11 @@ public class DraftDungeonPlayerPanel : MonoBehaviour
         if (count - 1 <= m_Stack.Length)
         {
             m_CountText.gameObject.SetActive(false);
-            // Cards are only deactivated, never reactivated, so a reused panel keeps any cards
-            // hidden by an earlier call.
+            // Every card is set, so a reused panel shows again any cards hidden by an earlier call.
             int num = m_Stack.Length - (count - 1);
-            for (int i = 0; i < num; ++i)
+            for (int i = 0; i < m_Stack.Length; ++i)
             {
-                m_Stack[m_Stack.Length - i - 1].gameObject.SetActive(false);
+                m_Stack[m_Stack.Length - i - 1].gameObject.SetActive(i >= num);
             }
         }
         else
