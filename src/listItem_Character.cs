@@ -97,6 +97,7 @@ public class listItem_Character : MonoBehaviour, ScrollBox2ListItem<HeroGridData
     public void Setup(GSCharacter gsCharacter, bool desaturated = true, Action<GSCharacter> onTap = null, bool newHero = false)
     {
         NotificationHandler.HideNotificationObjects(this.gameObject);
+        m_Character = null;
         m_StaticCharacter = gsCharacter;
         m_OnTapLocked = onTap;
         m_OnTapUnlocked = null;
