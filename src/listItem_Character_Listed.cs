@@ -42,6 +42,9 @@ public partial class listItem_Character : MonoBehaviour, ScrollBox2ListItem<Hero
 		m_StaticCharacter = character;
 
 		m_NotificationFlag.gameObject.SetActive(false);
+		rankProgressBar.transform.parent.gameObject.SetActive(true);
+		m_LimitedTimeTimer.transform.parent.gameObject.SetActive(false);
+		m_ObtainFromKey.transform.parent.gameObject.SetActive(false);
 
 		characterPortrait.InitializeCharacter(character);
 		tooltipButton.SetTooltip("HeroTokenLocked");
@@ -187,6 +190,11 @@ public partial class listItem_Character : MonoBehaviour, ScrollBox2ListItem<Hero
 			LocUtil.AssignText(m_NotificationText, ScriptLocalization.TXT_SCRIPTS_ListItemCharacter_InKeys);
 
 			m_ObtainFromKey.transform.parent.gameObject.SetActive(true);
+			for (int i = 0; i < m_KeyInstances.Count; ++i)
+			{
+				Destroy(m_KeyInstances[i]);
+			}
+			m_KeyInstances.Clear();
 
 			List<GSSummonKey> keys = GSSummonKey.KeysThatSummonHero(c.id);
 
@@ -219,6 +227,8 @@ public partial class listItem_Character : MonoBehaviour, ScrollBox2ListItem<Hero
 				// The template is cloned under its own parent and then hidden, so the clones
 				// remain as the visible icons.
 				GameObject keyObtainable = GameObject.Instantiate(m_ObtainFromKey);
+				keyObtainable.SetActive(true);
+				m_KeyInstances.Add(keyObtainable);
 				keyObtainable.transform.SetParent(m_ObtainFromKey.transform.parent);
 
 				SpriteSwapper skinImageSwapper = keyObtainable.GetComponent<SpriteSwapper>();
