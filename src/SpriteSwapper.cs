@@ -21,6 +21,7 @@ public class SpriteSwapper : MonoBehaviour
 	private string currentSprite;
 	private bool spriteSwapped = false;
 	private bool nativeSize = false;
+	private bool sizeRestrictedPending = false;
 
 	public string subAsset = string.Empty;
 
@@ -48,14 +49,17 @@ public class SpriteSwapper : MonoBehaviour
 		if (s_SpritesLoaded && spriteSwapped == false && !Str.IsEmpty(currentSprite))
 		{
 			if (subAsset==null || Str.IsEmpty(subAsset))
-				SetSpriteInternal(currentSprite);
+				SetSpriteInternal(currentSprite, sizeRestrictedPending);
 			else
-				SetSpriteMultipleInternal( currentSprite, subAsset );
+				SetSpriteMultipleInternal( currentSprite, subAsset, sizeRestrictedPending );
 		}
         //prevents flashing sprites off when turning this off and on again after they were already loaded.
-        else if (s_SpritesLoaded && !Str.IsEmpty(currentSprite) && !Str.IsEmpty(subAsset))
+        else if (!Str.IsEmpty(currentSprite) && !Str.IsEmpty(subAsset))
         {
-            SetSpriteMultipleInternal(currentSprite, subAsset);
+            SetSpriteMultipleInternal(currentSprite, subAsset, sizeRestrictedPending);
+            // Before sprites are marked loaded the swap is left pending, so Update retries it.
+            if (!s_SpritesLoaded)
+                spriteSwapped = false;
         }
     }
 	#endregion
@@ -70,9 +74,9 @@ public class SpriteSwapper : MonoBehaviour
 		if (s_SpritesLoaded && spriteSwapped == false && !Str.IsEmpty(currentSprite))
 		{
 			if (subAsset == null || Str.IsEmpty(subAsset))
-				SetSpriteInternal(currentSprite);
+				SetSpriteInternal(currentSprite, sizeRestrictedPending);
 			else
-				SetSpriteMultipleInternal(currentSprite, subAsset);
+				SetSpriteMultipleInternal(currentSprite, subAsset, sizeRestrictedPending);
 		}
 	}
 	/// <summary>
@@ -82,6 +86,7 @@ public class SpriteSwapper : MonoBehaviour
 	{
 		currentSprite = s;
 		nativeSize = setNativeSize;
+		sizeRestrictedPending = false;
 
 		if (s_SpritesLoaded)
 		{
@@ -102,6 +107,7 @@ public class SpriteSwapper : MonoBehaviour
 	{
 		currentSprite = s;
 		nativeSize = setNativeSize;
+		sizeRestrictedPending = true;
 
 		if (s_SpritesLoaded)
 		{
