@@ -146,6 +146,10 @@ public class ZoopAnimation : MonoBehaviour
                this.m_Fade.StartFadeOut(this.m_ZoopDuration);
             }
          }
+      } else if(!this.m_IsZooping && this.m_OnComplete != null) {
+         Action onComplete = this.m_OnComplete;
+         this.m_OnComplete = null;
+         onComplete();
       }
 
    }
