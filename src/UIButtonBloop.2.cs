@@ -173,12 +173,13 @@ public partial class UIButtonBloop : MonoBehaviour, IPointerDownHandler, IPointe
 
 				// Callbacks run only after a full bloop-out; EndCurrentBloop and OnDisable skip
 				// them and leave them queued.
-				foreach (Action onComplete in m_OnComplete)
+				int completedCount = m_OnComplete.Count;
+				foreach (Action onComplete in m_OnComplete.GetRange(0, completedCount))
 				{
 					if (onComplete != null)
 						onComplete();
 				}
-				m_OnComplete.Clear();
+				m_OnComplete.RemoveRange(0, completedCount);
             }
         }
     }
