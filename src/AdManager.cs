@@ -142,29 +142,36 @@ public class AdManager : Singleton<AdManager>
             return;
         }
 
-        // RewardBasedVideoAd.Instance is shared. Handlers are added on every call, so a second
-        // call makes each event run its handler twice.
+        // RewardBasedVideoAd.Instance is shared. Each handler is removed before it is added, so a
+        // second call does not make an event run its handler twice.
         m_RewardedVideo = RewardBasedVideoAd.Instance;
 
         // Called when an ad request has successfully loaded.
+        m_RewardedVideo.OnAdLoaded -= HandleRewardBasedVideoLoaded;
         m_RewardedVideo.OnAdLoaded += HandleRewardBasedVideoLoaded;
 
         // Called when an ad request failed to load.
+        m_RewardedVideo.OnAdFailedToLoad -= HandleRewardBasedVideoFailedToLoad;
         m_RewardedVideo.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
 
         // Called when an ad is shown.
+        m_RewardedVideo.OnAdOpening -= HandleRewardBasedVideoOpened;
         m_RewardedVideo.OnAdOpening += HandleRewardBasedVideoOpened;
 
         // Called when the ad starts to play.
+        m_RewardedVideo.OnAdStarted -= HandleRewardBasedVideoStarted;
         m_RewardedVideo.OnAdStarted += HandleRewardBasedVideoStarted;
 
         // Called when the user should be rewarded for watching a video.
+        m_RewardedVideo.OnAdRewarded -= HandleRewardBasedVideoRewarded;
         m_RewardedVideo.OnAdRewarded += HandleRewardBasedVideoRewarded;
 
         // Called when the ad is closed.
+        m_RewardedVideo.OnAdClosed -= HandleRewardBasedVideoClosed;
         m_RewardedVideo.OnAdClosed += HandleRewardBasedVideoClosed;
 
         // Called when the ad click caused the user to leave the application.
+        m_RewardedVideo.OnAdLeavingApplication -= HandleRewardBasedVideoLeftApplication;
         m_RewardedVideo.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
 
         RequestRewardedVideo();
