@@ -28,7 +28,7 @@ public partial class JSONManager : Singleton<JSONManager>
 		if(!loadedJSONs.ContainsKey(filename))
 		{
 			Debug.LogWarning("JSON file " + filename + " was not loaded yet! loading local file");
-			loadJSONFile(filename, true, -1);
+			loadJSONFile(filename, true, -1, downloadsInProgress.Contains(filename));
 		}
 		return loadedJSONs[filename].json;
 	}
