@@ -133,6 +133,7 @@ public class GSCharacterEvent : GSEvent<GSCharacterEvent>
 
 	private static List<int>						s_GachaHeros;
 	private static Dictionary<int, GSCharacterEvent>	s_ByClassId = new Dictionary<int, GSCharacterEvent>();
+	private static object							s_IndexedData;
 
 	private static Dictionary<string, GSSchedule>		s_ParentEvents = new Dictionary<string, GSSchedule>();
 
@@ -164,13 +165,18 @@ public class GSCharacterEvent : GSEvent<GSCharacterEvent>
 
 
 	/// <summary>
-	/// The cache is built once from all rows on first call; when two rows share a class id, the
-	/// first one found wins. Rows whose character id finds no character are left out.
+	/// The cache is built from all rows on first call and again after the data is reloaded; when
+	/// two rows share a class id, the first one found wins. Rows whose character id finds no character are left out.
 	/// </summary>
 	public static GSCharacterEvent ByClassId(int charactedId)
 	{
 		if (data != null)
 		{
+			if (!ReferenceEquals(s_IndexedData, data))
+			{
+				s_ByClassId.Clear();
+				s_IndexedData = data;
+			}
 			if (s_ByClassId.Count <= 0)
 			{
 				foreach (GSCharacterEvent v in data.Values)
