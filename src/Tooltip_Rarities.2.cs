@@ -75,6 +75,10 @@ public partial class Tooltip_Rarities : MonoBehaviour
 			{
 				m_TextRarities[i - 1].CrossFadeAlpha(0.4f, 0, true);
 			}
+			else
+			{
+				m_TextRarities[i - 1].CrossFadeAlpha(1f, 0, true);
+			}
 		}
 	}
 
