@@ -108,6 +108,7 @@ public partial class SafeZoneManager : MonoBehaviour
 			return m_Zone;
 
 		m_Ratio = ratio;
+		m_Zone = null;
 		int ratioInt = (int)(ratio * 100);
 
 		SafeZone zone = new SafeZone();
