@@ -12,11 +12,14 @@ public class AdTests
 
     // The village's ad button opens the ad viewer; its watch button shows a rewarded video (the ad stand-in plays
     // it to its end), whose reward path sends ads.watchAd: the server counts one view of the "village" unit and
-    // gives the unit's reward from its data (crowns, coins, an item), which the game shows and keeps.
+    // gives the unit's reward from its data (crowns, coins, an item), which the game shows and keeps;
+    // once only, though the ads were set up again first as another login does.
     [Fact]
     public void A_village_ad_watched_gives_its_reward()
     {
         Assert.True(game.ToVillage());
+        // What each login does (LoginManager -> InitAdManager), here on the same AdManager (a restart makes a new one).
+        ServerManager.Instance.InitAdManager();
         GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         GSAdUnit unit = GSAdUnit.ByID("village");
         int watched = player.adViews.TryGetValue("village", out var views) ? views.watched : 0;
