@@ -62,6 +62,9 @@ public class GuildTests
                 listed = game.RunUntil(() => Open<menu_Guild>().GetComponentInChildren<GuildJoinRequestObject>() != null, 3);
             }
             Assert.True(listed);
+            // The request's chat entry, among the server's entries that carry Unix seconds, is stamped at about now on that scale.
+            GuildManager.ChatEntry asked = Singleton<GuildManager>.Instance.ChatStackSince(-1).Single(e => e.m_ChatType == ChatType.joinRequested);
+            Assert.InRange(asked.m_ts, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 5);
             Open<menu_Guild>().GetComponentInChildren<GuildJoinRequestObject>().JoinButtonClicked();
             Assert.True(game.RunUntil(() => guild.members.ContainsKey(second), 10));
             Assert.Equal(guild.guildID, game.Server.Store.Find(second).guildID);
