@@ -62,6 +62,19 @@ public class HeroTests
         menu.m_TalentTab.OnClicked();
         Assert.True(menu.m_SubMenuTalents.gameObject.activeSelf);
         Assert.False(menu.m_submenu_Pets.gameObject.activeSelf);
+
+        // Then a hero whose affinity has none (the data's hero 3, Dark, made as the game makes a hero of its class: the new
+        // player's heroes all have trees): the tab leaves the talents shut. The owned hero is selected again before closing.
+        Character owned = menu.m_SelectedUnit;
+        GSCharacter treeless = GSCharacter.ByClassID(3);
+        Assert.Null(GSTalentPreset.GetTalentTree(treeless.affinity));
+        menu.HeroSelected(Character.FromCharacter(treeless, rank: 1));
+        Assert.False(menu.m_SubMenuTalents.gameObject.activeSelf);
+        menu.m_TalentTab.OnClicked();
+        Assert.False(menu.m_SubMenuTalents.gameObject.activeSelf);
+        if (Tooltip.Exists())
+            Tooltip.Get().CloseTooltip();
+        menu.HeroSelected(owned);
         VillageManager.Instance.CloseAllMenus();
     }
 }
