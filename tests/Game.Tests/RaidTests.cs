@@ -29,7 +29,12 @@ public class RaidTests
         Assert.Equal(0, player.items[511]);
         Assert.Equal(0, BlitzHelper.currentUser.items[511]);
         Assert.Equal(1, boost.GetCurrentLevel());
-        Assert.Equal("raid_titan_boost_1", GSRaidEventBoostTier.GetTierForLevel(raid.id, boost.GetCurrentLevel()).BoostStaticSkill.skillID);
+        GSRaidEventBoostTier tier = GSRaidEventBoostTier.GetTierForLevel(raid.id, boost.GetCurrentLevel());
+        Assert.Equal("raid_titan_boost_1", tier.BoostStaticSkill.skillID);
+        // At the tier's lowest level its multiplier lasts one decay period from the level's rise.
+        Assert.Equal(tier.MinLevel, boost.GetCurrentLevel());
+        Assert.True(GameRun.ByTheClock(() => boost.GetSecondsUntilNextDecay() > 0)); // once the rise has come by the game's clock
+        Assert.InRange(boost.GetSecondsUntilMultiplierDecay(), tier.DecayPeriod - 60, tier.DecayPeriod);
     }
 
     // Two guild mates with their raid teams set: the player fights beside the first; a team skip
