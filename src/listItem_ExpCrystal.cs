@@ -31,6 +31,7 @@ public partial class listItem_ExpCrystal : MonoBehaviour
             m_ImgSwapper.SetSprite(item.img);
         }
 
+		m_Quantity = -1;
 		SetQuantity(q);
         CheckUsable();
 	}
@@ -99,8 +100,8 @@ public partial class listItem_ExpCrystal : MonoBehaviour
 
     void SetQuantity( int quantity )
 	{
-		// Only a change redraws the row; m_Quantity starts at 0, so an initial q of 0 leaves the
-		// text and greying untouched.
+		// Only a change redraws the row; Setup clears m_Quantity first, so an initial q of 0 still
+		// applies the text and greying.
 		if( m_Quantity != quantity )
 		{
 			m_Quantity = Mathf.Max( quantity, 0 );
