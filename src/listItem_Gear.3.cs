@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// upgrade or craft button. Initialize fills everything, so a pooled row can be reused by calling
 /// it again.
 /// </summary>
-public class listItem_Gear : MonoBehaviour
+public partial class listItem_Gear : MonoBehaviour
 {
 	public void Initialize(Character character, GearSlot slot)
 	{
