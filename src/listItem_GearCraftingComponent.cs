@@ -37,6 +37,7 @@ public class listItem_GearCraftingComponent : MonoBehaviour
         // Starts hidden and is shown only once at least one item resolves, so an empty or unknown
         // component list takes no space.
         this.gameObject.SetActive(false);
+        m_CraftingItems.Clear();
 
         m_FirstRow.SetActive(false);
         m_SecondRow.SetActive(false);
@@ -124,6 +125,7 @@ public class listItem_GearCraftingComponent : MonoBehaviour
     {
         string forgeDustId = GSProperties.ByIdAsString("forge dust itemID");
         GSItem itemDef = GSStaticData<GSItem>.ByID(forgeDustId);
+        m_CraftingItems.Clear();
 
         if (itemDef != null)
         {
