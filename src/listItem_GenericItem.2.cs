@@ -15,9 +15,8 @@ public partial class listItem_GenericItem : MonoBehaviour
 		{
 			this.m_Img.SetSprite(item.img, false);
 		}
-		// When the background is null and showBackground is true, setting enabled throws; every
-		// setup method here has this same test.
-		if (!showBackground || this.m_BackgroundImage == null)
+		// The background is hidden only when showBackground is false and the image is assigned.
+		if (!showBackground && this.m_BackgroundImage != null)
 		{
 			this.m_BackgroundImage.enabled = false;
 		}
@@ -80,7 +79,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 			}
 			break;
 		}
-		if (!showBackground || this.m_BackgroundImage == null)
+		if (!showBackground && this.m_BackgroundImage != null)
 		{
 			this.m_BackgroundImage.enabled = false;
 		}
@@ -124,7 +123,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 		{
 			listItem.m_Img.SetSprite(ItemDB.GetItem(itemID).img, false);
 		}
-		if (!showBackground || listItem.m_BackgroundImage == null)
+		if (!showBackground && listItem.m_BackgroundImage != null)
 		{
 			listItem.m_BackgroundImage.enabled = false;
 		}
@@ -163,7 +162,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 		}
 		listItem_GenericItem listItem = UnityEngine.Object.Instantiate<listItem_GenericItem>(Resources.Load<listItem_GenericItem>(ResourcePaths.LISTITEM_GENERIC_RESOURCES_PATH));
 		listItem.m_Img.SetSprite(ItemDB.LoadSpriteImageName(itemID, false), false);
-		if (!showBackground || listItem.m_BackgroundImage == null)
+		if (!showBackground && listItem.m_BackgroundImage != null)
 		{
 			listItem.m_BackgroundImage.enabled = false;
 		}
@@ -196,7 +195,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 	{
 		listItem_GenericItem listItem = UnityEngine.Object.Instantiate<listItem_GenericItem>(Resources.Load<listItem_GenericItem>(ResourcePaths.LISTITEM_GENERIC_RESOURCES_PATH));
 		listItem.m_Img.SetSprite(spritePath, false);
-		if (!showBackground || listItem.m_BackgroundImage == null)
+		if (!showBackground && listItem.m_BackgroundImage != null)
 		{
 			listItem.m_BackgroundImage.enabled = false;
 		}
@@ -261,7 +260,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 			listItem.m_TxtQuantity.text = string.Empty;
 			listItem.SetBonusActive(false, null);
 		}
-		if (!showBackground || listItem.m_BackgroundImage == null)
+		if (!showBackground && listItem.m_BackgroundImage != null)
 		{
 			listItem.m_BackgroundImage.enabled = false;
 		}
