@@ -13,7 +13,7 @@ public partial class listItem_GenericItemNamed : MonoBehaviour
 		{
 			this.m_Img.SetSprite(item.img, false);
 		}
-		if (!showBackground || this.m_BackgroundImage == null)
+		if (!showBackground && this.m_BackgroundImage != null)
 		{
 			this.m_BackgroundImage.enabled = false;
 		}
@@ -52,7 +52,7 @@ public partial class listItem_GenericItemNamed : MonoBehaviour
 	{
 		listItem_GenericItemNamed listItem = UnityEngine.Object.Instantiate<listItem_GenericItemNamed>(Resources.Load<listItem_GenericItemNamed>(ResourcePaths.LISTITEM_GENERICNAMED_RESOURCES_PATH));
 		listItem.m_Img.SetSprite(spritePath, false);
-		if (!showBackground || listItem.m_BackgroundImage == null)
+		if (!showBackground && listItem.m_BackgroundImage != null)
 		{
 			listItem.m_BackgroundImage.enabled = false;
 		}
