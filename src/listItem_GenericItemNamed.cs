@@ -19,9 +19,8 @@ public partial class listItem_GenericItemNamed : MonoBehaviour
             m_Img.SetSprite(item.img);
         }
 
-        // A null background field enters this branch and is dereferenced, so it must be assigned
-        // in the prefab.
-        if (!showBackground || m_BackgroundImage == null)
+        // A null background field skips this branch, so the prefab may leave it unassigned.
+        if (!showBackground && m_BackgroundImage != null)
             m_BackgroundImage.enabled = false;
 
         if (m_AlternateBackground != null)
@@ -68,7 +67,7 @@ public partial class listItem_GenericItemNamed : MonoBehaviour
     {
         m_Img.SetSprite(spritePath);
 
-        if (!showBackground || m_BackgroundImage == null)
+        if (!showBackground && m_BackgroundImage != null)
             m_BackgroundImage.enabled = false;
 
         if (m_AlternateBackground != null)
