@@ -61,11 +61,11 @@ public partial class listItem_HeroInfoStat : MonoBehaviour
         StatType pet_statType = Pet.Stat.GetStatTypeForPetStatType( m_PetStatType );
         // Passive bonuses are computed from the full base value, which already includes the flat
         // bonuses above.
-        float skillPassiveAdjustmentValue = 
+        float skillPassiveAdjustmentValue = m_Character == null ? 0.0f : (
             CalculateGearPassiveStatAdjustments( m_Character, pet_statType, m_BaseValue )
           + CalculateTalentPassiveStatAdjustments( m_Character, pet_statType, m_BaseValue )
           + CalculatePetPassiveStatAdjustments( m_Character, pet_statType, m_BaseValue )
-          + CalculateCharacterPassiveStatAdjustments( m_Character, pet_statType, m_BaseValue );
+          + CalculateCharacterPassiveStatAdjustments( m_Character, pet_statType, m_BaseValue ) );
         float totalAdjustanceValue = adjustmentValue + skillPassiveAdjustmentValue;
         // Only a positive total bonus shows the split "base +bonus" form; zero or negative totals
         // show the plain value.
