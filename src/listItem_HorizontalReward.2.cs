@@ -185,14 +185,13 @@ public partial class listItem_HorizontalReward : MonoBehaviour
                 m_Tooltip.SetCustomTooltipWithImage(m_Item.localizedDisplayName, m_Item.localizedDisplayDescription, m_Item.img);
             }
         }
-        else if (spriteName.Contains("Crowns"))
+        else if (m_Tooltip != null && spriteName.Contains("Crowns"))
         {
-            // This fallback runs only when there is no item or no tooltip component. It uses the
-            // sprite name to pick a built-in tooltip, and it dereferences m_Tooltip without a null
-            // check.
+            // This fallback runs only when there is no item and a tooltip component exists. It uses the
+            // sprite name to pick a built-in tooltip.
             m_Tooltip.SetTooltip("Crowns");
         }
-        else if (spriteName.Contains("Coin"))
+        else if (m_Tooltip != null && spriteName.Contains("Coin"))
         {
             m_Tooltip.SetTooltip("Coins");
         }
