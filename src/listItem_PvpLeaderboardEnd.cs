@@ -41,6 +41,8 @@ public partial class listItem_PvpLeaderboardEnd : MonoBehaviour, ScrollBox2ListI
         }
 
         // A new avatar is created on every Setup. Unlike the live leaderboard, it is not reused.
+        if (m_PlayerAvatar != null)
+            Destroy(m_PlayerAvatar.gameObject);
         m_PlayerAvatar = PlayerAvatar.Instantiate(m_PlayerAvatarContainer);
         if (m_PlayerAvatar != null)
         {
