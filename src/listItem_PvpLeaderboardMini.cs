@@ -15,7 +15,7 @@ public class LeaderboardUserData : ScrollBox2DataSource
     }
 }
 
-public class listItem_PvpLeaderboardMini : MonoBehaviour, ScrollBox2ListItem<LeaderboardUserData>
+public partial class listItem_PvpLeaderboardMini : MonoBehaviour, ScrollBox2ListItem<LeaderboardUserData>
 {
     public Image currentPlayerGlow;
     public SpriteSwapper background;
