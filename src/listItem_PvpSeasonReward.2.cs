@@ -186,9 +186,8 @@ public partial class listItem_PvpSeasonReward : MonoBehaviour
     /// </summary>
     private void OnButtonClicked()
     {
-        // SetupAsHero is also called for Unit items, but only PlayableCharacter opens the hero
-        // menu here.
-        if (m_Item.category == (int)ItemCategory.PlayableCharacter)
+        // SetupAsHero is called for Unit items, so Unit opens the hero menu here.
+        if (m_Item.category == (int)ItemCategory.Unit)
         {
             VillageManager.Instance.OpenMenu<Menu_HeroInfo>(VillageManager.MenuType.Menu_HeroInfo, menu => 
             {
