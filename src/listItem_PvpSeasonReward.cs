@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// Row showing one season rank reward: a hero portrait, a pet image or an item image with its
 /// quantity, and either a tooltip or a button that opens hero info.
 /// </summary>
-public class listItem_PvpSeasonReward : MonoBehaviour
+public partial class listItem_PvpSeasonReward : MonoBehaviour
 {
     [SerializeField] private SimpleCharacterPortrait m_CharacterPortrait;
     [SerializeField] private SpriteSwapper m_PetImage;
