@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Row for one weekly tournament rank range, listing its rewards horizontally.
 /// </summary>
-public class listItem_PvpTournyWeekReward : MonoBehaviour
+public partial class listItem_PvpTournyWeekReward : MonoBehaviour
 {
 	public Text txtRankRange;
 	public Transform horizontalRewardsParent;
