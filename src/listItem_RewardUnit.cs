@@ -143,7 +143,8 @@ public partial class listItem_RewardUnit : MonoBehaviour
 		float curPow = Character.Power(newLvl, (int)m_Character.rarity, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.rank, m_Character.multiplier, out power_description_text);
 		float displayPow = m_Character.DisplayPower(curPow);
 
-		m_HeroPower.text = Mathf.RoundToInt(displayPow).ToString();
+		if(m_HeroPower != null)
+			m_HeroPower.text = Mathf.RoundToInt(displayPow).ToString();
 	}
 
 	/// <summary>
