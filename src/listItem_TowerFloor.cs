@@ -12,7 +12,7 @@ using I2.Loc;
 /// <summary>
 /// Management script for list items that represent chances to earn a chest by succeeding at a Guild Tower battle.
 /// </summary>
-public class listItem_TowerFloor : MonoBehaviour
+public partial class listItem_TowerFloor : MonoBehaviour
 {
 	#region Private Inspector Fields
 	//*****************************************************************************
