@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class listItem_TowerRestriction : MonoBehaviour
+public partial class listItem_TowerRestriction : MonoBehaviour
 {
 	[SerializeField]
 	private GameObject m_SharedLabel = null;
