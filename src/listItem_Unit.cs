@@ -25,11 +25,6 @@ public partial class listItem_Unit : MonoBehaviour {
 
         item.ShowBorderFX(false);
 
-        if (hideSubparts)
-        {
-            item.m_RankProgressBar.gameObject.SetActive(false);
-        }
-
         // The base setup runs first to set the class icon; the Character overload then adds rank,
         // level and progress on top.
         item.Setup(unitInfo, vaultItem);
@@ -42,6 +37,11 @@ public partial class listItem_Unit : MonoBehaviour {
         else
         {
             item.SetUnowned();
+        }
+
+        if (hideSubparts)
+        {
+            item.m_RankProgressBar.gameObject.SetActive(false);
         }
         
         return item;
@@ -125,8 +125,9 @@ public partial class listItem_Unit : MonoBehaviour {
             m_RankProgressBar.gameObject.SetActive(false);
         }
 
-        // Runs after the branch above, so the bar ends up active even when no rank-up cost exists.
-        m_RankProgressBar.gameObject.SetActive(true);
+        // Runs after the branch above, so the bar ends up active only when a rank-up cost exists.
+        if (rankUpCosts != null)
+            m_RankProgressBar.gameObject.SetActive(true);
 
     }
 
