@@ -80,8 +80,8 @@ public class menu_AccountName : GameMenu, IGameMenu {
 	}
 
 	public void ButtonSave() {
-		// Blocks a second request while one is pending; a server error leaves this set, so Save
-		// stays inert until Setup runs again.
+		// Blocks a second request while one is pending; a server error clears this so Save can
+		// be tried again.
 		if (nameSaved) { return; }
 		nameSaved = true;
 		Singleton<LoadingManager>.Instance.EnableInputBlocker();
@@ -89,6 +89,7 @@ public class menu_AccountName : GameMenu, IGameMenu {
 			Singleton<LoadingManager>.Instance.DisableInputBlocker();
 
 			if (resp.error != null) {
+				nameSaved = false;
 				PopupManager.Instance().NewOkayPopup(I2.Loc.ScriptLocalization.TXT_SCRIPTS_AccountName_InvalidName, I2.Loc.ScriptLocalization.TXT_SCRIPTS_AccountName_InvalidName);
 			}
 			else {
