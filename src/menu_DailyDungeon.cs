@@ -231,7 +231,9 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         this.m_FloorsScrollRect.content.anchoredPosition = Vector2.zero;
         List<GSDailyDungeonFloor> floors = this.m_SelectedDungeon.GetFloors();
         DailyDungeonProgress progress = DailyDungeonManager.Instance.GetProgress(this.m_SelectedDungeon.id);
-        if (this.RewardsAvailable())
+        bool rewardsForSelected = this.RewardsAvailable() &&
+                                  Core.Str.Equals(this.m_DungeonWithCollectableRewards.id, this.m_SelectedDungeon.id);
+        if (rewardsForSelected)
         {
             // While rewards are waiting, progress.floorIndex already points past the finished
             // floor, so the last completed floor is shown as current.
@@ -242,13 +244,11 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
             this.m_CurrentFloorIndex = progress.floorIndex;
         }
 
-        // Clamps to the last floor so a finished dungeon cannot index past the list. If
-        // progress.floorIndex is 0 while rewards are available, the index becomes -1 and the
-        // lookups below assume that does not happen.
+        // Clamps to the last floor so a finished dungeon cannot index past the list.
         this.m_CurrentFloorIndex = Mathf.Min(this.m_CurrentFloorIndex, floors.Count - 1);
         // With rewards waiting, the last battle of the finished floor is shown as the reached
         // battle instead of the stored battle index.
-        this.m_CurrentBattleIndex = (!this.RewardsAvailable()
+        this.m_CurrentBattleIndex = (!rewardsForSelected
             ? progress.battleIndex
             : floors[this.m_CurrentFloorIndex].GetBattleCount() - 1);
         // Floor rows are built only up to five floors past the current one. With current floor
