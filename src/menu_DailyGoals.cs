@@ -153,11 +153,11 @@ public class menu_DailyGoals : GameMenu
             DailyQuestData data = scrollBox.GetData<DailyQuestData>( i );
             if ( data == null ) continue;
 
-            // The item is removed while i still moves forward, so the entry that slides into slot
-            // i is not checked on this pass.
+            // After a removal i steps back, so the entry that slides into slot i is checked next.
             if ( !currentQuests.Exists( match => match.ID == data.ActiveQuest().ID ) )
             {
                 scrollBox.RemoveItem( match => match == data );
+                i--;
             }
         }
 
@@ -233,7 +233,7 @@ public class menu_DailyGoals : GameMenu
 
         // Updating exactly when existing quests expire often means the list updates when it's still full and that's noticeable to the player.
         // So if it's about the time of daily reset don't update. 20seconds because the server should sync before anyone is logged in.
-        nextUpdate = Mathf.Max( nextUpdate, lastNextUpdate + 20 );
+        nextUpdate = Mathf.Max( nextUpdate, ( float.IsInfinity( lastNextUpdate ) ? DBTimeHelper.GetCurrentDBTimestamp() : lastNextUpdate ) + 20 );
     }
 
     public void GoToQuest( QuestDB.QuestDaily quest )
