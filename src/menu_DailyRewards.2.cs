@@ -317,11 +317,11 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
         // otherwise the offset stays 0.
         if (bottom > viewportRect.yMax)
         {
-            offset = viewportRect.yMax + bottom;
+            offset = bottom - viewportRect.yMax;
         }
         else if (top < viewportRect.yMin)
         {
-            offset = viewportRect.yMin + top;
+            offset = top - viewportRect.yMin;
         }
 
         m_RewardScrollRect.content.anchoredPosition = new Vector2(m_RewardScrollRect.content.anchoredPosition.x, m_RewardScrollRect.content.anchoredPosition.y - offset);
@@ -346,7 +346,7 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
         // New progress has arrived, so the countdown may again trigger a refresh or auto collect.
         refreshing = false;
 
-        if (m_DailyRewardProgress.daysToClaim != null)
+        if (m_DailyRewardProgress.daysToClaim != null && m_DailyRewardProgress.daysToClaim.Any())
         {
             // The earliest unclaimed day decides where claimed days end; with days 3 and 5
             // pending, days 1 and 2 show as claimed.
