@@ -297,11 +297,11 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		float num6 = 0f;
 		if (num4 > rect.yMax)
 		{
-			num6 = rect.yMax + num4;
+			num6 = num4 - rect.yMax;
 		}
 		else if (num5 < rect.yMin)
 		{
-			num6 = rect.yMin + num5;
+			num6 = num5 - rect.yMin;
 		}
 		m_RewardScrollRect.content.anchoredPosition = new Vector2(m_RewardScrollRect.content.anchoredPosition.x, m_RewardScrollRect.content.anchoredPosition.y - num6);
 	}
@@ -320,7 +320,7 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		}
 		PlayerPrefs.SetInt(ResetTimerManager.dailyRewardPrefKey, m_DailyRewardProgress.endTs);
 		refreshing = false;
-		if (m_DailyRewardProgress.daysToClaim != null)
+		if (m_DailyRewardProgress.daysToClaim != null && m_DailyRewardProgress.daysToClaim.Count > 0)
 		{
 			// The lowest pending day becomes the first claimable one, so every day below it counts
 			// as claimed. With nothing pending, the day after the current one is used instead.
