@@ -61,7 +61,7 @@ public partial class menu_DevDebugLogs : GameMenu
         s_LogsReceived.Insert(0, logMessage);
         // Messages still accumulate in the static buffer while no menu instance exists, and are
         // shown on the next enable.
-        if (Instance != null)
+        if (Instance != null && Instance.isActiveAndEnabled)
         {
             Instance.AddMessage(logMessage);
         }
