@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Debug menu that opens the Helpshift conversation and FAQ screens through the shared
 /// HelpshiftManager singleton.
 /// </summary>
-public class menu_DevHelpshift : GameMenu
+public partial class menu_DevHelpshift : GameMenu
 {
 	[SerializeField] private Button m_ConvoButton;
 	[SerializeField] private Button m_FaqButton;
