@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Dev screen for setting loyalty-tier points by slider or text, and resetting tier rewards and
 /// free points.
 /// </summary>
-public class menu_DevVip : GameMenu
+public partial class menu_DevVip : GameMenu
 {
 	[SerializeField]
 	private InputField m_InputField;
