@@ -171,9 +171,10 @@ public class menu_DevWeChat : GameMenu
         Debug.LogFormat("Get user info success: {0}", obj);
         m_MessageText.text = obj; 
 
-        // The flag is never cleared here, so later user-info results also start a link check.
+        // The flag is cleared once consumed, so only the requested user-info result starts a link check.
         if (m_SocialLinking)
         {
+            m_SocialLinking = false;
             // Expects JSON with platformContent.id; a different shape throws while parsing.
             JToken json = JToken.Parse(obj);
             JToken platformContent = json["platformContent"];
@@ -240,6 +241,7 @@ public class menu_DevWeChat : GameMenu
     private void OnGetUserInfoFail(string obj)
     {
         Debug.LogFormat("Get user info fail: {0}", obj);
+        m_SocialLinking = false;
         m_MessageText.text = obj;
     }
 
