@@ -445,11 +445,15 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 			menu_DraftDungeon.AddCurrencyPanel(this.m_SourceRewardPanel, this.m_RewardPanels, currentWeeklyRewards.crowns, 1);
 			List<GSItem> list = CraftingDB.FlattenItem(currentWeeklyRewards.itemID, null);
 			Dictionary<int, int> itemCounts = ItemDB.ItemCounts(list);
+			HashSet<int> shownItemIDs = new HashSet<int>();
 			foreach (GSItem gsitem in list)
 			{
-				// itemCounts is keyed by item ID, so duplicate items in the flattened list each
-				// get their own panel, and each shows the total count for that ID.
-				menu_DraftDungeon.AddItemPanel(this.m_SourceRewardPanel, this.m_RewardPanels, gsitem, itemCounts[gsitem.ID]);
+				// itemCounts is keyed by item ID, so each ID gets a single panel that shows the
+				// total count for that ID.
+				if (shownItemIDs.Add(gsitem.ID))
+				{
+					menu_DraftDungeon.AddItemPanel(this.m_SourceRewardPanel, this.m_RewardPanels, gsitem, itemCounts[gsitem.ID]);
+				}
 			}
 		}
 	}
