@@ -283,8 +283,7 @@ public partial class menu_DraftDungeonBattleSelect : MonoBehaviour
 
 	private void SelectCharacter(Character selectedCharacter, Character discardedCharacter)
 	{
-		// Reached when the offered slot was empty, which also happens on timeout if both offers
-		// are null.
+		// Reached when the offered slot was empty.
 		if (selectedCharacter == null)
 		{
 			Debug.LogError("menu_DraftDungeonBattleSelect.SelectCharacter: Trying to select a null character.");
@@ -380,8 +379,14 @@ public partial class menu_DraftDungeonBattleSelect : MonoBehaviour
 			UpdateTimer();
 			if (m_Timer > m_TimeLimit)
 			{
+				// With nothing on offer there is no pick to make, so the menu just closes.
+				if (m_Char1 == null && m_Char2 == null)
+				{
+					m_WaitingForSelection = false;
+					ZoopAnimation.StartZoop(gameObject, false);
+				}
 				// If char1 power is larger, pick char1 first. Else, pick char2.
-				if (m_Char2 == null || (m_Char1 != null && m_Char1.displayPower + Util.EPSILON >= m_Char2.displayPower))
+				else if (m_Char2 == null || (m_Char1 != null && m_Char1.displayPower + Util.EPSILON >= m_Char2.displayPower))
 				{
 					ButtonHero1();
 				}
