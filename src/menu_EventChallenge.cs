@@ -207,7 +207,7 @@ public partial class menu_EventChallenge : EventMenu<ChallengeEvent>
         }
 
         // Set progress text at top part of screen
-        progress.text = totalBattlesBeaten + "/" + battles.Count();
+        progress.text = totalBattlesBeaten + "/" + (battles != null ? battles.Count : 0);
 
         // Set progress bar for floor
         Vector2 anchorMax = barFilled.anchorMax;
