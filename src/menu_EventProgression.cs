@@ -348,7 +348,7 @@ public partial class menu_EventProgression : EventMenu<ProgressionEvent>
         List<GSProgressionEventGoal> personalGoals = m_Event.GetSortedPersonalGoals();
         // Checks the goals list as well, because the last-index read below would throw on an empty
         // list.
-        if(personalGoals != null && m_Event.goals.Count > 0) //built by unity indexes, so double check for goals
+        if(personalGoals != null && personalGoals.Count > 0) //built by unity indexes, so double check for goals
         {
             //personal goals includes possible shared but those will be removed by the filter, so pick correctly from end
             GSProgressionEventGoal mainGoal = personalGoals[personalGoals.Count - 1];
