@@ -77,14 +77,13 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 			if (x != null && x.GetValueOrDefault() <= 0f && !this.m_RefreshingDailyActions && Time.realtimeSinceStartup >= this.m_LastDailyActionsRefreshTime + 1f)
 			{
 				this.RefreshDailyActions();
-				if (this.m_TicketRefreshTime != null)
-				{
-					// x is already known to be non-null here, so this is its value. It is at most
-					// zero, because the reset time has passed.
-					float valueOrDefault = (!x.HasValue) ? 0f : x.GetValueOrDefault();
-					string text = TimeStringConverter.SecToString((int)valueOrDefault, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
-					this.m_TicketRefreshTime.text = string.Format(ScriptLocalization.TXT_UI_EventRaid_RefreshesIn_X, text);
-				}
+			}
+			if (x != null && this.m_TicketRefreshTime != null)
+			{
+				// x is already known to be non-null here, so this is its value.
+				float valueOrDefault = (!x.HasValue) ? 0f : x.GetValueOrDefault();
+				string text = TimeStringConverter.SecToString((int)valueOrDefault, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+				this.m_TicketRefreshTime.text = string.Format(ScriptLocalization.TXT_UI_EventRaid_RefreshesIn_X, text);
 			}
 		}
 	}
@@ -380,8 +379,11 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 			this.m_MainPhaseDescText.text = LocUtil.Localize(this.m_Event.Desc + GSSchedule.LowLevelSuffix);
 		}
 		this.m_StartsInText.text = LocUtil.Localize("TXT_UI_GuildRaid_RaidEnded");
-		this.m_YourRank.text = this.EventData.PersonalRankString;
-		this.m_GuildRank.text = this.EventData.GuildRankString;
+		if (this.EventData != null)
+		{
+			this.m_YourRank.text = this.EventData.PersonalRankString;
+			this.m_GuildRank.text = this.EventData.GuildRankString;
+		}
 		ProgressionEvent linkedEvent = base.GetLinkedEvent<ProgressionEvent>(GSSchedule.EventType.ProgressionEvent);
 		if (linkedEvent != null)
 		{
