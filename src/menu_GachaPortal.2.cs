@@ -385,8 +385,8 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
 
         if (!m_AnimationInProgress)
         {
-            // m_Refreshing blocks repeated refresh clicks; it is cleared only by RefreshFinished,
-            // so if the server call fails the refresh button stays inert.
+            // m_Refreshing blocks repeated refresh clicks; it is cleared by RefreshFinished, or
+            // straight away if the server call fails.
             m_Refreshing = true;
             ClearMultiRewards();
             ServerManager.Instance.SendMSG_portalRefresh(m_ActiveTab == PortalTab.Elite, delegate (ServerObj_Response resp)
@@ -399,6 +399,10 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                     // portal colour as it was.
                     InitializeTab(m_ActiveTab, false, true);
                 }
+                else
+                {
+                    m_Refreshing = false;
+                }
             }
             );
         }
@@ -409,7 +413,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
         if (!m_AnimationInProgress && !m_PullInProgress)
         {
             // m_PullInProgress is set before the eligibility and token checks, and those checks
-            // return early without clearing it.
+            // clear it again when they return early.
             m_PullInProgress = true;
             ClearMultiRewards();
             int tokens = 0;
@@ -423,6 +427,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                 vipHelper.headerText = LocUtil.Localize("TXT_UI_RewardPortal_VMPortal_Locked_Header");
                 vipHelper.infoText = LocUtil.Localize("TXT_UI_RewardPortal_VMPortal_Locked_Description", GetVipLevelForElite());
                 Tooltip.Get().OpenTooltip(vipHelper);
+                m_PullInProgress = false;
                 return;
             }
 
@@ -435,6 +440,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                     menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN), menu_Shop.StoreCategory.packs, 1, false, this);
                 }
                 );
+                m_PullInProgress = false;
                 return;
             }
             else if (m_ActiveTab == PortalTab.Elite && tokensVM < 1)
@@ -444,6 +450,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                     menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN_VM), menu_Shop.StoreCategory.packs, 1, false, this);
                 }
                 );
+                m_PullInProgress = false;
                 return;
             }
 
@@ -488,6 +495,10 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
 
                     RefreshTab();
                 }
+                else
+                {
+                    m_PullInProgress = false;
+                }
             }
             );
         }
@@ -510,6 +521,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                 vipHelper.headerText = LocUtil.Localize("TXT_UI_RewardPortal_VMPortal_Locked_Header");
                 vipHelper.infoText = LocUtil.Localize("TXT_UI_RewardPortal_VMPortal_Locked_Description", GetVipLevelForElite());
                 Tooltip.Get().OpenTooltip(vipHelper);
+                m_PullInProgress = false;
                 return;
             }
 
@@ -522,6 +534,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                     menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN), menu_Shop.StoreCategory.packs, kMULTIPULL_AMOUNT - tokens, false, this);
                 }
                 );
+                m_PullInProgress = false;
                 return;
             }
             else if (m_ActiveTab == PortalTab.Elite && tokensVM < kMULTIPULL_AMOUNT)
@@ -531,6 +544,7 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                     menu.Setup(ItemDB.GetItem(kPORTAL_TOKEN_VM), menu_Shop.StoreCategory.packs, kMULTIPULL_AMOUNT - tokensVM, false, this);
                 }
                 );
+                m_PullInProgress = false;
                 return;
             }
 
@@ -540,9 +554,10 @@ public partial class menu_GachaPortal : GameMenu, IGameMenu
                 // m_AnimationInProgress; on failure no reward tiles are built.
                 PlayPullAllFX();
                 ClearMultiRewards();
-                // InitData and ClearMultiRewards run before the success check, so InitData
-                // receives resp even when it may be null.
-                InitData(resp);
+                // InitData and ClearMultiRewards run before the success check; InitData runs
+                // only when a response object arrived.
+                if (resp != null)
+                    InitData(resp);
                 if (resp != null && resp.success)
                 {
                     Debug.Log("[GachaPortal] multi-summon success.");
