@@ -432,6 +432,8 @@ public class menu_GachaPortal : GameMenu, IGameMenu {
 						Debug.Log("[GachaPortal] refresh success.");
 						InitData(resp);
 						InitializeTab(this.m_ActiveTab, refresh:true);
+					} else {
+						m_Refreshing = false;
 					}
 				});
 		}
@@ -503,6 +505,8 @@ public class menu_GachaPortal : GameMenu, IGameMenu {
 						}
 
 						RefreshTab();
+					} else {
+						m_PullInProgress = false;
 					}
 				});
 		}
@@ -546,8 +550,8 @@ public class menu_GachaPortal : GameMenu, IGameMenu {
 				(ServerObj_Response resp) => {
 					PlayPullAllFX();
 					ClearMultiRewards();
-					InitData(resp);
 					if (resp != null && resp.success) {
+						InitData(resp);
 						Debug.Log("[GachaPortal] multi-summon success.");
 						if (resp.portalGachaSummonVM != null) {
 							m_EpicCountdownText.text = resp.portalGachaSummonVM.epicCountdown.ToString();
