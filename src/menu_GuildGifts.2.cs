@@ -20,6 +20,9 @@ public partial class menu_GuildGifts : GameMenu, IGameMenu
 
         int index = -1;
         stackedEntries.Clear();
+        activeObjects = 0;
+        foreach (listItem_GuildGifts entry in m_Entrys)
+            entry.gameObject.SetActive(false);
 
         if (m_Entrys.Count > 0)
             index = 0;
@@ -78,7 +81,7 @@ public partial class menu_GuildGifts : GameMenu, IGameMenu
             activeObjects++;
         }
 
-        // activeObjects is never reset here, so this check relies on its value from earlier calls.
+        // activeObjects is reset at the start of Init, so this check counts only the entries shown now.
         m_NoGifts.SetActive(activeObjects <= 0);
     }
 
