@@ -26,6 +26,11 @@ public class menu_GuildGifts : GameMenu, IGameMenu
         // Otherwise pooled entries are reused in order from index 0.
         int count = -1;
         this.stackedEntries.Clear();
+        this.activeObjects = 0;
+        foreach (listItem_GuildGifts entry in this.m_Entrys)
+        {
+            entry.gameObject.SetActive(false);
+        }
         if (this.m_Entrys.Count > 0)
         {
             count = 0;
