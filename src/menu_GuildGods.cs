@@ -4,10 +4,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class menu_GuildGods : GameMenu, IGameMenu
+public partial class menu_GuildGods : GameMenu, IGameMenu
 {
 	[Serializable]
-	public class PositionData
+	public partial class PositionData
 	{
 		public int id;
 
