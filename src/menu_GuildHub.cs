@@ -260,10 +260,8 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 		if (BlitzHelper.currentUser.guild != null)
 		{
 		
-			// RefreshTitanData is skipped when Titan is null, but Titan is still dereferenced
-			// below, so a guild must have a Titan by the time this runs.
-			if(BlitzHelper.currentUser.guild.Titan != null)
-				BlitzHelper.currentUser.guild.RefreshTitanData(id);
+			// RefreshTitanData sets up the Titan for this id before it is dereferenced below.
+			BlitzHelper.currentUser.guild.RefreshTitanData(id);
 			
 			Debug.Log("Refreshing Titan Data on GuildHub in a guild");
 
@@ -424,7 +422,8 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 		// applied.
 		if(allGuildsGO.Count <= 0)
 		{
-			PopulateGuildList(guilds);
+			if(guilds != null)
+				PopulateGuildList(guilds);
 			return;
 		}
 
@@ -434,13 +433,15 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 		{
 			for(int i = 0; i < guilds.Length; i++ )
 			{
-				newGuilds.Add(guilds[i]);
+				if (guilds[i].guildType != 1) // type 1 == private
+					newGuilds.Add(guilds[i]);
 			}
 		}
+		guilds = newGuilds.ToArray();
 
 		// Existing items are reused in order. The first guilds.Length items get new data and the
-		// rest are hidden. Example: 5 items and 3 results show 3 items and hide 2. The reuse path
-		// does not skip private guilds.
+		// rest are hidden. Example: 5 items and 3 results show 3 items and hide 2. Private guilds
+		// were already left out above.
 		for(int i = 0; i < allGuildsGO.Count; i++)
 		{
 			if(guilds != null && guilds.Length > i )	
@@ -708,7 +709,7 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 		
 		MenuModelLoader.Unload3DModel(currentTitanId);
 		if (CameraManager.Instance != null)
-			CameraManager.Instance.DeactivateCamera("GuildHub");
+			CameraManager.Instance.DeactivateCamera("guildHub");
 			
 		base.OnMenuClose();
 	}
