@@ -98,9 +98,8 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 			}
 		});
 
-		// Event subscriptions happen in MoveAnchor only the first time Setup runs, while OnDisable
-		// removes them each time; a menu that is reopened is subscribed again only if the flag is
-		// reset.
+		// Event subscriptions happen in MoveAnchor the first time Setup runs after the menu opens;
+		// OnDisable removes them and resets the flag.
 		if(!m_AnchorMoved)
 			MoveAnchor();
 	}
@@ -657,6 +656,7 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 		PetManager.OnAnyUpdate -= PetsUpdated;
 		UnitManager.OnUnitsUpdate -= UnitsUpdated;
 		CurrencyManager.OnCurrencyUpdate -= CurrencyUpdated;
+		m_AnchorMoved = false;
 
 		m_CurrentUnitIDListIndex = -1;
 		m_frameHero.SetActive(false);
