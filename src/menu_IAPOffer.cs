@@ -23,6 +23,7 @@ public partial class menu_IAPOffer : GameMenu, IGameMenu
         m_SelectedStoreObj = storeObj;
         m_ItemIcon.SetSprite(storeObj.image, false);
         List<CraftingDB.QuantityChanceItem> flattenStoreItemQC = CraftingDB.FlattenStoreItemQC(storeObj);
+        SpawnListItems(flattenStoreItemQC);
         m_TimeLeft = timeLeft;
         // A non-positive time means no countdown, so the label is cleared and Update never writes
         // it.
