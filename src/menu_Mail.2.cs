@@ -564,10 +564,10 @@ public partial class menu_Mail : GameMenu, IGameMenu
             }
         }
 
-        // This assumes a news item is already selected; if the selected item is now hidden, the
+        // When no news item is selected, nothing changes; if the selected item is now hidden, the
         // first visible item gets the selection. If none is visible, the selection stays on the
         // hidden item.
-        if (!listItem_NewsItem.s_SelectedItem.gameObject.activeSelf)
+        if (listItem_NewsItem.s_SelectedItem != null && !listItem_NewsItem.s_SelectedItem.gameObject.activeSelf)
         {
             foreach (listItem_NewsItem newsItem in m_NewsItems)
             {
