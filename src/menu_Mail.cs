@@ -27,10 +27,8 @@ public partial class listItem_Mail : MonoBehaviour, ScrollBox2ListItem<MailScrol
 		m_ButtonClose.gameObject.SetActive(true);
 		m_TxtHead.text = m_MailItem.localizedHead;
 		m_TxtBody.text = m_MailItem.localizedBody;
-		// The read button is only hidden, never shown again here, so a reused item keeps it hidden
-		// after showing read mail.
-		if (m_MailItem.readTS > 0)
-			m_ButtonRead.gameObject.SetActive(false);
+		// The read button is shown only for unread mail; it is set both ways since items are reused.
+		m_ButtonRead.gameObject.SetActive(m_MailItem.readTS <= 0);
 		m_DateText.gameObject.SetActive(false);
 	}
 
