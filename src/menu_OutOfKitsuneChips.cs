@@ -56,6 +56,7 @@ public class menu_OutOfKitsuneChips : GameMenu, IGameMenu
     private void Update()
     {
         this.m_MessageText.text = ScriptLocalization.TXT_SCRIPTS_OutOfCurrency_KitsuneMessage;
+        this.m_MissingKitsuneChips = this.m_RequiredKitsuneChips - (int) Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina();
         // Rounds the price up so a fractional rate never undercharges: 3 chips at 2.5 crowns each
         // gives 7.5, charged as 8.
         this.m_CrownCost = Mathf.CeilToInt((float) this.m_MissingKitsuneChips * GSProperties.ByIdAsFloat(EXCHANGE_RATE_PROPERTY_ID));
