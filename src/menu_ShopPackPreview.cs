@@ -71,6 +71,10 @@ public partial class menu_ShopPackPreview : GameMenu, IGameMenu {
 			int visCount = 0;
 			foreach (CraftingDB.QuantityChanceItem item in possibleRewards) {
 				rewardDebugStr += "\n" + item.item.name + "(" + item.item.ID + ")";
+				if (item.item.category == (int)GSItem.CATEGORY_ENUM.STACK_ITEM) {
+					visCount += CountVisibleItems(CraftingDB.FlattenMultipurposeQC(item.item.name_id));
+					continue;
+				}
 				int theMax = item.item.category == (int)GSItem.CATEGORY_ENUM.CURRENCY ? ItemDB.CurrencyAmount(item.item.ID) : item.maxQuantity;
 				if (theMax <= 0 || item.item.category == (int)GSItem.CATEGORY_ENUM.EGG) {
 					continue;
@@ -117,6 +121,7 @@ public partial class menu_ShopPackPreview : GameMenu, IGameMenu {
 			m_ImageInnerWindow.color = ColorConstants.storeLightBlue;
 
 		// countdown	
+		m_TimeLeft = 0f;
 		if(storeObj.storeEvent != null)
 		{
 			// Not daily, so some countdown exists
@@ -162,6 +167,23 @@ public partial class menu_ShopPackPreview : GameMenu, IGameMenu {
 
 		// flag that we're setup
 		m_SetupDone = true;
+	}
+
+	private int CountVisibleItems(IEnumerable<CraftingDB.QuantityChanceItem> items)
+	{
+		int count = 0;
+		foreach (CraftingDB.QuantityChanceItem item in items) {
+			if (item.item.category == (int)GSItem.CATEGORY_ENUM.STACK_ITEM) {
+				count += CountVisibleItems(CraftingDB.FlattenMultipurposeQC(item.item.name_id));
+				continue;
+			}
+			int theMax = item.item.category == (int)GSItem.CATEGORY_ENUM.CURRENCY ? ItemDB.CurrencyAmount(item.item.ID) : item.maxQuantity;
+			if (theMax <= 0 || item.item.category == (int)GSItem.CATEGORY_ENUM.EGG) {
+				continue;
+			}
+			count++;
+		}
+		return count;
 	}
 
 	/// <summary>
