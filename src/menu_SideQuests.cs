@@ -108,17 +108,17 @@ public partial class menu_SideQuests : GameMenu, IGameMenu
         LoadingManager.Instance.ShowSmallLoad(0.8f);
         LoadingManager.Instance.EnableInputBlocker();
 
-        // On failure or a null response the small loader and input blocker stay on.
+        // The small loader and input blocker are cleared once the response arrives.
         ServerManager.Instance.SendMSG_hurrySideQuest(ID, delegate (ServerObj_Response resp)
         {
+            LoadingManager.Instance.HideSmallLoad();
+            LoadingManager.Instance.DisableInputBlocker();
             if (resp != null)
             {
                 if (resp.success)
                 {
                     Debug.Log("We had enough crowns and made it!");
                     AlertManager.UpdateSideQuestNotifications(resp.sideQuests);
-                    LoadingManager.Instance.HideSmallLoad();
-                    LoadingManager.Instance.DisableInputBlocker();
                     if (resp.sideQuests != null)
                     {
                         // The analytics end event looks up the quest by the same ID that was sent
@@ -136,7 +136,7 @@ public partial class menu_SideQuests : GameMenu, IGameMenu
     }
     void ClickedOpenChestButton(UserSideQuest userSideQuest, string difficulty)
     {
-        // The blocker turned on here is not turned off on this path.
+        // The blocker turned on here is turned off when the collect response arrives.
         LoadingManager.Instance.EnableInputBlocker();
         RewardSequenceScreen.Skintype skinToUse = RewardSequenceScreen.Skintype.Corbie;
         // Any difficulty other than Medium or Hard, Easy included, uses the Corbie reward skin.
@@ -155,6 +155,7 @@ public partial class menu_SideQuests : GameMenu, IGameMenu
         Debug.Log("Open Chest Button for " + userSideQuest.slot + " ID = "+ userSideQuest.ID);
         ServerManager.Instance.SendMSG_collectSideQuest(userSideQuest.ID, delegate (ServerObj_Response resp)
         {
+            LoadingManager.Instance.DisableInputBlocker();
             if (resp != null)
             {
                 if (resp.success)
@@ -337,7 +338,12 @@ public partial class menu_SideQuests : GameMenu, IGameMenu
         LoadingManager.Instance.EnableInputBlocker();
         ServerManager.Instance.SendMSG_refreshQuestsToPickFrom(delegate (ServerObj_Response resp)
         {
-            // resp is used without a null check here.
+            // resp is checked for null before use.
+            if (resp == null)
+            {
+                LoadingManager.Instance.DisableInputBlocker();
+                return;
+            }
             LoadSideQuests(resp.sideQuests);
             SideQuestManager.Instance.RefreshTimer(resp.sideQuestLastRefresh);
             StartCoroutine(PrintTime());
