@@ -91,13 +91,17 @@ public partial class menu_Tower : GameMenu, IGameMenu
 			int floorIndex = firstFloorInView + i;
 			if (floorIndex >= m_TowerFloors.Count)
 			{
-				// Near the top of the tower fewer than ten floors exist; items beyond that keep
-				// whatever they last showed.
-				break;
+				// Near the top of the tower fewer than ten floors exist; items beyond that are hidden.
+				if (i < m_TowerFloorListItems.Count)
+				{
+					m_TowerFloorListItems[i].gameObject.SetActive(false);
+				}
+				continue;
 			}
 
 			if (i < m_TowerFloorListItems.Count)
 			{
+				m_TowerFloorListItems[i].gameObject.SetActive(true);
 				m_TowerFloorListItems[i].Initialize(m_TowerFloors[floorIndex]);
 			}
 			else
