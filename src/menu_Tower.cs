@@ -135,16 +135,20 @@ public class menu_Tower : GameMenu, IGameMenu
         for (int i = 0; i < VISIBLE_FLOOR_COUNT; ++i)
         {
             int floorIndex = desiredFloorIndex + i;
-            // Stops early at the last floor. List items beyond that keep their earlier data and
-            // remain shown.
+            // Past the last floor, list items left over from an earlier opening are hidden.
             if (floorIndex >= m_TowerFloors.Count)
             {
-                break;
+                if (i < m_TowerFloorListItems.Count)
+                {
+                    m_TowerFloorListItems[i].gameObject.SetActive(false);
+                }
+                continue;
             }
 
             if (i < m_TowerFloorListItems.Count)
             {
                 // Reinitialize the existing floor in the list.
+                m_TowerFloorListItems[i].gameObject.SetActive(true);
                 m_TowerFloorListItems[i].Initialize(m_TowerFloors[floorIndex]);
             }
             else
