@@ -211,7 +211,7 @@ public partial class menu_UserLevelPopup : GameMenu, IGameMenu
 		{
 			DB.AccountLevelObj level = DB.AccountLevelDB.GetAccountLevelData(i);
 
-			if( level != null )
+			if( level != null && level.keyID > 0 )
 			{
 				if(!BlitzHelper.currentUser.keys.ContainsKey(level.keyID))
 				{
