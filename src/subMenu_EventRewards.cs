@@ -8,6 +8,8 @@ using DB;
 
 public partial class subMenu_EventRewards : GameMenu, IGameMenu
 {
+    private int m_ModelRequestID;
+
     /// <summary>
     /// Hero models live under shared village anchors outside this menu, so they must be destroyed
     /// on disable or they stay visible behind other screens.
@@ -39,6 +41,7 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
     private void ShowEventRewards()
     {
         gameObject.SetActive(true);
+        m_ModelRequestID++;
 
         m_Stars = new List<GameObject>()
         {
@@ -187,6 +190,7 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
                         // Records which class was asked for last, so a slow load that finishes
                         // after the player switches tabs can tell it is stale.
                         m_DisplayedClassID = classID;
+                        int requestID = m_ModelRequestID;
                         MenuModelLoader.Load3DModel(classID, VillageManager.Instance.m_HeroModelAnchorRight.transform, pos,
                             Quaternion.Euler(0f, -30f, 0f), baseScale: scale, characterCamera: GetComponentInParent<Canvas>().worldCamera, callingGameObject: gameObject,
                             completeCallback: go =>
@@ -194,10 +198,10 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
                                 if (go != null && gameObject != null)
                                 {
                                     go.name = "PVPTourny hero";
-                                    // Loads are asynchronous; a model whose class no longer
-                                    // matches the latest request is destroyed, so only the newest
+                                    // Loads are asynchronous; a model from any request other than
+                                    // the latest is destroyed, so only the newest
                                     // hero stays on screen.
-                                    if (classID != m_DisplayedClassID)
+                                    if (classID != m_DisplayedClassID || requestID != m_ModelRequestID)
                                     {
                                         UnityEngine.Object.Destroy(go);
                                     }
