@@ -61,10 +61,9 @@ public partial class subMenu_GearInfoPopup : MonoBehaviour
         {
             m_CurrentIcon.SetSprite(m_GearCurrent.m_GearAvatar);
         }
-        else if(!Core.Str.IsEmpty(m_GearUpgrade.m_GearAvatar))
+        else if(m_GearUpgrade != null && !Core.Str.IsEmpty(m_GearUpgrade.m_GearAvatar))
         {
-            // This branch reads the next upgrade even when there is none, so it needs a non-null
-            // next upgrade whenever the current avatar is empty.
+            // This branch reads the next upgrade only when one exists.
             m_CurrentIcon.SetSprite(m_GearUpgrade.m_GearAvatar);
         }
 
