@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class subMenu_HeroInfo : GameMenu
+public partial class subMenu_HeroInfo : GameMenu
 {
 	
 	[SerializeField]
