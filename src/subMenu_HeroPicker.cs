@@ -99,8 +99,7 @@ public partial class subMenu_HeroPicker : SubMenu
         IntroTutorialManager.OnTutorialEnd -= UpdateCount;
 
         // Temporary picks (dice results) are unloaded when the screen closes. The first time this
-        // happens only a tooltip is shown and the method returns early, so base.OnDisable and the
-        // rest of the cleanup below are skipped on that call.
+        // happens a tooltip is also shown, and the rest of the cleanup below still runs.
         for (int i = 0; i < m_SelectedUnits.Length; i++)
         {
             if (!m_IsPersistentSelection[i] && m_SelectedUnits[i] != INVALID_ID)
@@ -109,7 +108,6 @@ public partial class subMenu_HeroPicker : SubMenu
                 {
                     Tooltip.Get().OpenTooltip("ItemDiceLeaveTT");
                     BlitzPlayerPrefs.SetString("DiceLeave", "TRUE");
-                    return;
                 }
 
                 int heroIndex = GetHeroPanelIndex(m_SelectedUnits[i]);
@@ -139,6 +137,7 @@ public partial class subMenu_HeroPicker : SubMenu
         }
 
         ClearHeroPanels();
+        m_DraftCount = -1;
 
         foreach (GameObject hero in m_HeroObjects)
         {
