@@ -2,7 +2,7 @@ using UnityEngine;
 using DB;
 using UnityEngine.UI;
 
-public class subMenu_HeroStats : GameMenu, IGameMenu
+public partial class subMenu_HeroStats : GameMenu, IGameMenu
 {
 	[SerializeField]
 	public Text m_txtQuote;
