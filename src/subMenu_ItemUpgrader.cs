@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
-public class subMenu_ItemUpgrader : MonoBehaviour 
+public partial class subMenu_ItemUpgrader : MonoBehaviour 
 {
     public menu_HeroCollections par;
 
