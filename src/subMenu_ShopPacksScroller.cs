@@ -17,11 +17,11 @@ public partial class subMenu_ShopPacksScroller : MonoBehaviour
         }
 
         //Check if user bought all the deals. If so display some special offers
-        if (soArr != null && soArr.Length == 0)
+        if (soArr == null || soArr.Length == 0)
         {
             Debug.Log("Missing store items or the user bought all the deals");
-            // Default offers fill panels and dots by their position in defaultStoreObjIds, so that
-            // list cannot hold more entries than there are shopItemPanels and selectionDots.
+            // Default offers fill panels and dots in order, skipping a missing or imageless one, so
+            // that list cannot hold more entries than there are shopItemPanels and selectionDots.
             for (int i = 0; i < defaultStoreObjIds.Length; i++)
             {
                 GSStoreItems specialSO = DB.StoreDB.GetStoreItem(defaultStoreObjIds[i]);
@@ -36,8 +36,8 @@ public partial class subMenu_ShopPacksScroller : MonoBehaviour
                     }
 
                     itemCount++;
-                    shopItemPanels[i].Setup(specialSO, true, VillageManager.TryGetMenu<menu_Shop>().BuyItem);
-                    selectionDots[i].gameObject.SetActive(true);
+                    shopItemPanels[itemCount - 1].Setup(specialSO, true, VillageManager.TryGetMenu<menu_Shop>().BuyItem);
+                    selectionDots[itemCount - 1].gameObject.SetActive(true);
                 }
             }
 
@@ -66,15 +66,13 @@ public partial class subMenu_ShopPacksScroller : MonoBehaviour
         //and setup the items
         for (int i = 0; i < soArr.Length; i++)
         {
-            // A null or imageless entry is skipped but still keeps its panel index, so itemCount
-            // can fall below the highest active panel index and wrapping in ShiftTargetPanel
-            // counts only itemCount panels.
+            // A null or imageless entry is skipped and takes no panel, so active panels fill
+            // indices 0 to itemCount - 1, matching the wrapping in ShiftTargetPanel.
             if (soArr[i] != null && soArr[i].frontImage != null)
             {
+                shopItemPanels[itemCount].Setup(soArr[i], true, VillageManager.TryGetMenu<menu_Shop>().BuyItem);
+                selectionDots[itemCount].gameObject.SetActive(true);
                 itemCount++;
-
-                shopItemPanels[i].Setup(soArr[i], true, VillageManager.TryGetMenu<menu_Shop>().BuyItem);
-                selectionDots[i].gameObject.SetActive(true);
                 Debug.Log("shopItemPanel " + i + " setup as " + soArr[i].name
                     + " visible: " + soArr[i].visible + " hide key: " + soArr[i].hideKey
                     + "req key: " + soArr[i].reqKey + " hide Store Item ID: " + soArr[i].hideStoreItemID);
