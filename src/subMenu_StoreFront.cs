@@ -46,12 +46,16 @@ public partial class subMenu_StoreFront : MonoBehaviour
             var defaultIdsJSON = GSProperties.ByIdAsString("store front default store item ids");
             // The default id list must be a JSON int array. The do/while reads element 0 before it
             // checks the length, so the list needs at least one id. The default items skip the
-            // predicate and are added even if ByID finds nothing, which adds null.
+            // predicate, and an id that ByID does not find is not added.
             var storeItemIds = JsonConvert.DeserializeObject<int[]>(defaultIdsJSON);
             int i = 0;
             do
             {
-                storeItems.Add(GSStoreItems.ByID(storeItemIds[i].ToString()));
+                var defaultItem = GSStoreItems.ByID(storeItemIds[i].ToString());
+                if (defaultItem != null)
+                {
+                    storeItems.Add(defaultItem);
+                }
                 i++;
             }
             while (storeItems.Count < m_FrontPacks.Length && i < storeItemIds.Length);
