@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Popup listing what a talent reset returns; Initialize must run before any other member, since
 /// every method reads the character and parent it stores.
 /// </summary>
-public class subMenu_TalentResetAdvanced : MonoBehaviour
+public partial class subMenu_TalentResetAdvanced : MonoBehaviour
 {
     [SerializeField] private GameObject m_TalentPointContainer;
     [SerializeField] private Text m_TalentPointCount;
