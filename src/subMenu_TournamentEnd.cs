@@ -199,6 +199,7 @@ public partial class subMenu_TournamentEnd : SubMenu, IGameMenu
 				}
 				List<itemsAddedObj> items = new List<itemsAddedObj>(response.itemsAdded);
 				itemsAddedObj postToAdd = new itemsAddedObj(item.ID, 1);
+				items.Add(postToAdd);
 				response.itemsAdded = items.ToArray();
 				break;
 		}
