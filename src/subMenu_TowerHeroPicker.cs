@@ -625,8 +625,14 @@ public partial class subMenu_TowerHeroPicker : SubMenu, IGameMenu
 
     private void SetRewards(string m_BattleRewardItemMpNameID)
     {
-        // Rewards are built only once; if the list already has children, it is not filled again
-        // with the new floor's rewards.
+        // Rewards left from a previous setup are removed first, so the list is filled with this
+        // floor's rewards.
+        for (int c = m_RewardsList.transform.childCount - 1; c >= 0; c--)
+        {
+            Transform oldReward = m_RewardsList.transform.GetChild(c);
+            oldReward.SetParent(null, false);
+            Destroy(oldReward.gameObject);
+        }
         if (m_RewardsList.transform.childCount < 1)
         {            
             List<CraftingDB.QuantityChanceItem> prizes = CraftingDB.FlattenMultipurposeQC(m_BattleRewardItemMpNameID);
