@@ -209,12 +209,23 @@ public abstract partial class submenu_DailyGoalsBase : MonoBehaviour
         m_ActiveQuests.Sort(DailyQuestSorting.CompareByPriority);
 
         // Check for key quests and remove the key goal from the scrollbox
+        ActiveQuest previousKeyQuest = m_KeyQuest;
         CheckForKeyQuest();
         if (m_KeyQuest != null)
         {
             // A quest that was in the scroll box may now be the key quest, so it is removed from
             // the box to avoid showing it twice.
             RemoveQuestFromScrollBox(m_KeyQuest);
+        }
+
+        // A former key quest that is still visible was never in the scroll box, so it is added too
+        if (previousKeyQuest != null && (m_KeyQuest == null || m_KeyQuest.ID != previousKeyQuest.ID))
+        {
+            ActiveQuest formerKeyQuest = m_ActiveQuests.Find(match => match.ID == previousKeyQuest.ID);
+            if (formerKeyQuest != null && !newlyVisibleQuests.Exists(q => q.ID == previousKeyQuest.ID))
+            {
+                newlyVisibleQuests.Add(formerKeyQuest);
+            }
         }
 
         // Add new quests to scrollbox
