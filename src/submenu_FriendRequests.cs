@@ -99,12 +99,11 @@ public partial class submenu_FriendRequests : submenu_FriendsBase
     }
     public void SetupRequestedUnits()
     {
-        // The out call replaces the dictionary, so after a null result the send handler's
-        // TryGetValue has no dictionary to use.
         Singleton<UnitBorrowingManager>.Instance.TryGetRequestedUnits(BorrowedUnitData.UserType.Friend, out m_RequestedUnits);
-        // On null the old hero list and the empty-state panel are left untouched.
+        // A null result counts as an empty set, so the send handler always has a dictionary and
+        // the hero list is rebuilt empty.
         if (m_RequestedUnits == null)
-            return;
+            m_RequestedUnits = new Dictionary<int, RequestedUnit>();
 
         List<FriendDataSource> friendHeroes = new List<FriendDataSource>();
         foreach (KeyValuePair<int, RequestedUnit> requested in m_RequestedUnits)
