@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class submenu_FriendSearch : submenu_FriendsBase
+public partial class submenu_FriendSearch : submenu_FriendsBase
 {
     [SerializeField]
     private InputField m_SearchInputField;
