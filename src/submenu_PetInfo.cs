@@ -262,14 +262,14 @@ public partial class submenu_PetInfo : MonoBehaviour {
 	private void FinishUpgrades(){
 		if(m_NumUpgrades > 0){
 			Singleton<LoadingManager>.Instance.EnableInputBlocker();
-			ServerManager.Instance.SendMSG_villageUpgradePet(m_Pet.petID, m_NumUpgrades, resp => {
+			var upgradeCount = m_NumUpgrades;
+			// The count resets before the request, so a second FinishUpgrades before the
+			// reply does not resend the same count.
+			m_NumUpgrades = 0;
+			ServerManager.Instance.SendMSG_villageUpgradePet(m_Pet.petID, upgradeCount, resp => {
 				Singleton<LoadingManager>.Instance.DisableInputBlocker();
 				if(resp != null && resp.petUpgraded != null)
-					QuestManager.Instance.OnPetUpgraded(resp.petUpgraded, m_NumUpgrades);
-
-				// The count resets only in the callback, so a second FinishUpgrades before the
-				// reply resends the same count.
-				m_NumUpgrades = 0;
+					QuestManager.Instance.OnPetUpgraded(resp.petUpgraded, upgradeCount);
 				// An unequip pressed while upgrades were unsent waits for this reply, so the
 				// server sees the upgrades before the unequip.
 				if(m_UnequipPending){
@@ -430,12 +430,13 @@ public partial class submenu_PetInfo : MonoBehaviour {
 	}
 
 	private void UnequipPet(){
-		// unitID is cleared before the request, so the unequip message always sends unit 0.
+		// unitID is cleared locally before the request; the unequip message sends the previous unit.
+		var equippedUnitID = m_Pet.unitID;
 		m_Pet.unitID = 0;
 		m_Pet.active = false;
 		m_HeroCollectionMenu.OnPetUnequipped(m_Pet);
 		m_PetMenu.OnPetUnequipped(m_Pet);
-		ServerManager.Instance.SendMSG_villageUnequipPet(m_Pet.petID, m_Pet.unitID, resp => {
+		ServerManager.Instance.SendMSG_villageUnequipPet(m_Pet.petID, equippedUnitID, resp => {
 			if(resp.pets != null)
 				BlitzHelper.currentUser.pets = resp.pets;
 			Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_pets_unequip");
