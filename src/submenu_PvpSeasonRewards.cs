@@ -26,7 +26,8 @@ public partial class submenu_PvpSeasonRewards : GameMenu
 		m_LeaderboardButton.onClick.AddListener(OnLeaderboardButtonClicked);
 
 		var brawl = Singleton<BrawlManager>.Instance.GetBrawlCache();
-		m_TitleText.text = LocUtil.Localize("TXT_UI_ArenaSeason_Title", brawl.season.ID);
+		if (brawl.season != null)
+			m_TitleText.text = LocUtil.Localize("TXT_UI_ArenaSeason_Title", brawl.season.ID);
 
 		if (brawl.season != null && brawl.season.RankInfo != null)
 			m_RankText.text = "" + brawl.season.RankInfo.Rank;
@@ -40,7 +41,8 @@ public partial class submenu_PvpSeasonRewards : GameMenu
 		else
 			m_TrophyText.text = "-";
 
-		m_SeasonEndTimestamp = brawl.season.GetEndTimestamp();
+		if (brawl.season != null)
+			m_SeasonEndTimestamp = brawl.season.GetEndTimestamp();
 
 		var resetTrophies = GSProperties.ByIdAsInt("big brawl trophy reset value");
 		m_FooterText.text = LocUtil.Localize("TXT_UI_ArenaSeason_Info", resetTrophies);
@@ -49,7 +51,7 @@ public partial class submenu_PvpSeasonRewards : GameMenu
 		// text stale for up to a second.
 		m_Timer = 1f;
 
-		var seasonRewards = GSBigTournamentWeekReward.GetRewardsForSeason(brawl.season.ID);
+		var seasonRewards = brawl.season != null ? GSBigTournamentWeekReward.GetRewardsForSeason(brawl.season.ID) : null;
 
 		if (seasonRewards != null)
 		{
