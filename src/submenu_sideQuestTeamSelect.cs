@@ -58,8 +58,8 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
             m_SelectedUnitCount--;
             m_Init = false;
 
-            // Matches the panel by the slot's class ID, not by the unit ID stored in the slot.
-            MapHeroPanelData data = m_HeroPanelData.Find((MapHeroPanelData match) => match.Character.classID == m_PlayerUnits[slotIndex].m_ClassID);
+            // Matches the panel by the unit ID that was stored in the slot.
+            MapHeroPanelData data = m_HeroPanelData[heroIndex];
             if (data != null) {
                 data.SetSelected(false);
                 ApplyFilter();
@@ -72,6 +72,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
             m_ScrollBox.scrollRect.horizontalNormalizedPosition = 0f;
 
             int powerForQuest = 0;
+            m_SelectedUnitCount = 0;
             for (int i = 0; i < m_SelectedUnits.Length; ++i) {
                 if (m_SelectedUnits[i] != INVALID_ID) {
                     int power = Mathf.RoundToInt(BlitzHelper.currentUser.units[m_SelectedUnits[i]].displayPower);
@@ -323,6 +324,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
 
     private void LoadUnit(int unitIndex, int selectionIndex, int unitId) {
         m_SelectedUnits[selectionIndex] = unitId;
+        m_SelectedUnitCount = 0;
 
         // Update total Units power on Currency 
         int powerForQuest = 0;
@@ -460,7 +462,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
             if (foundIndex > -1) {
                 // Copied into a local so the lambda below captures one fixed value.
                 var hero = heroesInSideQuests[foundIndex];   //cheeky to prevent capture issues
-                var foundQuest = currQuests.FirstOrDefault(x => x != null && x.units.Contains(hero));
+                var foundQuest = currQuests.FirstOrDefault(x => x != null && x.units != null && x.units.Contains(hero));
                 if (foundQuest != null) {
                     characterHero.SetSideQuest(foundQuest);
                 }
@@ -480,7 +482,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
         // Each slot with a class picks the first hero of that class, which is the strongest one
         // given the order above.
         while (j < m_PlayerUnits.Length) {
-            int foundIndex = m_HeroPanelData.FindIndex((MapHeroPanelData match) => match.Character.classID == m_PlayerUnits[j].m_ClassID);
+            int foundIndex = m_HeroPanelData.FindIndex((MapHeroPanelData match) => match.Character.classID == m_PlayerUnits[j].m_ClassID && !match.Selected);
             if (foundIndex != -1) {
                 ButtonUnitSelected(m_HeroPanelData[foundIndex].Character, foundIndex);
             }
@@ -558,7 +560,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
 
         // Slots left after one hero is reserved for each requirement. For example, heroCount 5
         // with 2 reqs leaves 3 free slots.
-        int slotsToFill = sideQuest.heroCount - sideQuest.reqs.Count;
+        int slotsToFill = sideQuest.heroCount - (sideQuest.reqs != null ? sideQuest.reqs.Count : 0);
 
         var currQuests = SideQuestManager.Instance.GetCachedUserSideQuests();
         // Same busy-hero rule as in InitHeroes: only incomplete, unexpired quests with units block
@@ -572,7 +574,7 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
         List<Character> chosenHeroes = new List<Character>();
 
         //is requirement, we match the requirements immediately
-        foreach ( var req in sideQuest.reqs ) {
+        foreach ( var req in sideQuest.reqs ?? Enumerable.Empty<DB.SideQuestDB.SideQuestRequirements>() ) {
             Character c = null;
             switch (req.type) {
                 case "classID":
