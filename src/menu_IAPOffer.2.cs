@@ -18,6 +18,7 @@ public partial class menu_IAPOffer : GameMenu, IGameMenu
 		m_ItemIcon.SetSprite(storeObj.image, false);
 
 		List<CraftingDB.QuantityChanceItem> flattened = CraftingDB.FlattenStoreItemQC(storeObj);
+		SpawnListItems(flattened);
 
 		m_TimeLeft = timeLeft;
 		if (m_TimeLeft <= 0)
