@@ -72,6 +72,7 @@ public partial class menu_OutOfKitsuneChips : GameMenu, IGameMenu
     private void Update()
     {
         m_MessageText.text = ScriptLocalization.TXT_SCRIPTS_OutOfCurrency_KitsuneMessage;
+        m_MissingKitsuneChips = m_RequiredKitsuneChips - (int)Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina();
         // Rounds up to whole crowns, e.g. 3 chips at 2.5 each gives 7.5, charged as 8.
         m_CrownCost = Mathf.CeilToInt(m_MissingKitsuneChips * GSProperties.ByIdAsFloat(EXCHANGE_RATE_PROPERTY_ID));
     }
