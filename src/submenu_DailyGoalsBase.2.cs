@@ -213,6 +213,7 @@ public abstract partial class submenu_DailyGoalsBase : MonoBehaviour
         m_ActiveQuests.Sort(DailyQuestSorting.CompareByPriority);
 
         // The key quest is picked again from the new list, since a refresh can bring in a new one.
+        ActiveQuest previousKeyQuest = m_KeyQuest;
         CheckForKeyQuest();
 
         //If the goal was a brand new goal - we need to add this goal where it needs to sit according to what we have in the list.
@@ -222,6 +223,16 @@ public abstract partial class submenu_DailyGoalsBase : MonoBehaviour
             // The key quest may already be in the scroll box as a normal entry, so it is removed
             // from there.
             RemoveQuestFromScrollBox(m_KeyQuest);
+        }
+
+        //A former key goal that is still visible was never in the scrollbox, so it is added too.
+        if (previousKeyQuest != null && (m_KeyQuest == null || m_KeyQuest.ID != previousKeyQuest.ID))
+        {
+            ActiveQuest formerKeyQuest = m_ActiveQuests.Find(q => q.ID == previousKeyQuest.ID);
+            if (formerKeyQuest != null && !questsToAdd.Exists(q => q.ID == previousKeyQuest.ID))
+            {
+                questsToAdd.Add(formerKeyQuest);
+            }
         }
 
         foreach (ActiveQuest questToAdd in questsToAdd)
