@@ -313,8 +313,11 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 			m_MainPhaseDescText.text = LocUtil.Localize(m_Event.Desc + GSSchedule.LowLevelSuffix);
 
 		m_StartsInText.text = LocUtil.Localize("TXT_UI_GuildRaid_RaidEnded");
-		m_YourRank.text = EventData.PersonalRankString;
-		m_GuildRank.text = EventData.GuildRankString;
+		if (EventData != null)
+		{
+			m_YourRank.text = EventData.PersonalRankString;
+			m_GuildRank.text = EventData.GuildRankString;
+		}
 
 		// setup battle progress tracker
 		ProgressionEvent pe = this.GetLinkedEvent<ProgressionEvent>(GSSchedule.EventType.ProgressionEvent);
