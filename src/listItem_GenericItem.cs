@@ -28,9 +28,8 @@ public partial class listItem_GenericItem : MonoBehaviour
             m_Img.SetSprite(Item.img);
         }
 
-        // When the background field is null this condition is true and the next line dereferences
-        // it, so the prefab must always have a background image assigned.
-        if (!showBackground || m_BackgroundImage == null)
+        // A null background field skips this branch, so the prefab may leave it unassigned.
+        if (!showBackground && m_BackgroundImage != null)
             m_BackgroundImage.enabled = false;
 
         // The alternate background replaces the normal one; the normal background is turned off
@@ -109,7 +108,7 @@ public partial class listItem_GenericItem : MonoBehaviour
                 break;
         }
 
-        if (!showBackground || m_BackgroundImage == null)
+        if (!showBackground && m_BackgroundImage != null)
             m_BackgroundImage.enabled = false;
 
         if (m_AlternateBackground != null)
@@ -157,7 +156,7 @@ public partial class listItem_GenericItem : MonoBehaviour
             prefab.m_Img.SetSprite(ItemDB.GetItem(itemID).img);
         }
 
-        if (!showBackground || prefab.m_BackgroundImage == null)
+        if (!showBackground && prefab.m_BackgroundImage != null)
             prefab.m_BackgroundImage.enabled = false;
 
         if (prefab.m_AlternateBackground != null)
@@ -208,7 +207,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 
         prefab.m_Img.SetSprite(ItemDB.LoadSpriteImageName(itemID));
 
-        if (!showBackground || prefab.m_BackgroundImage == null)
+        if (!showBackground && prefab.m_BackgroundImage != null)
             prefab.m_BackgroundImage.enabled = false;
 
         if (prefab.m_AlternateBackground != null)
@@ -252,7 +251,7 @@ public partial class listItem_GenericItem : MonoBehaviour
 
         prefab.m_Img.SetSprite(spritePath);
 
-        if (!showBackground || prefab.m_BackgroundImage == null)
+        if (!showBackground && prefab.m_BackgroundImage != null)
             prefab.m_BackgroundImage.enabled = false;
 
         if (prefab.m_AlternateBackground != null)
@@ -320,7 +319,7 @@ public partial class listItem_GenericItem : MonoBehaviour
             prefab.SetBonusActive(false);
         }
         
-        if (!showBackground || prefab.m_BackgroundImage == null)
+        if (!showBackground && prefab.m_BackgroundImage != null)
             prefab.m_BackgroundImage.enabled = false;
 
         if (prefab.m_AlternateBackground != null)
