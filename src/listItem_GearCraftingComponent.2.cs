@@ -9,6 +9,7 @@ public partial class listItem_GearCraftingComponent : MonoBehaviour
     public void Initialize(GearUpgradePackage package, bool isFragments)
     {
         gameObject.SetActive(false);
+        m_CraftingItems.Clear();
         m_FirstRow.SetActive(false);
         m_SecondRow.SetActive(false);
 
@@ -34,9 +35,8 @@ public partial class listItem_GearCraftingComponent : MonoBehaviour
                     if (item != null)
                     {
                         m_Icons[index].SetSprite(item.img, false);
-                        // m_CraftingItems is appended to and never cleared here, and unresolved
-                        // items are not added. Its positions can therefore drift from the slot
-                        // indices that OnClick uses.
+                        // Unresolved items are not added to m_CraftingItems, so its positions can
+                        // drift from the slot indices that OnClick uses.
                         m_CraftingItems.Add(item);
                         gameObject.SetActive(true);
                     }
@@ -103,6 +103,7 @@ public partial class listItem_GearCraftingComponent : MonoBehaviour
     {
         string forgeDustItemId    = GSProperties.ByIdAsString("forge dust itemID");
         GSItem item               = GSItem.ByID(forgeDustItemId);
+        m_CraftingItems.Clear();
         if (item != null)
         {
             m_Icons[0].SetSprite(item.img, false);
