@@ -9,6 +9,7 @@ public partial class listItem_GearCraftingComponent : MonoBehaviour
 	public void Initialize(GearUpgradePackage package, bool isFragments)
 	{
 		base.gameObject.SetActive(false);
+		this.m_CraftingItems.Clear();
 		this.m_FirstRow.SetActive(false);
 		this.m_SecondRow.SetActive(false);
 		int count = 0;
@@ -29,9 +30,7 @@ public partial class listItem_GearCraftingComponent : MonoBehaviour
 					{
 						this.m_Icons[count].SetSprite(fragmentItem.img, false);
 						// m_CraftingItems gets an entry only for resolved items, so after a
-						// missing item OnClick's index no longer matches the icon position. The
-						// list is also never cleared, so calling Initialize again adds more
-						// entries.
+						// missing item OnClick's index no longer matches the icon position.
 						this.m_CraftingItems.Add(fragmentItem);
 						base.gameObject.SetActive(true);
 					}
@@ -89,6 +88,7 @@ public partial class listItem_GearCraftingComponent : MonoBehaviour
 	{
 		string id = GSProperties.ByIdAsString("forge dust itemID");
 		GSItem forgeDustItem = GSStaticData<GSItem>.ByID(id);
+		this.m_CraftingItems.Clear();
 		if (forgeDustItem != null)
 		{
 			this.m_Icons[0].SetSprite(forgeDustItem.img, false);
