@@ -105,7 +105,7 @@ public class subMenu_GearInfoPopup : MonoBehaviour
         {
             m_CurrentIcon.SetSprite(m_GearCurrent.m_GearAvatar);
         }
-        else if (!Str.IsEmpty(m_GearUpgrade.m_GearAvatar))
+        else if (m_GearUpgrade != null && !Str.IsEmpty(m_GearUpgrade.m_GearAvatar))
         {
             m_CurrentIcon.SetSprite(m_GearUpgrade.m_GearAvatar);
         }
