@@ -15,9 +15,8 @@ public partial class listItem_HeroInfoStat : MonoBehaviour
 
 	/// <summary>
 	/// Callers must call this before the row is shown, because the displayed text is only set here
-	/// and character and pet are only read afterwards. The pet may be null, but
-	/// SetStatValueWithAdjustment passes the character straight to the talent, pet and character
-	/// passive sums, which dereference it, so a null character is not supported.
+	/// and character and pet are only read afterwards. The pet may be null, and a null character
+	/// adds no gear, talent or passive bonus to the shown value.
 	/// </summary>
 	public void Setup(Character character, Pet pet, float baseValue)
 	{
@@ -60,10 +59,10 @@ public partial class listItem_HeroInfoStat : MonoBehaviour
 	private void SetStatValueWithAdjustment(float adjustmentValue)
 	{
 		var statType = Pet.Stat.GetStatTypeForPetStatType(m_PetStatType);
-		var gearPassiveAdjustment = CalculateGearPassiveStatAdjustments(m_Character, statType, m_BaseValue);
-		var talentPassiveAdjustment = CalculateTalentPassiveStatAdjustments(m_Character, statType, m_BaseValue);
-		var petPassiveAdjustment = CalculatePetPassiveStatAdjustments(m_Character, statType, m_BaseValue);
-		var characterPassiveAdjustment = CalculateCharacterPassiveStatAdjustments(m_Character, statType, m_BaseValue);
+		var gearPassiveAdjustment = m_Character == null ? 0f : CalculateGearPassiveStatAdjustments(m_Character, statType, m_BaseValue);
+		var talentPassiveAdjustment = m_Character == null ? 0f : CalculateTalentPassiveStatAdjustments(m_Character, statType, m_BaseValue);
+		var petPassiveAdjustment = m_Character == null ? 0f : CalculatePetPassiveStatAdjustments(m_Character, statType, m_BaseValue);
+		var characterPassiveAdjustment = m_Character == null ? 0f : CalculateCharacterPassiveStatAdjustments(m_Character, statType, m_BaseValue);
 		var passiveAdjustment = gearPassiveAdjustment + talentPassiveAdjustment + petPassiveAdjustment + characterPassiveAdjustment;
 
 		var totalAdjustment = adjustmentValue + passiveAdjustment;
