@@ -77,4 +77,26 @@ public class HeroTests
         menu.HeroSelected(owned);
         VillageManager.Instance.CloseAllMenus();
     }
+
+    // A gear slot of a hero whose rarity has no gear in the data (the data's hero 3, rarity 2, made as the game makes a
+    // hero of its class): its info opens at level 0 with neither a current nor a next upgrade and shows the max level.
+    [Fact]
+    public void A_gear_slot_with_no_upgrade_shows_its_info()
+    {
+        Assert.True(game.ToVillage());
+        VillageManager.Instance.ButtonHeroCollection();
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<listItem_Character>() != null, 10));
+        UnityEngine.Object.FindObjectOfType<listItem_Character>().Tapped();
+        menu_HeroCollections menu = null;
+        Assert.True(game.RunUntil(() => (menu = UnityEngine.Object.FindObjectOfType<menu_HeroCollections>()) != null && menu.m_SelectedUnit.unitID > 0, 10));
+        Character owned = menu.m_SelectedUnit;
+        menu.HeroSelected(Character.FromCharacter(GSCharacter.ByClassID(3), rank: 1));
+        menu.SetMenuState(3);
+        menu.m_SubMenuHeroGear.OnGearClicked(1);
+        var texts = menu.m_SubMenuHeroGear.GetComponentsInChildren<UnityEngine.UI.Text>();
+        Assert.EndsWith("0/0", texts.First(t => t.name == "m_LevelText").text);
+        Assert.Contains(texts, t => t.name == "m_MaxLevelText");
+        menu.HeroSelected(owned);
+        VillageManager.Instance.CloseAllMenus();
+    }
 }
