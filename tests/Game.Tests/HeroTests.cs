@@ -12,7 +12,8 @@ public class HeroTests
     }
 
     // From the village's hero button to a hero's profile: an experience potion used on the hero is
-    // taken by the server, the hero's experience kept there, and the profile shows the level it reaches.
+    // taken by the server, the hero's experience kept there, and the profile shows the level it reaches;
+    // with none left, the potion's row reads x0.
     [Fact]
     public void An_experience_potion_levels_the_hero_up()
     {
@@ -36,6 +37,11 @@ public class HeroTests
         Assert.Equal(potions - 1, player.items[5001]);
         Assert.True(game.RunUntil(() => BlitzHelper.currentUser.items[5001] == held - 1, 5));
         Assert.Equal(level, BlitzHelper.currentUser.units[hero.unitID].level);
+        // With none left (the server's and the game's count at none, as when all are used), the list's row reads x0.
+        player.items[5001] = BlitzHelper.currentUser.items[5001] = 0;
+        menu.ButtonTemp_Exp();
+        Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectsOfType<listItem_ExpCrystal>().Length == 1, 5));
+        Assert.Equal("x0", UnityEngine.Object.FindObjectOfType<listItem_ExpCrystal>().m_TxtQuantity.text);
 
         VillageManager.Instance.CloseMenu(VillageManager.MenuType.Menu_HeroCollection);
         Assert.True(game.RunUntil(() => !VillageManager.Instance.IsAnyMenuOpen(), 10));
