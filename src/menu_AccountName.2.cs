@@ -104,8 +104,8 @@ public partial class menu_AccountName : GameMenu, IGameMenu
 	
 	public void ButtonSave()
 	{
-		// The flag is set before the request, so repeated taps send only one rename; it is not
-		// cleared when the server returns an error.
+		// The flag is set before the request, so repeated taps send only one rename; a server error
+		// clears it so Save can be tried again.
 		if (nameSaved)
 			return;
 				
@@ -117,6 +117,7 @@ public partial class menu_AccountName : GameMenu, IGameMenu
 			
 			if (resp.error != null)
 			{
+				nameSaved = false;
 				PopupManager.Instance().NewOkayPopup( ScriptLocalization.TXT_SCRIPTS_AccountName_InvalidName, ScriptLocalization.TXT_SCRIPTS_AccountName_InvalidName );	
 			}
 			else
