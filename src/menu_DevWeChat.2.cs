@@ -135,6 +135,7 @@ public partial class menu_DevWeChat : GameMenu
 		{
 			return;
 		}
+		this.m_SocialLinking = false;
 		// The user-info payload must be JSON carrying platformContent.id; that id is sent to the
 		// server as the linked account id.
 		Newtonsoft.Json.Linq.JToken jtoken = Newtonsoft.Json.Linq.JToken.Parse(obj);
@@ -193,6 +194,7 @@ public partial class menu_DevWeChat : GameMenu
 		{
 			obj
 		});
+		this.m_SocialLinking = false;
 		this.m_MessageText.text = obj;
 	}
 
