@@ -1,5 +1,6 @@
 using System.Linq;
 using Xunit;
+using MenuType = VillageManager.MenuType;
 
 [Collection("game")]
 public class StartTests
@@ -38,5 +39,36 @@ public class StartTests
         Assert.False(battled);
         Assert.Equal(user, BlitzHelper.currentUser.ID);
         Assert.Equal(accounts, game.Server.Store.Players.Count());
+    }
+
+    // A player past the levels that carry a key (AccountLevelDB's 6 and on have none) who has claimed each level-up
+    // logs in to the village with no level-up popup.
+    [Fact]
+    public void A_player_past_the_keyed_levels_gets_no_level_up_popup_in_the_village()
+    {
+        Assert.True(game.ToVillage());
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        long exp = player.exp;
+        var claimed = Enumerable.Range(1, 5).Select(l => DB.AccountLevelDB.GetAccountLevelData(l).keyID).Where(k => !player.keys.ContainsKey(k)).ToList();
+        player.exp = DB.AccountLevelDB.GetAccountLevelData(6).exp;
+        claimed.ForEach(k => player.keys[k] = 1);
+        bool popup = false;
+        Assert.True(Restart());
+        game.RunUntil(() =>
+        {
+            popup |= VillageManager.Instance.IsMenuOpen(MenuType.Menu_UserLevelPopup);
+            VillageManager.Instance.CloseAllMenus();
+            return popup;
+        }, 5);
+        player.exp = exp;
+        claimed.ForEach(k => player.keys.Remove(k));
+        Assert.True(Restart());
+        Assert.False(popup);
+    }
+
+    bool Restart()
+    {
+        StartSceneManager.RestartGame();
+        return game.RunUntil(() => !game.InVillage(), 10) && game.RunUntil(() => game.InVillage(), 120);
     }
 }
