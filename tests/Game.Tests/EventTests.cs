@@ -72,6 +72,7 @@ public class EventTests
         int gold = subMenu_HeroPicker.GOLD_DICE_ID;
         player.items[gold] = 1;
         BlitzHelper.currentUser.items[gold] = 1;
+        BlitzPlayerPrefs.SetString("DiceLeave", "");
         menu_Map map = null;
         Assert.True(game.RunUntil(() =>
         {
@@ -90,7 +91,15 @@ public class EventTests
         Assert.True(game.RunUntil(() => player.rolledHeroes.ContainsKey(0) && map.heroPicker.GetSelectedUnits()[0] > 0, 10));
         Assert.Equal(0, player.items[gold]);
         Assert.Equal(player.rolledHeroes[0][0], map.heroPicker.GetSelectedUnits()[0]);
+
+        // Closing the map the first time with a rolled hero shows the tooltip that tells so, and the team
+        // select still closes all the way: the hero leaves the slot, the hero windows hide over the village.
         VillageManager.Instance.CloseAllMenus();
+        Assert.True(game.RunUntil(() => map == null, 10));
+        Assert.Equal("TRUE", BlitzPlayerPrefs.GetString("DiceLeave"));
+        Assert.Equal(subMenu_HeroPicker.INVALID_ID, map.heroPicker.GetSelectedUnits()[0]);
+        Assert.False(VillageManager.Instance.m_MapHeroWindows.gameObject.activeSelf);
+        Tooltip.Get().CloseTooltip();
     }
     // Two won battles while the bounty runs add their defeated enemies to the player's kills, which the
     // answers carry into the bounty menu; the goal reached (5 kills) is collected from the menu's tooltip,
