@@ -343,6 +343,8 @@ public class listItem_PvpLeaderboardEnd : MonoBehaviour, ScrollBox2ListItem<Lead
             }
         }
 
+        if (m_PlayerAvatar != null)
+            Destroy(m_PlayerAvatar.gameObject);
         m_PlayerAvatar = PlayerAvatar.Instantiate(this.m_PlayerAvatarContainer);
         if (m_PlayerAvatar != null)
         {
