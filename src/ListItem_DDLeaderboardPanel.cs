@@ -73,7 +73,9 @@ public class ListItem_DDLeaderboardPanel : MonoBehaviour, ScrollBox2ListItem<Dra
         m_GuildNameText.text = m_Player.guildname;
         m_BattlesWonText.text = m_Rank.m_Score.ToString();
 
-        var playerAvatar = PlayerAvatar.Instantiate(m_PlayerAvatarContainer);
+        var playerAvatar = m_PlayerAvatarContainer.GetComponentInChildren<PlayerAvatar>(true);
+        if (playerAvatar == null)
+            playerAvatar = PlayerAvatar.Instantiate(m_PlayerAvatarContainer);
         // The local player's avatar comes from local data. Other players are built from the class,
         // VIP points and size sent by the server.
         if (m_Player.userID == BlitzHelper.currentUser.ID)
