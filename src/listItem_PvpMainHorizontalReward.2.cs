@@ -20,7 +20,7 @@ public partial class listItem_PvpMainHorizontalReward : MonoBehaviour
 
         switch (item.category)
         {
-            case (int)ItemCategory.PlayableCharacter:
+            case (int)ItemCategory.Unit:
             {
                 // A playable character item stores its hero class ID in val1 of its first
                 // attribute; if the item has no attributes, FirstOrDefault returns null and
@@ -84,7 +84,7 @@ public partial class listItem_PvpMainHorizontalReward : MonoBehaviour
         {
             switch (item.category)
             {
-                case (int) ItemCategory.PlayableCharacter:
+                case (int) ItemCategory.Unit:
                 {
                     SetupAsQCHero(
                         GSCharacter.ByClassID(ItemDB.GetItemAttributes(item.ID).FirstOrDefault().val1), minquantity,
