@@ -91,7 +91,8 @@ public class PvpTests
     // A second account attacks the player and loses: a match of this week for both. With the server's clock
     // moved past the week's end, the brawl fetched again tells of the ended week and the arena opens its panel
     // with the player's final rank; the rank's reward of the data (gsbindata TournamentWeekReward) is handed
-    // out with it, once: the next ask is refused.
+    // out with it, once: the next ask is refused. Its standings (a third account stands in them) scrolled to the
+    // end and back keep one avatar a row.
     [Fact]
     public void An_ended_week_shows_the_players_rank_and_hands_out_its_reward_once()
     {
@@ -101,6 +102,7 @@ public class PvpTests
         var second = new ServerClient();
         int other = (int)second.Send(new JObject { ["cmd"] = "user.create" })["userID"];
         second.Send(new JObject { ["cmd"] = "user.login", ["userID"] = other, ["pass"] = store.Find(other).pass });
+        int third = (int)new ServerClient().Send(new JObject { ["cmd"] = "user.create" })["userID"];
         long offset = GameServer.PlayerStore.ClockOffset;
         var placement = DB.PvpDB.s_PlacementMatchkeys.Where(k => !BlitzHelper.currentUser.keys.ContainsKey(k)).ToList();
         try
@@ -120,6 +122,14 @@ public class PvpTests
             VillageManager.Instance.ButtonPvp();
             var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
             Assert.True(game.RunUntil(() => arena.subMenuTournamentEnd.isActiveAndEnabled, 10));
+            // Scrolled to its end and back, each recycled row of the final standings holds one avatar.
+            var standings = arena.subMenuTournamentEnd.GetComponentInChildren<ScrollBox2>().scrollRect;
+            foreach (float position in new[] { 0f, 1f })
+            {
+                standings.verticalNormalizedPosition = position;
+                game.RunUntil(() => false, 0.5);
+            }
+            Assert.All(arena.subMenuTournamentEnd.GetComponentsInChildren<listItem_PvpLeaderboardEnd>(), row => Assert.Single(row.GetComponentsInChildren<PlayerAvatar>()));
             int rank = int.Parse(arena.subMenuTournamentEnd.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "rankNumberText").text);
             var reward = GSTournamentWeekReward.GetTournamentRewards(tier).First(r => r.rankMin <= rank && rank <= r.rankMax);
             Assert.Equal(coins + reward.coins, store.Find(me).currency[2]);
@@ -137,6 +147,7 @@ public class PvpTests
             game.RunUntil(() => false, 1);
             BrawlManager.Instance.ClearCachedOpponent();
             store.State.players.Remove(other);
+            store.State.players.Remove(third);
             store.Save();
         }
     }
