@@ -62,9 +62,13 @@ public class toolTip_DDFloorRewards : MonoBehaviour
 
 				List<GSItem>            items  = DB.CraftingDB.FlattenItem( floorReward.itemID, null );
 				Dictionary<int, int>    counts = DB.ItemDB.ItemCounts( items );
+				HashSet<int>            shown  = new HashSet<int>();
 				foreach ( GSItem item in items )
 				{
-					menu_DraftDungeon.AddItemPanel( m_SourceRewardPanel, m_RewardPanels, item, counts[ item.ID ] );
+					if ( shown.Add( item.ID ) )
+					{
+						menu_DraftDungeon.AddItemPanel( m_SourceRewardPanel, m_RewardPanels, item, counts[ item.ID ] );
+					}
 				}
 			}
 		}
