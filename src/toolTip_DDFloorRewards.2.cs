@@ -55,12 +55,16 @@ public partial class toolTip_DDFloorRewards : MonoBehaviour
 
 				// Get the item counts
 				List<GSItem> items = DB.CraftingDB.FlattenItem(floorReward.itemID);
-				// One panel is added per entry in items, each showing that item's total count.
+				// One panel is added per item ID, showing that item's total count.
 				Dictionary<int, int> itemCounts = DB.ItemDB.ItemCounts(items);
+				HashSet<int> shownItemIDs = new HashSet<int>();
 
 				foreach (GSItem item in items)
 				{
-					menu_DraftDungeon.AddItemPanel(m_SourceRewardPanel, m_RewardPanels, item, itemCounts[item.ID]);
+					if (shownItemIDs.Add(item.ID))
+					{
+						menu_DraftDungeon.AddItemPanel(m_SourceRewardPanel, m_RewardPanels, item, itemCounts[item.ID]);
+					}
 				}
 			}
 		}
