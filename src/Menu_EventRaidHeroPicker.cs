@@ -74,7 +74,7 @@ public partial class Menu_EventRaidHeroPicker : GameMenu, IGameMenu
       int questIndex = heroesInSideQuests.FindIndex(x => x == heroID);
       if (questIndex > -1) {
         Debug.Log("Away in quest!!! " + heroID);
-        UserSideQuest heroSideQuest = userSideQuests.FirstOrDefault(x => x != null && x.units.Contains(heroID));
+        UserSideQuest heroSideQuest = userSideQuests.FirstOrDefault(x => x != null && x.units != null && x.units.Contains(heroID));
         if (heroSideQuest != null) {
           Debug.Log("Got heroSideQuest");
           
