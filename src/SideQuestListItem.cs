@@ -282,13 +282,13 @@ public partial class SideQuestListItem : MonoBehaviour {
         // match.
         availableHeroes = availableHeroes.OrderByDescending(x => x.displayPower).ToList();
         // Slots without a requirement are filled with the strongest remaining heroes.
-        var numberHeroToTakeFree = currentSideQuest.heroCount - currentSideQuest.reqs.Count;
+        var numberHeroToTakeFree = currentSideQuest.heroCount - (currentSideQuest.reqs != null ? currentSideQuest.reqs.Count : 0);
 
         var cachedUserSidequests = Singleton<SideQuestManager>.Instance.GetCachedUserSideQuests();
 
         List<Character> heroTeam = new List<Character>();
 
-        foreach (var req in currentSideQuest.reqs)
+        foreach (var req in currentSideQuest.reqs ?? Enumerable.Empty<SideQuestDB.SideQuestRequirements>())
         {
             Character hero = null;
             switch (req.type) //Hero Requirements/restrictions
