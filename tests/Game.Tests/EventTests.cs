@@ -250,4 +250,45 @@ public class EventTests
         Assert.Equal(player.eventProgress[id].personal, raid.GetCurrentProgressionEventProgress().PersonalProgress);
         LetTheMessageWindowPass();
     }
+
+    // A side quest sent off with a hero and sped up by a player whose crowns reach the cost the button
+    // checks (rounded down) but not the server's (rounded up): the server's refusal leaves the menu usable.
+    [Fact]
+    public void A_refused_side_quest_speed_up_leaves_the_menu_usable()
+    {
+        Assert.True(game.ToVillage());
+        LetTheMessageWindowPass();
+        VillageManager.Instance.ButtonQuests();
+        var menu = VillageManager.Instance.GetMenu<menu_SideQuests>();
+        Assert.True(game.RunUntil(() => menu.isActiveAndEnabled && menu.GetComponentInChildren<SideQuestFrame>() != null, 10));
+        menu.GetComponentInChildren<SideQuestFrame>().PickQuestClicked();
+        SideQuestListItem item = null;
+        Assert.True(game.RunUntil(() => (item = menu.GetComponentsInChildren<SideQuestListItem>().FirstOrDefault(i => i.currentSideQuest.reqs.Count == 0)) != null, 10));
+        item.button.Press();
+        var team = menu.GetComponentInChildren<submenu_sideQuestTeamSelect>();
+        team.GetComponentInChildren<MapHeroPanel>().GetComponentsInChildren<Core.UI.ButtonBehaviour>().First(b => b.name == "m_InfoButton").FakePress();
+        team.FightButtonClicked();
+        GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        Assert.True(game.RunUntil(() => player.sideQuests.Count == 1 && menu.GetComponentsInChildren<SideQuestFrame>().Any(f => f.currentUserSideQuest != null), 10));
+
+        // Seconds on, the cost is short of a whole number on both clocks (the game's a second behind the server's).
+        System.Threading.Thread.Sleep(3000);
+        game.RunUntil(() => false, 0.1);
+        long had = player.currency[1], crowns = (long)SideQuestManager.sideQuestHurryCost(player.sideQuests[0].endTS - GameServer.PlayerStore.Now());
+        player.currency[1] = BlitzHelper.currentUser.currency[1] = crowns;
+        SideQuestFrame frame = menu.GetComponentsInChildren<SideQuestFrame>().First(f => f.currentUserSideQuest != null);
+        frame.SpeedUpClicked();
+        CloseErrorPopup();
+        Assert.True(game.RunUntil(() => !LoadingManager.Instance.IsLoading(), 10));
+        Assert.Equal(0, player.sideQuests[0].complete);
+        Assert.Equal(crowns, player.currency[1]);
+
+        // Given the server's cost on top of the crowns held before, it is sped up: the hero is free again, the crowns as they were.
+        player.currency[1] = BlitzHelper.currentUser.currency[1] = had + crowns + 1;
+        frame.SpeedUpClicked();
+        Assert.True(game.RunUntil(() => player.sideQuests[0].complete == 1 && !LoadingManager.Instance.IsLoading(), 10));
+        Assert.Equal(had, player.currency[1]);
+        menu.CloseMenu();
+        LetTheMessageWindowPass();
+    }
 }
