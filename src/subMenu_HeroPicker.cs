@@ -1376,7 +1376,7 @@ public partial class subMenu_HeroPicker : SubMenu
 
                 Debug.Log("Found hero ? " + hero != null ? "we found it" : "it's null");
 
-                var heroSideQuest = cachedUserSideQuests.FirstOrDefault(x => x != null && x.units.Contains(hero));
+                var heroSideQuest = cachedUserSideQuests.FirstOrDefault(x => x != null && x.units != null && x.units.Contains(hero));
                 if (heroSideQuest != null)
                 {
                     Debug.Log("Got heroSideQuest");
