@@ -1,275 +1,267 @@
-using UnityEngine;
+using System;
 using System.Collections;
-using Core;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 
-public partial class CutScene2 : MonoBehaviour
-{
-    [System.Serializable]
-    public partial class CutSceneData
-    {
-        public CutSceneData()
-        {
-        }
+
+/// <summary>
+/// Example of usage:
+///
+/// when the attack hits the target, the battle system should invoke a cutscene via:
+///
+///     targetCharacter.GetComponent<CutScene2>().startCutScene();
+///
+/// this allows for sophisticated cutscene to be enabled/implemented
+/// i.e. multiple camera moves vs single camera move.
+/// </summary>
+public partial class CutScene2 : MonoBehaviour {
+
+    [Serializable]
+    public class CutSceneData {
+        public AnimationClip clip;
+        public float fov;
+        public float blendInDuration;
+        public float delay;
+        public float negativeDelay;
+        public AttachType attachTo;
+        public bool attachAsChild;
     }
 
-    void SetupFades()
-    {
-        var fadeTargets = new System.Collections.Generic.List<FadeBehaviour.FadeTarget>();
-
-        BattleChar[] battleChars = FindObjectsOfType<BattleChar>();
-        foreach( BattleChar battleChar in battleChars )
+    private void SetupFades() {
+        List<FadeBehaviour.FadeTarget> fadeTargetsTmp = new List<FadeBehaviour.FadeTarget>();
+        GameObject[] chars = FindObjectsOfType<BattleChar>().Select(x => x.gameObject).ToArray();
+        foreach( GameObject character in chars)
         {
-            GameObject character = battleChar.gameObject;
+            
+            List<Renderer> charRenderersTmp = new List<Renderer>();
+            // Only objects tagged "Character" are faded; uninvolved characters are matched by
+            // instance ID.
             if (character.tag != "Character")
             {
                 continue;
             }
-
-            // Characters in the cut scene stay visible; only uninvolved ones are faded.
+            // skip if this character is involved in the cutscene
             if (involvedCharacters.Exists(x => x.GetInstanceID() == character.GetInstanceID()))
             {
                 continue;
             }
+            charRenderersTmp.AddRange(character.GetComponentsInChildren<Renderer>());
+            // retrieve all 'renderer' that make up the body of the character
+            Renderer[] charRenderers = charRenderersTmp.ToArray();
 
-            Renderer[] renderers = character.GetComponentsInChildren<Renderer>();
-
-            foreach (Renderer r in renderers)
+            // find all fadeable objects
+            foreach( Renderer charRenderer in charRenderers)
             {
-                // Particle renderers are skipped so effects keep their own alpha.
-                if (r.GetType() == typeof(ParticleSystemRenderer))
-                {
-                    continue;
+                // this is to remove particle systems that are children to a paticular object
+                // particle systesn cannot receive alpha information in a similar manner to
+                // materials. As such there is nothing we can do with them, so ignore
+                if (charRenderer.GetType() == typeof(ParticleSystemRenderer)) { continue; }
+                // Each access to Renderer.materials returns instanced copies, so every read here
+                // creates new materials.
+                for (int i = 0; i < charRenderer.materials.Length; ++i) {
+                    Material mat = charRenderer.materials[i];
+                    if (!mat.HasProperty("_Color")) { continue; }
+                    // Materials that are already fully transparent are left out, so fading back in
+                    // cannot make them visible.
+                    if (Core.Util.Approximately(mat.color.a, 0.0f)) { continue; }
+                    fadeTargetsTmp.Add(new FadeBehaviour.FadeTarget(charRenderer, i, FadeBehaviour.DEFAULT_FADE_SHADER));
                 }
-
-                // Each material slot is a separate fade target, identified by renderer and index.
-                for (int j = 0; j < r.materials.Length; j++)
-                {
-                    if (!r.materials[j].HasProperty("_Color"))
-                    {
-                        continue;
-                    }
-
-                    if (Util.Approximately(r.materials[j].color.a, 0.0f)) //if it's already transparent we don't need to bother.
-                    {
-                        continue;
-                    }
-
-                    fadeTargets.Add(new FadeBehaviour.FadeTarget(r, j, FadeBehaviour.DEFAULT_FADE_SHADER));
-                }
-            }
+            }            
         }
-
-        fades = fadeTargets.ToArray();
+        fades = fadeTargetsTmp.ToArray();
     }
 
-    public void startCutScene()
-    {
+    /// <summary>
+    /// start programming the cutscene
+    /// </summary>
+    public void startCutScene() {
         StartCoroutine(doCutScene());
     }
 
-    bool IsDead(FadeBehaviour.FadeTarget fadeTarget)
-    {
-        if( fadeTarget == null )
+    private bool IsDead(FadeBehaviour.FadeTarget fadeTarget) {
+        if (fadeTarget == null) { return false; }
+        FadeBehaviour fadeBehaviour = fadeTarget.GetFadeBehaviour();
+        if (fadeBehaviour == null) { return false; }
+        BattleChar battleChar = fadeBehaviour.GetComponent<BattleChar>();
+        if(battleChar == null)
         {
+            Debug.LogError(string.Format("{0}.CutScene.IsDead: FadeBehaviour does not have a battleChar script on it.", fadeBehaviour.name));
             return false;
         }
-
-        FadeBehaviour fade = fadeTarget.GetFadeBehaviour();
-        if( fade == null)
-        {
-            return false;
-        }
-
-        BattleChar battleChar = fade.GetComponent<BattleChar>();
-        if( battleChar == null )
-        {
-            Debug.LogError( string.Format( "{0}.CutScene.IsDead: FadeBehaviour does not have a battleChar script on it.", fade.name ) );
-            return false;
-        }
-
-        return battleChar.IsAnimatorDead();
+        return battleChar.IsAnimatorDead();       
     }
+    
+    /// <summary>
+    /// makes characters fade out
+    /// </summary>
+    private void FadeCharactersOut() {
+        if( cutSceneData.Length <= 0) { return; }
+        // Example: a blend-in of 0.9 s gives fade arguments of 0.0, 0.3 and 0.6, taken from the
+        // first section's blend-in duration only.
+        details = new FadeBehaviour.FadeDetails(details, 0.0f, cutSceneData[0].blendInDuration / 3.0f, cutSceneData[0].blendInDuration * 2.0f / 3.0f);
 
-    void FadeCharactersOut()
-    {
-        if (cutSceneData.Length <= 0)
+        foreach (FadeBehaviour.FadeTarget fadeTarget in fades)
         {
-            return;
-        }
-
-        // The fade takes the last two thirds of the first shot's blend-in after a third spent
-        // waiting, e.g. a 1.5 second blend waits 0.5 and fades over 1.0.
-        details = new FadeBehaviour.FadeDetails(details, 0.0f,
-                                                cutSceneData[0].blendInDuration / 3,
-                                                cutSceneData[0].blendInDuration * 2 / 3);
-
-        for (int i = 0; i < fades.Length; i++)
-        {
-            if (fades[i] == null)
-            {
-                continue;
-            }
-
-            // Dead characters are not faded out or back in here.
-            if( IsDead(fades[i]) )
-            {
-                continue;
-            }
-
-            fades[i].StartFade(details);
+            if(fadeTarget == null) { continue; }
+            // Dead characters are not faded, in either direction.
+            if (IsDead(fadeTarget)) { continue; }
+            fadeTarget.StartFade(details);
         }
 
         if (BattleUIManager.Instance() != null)
-        {
+        {            
             BattleUIManager.Instance().hideAllOverheadPanels();
         }
     }
+    
+    /// <summary>
+    /// make characters fade in
+    /// </summary>
+    private void FadeCharactersIn() {
+        // Uses the same one-third and two-thirds split as the fade-out, but based on
+        // blendOutDuration.
+        details = new FadeBehaviour.FadeDetails(details, 0.0f, blendOutDuration / 3.0f, blendOutDuration * 2.0f / 3.0f);
 
-    void FadeCharactersIn()
-    {
-        details = new FadeBehaviour.FadeDetails(details, 0.0f, blendOutDuration / 3, blendOutDuration * 2 / 3);
-
-        for (int i = 0; i < fades.Length; i++)
+        foreach (FadeBehaviour.FadeTarget fadeTarget in fades)
         {
-            if (fades[i] == null)
-            {
-                continue;
-            }
-
-            if (IsDead(fades[i]))
-                continue;
-
-            // Fading in plays the reverse of each target's fade with the blend-out timing.
-            fades[i].StartFade(fades[i].InstantiateReverseFade(details));
+            if (fadeTarget == null) { continue; }
+            if (IsDead(fadeTarget)) { continue; }
+            fadeTarget.StartFade(fadeTarget.InstantiateReverseFade(details));
         }
 
         if (BattleUIManager.Instance() != null)
-        {
+        {            
             BattleUIManager.Instance().showAllOverheadPanels();
         }
     }
 
-    IEnumerator doCutScene()
-    {
-        if (fadeCharactersOut)
-        {
+    /// <summary>
+    /// all cutscene logic goes here
+    /// </summary>
+    IEnumerator doCutScene() {
+        // fetch all materials from the other characters and setup fade behaviour to make
+        // said characters fade in and out.
+        if ( fadeCharactersOut) {
             SetupFades();
         }
 
-        if (delay > Util.SUPER_LOW_PRECISION_EPSILON)
-        {
-            // Delays at or below the epsilon skip the wait so the cut scene starts in the same
-            // frame.
-            yield return new WaitForSeconds(delay);
+        // delay if set
+        if (delay > Core.Util.SUPER_LOW_PRECISION_EPSILON) {
+            WaitForSeconds waitForSeconds = new WaitForSeconds( delay );
+            yield return waitForSeconds;
         }
 
+        // make surrounding characters fade out
         FadeCharactersOut();
 
-        cutsceneCameraLocator = new GameObject("CutScene_Camera_Locator").transform;
+        // make shift 3d camera usable
+        cutsceneCameraLocator  = new GameObject("CutScene_Camera_Locator").transform;
         cutsceneCameraLocator.parent = transform;
         cutsceneCameraLocator.localEulerAngles = Vector3.zero;
         cutsceneCameraLocator.localPosition = Vector3.zero;
 
+        // add an animation component to the locator
         Animation animation = cutsceneCameraLocator.gameObject.AddComponent<Animation>();
         animation.playAutomatically = false;
 
-        CameraMovementController cameraController = CameraMovementController.Instance();
-        cameraController.SetupAnimation(this);
+        // get camera instance
+        CameraMovementController cam = CameraMovementController.Instance();
+        cam.SetupAnimation( this );
 
-        for (int i = 0; i < cutSceneData.Length; i++)
-        {
-            Transform targetTransform = GetAttachedTransform(cutSceneData[i]);
+        // for each cutscene section
+        for( int i = 0; i < cutSceneData.Length; i++) {
 
+            // fetch attach object
+            Transform target = GetAttachedTransform(cutSceneData[i]);
+
+            // assign as child or attach to where the camera should start
             if (cutSceneData[i].attachAsChild)
             {
-                // Attaching as child follows the moving target; otherwise the fixed rotation is
-                // used and only the start position is copied.
-                transform.parent = targetTransform;
+                // The cutscene object itself is moved under the target, so later sections parent
+                // relative to the new attachment.
+                transform.SetParent(target, true);
                 transform.localRotation = Quaternion.identity;
             }
             else
             {
                 transform.rotation = fixedRotation;
             }
+            transform.position = target.position;
 
-            transform.position = targetTransform.position;
+            // work out if character is mirrored
+            isMirrored = IsMirrored(target);
 
-            isMirrored = IsMirrored(targetTransform);
-
-            // Every shot's clip is added under the same name, so playing that name plays the clip
-            // just added.
+            // add clip to animation component
             animation.AddClip(cutSceneData[i].clip, "camClip");
-
+            // Every section reuses the clip name "camClip", so each AddClip replaces the previous
+            // clip under that name.
             animation.Play("camClip");
 
-            // Waits a frame so the clip has posed the locator before the camera blends toward it.
+            // wait until the end of the frame
             yield return new WaitForEndOfFrame();
 
-            cameraController.BlendFOV( cutSceneData[i].fov, cutSceneData[i].blendInDuration, true );
+            // blend in to fov desired
+            cam.BlendFOV(cutSceneData[i].fov, cutSceneData[i].blendInDuration, true );
 
-            cameraController.BlendInToAnimation(new SimpleTransform(cameraController.transform),
-                                                cutSceneData[i].blendInDuration);
+            // blend in to animation
+            cam.BlendInToAnimation( new Core.SimpleTransform( cam.transform ), cutSceneData[i].blendInDuration );
 
-            yield return StartCoroutine(WaitForAnimation(animation));
+            // wait until animation clip has finished
+            Coroutine coroutine = StartCoroutine(WaitForAnimation(animation));
+            yield return coroutine;
         }
 
+        // automatically revert back to normal state
         FadeCharactersIn();
-
-        cameraController.BlendFOV( cameraController.GetBaseFOV(), blendOutDuration, true );
-    
+        cam.BlendFOV( cam.GetBaseFOV(), blendOutDuration, true );
+        // isDone stops OnDestroy from restoring the fades and FOV a second time.
         isDone = true;
     }
 
-    private bool IsMirrored( Transform target )
-    {
-        BattleChar character = target.GetComponent<BattleChar>();
-        if( character != null )
-        {
-            return character.GetAnimator().transform.localScale.z < 0.0f;
+    private bool IsMirrored(Transform target) {
+        BattleChar bc = target.GetComponent<BattleChar>();
+        if (bc != null) {
+            return bc.GetAnimator().transform.localScale.z < 0.0f;
         }
 
-        Animator animator = target.GetComponent<Animator>();
-        if( animator != null )
-        {
-            return animator.transform.localScale.z < 0.0f;
+        Animator an = target.GetComponent<Animator>();
+        if (an != null) {
+            return an.transform.localScale.z < 0.0f;
         }
 
-        Debug.LogError( string.Format( "{0}.CutScene2.IsMirrored: Target {1} does not have an animator or battleChar.", this.gameObject.name, target.name ) );
+        Debug.LogError(string.Format("{0}.CutScene2.IsMirrored: Target {1} does not have an animator or battleChar.", gameObject.name, target.name));
         return false;
     }
 
-
-    private Transform GetAttachedTransform( CutSceneData csd )
-    {
-        if (csd.attachTo == AttachType.Attacker)
-        {
+    private Transform GetAttachedTransform(CutSceneData csd) {
+        if (csd.attachTo == AttachType.Character) {
             return charTransform;
-        }
-        else if( csd.attachTo == AttachType.Target)
-        {
+        } else if (csd.attachTo == AttachType.Target) {
             return targetTransform;
         }
-
         return null;
     }
 
-    IEnumerator WaitForAnimation(Animation animation)
-    {
-        do
-        {
+    /// <summary>
+    /// waits while the animation is playing
+    /// </summary>
+    IEnumerator WaitForAnimation(Animation animation) {
+        // Waits at least one frame before testing isPlaying, even if the clip has already stopped.
+        do {
             yield return null;
-        } while (animation.isPlaying);
+        } while (animation.isPlaying == true);
     }
 
-    void OnDestroy()
-    {
-        // If destroyed before finishing, characters, panels and FOV are restored so the scene is
-        // not left faded.
-        if (!isDone)
-        {
+    void OnDestroy() {
+        // Restores faded characters and camera FOV if the object is destroyed in the middle of a
+        // cutscene.
+        if (!isDone) {
             FadeCharactersIn();
-
-            CameraMovementController.Get().BlendFOV( CameraMovementController.Get().GetBaseFOV(), blendOutDuration, true );
+            CameraMovementController cam = CameraMovementController.Get();
+            cam.BlendFOV(cam.GetBaseFOV(), blendOutDuration, true);
         }
     }
+
+
 }
