@@ -1,3 +1,0 @@
-public class menu_Mine : GameMenu
-{
-}
