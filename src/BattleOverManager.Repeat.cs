@@ -219,7 +219,7 @@ public class BattleOverManager : MonoBehaviour
 		foreach (BattleCharacter character in usedHeroes)
 		{
 			// Example: 300 hp of 1200 max gives 0.25. A maxHP of 0 gives infinity or NaN.
-			float num = character.character.hp / (float)character.character.maxHP;
+			float hpRatio = character.character.hp / (float)character.character.maxHP;
 			float damage = 0f;
 			// Damage is matched by character id, not by reference, so every key with the same id
 			// adds to the total.
@@ -227,9 +227,9 @@ public class BattleOverManager : MonoBehaviour
 			{
 				if (battleCharacter.character.id == character.character.id)
 				{
-					foreach (BattleCharacter battleCharacter2 in heroDamage[battleCharacter].Keys)
+					foreach (BattleCharacter target in heroDamage[battleCharacter].Keys)
 					{
-						damage += (float)heroDamage[battleCharacter][battleCharacter2];
+						damage += (float)heroDamage[battleCharacter][target];
 					}
 				}
 			}
@@ -237,7 +237,7 @@ public class BattleOverManager : MonoBehaviour
 			{
 				classID = character.character.classID,
 				level = character.character.level,
-				hpRatio = num,
+				hpRatio = hpRatio,
 				displayPower = Mathf.RoundToInt(character.character.displayPower),
 				damage = damage,
 				rank = character.character.rank,
@@ -265,41 +265,41 @@ public class BattleOverManager : MonoBehaviour
 		index = 0;
 		foreach (Character[] characters in BattleInitData.enemies)
 		{
-			foreach (Character character2 in characters)
+			foreach (Character enemy in characters)
 			{
-				float damage2 = 0f;
-				foreach (BattleCharacter battleCharacter3 in enemyDamage.Keys)
+				float damage = 0f;
+				foreach (BattleCharacter battleCharacter in enemyDamage.Keys)
 				{
-					if (battleCharacter3.character.id == character2.id)
+					if (battleCharacter.character.id == enemy.id)
 					{
-						foreach (BattleCharacter battleCharacter4 in enemyDamage[battleCharacter3].Keys)
+						foreach (BattleCharacter target in enemyDamage[battleCharacter].Keys)
 						{
-							damage2 += (float)enemyDamage[battleCharacter3][battleCharacter4];
+							damage += (float)enemyDamage[battleCharacter][target];
 						}
 					}
 				}
-				float num2 = character2.hp / (float)character2.maxHP;
+				float hpRatio = enemy.hp / (float)enemy.maxHP;
 				enemyData.Add(new
 				{
-					classID = character2.classID,
-					level = character2.level,
-					hpRatio = num2,
-					displayPower = Mathf.RoundToInt(character2.displayPower),
-					damage = damage2,
-					rank = character2.rank,
+					classID = enemy.classID,
+					level = enemy.level,
+					hpRatio = hpRatio,
+					displayPower = Mathf.RoundToInt(enemy.displayPower),
+					damage = damage,
+					rank = enemy.rank,
 					position = index
 				});
-				Pet activePet2 = character2.activePet;
-				if (activePet2 != null)
+				Pet activePet = enemy.activePet;
+				if (activePet != null)
 				{
 					enemyPetData.Add(new
 					{
-						itemId = activePet2.itemID,
-						unitId = activePet2.unitID,
-						lvl = activePet2.level,
-						primaryStat = activePet2.primaryStat,
-						secondaryStat = activePet2.secondaryStat,
-						tertiaryStat = activePet2.tertiaryStat,
+						itemId = activePet.itemID,
+						unitId = activePet.unitID,
+						lvl = activePet.level,
+						primaryStat = activePet.primaryStat,
+						secondaryStat = activePet.secondaryStat,
+						tertiaryStat = activePet.tertiaryStat,
 						position = index
 					});
 				}
@@ -493,9 +493,9 @@ public class BattleOverManager : MonoBehaviour
 	{
 		// The tower floor counts as skipped when the floor in progress is the skip floor. The
 		// context is only used for analytics.
-		bool flag = Singleton<TowerManager>.Instance.InProgressFloorIndex == Singleton<TowerManager>.Instance.SkipFloorIndex;
+		bool isSkippedFloor = Singleton<TowerManager>.Instance.InProgressFloorIndex == Singleton<TowerManager>.Instance.SkipFloorIndex;
 		string context = null;
-		if (flag)
+		if (isSkippedFloor)
 		{
 			context = "skipped";
 		}
