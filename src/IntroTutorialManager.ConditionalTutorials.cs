@@ -523,7 +523,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
                     // For example, 12 tokens held against a cost of 10 gives 1.2, which passes; 9
                     // gives 0.9, which fails. A zero token cost gives infinity, so any held token
                     // passes.
-                    float numTokensFraction = (float) BlitzHelper.currentUser.items[phred.tokenItemID] / (float) rankupData.tokenQuantity;
+                    float numTokensFraction = (float) BlitzHelper.currentUser.items[phred.tokenItemID] / rankupData.tokenQuantity;
                     if (numTokensFraction >= 1.0f)
                     {
                         tokenRequirementsMet = true;

@@ -5,7 +5,7 @@ public partial class IntroTutorialManager : MonoBehaviour
 {
 	private IEnumerator ShowStrongOrWeakPropertyDialog(int targetClass, bool strongOrWeak)
 	{
-		BattleCharacter sccA = BattleManager.GetAllCurrentCharacters().Find((BattleCharacter x) => ((GSCharacter)x.character).classID == targetClass);
+		BattleCharacter sccA = BattleManager.GetAllCurrentCharacters().Find((BattleCharacter x) => x.character.classID == targetClass);
 		// Without a matching character or UI handler, nothing is shown and the coroutine ends at
 		// once.
 		if (sccA != null && sccA.currentUIHandler != null)

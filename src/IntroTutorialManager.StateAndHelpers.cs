@@ -195,7 +195,7 @@ public partial class IntroTutorialManager : MonoBehaviour
         // Talent columns unlocked depend on the selected unit's rarity and level. This low level
         // variant starts only while no column is open, and TalentsStartConditionsMet starts only
         // once at least one is, so the two split the cases between them.
-        int unlockedColumnCount = GSTalentUnlock.GetUnlockedColumnCount((int)menuHeroCollections.m_SelectedUnit.rarity, menuHeroCollections.m_SelectedUnit.level);
+        int unlockedColumnCount = GSTalentUnlock.GetUnlockedColumnCount(menuHeroCollections.m_SelectedUnit.rarity, menuHeroCollections.m_SelectedUnit.level);
         return unlockedColumnCount <= 0;
     }
 
@@ -213,7 +213,7 @@ public partial class IntroTutorialManager : MonoBehaviour
         if (menuHeroCollections == null)
             return false;
 
-        int unlockedColumnCount = GSTalentUnlock.GetUnlockedColumnCount((int)menuHeroCollections.m_SelectedUnit.rarity, menuHeroCollections.m_SelectedUnit.level);
+        int unlockedColumnCount = GSTalentUnlock.GetUnlockedColumnCount(menuHeroCollections.m_SelectedUnit.rarity, menuHeroCollections.m_SelectedUnit.level);
         return unlockedColumnCount > 0;
     }
 
