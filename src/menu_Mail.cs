@@ -389,7 +389,7 @@ public partial class menu_Mail : GameMenu, IGameMenu
 
         // Each call creates a new list entry; ShowNewsItems clears the tracking list without
         // destroying entries it created before.
-        listItem_NewsItem newNewsItem  = (listItem_NewsItem)Instantiate(m_NewsItemPrefab);
+        listItem_NewsItem newNewsItem  = Instantiate(m_NewsItemPrefab);
 
         if (newNewsItem != null)
         {
