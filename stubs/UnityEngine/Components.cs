@@ -109,7 +109,7 @@ namespace UnityEngine
             set { mats = (Material[])value.Clone(); ownMats = true; }
         }
         bool ownMats;
-        void OwnMaterials() { mats = mats.Select(m => m == null ? null : (Material)Instantiate(m)).ToArray(); ownMats = true; }
+        void OwnMaterials() { mats = mats.Select(m => m == null ? null : Instantiate(m)).ToArray(); ownMats = true; }
         public int sortingOrder { get; set; }
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;

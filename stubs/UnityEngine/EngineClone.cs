@@ -361,7 +361,7 @@ namespace UnityEngine
                 {
                     var obj = string.IsNullOrEmpty(p.m_Target) ? g : g.transform.root.GetComponentsInChildren<Transform>(true).FirstOrDefault(x => x.gameObject.name == p.m_Target.TrimStart('/'))?.gameObject;
                     if (obj == null) continue;
-                    p.target = p.m_TargetAssemblyTypeName == "GameObject" || p.m_TargetAssemblyTypeName == "" ? obj : (Object)obj.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == p.m_TargetAssemblyTypeName);
+                    p.target = p.m_TargetAssemblyTypeName == "GameObject" || p.m_TargetAssemblyTypeName == "" ? obj : obj.GetComponents<Component>().FirstOrDefault(x => x.GetType().Name == p.m_TargetAssemblyTypeName);
                 }
                 return;
             }

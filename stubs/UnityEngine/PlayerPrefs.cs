@@ -28,7 +28,7 @@ namespace UnityEngine
                 prefs = new Dictionary<string, object>();
                 if (File.Exists(FilePath))
                     foreach (var kv in JObject.Parse(File.ReadAllText(FilePath)))
-                        prefs[kv.Key] = kv.Value.Type == JTokenType.Integer ? (object)kv.Value.Value<int>() : kv.Value.Type == JTokenType.Float ? (object)kv.Value.Value<float>() : kv.Value.Value<string>();
+                        prefs[kv.Key] = kv.Value.Type == JTokenType.Integer ? kv.Value.Value<int>() : kv.Value.Type == JTokenType.Float ? kv.Value.Value<float>() : kv.Value.Value<string>();
                 return prefs;
             }
         }

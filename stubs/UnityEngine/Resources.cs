@@ -75,7 +75,7 @@ namespace UnityEngine
             var f = FindFile(Root, path);
             // An untyped load takes the asset's own type: a material file (.mat) is a Material.
             if (systemTypeInstance == typeof(Object) && f != null && f.EndsWith(".mat")) return cache[key] = Engine.NewAsset(typeof(Material), Path.GetFileName(path));
-            o = Make(path, systemTypeInstance, f == null ? null : (Func<byte[]>)(() => File.ReadAllBytes(f)));
+            o = Make(path, systemTypeInstance, f == null ? null : () => File.ReadAllBytes(f));
             if (!Object.IsNull(o)) cache[key] = o;
             return o;
         }
@@ -165,7 +165,7 @@ namespace UnityEngine
             var baseName = Path.GetFileNameWithoutExtension(name);
             var file = FileFor(name);
             if (type == typeof(AssetBundleManifest)) o = AssetBundleManifest.Read(file, baseName);
-            else o = Resources.Make(baseName, type, file == null ? null : (Func<byte[]>)(() => file));
+            else o = Resources.Make(baseName, type, file == null ? null : () => file);
             if (!IsNull(o)) assets[key] = o;
             return o;
         }
