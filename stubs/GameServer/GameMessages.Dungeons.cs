@@ -300,7 +300,7 @@ namespace GameServer
             DraftDungeonRecord d = DraftRun(P);
             long now = PlayerStore.Now();
             long lockSecs = (long?)Rules["draftDungeon"]?["lockWeekSecs"] ?? 0;
-            long weekEnd = (long)(d.week + 1) * WeekSecs;
+            long weekEnd = (d.week + 1) * WeekSecs;
             var floors = new JArray();
             int index = 0;
             foreach (JProperty f in DraftFloors())
@@ -380,7 +380,7 @@ namespace GameServer
                 return "week " + (int?)msg["week"] + " is over";
             }
             long lockSecs = (long?)Rules["draftDungeon"]?["lockWeekSecs"] ?? 0;
-            if (PlayerStore.Now() >= (long)(d.week + 1) * WeekSecs - lockSecs)
+            if (PlayerStore.Now() >= (d.week + 1) * WeekSecs - lockSecs)
             {
                 return "week " + d.week + " is locked";
             }
