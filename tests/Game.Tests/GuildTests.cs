@@ -111,7 +111,7 @@ public class GuildTests
         Frames(tokens * 0.1f + 1);
         popup.DonateReleased();
         Assert.True(game.RunUntil(() => guild.titans[295].exp > 0, 10));
-        GSGuildDonation perToken = GSGuildDonation.ByRarity((int)hero.rarity);
+        GSGuildDonation perToken = GSGuildDonation.ByRarity(hero.rarity);
         Assert.Equal((int)perToken.points * tokens, guild.titans[295].exp);
         Assert.Equal(coins + perToken.coinReward * tokens * (BlitzHelper.currentUser.guild.guildInfo.donationBonus.itemID == hero.tokenItemID ? 2 : 1), p.currency[2]);
         Assert.Equal(0, p.items.TryGetValue(hero.tokenItemID, out int left) ? left : 0);
