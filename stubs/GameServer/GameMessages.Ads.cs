@@ -130,7 +130,7 @@ namespace GameServer
         AdViews AdPeriod(string unitID, JToken unit)
         {
             long now = PlayerStore.Now();
-            long period = System.Math.Max(1, (long?)unit["refreshPeriod"] ?? 86400);
+            long period = System.Math.Max(1, (long?)unit["refreshPeriod"] ?? Day);
             if (!P.adViews.TryGetValue(unitID, out AdViews views) || views.refresh <= now)
             {
                 views = new AdViews { watched = 0, refresh = (now / period + 1) * period };

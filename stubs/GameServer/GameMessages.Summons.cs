@@ -129,7 +129,7 @@ namespace GameServer
         JObject GiveFreeKey()
         {
             var answer = Ok();
-            long period = long.TryParse(Property("timed key period seconds"), out long p) && p > 0 ? p : 86400;
+            long period = long.TryParse(Property("timed key period seconds"), out long p) && p > 0 ? p : Day;
             long now = PlayerStore.Now() / period;
             int freeKey = ResetTimerManager.DAILY_SUMMON_KEY_ID;
             bool keyInData = Table("SummonKey").Properties().Any(p => (int?)p.Value["itemID"] == freeKey);
@@ -247,7 +247,7 @@ namespace GameServer
                 P.portals[portalID] = record = new PortalRecord();
             }
             JToken portal = Table("Portal")[portalID];
-            long period = Math.Max(1, (long?)portal["autoRefreshPeriod"] ?? 86400);
+            long period = Math.Max(1, (long?)portal["autoRefreshPeriod"] ?? Day);
             if (PlayerStore.Now() >= record.resetAt)
             {
                 RollPortal(portalID, record);
