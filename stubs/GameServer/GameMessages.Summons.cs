@@ -42,14 +42,14 @@ namespace GameServer
         JObject SummonWithKey(JObject msg)
         {
             string keyID = (string)msg["summonKeyID"];
-            int q = (int?)msg["q"] ?? 1;
+            int quantity = (int?)msg["q"] ?? 1;
             JToken key = Table("SummonKey")[keyID ?? ""];
-            if (key == null || q < 1)
+            if (key == null || quantity < 1)
             {
                 return Fail("unknown summon key " + keyID);
             }
             int keyItem = (int)key["itemID"];
-            if (!P.items.TryGetValue(keyItem, out int have) || have < q)
+            if (!P.items.TryGetValue(keyItem, out int have) || have < quantity)
             {
                 return Fail("not enough of " + keyItem);
             }
@@ -65,7 +65,7 @@ namespace GameServer
 
             var itemsAdded = new Dictionary<int, int>();
             var unitsAdded = new JObject();
-            for (int n = 0; n < q; n++)
+            for (int n = 0; n < quantity; n++)
             {
                 int rarity = DrawRarity(key);
                 var ofRarity = pool.Where(g => (int?)characters[(string)g["characterID"]]["rarity"] == rarity).ToList();
@@ -80,7 +80,7 @@ namespace GameServer
                     AddHero(unitsAdded, (int)hero["classID"]);
                 }
             }
-            ChangeItem(keyItem, -q, itemsAdded);
+            ChangeItem(keyItem, -quantity, itemsAdded);
             var answer = Ok();
             answer["unitsAdded"] = unitsAdded;
             answer["itemsAdded"] = ItemsAdded(itemsAdded);
