@@ -50,12 +50,12 @@ public class EventTests
         ServerManager.Instance.SendMSG_eventCollectProgressionReward(harvest.id, "harvest_p1", r => reward = r);
         Assert.True(game.RunUntil(() => reward != null));
         Assert.True(reward.success);
-        Assert.Contains(reward.itemsAdded, i => i.itemID == 501 && i.quantity == 2);
+        Assert.Contains(reward.itemsAdded, i => i.itemID == subMenu_HeroPicker.WHITE_DICE_ID && i.quantity == 2);
         Assert.True(reward.progressionEventProgress.IsGoalCollected("harvest_p1"));
 
         Assert.Equal(new[] { "harvest_p1" }, player.eventProgress["pe_harvest"].collectedGoals);
-        Assert.Equal(2, player.items[501]);
-        Assert.Equal(1, player.items[502]);
+        Assert.Equal(2, player.items[subMenu_HeroPicker.WHITE_DICE_ID]);
+        Assert.Equal(1, player.items[subMenu_HeroPicker.GOLD_DICE_ID]);
         // The event menus the village opened by itself on entering (first time of the day) are closed.
         VillageManager.TryGetMenu<menu_EventProgression>()?.CloseMenu();
         VillageManager.TryGetMenu<menu_EventRaid>()?.CloseMenu();
