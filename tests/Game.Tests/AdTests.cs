@@ -25,7 +25,7 @@ public class AdTests
         int watched = player.adViews.TryGetValue("village", out var views) ? views.watched : 0;
         int left = AdUnitManager.Instance.GetRemainingWatchCount("village");
         Assert.True(left > 0);
-        long crowns = player.currency[1], coins = player.currency[2];
+        long crowns = player.currency[(int)LocalUser.CurrencyEnum.crowns], coins = player.currency[(int)LocalUser.CurrencyEnum.coins];
         int exp = player.items.TryGetValue(5001, out int e) ? e : 0;
 
         UnityEngine.Object.FindObjectOfType<AdMobButton>().OnClick();
@@ -36,10 +36,10 @@ public class AdTests
 
         Assert.Equal(watched + 1, player.adViews["village"].watched);
         Assert.Equal(left - 1, AdUnitManager.Instance.GetRemainingWatchCount("village"));
-        Assert.Equal(crowns + unit.RewardCrowns, player.currency[1]);
-        Assert.Equal(coins + unit.RewardCoins, player.currency[2]);
+        Assert.Equal(crowns + unit.RewardCrowns, player.currency[(int)LocalUser.CurrencyEnum.crowns]);
+        Assert.Equal(coins + unit.RewardCoins, player.currency[(int)LocalUser.CurrencyEnum.coins]);
         Assert.Equal(exp + 1, player.items[5001]);
-        Assert.Equal(player.currency[2], BlitzHelper.currentUser.currency[2]);
+        Assert.Equal(player.currency[(int)LocalUser.CurrencyEnum.coins], BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.coins]);
         Assert.Equal(player.items[5001], BlitzHelper.currentUser.items[5001]);
 
         // The cards are skipped, then the summary of the three is tapped away.

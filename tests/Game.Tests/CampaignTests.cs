@@ -44,7 +44,7 @@ public class CampaignTests
 
         // The battle's cost is taken from the stamina the server counts (its account level's maximum less what
         // is used, regenerating by the clock); what is left is the same on both sides.
-        long exp = player.exp, coins = player.currency[2];
+        long exp = player.exp, coins = player.currency[(int)LocalUser.CurrencyEnum.coins];
         int max = Singleton<StaminaManager>.Instance.GetStaminaMax();
         double before = System.Math.Min(max, max - player.stamina[1].amountUsed + player.stamina[1].elapsedTime * GSProperties.ByIdAsFloat("stamina regeneration per second"));
         map.heroPicker.ButtonFight();
@@ -64,8 +64,8 @@ public class CampaignTests
         // The stamina cost as player experience, more while the schedule runs an xp event.
         Assert.InRange(player.exp - exp, battle.staminaCost, battle.staminaCost * 2);
         Assert.Equal(player.exp, BlitzHelper.currentUser.exp);
-        Assert.InRange(player.currency[2] - coins, reward.minCurrency, reward.maxCurrency);
-        Assert.Equal(player.currency[2], BlitzHelper.currentUser.currency[2]);
+        Assert.InRange(player.currency[(int)LocalUser.CurrencyEnum.coins] - coins, reward.minCurrency, reward.maxCurrency);
+        Assert.Equal(player.currency[(int)LocalUser.CurrencyEnum.coins], BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.coins]);
 
         // Back to the village, whose menu queue opens the map again after a story battle: the menus are closed.
         UnityEngine.Object.FindObjectOfType<RewardSequencePVE>().ButtonMap();

@@ -36,24 +36,24 @@ public class DailyTests
         DailyRewardProgress cycle = DailyRewardsManager.GetDailyRewardsResponse().dailyLoginRewards
             .OrderBy(c => c.resetType).First(c => c.daysToClaim != null && c.daysToClaim.Count > 0);
         int day = cycle.daysToClaim[0];
-        long coins = player.currency[2];
+        long coins = player.currency[(int)LocalUser.CurrencyEnum.coins];
         Items(cycle).First(i => i.GetDay() == day).OnCollectButtonClicked();
 
         GameServer.DailyRewardRecord record = player.dailyRewards[cycle.resetType];
         Assert.True(game.RunUntil(() => record.claimed == day && Open<RewardSequenceScreen>() != null, 20));
-        Assert.True(player.currency[2] > coins);
+        Assert.True(player.currency[(int)LocalUser.CurrencyEnum.coins] > coins);
         Open<RewardSequenceScreen>().SkipButtonPressed();
         Assert.True(game.RunUntil(() => Open<RewardSequenceScreen>() == null, 10));
 
         // Again the same day: the item offers nothing, and the server refuses the day.
-        coins = player.currency[2];
+        coins = player.currency[(int)LocalUser.CurrencyEnum.coins];
         Items(cycle).First(i => i.GetDay() == day).OnCollectButtonClicked();
         game.RunUntil(() => false, 2);
         Assert.Equal(day, record.claimed);
-        Assert.Equal(coins, player.currency[2]);
+        Assert.Equal(coins, player.currency[(int)LocalUser.CurrencyEnum.coins]);
         JObject again = new ServerClient(player.sessionID).Send(new JObject { ["cmd"] = "daily_reward.claimReward", ["dailyRewardID"] = cycle.dailyRewardID, ["day"] = day });
         Assert.False((bool)again["success"]);
-        Assert.Equal(coins, player.currency[2]);
+        Assert.Equal(coins, player.currency[(int)LocalUser.CurrencyEnum.coins]);
 
         Open<menu_Mail>().CloseMenu();
         Assert.True(game.RunUntil(() => Open<menu_Mail>() == null, 10));
@@ -77,19 +77,19 @@ public class DailyTests
         listItem_DailyQuest item = null;
         Assert.True(game.RunUntil(() => (item = Open<menu_DailyGoalsAndAchievements>().GetComponentsInChildren<listItem_DailyQuest>()
             .FirstOrDefault(i => i.GetActiveQuest()?.ID == reached.ID)) != null, 5));
-        long crowns = player.currency[1];
+        long crowns = player.currency[(int)LocalUser.CurrencyEnum.crowns];
         item.m_CollectButton.Press();
         Assert.True(game.RunUntil(() => reached.collected && !QuestManager.Instance.GetVisibleAchievements().Any(q => q.ID == reached.ID), 10));
-        Assert.True(player.currency[1] > crowns);
-        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.currency[1] == player.currency[1], 5));
+        Assert.True(player.currency[(int)LocalUser.CurrencyEnum.crowns] > crowns);
+        Assert.True(game.RunUntil(() => BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.crowns] == player.currency[(int)LocalUser.CurrencyEnum.crowns], 5));
 
         // One not reached: refused, nothing given.
         GameServer.AchievementRecord unreached = player.achievements.First(a => a.count < GSAchievement.ByID(a.achievementID).num);
-        crowns = player.currency[1];
+        crowns = player.currency[(int)LocalUser.CurrencyEnum.crowns];
         JObject refused = new ServerClient(player.sessionID).Send(new JObject { ["cmd"] = "quest.claimRewards", ["userQuestDailyID"] = unreached.ID });
         Assert.False((bool)refused["success"]);
         Assert.False(unreached.collected);
-        Assert.Equal(crowns, player.currency[1]);
+        Assert.Equal(crowns, player.currency[(int)LocalUser.CurrencyEnum.crowns]);
 
         Open<menu_DailyGoalsAndAchievements>().CloseMenu();
         Assert.True(game.RunUntil(() => Open<menu_DailyGoalsAndAchievements>() == null, 10));

@@ -274,20 +274,20 @@ public class EventTests
         // Seconds on, the cost is short of a whole number on both clocks (the game's a second behind the server's).
         System.Threading.Thread.Sleep(3000);
         game.RunUntil(() => false, 0.1);
-        long had = player.currency[1], crowns = (long)SideQuestManager.sideQuestHurryCost(player.sideQuests[0].endTS - GameServer.PlayerStore.Now());
-        player.currency[1] = BlitzHelper.currentUser.currency[1] = crowns;
+        long had = player.currency[(int)LocalUser.CurrencyEnum.crowns], crowns = (long)SideQuestManager.sideQuestHurryCost(player.sideQuests[0].endTS - GameServer.PlayerStore.Now());
+        player.currency[(int)LocalUser.CurrencyEnum.crowns] = BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.crowns] = crowns;
         SideQuestFrame frame = menu.GetComponentsInChildren<SideQuestFrame>().First(f => f.currentUserSideQuest != null);
         frame.SpeedUpClicked();
         CloseErrorPopup();
         Assert.True(game.RunUntil(() => !LoadingManager.Instance.IsLoading(), 10));
         Assert.Equal(0, player.sideQuests[0].complete);
-        Assert.Equal(crowns, player.currency[1]);
+        Assert.Equal(crowns, player.currency[(int)LocalUser.CurrencyEnum.crowns]);
 
         // Given the server's cost on top of the crowns held before, it is sped up: the hero is free again, the crowns as they were.
-        player.currency[1] = BlitzHelper.currentUser.currency[1] = had + crowns + 1;
+        player.currency[(int)LocalUser.CurrencyEnum.crowns] = BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.crowns] = had + crowns + 1;
         frame.SpeedUpClicked();
         Assert.True(game.RunUntil(() => player.sideQuests[0].complete == 1 && !LoadingManager.Instance.IsLoading(), 10));
-        Assert.Equal(had, player.currency[1]);
+        Assert.Equal(had, player.currency[(int)LocalUser.CurrencyEnum.crowns]);
         menu.CloseMenu();
         LetTheMessageWindowPass();
     }

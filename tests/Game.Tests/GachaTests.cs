@@ -19,11 +19,11 @@ public class GachaTests
     {
         Assert.True(game.ToVillage());
         GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
-        if (player.currency[2] < 300)
+        if (player.currency[(int)LocalUser.CurrencyEnum.coins] < 300)
         {
-            player.currency[2] = BlitzHelper.currentUser.currency[2] = 300; // the test's own purse
+            player.currency[(int)LocalUser.CurrencyEnum.coins] = BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.coins] = 300; // the test's own purse
         }
-        long coins = player.currency[2];
+        long coins = player.currency[(int)LocalUser.CurrencyEnum.coins];
 
         DB.StoreDB.OpenStoreMenu(DB.StoreDB.GetStoreItem(2601));
         var menu = VillageManager.Instance.GetMenu<menu_GachaBox>();
@@ -39,8 +39,8 @@ public class GachaTests
         }
 
         Assert.False(menu.m_PurchaseButton.interactable);
-        Assert.Equal(coins - 300, player.currency[2]);
-        Assert.Equal(coins - 300, BlitzHelper.currentUser.currency[2]);
+        Assert.Equal(coins - 300, player.currency[(int)LocalUser.CurrencyEnum.coins]);
+        Assert.Equal(coins - 300, BlitzHelper.currentUser.currency[(int)LocalUser.CurrencyEnum.coins]);
         Assert.Equal(new[] { 2, 1 }, new[] { "gacha_harvest_1", "gacha_harvest_2" }.Select(r => player.gachaPulls["gacha_harvest"][r]));
         menu.CloseMenu();
         Assert.True(game.RunUntil(() => !menu.isActiveAndEnabled, 5));

@@ -24,7 +24,7 @@ public class GuildTests
         Assert.True(game.ToVillage());
         GameServer.Player leader = game.Server.Store.Find(BlitzHelper.currentUser.ID);
         Assert.Equal(0, leader.guildID);
-        long coins = leader.currency[2];
+        long coins = leader.currency[(int)LocalUser.CurrencyEnum.coins];
         VillageManager.Instance.ButtonGuilds();
         Assert.True(game.RunUntil(() => Open<menu_GuildHub>() != null, 10));
         Frames(1); // set up once open
@@ -41,7 +41,7 @@ public class GuildTests
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[leader.guildID];
         Assert.Equal((int)GuildType.Private, guild.guildType);
         Assert.Equal((int)ServerObjects.GuildRank.GuildLeader, guild.members[leader.userID].rank);
-        Assert.Equal(coins - GSProperties.ByIdAsInt("guild creation cost"), leader.currency[2]);
+        Assert.Equal(coins - GSProperties.ByIdAsInt("guild creation cost"), leader.currency[(int)LocalUser.CurrencyEnum.coins]);
 
         {
             var client = new ServerClient();
@@ -100,7 +100,7 @@ public class GuildTests
         Open<menu_GuildHub>().GuildCreateClick();
         Assert.True(GuildMenuLoaded());
         GameServer.GuildRecord guild = game.Server.Store.State.guilds[p.guildID];
-        long coins = p.currency[2];
+        long coins = p.currency[(int)LocalUser.CurrencyEnum.coins];
 
         Open<menu_Guild>().DonateTokenClick();
         DonationsPopup popup = Open<menu_Guild>().donateTokenGO;
@@ -113,7 +113,7 @@ public class GuildTests
         Assert.True(game.RunUntil(() => guild.titans[295].exp > 0, 10));
         GSGuildDonation perToken = GSGuildDonation.ByRarity(hero.rarity);
         Assert.Equal((int)perToken.points * tokens, guild.titans[295].exp);
-        Assert.Equal(coins + perToken.coinReward * tokens * (BlitzHelper.currentUser.guild.guildInfo.donationBonus.itemID == hero.tokenItemID ? 2 : 1), p.currency[2]);
+        Assert.Equal(coins + perToken.coinReward * tokens * (BlitzHelper.currentUser.guild.guildInfo.donationBonus.itemID == hero.tokenItemID ? 2 : 1), p.currency[(int)LocalUser.CurrencyEnum.coins]);
         Assert.Equal(0, p.items.TryGetValue(hero.tokenItemID, out int left) ? left : 0);
         Assert.Single(p.guildChests);
         Assert.True(game.RunUntil(() => Singleton<GuildManager>.Instance.ChestCount == 1, 5));

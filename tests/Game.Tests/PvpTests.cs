@@ -112,7 +112,7 @@ public class PvpTests
             Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.matchOver", ["pvpID"] = pvpID, ["oppID"] = me, ["win"] = 0 })["success"]);
             foreach (int key in placement)
                 BlitzHelper.currentUser.keys[key] = 1;
-            long coins = store.Find(me).currency[2], crowns = store.Find(me).currency[1];
+            long coins = store.Find(me).currency[(int)LocalUser.CurrencyEnum.coins], crowns = store.Find(me).currency[(int)LocalUser.CurrencyEnum.crowns];
             int tier = BlitzHelper.currentUser.Stats.pvpTier;
             GameServer.PlayerStore.ClockOffset += 7 * 24 * 3600;
             bool fetched = false;
@@ -132,8 +132,8 @@ public class PvpTests
             Assert.All(arena.subMenuTournamentEnd.GetComponentsInChildren<listItem_PvpLeaderboardEnd>(), row => Assert.Single(row.GetComponentsInChildren<PlayerAvatar>()));
             int rank = int.Parse(arena.subMenuTournamentEnd.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "rankNumberText").text);
             var reward = GSTournamentWeekReward.GetTournamentRewards(tier).First(r => r.rankMin <= rank && rank <= r.rankMax);
-            Assert.Equal(coins + reward.coins, store.Find(me).currency[2]);
-            Assert.Equal(crowns + reward.crowns, store.Find(me).currency[1]);
+            Assert.Equal(coins + reward.coins, store.Find(me).currency[(int)LocalUser.CurrencyEnum.coins]);
+            Assert.Equal(crowns + reward.crowns, store.Find(me).currency[(int)LocalUser.CurrencyEnum.crowns]);
             Assert.False((bool)new ServerClient(store.Find(me).sessionID).Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" })["success"]);
             Assert.True((bool)second.Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" })["success"]);
             Assert.False((bool)second.Send(new JObject { ["cmd"] = "pvp.getEndedBrawl" })["success"]);

@@ -62,7 +62,7 @@ public class RaidTests
         Assert.True(game.RunUntil(() => joined != null) && joined.success);
 
         GameServer.Player player = game.Server.Store.Find(BlitzHelper.currentUser.ID);
-        long coins = player.currency[2];
+        long coins = player.currency[(int)LocalUser.CurrencyEnum.coins];
         RaidEventData data = null;
         Singleton<RaidEventManager>.Instance.GetEventData(raid.id, d => data = d);
         Assert.True(game.RunUntil(() => data != null));
@@ -74,7 +74,7 @@ public class RaidTests
         Assert.True(game.RunUntil(() => skipped));
         Assert.Equal(mateIDs[1], data.NextAvailableTeamUserID);
         Assert.Equal(skips - 1, data.TeamSkipsLeft);
-        Assert.Equal(coins - cost, player.currency[2]);
+        Assert.Equal(coins - cost, player.currency[(int)LocalUser.CurrencyEnum.coins]);
         Assert.Equal(coins - cost, CurrencyManager.getCurrency(LocalUser.CurrencyEnum.coins));
 
         ServerObjects.ServerObj_Response left = null;
