@@ -77,8 +77,8 @@ public partial class BonusCharacterButton : MonoBehaviour
 
 	private void SetupAsRace()
 	{
-		string str = GSProperties.ByIdAsString("event rule has race sprite prefix");
-		m_MainImage.SetSprite(str + m_Rule.StringVariable, false);
+		string prefix = GSProperties.ByIdAsString("event rule has race sprite prefix");
+		m_MainImage.SetSprite(prefix + m_Rule.StringVariable, false);
 		m_RarityImage.gameObject.SetActive(value: false);
 	}
 
@@ -138,22 +138,22 @@ public partial class BonusCharacterButton : MonoBehaviour
 
 	private string GetTrophyDetailsString()
 	{
-		string text = GSProperties.ByIdAsString("trophy rule values");
+		string json = GSProperties.ByIdAsString("trophy rule values");
 		// The property holds a JSON int array of trophy counts, and each count gets one line.
-		int[] array = Newtonsoft.Json.JsonConvert.DeserializeObject<int[]>(text);
-		string text2 = LocUtil.Localize("TXT_UI_TrophyRuleFormatNew");
-		for (int i = 0; i < array.Length; i++)
+		int[] trophyCounts = Newtonsoft.Json.JsonConvert.DeserializeObject<int[]>(json);
+		string format = LocUtil.Localize("TXT_UI_TrophyRuleFormatNew");
+		for (int i = 0; i < trophyCounts.Length; i++)
 		{
-			float num = Mathf.Pow(array[i], m_Rule.Value);
-			double num2 = Math.Round(num, 1) * 100.0;
+			float power = Mathf.Pow(trophyCounts[i], m_Rule.Value);
+			double percent = Math.Round(power, 1) * 100.0;
 			// The last line is added without a line break so the text has no trailing newline.
-			if (i < array.Length - 1)
+			if (i < trophyCounts.Length - 1)
 			{
-				Core.Str.AddLine(string.Format(text2, array[i], num2));
+				Core.Str.AddLine(string.Format(format, trophyCounts[i], percent));
 			}
 			else
 			{
-				Core.Str.Add(string.Format(text2, array[i], num2));
+				Core.Str.Add(string.Format(format, trophyCounts[i], percent));
 			}
 		}
 		return Core.Str.Finish();
@@ -175,18 +175,18 @@ public partial class BonusCharacterButton : MonoBehaviour
 	{
 		// Sorts the stored list in place by tier id, so tiers are listed in ascending id order.
 		m_BrawlTierRules.Sort((GSEventPointRules x, GSEventPointRules y) => x.IntVariable.CompareTo(y.IntVariable));
-		string arg = LocUtil.Localize("TXT_UI_BrawlTierRuleFormatNew");
+		string format = LocUtil.Localize("TXT_UI_BrawlTierRuleFormatNew");
 		for (int i = 0; i < m_BrawlTierRules.Count; i++)
 		{
 			int intVariable = m_BrawlTierRules[i].IntVariable;
 			DB.PvpDB.pvpTier pVPTier = DB.PvpDB.GetPVPTier(intVariable);
 			if (i < m_BrawlTierRules.Count - 1)
 			{
-				Core.Str.AddLine(string.Format(arg, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
+				Core.Str.AddLine(string.Format(format, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
 			}
 			else
 			{
-				Core.Str.Add(string.Format(arg, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
+				Core.Str.Add(string.Format(format, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
 			}
 		}
 		return Core.Str.Finish();
