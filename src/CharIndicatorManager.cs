@@ -49,11 +49,11 @@ public partial class CharIndicatorManager : MonoBehaviour
         if (c.isHeroTeam)
         {
 
-            turnIndicator.GetComponent<CharIndicator>().ShowHeroTurn((bool)c.isHeroTeam);
+            turnIndicator.GetComponent<CharIndicator>().ShowHeroTurn(c.isHeroTeam);
         }
         else
         {
-            turnIndicator.GetComponent<CharIndicator>().ShowEnemyTurn((bool)c.isHeroTeam);
+            turnIndicator.GetComponent<CharIndicator>().ShowEnemyTurn(c.isHeroTeam);
         }
         // The marker grows with the collider radius; a radius of 0.5 gives a uniform scale of 1.8.
         turnIndicator.transform.localScale = Vector3.one * (c.GetComponent<BattleChar>().characterCollider.radius + 1.3f);
@@ -103,16 +103,16 @@ public partial class CharIndicatorManager : MonoBehaviour
                 {
                     if (c.isHeroTeam)
                     {
-                        indicator.GetComponent<CharIndicator>().ShowHeroUnselected((bool)c.isHeroTeam);
+                        indicator.GetComponent<CharIndicator>().ShowHeroUnselected(c.isHeroTeam);
                     }
                     else
                     {
-                        indicator.GetComponent<CharIndicator>().ShowEnemyUnselected((bool)c.isHeroTeam);
+                        indicator.GetComponent<CharIndicator>().ShowEnemyUnselected(c.isHeroTeam);
                     }
                 }
                 else
                 {
-                    indicator.GetComponent<CharIndicator>().ShowCharacterUnselected((bool)c.isHeroTeam);
+                    indicator.GetComponent<CharIndicator>().ShowCharacterUnselected(c.isHeroTeam);
                 }
 
             }
@@ -120,11 +120,11 @@ public partial class CharIndicatorManager : MonoBehaviour
             {
                 if (c.isHeroTeam)
                 {
-                    indicator.GetComponent<CharIndicator>().ShowHeroSelected((bool)c.isHeroTeam);
+                    indicator.GetComponent<CharIndicator>().ShowHeroSelected(c.isHeroTeam);
                 }
                 else
                 {
-                    indicator.GetComponent<CharIndicator>().ShowEnemySelected((bool)c.isHeroTeam);
+                    indicator.GetComponent<CharIndicator>().ShowEnemySelected(c.isHeroTeam);
                 }
             }
             Billboard billboard = indicator.GetComponentInChildren<Billboard>(true);
