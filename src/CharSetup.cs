@@ -43,7 +43,7 @@ public class CharSetup
 				return null;
 			}
 		}
-		GameObject charContainer = UnityEngine.Object.Instantiate(charPrefab) as GameObject;
+		GameObject charContainer = UnityEngine.Object.Instantiate(charPrefab);
 
 		BattleCharacter battleCharacter = charContainer.AddComponent<BattleCharacter>();
 		// Drop shadows are shown only at quality level 0.
@@ -241,16 +241,16 @@ public class CharSetup
 		index = 1;
 		foreach(Character[] wave in BattleInitData.enemies)
 		{
-			int index2 = 1;
+			int enemyIndex = 1;
 			foreach(Character enemy in wave)
 			{
-				statPrintOut += "\nEnemy " + index + " " + index2;
+				statPrintOut += "\nEnemy " + index + " " + enemyIndex;
 				statPrintOut += GetStatLog(enemy);
 
-				fullPrintOut += "\nEnemy " + index + " " + index2;
+				fullPrintOut += "\nEnemy " + index + " " + enemyIndex;
 				fullPrintOut += GetFullLog(enemy);
 
-				index2++;
+				enemyIndex++;
 			}
 			index++;
 		}
@@ -261,9 +261,8 @@ public class CharSetup
 
 	private string GetStatLog(Character character)
 	{
-		string text = string.Format("\n   Name: {0}\n   Attack Power: {1}\n   Crit: {2}\n   Crit Damage: {3}\n   Damage: {4}\n   Defense: {5}\n   Defense Power: {6}\n   Level: {7}\n   Max HP: {8}\n   Skill Power: {9}\n   Speed: {10}", new object[]{
+		return string.Format("\n   Name: {0}\n   Attack Power: {1}\n   Crit: {2}\n   Crit Damage: {3}\n   Damage: {4}\n   Defense: {5}\n   Defense Power: {6}\n   Level: {7}\n   Max HP: {8}\n   Skill Power: {9}\n   Speed: {10}", new object[]{
 			character.id, character.attackPower, character.Crit, character.CritDamage, character.attackDamageBasic, character.Defense, character.defensePower, character.level, character.maxHP, character.willPower, character.Speed});
-		return text;
 	}
 
 	private string GetFullLog(Character character)
@@ -350,10 +349,10 @@ public class CharSetup
 		GSCharacter c = GSCharacter.ByClassID(classID);
 		
 		GameObject t = Resources.Load<GameObject>("classes/" + c.resourceName);
-		GameObject obj = UnityEngine.Object.Instantiate(t);
-		BattleChar b = obj.GetComponentInChildren<BattleChar>();
+		GameObject instance = UnityEngine.Object.Instantiate(t);
+		BattleChar b = instance.GetComponentInChildren<BattleChar>();
 
 
-		return obj;
+		return instance;
 	}
 }
