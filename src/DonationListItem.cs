@@ -89,15 +89,15 @@ public class DonationListItem : MonoBehaviour, ScrollBox2ListItem<DonationItemDa
         m_Frame.gameObject.SetActive(bonus);
         m_Gradiant.gameObject.SetActive(bonus);
         // Rarities above Epic use the legendary frame and gradient.
-        m_Frame.SetSprite((int)chara.rarity > (int)Rarity.Epic ? "legendary_frame" : "regular_frame");
-        m_Gradiant.SetSprite((int)chara.rarity > (int)Rarity.Epic ? "legendary_gradient" : "regular_gradient");
+        m_Frame.SetSprite(chara.rarity > Rarity.Epic ? "legendary_frame" : "regular_frame");
+        m_Gradiant.SetSprite(chara.rarity > Rarity.Epic ? "legendary_gradient" : "regular_gradient");
         gameObject.SetActive(true);
     }
 
     public void ChangeFill(int currentDonations)
     {
         // Rank is capped at 5 for the cost lookup, so rank 6 and higher reuse the rank-5 costs.
-        GSCharacterRankUp rankUpInfo = GSCharacterRankUp.GetRankUpCosts(m_Character.id, (int)m_Character.rarity, Mathf.Min(Rank, 5));
+        GSCharacterRankUp rankUpInfo = GSCharacterRankUp.GetRankUpCosts(m_Character.id, m_Character.rarity, Mathf.Min(Rank, 5));
         float fill = 0;
         float tokenCount = 0;
 
