@@ -231,21 +231,20 @@ public partial class DonationsPopup : MonoBehaviour
 		this.m_DonatePanel.transform.SetParent(donationListItem.transform, true);
 		this.m_DonatePanel.transform.localPosition = Vector3.zero;
 		this.m_DonatePanel.transform.SetParent(this.m_DonatePanelParent, true);
-		string image = donationListItem.Character.image;
-		this.m_HeroImage.SetSprite(image, false);
-		float num = 0f;
+		this.m_HeroImage.SetSprite(donationListItem.Character.image, false);
+		float tokenCount = 0f;
 		if (BlitzHelper.currentUser.items.ContainsKey(donationListItem.Character.tokenItemID) && BlitzHelper.currentUser.items[donationListItem.Character.tokenItemID] > 0)
 		{
-			num = (float)BlitzHelper.currentUser.items[donationListItem.Character.tokenItemID];
+			tokenCount = BlitzHelper.currentUser.items[donationListItem.Character.tokenItemID];
 		}
-		this.m_DonateButton.enabled = (num > 0f);
-		UIDesaturater.SetDesaturated(this.m_DonateButton.image.gameObject, num <= 0f);
+		this.m_DonateButton.enabled = (tokenCount > 0f);
+		UIDesaturater.SetDesaturated(this.m_DonateButton.image.gameObject, tokenCount <= 0f);
 		this.m_TokenProgress.fillAmount = donationListItem.Fill;
 		this.m_TokenCount.text = donationListItem.Readout;
 		this.m_DonatePanel.SetActive(true);
 		this.m_DonationCoinRewardText.gameObject.SetActive(false);
 		this.m_DonationCoinTimer = null;
-		this.m_CurrentTotal = (int)num;
+		this.m_CurrentTotal = (int)tokenCount;
 	}
 
 	/// <summary>
@@ -260,23 +259,22 @@ public partial class DonationsPopup : MonoBehaviour
 		{
 			return;
 		}
-		int num = (donationItemData.CharacterInstance == null) ? 1 : donationItemData.CharacterInstance.rank;
+		int rank = (donationItemData.CharacterInstance == null) ? 1 : donationItemData.CharacterInstance.rank;
 		// Rank is clamped to 5 for the cost lookup. Ranks of 6 and above show a plain count
 		// instead of progress toward a rank-up.
-		GSCharacterRankUp rankUpCosts = GSCharacterRankUp.GetRankUpCosts(donationItemData.StaticCharacter.id, (int)donationItemData.StaticCharacter.rarity, Mathf.Min(num, 5));
+		GSCharacterRankUp rankUpCosts = GSCharacterRankUp.GetRankUpCosts(donationItemData.StaticCharacter.id, donationItemData.StaticCharacter.rarity, Mathf.Min(rank, 5));
 		if (BlitzHelper.currentUser.items.ContainsKey(donationItemData.StaticCharacter.tokenItemID) && this.m_CurrentDonations < BlitzHelper.currentUser.items[donationItemData.StaticCharacter.tokenItemID])
 		{
 			this.m_CurrentDonations++;
 		}
-		GSGuildDonation gsguildDonation = GSGuildDonation.ByRarity((int)donationItemData.StaticCharacter.rarity);
-		float num2 = gsguildDonation.coinReward;
+		float coinReward = GSGuildDonation.ByRarity(donationItemData.StaticCharacter.rarity).coinReward;
 		if (this.m_DonationBonus != null && donationItemData.StaticCharacter.tokenItemID == this.m_DonationBonus.itemID)
 		{
-			this.m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(num2 * 2f));
+			this.m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(coinReward * 2f));
 		}
 		else
 		{
-			this.m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(num2));
+			this.m_DonationCoinRewardText.text = "+" + GameUtil.FormatNumber(Mathf.RoundToInt(coinReward));
 		}
 		if (this.m_DonationCoinRewardText.gameObject.activeSelf)
 		{
@@ -287,41 +285,41 @@ public partial class DonationsPopup : MonoBehaviour
 		// The coin reward is split across the coin icons, and each arriving icon adds one share.
 		// Example: a reward of 100 at rarity 3 in high quality gives 2*3 = 6 icons. With the bonus
 		// it becomes 200 across 6 + 2 = 8 icons, so each icon adds 25.
-		int num3 = (QualitySettings.GetQualityLevel() != StartSceneManager.HIGH_QUALITY_LEVEL) ? 1 : 2;
-		int num4 = Mathf.Max(num3 * (int)donationItemData.StaticCharacter.rarity, 1);
+		int iconsPerRarity = (QualitySettings.GetQualityLevel() != StartSceneManager.HIGH_QUALITY_LEVEL) ? 1 : 2;
+		int iconCount = Mathf.Max(iconsPerRarity * donationItemData.StaticCharacter.rarity, 1);
 		if (this.m_DonationBonus != null && donationItemData.StaticCharacter.tokenItemID == this.m_DonationBonus.itemID)
 		{
-			num2 *= 2f;
-			num4 += Mathf.Max(num4 / 3, 1);
+			coinReward *= 2f;
+			iconCount += Mathf.Max(iconCount / 3, 1);
 		}
-		num2 /= (float)num4;
-		for (int i = 0; i < num4; i++)
+		coinReward /= iconCount;
+		for (int i = 0; i < iconCount; i++)
 		{
-			this.m_CoinCollections.Add(num2);
+			this.m_CoinCollections.Add(coinReward);
 		}
 		DonationListItem donationListItem = this.m_ScrollBox.FindListItem<DonationListItem>((DonationListItem match) => match.Character.classID == this.m_SelectedClassID);
 		if (donationListItem == null)
 		{
 			return;
 		}
-		CurrencyExplosionManager.Get().SpawnCurrencyExplosion(donationListItem.ImageTrans(), this.m_CoinAnchor.rectTransform, this.m_CoinAnchor.sprite, num4, new UnityAction(this.UpdateCurrency), null);
-		float num5 = 0f;
-		float num6 = 0f;
+		CurrencyExplosionManager.Get().SpawnCurrencyExplosion(donationListItem.ImageTrans(), this.m_CoinAnchor.rectTransform, this.m_CoinAnchor.sprite, iconCount, new UnityAction(this.UpdateCurrency), null);
+		float fill = 0f;
+		float tokenCount = 0f;
 		if (BlitzHelper.currentUser.items.ContainsKey(donationItemData.StaticCharacter.tokenItemID) && BlitzHelper.currentUser.items[donationItemData.StaticCharacter.tokenItemID] > 0)
 		{
 			// Tokens left after the batch still waiting to be sent. This is clamped to what is
 			// owned, and the fill is clamped to 0..1 of the rank-up cost.
-			num6 = (float)(BlitzHelper.currentUser.items[donationItemData.StaticCharacter.tokenItemID] - this.m_CurrentDonations);
-			num5 = Mathf.Clamp(num6 / (float)rankUpCosts.tokenQuantity, 0f, 1f);
-			num6 = Mathf.Min((float)BlitzHelper.currentUser.items[donationItemData.StaticCharacter.tokenItemID], num6);
+			tokenCount = BlitzHelper.currentUser.items[donationItemData.StaticCharacter.tokenItemID] - this.m_CurrentDonations;
+			fill = Mathf.Clamp(tokenCount / rankUpCosts.tokenQuantity, 0f, 1f);
+			tokenCount = Mathf.Min(BlitzHelper.currentUser.items[donationItemData.StaticCharacter.tokenItemID], tokenCount);
 		}
 		if (donationItemData.Rank < 6)
 		{
-			this.m_TokenProgress.fillAmount = num5;
+			this.m_TokenProgress.fillAmount = fill;
 			this.m_TokenCount.text = string.Concat(new object[]
 			{
 				"<color=#fff985>",
-				num6,
+				tokenCount,
 				" </color><size=20>/ ",
 				rankUpCosts.tokenQuantity,
 				" </size>"
@@ -329,15 +327,15 @@ public partial class DonationsPopup : MonoBehaviour
 		}
 		else
 		{
-			this.m_TokenProgress.fillAmount = (float)((num6 <= 0f) ? 0 : 1);
-			this.m_TokenCount.text = "<color=#fff985>" + num6 + " </color>";
+			this.m_TokenProgress.fillAmount = (tokenCount <= 0f) ? 0 : 1;
+			this.m_TokenCount.text = "<color=#fff985>" + tokenCount + " </color>";
 		}
-		UIDesaturater.SetDesaturated(this.m_DonateButton.image.gameObject, num6 <= 0f);
-		this.m_DonateButton.enabled = (num6 > 0f);
+		UIDesaturater.SetDesaturated(this.m_DonateButton.image.gameObject, tokenCount <= 0f);
+		this.m_DonateButton.enabled = (tokenCount > 0f);
 		donationListItem.ChangeFill(this.m_CurrentDonations);
 		// m_CurrentTotal gates further held donations. Once it reaches 0, DonateHeld stops calling
 		// Donate.
-		this.m_CurrentTotal = (int)num6;
+		this.m_CurrentTotal = (int)tokenCount;
 	}
 
 	/// <summary>
