@@ -226,7 +226,7 @@ public partial class EventRaidProgressTracker : MonoBehaviour
 		}
 
 		float result = 0f;
-		float percentagePerGoal = 1f / (float)m_Goals.Count;
+		float percentagePerGoal = 1f / m_Goals.Count;
 		for (int i = 0; i < m_Goals.Count; i++)
 		{
 			// They've done enough to make the current goal collectible
@@ -280,7 +280,7 @@ public partial class EventRaidProgressTracker : MonoBehaviour
 		}
 
 		float result = 0f;
-		float percentagePerGoal = 1f / (float)m_Goals.Count;
+		float percentagePerGoal = 1f / m_Goals.Count;
 		for (int i = 0; i < m_Goals.Count; i++)
 		{
 			// They've done enough to make the current goal collectible
