@@ -64,7 +64,7 @@ public class GSGearUpgrade : GSStaticData<GSGearUpgrade>
 			return null;
 		}
 
-		GSGearUpgrade upgrade = Find(slot, (int)character.rarity, level);
+		GSGearUpgrade upgrade = Find(slot, character.rarity, level);
 		if (upgrade == null && logMissing)
 		{
 			UnityEngine.Debug.LogError("GSGearUpgrade.GetCurrentGearUpgrade: no upgrade for slot " + slot + ", rarity " + character.rarity + ", level " + level);
@@ -76,7 +76,7 @@ public class GSGearUpgrade : GSStaticData<GSGearUpgrade>
 	// Null when the slot is at its highest level.
 	public static GSGearUpgrade GetNextGearUpgrade(Character character, GearSlot slot)
 	{
-		return Find(slot, (int)character.rarity, character.GetGearLevel(slot) + 1);
+		return Find(slot, character.rarity, character.GetGearLevel(slot) + 1);
 	}
 
 	public static int GetMaxGearUpgradeLevel(Character character, GearSlot slot)
@@ -86,7 +86,7 @@ public class GSGearUpgrade : GSStaticData<GSGearUpgrade>
 		{
 			foreach (GSGearUpgrade upgrade in data.Values)
 			{
-				if (upgrade.m_GearSlot == slot && upgrade.m_CharacterRarity == (int)character.rarity && upgrade.m_GearLevel > max)
+				if (upgrade.m_GearSlot == slot && upgrade.m_CharacterRarity == character.rarity && upgrade.m_GearLevel > max)
 				{
 					max = upgrade.m_GearLevel;
 				}
