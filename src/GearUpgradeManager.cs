@@ -62,7 +62,7 @@ public class GearUpgradeManager : MonoBehaviour
 			currentUpgrade = new GSGearUpgrade();
 			currentUpgrade.m_GearLevel = 0;
             currentUpgrade.m_GearSlot = slot;
-            currentUpgrade.m_CharacterRarity = (int)character.rarity;
+            currentUpgrade.m_CharacterRarity = character.rarity;
 		}
 
 		GSGearUpgrade nextUpgrade = GSGearUpgrade.GetNextGearUpgrade(character, slot);
@@ -70,7 +70,7 @@ public class GearUpgradeManager : MonoBehaviour
         {
             return false; //no more levels to upgrade to, sorry
         }
-		GSGearUpgradeRequirement upgradeRequirements = GSGearUpgradeRequirement.GetRequirements(nextUpgrade.m_GearLevel, slot, (int)character.rarity);
+		GSGearUpgradeRequirement upgradeRequirements = GSGearUpgradeRequirement.GetRequirements(nextUpgrade.m_GearLevel, slot, character.rarity);
 		if (upgradeRequirements == null)
 		{
             return false; //catch any errors!
@@ -184,7 +184,7 @@ public class GearUpgradeManager : MonoBehaviour
         GSGearUpgrade nextUpgrade = GSGearUpgrade.GetNextGearUpgrade(character, slot);
         // Unlike IsUpgradePossible, a null next upgrade or requirement is not checked here, so
         // callers should first confirm an upgrade exists.
-        GSGearUpgradeRequirement upgradeRequirements = GSGearUpgradeRequirement.GetRequirements(nextUpgrade.m_GearLevel, slot, (int)character.rarity);
+        GSGearUpgradeRequirement upgradeRequirements = GSGearUpgradeRequirement.GetRequirements(nextUpgrade.m_GearLevel, slot, character.rarity);
 
         //check forge dust
         int dustAmount = 0;
@@ -407,7 +407,7 @@ public class GearUpgradeManager : MonoBehaviour
 
         //Get the upgrade information
         GSGearUpgrade nextUpgrade = GSGearUpgrade.GetNextGearUpgrade(character, slot);
-        GSGearUpgradeRequirement upgradeRequirements = GSGearUpgradeRequirement.GetRequirements(nextUpgrade.m_GearLevel, slot, (int)character.rarity);
+        GSGearUpgradeRequirement upgradeRequirements = GSGearUpgradeRequirement.GetRequirements(nextUpgrade.m_GearLevel, slot, character.rarity);
 
         //check forge dust
         int dustAmount = 0;
