@@ -78,7 +78,7 @@ public class GuildChatObject : MonoBehaviour
 
     public static GuildChatObject InstantiateObject(ChatType type, GuildManager.ChatEntry entry, Transform container, GSChatMessages message, GuildChatObject obj = null){
 
-        GuildChatObject temp = null;
+        GuildChatObject instance = null;
         GuildChatObject prefab = null;
 
         // A supplied prefab takes priority over loading by the message's prefab name from
@@ -96,15 +96,15 @@ public class GuildChatObject : MonoBehaviour
             return null;
         }
 
-        temp = (GuildChatObject)GameObject.Instantiate(prefab);
+        instance = GameObject.Instantiate(prefab);
         // False keeps local layout values instead of preserving world position under the
         // container.
-        temp.gameObject.transform.SetParent(container, false);
-        temp.gameObject.transform.localScale = Vector3.one;
-        temp.Init(message, entry);
+        instance.gameObject.transform.SetParent(container, false);
+        instance.gameObject.transform.localScale = Vector3.one;
+        instance.Init(message, entry);
 
 
-        return temp;
+        return instance;
     }
 
     public void OnItemClicked(){
