@@ -113,7 +113,7 @@ public class GuildMemberItem : MonoBehaviour, IPointerUpHandler
 			{
 				onlineStatusImage.SetSprite("guild-member-online", false);
 			}
-			else if(diffSinceActive < (float)inactivePeriod)
+			else if(diffSinceActive < inactivePeriod)
 			{
 				onlineStatusImage.SetSprite("guild-member-yellow", false);
 			}
