@@ -17,49 +17,49 @@ public partial class GuildMemberModify : MonoBehaviour
 			m_RectTransform = GetComponent<RectTransform>();
 		}
 		targetPosition = positionToUse;
-		Canvas componentInHighestParent = Core.Util.GetComponentInHighestParent<Canvas>(transform);
-		Vector3 position = componentInHighestParent.worldCamera.WorldToScreenPoint(positionToUse);
-		Vector3 position2 = componentInHighestParent.worldCamera.WorldToScreenPoint(positionToUse);
-		float num = m_RectTransform.rect.height * 0.5f;
+		Canvas canvas = Core.Util.GetComponentInHighestParent<Canvas>(transform);
+		Vector3 position = canvas.worldCamera.WorldToScreenPoint(positionToUse);
+		Vector3 arrowPosition = canvas.worldCamera.WorldToScreenPoint(positionToUse);
+		float halfHeight = m_RectTransform.rect.height * 0.5f;
 		Rect rect = m_Arrow.rect;
 		// Lowest allowed screen Y: half the popup height less the arrow height, so the popup is
 		// not pushed off the bottom edge.
-		float num2 = num - rect.height;
+		float minY = halfHeight - rect.height;
 		// Only the popup body is clamped; the arrow still uses the unclamped point, so it keeps
 		// pointing at the target.
-		if (position.y < num2)
+		if (position.y < minY)
 		{
-			position.y = num2;
+			position.y = minY;
 		}
 		Vector2 localPoint;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(componentInHighestParent.transform as RectTransform, position, componentInHighestParent.worldCamera, out localPoint);
-		transform.position = componentInHighestParent.transform.TransformPoint(localPoint);
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(componentInHighestParent.transform as RectTransform, position2, componentInHighestParent.worldCamera, out localPoint);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, position, canvas.worldCamera, out localPoint);
+		transform.position = canvas.transform.TransformPoint(localPoint);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, arrowPosition, canvas.worldCamera, out localPoint);
 		// The arrow sits to the right of the popup centre by half the popup width plus its own
 		// width, less 5 units of overlap.
-		m_Arrow.transform.position = componentInHighestParent.transform.TransformPoint(new Vector2(localPoint.x + m_RectTransform.rect.width * 0.5f + m_Arrow.rect.width - 5f, localPoint.y));
+		m_Arrow.transform.position = canvas.transform.TransformPoint(new Vector2(localPoint.x + m_RectTransform.rect.width * 0.5f + m_Arrow.rect.width - 5f, localPoint.y));
 	}
 
 	private void Update()
 	{
-		Canvas componentInHighestParent = Core.Util.GetComponentInHighestParent<Canvas>(transform);
-		Vector3 position = componentInHighestParent.worldCamera.WorldToScreenPoint(targetPosition);
-		Vector3 position2 = componentInHighestParent.worldCamera.WorldToScreenPoint(targetPosition);
-		float num = m_RectTransform.rect.height * 0.5f;
+		Canvas canvas = Core.Util.GetComponentInHighestParent<Canvas>(transform);
+		Vector3 position = canvas.worldCamera.WorldToScreenPoint(targetPosition);
+		Vector3 arrowPosition = canvas.worldCamera.WorldToScreenPoint(targetPosition);
+		float halfHeight = m_RectTransform.rect.height * 0.5f;
 		Rect rect = m_Arrow.rect;
 		// Unlike SetPosition, this floor is scaled by the canvas scale factor plus 0.5, so both
 		// methods give the same floor only when scaleFactor is 0.5. For example, a height of 200,
 		// an arrow of 20 and a scale of 1 give (100 - 20) * 1.5 = 120.
-		float num2 = (num - rect.height) * (componentInHighestParent.scaleFactor + 0.5f);
-		if (position.y < num2)
+		float minY = (halfHeight - rect.height) * (canvas.scaleFactor + 0.5f);
+		if (position.y < minY)
 		{
-			position.y = num2;
+			position.y = minY;
 		}
 		Vector2 localPoint;
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(componentInHighestParent.transform as RectTransform, position, componentInHighestParent.worldCamera, out localPoint);
-		transform.position = componentInHighestParent.transform.TransformPoint(localPoint);
-		RectTransformUtility.ScreenPointToLocalPointInRectangle(componentInHighestParent.transform as RectTransform, position2, componentInHighestParent.worldCamera, out localPoint);
-		m_Arrow.transform.position = componentInHighestParent.transform.TransformPoint(new Vector2(localPoint.x + m_RectTransform.rect.width * 0.5f + m_Arrow.rect.width - 5f, localPoint.y));
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, position, canvas.worldCamera, out localPoint);
+		transform.position = canvas.transform.TransformPoint(localPoint);
+		RectTransformUtility.ScreenPointToLocalPointInRectangle(canvas.transform as RectTransform, arrowPosition, canvas.worldCamera, out localPoint);
+		m_Arrow.transform.position = canvas.transform.TransformPoint(new Vector2(localPoint.x + m_RectTransform.rect.width * 0.5f + m_Arrow.rect.width - 5f, localPoint.y));
 	}
 
 	/// <summary>
@@ -72,9 +72,9 @@ public partial class GuildMemberModify : MonoBehaviour
 		selectedMember = targetMember;
 		if (profileButton != null && profilePressed != null)
 		{
-			Button componentInChildren = profileButton.GetComponentInChildren<Button>();
-			componentInChildren.onClick.RemoveAllListeners();
-			componentInChildren.onClick.AddListener(profilePressed);
+			Button button = profileButton.GetComponentInChildren<Button>();
+			button.onClick.RemoveAllListeners();
+			button.onClick.AddListener(profilePressed);
 		}
 		if (demoteButton != null && demotePressed != null)
 		{
@@ -82,9 +82,9 @@ public partial class GuildMemberModify : MonoBehaviour
 		}
 		if (kickButton != null && kickPressed != null)
 		{
-			Button componentInChildren2 = kickButton.GetComponentInChildren<Button>();
-			componentInChildren2.onClick.RemoveAllListeners();
-			componentInChildren2.onClick.AddListener(kickPressed);
+			Button button = kickButton.GetComponentInChildren<Button>();
+			button.onClick.RemoveAllListeners();
+			button.onClick.AddListener(kickPressed);
 		}
 		if (promoteButton != null && promotePressed != null)
 		{
@@ -101,25 +101,25 @@ public partial class GuildMemberModify : MonoBehaviour
 		}
 		else
 		{
-			GuildMember guildMemberByID = BlitzHelper.currentUser.guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
-			if (guildMemberByID == null)
+			GuildMember viewer = BlitzHelper.currentUser.guild.GetGuildMemberByID(BlitzHelper.currentUser.ID);
+			if (viewer == null)
 			{
 				// If the viewer is not found in their own guild list, the buttons and the rank
 				// selector stay as they were last set.
 				return;
 			}
-			GuildRank memberRank = guildMemberByID.MemberRank;
-			GuildRank memberRank2 = targetMember.MemberRank;
+			GuildRank viewerRank = viewer.MemberRank;
+			GuildRank targetRank = targetMember.MemberRank;
 			// GuildRank is compared as an ordered value, with higher values meaning higher rank.
 			// Only Officer and above can change other members.
-			if (memberRank >= GuildRank.Officer)
+			if (viewerRank >= GuildRank.Officer)
 			{
 				// Goblin is the lowest rank here and cannot be demoted further.
-				if (memberRank > memberRank2 && memberRank2 != GuildRank.Goblin)
+				if (viewerRank > targetRank && targetRank != GuildRank.Goblin)
 				{
 					demoteButton.SetActive(true);
 				}
-				else if (memberRank2 == GuildRank.GuildLeader && GuildManager.Instance.IsLeadershipTransferAvailable())
+				else if (targetRank == GuildRank.GuildLeader && GuildManager.Instance.IsLeadershipTransferAvailable())
 				{
 					demoteButton.SetActive(true);
 				}
@@ -127,7 +127,7 @@ public partial class GuildMemberModify : MonoBehaviour
 				{
 					demoteButton.SetActive(false);
 				}
-				if (memberRank > memberRank2)
+				if (viewerRank > targetRank)
 				{
 					kickButton.SetActive(true);
 				}
@@ -138,7 +138,7 @@ public partial class GuildMemberModify : MonoBehaviour
 				// Each rank can promote only up to the rank just below its own. A leader promotes
 				// members up to Officer, a Vice Leader promotes up to Veteran, and an Officer
 				// promotes only ranks below Veteran.
-				if ((memberRank == GuildRank.GuildLeader && memberRank2 <= GuildRank.Officer) || (memberRank == GuildRank.ViceLeader && memberRank2 <= GuildRank.Veteran) || (memberRank == GuildRank.Officer && memberRank2 < GuildRank.Veteran))
+				if ((viewerRank == GuildRank.GuildLeader && targetRank <= GuildRank.Officer) || (viewerRank == GuildRank.ViceLeader && targetRank <= GuildRank.Veteran) || (viewerRank == GuildRank.Officer && targetRank < GuildRank.Veteran))
 				{
 					promoteButton.SetActive(true);
 				}
@@ -162,9 +162,9 @@ public partial class GuildMemberModify : MonoBehaviour
 		selectedMember = null;
 		if (profileButton != null && profilePressed != null)
 		{
-			Button componentInChildren = profileButton.GetComponentInChildren<Button>();
-			componentInChildren.onClick.RemoveAllListeners();
-			componentInChildren.onClick.AddListener(profilePressed);
+			Button button = profileButton.GetComponentInChildren<Button>();
+			button.onClick.RemoveAllListeners();
+			button.onClick.AddListener(profilePressed);
 		}
 		profileButton.SetActive(true);
 		demoteButton.SetActive(false);
@@ -178,9 +178,9 @@ public partial class GuildMemberModify : MonoBehaviour
 		selectedMember = null;
 		if (profileButton != null && profilePressed != null)
 		{
-			Button componentInChildren = profileButton.GetComponentInChildren<Button>();
-			componentInChildren.onClick.RemoveAllListeners();
-			componentInChildren.onClick.AddListener(profilePressed);
+			Button button = profileButton.GetComponentInChildren<Button>();
+			button.onClick.RemoveAllListeners();
+			button.onClick.AddListener(profilePressed);
 		}
 		profileButton.SetActive(true);
 		demoteButton.SetActive(false);
