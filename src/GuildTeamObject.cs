@@ -37,11 +37,11 @@ public class GuildTeamObject : GuildChatObject
 
         // Portraits beyond the number of shared characters are hidden.
         for (int i = 0; i < m_Portraits.Count; i++){
-            bool val = m_GuildActivityLog.chars.Length > i;
+            bool hasCharacter = m_GuildActivityLog.chars.Length > i;
 
-            m_Portraits[i].gameObject.SetActive(val);
+            m_Portraits[i].gameObject.SetActive(hasCharacter);
 
-            if (val)
+            if (hasCharacter)
             {
                 m_Portraits[i].Setup(m_GuildActivityLog.chars[i].MakeCharacter());
             }
