@@ -151,7 +151,7 @@ public class IntroManager : MonoBehaviour
             return null;
         }
 
-        GameObject controllerInstance = GameObject.Instantiate(introPrefab) as GameObject;
+        GameObject controllerInstance = GameObject.Instantiate(introPrefab);
 
         // This returns null if the prefab has no IntroController, and in that case the
         // instantiated object is left in the scene.
