@@ -182,9 +182,9 @@ public partial class LoginManager : MonoBehaviour
             GetSocialData().ToList().ForEach(x => sendObj[x.Key] = x.Value);
         }
 
-        string str = JsonConvert.SerializeObject(sendObj, Formatting.Indented);
+        string json = JsonConvert.SerializeObject(sendObj, Formatting.Indented);
 
-        ServerManager.Instance.SendWWWMessage("json", str, "login", Response_Login);
+        ServerManager.Instance.SendWWWMessage("json", json, "login", Response_Login);
     }
 
     //->CreateUser
@@ -202,9 +202,9 @@ public partial class LoginManager : MonoBehaviour
             GetSocialData().ToList().ForEach(x => sendObj[x.Key] = x.Value);
         }
 
-        string str = JsonConvert.SerializeObject(sendObj);
+        string json = JsonConvert.SerializeObject(sendObj);
 
-        ServerManager.Instance.SendWWWMessage("json", str, "createUser", Response_CreateNewUser);
+        ServerManager.Instance.SendWWWMessage("json", json, "createUser", Response_CreateNewUser);
     }
 
     /// <summary>
