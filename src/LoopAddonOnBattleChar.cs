@@ -124,7 +124,7 @@ public class LoopAddonOnBattleChar : StateMachineBehaviour
                 attachTo = findChildByName(addon.attachTo, targetPos);
             }
 
-            ActionBasicAddon createdAddon = (ActionBasicAddon)GameObject.Instantiate(addon, targetPos.position, targetPos.rotation);
+            ActionBasicAddon createdAddon = GameObject.Instantiate(addon, targetPos.position, targetPos.rotation);
             if (attachTo != null && createdAddon != null)
             {
                 // Attached addons snap to the child's origin and orientation.
