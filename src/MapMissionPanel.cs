@@ -280,7 +280,7 @@ public partial class MapMissionPanel : MonoBehaviour
                                 if (b.difficulty == 0 || b.difficulty == menu_Map.s_SelectedDifficulty)
                                 {
                                     if (b.craftingID != 0)
-                                        items.AddRange(CraftingDB.FlattenCraftQC((int)b.craftingID));
+                                        items.AddRange(CraftingDB.FlattenCraftQC(b.craftingID));
                                 }
                             }
                         }
