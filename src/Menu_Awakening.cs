@@ -306,7 +306,7 @@ public class Menu_Awakening : GameMenu
 		{
 			Destroy(m_AwakeningFX);
 		}
-		m_AwakeningFX = GameObject.Instantiate(m_AwakeningFXPrefab) as GameObject;
+		m_AwakeningFX = GameObject.Instantiate(m_AwakeningFXPrefab);
 		// Parents to the hero locator, where the model is (re)loaded; SetSelected clears it with the
 		// model.
 		m_AwakeningFX.transform.parent = m_HeroLocator;
@@ -339,7 +339,7 @@ public class Menu_Awakening : GameMenu
 				continue;
 			}
 
-			GameObject newGem = GameObject.Instantiate(goGem) as GameObject;
+			GameObject newGem = GameObject.Instantiate(goGem);
 			newGem.transform.parent = locator;
 			newGem.transform.localPosition = Vector3.zero;
 			newGem.transform.localRotation = Quaternion.identity;
@@ -568,7 +568,7 @@ public class Menu_Awakening : GameMenu
 				{
 					Destroy(m_AwakeningCharFX);
 				}
-				m_AwakeningCharFX = GameObject.Instantiate(m_AwakeningCharFXPrefab) as GameObject;
+				m_AwakeningCharFX = GameObject.Instantiate(m_AwakeningCharFXPrefab);
 				m_AwakeningCharFX.transform.position = new Vector3(16.18f, 5034, 24.93f);
 				m_AwakeningCharFX.transform.rotation = Quaternion.LookRotation((-Camera.main.transform.forward),Vector3.up);
 			}
