@@ -10,20 +10,20 @@ public partial class NewsMenuEvent : NewsMenuContent
 		{
 			// Both offsets are in seconds relative to now. Example: start at 1000, now at 400
 			// gives 600 seconds until start.
-			int num = (int)content.startTime - (int)DBTimeHelper.GetCurrentDBTimestamp();
-			int num2 = (int)content.endTime - (int)DBTimeHelper.GetCurrentDBTimestamp();
+			int secondsToStart = (int)content.startTime - (int)DBTimeHelper.GetCurrentDBTimestamp();
+			int secondsToEnd = (int)content.endTime - (int)DBTimeHelper.GetCurrentDBTimestamp();
 			// Not started yet takes priority over the end countdown; once both are zero or below,
 			// the event counts as ended.
-			if (num > 0)
+			if (secondsToStart > 0)
 			{
 				m_TimerTitle.text = LocUtil.Localize("TXT_UI_Events_Start_Countdown");
-				m_TimerText.text = TimeStringConverter.SecToString(num, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+				m_TimerText.text = TimeStringConverter.SecToString(secondsToStart, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 				m_EventActive = false;
 			}
-			else if (num2 > 0)
+			else if (secondsToEnd > 0)
 			{
 				m_TimerTitle.text = LocUtil.Localize("TXT_UI_Events_End_Countdown");
-				m_TimerText.text = TimeStringConverter.SecToString(num2, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+				m_TimerText.text = TimeStringConverter.SecToString(secondsToEnd, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 				m_EventActive = true;
 			}
 			else
@@ -32,10 +32,10 @@ public partial class NewsMenuEvent : NewsMenuContent
 				m_EventActive = false;
 			}
 			m_ScheduleID = content.EventScheduleID;
-			GSSchedule gSSchedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
+			GSSchedule schedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
 			// Listeners are cleared in both branches so repeated Initialize calls never stack
 			// handlers on the go button.
-			if (gSSchedule != null && m_EventActive)
+			if (schedule != null && m_EventActive)
 			{
 				UIDesaturater.SetDesaturated(m_GoButton, false);
 				m_GoButton.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
@@ -45,14 +45,14 @@ public partial class NewsMenuEvent : NewsMenuContent
 			{
 				UIDesaturater.SetDesaturated(m_GoButton, true);
 				m_GoButton.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
-				if (num > 0)
+				if (secondsToStart > 0)
 				{
 					m_GoButton.GetComponentInChildren<Button>().onClick.AddListener(delegate
 					{
 						Tooltip.Get().OpenTooltip("EventNotStartedLB");
 					});
 				}
-				else if (num2 < 0)
+				else if (secondsToEnd < 0)
 				{
 					m_GoButton.GetComponentInChildren<Button>().onClick.AddListener(delegate
 					{
@@ -69,10 +69,10 @@ public partial class NewsMenuEvent : NewsMenuContent
 		// Rechecks the schedule on click because the one found at setup is not kept.
 		if (!string.IsNullOrEmpty(m_ScheduleID))
 		{
-			GSSchedule gSSchedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
-			if (gSSchedule != null && m_EventActive)
+			GSSchedule schedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
+			if (schedule != null && m_EventActive)
 			{
-				GSSchedule.GetSchedulable(gSSchedule).BadgeClicked();
+				GSSchedule.GetSchedulable(schedule).BadgeClicked();
 				VillageManager.TryGetMenu<menu_Mail>().CloseMenu();
 			}
 		}
