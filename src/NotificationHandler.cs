@@ -34,9 +34,9 @@ public partial class NotificationHandler : MonoBehaviour
 
 			if (AlertManager.Get() != null)
 			{
-				foreach (var category1 in NotificationHandler.m_AssociatedCategories)
+				foreach (var handlerCategory in NotificationHandler.m_AssociatedCategories)
 				{
-					AlertManager.Get().PushNotificationUpdate(category1);
+					AlertManager.Get().PushNotificationUpdate(handlerCategory);
 				}
 			}
 		}
@@ -54,9 +54,9 @@ public partial class NotificationHandler : MonoBehaviour
 			NotificationHandler.m_AssociatedCategories = category;
 			if (AlertManager.Get() != null)
 			{
-				foreach (var category1 in NotificationHandler.m_AssociatedCategories)
+				foreach (var handlerCategory in NotificationHandler.m_AssociatedCategories)
 				{
-					AlertManager.Get().PushNotificationUpdate(category1);
+					AlertManager.Get().PushNotificationUpdate(handlerCategory);
 				}
 			}
 		}
@@ -250,14 +250,14 @@ public partial class NotificationHandler : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		var enumValues1 = Enum.GetValues(typeof(AlertManager.AlertType)).Length;
-		var enumValues2 = Enum.GetValues(typeof(AlertManager.AlertCategory)).Length;
+		var typeCount = Enum.GetValues(typeof(AlertManager.AlertType)).Length;
+		var categoryCount = Enum.GetValues(typeof(AlertManager.AlertCategory)).Length;
 		// One row per alert type and one column per category, so enum integer values must run from
 		// zero without gaps.
-		this.m_NotificationCounts = new int[enumValues1, enumValues2];
-		for (int i = 0; i < enumValues1; i++)
+		this.m_NotificationCounts = new int[typeCount, categoryCount];
+		for (int i = 0; i < typeCount; i++)
 		{
-			for (int j = 0; j < enumValues2; j++)
+			for (int j = 0; j < categoryCount; j++)
 			{
 				this.m_NotificationCounts[i, j] = 0;
 			}
@@ -267,13 +267,13 @@ public partial class NotificationHandler : MonoBehaviour
 		// assigning only one custom badge leaves the other null.
 		if (this.m_CustomNewNotification == null && this.m_CustomActionAvailableNotification == null && AlertManager.Get() != null)
 		{
-			this.m_NewNotification = UnityEngine.Object.Instantiate(AlertManager.Get().m_NewNotificationPrefab) as GameObject;
+			this.m_NewNotification = UnityEngine.Object.Instantiate(AlertManager.Get().m_NewNotificationPrefab);
 			var rectTransform = this.m_NewNotification.GetComponent<RectTransform>();
 			this.m_NewNotification.transform.SetParent(this.transform, false);
 			rectTransform.anchoredPosition += this.m_NewNotificationOffset;
 			this.m_NewNotification.SetActive(false);
 
-			this.m_ActionAvailableNotification = UnityEngine.Object.Instantiate(AlertManager.Get().m_ActionAvailableNotificationPrefab) as GameObject;
+			this.m_ActionAvailableNotification = UnityEngine.Object.Instantiate(AlertManager.Get().m_ActionAvailableNotificationPrefab);
 			rectTransform = this.m_ActionAvailableNotification.GetComponent<RectTransform>();
 			this.m_ActionAvailableNotification.transform.SetParent(this.transform, false);
 			// Both prefab badges use the same offset and so sit on top of each other.
