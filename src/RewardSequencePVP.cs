@@ -47,15 +47,15 @@ public partial class RewardSequencePVP : MonoBehaviour
 			this.txtEnemyName.text = BattleInitData.pvpOpponentData.username;
 		}
 		this.txtEnemyTrophyTotal.text = BattleInitData.pvpOpponentData.numTrophies.ToString();
-		int @int = PlayerPrefs.GetInt("lastTrophyCount", 0);
+		int lastTrophyCount = PlayerPrefs.GetInt("lastTrophyCount", 0);
 		// The change is measured against the total saved in PlayerPrefs before the battle, with 0
 		// as the default. So if nothing was saved, the whole current total counts as the change.
 		// For example, saved 120 and now 135 shows "+15" in green. A change of zero shows "+0",
 		// also in green.
-		int num = BlitzHelper.currentUser.pvpTrophies - @int;
-		this.txtTrophyTotal.text = @int.ToString();
-		this.txtTrophyChange.text = ((num >= 0) ? ("+" + num.ToString()) : num.ToString());
-		this.txtTrophyChange.color = ((num >= 0) ? ColorConstants.pvpTextGreen : ColorConstants.pvpTextRed);
+		int trophyChange = BlitzHelper.currentUser.pvpTrophies - lastTrophyCount;
+		this.txtTrophyTotal.text = lastTrophyCount.ToString();
+		this.txtTrophyChange.text = ((trophyChange >= 0) ? ("+" + trophyChange.ToString()) : trophyChange.ToString());
+		this.txtTrophyChange.color = ((trophyChange >= 0) ? ColorConstants.pvpTextGreen : ColorConstants.pvpTextRed);
 		// The tap-outside detector is turned off so taps on this screen are not caught by battle
 		// UI handling.
 		if (BattleUIManager.Instance().tapoutsideDetector != null)
@@ -64,15 +64,15 @@ public partial class RewardSequencePVP : MonoBehaviour
 		}
 		if (brawl != null)
 		{
-			int int2 = PlayerPrefs.GetInt("lastTournyRank", 0);
+			int lastRank = PlayerPrefs.GetInt("lastTournyRank", 0);
 			int rank = brawl.UserByID(BlitzHelper.currentUser.ID).rank;
 			BrawlUser brawlUser = brawl.UserByID(BattleInitData.pvpOpponentData.userID);
-			int num2 = 0;
+			int enemyRank = 0;
 			if (brawlUser != null)
 			{
 				this.txtEnemyRank.transform.parent.gameObject.SetActive(true);
-				num2 = brawlUser.rank;
-				this.txtEnemyRank.text = num2.ToString();
+				enemyRank = brawlUser.rank;
+				this.txtEnemyRank.text = enemyRank.ToString();
 			}
 			else
 			{
@@ -81,13 +81,11 @@ public partial class RewardSequencePVP : MonoBehaviour
 			// A smaller rank number is a better place, so a negative difference means the player
 			// moved up. For example, last rank 10 and now 7 gives -3: the up arrow shows with the
 			// text "3". When the rank is unchanged, neither arrow is shown.
-			int num3 = rank - int2;
-			this.m_RankUp.SetActive(num3 < 0);
-			this.m_RankDown.SetActive(num3 > 0);
+			int rankChange = rank - lastRank;
+			this.m_RankUp.SetActive(rankChange < 0);
+			this.m_RankDown.SetActive(rankChange > 0);
 			this.txtRankTotal.text = rank.ToString();
-			Text text = this.txtRankChange;
-			int num4 = num3;
-			text.text = Mathf.Abs(num4).ToString();
+			this.txtRankChange.text = Mathf.Abs(rankChange).ToString();
 		}
 		else
 		{
