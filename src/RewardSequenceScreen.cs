@@ -286,7 +286,7 @@ public partial class RewardSequenceScreen : GameMenu
         this.cg.DOKill(true);
         // A zero duration snaps the text to titleTextXPosition, which AdjustTextSizes may have
         // changed from 315 to 520.
-        this.textAreaPosition.DOLocalMoveX((float)this.titleTextXPosition, 0f, false).SetEase(Ease.InBounce);
+        this.textAreaPosition.DOLocalMoveX(this.titleTextXPosition, 0f, false).SetEase(Ease.InBounce);
         this.cg.alpha = 1f;
         this.zoopCounterTextGO.SetActive(true);
         this.zoopCounterTextGO.transform.DOKill(true);
@@ -465,9 +465,9 @@ public partial class RewardSequenceScreen : GameMenu
             // comes from lootTokensAdded.
             GSItem energy = ItemDB.GetItem(72102);
             this.SetTextDescriptions(energy.localizedDisplayName, I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_Resources.ToUpper(), energy.localizedDisplayDescription, new Color(1f, 0.92f, 0.44f, 1f), true);
-            this.SetItemData(this.rewardCardItem, energy, Mathf.FloorToInt((float)this.response.lootTokensAdded), false);
+            this.SetItemData(this.rewardCardItem, energy, Mathf.FloorToInt(this.response.lootTokensAdded), false);
             RewardCardItem rci = this.InstatiateRewardItem(false, false);
-            this.SetItemData(rci, energy, Mathf.FloorToInt((float)this.response.lootTokensAdded), false);
+            this.SetItemData(rci, energy, Mathf.FloorToInt(this.response.lootTokensAdded), false);
             this.finalRewards.Add(rci);
             if (!this.skipAll)
             {
@@ -489,9 +489,9 @@ public partial class RewardSequenceScreen : GameMenu
             this.SetTextDescriptions("XP", I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_Resources.ToUpper(), I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_XPDescription, new Color(1f, 0.92f, 0.44f, 1f), true);
             // The main card is drawn with the XP flag set, which uses img directly and raises the
             // image by 8 units.
-            this.SetItemData(this.rewardCardItem, xpItem, Mathf.FloorToInt((float)this.sideQuest.giveExp), true);
+            this.SetItemData(this.rewardCardItem, xpItem, Mathf.FloorToInt(this.sideQuest.giveExp), true);
             RewardCardItem rci = this.InstatiateRewardItem(false, false);
-            this.SetItemData(rci, xpItem, Mathf.FloorToInt((float)this.sideQuest.giveExp), true);
+            this.SetItemData(rci, xpItem, Mathf.FloorToInt(this.sideQuest.giveExp), true);
             this.finalRewards.Add(rci);
             if (!this.skipAll)
             {
@@ -568,7 +568,7 @@ public partial class RewardSequenceScreen : GameMenu
     private void SetCharacterData(RewardCardItem item, GSCharacter c, int qty, bool small = false)
     {
         item.currentItem.gameObject.SetActive(true);
-        this.cardAnim.initialSkinName = this.raritySkinNames[(int)c.rarity];
+        this.cardAnim.initialSkinName = this.raritySkinNames[c.rarity];
         item.glowImage.color = c.rarityColor;
         item.glowImage.enabled = true;
         if (qty > 0)
@@ -587,8 +587,7 @@ public partial class RewardSequenceScreen : GameMenu
             item.anim.enabled = true;
             item.anim.Play("electric_current");
         }
-        string image = c.image;
-        item.currentItem.SetSprite(image, false);
+        item.currentItem.SetSprite(c.image, false);
         item.cardGlowColor = c.rarityColor;
         this.TurnOffHeroFrame(item);
     }
@@ -597,7 +596,7 @@ public partial class RewardSequenceScreen : GameMenu
     {
         item.currentItem.gameObject.SetActive(false);
         item.HeroGO.SetActive(true);
-        this.cardAnim.initialSkinName = this.raritySkinNames[(int)c.rarity];
+        this.cardAnim.initialSkinName = this.raritySkinNames[c.rarity];
         item.glowImage.color = c.rarityColor;
         item.glowImage.enabled = true;
         if (qty > 0)
@@ -614,8 +613,7 @@ public partial class RewardSequenceScreen : GameMenu
             item.anim.enabled = true;
             item.anim.Play("electric_current");
         }
-        string image = c.image;
-        item.HeroImage.SetSprite(image, false);
+        item.HeroImage.SetSprite(c.image, false);
         item.cardGlowColor = c.rarityColor;
     }
 
