@@ -48,7 +48,7 @@ public partial class RewardXPBar : MonoBehaviour
 			// Duration grows with the fractional number of levels crossed, then is capped at
 			// MAX_ANIMATION_DURATION. For example, crossing 2.5 levels gives 1.3 + 0.5 * 2.5 =
 			// 2.55 seconds.
-			m_AnimationDuration = BASE_ANIMATION_DURATION + ADDITIONAL_DURATION_PER_LEVEL * CalculateLevelDifference(m_StartingTotalXP, m_FinalTotalXP, (int)m_Character.rarity);
+			m_AnimationDuration = BASE_ANIMATION_DURATION + ADDITIONAL_DURATION_PER_LEVEL * CalculateLevelDifference(m_StartingTotalXP, m_FinalTotalXP, m_Character.rarity);
 			m_AnimationDuration = Mathf.Min(m_AnimationDuration, MAX_ANIMATION_DURATION);
 		}
    }
@@ -61,12 +61,12 @@ public partial class RewardXPBar : MonoBehaviour
 		m_StartingTotalXP = m_Character.displayExp - expGained;
 		// The end is clamped to the total experience at maxLevel, so the bar never animates past
 		// the cap.
-		m_FinalTotalXP = Mathf.Min(m_Character.displayExp, GSLevelExperience.total(m_Character.maxLevel, (int)m_Character.rarity));
+		m_FinalTotalXP = Mathf.Min(m_Character.displayExp, GSLevelExperience.total(m_Character.maxLevel, m_Character.rarity));
 		m_GainedXP = m_FinalTotalXP - m_StartingTotalXP;
 
-		m_CurrentLevel = GSLevelExperience.levelFromExperience((int)m_Character.rarity, m_StartingTotalXP);
-		m_CurrentLevelTotalXP = GSLevelExperience.total(m_CurrentLevel, (int)m_Character.rarity);
-		m_LevelUpXP = GSLevelExperience.toNext(m_CurrentLevel, (int)m_Character.rarity);
+		m_CurrentLevel = GSLevelExperience.levelFromExperience(m_Character.rarity, m_StartingTotalXP);
+		m_CurrentLevelTotalXP = GSLevelExperience.total(m_CurrentLevel, m_Character.rarity);
+		m_LevelUpXP = GSLevelExperience.toNext(m_CurrentLevel, m_Character.rarity);
 
 		float currentFill = ((float)m_StartingTotalXP - m_CurrentLevelTotalXP) / m_LevelUpXP;
 
@@ -109,7 +109,7 @@ public partial class RewardXPBar : MonoBehaviour
 	{
 		// The extra amount is clamped to the room left below the max-level total. Nothing changes
 		// once the cap is reached.
-		addAmount = Mathf.Min(addAmount, GSLevelExperience.total(m_Character.maxLevel, (int)m_Character.rarity) - m_FinalTotalXP);
+		addAmount = Mathf.Min(addAmount, GSLevelExperience.total(m_Character.maxLevel, m_Character.rarity) - m_FinalTotalXP);
 
 		if(addAmount <= 0)
 		{
@@ -117,7 +117,7 @@ public partial class RewardXPBar : MonoBehaviour
 		}
 
 		float currentProportion = Mathf.Lerp(m_StartingTotalXP, m_FinalTotalXP, m_Timer / m_AnimationDuration);
-		float additionalAnimationDuration = ADDITIONAL_DURATION_PER_LEVEL * CalculateLevelDifference(m_FinalTotalXP, m_FinalTotalXP + addAmount, (int)m_Character.rarity);
+		float additionalAnimationDuration = ADDITIONAL_DURATION_PER_LEVEL * CalculateLevelDifference(m_FinalTotalXP, m_FinalTotalXP + addAmount, m_Character.rarity);
 		m_GainedXP += addAmount;
 		m_FinalTotalXP += addAmount;
 		m_AnimationDuration += additionalAnimationDuration;
@@ -185,7 +185,7 @@ public partial class RewardXPBar : MonoBehaviour
 
 		m_LastTickAtFillAmount = m_GainedXPBar.fillAmount;
 
-		GameObject go = Instantiate(m_TickFXPrefab) as GameObject;
+		GameObject go = Instantiate(m_TickFXPrefab);
 		go.transform.localScale = new Vector3(0.07f, 0.08f, 1.0f);
 		go.transform.SetParent(m_FXAnchor, false);
 		go.transform.localPosition = Vector3.zero;
@@ -196,8 +196,8 @@ public partial class RewardXPBar : MonoBehaviour
 	void LevelUp()
 	{
 		m_CurrentLevel += 1;
-		m_CurrentLevelTotalXP = GSLevelExperience.total(m_CurrentLevel, (int)m_Character.rarity);
-		m_LevelUpXP = GSLevelExperience.toNext(m_CurrentLevel, (int)m_Character.rarity);
+		m_CurrentLevelTotalXP = GSLevelExperience.total(m_CurrentLevel, m_Character.rarity);
+		m_LevelUpXP = GSLevelExperience.toNext(m_CurrentLevel, m_Character.rarity);
 		m_XPBar.fillAmount = 0.0f;
 
 		if(OnLevelUp != null)
