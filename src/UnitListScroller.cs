@@ -19,7 +19,7 @@ public partial class UnitListScroller : MonoBehaviour {
 
 	// The instantiated prefab is parented with worldPositionStays false so it keeps its
 	// layout-relative transform.
-	UnitListItem button = Instantiate(unitListItem) as UnitListItem;
+	UnitListItem button = Instantiate(unitListItem);
 
 		button.transform.SetParent(listPanel, false);
 		button.name = unitName;
