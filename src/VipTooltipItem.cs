@@ -11,7 +11,7 @@ public class VipTooltipItem : MonoBehaviour
    public void Setup(GSVipBenefit benefit) {
       this.m_TitleText.text = benefit.GetLocalizedDescription();
       this.m_DescriptionText.text = benefit.GetLocalizedLongDescription();
-      ((RectTransform)((Component)this.m_TitleText).transform).sizeDelta = Vector2.zero;
-      ((RectTransform)((Component)this.m_DescriptionText).transform).sizeDelta = Vector2.zero;
+      ((RectTransform)this.m_TitleText.transform).sizeDelta = Vector2.zero;
+      ((RectTransform)this.m_DescriptionText.transform).sizeDelta = Vector2.zero;
    }
 }
