@@ -385,7 +385,7 @@ public class VisualEffectsHandler
 
         private GameObject Instantiate()
         {
-            GameObject instance = GameObject.Instantiate(m_Prefab) as GameObject;
+            GameObject instance = GameObject.Instantiate(m_Prefab);
             PositionVisualEffect(m_BattleCharacter, instance, m_Positioning);
             m_CanInstantiate = false;
             m_DontReinstantiateTimer = 0;
