@@ -124,17 +124,17 @@ public partial class listItem_DailyRewards : MonoBehaviour
     // An inactive button means nothing is claimable, so a repeated click does nothing.
     if (!this.collectButton.activeSelf)
       return;
-    bool flag1 = true;
-    bool flag2 = true;
-    ((Component) this.done).gameObject.SetActive(flag1);
-    ((Component) this.dayBanner).gameObject.SetActive(!flag1 || !flag2);
-    ((Component) this.todayBackground).gameObject.SetActive(flag2);
-    ((Component) this.normalBackground).gameObject.SetActive(!flag2);
-    ((Graphic) this.dayBanner).color = flag2 ? this.bannerColor_Today : this.bannerColor_Normal;
+    bool isCollected = true;
+    bool isToday = true;
+    ((Component) this.done).gameObject.SetActive(isCollected);
+    ((Component) this.dayBanner).gameObject.SetActive(!isCollected || !isToday);
+    ((Component) this.todayBackground).gameObject.SetActive(isToday);
+    ((Component) this.normalBackground).gameObject.SetActive(!isToday);
+    ((Graphic) this.dayBanner).color = isToday ? this.bannerColor_Today : this.bannerColor_Normal;
     // Both flags are true, so the row stays at full alpha and white while the done marker and
     // today background show.
-    this.canvasGroup.alpha = flag1 && !flag2 ? 0.7f : 1f;
-    ((Graphic) this.itemAvatar.myImg).color = flag1 && !flag2 ? new Color(1f, 1f, 1f, 0.55f) : Color.white;
+    this.canvasGroup.alpha = isCollected && !isToday ? 0.7f : 1f;
+    ((Graphic) this.itemAvatar.myImg).color = isCollected && !isToday ? new Color(1f, 1f, 1f, 0.55f) : Color.white;
     this.collectButton.SetActive(false);
     Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
     // The claim is forwarded only while the mail menu is open and a parent was given.
