@@ -64,19 +64,19 @@ public class listItem_HorizontalReward : MonoBehaviour
 					if (i >= max)
 						break;
 
-					var obj = flatList[i];
-					var min = Mathf.RoundToInt(obj.minQuantity);
-					var maxQ = Mathf.RoundToInt(obj.maxQuantity);
+					var qcItem = flatList[i];
+					var min = Mathf.RoundToInt(qcItem.minQuantity);
+					var maxQ = Mathf.RoundToInt(qcItem.maxQuantity);
 
 					// A non-zero currency type is drawn with that currency's sprite; the entry's
 					// item is still passed so its tooltip text is used.
-					if (obj.currencyType != 0)
+					if (qcItem.currencyType != 0)
 					{
-						newItem = InstantiateAsGeneric(ItemDB.CurrencySpritePath(obj.currencyType), min, obj.item, maxQ);
+						newItem = InstantiateAsGeneric(ItemDB.CurrencySpritePath(qcItem.currencyType), min, qcItem.item, maxQ);
 					}
 					else
 					{
-						newItem = InstantiateAsItem(obj.item, min, maxQ);
+						newItem = InstantiateAsItem(qcItem.item, min, maxQ);
 					}
 
 					newItem.transform.SetParent(container, false);
