@@ -9,7 +9,7 @@ public partial class listItem_TrackerBadge : MonoBehaviour {
     /// badges refresh their text each frame in Update.
     /// </summary>
     public static listItem_TrackerBadge InstantiateAsSchedulable(GameObject prefab, ISchedulable e) {
-        GameObject badgeGo = GameObject.Instantiate(prefab) as GameObject;
+        GameObject badgeGo = GameObject.Instantiate(prefab);
         listItem_TrackerBadge li = badgeGo.GetComponent<listItem_TrackerBadge>();
 
         li.m_BadgeType = BadgeType.trackEvent;
@@ -61,7 +61,7 @@ public partial class listItem_TrackerBadge : MonoBehaviour {
     /// rebuilt.
     /// </summary>
     public static listItem_TrackerBadge InstantiateAsQuestTracker(GameObject prefab, ActiveQuest aq) {
-        GameObject badgeGo = GameObject.Instantiate(prefab) as GameObject;
+        GameObject badgeGo = GameObject.Instantiate(prefab);
         listItem_TrackerBadge li = badgeGo.GetComponent<listItem_TrackerBadge>();
 
         li.m_BadgeType = BadgeType.trackQuest;
@@ -83,7 +83,7 @@ public partial class listItem_TrackerBadge : MonoBehaviour {
     }
 
     public static listItem_TrackerBadge InstantiateAsBrawlTracker(GameObject prefab, Brawl brawl) {
-        GameObject badgeGo = GameObject.Instantiate(prefab) as GameObject;
+        GameObject badgeGo = GameObject.Instantiate(prefab);
         listItem_TrackerBadge li = badgeGo.GetComponent<listItem_TrackerBadge>();
 
         li.m_BadgeType = BadgeType.trackBrawl;
@@ -146,13 +146,12 @@ public partial class listItem_TrackerBadge : MonoBehaviour {
 
     private void Update() {
         if(m_Data != null) {
-            ISchedulable e = m_Data;
-            string val = e.schedule.iconText;
+            string barText = m_Data.schedule.iconText;
             // Assigning the text only when the string changes avoids rebuilding the text mesh
             // every frame.
-            if (val != m_LastBarText) {
-                m_BarText.text = val;
-                m_LastBarText = val;
+            if (barText != m_LastBarText) {
+                m_BarText.text = barText;
+                m_LastBarText = barText;
             }
         }
 
