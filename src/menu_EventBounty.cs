@@ -102,7 +102,7 @@ public class menu_EventBounty : GameMenu
 					LocUtil.AssignText(m_CollectedBountyText, "x" + kills);
 				}
 
-				var newGoal = Instantiate(m_PersonalRewardSample) as listitem_BountyReward;
+				var newGoal = Instantiate(m_PersonalRewardSample);
 				newGoal.transform.SetParent(m_PersonalRewardSample.transform.parent, false);
 				newGoal.transform.SetAsLastSibling();
 				newGoal.gameObject.SetActive(true);
