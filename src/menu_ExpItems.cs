@@ -54,7 +54,7 @@ public partial class menu_ExpItems : SubMenu
 				continue;
 			}
 			
-			GameObject newItem = (GameObject)GameObject.Instantiate(m_ListItemPrefab);
+			GameObject newItem = GameObject.Instantiate(m_ListItemPrefab);
 			newItem.GetComponent<listItem_ExpCrystal>().Setup(selectedUnit.unitID, itemID, BlitzHelper.currentUser.items[itemID], usePotionAction);
 			Debug.LogWarning("[xp menu] adding xp item: " + item.ID + " of property"+ item.property);
 			// Affinity potions and general potions go into separate lists.
