@@ -13,24 +13,24 @@ public partial class menu_HeroFriends : GameMenu
 		this.m_TxtFriendSkillName.text = string.Empty;
 		this.m_TxtFriendSkillDesc.text = string.Empty;
 		List<listItem_HeroFriend> list = new List<listItem_HeroFriend>();
-		foreach (int num in BlitzHelper.currentUser.units.Keys)
+		foreach (int unitID in BlitzHelper.currentUser.units.Keys)
 		{
-			if (BlitzHelper.currentUser.units[num].classID != c.classID)
+			if (BlitzHelper.currentUser.units[unitID].classID != c.classID)
 			{
-				int friendshipLevel = BlitzHelper.currentUser.GetFriendshipLevel(c.classID, BlitzHelper.currentUser.units[num].classID);
+				int friendshipLevel = BlitzHelper.currentUser.GetFriendshipLevel(c.classID, BlitzHelper.currentUser.units[unitID].classID);
 				if (friendshipLevel >= 0)
 				{
-					float friendshipPctToNext = BlitzHelper.currentUser.GetFriendshipPctToNext(c.classID, BlitzHelper.currentUser.units[num].classID);
+					float friendshipPctToNext = BlitzHelper.currentUser.GetFriendshipPctToNext(c.classID, BlitzHelper.currentUser.units[unitID].classID);
 					// A pair is listed only with at least level 1 or some progress toward it;
 					// level 0 with no progress is skipped, and negative levels never get this far.
 					if (friendshipLevel >= 1 || friendshipPctToNext > 0f)
 					{
-						GameObject gameObject = Object.Instantiate<GameObject>(this.m_ListItemPrefab);
-						listItem_HeroFriend component = gameObject.GetComponent<listItem_HeroFriend>();
+						GameObject itemObject = Object.Instantiate<GameObject>(this.m_ListItemPrefab);
+						listItem_HeroFriend friendItem = itemObject.GetComponent<listItem_HeroFriend>();
 						// The row gets a throwaway level-1 unit built from the class ID only, so
 						// it shows the friend's class rather than the owned unit's own state.
-						component.Setup(new Unit(0, BlitzHelper.currentUser.units[num].classID, 1, 0, 1, "temp", new Dictionary<int, int>(), null), friendshipLevel, friendshipPctToNext);
-						list.Add(component);
+						friendItem.Setup(new Unit(0, BlitzHelper.currentUser.units[unitID].classID, 1, 0, 1, "temp", new Dictionary<int, int>(), null), friendshipLevel, friendshipPctToNext);
+						list.Add(friendItem);
 					}
 				}
 			}
@@ -41,9 +41,9 @@ public partial class menu_HeroFriends : GameMenu
 			list = (from a in list
 			orderby a.FriendLvl descending
 			select a).ToList<listItem_HeroFriend>();
-			foreach (listItem_HeroFriend listItem_HeroFriend in list)
+			foreach (listItem_HeroFriend friendItem in list)
 			{
-				this.friendList.AddItem(listItem_HeroFriend.GetComponent<RectTransform>());
+				this.friendList.AddItem(friendItem.GetComponent<RectTransform>());
 			}
 		}
 		Skill friendshipSkill = c.friendshipSkill;
