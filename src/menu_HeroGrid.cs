@@ -23,17 +23,17 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 	/// </summary>
 	public static int CompareTo(Character c1, Character c2)
 	{
-		int num = Mathf.RoundToInt(c1.displayPower);
-		int num2 = Mathf.RoundToInt(c2.displayPower);
-		if (num != num2)
+		int power1 = Mathf.RoundToInt(c1.displayPower);
+		int power2 = Mathf.RoundToInt(c2.displayPower);
+		if (power1 != power2)
 		{
-			return num2.CompareTo(num);
+			return power2.CompareTo(power1);
 		}
-		int num3 = GSCharacter.affinities.IndexOf(c1.affinity);
-		int num4 = GSCharacter.affinities.IndexOf(c2.affinity);
-		if (num3 != num4)
+		int affinityIndex1 = GSCharacter.affinities.IndexOf(c1.affinity);
+		int affinityIndex2 = GSCharacter.affinities.IndexOf(c2.affinity);
+		if (affinityIndex1 != affinityIndex2)
 		{
-			return num3.CompareTo(num4);
+			return affinityIndex1.CompareTo(affinityIndex2);
 		}
 		if (c1.rarity != c2.rarity)
 		{
@@ -48,14 +48,14 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 	/// </summary>
 	public static int CompareTo(GSCharacter x, GSCharacter y)
 	{
-		int num = y.rarity.CompareTo(x.rarity);
-		if (num != 0)
+		int rarityComparison = y.rarity.CompareTo(x.rarity);
+		if (rarityComparison != 0)
 		{
-			return num;
+			return rarityComparison;
 		}
-		int num2 = GSCharacter.affinities.IndexOf(x.affinity);
-		int num3 = GSCharacter.affinities.IndexOf(y.affinity);
-		return num2.CompareTo(num3);
+		int affinityIndex1 = GSCharacter.affinities.IndexOf(x.affinity);
+		int affinityIndex2 = GSCharacter.affinities.IndexOf(y.affinity);
+		return affinityIndex1.CompareTo(affinityIndex2);
 	}
 
 	public void ButtonBackToVillage()
@@ -125,10 +125,10 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 		// the environment is set once its asset is available.
 		if (!menu_HeroGrid.s_EnvironmentLoaded)
 		{
-			string @string = GSProperties.ByIdAsString("hero collection environment");
-			if (!string.IsNullOrEmpty(@string) && menu_HeroGrid.s_EnvironmentHandle == null)
+			string environmentName = GSProperties.ByIdAsString("hero collection environment");
+			if (!string.IsNullOrEmpty(environmentName) && menu_HeroGrid.s_EnvironmentHandle == null)
 			{
-				menu_HeroGrid.s_EnvironmentHandle = DMBundleUtil.LoadAssetAsync<GameObject>(@string);
+				menu_HeroGrid.s_EnvironmentHandle = DMBundleUtil.LoadAssetAsync<GameObject>(environmentName);
 			}
 			if (menu_HeroGrid.s_EnvironmentObject == null && menu_HeroGrid.s_EnvironmentHandle != null && menu_HeroGrid.s_EnvironmentHandle.IsDone() && menu_HeroGrid.s_EnvironmentHandle.GetAsset() != null)
 			{
@@ -152,14 +152,13 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 	private void UpdateCountText()
 	{
 		int count = BlitzHelper.currentUser.units.Count;
-		IEnumerable<GSCharacter> values = GSStaticData<GSCharacter>.data.Values;
 		// The total counts visible static heroes, while the first number counts all owned units,
 		// so it is not limited to visible ones.
-		int num = values.Where((GSCharacter character) => character.visible).Count<GSCharacter>();
+		int visibleCount = GSStaticData<GSCharacter>.data.Values.Where((GSCharacter character) => character.visible).Count<GSCharacter>();
 		this.m_TxtHeroCount.text = LocUtil.Localize("TXT_SCRIPTS_HeroGrid_NumUnlocked", new object[]
 		{
 			count,
-			num
+			visibleCount
 		});
 	}
 
@@ -173,44 +172,44 @@ public partial class menu_HeroGrid : GameMenu, IGameMenu
 		// Owned heroes must be added before the unowned queries run, because those queries skip
 		// class IDs already recorded in the instantiated set.
 		menu_HeroGrid.s_SortAffinity = affinity;
-		List<Character> list = new List<Character>(BlitzHelper.currentUser.units.Values);
-		list.Sort(new Comparison<Character>(menu_HeroGrid.CompareTo));
-		List<ScrollBox2DataSource> list2 = new List<ScrollBox2DataSource>();
-		foreach (Character character in list)
+		List<Character> ownedCharacters = new List<Character>(BlitzHelper.currentUser.units.Values);
+		ownedCharacters.Sort(new Comparison<Character>(menu_HeroGrid.CompareTo));
+		List<ScrollBox2DataSource> gridItems = new List<ScrollBox2DataSource>();
+		foreach (Character character in ownedCharacters)
 		{
 			HeroGridData heroGridData = this.CreateOwnedCharacter(character);
 			if (heroGridData != null)
 			{
-				list2.Add(heroGridData);
+				gridItems.Add(heroGridData);
 			}
 		}
-		List<GSCharacter> list3 = new List<GSCharacter>(this.GetUnownedCharacters());
-		list3.Sort(new Comparison<GSCharacter>(menu_HeroGrid.CompareTo));
-		foreach (GSCharacter staticCharacter in list3)
+		List<GSCharacter> unownedCharacters = new List<GSCharacter>(this.GetUnownedCharacters());
+		unownedCharacters.Sort(new Comparison<GSCharacter>(menu_HeroGrid.CompareTo));
+		foreach (GSCharacter staticCharacter in unownedCharacters)
 		{
-			HeroGridData heroGridData2 = this.CreateUnownedOrUpcomingCharacter(staticCharacter);
-			if (heroGridData2 != null)
+			HeroGridData heroGridData = this.CreateUnownedOrUpcomingCharacter(staticCharacter);
+			if (heroGridData != null)
 			{
-				list2.Add(heroGridData2);
+				gridItems.Add(heroGridData);
 			}
 		}
 		// Upcoming heroes come last, ordered by the numeric hero state.
 		IEnumerable<GSCharacter> upcomingCharacters = this.GetUpcomingCharacters();
-		List<GSCharacter> list4 = new List<GSCharacter>(from x in upcomingCharacters
+		List<GSCharacter> sortedUpcoming = new List<GSCharacter>(from x in upcomingCharacters
 		orderby (int)x.heroState
 		select x);
-		foreach (GSCharacter staticCharacter2 in list4)
+		foreach (GSCharacter staticCharacter in sortedUpcoming)
 		{
-			HeroGridData heroGridData3 = this.CreateUnownedOrUpcomingCharacter(staticCharacter2);
-			if (heroGridData3 != null)
+			HeroGridData heroGridData = this.CreateUnownedOrUpcomingCharacter(staticCharacter);
+			if (heroGridData != null)
 			{
-				list2.Add(heroGridData3);
+				gridItems.Add(heroGridData);
 			}
 		}
 		// The filter is set before the items are added, so the current affinity applies from the
 		// first fill.
 		this.FilterHeroBox();
-		this.m_ScrollBox.AddItems<ScrollBox2DataSource>(list2, this.m_ItemPrefab, false);
+		this.m_ScrollBox.AddItems<ScrollBox2DataSource>(gridItems, this.m_ItemPrefab, false);
 	}
 
 	private IEnumerable<GSCharacter> GetUnownedCharacters()
