@@ -41,11 +41,9 @@ public partial class menu_Map : GameMenu, IGameMenu
 		public void Setup(Transform menuTransform, int index, GameObject prefab)
 		{
 			m_Index = index;
-			GameObject gameObject = UnityEngine.Object.Instantiate(prefab);
-			m_ListItem = gameObject.GetComponent<ListItem_MapLocation>();
+			m_ListItem = UnityEngine.Object.Instantiate(prefab).GetComponent<ListItem_MapLocation>();
 			m_ListItem.Setup(this);
-			RectTransform component = m_ListItem.GetComponent<RectTransform>();
-			component.SetParent(menuTransform, false);
+			m_ListItem.GetComponent<RectTransform>().SetParent(menuTransform, false);
 		}
 
 		public int GetUnlockKey()
@@ -60,69 +58,62 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 		public int GetUnLockedMissionCount(int difficulty)
 		{
-			int num = 0;
-			Mission[] missions = m_Difficulties[difficulty].m_Missions;
-			foreach (Mission mission in missions)
+			int unlockedCount = 0;
+			foreach (Mission mission in m_Difficulties[difficulty].m_Missions)
 			{
 				if (DB.BattleDB.BattleIsUnlocked(mission.m_BattleID))
 				{
-					num++;
+					unlockedCount++;
 				}
 			}
-			return num;
+			return unlockedCount;
 		}
 
 		public int GetAllMissionCount()
 		{
-			int num = 0;
-			Difficulty[] difficulties = m_Difficulties;
-			foreach (Difficulty difficulty in difficulties)
+			int missionCount = 0;
+			foreach (Difficulty difficulty in m_Difficulties)
 			{
-				num += difficulty.m_Missions.Length;
+				missionCount += difficulty.m_Missions.Length;
 			}
-			return num;
+			return missionCount;
 		}
 
 		public int GetCompletedMissionCount(int difficulty)
 		{
-			int num = 0;
-			Mission[] missions = m_Difficulties[difficulty].m_Missions;
-			foreach (Mission mission in missions)
+			int completedCount = 0;
+			foreach (Mission mission in m_Difficulties[difficulty].m_Missions)
 			{
 				if (DB.BattleDB.BattleIsBeaten(mission.m_BattleID))
 				{
-					num++;
+					completedCount++;
 				}
 			}
-			return num;
+			return completedCount;
 		}
 
 		public int GetAllCompletedMissionCount()
 		{
-			int num = 0;
-			Difficulty[] difficulties = m_Difficulties;
-			foreach (Difficulty difficulty in difficulties)
+			int completedCount = 0;
+			foreach (Difficulty difficulty in m_Difficulties)
 			{
-				Mission[] missions = difficulty.m_Missions;
-				foreach (Mission mission in missions)
+				foreach (Mission mission in difficulty.m_Missions)
 				{
 					if (DB.BattleDB.BattleIsBeaten(mission.m_BattleID))
 					{
-						num++;
+						completedCount++;
 					}
 				}
 			}
-			return num;
+			return completedCount;
 		}
 
 		public List<Mission> GetAllUnlockedAndUnbeatenBattles()
 		{
 			List<Mission> list = new List<Mission>();
-			Difficulty[] difficulties = m_Difficulties;
-			foreach (Difficulty difficulty in difficulties)
+			foreach (Difficulty difficulty in m_Difficulties)
 			{
-				Mission[] missions = difficulty.m_Missions;
-				foreach (Mission mission in missions)
+				foreach (Mission mission in difficulty.m_Missions)
 				{
 					if (DB.BattleDB.BattleIsUnlocked(mission.m_BattleID) && !DB.BattleDB.BattleIsBeaten(mission.m_BattleID))
 					{
@@ -216,22 +207,22 @@ public partial class menu_Map : GameMenu, IGameMenu
 		MapLocation.Mission mission = null;
 		// Starts at int.MaxValue so the first candidate always wins; on ties the earlier location,
 		// difficulty and mission is kept because the comparison is strict.
-		int num = int.MaxValue;
+		int lowestPower = int.MaxValue;
 		foreach (MapLocation.Mission item in list)
 		{
 			Dictionary<int, List<Character>> battleEnemies = GSBattleEnemy.GetBattleEnemies(item.m_BattleID);
-			float num2 = GSProperties.ByIdAsFloat("enemy team power multiplier waves " + battleEnemies.Count);
+			float powerMultiplier = GSProperties.ByIdAsFloat("enemy team power multiplier waves " + battleEnemies.Count);
 			// A missing or zero property leaves the power unscaled instead of zeroing every
 			// candidate.
-			num2 = ((num2 != 0f) ? num2 : 1f);
+			powerMultiplier = ((powerMultiplier != 0f) ? powerMultiplier : 1f);
 			// Each unit's displayPower is rounded before summing, and the total is rounded again
 			// after the wave-count multiplier. Example: two waves whose powers add to 1000 with a
 			// multiplier of 1.5 score 1500.
-			int num3 = Mathf.RoundToInt(battleEnemies.Values.Sum((List<Character> wave) => wave.Sum((Character c) => Mathf.RoundToInt(c.displayPower))) * num2);
-			if (num3 < num)
+			int power = Mathf.RoundToInt(battleEnemies.Values.Sum((List<Character> wave) => wave.Sum((Character c) => Mathf.RoundToInt(c.displayPower))) * powerMultiplier);
+			if (power < lowestPower)
 			{
 				mission = item;
-				num = num3;
+				lowestPower = power;
 			}
 		}
 		if (mission != null)
@@ -243,9 +234,9 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 	public bool SelectBattle(int battleID)
 	{
-		int num = -1;
-		int num2 = -1;
-		int num3 = -1;
+		int locationIndex = -1;
+		int missionIndex = -1;
+		int difficultyIndex = -1;
 		for (int i = 0; i < m_Locations.Length; i++)
 		{
 			for (int j = 0; j < m_Locations[i].m_Difficulties.Length; j++)
@@ -254,9 +245,9 @@ public partial class menu_Map : GameMenu, IGameMenu
 				{
 					if (m_Locations[i].m_Difficulties[j].m_Missions[k].m_BattleID == battleID)
 					{
-						num = i;
-						num2 = k;
-						num3 = j;
+						locationIndex = i;
+						missionIndex = k;
+						difficultyIndex = j;
 						// The break only leaves the mission loop; the outer loops go on, so when a
 						// battle ID appears more than once the last match wins.
 						break;
@@ -264,7 +255,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 				}
 			}
 		}
-		if (num2 < 0 || num < 0)
+		if (missionIndex < 0 || locationIndex < 0)
 		{
 			Debug.LogError(Core.Str.Build("menu_Map.SelectBattle: Could select battle with id ", battleID.ToString(), "."));
 			return false;
@@ -272,22 +263,22 @@ public partial class menu_Map : GameMenu, IGameMenu
 		// When the carousel has to move, the choice is stored in prefs and the difficulty is set
 		// directly instead of selecting the mission now, since the picker is cleared and rebuilt
 		// while the carousel scrolls.
-		if (m_LocationCarousel.GetCurrentIndex() != num)
+		if (m_LocationCarousel.GetCurrentIndex() != locationIndex)
 		{
-			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, num);
-			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, num2);
-			s_SelectedDifficulty = num3;
-			m_LocationCarousel.ScrollToIndex(num, true);
+			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, locationIndex);
+			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, missionIndex);
+			s_SelectedDifficulty = difficultyIndex;
+			m_LocationCarousel.ScrollToIndex(locationIndex, true);
 		}
-		else if (s_SelectedDifficulty != num3)
+		else if (s_SelectedDifficulty != difficultyIndex)
 		{
-			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, num);
-			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, num2);
-			SelectDifficulty(num3);
+			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, locationIndex);
+			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, missionIndex);
+			SelectDifficulty(difficultyIndex);
 		}
 		else
 		{
-			TutorialSetMission(num2);
+			TutorialSetMission(missionIndex);
 		}
 		return true;
 	}
@@ -300,8 +291,8 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 	public bool TutorialSelectBattle(int battleID)
 	{
-		int num = -1;
-		int num2 = -1;
+		int locationIndex = -1;
+		int missionIndex = -1;
 		for (int i = 0; i < m_Locations.Length; i++)
 		{
 			// Only difficulty 0 is searched, so tutorial battles must be normal-difficulty
@@ -310,33 +301,33 @@ public partial class menu_Map : GameMenu, IGameMenu
 			{
 				if (m_Locations[i].m_Difficulties[0].m_Missions[j].m_BattleID == battleID)
 				{
-					num = i;
-					num2 = j;
+					locationIndex = i;
+					missionIndex = j;
 					break;
 				}
 			}
 		}
-		if (num2 < 0 || num < 0)
+		if (missionIndex < 0 || locationIndex < 0)
 		{
 			Debug.LogError(Core.Str.Build("menu_Map.TutorialSelectBattle: Could select battle with id ", battleID.ToString(), "."));
 			return false;
 		}
-		if (m_LocationCarousel.GetCurrentIndex() != num)
+		if (m_LocationCarousel.GetCurrentIndex() != locationIndex)
 		{
-			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, num);
-			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, num2);
+			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, locationIndex);
+			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, missionIndex);
 			s_SelectedDifficulty = 0;
-			m_LocationCarousel.ScrollToIndex(num, true);
+			m_LocationCarousel.ScrollToIndex(locationIndex, true);
 		}
 		else if (s_SelectedDifficulty != 0)
 		{
-			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, num);
-			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, num2);
+			BlitzPlayerPrefs.SetInt(LAST_SELECTED_LOCATION_PREFKEY, locationIndex);
+			BlitzPlayerPrefs.SetInt(MapMissionPicker.LAST_SELECTED_MISSION_PREFKEY, missionIndex);
 			SelectDifficulty(0);
 		}
 		else
 		{
-			TutorialSetMission(num2);
+			TutorialSetMission(missionIndex);
 		}
 		TutorialLockMissionSelection();
 		return true;
@@ -452,20 +443,19 @@ public partial class menu_Map : GameMenu, IGameMenu
 			DialogueManager.Get().Hide();
 		}
 		int[] selectedUnits = m_HeroPicker.GetSelectedUnits();
-		List<Character> list = new List<Character>(selectedUnits.Length);
-		int[] array = selectedUnits;
-		foreach (int key in array)
+		List<Character> heroes = new List<Character>(selectedUnits.Length);
+		foreach (int unitID in selectedUnits)
 		{
 			// -1 marks an empty hero slot. Unknown unit IDs are logged and skipped, so the battle
 			// can start with fewer heroes than there are slots.
-			if (key != -1)
+			if (unitID != -1)
 			{
-				if (!BlitzHelper.currentUser.units.ContainsKey(key))
+				if (!BlitzHelper.currentUser.units.ContainsKey(unitID))
 				{
-					Debug.LogError("menu_Map.ButtonStartBattle() Invalid unit id " + key);
+					Debug.LogError("menu_Map.ButtonStartBattle() Invalid unit id " + unitID);
 					continue;
 				}
-				list.Add(BlitzHelper.currentUser.units[key]);
+				heroes.Add(BlitzHelper.currentUser.units[unitID]);
 			}
 		}
 		BattleInitData.areaName = m_Locations[m_SelectedLocation].m_LocationName;
@@ -476,7 +466,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 		{
 			eventID = InvasionEvent.currentEvent.id;
 		}
-		BattleStart.StartBattle(m_Locations[m_SelectedLocation].m_Difficulties[s_SelectedDifficulty].m_Missions[m_SelectedMission].m_BattleID, list, GameMode.Story, eventID);
+		BattleStart.StartBattle(m_Locations[m_SelectedLocation].m_Difficulties[s_SelectedDifficulty].m_Missions[m_SelectedMission].m_BattleID, heroes, GameMode.Story, eventID);
 	}
 
 	public void ButtonSelectDifficulty(int difficulty)
@@ -530,42 +520,42 @@ public partial class menu_Map : GameMenu, IGameMenu
 		m_Locations = null;
 		Dictionary<int, DB.BattleDB.BattleZone> allBattleZones = DB.BattleDB.GetAllBattleZones();
 		m_Locations = new MapLocation[allBattleZones.Keys.Count];
-		int num = 0;
+		int locationIndex = 0;
 		foreach (int key in allBattleZones.Keys)
 		{
-			m_Locations[num] = new MapLocation();
-			m_Locations[num].m_ZoneID = key;
-			m_Locations[num].m_LocationName = allBattleZones[key].localizedName;
-			m_Locations[num].m_ChapterName = allBattleZones[key].localizedChapterName;
-			m_Locations[num].m_IslandPrefabName = allBattleZones[key].bgSprite;
-			m_Locations[num].m_LocationDescription = allBattleZones[key].localizedDescription;
-			m_Locations[num].m_BGSprite = allBattleZones[key].bgSprite;
-			m_Locations[num].m_LevelRequirement = allBattleZones[key].lvlReq;
-			m_Locations[num].m_Difficulties = new MapLocation.Difficulty[DB.BattleDB.DIFFICULTY_COUNT];
+			m_Locations[locationIndex] = new MapLocation();
+			m_Locations[locationIndex].m_ZoneID = key;
+			m_Locations[locationIndex].m_LocationName = allBattleZones[key].localizedName;
+			m_Locations[locationIndex].m_ChapterName = allBattleZones[key].localizedChapterName;
+			m_Locations[locationIndex].m_IslandPrefabName = allBattleZones[key].bgSprite;
+			m_Locations[locationIndex].m_LocationDescription = allBattleZones[key].localizedDescription;
+			m_Locations[locationIndex].m_BGSprite = allBattleZones[key].bgSprite;
+			m_Locations[locationIndex].m_LevelRequirement = allBattleZones[key].lvlReq;
+			m_Locations[locationIndex].m_Difficulties = new MapLocation.Difficulty[DB.BattleDB.DIFFICULTY_COUNT];
 			for (int i = 0; i < DB.BattleDB.DIFFICULTY_COUNT; i++)
 			{
 				List<DB.BattleDB.BattleDBItem> battlesInZone = DB.BattleDB.GetBattlesInZone(key, i);
-				m_Locations[num].m_Difficulties[i] = new MapLocation.Difficulty();
-				m_Locations[num].m_Difficulties[i].m_Missions = new MapLocation.Mission[battlesInZone.Count];
-				for (int j = 0; j < m_Locations[num].m_Difficulties[i].m_Missions.Length; j++)
+				m_Locations[locationIndex].m_Difficulties[i] = new MapLocation.Difficulty();
+				m_Locations[locationIndex].m_Difficulties[i].m_Missions = new MapLocation.Mission[battlesInZone.Count];
+				for (int j = 0; j < m_Locations[locationIndex].m_Difficulties[i].m_Missions.Length; j++)
 				{
-					m_Locations[num].m_Difficulties[i].m_Missions[j] = new MapLocation.Mission();
-					m_Locations[num].m_Difficulties[i].m_Missions[j].m_BattleID = battlesInZone[j].ID;
-					m_Locations[num].m_Difficulties[i].m_Missions[j].m_MissionDescription = battlesInZone[j].localizedDesc;
-					m_Locations[num].m_Difficulties[i].m_Missions[j].m_MissionName = battlesInZone[j].localizedDisplayName;
+					m_Locations[locationIndex].m_Difficulties[i].m_Missions[j] = new MapLocation.Mission();
+					m_Locations[locationIndex].m_Difficulties[i].m_Missions[j].m_BattleID = battlesInZone[j].ID;
+					m_Locations[locationIndex].m_Difficulties[i].m_Missions[j].m_MissionDescription = battlesInZone[j].localizedDesc;
+					m_Locations[locationIndex].m_Difficulties[i].m_Missions[j].m_MissionName = battlesInZone[j].localizedDisplayName;
 				}
 			}
-			num++;
+			locationIndex++;
 		}
-		RectTransform[] array = new RectTransform[m_Locations.Length];
+		RectTransform[] listItemRects = new RectTransform[m_Locations.Length];
 		for (int k = 0; k < m_Locations.Length; k++)
 		{
 			// Copied so the index stays fixed for this item.
 			int index = k;
 			m_Locations[k].Setup(m_LocationCarousel.transform, index, m_ListItemPrefab);
-			array[k] = m_Locations[k].m_ListItem.GetComponent<RectTransform>();
+			listItemRects[k] = m_Locations[k].m_ListItem.GetComponent<RectTransform>();
 		}
-		m_LocationCarousel.Setup(array);
+		m_LocationCarousel.Setup(listItemRects);
 		if (m_DifficultyButtons != null)
 		{
 			for (int l = 0; l < m_DifficultyButtons.Length; l++)
@@ -577,16 +567,16 @@ public partial class menu_Map : GameMenu, IGameMenu
 		// Set before the schedule work, so ReSetupOnEnabled can run even if a story popup starts
 		// below.
 		isReady = true;
-		List<ISchedulable> source = GSSchedule.GetSchedulablesForCurrentDate();
-		IEnumerable<ISchedulable> source2 = source.Where(TrackingBadgeListController.SchedulableIsValid);
-		source = (from x in source2
+		List<ISchedulable> schedulables = GSSchedule.GetSchedulablesForCurrentDate();
+		IEnumerable<ISchedulable> validSchedulables = schedulables.Where(TrackingBadgeListController.SchedulableIsValid);
+		schedulables = (from x in validSchedulables
 			orderby x.schedule.priority
 			select x).ToList();
 		// Walks events in ascending priority order and plays at most one story: the first invasion
 		// event whose story the user has not hidden with its key.
-		for (int m = 0; m < source.Count; m++)
+		for (int m = 0; m < schedulables.Count; m++)
 		{
-			ISchedulable iSchedulable = source[m];
+			ISchedulable iSchedulable = schedulables[m];
 			if (!(iSchedulable is InvasionEvent))
 			{
 				continue;
@@ -652,8 +642,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 	public override void OnMenuClose()
 	{
-		MapLocation[] locations = m_Locations;
-		foreach (MapLocation mapLocation in locations)
+		foreach (MapLocation mapLocation in m_Locations)
 		{
 			// Destroys the list items created in Awake and drops the array, so Awake must run
 			// again before the menu is used.
@@ -710,8 +699,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 		Singleton<AudioManager>.Instance.SetGameState(AudioManager.GameState.VILLAGE_MAP, string.Empty);
 		SelectDifficulty(BlitzPlayerPrefs.GetInt(LAST_SELECTED_DIFFICULTY_PREFKEY, 0));
 		m_HeroPicker.gameObject.SetActive(value: false);
-		MapLocation[] locations = m_Locations;
-		foreach (MapLocation mapLocation in locations)
+		foreach (MapLocation mapLocation in m_Locations)
 		{
 			mapLocation.Update(s_SelectedDifficulty);
 		}
@@ -769,13 +757,13 @@ public partial class menu_Map : GameMenu, IGameMenu
 	{
 		// A recent win counts only if it matches the unlock key of a location's first normal
 		// mission; that location then plays the unlock sequence on normal difficulty.
-		int @int = PlayerPrefs.GetInt(MapMissionPanel.RECENT_BATTLE_WIN_KEY, -1);
-		if (@int >= 0)
+		int recentWinKey = PlayerPrefs.GetInt(MapMissionPanel.RECENT_BATTLE_WIN_KEY, -1);
+		if (recentWinKey >= 0)
 		{
 			for (int i = 0; i < m_Locations.Length; i++)
 			{
 				int unlockKey = m_Locations[i].GetUnlockKey();
-				if (unlockKey == @int)
+				if (unlockKey == recentWinKey)
 				{
 					s_PlayingIslandUnlockSequence = true;
 					s_SelectedDifficulty = 0;
@@ -794,9 +782,9 @@ public partial class menu_Map : GameMenu, IGameMenu
 			}
 		}
 		// With no stored value the default is index 0.
-		int int2 = BlitzPlayerPrefs.GetInt(LAST_SELECTED_LOCATION_PREFKEY);
-		m_LocationCarousel.ScrollToIndex(int2, false, ScrollComplete);
-		if (int2 != m_LocationCarousel.GetCurrentIndex())
+		int lastLocationIndex = BlitzPlayerPrefs.GetInt(LAST_SELECTED_LOCATION_PREFKEY);
+		m_LocationCarousel.ScrollToIndex(lastLocationIndex, false, ScrollComplete);
+		if (lastLocationIndex != m_LocationCarousel.GetCurrentIndex())
 		{
 			m_LocationCarousel.Lock();
 		}
@@ -832,18 +820,18 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 	private void PerformScaleAdjustments()
 	{
-		float num = 1f;
-		float num2 = (float)Screen.width / (float)Screen.height;
+		float scale = 1f;
+		float aspect = (float)Screen.width / (float)Screen.height;
 		// Also true for every aspect ratio narrower than 4:3, since the difference is not
 		// absolute; all those screens get the 1.15 scale.
-		if (num2 - 1.3333334f < 0.01f)
+		if (aspect - 1.3333334f < 0.01f)
 		{
-			num = 1.15f;
+			scale = 1.15f;
 		}
-		m_LocationCarousel.m_MaxScale = m_LocationCarousel.m_OriginalMaxScale * num;
-		m_LocationCarousel.m_MinScale = m_LocationCarousel.m_OriginalMinScale * num;
-		m_LocationCarousel.m_Spacing = m_LocationCarousel.m_OriginalSpacing * num;
-		m_LocationCarousel.m_SpacingAdjustment = m_LocationCarousel.m_OriginalSpacingAdjustment * num;
+		m_LocationCarousel.m_MaxScale = m_LocationCarousel.m_OriginalMaxScale * scale;
+		m_LocationCarousel.m_MinScale = m_LocationCarousel.m_OriginalMinScale * scale;
+		m_LocationCarousel.m_Spacing = m_LocationCarousel.m_OriginalSpacing * scale;
+		m_LocationCarousel.m_SpacingAdjustment = m_LocationCarousel.m_OriginalSpacingAdjustment * scale;
 	}
 
 	private void UpdateProgress()
@@ -852,33 +840,33 @@ public partial class menu_Map : GameMenu, IGameMenu
 		{
 			// Normal is always open; higher difficulties open once any mission is unlocked and the
 			// player's level meets the feature unlock for that difficulty.
-			bool flag = i == 0 || m_Locations[m_SelectedLocation].GetUnLockedMissionCount(i) > 0;
-			bool flag2 = false;
+			bool hasUnlockedMission = i == 0 || m_Locations[m_SelectedLocation].GetUnLockedMissionCount(i) > 0;
+			bool isLevelLocked = false;
 			if (i == 1)
 			{
-				flag2 = (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetLevel() < GSLevelUnlock.ByFeature("hard mode map"));
+				isLevelLocked = (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetLevel() < GSLevelUnlock.ByFeature("hard mode map"));
 			}
 			if (i == 2)
 			{
-				flag2 = (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetLevel() < GSLevelUnlock.ByFeature("doom mode map"));
+				isLevelLocked = (BlitzHelper.currentUser != null && BlitzHelper.currentUser.GetLevel() < GSLevelUnlock.ByFeature("doom mode map"));
 			}
 			// Clicks the selected button only when it is both without missions and level-locked.
-			if (i == s_SelectedDifficulty && !flag && flag2)
+			if (i == s_SelectedDifficulty && !hasUnlockedMission && isLevelLocked)
 			{
 				m_DifficultyButtons[i].button.onClick.Invoke();
 			}
 			if (IntroTutorialManager.isTutorial)
 			{
-				m_DifficultyButtons[i].button.interactable = (flag && !flag2 && UITutorialStateHandler.IsEnabled(m_DifficultyButtons[i].gameObject));
+				m_DifficultyButtons[i].button.interactable = (hasUnlockedMission && !isLevelLocked && UITutorialStateHandler.IsEnabled(m_DifficultyButtons[i].gameObject));
 			}
-			if (!flag || flag2)
+			if (!hasUnlockedMission || isLevelLocked)
 			{
 				if (m_DifficultyButtons != null)
 				{
 					m_DifficultyButtons[i].glowImg.SetActive(value: false);
 					m_DifficultyButtons[i].lockImg.SetActive(value: true);
 					m_DifficultyButtons[i].desaturator.SetGreyscaled(true);
-					if (flag2)
+					if (isLevelLocked)
 					{
 						m_DifficultyButtons[i].button.interactable = false;
 						// The tooltip component is added only once and keeps the level text from
@@ -905,7 +893,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 					continue;
 				}
 			}
-			if (flag && !flag2 && m_DifficultyButtons != null)
+			if (hasUnlockedMission && !isLevelLocked && m_DifficultyButtons != null)
 			{
 				m_DifficultyButtons[i].lockImg.SetActive(value: false);
 				m_DifficultyButtons[i].desaturator.SetGreyscaled(false);
@@ -913,16 +901,16 @@ public partial class menu_Map : GameMenu, IGameMenu
 		}
 		// Clamped to at least 1 so a location with no missions shows 0 percent instead of dividing
 		// by zero. Example: 3 of 12 missions beaten gives 0.25 and the text "25".
-		float num = Mathf.Max(m_Locations[m_SelectedLocation].GetAllMissionCount(), 1f);
-		float num2 = m_Locations[m_SelectedLocation].GetAllCompletedMissionCount();
-		float num3 = num2 / num;
-		if (!Core.Util.Approximately(m_DestProgress, num3))
+		float missionCount = Mathf.Max(m_Locations[m_SelectedLocation].GetAllMissionCount(), 1f);
+		float completedCount = m_Locations[m_SelectedLocation].GetAllCompletedMissionCount();
+		float progress = completedCount / missionCount;
+		if (!Core.Util.Approximately(m_DestProgress, progress))
 		{
 			// Restarts the lerp from wherever the bar currently is, not from the old target.
 			// Example: 0.2 to 0.6 is halfway (m_Timer 0.165 of 0.33) when a new target of 0.8
 			// arrives, so the new source is 0.4 and the bar keeps moving without a jump.
 			m_SrcProgress = Mathf.Lerp(m_SrcProgress, m_DestProgress, m_Timer / PROGRESS_LERP_DURATION);
-			m_DestProgress = num3;
+			m_DestProgress = progress;
 			m_LerpingProgress = true;
 			m_Timer = 0f;
 		}
@@ -937,7 +925,7 @@ public partial class menu_Map : GameMenu, IGameMenu
 				m_LerpingProgress = false;
 			}
 		}
-		m_ProgressText.text = $"{num3 * 100f:0}";
+		m_ProgressText.text = $"{progress * 100f:0}";
 	}
 
 	private void UpdateMissionPicker()
@@ -976,22 +964,22 @@ public partial class menu_Map : GameMenu, IGameMenu
 		{
 			return;
 		}
-		int num = 0;
+		int missionStaminaCost = 0;
 		// Each index is range-checked because this runs every frame while the selection may still
 		// be changing; otherwise the cost stays 0.
 		if (s_SelectedDifficulty >= 0 && m_SelectedLocation >= 0 && m_SelectedMission >= 0 && m_SelectedLocation < m_Locations.Length && s_SelectedDifficulty < m_Locations[m_SelectedLocation].m_Difficulties.Length && m_SelectedMission < m_Locations[m_SelectedLocation].m_Difficulties[s_SelectedDifficulty].m_Missions.Length)
 		{
-			num = DB.BattleDB.GetBattleStaminaCost(m_Locations[m_SelectedLocation].m_Difficulties[s_SelectedDifficulty].m_Missions[m_SelectedMission].m_BattleID);
+			missionStaminaCost = DB.BattleDB.GetBattleStaminaCost(m_Locations[m_SelectedLocation].m_Difficulties[s_SelectedDifficulty].m_Missions[m_SelectedMission].m_BattleID);
 		}
-		float num2 = 0f;
-		float num3 = 0f;
+		float stamina = 0f;
+		float staminaMax = 0f;
 		if (BlitzHelper.currentUser != null)
 		{
-			num2 = (float)Singleton<StaminaManager>.Instance.GetStamina();
-			num3 = (float)Singleton<StaminaManager>.Instance.GetStaminaMax();
+			stamina = (float)Singleton<StaminaManager>.Instance.GetStamina();
+			staminaMax = Singleton<StaminaManager>.Instance.GetStaminaMax();
 		}
-		m_TxtStamCost2.text = num.ToString("0");
-		m_TxtStamCost2.color = ((!BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.staminaPVE, num, doMsg: false)) ? ColorConstants.outOfResources : Color.white);
+		m_TxtStamCost2.text = missionStaminaCost.ToString("0");
+		m_TxtStamCost2.color = ((!BlitzHelper.currentUser.UserHasResources(LocalUser.UserResoureType.staminaPVE, missionStaminaCost, doMsg: false)) ? ColorConstants.outOfResources : Color.white);
 	}
 
 	private void Update()
