@@ -82,7 +82,7 @@ public class subMenu_GearInfoPopup : MonoBehaviour
             m_GearCurrent = new GSGearUpgrade();
             m_GearCurrent.m_GearLevel = 0;
             m_GearCurrent.m_GearSlot = slot;
-            m_GearCurrent.m_CharacterRarity = (int)character.rarity;
+            m_GearCurrent.m_CharacterRarity = character.rarity;
         }
         // Null here means no next level exists, and the popup then shows the max-level text
         // instead of costs.
@@ -90,7 +90,7 @@ public class subMenu_GearInfoPopup : MonoBehaviour
 
         if (m_GearUpgrade != null)
         {
-            m_UpgradeRequirement = GSGearUpgradeRequirement.GetRequirements(m_GearUpgrade.m_GearLevel, slot,  (int)character.rarity);
+            m_UpgradeRequirement = GSGearUpgradeRequirement.GetRequirements(m_GearUpgrade.m_GearLevel, slot,  character.rarity);
         }
 
         string localizedGearName = character.GetGearSlotLocalizedName(slot);
