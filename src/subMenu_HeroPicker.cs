@@ -1086,7 +1086,7 @@ public partial class subMenu_HeroPicker : SubMenu
             battleChar.character = new Character();
             // Rarity is forced to the same value for every preview model so sorting order does not
             // vary between heroes.
-            battleChar.character.rarity = (int)GSCharacter.Rarity.Rare; //we don't have a good way to control sorting order with rarity, just override as the same for all
+            battleChar.character.rarity = GSCharacter.Rarity.Rare; //we don't have a good way to control sorting order with rarity, just override as the same for all
             battleChar.character.hp = 1;
             battleChar.character.classID = classId;
             battleChar.isHeroTeam = true;
@@ -1351,7 +1351,7 @@ public partial class subMenu_HeroPicker : SubMenu
             if (useOnlyProperty != null)
             {
                 string lowered = useOnlyProperty.ToLower();
-                units = units.Where(x => { return x.affinity.ToLower() == lowered || x.race == lowered || (GSCharacter.rarityNames.ContainsValue(lowered) && (int)x.rarity == GSCharacter.rarityNumberForName(lowered)); }).ToList();
+                units = units.Where(x => { return x.affinity.ToLower() == lowered || x.race == lowered || (GSCharacter.rarityNames.ContainsValue(lowered) && x.rarity == GSCharacter.rarityNumberForName(lowered)); }).ToList();
             }
         }
 
