@@ -40,16 +40,16 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 			List<Pet> sortedPetList = GetSortedPetList();
 			for (int j = 0; j < m_PetPreviews.Length; j++)
 			{
-				submenu_PetPreview submenu_PetPreview = m_PetPreviews[j];
-				m_PositionIndices[submenu_PetPreview] = j;
+				submenu_PetPreview preview = m_PetPreviews[j];
+				m_PositionIndices[preview] = j;
 				// Assumes the sorted list is padded to exactly as many entries as there are
 				// previews, otherwise indexing past its end would throw.
-				submenu_PetPreview.Setup(sortedPetList[j], OnPetPreviewClicked);
-				float num = (j == 0) ? 1f : m_SecondaryPreviewsScale;
+				preview.Setup(sortedPetList[j], OnPetPreviewClicked);
+				float scale = (j == 0) ? 1f : m_SecondaryPreviewsScale;
 				// While collapsed, every preview stacks on slot zero's position so only the front
 				// one shows.
 				Vector2 anchoredPosition = m_SecondaryPreviewsVisible ? m_AnchoredPositions[j] : m_AnchoredPositions[0];
-				submenu_PetPreview.SnapTo(anchoredPosition, Vector3.one * num);
+				preview.SnapTo(anchoredPosition, Vector3.one * scale);
 				if (sortedPetList[j] != null)
 				{
 					m_EquippedPetIDs.Add(sortedPetList[j].petID);
@@ -136,12 +136,12 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 			m_EquippedPetIDs.Add(pet.petID);
 			return;
 		}
-		submenu_PetPreview previewAtIndex2 = GetPreviewAtIndex(0);
-		m_EquippedPetIDs.Remove(previewAtIndex2.pet.petID);
-		ClearCachedPet(previewAtIndex2.pet);
-		DeactivatePreview(previewAtIndex2);
+		submenu_PetPreview replacedPreview = GetPreviewAtIndex(0);
+		m_EquippedPetIDs.Remove(replacedPreview.pet.petID);
+		ClearCachedPet(replacedPreview.pet);
+		DeactivatePreview(replacedPreview);
 		ActivatePet(pet);
-		m_SelectedPreview = previewAtIndex2;
+		m_SelectedPreview = replacedPreview;
 		m_SelectedPreview.Setup(pet, OnPetPreviewClicked);
 		m_EquippedPetIDs.Add(pet.petID);
 	}
@@ -252,16 +252,16 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 	{
 		// Both previews must already be keys in the map or the indexer throws. Scale 1 applies
 		// only at position zero.
-		int num = m_PositionIndices[a];
-		int num2 = m_PositionIndices[b];
-		m_PositionIndices[a] = num2;
-		m_PositionIndices[b] = num;
-		Vector2 anchoredPosition = m_AnchoredPositions[num2];
-		Vector2 anchoredPosition2 = m_AnchoredPositions[num];
-		float num3 = (num2 == 0) ? 1f : m_SecondaryPreviewsScale;
-		float num4 = (num == 0) ? 1f : m_SecondaryPreviewsScale;
-		a.TweenTo(anchoredPosition, Vector3.one * num3, m_PreviewTweenDuration);
-		b.TweenTo(anchoredPosition2, Vector3.one * num4, m_PreviewTweenDuration);
+		int indexA = m_PositionIndices[a];
+		int indexB = m_PositionIndices[b];
+		m_PositionIndices[a] = indexB;
+		m_PositionIndices[b] = indexA;
+		Vector2 positionA = m_AnchoredPositions[indexB];
+		Vector2 positionB = m_AnchoredPositions[indexA];
+		float scaleA = (indexB == 0) ? 1f : m_SecondaryPreviewsScale;
+		float scaleB = (indexA == 0) ? 1f : m_SecondaryPreviewsScale;
+		a.TweenTo(positionA, Vector3.one * scaleA, m_PreviewTweenDuration);
+		b.TweenTo(positionB, Vector3.one * scaleB, m_PreviewTweenDuration);
 	}
 
 	private void DeactivatePreview(submenu_PetPreview preview)
@@ -313,19 +313,19 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 
 	private void RebuildAndSnapPreviews()
 	{
-		Pet[] array = new Pet[m_PetPreviews.Length];
+		Pet[] pets = new Pet[m_PetPreviews.Length];
 		for (int i = 0; i < m_PetPreviews.Length; i++)
 		{
 			submenu_PetPreview previewAtIndex = GetPreviewAtIndex(i);
-			array[i] = previewAtIndex.pet;
+			pets[i] = previewAtIndex.pet;
 		}
 		for (int j = 0; j < m_PetPreviews.Length; j++)
 		{
-			submenu_PetPreview submenu_PetPreview = m_PetPreviews[j];
-			float num = (j == 0) ? 1f : m_SecondaryPreviewsScale;
-			submenu_PetPreview.Setup(array[j], OnPetPreviewClicked);
-			submenu_PetPreview.SnapTo(m_AnchoredPositions[j], Vector3.one * num);
-			m_PositionIndices[submenu_PetPreview] = j;
+			submenu_PetPreview preview = m_PetPreviews[j];
+			float scale = (j == 0) ? 1f : m_SecondaryPreviewsScale;
+			preview.Setup(pets[j], OnPetPreviewClicked);
+			preview.SnapTo(m_AnchoredPositions[j], Vector3.one * scale);
+			m_PositionIndices[preview] = j;
 		}
 		m_SelectedPreview = m_PetPreviews[0];
 	}
@@ -371,10 +371,10 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 	{
 		for (int i = 0; i < m_PetPreviews.Length; i++)
 		{
-			submenu_PetPreview submenu_PetPreview = m_PetPreviews[i];
-			if (submenu_PetPreview.pet != null && submenu_PetPreview.pet.petID == id)
+			submenu_PetPreview preview = m_PetPreviews[i];
+			if (preview.pet != null && preview.pet.petID == id)
 			{
-				return submenu_PetPreview;
+				return preview;
 			}
 		}
 		return null;
@@ -398,14 +398,14 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 	private float GetNormalizedAnimationTime()
 	{
 		AnimatorStateInfo currentAnimatorStateInfo = m_OpenPreviewsAnimator.GetCurrentAnimatorStateInfo(0);
-		float num = 0f;
+		float normalizedTime = 0f;
 		if (currentAnimatorStateInfo.IsName("MultiPetOpen"))
 		{
-			num = currentAnimatorStateInfo.normalizedTime;
+			normalizedTime = currentAnimatorStateInfo.normalizedTime;
 		}
 		// Only the open state's time counts; any other state restarts from 0. The clamp keeps time
 		// past the clip end at 1.
-		return Mathf.Clamp01(num);
+		return Mathf.Clamp01(normalizedTime);
 	}
 
 	public void ChangeTopConfig()
