@@ -150,11 +150,11 @@ public class VisualEffectsHandler
             return null;
         }
 
-        VisualEffect ve2 = new VisualEffect(m_BattleCharacter, prefabName, id, prefab, positioning);
+        VisualEffect newEffect = new VisualEffect(m_BattleCharacter, prefabName, id, prefab, positioning);
 
-        m_VisualEffects.Add(ve2);
+        m_VisualEffects.Add(newEffect);
 
-        return ve2;
+        return newEffect;
     }
     
     private VisualEffect GetOrCreateAnimatorVisualEffect(string prefabName, GSEffectType.PrefabPosition positioning,
@@ -183,12 +183,12 @@ public class VisualEffectsHandler
             return null;
         }
 
-        VisualEffect ve2 = new VisualEffect(m_BattleCharacter, prefabName, id, prefab, positioning,
+        VisualEffect newEffect = new VisualEffect(m_BattleCharacter, prefabName, id, prefab, positioning,
             animatorEndTrigger, animatorEndDuration);
 
-        m_VisualEffects.Add(ve2);
+        m_VisualEffects.Add(newEffect);
 
-        return ve2;
+        return newEffect;
     }
     
     private VisualEffect GetVisualEffectByHandle(int handle)
