@@ -1,5 +1,5 @@
 // The class IDs of the heroes that the intro tutorial names (the left-out copies of its steps,
-// IntroTutorialManager.8.cs and IntroTutorialManager.cs, write the same IDs as numbers).
+// IntroTutorialManager.OtherDoTutorialStep.cs and IntroTutorialManager.cs, write the same IDs as numbers).
 public enum EntityInfoID
 {
 	Byrok = 86,
