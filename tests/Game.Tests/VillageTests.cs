@@ -26,7 +26,7 @@ public class VillageTests
         var cannotOpen = new[]
         {
             MenuType.None, MenuType.Menu_None, MenuType.NONE, // no menu: the queue's and callers' "nothing"
-            MenuType.menu_GuildHub, // opened only by menu_EventRaid.2.cs, a copy left out of the build
+            MenuType.menu_GuildHub, // opened only by menu_EventRaid.SingleTeam.cs, a copy left out of the build
             MenuType.Menu_TieredGacha, // nothing opens it (the tiered gacha opens as Menu_EventTieredGacha)
             MenuType.Menu_EventNews, // its menu_News is another version's class, left out of the build
             MenuType.Menu_EventChallenge, // no challenge event in the shipped schedule, so the events bundle holds no such menu
