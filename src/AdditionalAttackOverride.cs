@@ -100,8 +100,7 @@ public partial class AdditionalAttackOverride : ACOverride
 		PlayComboText();
 		Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_friendshipcombo");
 		overrideCompleted = false;
-		ActionSingleAddon[] array = addons;
-		foreach (ActionSingleAddon singleAddon in array)
+		foreach (ActionSingleAddon singleAddon in addons)
 		{
 			StartCoroutine(addBasicAddon(singleAddon.addon, singleAddon.delay, character.transform));
 		}
@@ -120,48 +119,46 @@ public partial class AdditionalAttackOverride : ACOverride
 	/// </summary>
 	private float EstimateHitDelay(ActionController actionController, bool lastHit, Vector3 characterPosition, Vector3 targetPosition)
 	{
-		float num = 0f;
-		float num2 = Vector3.Distance(characterPosition, targetPosition);
+		float hitDelay = 0f;
+		float distance = Vector3.Distance(characterPosition, targetPosition);
 		if (actionController.actionSetup.movementType == ActionController.IntroType.ActionIn)
 		{
-			num += actionController.actionSetup.actionIn.startTime;
-			num += actionController.actionSetup.actionIn.movementTime;
-			num += actionController.actionSetup.actionIn.endTime;
+			hitDelay += actionController.actionSetup.actionIn.startTime;
+			hitDelay += actionController.actionSetup.actionIn.movementTime;
+			hitDelay += actionController.actionSetup.actionIn.endTime;
 		}
 		else if (actionController.actionSetup.movementType == ActionController.IntroType.Walk)
 		{
-			num += num2 / actionController.actionSetup.walkSpeed;
+			hitDelay += distance / actionController.actionSetup.walkSpeed;
 		}
-		num += actionController.delays.preActionDelay;
-		num += actionController.delays.randomGroupHitDelay;
+		hitDelay += actionController.delays.preActionDelay;
+		hitDelay += actionController.delays.randomGroupHitDelay;
 		if (actionController.projectileSettings.Length > 0)
 		{
-			float num3 = lastHit ? 0f : float.MaxValue;
-			ActionController.ActionProjectileData[] array = actionController.projectileSettings;
-			foreach (ActionController.ActionProjectileData v in array)
+			float projectileDelay = lastHit ? 0f : float.MaxValue;
+			foreach (ActionController.ActionProjectileData projectile in actionController.projectileSettings)
 			{
-				float num4 = v.projectileDelay + num2 / v.projectileSpeed;
-				if ((lastHit && num4 > num3) || (!lastHit && num4 < num3))
+				float arrivalDelay = projectile.projectileDelay + distance / projectile.projectileSpeed;
+				if ((lastHit && arrivalDelay > projectileDelay) || (!lastHit && arrivalDelay < projectileDelay))
 				{
-					num3 = num4;
+					projectileDelay = arrivalDelay;
 				}
 			}
-			num += num3;
+			hitDelay += projectileDelay;
 		}
 		else if (actionController.addons.getHitAddons.Length > 0)
 		{
-			float num5 = lastHit ? 0f : float.MaxValue;
-			ActionController.ActionSingleAddon[] getHitAddons = actionController.addons.getHitAddons;
-			foreach (ActionController.ActionSingleAddon v2 in getHitAddons)
+			float addonDelay = lastHit ? 0f : float.MaxValue;
+			foreach (ActionController.ActionSingleAddon hitAddon in actionController.addons.getHitAddons)
 			{
-				if ((lastHit && v2.delay > num5) || (!lastHit && v2.delay < num5))
+				if ((lastHit && hitAddon.delay > addonDelay) || (!lastHit && hitAddon.delay < addonDelay))
 				{
-					num5 = v2.delay;
+					addonDelay = hitAddon.delay;
 				}
 			}
-			num += num5;
+			hitDelay += addonDelay;
 		}
-		return num;
+		return hitDelay;
 	}
 	private static readonly float ADDITIONAL_HIT_DELAY =
 		Util.FramesToSeconds(5);
