@@ -15,7 +15,7 @@ public partial class BattleTesterSceneManager : MonoBehaviour {
 		// exists.
 		LoadingManager preExistingLoadingManager = GameObject.FindObjectOfType<LoadingManager>();
 		if(preExistingLoadingManager == null) {
-			GameObject loadingManager = GameObject.Instantiate(loadingManagerPrefab) as GameObject;
+			GameObject loadingManager = GameObject.Instantiate(loadingManagerPrefab);
 			DontDestroyOnLoad(loadingManager);
 		}
 		LoadingManager.Instance.ShowBigLoad();
