@@ -9,8 +9,8 @@ public class ChallengeEvent : GSChallengeEvent, ISchedulable
 	public static ChallengeEvent FromStatic(string id, GSSchedule schedule)
 	{
 		GSChallengeEvent staticEvent = GSStaticData<GSChallengeEvent>.ByID(id);
-		string value = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
-		ChallengeEvent challengeEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<ChallengeEvent>(value);
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
+		ChallengeEvent challengeEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<ChallengeEvent>(json);
 		challengeEvent.schedule = schedule;
 		return challengeEvent;
 	}
@@ -25,7 +25,7 @@ public class ChallengeEvent : GSChallengeEvent, ISchedulable
 		get
 		{
 			int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
-			return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+			return (DBTimeHelper.GetCurrentDBTimestamp() - seen) < DateUtil.SECONDS_DAY;
 		}
 	}
 
