@@ -57,7 +57,7 @@ public class GSCharacterRankUp : GSStaticData<GSCharacterRankUp>
             return null;
         }
 
-        return GetRankUpCosts(character.id, (int)character.rarity, character.rank);
+        return GetRankUpCosts(character.id, character.rarity, character.rank);
     }
 
     static void Init()
