@@ -108,14 +108,14 @@ public class GSItem : GSStaticData<GSItem>
 			{
 				foreach (GSItem item in data.Values)
 				{
-					List<GSItem> list = null;
-					if (!s_ByCategoryId.TryGetValue(item.category, out list))
+					List<GSItem> categoryItems = null;
+					if (!s_ByCategoryId.TryGetValue(item.category, out categoryItems))
 					{
-						list = new List<GSItem>();
-						s_ByCategoryId[item.category] = list;
+						categoryItems = new List<GSItem>();
+						s_ByCategoryId[item.category] = categoryItems;
 					}
 
-					list.Add(item);
+					categoryItems.Add(item);
 				}
 			}
 		}
