@@ -42,7 +42,7 @@ public class GSNotifications : GSStaticData<GSNotifications>
 		get
 		{
 			NotificationType result;
-			return Enum.TryParse(type, true, out result) ? result : (NotificationType?)null;
+			return Enum.TryParse(type, true, out result) ? result : null;
 		}
 	}
 
