@@ -80,18 +80,18 @@ public class GSRichIOSNotification : GSStaticData<GSRichIOSNotification>
 		// Entries with equal indexes keep their arrival order.
 		if (!GSRichIOSNotification.staticNotificationsByType[richIOSNotificationType].Contains(this))
 		{
-			int num = -1;
+			int insertIndex = -1;
 			for (int j = 0; j < GSRichIOSNotification.staticNotificationsByType[richIOSNotificationType].Count; j++)
 			{
 				if (this.index < GSRichIOSNotification.staticNotificationsByType[richIOSNotificationType][j].index)
 				{
-					num = j;
+					insertIndex = j;
 					break;
 				}
 			}
-			if (num >= 0)
+			if (insertIndex >= 0)
 			{
-				GSRichIOSNotification.staticNotificationsByType[richIOSNotificationType].Insert(num, this);
+				GSRichIOSNotification.staticNotificationsByType[richIOSNotificationType].Insert(insertIndex, this);
 			}
 			else
 			{
