@@ -31,7 +31,7 @@ public class GSSkillUpgrade : GSStaticData<GSSkillUpgrade>
 			Init();
 		}
 
-		var signature = new Signature(character.id, character.affinity, (int)character.rarity, character.awakenedLevel+1);
+		var signature = new Signature(character.id, character.affinity, character.rarity, character.awakenedLevel+1);
 		if(s_IdsBySignature.ContainsKey(signature))
 		{
 			return ByID(s_IdsBySignature[signature]);
@@ -39,7 +39,7 @@ public class GSSkillUpgrade : GSStaticData<GSSkillUpgrade>
 
 		// A null character id matches rows whose overrideCharacterID was left empty, because
 		// Signature folds empty ids to null.
-		signature = new Signature(null, character.affinity, (int)character.rarity, character.awakenedLevel+1);
+		signature = new Signature(null, character.affinity, character.rarity, character.awakenedLevel+1);
 		if(s_IdsBySignature.ContainsKey(signature))
 		{
 			return ByID(s_IdsBySignature[signature]);
