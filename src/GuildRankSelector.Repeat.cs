@@ -32,17 +32,17 @@ public partial class GuildRankSelector : MonoBehaviour
 		{
 			return;
 		}
-		GuildRank memberRank = guildMemberByID.MemberRank;
-		GuildRank memberRank2 = member.MemberRank;
-		GuildRank[] array = Enum.GetValues(typeof(GuildRank)) as GuildRank[];
+		GuildRank ownRank = guildMemberByID.MemberRank;
+		GuildRank targetRank = member.MemberRank;
+		GuildRank[] ranks = Enum.GetValues(typeof(GuildRank)) as GuildRank[];
 		for (int i = 0; i < rankText.Length; i++)
 		{
-			int num = array.Length - (i + 1);
-			string rankStringForRank = menu_Guild.GetRankStringForRank(array[num]);
+			int rankIndex = ranks.Length - (i + 1);
+			string rankStringForRank = menu_Guild.GetRankStringForRank(ranks[rankIndex]);
 			rankText[i].text = string.Format(ScriptLocalization.TXT_Info_RankLocalized, i + 1, rankStringForRank);
 			rankText[i].color = Color.white;
 			rankText[i].GetComponent<Button>().interactable = true;
-			if (array[num] == memberRank2)
+			if (ranks[rankIndex] == targetRank)
 			{
 				rankText[i].color = new Color(1f, 0.922f, 0.439f, 1f);
 			}
@@ -50,19 +50,19 @@ public partial class GuildRankSelector : MonoBehaviour
 			{
 				// A promotion cannot reach the viewer's own rank or higher, and cannot go below
 				// the target's current rank.
-				if (array[num] >= memberRank)
+				if (ranks[rankIndex] >= ownRank)
 				{
 					rankText[i].color = Color.grey;
 					rankText[i].GetComponent<Button>().interactable = false;
 				}
-				if (array[num] < memberRank2)
+				if (ranks[rankIndex] < targetRank)
 				{
 					rankText[i].color = Color.grey;
 					rankText[i].GetComponent<Button>().interactable = false;
 				}
 			}
 			// A demotion can only pick the current rank or a lower one.
-			if (!promote && array[num] > memberRank2)
+			if (!promote && ranks[rankIndex] > targetRank)
 			{
 				rankText[i].color = Color.grey;
 				rankText[i].GetComponent<Button>().interactable = false;
@@ -74,11 +74,10 @@ public partial class GuildRankSelector : MonoBehaviour
 
 	public void OnSelectRank(int rank)
 	{
-		GuildRank[] array = Enum.GetValues(typeof(GuildRank)) as GuildRank[];
-		// The row number is 1-based and counts from the top: row 1 maps to array[Length - 1], the
+		GuildRank[] ranks = Enum.GetValues(typeof(GuildRank)) as GuildRank[];
+		// The row number is 1-based and counts from the top: row 1 maps to ranks[Length - 1], the
 		// highest rank. A rank of 0 or more than the enum count is out of range.
-		GuildRank guildRank = array[array.Length - rank];
-		selectedRank = guildRank;
+		selectedRank = ranks[ranks.Length - rank];
 		changeRankCallback();
 	}
 }
