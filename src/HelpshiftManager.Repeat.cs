@@ -161,37 +161,36 @@ public partial class HelpshiftManager : Singleton<HelpshiftManager>
 
 		private Dictionary<string, object> GetUserMetaData()
 		{
-			int num;
-			// If the key is absent, TryGetValue leaves num at 0, so the spend is reported as 0.
-			BlitzHelper.currentUser.keys.TryGetValue(USD_SPENT_KEY, out num);
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary.Add("User Level", BlitzHelper.currentUser.GetLevel());
-			dictionary.Add("GPU", SystemInfo.graphicsDeviceName);
-			dictionary.Add("Total Spent USD", num);
-			dictionary.Add("Guild ID", BlitzHelper.currentUser.guildId);
-			dictionary.Add("Guild Rank", BlitzHelper.currentUser.GetGuildRank());
-			dictionary.Add("Trophies", BlitzHelper.currentUser.pvpTrophies);
-			dictionary.Add("Draft Dungeon Floor", DraftDungeonManager.Instance.GetFloorIndex());
-			Dictionary<string, object> dictionary2 = dictionary;
+			int usdSpent;
+			// If the key is absent, TryGetValue leaves usdSpent at 0, so the spend is reported as 0.
+			BlitzHelper.currentUser.keys.TryGetValue(USD_SPENT_KEY, out usdSpent);
+			Dictionary<string, object> metaData = new Dictionary<string, object>();
+			metaData.Add("User Level", BlitzHelper.currentUser.GetLevel());
+			metaData.Add("GPU", SystemInfo.graphicsDeviceName);
+			metaData.Add("Total Spent USD", usdSpent);
+			metaData.Add("Guild ID", BlitzHelper.currentUser.guildId);
+			metaData.Add("Guild Rank", BlitzHelper.currentUser.GetGuildRank());
+			metaData.Add("Trophies", BlitzHelper.currentUser.pvpTrophies);
+			metaData.Add("Draft Dungeon Floor", DraftDungeonManager.Instance.GetFloorIndex());
 			// Platform identifiers are sent only when this server property equals 1. Empty values
 			// are sent as NA.
 			if (GSProperties.ByIdAsInt("include platform ids in helpshift metadata") == 1)
 			{
-				string text = SocialManager.Instance.GetPlatformString();
-				if (string.IsNullOrEmpty(text))
+				string platformName = SocialManager.Instance.GetPlatformString();
+				if (string.IsNullOrEmpty(platformName))
 				{
-					text = NA;
+					platformName = NA;
 				}
-				string text2 = SocialManager.Instance.PlatformID();
-				if (string.IsNullOrEmpty(text2))
+				string platformId = SocialManager.Instance.PlatformID();
+				if (string.IsNullOrEmpty(platformId))
 				{
-					text2 = NA;
+					platformId = NA;
 				}
-				dictionary2.Add("WeChat ID", m_WeChatID);
-				dictionary2.Add("Social Platform", text);
-				dictionary2.Add("Social Platform ID", text2);
+				metaData.Add("WeChat ID", m_WeChatID);
+				metaData.Add("Social Platform", platformName);
+				metaData.Add("Social Platform ID", platformId);
 			}
-			return dictionary2;
+			return metaData;
 		}
 	}
 }
