@@ -54,8 +54,8 @@ public partial class LoadingScreenSet : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                Transform transform = (Transform)enumerator.Current;
-                UnityEngine.Object.Destroy(transform.gameObject);
+                Transform child = (Transform)enumerator.Current;
+                UnityEngine.Object.Destroy(child.gameObject);
             }
         }
         finally
@@ -69,7 +69,7 @@ public partial class LoadingScreenSet : MonoBehaviour
         // Runs after the old children are queued for destruction, to free whatever the previous
         // screen left loaded before the next prefab is instantiated.
         UnityEngine.Resources.UnloadUnusedAssets();
-        RectTransform rectTransform2 = UnityEngine.Object.Instantiate<RectTransform>(rectTransform, base.transform, false);
+        RectTransform screenInstance = UnityEngine.Object.Instantiate<RectTransform>(rectTransform, base.transform, false);
         // A duration of zero or less makes this screen stay until something else replaces it.
         if (loadingScreen.m_Duration > 0f)
         {
@@ -92,15 +92,15 @@ public partial class LoadingScreenSet : MonoBehaviour
         // allowed; with one screen the loop never runs.
         for (int i = 1; i < this.m_ScreenSet.Length; i++)
         {
-            int num = (this.m_Index + i) % this.m_ScreenSet.Length;
-            LoadingScreenSet.LoadingScreen loadingScreen = this.m_ScreenSet[num];
+            int screenIndex = (this.m_Index + i) % this.m_ScreenSet.Length;
+            LoadingScreenSet.LoadingScreen loadingScreen = this.m_ScreenSet[screenIndex];
             if (!loadingScreen.m_Seen || loadingScreen.m_AllowRepeat)
             {
                 // While the recovery popup is open no screen is switched, and since m_SwitchTime
                 // is left unchanged the check repeats every frame until it closes.
                 if (!SocialAccountRecovery.AccountRecoveryPopupOpen)
                 {
-                    this.m_Index = num;
+                    this.m_Index = screenIndex;
                     this.UpdateScreen();
                     return;
                 }
