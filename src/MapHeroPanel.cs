@@ -271,7 +271,7 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 			if(m_MaxLevel != null)
 			{
 				m_MaxLevel.gameObject.SetActive(character != null && character.level >= character.maxLevel);
-				m_MaxLevel.SetSprite((int)character.rarity <= GSRarity.Legendary ? "regular_gradient" : "legendary_gradient");
+				m_MaxLevel.SetSprite(character.rarity <= GSRarity.Legendary ? "regular_gradient" : "legendary_gradient");
 			}
 		}
 

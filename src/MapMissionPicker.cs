@@ -49,8 +49,8 @@ public partial class MapMissionPicker : MonoBehaviour
             menu_Map.MapLocation.Mission mission = location.m_Difficulties[difficulty].m_Missions[i];
 
             int battleId = mission.m_BattleID;
-            List<GSBattleEnemy> list = GSBattleEnemy.ByBattleID(battleId);
-            if (list != null && list.Any<GSBattleEnemy>((GSBattleEnemy x) => x.isBoss == 1))
+            List<GSBattleEnemy> battleEnemies = GSBattleEnemy.ByBattleID(battleId);
+            if (battleEnemies != null && battleEnemies.Any<GSBattleEnemy>((GSBattleEnemy x) => x.isBoss == 1))
             {
                 m_MissionPanels[i] = Instantiate<MapMissionPanelBoss>(m_MissionPanelBossPrefab);
                 m_ContentHeight += m_MissionPanelBossHeight;
@@ -264,7 +264,7 @@ public partial class MapMissionPicker : MonoBehaviour
         if (m_SelectedMission != null && m_SelectedMission.m_DailyPieceResetTime > 0.0f)
         {
             m_RewardsResetPanel.SetActive(true);
-            m_RewardsResetText.text = TimeStringConverter.SecToString((int)m_SelectedMission.m_DailyPieceResetTime, TimeStringConverter.timeFormat.dayHourMinSec_Letters); 
+            m_RewardsResetText.text = TimeStringConverter.SecToString(m_SelectedMission.m_DailyPieceResetTime, TimeStringConverter.timeFormat.dayHourMinSec_Letters); 
         }
         else
         {
