@@ -132,9 +132,9 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 		// Objects that depend on placement are enabled and their buttons made interactable only
 		// once every placement key is held.
 		placementCompleted = placementProgress >= DB.PvpDB.s_PlacementMatchkeys.Length;
-		foreach (GameObject obj in disabledPrePlacementObjects)
+		foreach (GameObject prePlacementObject in disabledPrePlacementObjects)
 		{
-			obj.SetActive(placementCompleted);
+			prePlacementObject.SetActive(placementCompleted);
 		}
 		foreach (Button button in notInteractablePrePlacementObjects)
 		{
@@ -328,7 +328,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 
 				foreach (GSItem item in itemsToDisplay)
 				{
-					GameObject itemGO = (GameObject)Instantiate(m_PvpRewardListItemPrefab);
+					GameObject itemGO = Instantiate(m_PvpRewardListItemPrefab);
 					listItem_PvpMainHorizontalReward itemReward = itemGO.GetComponent<listItem_PvpMainHorizontalReward>();
 					itemReward.m_Background.SetActive(true);
 					itemReward.SetupWithItem(item, 1);
@@ -676,7 +676,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	}
 	public static float GetSecondsTillChestReset()
 	{
-		return (float)DBTimeHelper.SecondsUntilTimestamp(BlitzHelper.currentUser.pvpChestResetTS);
+		return DBTimeHelper.SecondsUntilTimestamp(BlitzHelper.currentUser.pvpChestResetTS);
 	}
 
 	/// <summary>
