@@ -20,16 +20,16 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 	/// </summary>
 	public static bool CheckNotificationTimeRestrictions(int periodSeconds, out DateTime scheduledDateTime)
 	{
-		scheduledDateTime = DateTime.Now.AddSeconds((double)periodSeconds);
-		int num = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_MIN_PERIOD_PROPERTY);
-		if (periodSeconds <= num)
+		scheduledDateTime = DateTime.Now.AddSeconds(periodSeconds);
+		int minPeriod = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_MIN_PERIOD_PROPERTY);
+		if (periodSeconds <= minPeriod)
 		{
 			return true;
 		}
 		int hours = scheduledDateTime.TimeOfDay.Hours;
-		int num2 = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_START_HOUR_PROPERTY);
-		int num3 = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_END_HOUR_PROPERTY);
-		return hours >= num2 && hours < num3;
+		int startHour = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_START_HOUR_PROPERTY);
+		int endHour = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_END_HOUR_PROPERTY);
+		return hours >= startHour && hours < endHour;
 	}
 	public static void DevNotificationTest(ref int periodSeconds)
 	{
@@ -37,7 +37,7 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 		// of 60 and 86400 passed in, the result is 60+60=120.
 		periodSeconds = GSProperties.ByIdAsInt(PushNotificationManager.NOTIFICATION_RESTRICTION_MIN_PERIOD_PROPERTY) + periodSeconds / 60 / 24;
 		DateTime d = DateTime.Now;
-		d = d.AddSeconds((double)periodSeconds);
+		d = d.AddSeconds(periodSeconds);
 		Debug.Log("PushNotificationManager.DevNotificationTest: Test mode active, notification schedule time overriden to " + d.ToLongTimeString() + " on " + d.ToLongDateString() + ".");
 	}
 
@@ -46,11 +46,11 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 	/// </summary>
 	public void GameStarted()
 	{
-		foreach (GSRichIOSNotification current in GSStaticData<GSRichIOSNotification>.data.Values)
+		foreach (GSRichIOSNotification notification in GSStaticData<GSRichIOSNotification>.data.Values)
 		{
-			if (current.cancelOnLogin)
+			if (notification.cancelOnLogin)
 			{
-				this.CancelNotification(current.id);
+				this.CancelNotification(notification.id);
 			}
 		}
 	}
@@ -113,17 +113,17 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 	/// </summary>
 	private bool IsNotificationScheduled(string notificationTypeID)
 	{
-		int @int = PlayerPrefs.GetInt(PushNotificationManager.NOTIFICATION_SCHEDULE_TIME_PREFKEY_PREFIX + notificationTypeID, -1);
-		return @int > (int)DBTimeHelper.GetCurrentDBTimestamp();
+		int scheduledTime = PlayerPrefs.GetInt(PushNotificationManager.NOTIFICATION_SCHEDULE_TIME_PREFKEY_PREFIX + notificationTypeID, -1);
+		return scheduledTime > (int)DBTimeHelper.GetCurrentDBTimestamp();
 	}
 	private void ScheduleNotificationIOS(RichIOSNotificationType notificationType, GSRichIOSNotification staticNotification, int periodSeconds)
 	{
 		// Clears any pending delayed cancel before sending the request.
 		PlayerPrefs.SetInt(PushNotificationManager.NOTIFICATION_DELAYED_CANCEL_PREFKEY_PREFIX + staticNotification.id, 0);
 		this.m_NotificationsPendingScheduling.Add(staticNotification.id);
-		ServerManager.Instance.SendMSG_scheduleRichIOSNotification(notificationType.ToString(), periodSeconds, staticNotification.localizedDisplayText, staticNotification.image, delegate(ServerObjects.ServerObj_Response obj)
+		ServerManager.Instance.SendMSG_scheduleRichIOSNotification(notificationType.ToString(), periodSeconds, staticNotification.localizedDisplayText, staticNotification.image, delegate(ServerObjects.ServerObj_Response response)
 		{
-			this.NotificationScheduledIOS(staticNotification.id, obj);
+			this.NotificationScheduledIOS(staticNotification.id, response);
 		});
 	}
     private void ScheduleNotifiationAndroid(RichIOSNotificationType notificationType, GSRichIOSNotification staticNotification, int periodSeconds)
@@ -149,7 +149,7 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 		}
 		if (responseObject != null)
 		{
-			DateTime d = PushNotificationManager.SERVER_TIME_ZERO.AddSeconds((double)responseObject.pushTime);
+			DateTime d = PushNotificationManager.SERVER_TIME_ZERO.AddSeconds(responseObject.pushTime);
 			Debug.Log(string.Concat(new object[]
 			{
 				"PushNotificationManager.NotificationScheduled: Notification of type \"",
@@ -179,7 +179,7 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 
         // The target time is counted again from now, so it can differ a little from the time that
         // was scheduled.
-        DateTime targetDateTime = DateTime.Now.AddSeconds((double)periodSeconds);
+        DateTime targetDateTime = DateTime.Now.AddSeconds(periodSeconds);
         Debug.Log(string.Concat(new object[]
             {
                 "PushNotificationManager.NotificationScheduled: Notification of type \"",
@@ -219,8 +219,8 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
     /// </summary>
     private void CancelNotificationIOS(string notificationTypeID)
 	{
-		string @string = PlayerPrefs.GetString(PushNotificationManager.NOTIFICATION_SCHEDULE_ID_PREFKEY_PREFIX + notificationTypeID, Core.Str.EMPTY);
-		if (Core.Str.IsEmpty(@string))
+		string messageId = PlayerPrefs.GetString(PushNotificationManager.NOTIFICATION_SCHEDULE_ID_PREFKEY_PREFIX + notificationTypeID, Core.Str.EMPTY);
+		if (Core.Str.IsEmpty(messageId))
 		{
 			return;
 		}
@@ -229,10 +229,10 @@ public class PushNotificationManager : Singleton<PushNotificationManager>
 			"PushNotificationManager.CancelNotification: Canceling notification ",
 			notificationTypeID,
 			" with id \"",
-			@string,
+			messageId,
 			"\"."
 		}));
-		ServerManager.Instance.SendMSG_cancelRichIOSNotification(@string, null);
+		ServerManager.Instance.SendMSG_cancelRichIOSNotification(messageId, null);
 		PlayerPrefs.SetString(PushNotificationManager.NOTIFICATION_SCHEDULE_ID_PREFKEY_PREFIX + notificationTypeID, Core.Str.EMPTY);
 		PlayerPrefs.SetInt(PushNotificationManager.NOTIFICATION_SCHEDULE_TIME_PREFKEY_PREFIX + notificationTypeID, -1);
 	}
