@@ -10,30 +10,30 @@ public partial class QuickLootStaminaBox : MonoBehaviour
 			staminaAvailable = Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStamina();
 			staminaCapacity = Singleton<QuickLootStaminaManager>.Instance.GetQuickLootStaminaMax();
 		}
-		float num = Mathf.Floor(staminaAvailable);
-		float num2 = Mathf.Floor(staminaCapacity);
+		float flooredAvailable = Mathf.Floor(staminaAvailable);
+		float flooredCapacity = Mathf.Floor(staminaCapacity);
 		// The label is rebuilt only when the floored numbers change, avoiding a new string every
 		// frame.
-		if (previousAvailable != num || previousCapacity != num2)
+		if (previousAvailable != flooredAvailable || previousCapacity != flooredCapacity)
 		{
-			previousAvailable = num;
-			previousCapacity = num2;
-			txtStam.text = num + "/" + num2;
+			previousAvailable = flooredAvailable;
+			previousCapacity = flooredCapacity;
+			txtStam.text = flooredAvailable + "/" + flooredCapacity;
 		}
 		// The refill timer shows only while below capacity.
-		txtStamTimer.gameObject.SetActive(num < num2);
+		txtStamTimer.gameObject.SetActive(flooredAvailable < flooredCapacity);
 		if (!txtStamTimer.gameObject.activeSelf)
 		{
 			return;
 		}
-		int num3 = Mathf.CeilToInt(Singleton<QuickLootStaminaManager>.Instance.GetSecondsUntilQuickLootStamIncrease());
-		if (previousSeconds != num3)
+		int secondsLeft = Mathf.CeilToInt(Singleton<QuickLootStaminaManager>.Instance.GetSecondsUntilQuickLootStamIncrease());
+		if (previousSeconds != secondsLeft)
 		{
-			previousSeconds = num3;
+			previousSeconds = secondsLeft;
 			// Hours are dropped: 3725 seconds gives 2 minutes and 5 seconds, shown as "2:05".
-			int num4 = num3 % 3600 / 60;
-			int num5 = num3 % 60;
-			txtStamTimer.text = string.Format("{0:0}:{1:00}", num4, num5);
+			int minutes = secondsLeft % 3600 / 60;
+			int seconds = secondsLeft % 60;
+			txtStamTimer.text = string.Format("{0:0}:{1:00}", minutes, seconds);
 		}
 	}
 }

@@ -46,8 +46,8 @@ public partial class QuickLootStaminaManager : Singleton<QuickLootStaminaManager
 
         // For example, 3 stamina, 120 seconds elapsed and 0.05 per second gives 9, then capped at
         // the max.
-        float currentQuickLootStamina = this.quickLootStamina + ((float)timeStampDiff * GSProperties.ByIdAsFloat("quick loot stamina regeneration per second"));
-        return Mathf.Min(currentQuickLootStamina, (float)GetQuickLootStaminaMax());
+        float currentQuickLootStamina = this.quickLootStamina + (timeStampDiff * GSProperties.ByIdAsFloat("quick loot stamina regeneration per second"));
+        return Mathf.Min(currentQuickLootStamina, GetQuickLootStaminaMax());
     }
 
     public int GetQuickLootStaminaMax()
@@ -63,7 +63,7 @@ public partial class QuickLootStaminaManager : Singleton<QuickLootStaminaManager
     public float GetSecondsUntilFullQuickLootStam()
     {
         // Negative when stamina is above the max, which gives a negative number of seconds.
-        float quickLootStaminaToGive = (float)GetQuickLootStaminaMax() - GetQuickLootStamina();
+        float quickLootStaminaToGive = GetQuickLootStaminaMax() - GetQuickLootStamina();
 
         return quickLootStaminaToGive / GSProperties.ByIdAsFloat("quick loot stamina regeneration per second");
     }
