@@ -27,7 +27,7 @@ public static class ResetTimerManager
 	// Seconds until the reset of this type next comes round.
 	public static float TimeTillNextReset(ResetType resetType)
 	{
-		return (float)(DBTimeHelper.NextUTCAlignedPeriodByProperty(PeriodProperty(resetType)) - DBTimeHelper.GetCurrentDBTimestamp());
+		return DBTimeHelper.NextUTCAlignedPeriodByProperty(PeriodProperty(resetType)) - DBTimeHelper.GetCurrentDBTimestamp();
 	}
 
 	// Once a reset has come round since the key was last given, the server is asked for the free
