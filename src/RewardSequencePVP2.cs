@@ -370,7 +370,7 @@ public partial class RewardSequencePVP2 : MonoBehaviour
             ProgressionEvent progressionEvent = GSSchedule.GetSchedulableByItem<ProgressionEvent>(progression.Key);
             if (progressionEvent != null && progressionEvent.progressionType == GSProgressionEvent.ProgressionType.pvp_kills)
             {
-                GameObject trackerObject = GameObject.Instantiate(m_ProgressionEventTrackerPrefab) as GameObject;
+                GameObject trackerObject = GameObject.Instantiate(m_ProgressionEventTrackerPrefab);
                 trackerObject.transform.SetParent(m_ProgressionEventTrackerParent, false);
                 trackerObject.transform.localPosition = Vector3.zero;
 
