@@ -36,8 +36,8 @@ public class SharedRewardEvent : GSSharedRewardEvent, ISchedulable
 	{
 		get
 		{
-			int @int = BlitzPlayerPrefs.GetInt("SharedRewardEventSeen" + id, 0);
-			return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)@int) < 86400L;
+			int seen = BlitzPlayerPrefs.GetInt("SharedRewardEventSeen" + id, 0);
+			return (DBTimeHelper.GetCurrentDBTimestamp() - seen) < DateUtil.SECONDS_DAY;
 		}
 	}
 
@@ -89,12 +89,12 @@ public class SharedRewardEvent : GSSharedRewardEvent, ISchedulable
 	/// </summary>
 	public int NotificationCount()
 	{
-		int num = BlitzHelper.currentUser.gMailAmounts.ContainsKey(id) ? BlitzHelper.currentUser.gMailAmounts[id] : 0;
-		if (num > 0)
+		int pendingCount = BlitzHelper.currentUser.gMailAmounts.ContainsKey(id) ? BlitzHelper.currentUser.gMailAmounts[id] : 0;
+		if (pendingCount > 0)
 		{
-			AlertManager.Notify(AlertManager.Alert.DEFAULT_ASSOCIATED_ID, num, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.SharedRewardEvent);
+			AlertManager.Notify(AlertManager.Alert.DEFAULT_ASSOCIATED_ID, pendingCount, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.SharedRewardEvent);
 		}
-		return num;
+		return pendingCount;
 	}
 
 	string ISchedulable.Title
