@@ -33,7 +33,7 @@ public class SpawnPrefab : MonoBehaviour {
         }
 
         // The copy is parented here, so offset and scale are local to this object.
-        var go = (GameObject)Instantiate(prefab);
+        var go = Instantiate(prefab);
         go.transform.SetParent(transform);
         go.transform.localPosition = offset;
         go.transform.localScale = scale;
