@@ -43,7 +43,7 @@ public class TalentTree
 			return 0;
 		}
 
-		return System.Math.Min(m_Rows[row].Count, GSTalentUnlock.GetUnlockedColumnCount((int)character.rarity, character.level));
+		return System.Math.Min(m_Rows[row].Count, GSTalentUnlock.GetUnlockedColumnCount(character.rarity, character.level));
 	}
 
 	public int GetRequiredUnlockLevel(int row, int column)

@@ -34,7 +34,7 @@ public class TowerManager : Singleton<TowerManager>
 	/// Strikes are derived from the cooldown: 250 s left with a 100 s period rounds up to 3. Once
 	/// the cooldown has passed the value is zero or negative, so it reads as no strikes.
 	/// </summary>
-	public int StrikeCount						{ get { return Mathf.CeilToInt((float)TimeUntilZeroStrikes / (float)StrikeDecayPeriod); } } 
+	public int StrikeCount						{ get { return Mathf.CeilToInt((float)TimeUntilZeroStrikes / StrikeDecayPeriod); } } 
 
 	private int m_InProgressFloorIndex = -1;
 	public int InProgressFloorIndex				{ get { return m_InProgressFloorIndex; } }

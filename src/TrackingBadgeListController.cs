@@ -53,7 +53,7 @@ public partial class TrackingBadgeListController : MonoBehaviour
 
 		int currentBadges = 0;
 		int maxBadges = 3;
-		float currentAspectRatio = (float)Screen.width / (float)Screen.height;
+		float currentAspectRatio = (float)Screen.width / Screen.height;
 		// Narrower screens, for example 4:3 at about 1.33, fit four badges instead of three.
 		if (currentAspectRatio < 1.4f)
 		{
