@@ -17,12 +17,12 @@ public partial class UITutorialStateHandler : MonoBehaviour
 	/// </summary>
 	public static bool IsEnabled(GameObject gameObject)
 	{
-		UITutorialStateHandler component = gameObject.GetComponent<UITutorialStateHandler>();
-		if (component == null)
+		UITutorialStateHandler handler = gameObject.GetComponent<UITutorialStateHandler>();
+		if (handler == null)
 		{
 			return true;
 		}
-		return Singleton<UITutorialStateManager>.Instance.IsEnabled(component.m_UIType);
+		return Singleton<UITutorialStateManager>.Instance.IsEnabled(handler.m_UIType);
 	}
 
 	/// <summary>
@@ -78,13 +78,13 @@ public partial class UITutorialStateHandler : MonoBehaviour
 		}
 		// Seen types stay visible and only their button's interactability changes. Unseen types
 		// are shown or hidden as a whole.
-		bool flag = Singleton<UITutorialStateManager>.Instance.IsSeen(m_UIType);
-		if (flag && m_TutorialTargetButton != null)
+		bool isSeen = Singleton<UITutorialStateManager>.Instance.IsSeen(m_UIType);
+		if (isSeen && m_TutorialTargetButton != null)
 		{
 			base.gameObject.SetActive(value: true);
 			m_TutorialTargetButton.interactable = enabled;
 		}
-		else if (flag && m_TutorialTargetButton2 != null)
+		else if (isSeen && m_TutorialTargetButton2 != null)
 		{
 			base.gameObject.SetActive(value: true);
 			m_TutorialTargetButton2.interactable = enabled;
