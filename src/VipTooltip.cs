@@ -28,7 +28,7 @@ public class VipTooltip : MonoBehaviour
 
    private void Update() {
       if(Input.GetMouseButtonDown(0) && !this.m_ScreenRect.Contains(Input.mousePosition)) {
-         ZoopAnimation.StartZoop(this.gameObject, false, (Action)null);
+         ZoopAnimation.StartZoop(this.gameObject, false, null);
       }
 
    }
@@ -53,7 +53,7 @@ public class VipTooltip : MonoBehaviour
       Canvas.ForceUpdateCanvases();
       this.gameObject.SetActive(false);
       this.SetPosition(targetTransform);
-      ZoopAnimation.StartZoop(this.gameObject, true, (Action)null);
+      ZoopAnimation.StartZoop(this.gameObject, true, null);
    }
 
    private void Initialize() {
@@ -66,7 +66,7 @@ public class VipTooltip : MonoBehaviour
 
    private void CleanUp() {
       for(int i = 0; i < this.m_LayoutGroups.Count; ++i) {
-         this.m_LayoutGroups[i].transform.SetParent((Transform)null);
+         this.m_LayoutGroups[i].transform.SetParent(null);
          UnityEngine.Object.Destroy(this.m_LayoutGroups[i].gameObject);
       }
 
@@ -74,14 +74,14 @@ public class VipTooltip : MonoBehaviour
    }
 
    private RectTransform CreateLayout() {
-      GameObject layout = (GameObject)Instantiate(this.m_LayoutExample, (Transform)this.m_LayoutParent, false);
+      GameObject layout = Instantiate(this.m_LayoutExample, this.m_LayoutParent, false);
       layout.SetActive(true);
       this.m_LayoutGroups.Add(layout);
       return layout.transform as RectTransform;
    }
 
    private void CreateItem(GSVipBenefit benefit, RectTransform parent) {
-      GameObject item = (GameObject)Instantiate(this.m_ItemExample, (Transform)parent, false);
+      GameObject item = Instantiate(this.m_ItemExample, parent, false);
       item.SetActive(true);
       VipTooltipItem tooltipItem = item.GetComponent<VipTooltipItem>();
       tooltipItem.Setup(benefit);
@@ -89,11 +89,11 @@ public class VipTooltip : MonoBehaviour
 
    private void SetPosition(RectTransform targetTransform) {
       RectTransform rectTransform = this.transform as RectTransform;
-      RectTransform screenRect1 = this.transform.parent as RectTransform;
-      rectTransform.SetParent((Transform)targetTransform);
+      RectTransform originalParent = this.transform.parent as RectTransform;
+      rectTransform.SetParent(targetTransform);
       Vector2 offset = (rectTransform.rect.size + targetTransform.rect.size) * new Vector2(-1.0F, 1.0F) * 0.5F;
       rectTransform.anchoredPosition = offset + this.m_PositionOffset;
-      this.m_ScreenRect = Util.ScreenRectForRectTransform(rectTransform, (Canvas)null);
-      rectTransform.SetParent((Transform)screenRect1, true);
+      this.m_ScreenRect = Util.ScreenRectForRectTransform(rectTransform, null);
+      rectTransform.SetParent(originalParent, true);
    }
 }
