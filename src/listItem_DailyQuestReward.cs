@@ -33,7 +33,7 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
   {
     this.m_Tooltip.m_JustCallback = false;
     this.m_OpenInfoMenu = false;
-    this.m_CachedCharacterReference = (GSCharacter) null;
+    this.m_CachedCharacterReference = null;
     this.m_FlattenedItem = flattenedItem;
     // Icon, tooltip and quantity are set generically first; the category branches below then
     // overwrite whatever differs for their type.
@@ -55,17 +55,17 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
     }
     // Category 11 shows the hero token frame in place of the plain icon; every other category
     // hides the token frame and its mask.
-    if (this.m_FlattenedItem.item.category != 11)
+    if (this.m_FlattenedItem.item.category != (int) ItemCategory.UnitPiece)
     {
-      ((Component) this.m_RewardIcon).gameObject.SetActive(true);
-      ((Component) this.m_HeroTokenBG).gameObject.SetActive(false);
-      ((Behaviour) this.m_HeroTokenMask).enabled = false;
-      ((Behaviour) this.m_HeroTokenBG).enabled = false;
+      this.m_RewardIcon.gameObject.SetActive(true);
+      this.m_HeroTokenBG.gameObject.SetActive(false);
+      this.m_HeroTokenMask.enabled = false;
+      this.m_HeroTokenBG.enabled = false;
     }
     else
     {
-      ((Component) this.m_RewardIcon).gameObject.SetActive(false);
-      ((Component) this.m_HeroTokenBG).gameObject.SetActive(true);
+      this.m_RewardIcon.gameObject.SetActive(false);
+      this.m_HeroTokenBG.gameObject.SetActive(true);
     }
   }
 
@@ -75,13 +75,13 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
       this.m_RewardIcon.SetSprite(ItemDB.LoadSpriteImageName(this.m_FlattenedItem.item.ID));
     // Category 11 gets no item tooltip here, because the unit branch turns the tooltip into a
     // callback that opens the hero info menu.
-    if (this.m_FlattenedItem.item.category != 11)
+    if (this.m_FlattenedItem.item.category != (int) ItemCategory.UnitPiece)
       this.m_Tooltip.SetCustomTooltipWithImage(this.m_FlattenedItem.item.localizedDisplayName, this.m_FlattenedItem.item.localizedDisplayDescription, this.m_FlattenedItem.item.img);
     // A fixed amount shows as "x5"; a range shows as "x3-7".
     if (this.m_FlattenedItem.minQuantity == this.m_FlattenedItem.maxQuantity)
-      this.m_RewardCountText.text = string.Format("x{0}", (object) this.m_FlattenedItem.minQuantity);
+      this.m_RewardCountText.text = string.Format("x{0}", this.m_FlattenedItem.minQuantity);
     else
-      this.m_RewardCountText.text = string.Format("x{0}-{1}", (object) this.m_FlattenedItem.minQuantity, (object) this.m_FlattenedItem.maxQuantity);
+      this.m_RewardCountText.text = string.Format("x{0}-{1}", this.m_FlattenedItem.minQuantity, this.m_FlattenedItem.maxQuantity);
   }
 
   private void SetupAsCurrency()
@@ -90,7 +90,7 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
     this.m_Tooltip.SetCustomTooltipWithImage(gsItem.localizedDisplayName, gsItem.localizedDisplayDescription, ItemDB.CurrencySpritePath(gsItem.ID));
     this.m_RewardIcon.SetSprite(ItemDB.CurrencySpritePath(gsItem.ID));
     // The shown amount comes from the currency lookup, not from the flattened min or max quantity.
-    this.m_RewardCountText.text = string.Format("x{0}", (object) ItemDB.CurrencyAmount(gsItem.ID).ToString());
+    this.m_RewardCountText.text = string.Format("x{0}", ItemDB.CurrencyAmount(gsItem.ID).ToString());
   }
 
   private void SetupAsUnit()
@@ -102,9 +102,9 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
       return;
     string image = this.m_CachedCharacterReference.image;
     this.m_HeroTokenImage.SetSprite(image, false);
-    ((Behaviour) this.m_HeroTokenMask).enabled = true;
-    ((Behaviour) this.m_HeroTokenBG).enabled = true;
-    ((Component) this.m_HeroTokenBG).gameObject.SetActive(true);
+    this.m_HeroTokenMask.enabled = true;
+    this.m_HeroTokenBG.enabled = true;
+    this.m_HeroTokenBG.gameObject.SetActive(true);
     this.m_OpenInfoMenu = true;
     this.m_Tooltip.m_JustCallback = true;
   }
@@ -112,21 +112,21 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
   private void SetupAsStamina()
   {
     List<GSItemAttributes> itemAttributes = ItemDB.GetItemAttributes(this.m_FlattenedItem.item.ID);
-    int num = 0;
+    int totalAmount = 0;
     // The count is the sum of val1 over all attributes, so attributes 20 and 30 show "x50", and no
     // attributes show "x0".
     foreach (GSItemAttributes gsItemAttributes in itemAttributes)
-      num += gsItemAttributes.val1;
-    this.m_RewardCountText.text = string.Format("x{0}", (object) num);
+      totalAmount += gsItemAttributes.val1;
+    this.m_RewardCountText.text = string.Format("x{0}", totalAmount);
   }
 
   private void SetupAsXP()
   {
     List<GSItemAttributes> itemAttributes = ItemDB.GetItemAttributes(this.m_FlattenedItem.item.ID);
-    int num = 0;
+    int totalAmount = 0;
     foreach (GSItemAttributes gsItemAttributes in itemAttributes)
-      num += gsItemAttributes.val1;
-    this.m_RewardCountText.text = string.Format("x{0}", (object) num);
+      totalAmount += gsItemAttributes.val1;
+    this.m_RewardCountText.text = string.Format("x{0}", totalAmount);
     this.m_RewardIcon.SetSprite("UI_Eco_KitsuneToken");
   }
 
@@ -135,6 +135,6 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
     // This does nothing unless SetupAsUnit found a character for the token.
     if (!this.m_OpenInfoMenu || this.m_CachedCharacterReference == null)
       return;
-    VillageManager.Instance.OpenMenu<Menu_HeroInfo>(VillageManager.MenuType.Menu_HeroInfo, (System.Action<Menu_HeroInfo>) (menu => menu.SetupFromStatic(this.m_CachedCharacterReference)));
+    VillageManager.Instance.OpenMenu<Menu_HeroInfo>(VillageManager.MenuType.Menu_HeroInfo, menu => menu.SetupFromStatic(this.m_CachedCharacterReference));
   }
 }
