@@ -63,8 +63,8 @@ public class listItem_DevAdUnit : MonoBehaviour
 		int secondsToRefresh = Singleton<AdUnitManager>.Instance.GetSecondsToRefresh(m_AdUnitID);
 		if (secondsToRefresh > 0)
 		{
-			string text = TimeStringConverter.SecToString(secondsToRefresh, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
-			m_RefreshTimestampText.text = $"Refresh: {text}";
+			string refreshTime = TimeStringConverter.SecToString(secondsToRefresh, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+			m_RefreshTimestampText.text = $"Refresh: {refreshTime}";
 		}
 		else
 		{
