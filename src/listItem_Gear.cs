@@ -94,7 +94,7 @@ public class listItem_Gear : MonoBehaviour
             m_GearCurrent = new GSGearUpgrade();
             m_GearCurrent.m_GearLevel = 0;
             m_GearCurrent.m_GearSlot = slot;
-            m_GearCurrent.m_CharacterRarity = (int)character.rarity;
+            m_GearCurrent.m_CharacterRarity = character.rarity;
         }
 
         // Null when there is no next level; then no requirements are looked up, the resources
@@ -105,7 +105,7 @@ public class listItem_Gear : MonoBehaviour
         {
             // Requirements are keyed by the target level, not the current one, plus slot and
             // character rarity.
-            m_GearUpgradeRequirement = GSGearUpgradeRequirement.GetRequirements(m_GearUpgrade.m_GearLevel, slot, (int)character.rarity);
+            m_GearUpgradeRequirement = GSGearUpgradeRequirement.GetRequirements(m_GearUpgrade.m_GearLevel, slot, character.rarity);
         }
 
         string slotName = character.GetGearSlotLocalizedName(slot);
@@ -163,7 +163,7 @@ public class listItem_Gear : MonoBehaviour
                     BlitzHelper.currentUser.items.TryGetValue(item.ID, out currentFragments);
                     // Owned over required, for example 3 of 12 gives 0.25. Owning more than needed
                     // gives a value above 1, which Unity clamps to a full fill.
-                    m_FragmentProgressFill.myImg.fillAmount = (requiredFragments > 0) ? ((float)currentFragments / (float)requiredFragments) : 0.0f;
+                    m_FragmentProgressFill.myImg.fillAmount = (requiredFragments > 0) ? ((float)currentFragments / requiredFragments) : 0.0f;
 
                     // Yellow only when fragments are short and the shortfall, for example 12 - 3 =
                     // 9, could be crafted from other components.
@@ -208,7 +208,7 @@ public class listItem_Gear : MonoBehaviour
 
                     // Grab current amount.
                     BlitzHelper.currentUser.items.TryGetValue(item.ID, out currentEssences);
-                    m_EssenceProgressFill.myImg.fillAmount = (requiredEssences > 0) ? ((float)currentEssences / (float)requiredEssences) : 0.0f;
+                    m_EssenceProgressFill.myImg.fillAmount = (requiredEssences > 0) ? ((float)currentEssences / requiredEssences) : 0.0f;
 
                     if ((currentEssences < requiredEssences) && GearUpgradeManager.CanDeepCraftComponents(item.name_id, requiredEssences - currentEssences))
                     {
@@ -253,7 +253,7 @@ public class listItem_Gear : MonoBehaviour
 
                     // Grab current amount.
                     BlitzHelper.currentUser.items.TryGetValue(item.ID, out currentForgeDust);
-                    m_ForgeDustProgressFill.myImg.fillAmount = (requiredForgeDust > 0) ? ((float)currentForgeDust / (float)requiredForgeDust) : 0.0f;
+                    m_ForgeDustProgressFill.myImg.fillAmount = (requiredForgeDust > 0) ? ((float)currentForgeDust / requiredForgeDust) : 0.0f;
                 }
             }
             else
