@@ -159,7 +159,7 @@ public partial class listItem_HeroInfoStat : MonoBehaviour
 		{
 			String textString = "{0} <color=#{1}> +{2}</color>";
 			String colorHex = ColorUtility.ToHtmlStringRGBA(ColorConstants.skillNameYellow);
-			int innerValue = Mathf.RoundToInt((float)m_BaseValue);
+			int innerValue = Mathf.RoundToInt(m_BaseValue);
 			int totalAdjustmentString = Mathf.RoundToInt(petStat.amount);
 			m_StatText.text = String.Format(textString, innerValue, colorHex, totalAdjustmentString);
 		}

@@ -65,7 +65,7 @@ public partial class listItem_PvpBattleLog : MonoBehaviour
             foreach (var logUnit in log.opponent.units)
             {
                 GSCharacter character = GSCharacter.ByClassID(logUnit.classID);
-                Character playerChar = Character.FromCharacter(character, GSLevelExperience.total(logUnit.lvl, (int) character.rarity), logUnit.rank, -1, null, null, -1f, BattleInitChar.BossType.NotBoss);
+                Character playerChar = Character.FromCharacter(character, GSLevelExperience.total(logUnit.lvl, character.rarity), logUnit.rank, -1, null, null, -1f, BattleInitChar.BossType.NotBoss);
                 Pet pet = new Pet();
                 if (log.opponent.pets != null)
                 {

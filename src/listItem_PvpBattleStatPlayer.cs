@@ -89,7 +89,7 @@ public partial class listItem_PvpBattleStatPlayer : MonoBehaviour
             {
                 // Instantiate the unitpvp
                 GSCharacter character = GSCharacter.ByClassID(logUnit.classID);
-                Character playerChar = Character.FromCharacter(character, GSLevelExperience.total(logUnit.lvl, (int) character.rarity), logUnit.rank, -1, null, null, -1f, BattleInitChar.BossType.NotBoss);
+                Character playerChar = Character.FromCharacter(character, GSLevelExperience.total(logUnit.lvl, character.rarity), logUnit.rank, -1, null, null, -1f, BattleInitChar.BossType.NotBoss);
                 Pet pet = new Pet();
                 DB.PvpDB.savedPet savedPet = null;
                 if (user.pets != null)
