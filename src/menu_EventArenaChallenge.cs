@@ -49,9 +49,9 @@ public class menu_EventArenaChallenge : EventMenu
 		// count are never shown.
 		for (int i = 0; i < m_ButtonImages.Length; i++)
 		{
-			bool tmp = i < m_ButtonItems.Count;
-			m_ButtonImages[i].gameObject.SetActive(tmp);
-			if (tmp)
+			bool hasButtonItem = i < m_ButtonItems.Count;
+			m_ButtonImages[i].gameObject.SetActive(hasButtonItem);
+			if (hasButtonItem)
 			{
 				m_ButtonImages[i].SetSprite(m_ButtonItems[i].buttonSprite, false);
 			}
@@ -84,14 +84,14 @@ public class menu_EventArenaChallenge : EventMenu
 			return;
 		}
 
-		GSStoreItems obj = StoreDB.GetStoreItem(m_ButtonItems[index].storeItemID);
-		if (obj == null)
+		GSStoreItems storeItem = StoreDB.GetStoreItem(m_ButtonItems[index].storeItemID);
+		if (storeItem == null)
 		{
 			Debug.LogError("menu_EventArenaChallenge.ClickStoreButton: id \"" + m_ButtonItems[index].storeItemID + "\" is an invalid store item id.");
 			return;
 		}
 
-		StoreDB.OpenStoreMenu(obj);
+		StoreDB.OpenStoreMenu(storeItem);
 	}
 	
 	/// <summary>
