@@ -284,11 +284,11 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private void CreateTitanPhaseItem(GSRaidEventPhase.TitanPhase phase, bool active)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_TitanPhaseExample, this.m_TitanPhaseContainer, false);
-		RaidEventTitanPhaseWidget component = gameObject.GetComponent<RaidEventTitanPhaseWidget>();
-		component.Setup(this.m_EventData, phase, new Action<GSRaidEventPhase.TitanPhase>(this.OnTitanPhaseButtonClicked), new Action<GSRaidEventPhase.TitanPhase>(this.OnTitanPhaseButtonHeld));
-		component.SetActive(active);
-		this.m_TitanPhaseWidgets.Add(component);
+		GameObject widgetObject = UnityEngine.Object.Instantiate<GameObject>(this.m_TitanPhaseExample, this.m_TitanPhaseContainer, false);
+		RaidEventTitanPhaseWidget widget = widgetObject.GetComponent<RaidEventTitanPhaseWidget>();
+		widget.Setup(this.m_EventData, phase, new Action<GSRaidEventPhase.TitanPhase>(this.OnTitanPhaseButtonClicked), new Action<GSRaidEventPhase.TitanPhase>(this.OnTitanPhaseButtonHeld));
+		widget.SetActive(active);
+		this.m_TitanPhaseWidgets.Add(widget);
 	}
 
 	private void SetupUserHeroes(GSRaidEventPhase.TitanPhase phase)
@@ -306,31 +306,31 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private void UpdateLockdownText(int seconds)
 	{
-		string str = TimeStringConverter.SecToString(seconds, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+		string lockdownTime = TimeStringConverter.SecToString(seconds, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 		this.m_PhaseLocksInText.text = LocUtil.Localize("TXT_UI_RaidEvent_TeamSelect_LocksIn", new object[]
 		{
-			str
+			lockdownTime
 		});
 	}
 
 	private void CreateUserHero(RaidEventUnitData unit, GSRaidEventPhase.TitanPhase phase)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_SelectedHeroPrefab, this.m_SelectedHeroesParent, false);
-		listItem_SelectedRaidEventHero component = gameObject.GetComponent<listItem_SelectedRaidEventHero>();
+		GameObject slotObject = UnityEngine.Object.Instantiate<GameObject>(this.m_SelectedHeroPrefab, this.m_SelectedHeroesParent, false);
+		listItem_SelectedRaidEventHero slot = slotObject.GetComponent<listItem_SelectedRaidEventHero>();
 		if (unit != null)
 		{
 			// This indexes the user's units by unit ID; a saved team entry whose unit is not in
 			// that collection is not handled here.
 			Character character = BlitzHelper.currentUser.units[unit.UnitID];
-			component.Setup(character, phase, true, new Action<Character>(this.OnSelectedCharacterClicked), new Action<Character>(this.OnCharacterHeld));
+			slot.Setup(character, phase, true, new Action<Character>(this.OnSelectedCharacterClicked), new Action<Character>(this.OnCharacterHeld));
 		}
 		else
 		{
-			component.Setup(null, phase, false, null, null);
+			slot.Setup(null, phase, false, null, null);
 		}
 		// Slot lists and original IDs are added together, so index i in both refers to the same
 		// slot; an empty slot is recorded as -1.
-		this.m_SelectedUserHeroes[phase].Add(component);
+		this.m_SelectedUserHeroes[phase].Add(slot);
 		this.m_OriginalTeamUnitIDs[phase].Add((unit != null) ? unit.UnitID : -1);
 	}
 
@@ -360,15 +360,15 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 	private void SetupScrollBox()
 	{
 		this.m_ScrollBox.Clear();
-		List<RaidEventScrollBoxHeroData> list = new List<RaidEventScrollBoxHeroData>();
+		List<RaidEventScrollBoxHeroData> heroData = new List<RaidEventScrollBoxHeroData>();
 		foreach (Character character in BlitzHelper.currentUser.units.Values)
 		{
-			list.Add(new RaidEventScrollBoxHeroData(character, GSRaidEventPhase.TitanPhase.Invalid, true, new Action<Character>(this.OnCharacterClicked), new Action<Character>(this.OnCharacterHeld)));
+			heroData.Add(new RaidEventScrollBoxHeroData(character, GSRaidEventPhase.TitanPhase.Invalid, true, new Action<Character>(this.OnCharacterClicked), new Action<Character>(this.OnCharacterHeld)));
 		}
 		// Sorted by displayPower in descending order; with powers 500, 900 and 700 the list reads
 		// 900, 700, 500.
-		list.Sort((RaidEventScrollBoxHeroData x, RaidEventScrollBoxHeroData y) => y.Character.displayPower.CompareTo(x.Character.displayPower));
-		this.m_ScrollBox.AddItems<RaidEventScrollBoxHeroData>(list, this.m_HeroPrefab, false);
+		heroData.Sort((RaidEventScrollBoxHeroData x, RaidEventScrollBoxHeroData y) => y.Character.displayPower.CompareTo(x.Character.displayPower));
+		this.m_ScrollBox.AddItems<RaidEventScrollBoxHeroData>(heroData, this.m_HeroPrefab, false);
 		this.ApplyFilter(menu_EventRaidTeamSelect.s_SortAffinity);
 		this.m_HeroPrefab.SetActive(false);
 	}
@@ -414,13 +414,13 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private void TryRemoveCharacterFromTeam(Character character)
 	{
-		List<listItem_SelectedRaidEventHero> list = this.m_SelectedUserHeroes[this.m_Phase];
-		for (int i = 0; i < list.Count; i++)
+		List<listItem_SelectedRaidEventHero> slots = this.m_SelectedUserHeroes[this.m_Phase];
+		for (int i = 0; i < slots.Count; i++)
 		{
 			// Matches by unitID, while CharacterIsPartOfUserTeam compares object references.
-			if (list[i].Character != null && list[i].Character.unitID == character.unitID)
+			if (slots[i].Character != null && slots[i].Character.unitID == character.unitID)
 			{
-				list[i].Setup(null, this.m_Phase, false, null, null);
+				slots[i].Setup(null, this.m_Phase, false, null, null);
 				this.m_ScrollBox.Rebuild();
 				this.UpdateConfirmButtonSaturation();
 				break;
@@ -462,10 +462,10 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private bool TeamIsFull(GSRaidEventPhase.TitanPhase phase)
 	{
-		List<listItem_SelectedRaidEventHero> list = this.m_SelectedUserHeroes[phase];
-		for (int i = 0; i < list.Count; i++)
+		List<listItem_SelectedRaidEventHero> slots = this.m_SelectedUserHeroes[phase];
+		for (int i = 0; i < slots.Count; i++)
 		{
-			if (list[i].Character == null)
+			if (slots[i].Character == null)
 			{
 				return false;
 			}
@@ -475,13 +475,13 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private bool TeamHasChanged(GSRaidEventPhase.TitanPhase phase)
 	{
-		List<int> list = this.m_OriginalTeamUnitIDs[phase];
-		List<listItem_SelectedRaidEventHero> list2 = this.m_SelectedUserHeroes[phase];
+		List<int> originalUnitIDs = this.m_OriginalTeamUnitIDs[phase];
+		List<listItem_SelectedRaidEventHero> slots = this.m_SelectedUserHeroes[phase];
 		// Iterates over the original IDs, which hold one entry per slot created in CreateUserHero.
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < originalUnitIDs.Count; i++)
 		{
-			int num = (list2[i].Character == null) ? -1 : list2[i].Character.unitID;
-			if (num != list[i])
+			int unitID = (slots[i].Character == null) ? -1 : slots[i].Character.unitID;
+			if (unitID != originalUnitIDs[i])
 			{
 				return true;
 			}
@@ -498,18 +498,18 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 		}
 		// A hero is shown if no element filter is set or its affinity matches, and it is not
 		// already on the team being edited.
-		bool flag = string.IsNullOrEmpty(menu_EventRaidTeamSelect.s_SortAffinity) || (raidEventScrollBoxHeroData.Character != null && raidEventScrollBoxHeroData.Character.affinity == menu_EventRaidTeamSelect.s_SortAffinity);
-		return flag && !this.CharacterIsPartOfUserTeam(raidEventScrollBoxHeroData.Character, this.m_Phase);
+		bool matchesAffinity = string.IsNullOrEmpty(menu_EventRaidTeamSelect.s_SortAffinity) || (raidEventScrollBoxHeroData.Character != null && raidEventScrollBoxHeroData.Character.affinity == menu_EventRaidTeamSelect.s_SortAffinity);
+		return matchesAffinity && !this.CharacterIsPartOfUserTeam(raidEventScrollBoxHeroData.Character, this.m_Phase);
 	}
 
 	private bool CharacterIsPartOfUserTeam(Character character, GSRaidEventPhase.TitanPhase phase)
 	{
-		List<listItem_SelectedRaidEventHero> list = this.m_SelectedUserHeroes[phase];
-		for (int i = 0; i < list.Count; i++)
+		List<listItem_SelectedRaidEventHero> slots = this.m_SelectedUserHeroes[phase];
+		for (int i = 0; i < slots.Count; i++)
 		{
-			if (list[i].Character != null)
+			if (slots[i].Character != null)
 			{
-				if (list[i].Character == character)
+				if (slots[i].Character == character)
 				{
 					return true;
 				}
@@ -520,10 +520,10 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 
 	private int GetNextEmptyTeamSlot(GSRaidEventPhase.TitanPhase phase)
 	{
-		List<listItem_SelectedRaidEventHero> list = this.m_SelectedUserHeroes[phase];
-		for (int i = 0; i < list.Count; i++)
+		List<listItem_SelectedRaidEventHero> slots = this.m_SelectedUserHeroes[phase];
+		for (int i = 0; i < slots.Count; i++)
 		{
-			if (list[i].Character == null)
+			if (slots[i].Character == null)
 			{
 				return i;
 			}
@@ -655,16 +655,16 @@ public partial class menu_EventRaidTeamSelect : GameMenu, IGameMenu
 	{
 		// One unit a slot of this phase's list. Every slot read must hold a character; callers only
 		// reach this when TeamIsFull(phase) is true.
-		List<listItem_SelectedRaidEventHero> list = this.m_SelectedUserHeroes[phase];
-		int[] array = new int[list.Count];
-		for (int i = 0; i < array.Length; i++)
+		List<listItem_SelectedRaidEventHero> slots = this.m_SelectedUserHeroes[phase];
+		int[] unitIDs = new int[slots.Count];
+		for (int i = 0; i < unitIDs.Length; i++)
 		{
-			array[i] = list[i].Character.unitID;
+			unitIDs[i] = slots[i].Character.unitID;
 		}
-		Singleton<RaidEventManager>.Instance.UpdateUserTeam(this.m_Event.id, array, phase, null);
+		Singleton<RaidEventManager>.Instance.UpdateUserTeam(this.m_Event.id, unitIDs, phase, null);
 		if (this.m_OnTeamUpdatedCallback != null)
 		{
-			this.m_OnTeamUpdatedCallback(array, phase);
+			this.m_OnTeamUpdatedCallback(unitIDs, phase);
 		}
 		// Saving any single phase closes the menu, so in OnConfirmButtonClicked only the first
 		// full, changed phase in enum order is sent before the menu closes.
