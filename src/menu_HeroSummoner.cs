@@ -98,7 +98,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     }
     else
     {
-      Debug.LogError((object) ("no summon data found for itemID: " + (object) item.ID));
+      Debug.LogError("no summon data found for itemID: " + item.ID);
     }
   }
 
@@ -117,7 +117,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
       // fallback.
       GSCharacterRankUp rankUpCosts = GSCharacterRankUp.GetRankUpCosts(unit);
       if (rankUpCosts == null)
-        rankUpCosts = GSCharacterRankUp.GetRankUpCosts(unit.id, (int) unit.rarity, unit.rank - 1);
+        rankUpCosts = GSCharacterRankUp.GetRankUpCosts(unit.id, unit.rarity, unit.rank - 1);
       int collected = !BlitzHelper.currentUser.items.ContainsKey(unit.tokenItemID) ? 0 : BlitzHelper.currentUser.items[unit.tokenItemID];
       // The text reads as owned/needed, for example "12/20 COLLECTED" with 12 tokens held and 20
       // required.
@@ -138,7 +138,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
   {
     if (IntroTutorialManager.isTutorial)
       return;
-    Debug.LogWarning((object) "SKIP ANIM PRESSED");
+    Debug.LogWarning("SKIP ANIM PRESSED");
   }
 
   public void ForceCheckKeys()
@@ -166,7 +166,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
       this.mInstance.Activate();
     // Opening the menu clears any pending summon, logging one that never got a reply.
     if (this.WaitingForServerResponse())
-      Debug.LogError((object) "menu_HeroSummoner.OnEnable() Last hero summon failed");
+      Debug.LogError("menu_HeroSummoner.OnEnable() Last hero summon failed");
     this.mServerResponseTimer = -1f;
     Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_summoning_focus", false);
     this.mMagicSound = Singleton<AudioManager>.Instance.PlaySound("ui_summoning_shine_loop", 0f, false);
@@ -210,8 +210,8 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     // checks.
     if (Input.GetMouseButton(0) && (this.isDoingTutorialKey || !this.WaitingForServerResponse() && this.m_SummonSection.activeInHierarchy))
     {
-      Rect targetRect = Core.Util.ScreenRectForRectTransform(this.m_KeyTarget, (Canvas) null);
-      Rect keyRect = Core.Util.ScreenRectForRectTransform(this.m_FloatingKeyImage.GetComponent<RectTransform>(), (Canvas) null);
+      Rect targetRect = Core.Util.ScreenRectForRectTransform(this.m_KeyTarget, null);
+      Rect keyRect = Core.Util.ScreenRectForRectTransform(this.m_FloatingKeyImage.GetComponent<RectTransform>(), null);
       if (targetRect.Contains(keyRect.position) && (this.m_CurrentKeyItem != null || this.isDoingTutorialKey))
       {
         this.SetMenuState(MenuState.summon_Waiting);
@@ -244,8 +244,8 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     {
       if (this.isDoingTutorialKey || !this.WaitingForServerResponse() && this.m_SummonSection.activeInHierarchy)
       {
-        Rect noSummonRect = Core.Util.ScreenRectForRectTransform(this.noSummonSection, (Canvas) null);
-        if (!noSummonRect.Contains(Core.Util.ScreenRectForRectTransform(this.m_FloatingKeyImage.GetComponent<RectTransform>(), (Canvas) null).position))
+        Rect noSummonRect = Core.Util.ScreenRectForRectTransform(this.noSummonSection, null);
+        if (!noSummonRect.Contains(Core.Util.ScreenRectForRectTransform(this.m_FloatingKeyImage.GetComponent<RectTransform>(), null).position))
         {
           this.SetMenuState(MenuState.summon_Waiting);
           if (this.isDoingTutorialKey)
@@ -345,9 +345,9 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     // For example, owned sortOrder 5 gives -995, which sorts ahead of unowned sortOrder 2.
     summonItems.Sort((x, y) =>
     {
-      int num1 = x.sortOrder + (!x.userHasAnItem() ? 0 : -1000);
-      int num2 = y.sortOrder + (!y.userHasAnItem() ? 0 : -1000);
-      return num1.CompareTo(num2);
+      int xOrder = x.sortOrder + (!x.userHasAnItem() ? 0 : -1000);
+      int yOrder = y.sortOrder + (!y.userHasAnItem() ? 0 : -1000);
+      return xOrder.CompareTo(yOrder);
     });
     // During the intro tutorial, the whole list is replaced by one group holding a single tutorial
     // key. The centaur key is preferred when owned. With none owned, the key is shown at quantity
@@ -385,7 +385,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     {
       GameObject listItemObject = UnityEngine.Object.Instantiate<GameObject>(this.expandListItemPrefab);
       expandListItem_SummonKey keyItem = listItemObject.GetComponent<expandListItem_SummonKey>();
-      keyItem.Setup(summonItems[index].items, (Action<expandListItem_SummonKey>) (resp => this.KeyItemSelected(resp)));
+      keyItem.Setup(summonItems[index].items, resp => this.KeyItemSelected(resp));
       // Star keys are listed only when at least one is held, while other keys are always listed.
       if (keyItem.IsStarKey() && keyItem.GetItemQuantity() >= 1)
         this.m_KeyList.AddItem(keyItem.GetComponent<RectTransform>());
@@ -413,21 +413,21 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
 
   private void SendMessageToServer(GSItem key)
   {
-    Debug.Log((object) ("SendMessageToServer Item key = " + key.localizedDisplayName));
+    Debug.Log("SendMessageToServer Item key = " + key.localizedDisplayName);
     if (this.WaitingForServerResponse())
-      Debug.LogError((object) "menu_HeroSummoner.StartSummoning() Last hero summon failed");
+      Debug.LogError("menu_HeroSummoner.StartSummoning() Last hero summon failed");
     // A positive timer means a summon is in flight. Update counts it down every frame, so about
     // 1000 seconds of frames pass before drag input unlocks again without a reply. -1 means idle.
     this.mServerResponseTimer = 1000f;
     string summonKeyID = GSSummonKey.ByItemID(key.ID).id;
-    ServerManager.Instance.SendMSG_villageSummon(summonKeyID, 1, (Action<ServerObj_Response>) (respObj =>
+    ServerManager.Instance.SendMSG_villageSummon(summonKeyID, 1, respObj =>
     {
-      Debug.Log((object) ("ServerManager.Instance.SendMSG_villageSummon => " + GSSummonKey.ByItemID(key.ID).id + " qty: 1 "));
-      Character characterToIntroduce = (Character) null;
+      Debug.Log("ServerManager.Instance.SendMSG_villageSummon => " + GSSummonKey.ByItemID(key.ID).id + " qty: 1 ");
+      Character characterToIntroduce = null;
       string lootItem = string.Empty;
       TrackingEvent trackingEvent = new TrackingEvent("gacha");
       int quantity = 1;
-      trackingEvent.Payload["key_type"] = (object) key.name;
+      trackingEvent.Payload["key_type"] = key.name;
       // The timer is cleared before the reply is handled, so key input unlocks even if a later
       // step logs an error or skips the sequence.
       this.mServerResponseTimer = -1f;
@@ -442,7 +442,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
           if (schedulableByItem != null)
           {
             this.m_EventProgressionTracker = UnityEngine.Object.Instantiate<submenu_SummonerProgressionTracker>(this.m_EventProgressionTrackerPrefab);
-            this.m_EventProgressionTracker.transform.SetParent((Transform) this.m_EventProgressionTrackerLocator, false);
+            this.m_EventProgressionTracker.transform.SetParent(this.m_EventProgressionTrackerLocator, false);
             this.m_EventProgressionTracker.transform.localPosition = Vector3.zero;
             this.m_EventProgressionTracker.Initialize(schedulableByItem);
             this.m_EventProgressionTracker.HideImmediate();
@@ -452,12 +452,12 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
       // Units take priority over items. Of the items, only the first entry is used.
       if (respObj.unitsAdded != null && respObj.unitsAdded.Count > 0)
       {
-        Debug.Log((object) "Response unitsAdded!");
+        Debug.Log("Response unitsAdded!");
         this.DoUnitAdded(respObj, out characterToIntroduce, trackingEvent, out lootItem, summonKeyID);
       }
       else if (respObj.itemsAdded != null && respObj.itemsAdded.Length > 0)
       {
-        Debug.Log((object) "Response itemsAdded!");
+        Debug.Log("Response itemsAdded!");
         itemsAddedObj itemsAdded = respObj.itemsAdded[0];
         quantity = itemsAdded.quantity;
         GSItem item = ItemDB.GetItem(itemsAdded.itemID);
@@ -465,23 +465,23 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
       }
       else
       {
-        Debug.LogError((object) Core.Str.Build("menu_HeroSummoner.SendMessageToServer() Server did not add items or units", respObj.rawJson));
+        Debug.LogError(Core.Str.Build("menu_HeroSummoner.SendMessageToServer() Server did not add items or units", respObj.rawJson));
         this.mInstance.SkipSequence(true);
         this.ResultMenuClosed();
       }
-      trackingEvent.Payload["loot_item"] = (object) lootItem;
+      trackingEvent.Payload["loot_item"] = lootItem;
       Singleton<AnalyticsManager>.Instance.AddEvent(trackingEvent);
       AlertManager.SetDirtyEventNotifications();
       VillageManager.Instance.UpdateReadout();
       // The key list is rebuilt after every reply so quantities reflect the spent key.
       this.UpdateKeys();
-    }));
+    });
   }
 
   private void DoUnitAdded(ServerObj_Response respObj, out Character summonedCharacter, TrackingEvent trackingEvent, out string lootItem, string summonKeyID)
   {
     GSCharacter character = GSCharacter.ByClassID(respObj.unitsAdded.Values.First<unitDataObj>().classID);
-    trackingEvent.Payload["loot_hero_unlock"] = (object) character.id;
+    trackingEvent.Payload["loot_hero_unlock"] = character.id;
     lootItem = "hero";
     int classID = respObj.unitsAdded.Values.First<unitDataObj>().classID;
     summonedCharacter = BlitzHelper.currentUser.units.Values.FirstOrDefault<Character>(x => x.classID == classID);
@@ -494,7 +494,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     }
     else
     {
-      Debug.LogError((object) "summonedCharacter is null!");
+      Debug.LogError("summonedCharacter is null!");
     }
   }
 
@@ -502,18 +502,18 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
   {
     if (item == null)
     {
-      Debug.LogError((object) "DoSummon item is null!");
+      Debug.LogError("DoSummon item is null!");
       lootItem = string.Empty;
-      summonedCharacter = (Character) null;
+      summonedCharacter = null;
       return;
     }
     // Only category 11 (unit pieces) produces a result. Other categories report no loot item and
     // no character.
     if (item.category == 11)
     {
-      Debug.Log((object) "item category = UnitPiece");
-      trackingEvent.Payload["loot_hero_piece"] = (object) item.name;
-      trackingEvent.Payload["loot_hero_piece_quantity"] = (object) quantity;
+      Debug.Log("item category = UnitPiece");
+      trackingEvent.Payload["loot_hero_piece"] = item.name;
+      trackingEvent.Payload["loot_hero_piece_quantity"] = quantity;
       lootItem = "hero piece";
       summonedCharacter = BlitzHelper.currentUser.units.Values.FirstOrDefault<Character>(x => x.id == GSCharacter.ByTokenID(item.ID).id);
       if (summonedCharacter != null)
@@ -524,7 +524,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
     else
     {
       lootItem = string.Empty;
-      summonedCharacter = (Character) null;
+      summonedCharacter = null;
     }
   }
 
@@ -546,7 +546,7 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
 
   public void UpdateStarPoints()
   {
-    Debug.Log((object) "UpdateStarPoints()");
+    Debug.Log("UpdateStarPoints()");
     // A minimum of 0.03 keeps a visible sliver. For example, 250 of 1000 points gives 0.25, while
     // 0 points still shows 0.03.
     this.m_StarKeyFillBar.fillAmount = Mathf.Clamp(this.GetStarPointsPercent(), 0.03f, 1f);
@@ -554,10 +554,10 @@ public partial class menu_HeroSummoner : GameMenu, IGameMenu
 
   public float GetStarPointsPercent()
   {
-    Debug.Log((object) "GetStarPointsPercent()");
+    Debug.Log("GetStarPointsPercent()");
     float points = CurrencyManager.getCurrency(4);
-    Debug.Log((object) ("points = " + (object) points + " s_starPointsNeeded = " + (object) s_starPointsNeeded));
-    Debug.Log((object) ("points / s_starPointsNeeded = " + (points / s_starPointsNeeded).ToString()));
+    Debug.Log("points = " + points + " s_starPointsNeeded = " + s_starPointsNeeded);
+    Debug.Log("points / s_starPointsNeeded = " + (points / s_starPointsNeeded).ToString());
     // Returns a value that is not capped at 1 when points exceed s_starPointsNeeded. For example,
     // 1500 points gives 1.5.
     return points / s_starPointsNeeded;
