@@ -292,20 +292,20 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 			{
 				IEnumerable<List<GSItem>> source = from x in pvpTournyReward.rewards
 				select CraftingDB.FlattenItem(x.itemID, new System.Func<GSItem, List<GSItem>>(this.AddHeroReward));
-				List<GSItem> list = source.SelectMany((List<GSItem> x) => x).ToList<GSItem>();
-				using (List<GSItem>.Enumerator enumerator3 = list.GetEnumerator())
+				List<GSItem> rewardItems = source.SelectMany((List<GSItem> x) => x).ToList<GSItem>();
+				using (List<GSItem>.Enumerator enumerator = rewardItems.GetEnumerator())
 				{
-					while (enumerator3.MoveNext())
+					while (enumerator.MoveNext())
 					{
-						GSItem item = enumerator3.Current;
-						listItem_PvpMainHorizontalReward listItem_PvpMainHorizontalReward = listItem_PvpMainHorizontalReward.InstantiateAsItem(item, 1, true);
+						GSItem item = enumerator.Current;
+						listItem_PvpMainHorizontalReward rewardListItem = listItem_PvpMainHorizontalReward.InstantiateAsItem(item, 1, true);
 
-						Vector3 localPosition = listItem_PvpMainHorizontalReward.quantityText.rectTransform.localPosition;
+						Vector3 localPosition = rewardListItem.quantityText.rectTransform.localPosition;
 						localPosition.x = 90f;
 
-						listItem_PvpMainHorizontalReward.transform.SetParent(this.currentRewardsParent, false);
-						listItem_PvpMainHorizontalReward.transform.localScale = Vector3.one;
-						listItem_PvpMainHorizontalReward.transform.rotation = Quaternion.identity;
+						rewardListItem.transform.SetParent(this.currentRewardsParent, false);
+						rewardListItem.transform.localScale = Vector3.one;
+						rewardListItem.transform.rotation = Quaternion.identity;
 					}
 				}
 			}
@@ -399,18 +399,18 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 					{
 						if (this.currentTier == pair.Key)
 						{
-							List<GSItem> list = new List<GSItem>();
-							list.Add(ItemDB.GetItem(GSStaticData<GSCharacter>.ByID(pair.Value).itemID));
-							list.Add(itemToCheck);
-							return list;
+							List<GSItem> withHero = new List<GSItem>();
+							withHero.Add(ItemDB.GetItem(GSStaticData<GSCharacter>.ByID(pair.Value).itemID));
+							withHero.Add(itemToCheck);
+							return withHero;
 						}
 					}
 				}
 			}
 		}
-		List<GSItem> list2 = new List<GSItem>();
-		list2.Add(itemToCheck);
-		return list2;
+		List<GSItem> itemOnly = new List<GSItem>();
+		itemOnly.Add(itemToCheck);
+		return itemOnly;
 	}
 
 	public static void OnSetupWithBrawl(Brawl brawl, bool animated = false)
@@ -446,23 +446,23 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	private void ShowDailyChestProgress()
 	{
 		int count = 0;
-		int count2 = 0;
+		int targetKills = 0;
 		for (int i = 0; i < this.gauntletChests.Length; i++)
 		{
-			int num = i + 1;
-			int num2 = GSProperties.ByIdAsInt(string.Format(GAUNTLET_CHEST_REQUIREMENTS_PROPERY, num));
-			this.gauntletChests[i].Initialize(num, num2, BlitzHelper.currentUser.pvpDailyKills >= num2);
+			int chestNumber = i + 1;
+			int killRequirement = GSProperties.ByIdAsInt(string.Format(GAUNTLET_CHEST_REQUIREMENTS_PROPERY, chestNumber));
+			this.gauntletChests[i].Initialize(chestNumber, killRequirement, BlitzHelper.currentUser.pvpDailyKills >= killRequirement);
 			// Each segment's weight is the kill gap from the previous threshold, so with
 			// thresholds 5, 15 and 30 the segments weigh 5, 10 and 15 and their sum, 30, is the
 			// final threshold.
-			this.progressBar.SetSegmentFillWeight(i, num2 - count);
-			count = num2;
-			// count2 ends as the first threshold the player has not reached yet, or the last
+			this.progressBar.SetSegmentFillWeight(i, killRequirement - count);
+			count = killRequirement;
+			// targetKills ends as the first threshold the player has not reached yet, or the last
 			// threshold once all are met; with thresholds 5, 15, 30 and 7 kills it ends at 15,
 			// shown as "7 / 15".
-			if (count2 <= BlitzHelper.currentUser.pvpDailyKills)
+			if (targetKills <= BlitzHelper.currentUser.pvpDailyKills)
 			{
-				count2 = num2;
+				targetKills = killRequirement;
 			}
 		}
 
@@ -592,34 +592,34 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 
 	public static bool CheckMax(Action resetMatchmaking = null)
 	{
-		bool flag = false;
-		bool flag2 = false;
-		int @int = BlitzPlayerPrefs.GetInt("PVPKillsMax", 0);
-		int int2 = BlitzPlayerPrefs.GetInt("ScheduableKillsMax", 0);
+		bool stillMaxed = false;
+		bool scheduableStillMaxed = false;
+		int pvpMax = BlitzPlayerPrefs.GetInt("PVPKillsMax", 0);
+		int scheduableMax = BlitzPlayerPrefs.GetInt("ScheduableKillsMax", 0);
 		// The stored value is compared against the seconds left until the chest reset, not against
 		// the current time, so this test depends on both values sharing one scale.
-		if ((float)@int < menu_Pvp.GetSecondsTillChestReset())
+		if ((float)pvpMax < menu_Pvp.GetSecondsTillChestReset())
 		{
-			flag = true;
+			stillMaxed = true;
 		}
-		if ((float)int2 < menu_Pvp.GetSecondsTillChestReset())
+		if ((float)scheduableMax < menu_Pvp.GetSecondsTillChestReset())
 		{
-			flag2 = true;
+			scheduableStillMaxed = true;
 		}
 		
-		int num = 0;
-		int num2 = 0;
+		int lastRequirement = 0;
+		int targetKills = 0;
 		// Same threshold walk as in ShowDailyChestProgress, but bounded by the chest count
 		// property instead of by the number of chest widgets, so the two can disagree if these
 		// counts differ.
 		for (int i = 0; i < GSProperties.ByIdAsInt(GAUNTLET_CHEST_COUNT_PROPERTY); i++)
 		{
-			int num3 = i + 1;
-			int num4 = GSProperties.ByIdAsInt(string.Format(GAUNTLET_CHEST_REQUIREMENTS_PROPERY, num3));
-			num = num4;
-			if (num2 <= BlitzHelper.currentUser.pvpDailyKills)
+			int chestNumber = i + 1;
+			int killRequirement = GSProperties.ByIdAsInt(string.Format(GAUNTLET_CHEST_REQUIREMENTS_PROPERY, chestNumber));
+			lastRequirement = killRequirement;
+			if (targetKills <= BlitzHelper.currentUser.pvpDailyKills)
 			{
-				num2 = num4;
+				targetKills = killRequirement;
 			}
 		}
 		
@@ -629,7 +629,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 		// Matchmaking is refused only when the player has reached the last kill threshold and the
 		// stored-time check above passed; the tooltip then shows and the current timestamp is
 		// stored.
-		if (flag && BlitzHelper.currentUser.pvpDailyKills >= num2)
+		if (stillMaxed && BlitzHelper.currentUser.pvpDailyKills >= targetKills)
 		{
 			Tooltip.Get().OpenTooltip("ArenaMaxKill");
 			BlitzPlayerPrefs.SetInt("PVPKillsMax", (int)DBTimeHelper.GetCurrentDBTimestamp());
