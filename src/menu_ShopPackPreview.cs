@@ -289,22 +289,22 @@ public partial class menu_ShopPackPreview : GameMenu, IGameMenu {
 	/// Over 8 tiles go to the scroll list; 5 to 8 are split with the first ceil(n/2) on top, for
 	/// example 7 tiles give 4 on top and 3 below; 4 or fewer go on top only.
 	/// </summary>
-	private void SetParentForCurrentItem(ref RectTransform obj, int currentItemCount, int totalItemCount)
+	private void SetParentForCurrentItem(ref RectTransform itemTransform, int currentItemCount, int totalItemCount)
 	{
-		if(obj != null) 
+		if(itemTransform != null) 
 		{
 			// If more than 8 items, now using a scroll view
 			if(totalItemCount > 8)
 			{
 				if(m_ScrollingList != null)
-					obj.SetParent(m_ScrollingList.transform);
+					itemTransform.SetParent(m_ScrollingList.transform);
 			}
 			else if(totalItemCount > 4) {
 				// Simple split of first half on top, rest on the bottom
 				int halfTotal = Mathf.CeilToInt(totalItemCount / 2f);
-				obj.SetParent(currentItemCount <= halfTotal ? layoutGroupTop.transform : layoutGroupBottom.transform);
+				itemTransform.SetParent(currentItemCount <= halfTotal ? layoutGroupTop.transform : layoutGroupBottom.transform);
 			} else {
-				obj.SetParent(layoutGroupTop.transform);
+				itemTransform.SetParent(layoutGroupTop.transform);
 			}
 		}
 	}
@@ -467,7 +467,7 @@ public partial class menu_ShopPackPreview : GameMenu, IGameMenu {
 		m_HeroNameText.text = character.localizedName.ToUpper();
 		m_HeroRarityText.color = character.rarityColor;
 		m_HeroRarityText.text = character.localizedRarityName.ToUpper();
-		m_RaritySprite.sprite = m_SpriteRarities[(int)character.rarity - 1];
+		m_RaritySprite.sprite = m_SpriteRarities[character.rarity - 1];
 
 		Debug.Log ("[HERO WINDOW TEST] loading character: " + character.id);
 
