@@ -88,7 +88,7 @@ public partial class subMenu_PvpTournamentRewards : SubMenu
 					Vector3 position = new Vector3(0f, 0.8f, 0f);
 					characterName.text = hero.localizedDisplayName.ToUpper() + " " + hero.localizedName.ToUpper();
 					m_CharacterRarity.text = hero.localizedRarityName.ToUpper();
-					m_CharacterRarity.color = ColorConstants.RarityColor((int)hero.rarity);
+					m_CharacterRarity.color = ColorConstants.RarityColor(hero.rarity);
                     m_RarityGem.SetSprite("Gem_Big_0" + hero.rarity, false);
                     if (m_RarityBanner != null)
                     {
@@ -98,7 +98,7 @@ public partial class subMenu_PvpTournamentRewards : SubMenu
 						{
 						// Shows one star per rarity step, e.g. rarity 3 lights stars 1 to 3;
 						// rarities above five still show only five.
-						stars [i].SetActive (i < (int)hero.rarity);
+						stars [i].SetActive (i < hero.rarity);
 					}
                     // cleanup existing 3d model
 					foreach( Transform child in VillageManager.Instance.m_HeroModelAnchor.transform ) {
