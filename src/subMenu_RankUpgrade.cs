@@ -53,7 +53,7 @@ public partial class subMenu_RankUpgrade : SubMenu
 		m_PowerGain = Mathf.RoundToInt( m_StatNewPower - m_StatCurrPower );
 
 		// At max rank the gem shows the next rarity step.
-		rarityGemImage.SetSprite( string.Format( c_RarityGemName, character.isMaxRank ? (int)character.rarity + 1 : (int)character.rarity ) );
+		rarityGemImage.SetSprite( string.Format( c_RarityGemName, character.isMaxRank ? character.rarity + 1 : character.rarity ) );
 
 		DisplayStats();
 

@@ -44,7 +44,7 @@ public partial class subMenu_TalentResetAdvanced : MonoBehaviour
         int coins = 0;
         
         GSTalentUpgradeCost cost = GSTalentUpgradeCost.GetCost(m_Character.TalentLevel,
-            m_Character.affinity, (int)m_Character.rarity);
+            m_Character.affinity, m_Character.rarity);
 
         if (cost != null)
         {

@@ -77,7 +77,7 @@ public partial class subMenu_Talents : MonoBehaviour
 		}
 		for (int rowIndex = 0; rowIndex < numRows; rowIndex ++)
 		{
-			int totalColumns = m_TalentTree.GetMaxColumnCount((int)m_Character.rarity);
+			int totalColumns = m_TalentTree.GetMaxColumnCount(m_Character.rarity);
 			int unlockedColumnCount = m_TalentTree.GetUnlockedColumnCount(rowIndex, m_Character);
 			int rowLevel = 0;
 			int rowMaxLevel = 0;
@@ -124,16 +124,16 @@ public partial class subMenu_Talents : MonoBehaviour
         foreach (var div in m_RequirementDiv)
             div.gameObject.SetActive(false);
 		
-        GSTalentUpgradeCost cost = GSTalentUpgradeCost.GetCost(m_Character.TalentLevel + 1, m_Character.affinity, (int)m_Character.rarity);
+        GSTalentUpgradeCost cost = GSTalentUpgradeCost.GetCost(m_Character.TalentLevel + 1, m_Character.affinity, m_Character.rarity);
 		if (m_TalentTree.GetUnlockedColumnCount(0, m_Character) < 1)
 		{
-	        int minimumHeroLevel = GSTalentUnlock.GetHeroLevelForTalentUnlock((int)m_Character.rarity);
+	        int minimumHeroLevel = GSTalentUnlock.GetHeroLevelForTalentUnlock(m_Character.rarity);
             UIDesaturater.SetDesaturated(m_CreateTalentPointButton.gameObject, true);
             m_RequirementsDescription.text = LocUtil.Localize("TXT_UI_Talents_HeroLevelTooLow", new object[] { minimumHeroLevel });
             m_CreateTalentPointFX.SetActive(false);
 			return;
 		}
-        else if (cost == null || m_Character.TalentLevel >= GSTalentUnlock.GetUnlockedTalentPointCount((int)m_Character.rarity, m_Character.level))
+        else if (cost == null || m_Character.TalentLevel >= GSTalentUnlock.GetUnlockedTalentPointCount(m_Character.rarity, m_Character.level))
         {
             UIDesaturater.SetDesaturated(m_CreateTalentPointButton.gameObject, true);
             m_RequirementsDescription.text = LocUtil.Localize("TXT_UI_Talents_TalentLevelCapReached");
@@ -254,7 +254,7 @@ public partial class subMenu_Talents : MonoBehaviour
 				}
 
 			// check max talent level
-			if (m_Character.TalentLevel >= GSTalentUnlock.GetUnlockedTalentPointCount((int)m_Character.rarity, m_Character.level))
+			if (m_Character.TalentLevel >= GSTalentUnlock.GetUnlockedTalentPointCount(m_Character.rarity, m_Character.level))
 			{
 				canBuy = false;
 			}
@@ -267,7 +267,7 @@ public partial class subMenu_Talents : MonoBehaviour
 	public void ShowTalentPoints()
 	{
 		m_TalentLevel.text = m_Character.TalentLevel.ToString();
-		m_TalentLevelMax.text = Core.Str.Build(new string[] { "/", GSTalentUnlock.GetUnlockedTalentPointCount((int)m_Character.rarity, 60).ToString() });
+		m_TalentLevelMax.text = Core.Str.Build(new string[] { "/", GSTalentUnlock.GetUnlockedTalentPointCount(m_Character.rarity, 60).ToString() });
 	}
 	
 	private void SetUpRulesButton()
@@ -301,7 +301,7 @@ public partial class subMenu_Talents : MonoBehaviour
 	
 	private bool CanAffordTalentPoint()
 	{
-		var cost = GSTalentUpgradeCost.GetCost(m_Character.TalentLevel + 1, m_Character.affinity, (int)m_Character.rarity);
+		var cost = GSTalentUpgradeCost.GetCost(m_Character.TalentLevel + 1, m_Character.affinity, m_Character.rarity);
 		var requirements = GSItemMultipurpose.ByNameID(cost.m_CostItemMpNameID);
 		if (requirements != null)
 			foreach (var req in requirements)
@@ -367,7 +367,7 @@ public partial class subMenu_Talents : MonoBehaviour
 		if (m_TalentPointPurchasePending)
 			return;
 		
-        if (m_Character.TalentLevel >= GSTalentUnlock.GetUnlockedTalentPointCount((int)m_Character.rarity, m_Character.level))
+        if (m_Character.TalentLevel >= GSTalentUnlock.GetUnlockedTalentPointCount(m_Character.rarity, m_Character.level))
 		{
 			return;
 		}

@@ -188,7 +188,7 @@ public partial class subMenu_TournamentEnd : SubMenu, IGameMenu
 					response.curAdded = new currAddedObj[0];
 				}
 				List<currAddedObj> currAddedOrb = new List<currAddedObj>(response.curAdded);
-				currAddedObj toAddOrb = new currAddedObj(DB.ItemDB.CurrencyAmount(item.ID), (int)DB.ItemDB.CurrencyType(item.ID));
+				currAddedObj toAddOrb = new currAddedObj(DB.ItemDB.CurrencyAmount(item.ID), DB.ItemDB.CurrencyType(item.ID));
 				currAddedOrb.Add(toAddOrb);
 				response.curAdded = currAddedOrb.ToArray();
 				break;
