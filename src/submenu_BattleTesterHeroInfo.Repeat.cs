@@ -27,16 +27,16 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour{
 			character.bossType = ((!x) ? BattleInitChar.BossType.RAID : BattleInitChar.BossType.GUILD);
 		});
 		powerOverride.input.onValueChanged.RemoveAllListeners();
-		powerOverride.input.onValueChanged.AddListener(delegate(string val)
+		powerOverride.input.onValueChanged.AddListener(delegate(string text)
 		{
-			int val2 = 0;
-			bool flag = int.TryParse(val, out val2);
-			if (flag && val2 >= 0)
+			int power = 0;
+			bool parsed = int.TryParse(text, out power);
+			if (parsed && power >= 0)
 			{
 				powerOverride.input.textComponent.color = Color.white;
 				if (character != null)
 				{
-					character.powerOverride = val2;
+					character.powerOverride = power;
 					this.heroSelect.CharacterUpdated();
 				}
 			}
@@ -48,18 +48,18 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour{
 		});
 		powerOverride.input.onValidateInput = validateAsNumber;
 		level.input.onValueChanged.RemoveAllListeners();
-		level.input.onValueChanged.AddListener(delegate(string val)
+		level.input.onValueChanged.AddListener(delegate(string text)
 		{
-			int val3 = 0;
-			bool flag2 = int.TryParse(val, out val3);
+			int newLevel = 0;
+			bool parsed = int.TryParse(text, out newLevel);
 			// Only levels 1 to 60 are applied. The level is stored as the total experience for
 			// that level and the hero's rarity.
-			if (flag2 && val3 > 0 && val3 <= 60)
+			if (parsed && newLevel > 0 && newLevel <= 60)
 			{
 				level.input.textComponent.color = Color.white;
 				if (character != null)
 				{
-					character.SetExperience(GSLevelExperience.total(val3, character.rarity));
+					character.SetExperience(GSLevelExperience.total(newLevel, character.rarity));
 					this.heroSelect.CharacterUpdated();
 				}
 			}
@@ -71,16 +71,16 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour{
 		});
 		level.input.onValidateInput = validateAsNumber;
 		rank.input.onValueChanged.RemoveAllListeners();
-		rank.input.onValueChanged.AddListener(delegate(string val)
+		rank.input.onValueChanged.AddListener(delegate(string text)
 		{
-			int val4 = 0;
-			bool flag3 = int.TryParse(val, out val4);
-			int val5 = 1;
+			int requestedRank = 0;
+			bool parsed = int.TryParse(text, out requestedRank);
+			int newRank = 1;
 			// Unlike the other fields, an invalid rank is still written, as the fallback value 1.
-			if (flag3 && val4 > 0 && val4 <= 6)
+			if (parsed && requestedRank > 0 && requestedRank <= 6)
 			{
 				rank.input.textComponent.color = Color.white;
-				val5 = val4;
+				newRank = requestedRank;
 			}
 			else
 			{
@@ -88,20 +88,20 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour{
 			}
 			if (character != null)
 			{
-				character.rank = val5;
+				character.rank = newRank;
 				this.heroSelect.CharacterUpdated();
 			}
 			Refresh();
 		});
 		rank.input.onValidateInput = validateAsNumber;
 		skillLevel.input.onValueChanged.RemoveAllListeners();
-		skillLevel.input.onValueChanged.AddListener(delegate(string val)
+		skillLevel.input.onValueChanged.AddListener(delegate(string text)
 		{
-			int val6 = 0;
-			bool flag = int.TryParse(val, out val6);
+			int skill = 0;
+			bool parsed = int.TryParse(text, out skill);
 			// The upper limit is the hero's max awakening level, or 0 with no character. Keys are
 			// rebuilt even when the entry shows red.
-			if (flag && val6 >= 0 && val6 <= ((!(character != null)) ? 0 : character.maxAwakeningLevel))
+			if (parsed && skill >= 0 && skill <= ((!(character != null)) ? 0 : character.maxAwakeningLevel))
 			{
 				skillLevel.input.textComponent.color = Color.white;
 			}
@@ -111,17 +111,17 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour{
 			}
 			if (character != null)
 			{
-				Dictionary<int, int> dictionary = new Dictionary<int, int>();
+				Dictionary<int, int> unitKeys = new Dictionary<int, int>();
 				// Entering 3 sets the keys for awaken levels 1, 2 and 3 to 1. Levels missing from
 				// s_AwakenKeys are skipped, and a failed parse gives 0, which clears all keys.
-				for (int i = 1; i <= val6; i++)
+				for (int i = 1; i <= skill; i++)
 				{
 					if (AwakenDB.s_AwakenKeys.ContainsKey(i))
 					{
-						dictionary[AwakenDB.s_AwakenKeys[i]] = 1;
+						unitKeys[AwakenDB.s_AwakenKeys[i]] = 1;
 					}
 				}
-				character.unitKeys = dictionary;
+				character.unitKeys = unitKeys;
 				this.heroSelect.CharacterUpdated();
 			}
 			Refresh();

@@ -23,15 +23,15 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour
         bossToggle.onValueChanged.AddListener(x => character.bossType = x ? BattleInitChar.BossType.BOSS : BattleInitChar.BossType.NONE);
 
         powerOverride.input.onValueChanged.RemoveAllListeners();
-        powerOverride.input.onValueChanged.AddListener(val => {
+        powerOverride.input.onValueChanged.AddListener(text => {
             // Zero is accepted as a power override. Invalid text only turns red and leaves the
             // character unchanged.
-            if(int.TryParse(val, out int pow) && pow >= 0)
+            if(int.TryParse(text, out int pow) && pow >= 0)
             {
                 powerOverride.input.textComponent.color = Color.white;
                 if (character != null)
                 {
-                    character.powerOverride = (float)pow;
+                    character.powerOverride = pow;
                     heroSelect.CharacterUpdated();
                 }
             }
@@ -44,16 +44,16 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour
         powerOverride.input.onValidateInput = validateAsNumber;
 
         level.input.onValueChanged.RemoveAllListeners();
-        level.input.onValueChanged.AddListener(val => {
+        level.input.onValueChanged.AddListener(text => {
             // Only levels 1 to 60 are applied. This matches the value SetLevelMaxed writes.
-            if (int.TryParse(val, out int lvl) && lvl > 0 && lvl <= 60)
+            if (int.TryParse(text, out int lvl) && lvl > 0 && lvl <= 60)
             {
                 level.input.textComponent.color = Color.white;
                 if (character != null)
                 {
                     // Level is stored as experience, so the level is turned into a total that
                     // depends on rarity.
-                    character.SetExperience(GSLevelExperience.total(lvl, (int)character.rarity));
+                    character.SetExperience(GSLevelExperience.total(lvl, character.rarity));
                     heroSelect.CharacterUpdated();
                 }
             }
@@ -66,11 +66,11 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour
         level.input.onValidateInput = validateAsNumber;
 
         rank.input.onValueChanged.RemoveAllListeners();
-        rank.input.onValueChanged.AddListener(val => {
+        rank.input.onValueChanged.AddListener(text => {
             // Unlike power and level, an invalid rank is not ignored. It falls back to 1 and is
             // still written to the character.
             int rnk = 1;
-            if (int.TryParse(val, out int reqRank) && reqRank > 0 && reqRank <= 6)
+            if (int.TryParse(text, out int reqRank) && reqRank > 0 && reqRank <= 6)
             {
                 rank.input.textComponent.color = Color.white;
                 rnk = reqRank;
@@ -89,11 +89,11 @@ public partial class submenu_BattleTesterHeroInfo : MonoBehaviour
         rank.input.onValidateInput = validateAsNumber;
 
         skillLevel.input.onValueChanged.RemoveAllListeners();
-        skillLevel.input.onValueChanged.AddListener(val => {
+        skillLevel.input.onValueChanged.AddListener(text => {
             int skill = 0;
             // If parsing fails, TryParse leaves skill at 0, so the loop below clears every
             // awakening key.
-            if (int.TryParse(val, out skill) && skill >= 0 && skill <= (character != null ? character.maxAwakeningLevel : 0))
+            if (int.TryParse(text, out skill) && skill >= 0 && skill <= (character != null ? character.maxAwakeningLevel : 0))
             {
                 skillLevel.input.textComponent.color = Color.white;
             }
