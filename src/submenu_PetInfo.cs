@@ -126,7 +126,7 @@ public partial class submenu_PetInfo : MonoBehaviour {
 		{
 			Destroy(child.gameObject);
 		}
-		GameObject newPet = GameObject.Instantiate(prefab) as GameObject;
+		GameObject newPet = GameObject.Instantiate(prefab);
 		newPet.transform.SetParent(m_PetAnimationParent);
 		newPet.transform.localScale = Vector3.one;
 		newPet.transform.localPosition = new Vector3(0, m_Pet.prefabYOffset, 0);
@@ -371,7 +371,7 @@ public partial class submenu_PetInfo : MonoBehaviour {
 			string.Format(I2.Loc.ScriptLocalization.TXT_SCRIPTS_SellPetPopup_Description, 
 			m_Pet.level, m_Pet.localizedRarity, m_Pet.localizedName),
 			I2.Loc.ScriptLocalization.TXT_SCRIPTS_Pets_Sell.ToUpper(),
-			I2.Loc.ScriptLocalization.TXT_UI_Generic_Cancel.ToUpper(), (UnityEngine.Events.UnityAction)(() => {
+			I2.Loc.ScriptLocalization.TXT_UI_Generic_Cancel.ToUpper(), () => {
 				// Queued, not sent; see OnDestroy.
 				m_PetsToSell.Add(m_Pet.petID);
 				Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_pets_sell");
@@ -385,7 +385,7 @@ public partial class submenu_PetInfo : MonoBehaviour {
 				if(m_PetMenu != null)
 					m_PetMenu.OnPetSold(m_Pet);
 				HidePanel();
-			}), null, ColorConstants.buttonYellow, ColorConstants.buttonRed);
+			}, null, ColorConstants.buttonYellow, ColorConstants.buttonRed);
 		}else{
 			Tooltip.Get().OpenTooltip("CantSellPet_MassSell");
 		}
