@@ -47,7 +47,7 @@ public partial class EventProgressionTootip : MonoBehaviour
 	private void SetupDisplay()
 	{
 		GSProgressionEvent gSProgressionEvent = GSStaticData<GSProgressionEvent>.ByID(m_GoalData.progressionEventID);
-		string text = string.Empty;
+		string resourceName = string.Empty;
 		if (gSProgressionEvent != null)
 		{
 			switch (gSProgressionEvent.progressionType)
@@ -57,17 +57,17 @@ public partial class EventProgressionTootip : MonoBehaviour
 				GSItem item = DB.ItemDB.GetItem(gSProgressionEvent.progressionId);
 				if (item != null)
 				{
-					text = item.localizedDisplayName;
+					resourceName = item.localizedDisplayName;
 				}
 				break;
 			}
 			case GSProgressionEvent.ProgressionType.xp:
-				text = "XP";
+				resourceName = "XP";
 				break;
 			case GSProgressionEvent.ProgressionType.summon:
 			case GSProgressionEvent.ProgressionType.bounty:
 			case GSProgressionEvent.ProgressionType.pvp_kills:
-				text = gSProgressionEvent.resourceName.Localize();
+				resourceName = gSProgressionEvent.resourceName.Localize();
 				break;
 			default:
 				Debug.LogWarningFormat("Unsupported progression type during tooltip setup: {0}", new object[]
@@ -76,16 +76,16 @@ public partial class EventProgressionTootip : MonoBehaviour
 				});
 				break;
 			}
-			string text2 = m_Tooltip.headerText.Localize(new object[]
+			string headerText = m_Tooltip.headerText.Localize(new object[]
 			{
 				m_GoalData.requiredCount,
-				text
+				resourceName
 			});
-			string text3 = string.Empty;
+			string contentsText = string.Empty;
 			GSItem gSItem = GSStaticData<GSItem>.ByID(m_GoalData.rewardItemID.ToString());
 			if (gSItem != null)
 			{
-				List<DB.CraftingDB.QuantityChanceItem> list = new List<DB.CraftingDB.QuantityChanceItem>();
+				List<DB.CraftingDB.QuantityChanceItem> flattened = new List<DB.CraftingDB.QuantityChanceItem>();
 				int category = gSItem.category;
 				// The reward item's category picks which flattening routine expands it into its
 				// contents; any category other than 2, 8 or 26 goes through FlattenItemQC.
@@ -95,38 +95,38 @@ public partial class EventProgressionTootip : MonoBehaviour
 					{
 						if (category != 26)
 						{
-							list = DB.CraftingDB.FlattenItemQC(m_GoalData.rewardItemID);
+							flattened = DB.CraftingDB.FlattenItemQC(m_GoalData.rewardItemID);
 						}
 						else
 						{
-							list = DB.CraftingDB.FlattenMultipurposeQC(gSItem.name_id);
+							flattened = DB.CraftingDB.FlattenMultipurposeQC(gSItem.name_id);
 						}
 					}
 					else
 					{
-						list = DB.CraftingDB.FlattenCraftQC(m_GoalData.rewardItemID);
+						flattened = DB.CraftingDB.FlattenCraftQC(m_GoalData.rewardItemID);
 					}
 				}
 				else
 				{
-					list = DB.CraftingDB.FlattenPackQC(m_GoalData.rewardItemID);
+					flattened = DB.CraftingDB.FlattenPackQC(m_GoalData.rewardItemID);
 				}
 				// Like items are merged so each one appears once, then sorted by category, which
 				// fixes the order of the listed contents.
-				List<DB.CraftingDB.QuantityChanceItem> list2 = new List<DB.CraftingDB.QuantityChanceItem>(DB.CraftingDB.GroupLikeItems(list, true).Values);
-				list2 = DB.CraftingDB.SortItemsByCategory(list2);
-				for (int i = 0; i < list2.Count; i++)
+				List<DB.CraftingDB.QuantityChanceItem> contents = new List<DB.CraftingDB.QuantityChanceItem>(DB.CraftingDB.GroupLikeItems(flattened, true).Values);
+				contents = DB.CraftingDB.SortItemsByCategory(contents);
+				for (int i = 0; i < contents.Count; i++)
 				{
-					DB.CraftingDB.QuantityChanceItem quantityChanceItem = list2[i];
-					string text4 = quantityChanceItem.item.localizedDisplayName;
-					int? num = null;
+					DB.CraftingDB.QuantityChanceItem quantityChanceItem = contents[i];
+					string entryText = quantityChanceItem.item.localizedDisplayName;
+					int? pieceCount = null;
 					// For category 3 the first attribute's val1 is read as a class ID, so these
 					// items must have at least one attribute.
 					if (quantityChanceItem.item.category == 3)
 					{
 						List<GSItemAttributes> itemAttributes = DB.ItemDB.GetItemAttributes(quantityChanceItem.item.ID);
 						GSCharacter gSCharacter = GSCharacter.ByClassID(itemAttributes[0].val1);
-						text4 = Core.Str.Build(new string[]
+						entryText = Core.Str.Build(new string[]
 						{
 							gSCharacter.localizedDisplayName,
 							" ",
@@ -151,43 +151,43 @@ public partial class EventProgressionTootip : MonoBehaviour
 							}
 							if (!string.IsNullOrEmpty(id))
 							{
-								num = new int?(GSSummonGroup.BySummonGroupID(GSStaticData<GSSummonKey>.ByID(id).summonGroupID).heroPiecesMin);
+								pieceCount = new int?(GSSummonGroup.BySummonGroupID(GSStaticData<GSSummonKey>.ByID(id).summonGroupID).heroPiecesMin);
 							}
-							text4 = "TXT_Unit_Owned_Token".Localize(new object[]
+							entryText = "TXT_Unit_Owned_Token".Localize(new object[]
 							{
-								text4
+								entryText
 							});
 						}
 					}
 					else if (quantityChanceItem.item.category == 11)
 					{
 						GSCharacter gSCharacter2 = GSCharacter.ByTokenID(quantityChanceItem.item.ID);
-						text4 = Core.Str.Build(new string[]
+						entryText = Core.Str.Build(new string[]
 						{
 							gSCharacter2.localizedDisplayName,
 							" ",
 							gSCharacter2.localizedName
 						});
-						text4 = "TXT_Unit_Owned_Token".Localize(new object[]
+						entryText = "TXT_Unit_Owned_Token".Localize(new object[]
 						{
-							text4
+							entryText
 						});
 					}
 					else if (quantityChanceItem.item.category == 26)
 					{
-						text4 = ((quantityChanceItem.currencyType != LocalUser.CurrencyEnum.coins) ? "Data_GSTooltip_headerText_Crowns".Localize() : "Data_GSTooltip_headerText_Coins".Localize());
+						entryText = ((quantityChanceItem.currencyType != LocalUser.CurrencyEnum.coins) ? "Data_GSTooltip_headerText_Crowns".Localize() : "Data_GSTooltip_headerText_Coins".Localize());
 					}
 					// Quantities go before the name: equal min and max give "5 Name", otherwise
 					// "2-5 Name".
-					if (num == null)
+					if (pieceCount == null)
 					{
 						if (quantityChanceItem.minQuantity == quantityChanceItem.maxQuantity)
 						{
-							text4 = text4.Insert(0, quantityChanceItem.minQuantity.ToString() + " ");
+							entryText = entryText.Insert(0, quantityChanceItem.minQuantity.ToString() + " ");
 						}
 						else
 						{
-							text4 = text4.Insert(0, string.Concat(new object[]
+							entryText = entryText.Insert(0, string.Concat(new object[]
 							{
 								quantityChanceItem.minQuantity,
 								"-",
@@ -198,18 +198,18 @@ public partial class EventProgressionTootip : MonoBehaviour
 					}
 					else
 					{
-						text4 = text4.Insert(0, num.Value.ToString() + " ");
+						entryText = entryText.Insert(0, pieceCount.Value.ToString() + " ");
 					}
 					// Every entry but the last gets a trailing ", ", so the contents read as a
 					// single comma-separated line.
-					if (i < list2.Count - 1)
+					if (i < contents.Count - 1)
 					{
-						text4 += ", ";
+						entryText += ", ";
 					}
-					text3 = Core.Str.Build(new string[]
+					contentsText = Core.Str.Build(new string[]
 					{
-						text3,
-						text4
+						contentsText,
+						entryText
 					});
 				}
 			}
@@ -222,14 +222,14 @@ public partial class EventProgressionTootip : MonoBehaviour
 			{
 				m_CollectContainer.SetActive(true);
 				m_TitleText.gameObject.SetActive(false);
-				m_DescriptionText.text = text2;
+				m_DescriptionText.text = headerText;
 			}
 			else
 			{
 				m_CollectContainer.SetActive(false);
 				m_TitleText.gameObject.SetActive(true);
-				m_TitleText.text = text2;
-				m_DescriptionText.text = text3;
+				m_TitleText.text = headerText;
+				m_DescriptionText.text = contentsText;
 			}
 			base.gameObject.SetActive(true);
 			LayoutRebuilder.ForceRebuildLayoutImmediate(m_RectTransform);
@@ -252,25 +252,25 @@ public partial class EventProgressionTootip : MonoBehaviour
 	}
 	private Vector2 GetPosition()
 	{
-		RectTransform component = base.GetComponentInParent<Canvas>().GetComponent<RectTransform>();
-		float xposition = this.GetXPosition(component);
-		float yposition = this.GetYPosition(component);
+		RectTransform canvasRect = base.GetComponentInParent<Canvas>().GetComponent<RectTransform>();
+		float xposition = this.GetXPosition(canvasRect);
+		float yposition = this.GetYPosition(canvasRect);
 		return new Vector2(xposition, yposition);
 	}
 	private float GetXPosition(RectTransform canvasRect)
 	{
-		float num = m_RectTransform.rect.width * 0.5f;
-		float num2 = canvasRect.rect.width * 0.5f;
+		float halfWidth = m_RectTransform.rect.width * 0.5f;
+		float halfCanvasWidth = canvasRect.rect.width * 0.5f;
 		float x = m_RectTransform.anchoredPosition.x;
 		// Worked example: a 400-wide tooltip at x = 300 on a 1000-wide canvas has its right edge
 		// at 500, which fits; at x = 400 the edge would be 600, so x is pulled back to 300.
-		if (x + num > num2)
+		if (x + halfWidth > halfCanvasWidth)
 		{
-			x -= x + num - num2;
+			x -= x + halfWidth - halfCanvasWidth;
 		}
-		else if (x - num < -num2)
+		else if (x - halfWidth < -halfCanvasWidth)
 		{
-			x += Mathf.Abs(x - num) - num2;
+			x += Mathf.Abs(x - halfWidth) - halfCanvasWidth;
 		}
 		return x;
 	}
@@ -280,19 +280,19 @@ public partial class EventProgressionTootip : MonoBehaviour
 		{
 			return 0f;
 		}
-		float num = m_RectTransform.rect.height * 0.5f;
-		float num2 = canvasRect.rect.height * 0.5f;
+		float halfHeight = m_RectTransform.rect.height * 0.5f;
+		float halfCanvasHeight = canvasRect.rect.height * 0.5f;
 		// The tooltip is raised by half its own height plus half the target's height and
 		// m_YOffset, which puts it just above the target before clamping.
-		float num3 = m_RectTransform.anchoredPosition.y + num + m_TargetTransform.rect.height * 0.5f + m_YOffset;
-		if (num3 + num > num2)
+		float y = m_RectTransform.anchoredPosition.y + halfHeight + m_TargetTransform.rect.height * 0.5f + m_YOffset;
+		if (y + halfHeight > halfCanvasHeight)
 		{
-			num3 -= num3 + num - num2;
+			y -= y + halfHeight - halfCanvasHeight;
 		}
-		else if (num3 - num < -num2)
+		else if (y - halfHeight < -halfCanvasHeight)
 		{
-			num3 += Mathf.Abs(num3 - num) - num2;
+			y += Mathf.Abs(y - halfHeight) - halfCanvasHeight;
 		}
-		return num3;
+		return y;
 	}
 }
