@@ -107,9 +107,9 @@ public partial class HelpshiftManager : Singleton<HelpshiftManager>
 			m_SDK.install();
 			// The user ID is the Helpshift identifier and the username is the display name. The
 			// empty string is passed as the second builder argument.
-			string userName = BlitzHelper.currentUser.ID.ToString();
-			string userName2 = BlitzHelper.currentUser.GetUsername();
-			m_User = new HelpshiftUser.Builder(userName, string.Empty).setName(userName2).build();
+			string userId = BlitzHelper.currentUser.ID.ToString();
+			string userName = BlitzHelper.currentUser.GetUsername();
+			m_User = new HelpshiftUser.Builder(userId, string.Empty).setName(userName).build();
 			m_SDK.login(m_User);
 			// NA is the WeChat ID until the asynchronous lookup below replaces it.
 			m_WeChatID = NA;
@@ -142,9 +142,9 @@ public partial class HelpshiftManager : Singleton<HelpshiftManager>
 			// Unsubscribes first so a later success event does not parse again.
 			CMPLoginUtils.OnGetUserInfoSuccess -= OnGetWeChatUserInfoSuccess;
 			JToken jToken = JToken.Parse(message);
-			JToken jToken2 = jToken["platformContent"];
+			JToken platformContent = jToken["platformContent"];
 			// The union ID is read from platformContent.unionid in the reply JSON.
-			m_WeChatID = jToken2["unionid"].ToObject<string>();
+			m_WeChatID = platformContent["unionid"].ToObject<string>();
 		}
 
 		public override void ShowConversation()
