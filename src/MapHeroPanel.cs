@@ -104,13 +104,13 @@ public partial class MapHeroPanel : MonoBehaviour, IPointerEnterHandler, IPointe
 			// above the top edge.
 			float threshold = m_CurrentRect.width * 0.4f;
 			float pickerThreshold = m_CurrentRect.height * 0.05f;
-			float threshold2 = m_CurrentRect.height * 0.1f;
+			float dragThreshold = m_CurrentRect.height * 0.1f;
 
 			//This stops the process immediately when the mouse leaves the rect during a drag.
 			if(!Input.GetMouseButton(0) || (!tutorialDrag && currentDelta.x > threshold)){
 				m_InTouch = false;
 			}
-			else if((currentDelta.y > threshold2) || (currentDelta.y > pickerThreshold && Input.mousePosition.y > m_CurrentRect.yMax))//Die panel or hero picker activation
+			else if((currentDelta.y > dragThreshold) || (currentDelta.y > pickerThreshold && Input.mousePosition.y > m_CurrentRect.yMax))//Die panel or hero picker activation
 			{
 				if(m_DragAction != null)
 				{
