@@ -451,17 +451,17 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 			}
 		}
 
-		DB.PvpDB.pvpTournyRewardItem newReward2 = new DB.PvpDB.pvpTournyRewardItem();
-		GSItem gsItem2 = GSItem.GetCurrency(LocalUser.CurrencyEnum.coins, rewardData.coins);
-		newReward2.itemID = gsItem2.ID;
-		newReward2.quantity = rewardData.coins;
-		rewardList[1] = newReward2;
+		DB.PvpDB.pvpTournyRewardItem coinReward = new DB.PvpDB.pvpTournyRewardItem();
+		GSItem coinItem = GSItem.GetCurrency(LocalUser.CurrencyEnum.coins, rewardData.coins);
+		coinReward.itemID = coinItem.ID;
+		coinReward.quantity = rewardData.coins;
+		rewardList[1] = coinReward;
 
-		DB.PvpDB.pvpTournyRewardItem newReward3 = new DB.PvpDB.pvpTournyRewardItem();
-		GSItem gsItem3 = GSItem.GetCurrency(LocalUser.CurrencyEnum.crowns, rewardData.crowns);
-		newReward3.itemID = gsItem3.ID;
-		newReward3.quantity = rewardData.crowns;
-		rewardList[2] = newReward3;
+		DB.PvpDB.pvpTournyRewardItem crownReward = new DB.PvpDB.pvpTournyRewardItem();
+		GSItem crownItem = GSItem.GetCurrency(LocalUser.CurrencyEnum.crowns, rewardData.crowns);
+		crownReward.itemID = crownItem.ID;
+		crownReward.quantity = rewardData.crowns;
+		rewardList[2] = crownReward;
 
 		return rewardList;
 	}

@@ -157,16 +157,16 @@ public partial class subMenu_PvpTournamentRewards : SubMenu
         }
 
         DB.PvpDB.pvpTournyRewardItem coinReward = new DB.PvpDB.pvpTournyRewardItem();
-        GSItem coinReward2 = GSItem.GetCurrency(LocalUser.CurrencyEnum.coins, rewardData.coins);
+        GSItem coinItem = GSItem.GetCurrency(LocalUser.CurrencyEnum.coins, rewardData.coins);
 
-        coinReward.itemID = coinReward2.ID;
+        coinReward.itemID = coinItem.ID;
         coinReward.quantity = rewardData.coins;
         rewardList[1] = coinReward;
 
         DB.PvpDB.pvpTournyRewardItem crownReward = new DB.PvpDB.pvpTournyRewardItem();
-        GSItem crownReward2 = GSItem.GetCurrency(LocalUser.CurrencyEnum.crowns, rewardData.crowns);
+        GSItem crownItem = GSItem.GetCurrency(LocalUser.CurrencyEnum.crowns, rewardData.crowns);
 
-        crownReward.itemID = crownReward2.ID;
+        crownReward.itemID = crownItem.ID;
         crownReward.quantity = rewardData.crowns;
         rewardList[2] = crownReward;
 
