@@ -213,8 +213,7 @@ public partial class EventProgressionTootip : MonoBehaviour
 					});
 				}
 			}
-			string image = m_Tooltip.image;
-			m_Image.SetSprite(image, false);
+			m_Image.SetSprite(m_Tooltip.image, false);
 			// A goal that is reached but not yet collected shows the collect prompt with the
 			// header as its description; otherwise the header becomes the title and the contents
 			// list the description.

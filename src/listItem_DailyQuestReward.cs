@@ -100,8 +100,7 @@ public partial class listItem_DailyQuestReward : MonoBehaviour
     // menu is never opened.
     if (this.m_CachedCharacterReference == null)
       return;
-    string image = this.m_CachedCharacterReference.image;
-    this.m_HeroTokenImage.SetSprite(image, false);
+    this.m_HeroTokenImage.SetSprite(this.m_CachedCharacterReference.image, false);
     this.m_HeroTokenMask.enabled = true;
     this.m_HeroTokenBG.enabled = true;
     this.m_HeroTokenBG.gameObject.SetActive(true);
