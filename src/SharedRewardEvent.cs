@@ -23,8 +23,8 @@ public class SharedRewardEvent : GSSharedRewardEvent, ISchedulable
 	public static SharedRewardEvent FromStatic(string id, GSSchedule schedule)
 	{
 		GSSharedRewardEvent gSSharedRewardEvent = GSStaticData<GSSharedRewardEvent>.ByID(id);
-		string value = Newtonsoft.Json.JsonConvert.SerializeObject(gSSharedRewardEvent);
-		SharedRewardEvent sharedRewardEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<SharedRewardEvent>(value);
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(gSSharedRewardEvent);
+		SharedRewardEvent sharedRewardEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<SharedRewardEvent>(json);
 		sharedRewardEvent.schedule = schedule;
 		return sharedRewardEvent;
 	}
