@@ -734,20 +734,19 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 			this.hasZoopedRewards = true;
 			if (this.CachedBrawl != null && this.CachedBrawl.season != null && this.CachedBrawl.season.BigBrawlIsActive())
 			{
-				listItem_PvpMainHorizontalReward[] componentsInChildren = this.currentRewardsParent.GetComponentsInChildren<listItem_PvpMainHorizontalReward>();
-				foreach (listItem_PvpMainHorizontalReward listItem_PvpMainHorizontalReward in componentsInChildren)
+				foreach (listItem_PvpMainHorizontalReward rewardListItem in this.currentRewardsParent.GetComponentsInChildren<listItem_PvpMainHorizontalReward>())
 				{
 					// Reward category 10 marks the items that show a bonus banner during big
 					// brawl.
-					if (listItem_PvpMainHorizontalReward.m_RewardCategory == 10)
+					if (rewardListItem.m_RewardCategory == 10)
 					{
 						if (this.needsToAnimate)
 						{
-							ZoopAnimation.StartZoop(listItem_PvpMainHorizontalReward.m_BonusRewardsBanner, true);
+							ZoopAnimation.StartZoop(rewardListItem.m_BonusRewardsBanner, true);
 						}
 						else
 						{
-							listItem_PvpMainHorizontalReward.m_BonusRewardsBanner.SetActive(true);
+							rewardListItem.m_BonusRewardsBanner.SetActive(true);
 						}
 					}
 				}
