@@ -100,7 +100,7 @@ public abstract partial class ACOverride : MonoBehaviour {
             yield return new WaitForSeconds(delay);
         }
 
-        ActionBasicAddon createdAddon = (ActionBasicAddon)Instantiate(addon, targetPos.position, targetPos.rotation);
+        ActionBasicAddon createdAddon = Instantiate(addon, targetPos.position, targetPos.rotation);
         if (attachTo != null && createdAddon != null)
         {
             createdAddon.transform.parent = attachTo;
