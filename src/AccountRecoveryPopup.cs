@@ -62,7 +62,7 @@ public partial class AccountRecoveryPopup : MonoBehaviour
 
    public void ButtonClosePopup() {
       SocialAccountRecovery.AccountRecoveryDisabled();
-      ZoopAnimation.StartZoop(this.gameObject, false, (Action)null);
+      ZoopAnimation.StartZoop(this.gameObject, false, null);
    }
 
    public void ButtonFacebook() {
@@ -73,13 +73,13 @@ public partial class AccountRecoveryPopup : MonoBehaviour
    }
 
    private IEnumerator WaitForLocalLogin(bool facebookButton) {
-      Singleton<LoadingManager>.Instance.ShowSmallLoad(0.6F, (Action)null, -1.0F);
+      Singleton<LoadingManager>.Instance.ShowSmallLoad(0.6F, null, -1.0F);
       yield return new WaitUntil(new Func<Boolean>(this.CurrentUserValid));
       if(facebookButton) {
          if(!FB.IsLoggedIn) {
-            FB.LogInWithReadPermissions((IEnumerable<String>)(new List<String> {"public_profile", "email"}), new FacebookDelegate<ILoginResult>(this.FacebookAuthCallback));
+            FB.LogInWithReadPermissions(new List<String> {"public_profile", "email"}, new FacebookDelegate<ILoginResult>(this.FacebookAuthCallback));
          } else {
-            this.FacebookAuthCallback((ILoginResult)null);
+            this.FacebookAuthCallback(null);
          }
       } else {
          this.WeChatTryToLogin();
@@ -131,7 +131,7 @@ public partial class AccountRecoveryPopup : MonoBehaviour
    private void FacebookAuthCallback(ILoginResult result) {
       if(FB.IsLoggedIn) {
          AccessToken token = AccessToken.CurrentAccessToken;
-         ServerManager.Instance.SendMSG_checkLinkedAccounts("fb", token.UserId, (Action<ServerObj_Response>)((response) => {
+         ServerManager.Instance.SendMSG_checkLinkedAccounts("fb", token.UserId, (response) => {
             if(response.success) {
                if(response.accountConflicts != null) {
                   this.m_ConflictedID = response.accountConflicts.userID;
@@ -149,7 +149,7 @@ public partial class AccountRecoveryPopup : MonoBehaviour
                UIDesaturater.SetDesaturated(this.m_FacebookLoginButton.gameObject, false);
             }
 
-         }));
+         });
       } else {
          this.m_LoadingText.SetActive(false);
          this.m_FacebookLoginButton.enabled = true;
@@ -186,12 +186,12 @@ public partial class AccountRecoveryPopup : MonoBehaviour
    public void ButtonBindFacebook() {
       if(FB.IsLoggedIn) {
          AccessToken token = AccessToken.CurrentAccessToken;
-         ServerManager.Instance.SendMSG_LinkAccount("fb", token.UserId, (Action<ServerObj_Response>)((response2) => {
-            if(response2.success) {
+         ServerManager.Instance.SendMSG_LinkAccount("fb", token.UserId, (response) => {
+            if(response.success) {
                this.ButtonClosePopup();
             }
 
-         }));
+         });
       }
 
    }
@@ -256,7 +256,7 @@ public partial class AccountRecoveryPopup : MonoBehaviour
       JToken serverResponse = JToken.Parse(message);
       JToken weChatResponse = serverResponse["platformContent"];
       this.weChatIDFromJson = weChatResponse["unionid"].ToObject<String>();
-      ServerManager.Instance.SendMSG_checkLinkedAccounts("we", this.weChatIDFromJson, (Action<ServerObj_Response>)((checkLinkResponse) => {
+      ServerManager.Instance.SendMSG_checkLinkedAccounts("we", this.weChatIDFromJson, (checkLinkResponse) => {
          if(checkLinkResponse != null && checkLinkResponse.success) {
             if(checkLinkResponse.accountConflicts != null) {
                this.m_ConflictedID = checkLinkResponse.accountConflicts.userID;
@@ -285,7 +285,7 @@ public partial class AccountRecoveryPopup : MonoBehaviour
             UIDesaturater.SetDesaturated(this.m_WeChatLoginButton.gameObject, false);
          }
 
-      }));
+      });
    }
 
    private void OnGetWeChatUserInfoFailed(String message) {
@@ -295,11 +295,11 @@ public partial class AccountRecoveryPopup : MonoBehaviour
    }
 
    public void ButtonBindWeChat() {
-      ServerManager.Instance.SendMSG_LinkAccount("we", this.weChatIDFromJson, (Action<ServerObj_Response>)((loginResponse) => {
+      ServerManager.Instance.SendMSG_LinkAccount("we", this.weChatIDFromJson, (loginResponse) => {
          if(loginResponse != null && loginResponse.success) {
             this.ButtonClosePopup();
          }
 
-      }));
+      });
    }
 }
