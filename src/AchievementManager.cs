@@ -44,7 +44,7 @@ public partial class AchievementManager : Singleton<AchievementManager> {
         }
         // progress is an increment in units of num, added to the stored percent. For example, with
         // num 20, progress 5 adds 25%; from 90% that reaches 115%, which is clamped to 100.
-        float percentProgress = ((float)progress / (float)playerAchievement.num) * 100f;
+        float percentProgress = ((float)progress / playerAchievement.num) * 100f;
         // Zero or negative increments are ignored, so stored progress never goes down.
         if (percentProgress <= 0) { return; }
         playerAchievement.percentProgress = playerAchievement.percentProgress + percentProgress;
@@ -110,6 +110,6 @@ public partial class AchievementManager : Singleton<AchievementManager> {
         }
         Debug.Log(debugMessage);
     }
-    void ProgressRecorded(bool something) {
+    void ProgressRecorded(bool success) {
     }
 }
