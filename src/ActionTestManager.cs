@@ -651,8 +651,8 @@ public class ActionTestManager : MonoBehaviour
 		}
 		// The count is read once because Destroy takes effect only at end of frame; each child
 		// is therefore reached by its own index.
-		int waitingForYou = m_TriggerSection.childCount;
-		for(int i = 0; i < waitingForYou; ++i)
+		int oldTriggerCount = m_TriggerSection.childCount;
+		for(int i = 0; i < oldTriggerCount; ++i)
 		{
 			Destroy(m_TriggerSection.GetChild(i).gameObject);
 		}
