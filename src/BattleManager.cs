@@ -144,17 +144,17 @@ public partial class BattleManager : MonoBehaviour
         // Counts reinforcements not yet deployed this wave plus living enemies. With 4 queued,
         // reinforcementIndex 1 and 2 alive, this gives 3 + 2 = 5. A wave with no reinforcement
         // entry counts no reinforcements, as in PostTurnPhase.
-        int num = Instance().currentWave < BattleInitData.enemyReinforcements.Count
+        int remainingCount = Instance().currentWave < BattleInitData.enemyReinforcements.Count
             ? BattleInitData.enemyReinforcements[Instance().currentWave].Length - Instance().reinforcementIndex
             : 0;
         foreach (BattleCharacter battleCharacter in Instance().characterManager.enemies[Instance().currentWave].Values)
         {
             if (!battleCharacter.character.isDead)
             {
-                num++;
+                remainingCount++;
             }
         }
-        return num;
+        return remainingCount;
     }
 
     public static List<BattleCharacter> GetAllCurrentCharacters()
@@ -1230,7 +1230,7 @@ public partial class BattleManager : MonoBehaviour
         {
             text = "DEBUG.BattleManager.GeneralLogs: Resolved deaths: ";
         }
-        float num = 0f;
+        float longestDeathTime = 0f;
         // The update "i--, i++" leaves i unchanged, so each pass handles index 0 after RemoveAt
         // shifts the list down; the loop ends once the list is empty. The returned wait is the
         // longest Killed() time, not the sum, so three deaths of 1, 2 and 1.5 seconds wait 2
@@ -1242,14 +1242,14 @@ public partial class BattleManager : MonoBehaviour
                 text = Str.Build(text, "\n", this.charactersKilledThisTurn[i].character.id);
             }
             BattleCharacter battleCharacter = this.charactersKilledThisTurn[i];
-            num = Mathf.Max(battleCharacter.Killed(), num);
+            longestDeathTime = Mathf.Max(battleCharacter.Killed(), longestDeathTime);
             this.charactersKilledThisTurn.RemoveAt(i);
         }
         if (DebugLogSettings.BattleManagerGeneralLogs)
         {
             Debug.Log(text);
         }
-        return num;
+        return longestDeathTime;
     }
 
     private IEnumerator PlayStory(StoryDB.BattleStory story)
@@ -1349,7 +1349,7 @@ public partial class BattleManager : MonoBehaviour
             return;
         }
 		CharacterMovementController heroController = this.map.GetPlayerMovementController();
-        GameObject controller = GameObject.Instantiate(controllerPrefab) as GameObject;
+        GameObject controller = GameObject.Instantiate(controllerPrefab);
         controller.transform.position = heroController.transform.position;
         controller.transform.rotation = heroController.transform.rotation;
         // The spawned effect is destroyed after its computed lifetime and placed at the player
@@ -1400,11 +1400,11 @@ public partial class BattleManager : MonoBehaviour
         {
             foreach (BattleCharacter battleCharacter in this.possibleTargets)
             {
-                using (List<Effect>.Enumerator enumerator2 = battleCharacter.character.GetAllEffects(false).GetEnumerator())
+                using (List<Effect>.Enumerator effectEnumerator = battleCharacter.character.GetAllEffects(false).GetEnumerator())
                 {
-                    while (enumerator2.MoveNext())
+                    while (effectEnumerator.MoveNext())
                     {
-                        Effect effect = enumerator2.Current;
+                        Effect effect = effectEnumerator.Current;
                         if (effect.type == EffectType.Taunt)
                         {
                             effect.caster.StartCoroutine(effect.PlayInAnimation(true));
