@@ -21,8 +21,8 @@ public class BountyEvent : GSBountyEvent, ISchedulable
 	public static BountyEvent FromStatic(string id, GSSchedule schedule)
 	{
 		GSBountyEvent gsBountyEvent = GSStaticData<GSBountyEvent>.ByID(id);
-		string value = Newtonsoft.Json.JsonConvert.SerializeObject(gsBountyEvent);
-		BountyEvent bountyEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<BountyEvent>(value);
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(gsBountyEvent);
+		BountyEvent bountyEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<BountyEvent>(json);
 		bountyEvent.schedule = schedule;
 		return bountyEvent;
 	}
@@ -58,39 +58,39 @@ public class BountyEvent : GSBountyEvent, ISchedulable
 		{
 			if (BountyEvent._relevantEvent == null || BountyEvent._relevantEvent.schedule.state != BountyEvent._relevantEventState)
 			{
-				BountyEvent bountyEvent = BountyEvent.pastEvent;
-				BountyEvent bountyEvent2 = BountyEvent.currentEvent;
-				BountyEvent bountyEvent3 = BountyEvent.futureEvent;
-				DateTime d = DBTimeHelper.GetCurrentDBDateTime();
+				BountyEvent pastBountyEvent = BountyEvent.pastEvent;
+				BountyEvent currentBountyEvent = BountyEvent.currentEvent;
+				BountyEvent futureBountyEvent = BountyEvent.futureEvent;
+				DateTime now = DBTimeHelper.GetCurrentDBDateTime();
 				// A running event always wins and is returned at once, without recording its
 				// state. The cache check then fails on the next read and the lookup runs again.
-				if (bountyEvent2 != null)
+				if (currentBountyEvent != null)
 				{
-					BountyEvent._relevantEvent = bountyEvent2;
+					BountyEvent._relevantEvent = currentBountyEvent;
 					return BountyEvent._relevantEvent;
 				}
 				// MaxValue stands for "no such event", so a missing side never wins the comparison
 				// below.
-				TimeSpan t = TimeSpan.MaxValue;
-				TimeSpan t2 = TimeSpan.MaxValue;
-				if (bountyEvent != null)
+				TimeSpan sincePastEnd = TimeSpan.MaxValue;
+				TimeSpan untilFutureStart = TimeSpan.MaxValue;
+				if (pastBountyEvent != null)
 				{
-					t = d - bountyEvent.schedule.end;
+					sincePastEnd = now - pastBountyEvent.schedule.end;
 				}
-				if (bountyEvent3 != null)
+				if (futureBountyEvent != null)
 				{
-					t2 = bountyEvent3.schedule.start - d;
+					untilFutureStart = futureBountyEvent.schedule.start - now;
 				}
 				// Picks whichever is closer in time. For example, an event that ended 2 hours ago
 				// beats one starting in 5 hours, and a tie goes to the past event. If both are
 				// missing, the previous cached value stays.
-				if (t <= t2)
+				if (sincePastEnd <= untilFutureStart)
 				{
-					BountyEvent._relevantEvent = bountyEvent;
+					BountyEvent._relevantEvent = pastBountyEvent;
 				}
-				else if (t2 < t)
+				else if (untilFutureStart < sincePastEnd)
 				{
-					BountyEvent._relevantEvent = bountyEvent3;
+					BountyEvent._relevantEvent = futureBountyEvent;
 				}
 				if (BountyEvent._relevantEvent != null)
 				{
@@ -108,8 +108,8 @@ public class BountyEvent : GSBountyEvent, ISchedulable
 	/// </summary>
 	public bool SeenToday()
 	{
-		int @int = BlitzPlayerPrefs.GetInt(BountyEvent.BOUNTY_EVENT_SEEN_PREFKEY + id, 0);
-		return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)@int) < 86400L;
+		int seenTime = BlitzPlayerPrefs.GetInt(BountyEvent.BOUNTY_EVENT_SEEN_PREFKEY + id, 0);
+		return (DBTimeHelper.GetCurrentDBTimestamp() - seenTime) < DateUtil.SECONDS_DAY;
 	}
 	public void MarkSeen()
 	{
