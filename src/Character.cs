@@ -208,7 +208,7 @@ public class Character : GSCharacter
 			{
 				foreach (GSSkill variant in variants)
 				{
-					max = Mathf.Max(max, (int)variant.awakenLevel);
+					max = Mathf.Max(max, variant.awakenLevel);
 				}
 			}
 			return max;
@@ -262,7 +262,7 @@ public class Character : GSCharacter
 		get
 		{
 			string description;
-			return Power(level, (int)rarity, awakenedLevel, maxAwakeningLevel, rank, multiplier, out description);
+			return Power(level, rarity, awakenedLevel, maxAwakeningLevel, rank, multiplier, out description);
 		}
 	}
 
@@ -289,7 +289,7 @@ public class Character : GSCharacter
 		get
 		{
 			string description;
-			return baseMaxHP * Power(level, (int)rarity, 0, maxAwakeningLevel, rank, multiplier, out description) * m_DefenseFactor;
+			return baseMaxHP * Power(level, rarity, 0, maxAwakeningLevel, rank, multiplier, out description) * m_DefenseFactor;
 		}
 	}
 	public float maxHP { get { return GetStatValue(StatType.maxHp); } }
@@ -610,7 +610,7 @@ public class Character : GSCharacter
 					{
 						continue;
 					}
-					List<GSSkill> variants = GSStaticData<GSSkill>.data.Values.Where(s => s.skillID == skillID).OrderBy(s => (int)s.awakenLevel).ToList();
+					List<GSSkill> variants = GSStaticData<GSSkill>.data.Values.Where(s => s.skillID == skillID).OrderBy(s => s.awakenLevel).ToList();
 					if (variants.Count > 0)
 					{
 						m_VisibleRawSkills.Add(skillID, variants);
@@ -627,7 +627,7 @@ public class Character : GSCharacter
 		GSSkill best = null;
 		foreach (GSSkill variant in variants)
 		{
-			if ((int)variant.awakenLevel <= awakenedLevel && (best == null || (int)variant.awakenLevel >= (int)best.awakenLevel))
+			if (variant.awakenLevel <= awakenedLevel && (best == null || variant.awakenLevel >= best.awakenLevel))
 			{
 				best = variant;
 			}
@@ -683,7 +683,7 @@ public class Character : GSCharacter
 			int next = awakenedLevel + 1;
 			foreach (List<GSSkill> variants in visibleRawSkills.Values)
 			{
-				GSSkill variant = variants.FirstOrDefault(s => (int)s.awakenLevel == next);
+				GSSkill variant = variants.FirstOrDefault(s => s.awakenLevel == next);
 				if (variant != null)
 				{
 					return Skill.FromStaticSkill(variant, this, -1);
