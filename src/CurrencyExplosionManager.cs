@@ -162,9 +162,9 @@ public partial class CurrencyExplosionManager : MonoBehaviour
             // Removes from the end so each RemoveAt shifts nothing.
             while (m_IconExplosionList.Count > 0)
             {
-                var obj = m_IconExplosionList[m_IconExplosionList.Count - 1].gameObject;
+                var iconObject = m_IconExplosionList[m_IconExplosionList.Count - 1].gameObject;
                 m_IconExplosionList.RemoveAt(m_IconExplosionList.Count - 1);
-                Destroy(obj);
+                Destroy(iconObject);
             }
         }
     }
