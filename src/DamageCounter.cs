@@ -58,7 +58,7 @@ public partial class DamageCounter : MonoBehaviour
 		// Fraction of 0.8 seconds elapsed, clamped to 0..1; after 0.4 seconds a count from 100 to
 		// 300 shows 200.
 		float fracCompleted = Mathf.Clamp01(m_AnimationTimer / ANIMATION_DURATION);
-		SetCurrentDamage(Mathf.Lerp((float)m_FromDamage, (float)m_ToDamage, fracCompleted));
+		SetCurrentDamage(Mathf.Lerp(m_FromDamage, m_ToDamage, fracCompleted));
 
 		if (m_AnimationTimer > ANIMATION_DURATION)
 		{
