@@ -290,9 +290,9 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 
 	public ServerObjects.DungeonUnit GetCharacter(int id)
 	{
-		ServerObjects.DungeonUnit value = null;
-		m_UsedCharacters.TryGetValue(id, out value);
-		return value;
+		ServerObjects.DungeonUnit dungeonUnit = null;
+		m_UsedCharacters.TryGetValue(id, out dungeonUnit);
+		return dungeonUnit;
 	}
 
 	private void Awake()
@@ -401,8 +401,7 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		m_UsedCharacters.Clear();
 		if (dungeonInfo.usingUnits != null)
 		{
-			DungeonUnit[] usingUnits = dungeonInfo.usingUnits;
-			foreach (DungeonUnit dungeonUnit in usingUnits)
+			foreach (DungeonUnit dungeonUnit in dungeonInfo.usingUnits)
 			{
 				m_UsedCharacters.Add(dungeonUnit.unitID, dungeonUnit);
 			}
@@ -411,15 +410,14 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		m_Floors.Clear();
 		if (dungeonInfo.floors != null)
 		{
-			DungeonFloor[] floors = dungeonInfo.floors;
-			foreach (DungeonFloor dungeonFloor in floors)
+			foreach (DungeonFloor dungeonFloor in dungeonInfo.floors)
 			{
-				GSDraftDungeonFloor value = null;
+				GSDraftDungeonFloor staticFloor = null;
 				// Floors with no static data entry are skipped, which moves the indexes of all
 				// later floors down by one.
-				if (GSStaticData<GSDraftDungeonFloor>.data.TryGetValue(dungeonFloor.floorID, out value))
+				if (GSStaticData<GSDraftDungeonFloor>.data.TryGetValue(dungeonFloor.floorID, out staticFloor))
 				{
-					m_Floors.Add(value);
+					m_Floors.Add(staticFloor);
 				}
 			}
 		}
@@ -507,11 +505,11 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		for (int j = 0; j < floorEnemies.Count; j++)
 		{
 			GSDraftDungeonDifficulty gSDraftDungeonDifficulty = null;
-			foreach (GSDraftDungeonDifficulty value in GSStaticData<GSDraftDungeonDifficulty>.data.Values)
+			foreach (GSDraftDungeonDifficulty difficulty in GSStaticData<GSDraftDungeonDifficulty>.data.Values)
 			{
-				if (value.pvpTier == m_PvpTier && value.floorNumber == floorIndex + 1 && value.group == j + 1)
+				if (difficulty.pvpTier == m_PvpTier && difficulty.floorNumber == floorIndex + 1 && difficulty.group == j + 1)
 				{
-					gSDraftDungeonDifficulty = value;
+					gSDraftDungeonDifficulty = difficulty;
 					break;
 				}
 			}
@@ -520,13 +518,13 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 				Debug.LogError($"DraftDungeonManager.FindEnemiesForFloor() Not valid difficulty, pvp tier: {m_PvpTier} floor: {floorIndex} group: {j}");
 				continue;
 			}
-			List<Character> list = floorEnemies[j];
-			float num = 0f;
-			foreach (GSDraftDungeonEnemy value2 in GSStaticData<GSDraftDungeonEnemy>.data.Values)
+			List<Character> groupEnemies = floorEnemies[j];
+			float totalWeight = 0f;
+			foreach (GSDraftDungeonEnemy staticEnemy in GSStaticData<GSDraftDungeonEnemy>.data.Values)
 			{
-				if (Str.Equals(value2.floorID, gSDraftDungeonFloor.id) && value2.group == j + 1)
+				if (Str.Equals(staticEnemy.floorID, gSDraftDungeonFloor.id) && staticEnemy.group == j + 1)
 				{
-					GSCharacter gSCharacter = GSCharacter.ByClassID(value2.classID);
+					GSCharacter gSCharacter = GSCharacter.ByClassID(staticEnemy.classID);
 					Character character = Character.FromCharacter(gSCharacter, 0, 0, Character.TEMP_UNIT_ID, null, null, -1f, BattleInitChar.BossType.NotBoss, 0);
 					character.useSkillsInSequence = false;
 					character.aiOverride = gSDraftDungeonDifficulty.aiOverride;
@@ -538,22 +536,22 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 					{
 						character.AddUnitKey(AwakenDB.s_AwakenKeys[k], 1);
 					}
-					list.Add(character);
+					groupEnemies.Add(character);
 					// Weight grows with rarity: rarity 0 gives 0.5, rarity 2 gives 1.5. The
 					// weights are scaled below so each group's multipliers add up to 1.
-					float num2 = 0.5f + 0.5f * (int)character.rarity;
-					character.multiplier = num2;
-					num += num2;
+					float weight = 0.5f + 0.5f * character.rarity;
+					character.multiplier = weight;
+					totalWeight += weight;
 				}
 			}
-			if (list.Count <= 0)
+			if (groupEnemies.Count <= 0)
 			{
 				continue;
 			}
-			foreach (Character item in list)
+			foreach (Character enemy in groupEnemies)
 			{
-				item.multiplier /= num;
-				item.powerOverride = (float)gSDraftDungeonDifficulty.power;
+				enemy.multiplier /= totalWeight;
+				enemy.powerOverride = gSDraftDungeonDifficulty.power;
 			}
 		}
 	}
@@ -605,11 +603,10 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 	private static int FillRanks(List<RankList> ranks, DungeonPlayer[] players, int pvpTier)
 	{
 		ranks.Clear();
-		DungeonPlayer[] array = players;
-		foreach (DungeonPlayer dungeonPlayer in array)
+		foreach (DungeonPlayer dungeonPlayer in players)
 		{
 			int playerScore = GetPlayerScore(dungeonPlayer);
-			int num = 0;
+			int insertIndex = 0;
 			for (int j = 0; j < ranks.Count; j++)
 			{
 				RankList rankList = ranks[j];
@@ -617,57 +614,57 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 				{
 					rankList.m_Players.Add(dungeonPlayer);
 					// -1 means the player joined an existing entry, so no new one is made.
-					num = -1;
+					insertIndex = -1;
 					break;
 				}
 				if (playerScore > rankList.m_Score)
 				{
-					num = j;
+					insertIndex = j;
 					break;
 				}
 				// Lower than every entry seen, so the new entry goes after them, which is the end
 				// of the list.
-				num++;
+				insertIndex++;
 			}
-			if (num >= 0)
+			if (insertIndex >= 0)
 			{
-				RankList rankList2 = new RankList();
-				rankList2.m_FloorIndex = dungeonPlayer.deepestFloorIndex;
-				rankList2.m_BattleIndex = dungeonPlayer.deepestBattleIndex;
-				rankList2.m_Score = playerScore;
-				rankList2.m_Players = new List<DungeonPlayer>();
-				rankList2.m_Players.Add(dungeonPlayer);
-				if (num < ranks.Count)
+				RankList newRankList = new RankList();
+				newRankList.m_FloorIndex = dungeonPlayer.deepestFloorIndex;
+				newRankList.m_BattleIndex = dungeonPlayer.deepestBattleIndex;
+				newRankList.m_Score = playerScore;
+				newRankList.m_Players = new List<DungeonPlayer>();
+				newRankList.m_Players.Add(dungeonPlayer);
+				if (insertIndex < ranks.Count)
 				{
-					ranks.Insert(num, rankList2);
+					ranks.Insert(insertIndex, newRankList);
 				}
 				else
 				{
-					ranks.Add(rankList2);
+					ranks.Add(newRankList);
 				}
 			}
 		}
-		int result = 0;
-		int num2 = 1;
+		int userRank = 0;
+		int rank = 1;
 		for (int k = 0; k < ranks.Count; k++)
 		{
-			RankList rankList3 = ranks[k];
-			rankList3.m_Rank = num2;
-			rankList3.m_Reward = GetWeeklyRewards(num2, pvpTier);
-			if (result == 0)
+			RankList rankList = ranks[k];
+			rankList.m_Rank = rank;
+			rankList.m_Reward = GetWeeklyRewards(rank, pvpTier);
+			if (userRank == 0)
 			{
-				for (int l = 0; l < rankList3.m_Players.Count; l++)
+				for (int l = 0; l < rankList.m_Players.Count; l++)
 				{
-					if (rankList3.m_Players[l].userID == BlitzHelper.currentUser.ID)
+					if (rankList.m_Players[l].userID == BlitzHelper.currentUser.ID)
 					{
-						result = num2;
+						userRank = rank;
 						break;
 					}
 				}
 			}
-			num2 += rankList3.m_Players.Count;
+			rank += rankList.m_Players.Count;
 		}
-		return result;
+		return userRank;
 	}
 
 	public static int GetPlayerScore(DungeonPlayer player)
@@ -698,11 +695,11 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 
 	public int GetRank(int playerID)
 	{
-		int num = 0;
+		int playerCount = 0;
 		for (int i = 0; i < m_Ranks.Count; i++)
 		{
 			RankList rankList = m_Ranks[i];
-			num += rankList.m_Players.Count;
+			playerCount += rankList.m_Players.Count;
 			for (int j = 0; j < rankList.m_Players.Count; j++)
 			{
 				if (rankList.m_Players[j].userID == playerID)
@@ -713,30 +710,30 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		}
 		Debug.LogWarning("DraftDungeonManager.GetRank() Could not find player in ranks");
 		// A player who is not listed is ranked just below everyone counted.
-		return num + 1;
+		return playerCount + 1;
 	}
 
 	public Dictionary<int, List<Character>> GetEnemyGroups()
 	{
-		Dictionary<int, List<Character>> dictionary = new Dictionary<int, List<Character>>(MAX_BATTLES_PER_FLOOR);
-		int num = 1;
+		Dictionary<int, List<Character>> enemyGroups = new Dictionary<int, List<Character>>(MAX_BATTLES_PER_FLOOR);
+		int groupKey = 1;
 		// Keys start at 1 for the current battle. Battles already won are left out.
 		for (int i = m_BattleIndex; i < m_Enemies.Count; i++)
 		{
-			dictionary.Add(num, m_Enemies[i]);
-			num++;
+			enemyGroups.Add(groupKey, m_Enemies[i]);
+			groupKey++;
 		}
-		return dictionary;
+		return enemyGroups;
 	}
 
 	public List<Character> GetEnemyList()
 	{
-		List<Character> list = new List<Character>(MAX_BATTLES_PER_FLOOR * 5);
+		List<Character> enemies = new List<Character>(MAX_BATTLES_PER_FLOOR * 5);
 		for (int i = m_BattleIndex; i < m_Enemies.Count; i++)
 		{
-			list.AddRange(m_Enemies[i]);
+			enemies.AddRange(m_Enemies[i]);
 		}
-		return list;
+		return enemies;
 	}
 
 	public void CompleteBattle(Dictionary<int, BattleCharacter> heroes, bool win)
@@ -752,9 +749,9 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		{
 			return;
 		}
-		foreach (BattleCharacter value in heroes.Values)
+		foreach (BattleCharacter battleCharacter in heroes.Values)
 		{
-			UpdateBattleCharacter(value);
+			UpdateBattleCharacter(battleCharacter);
 		}
 		// The snapshot is taken after this battle's health and cooldowns are written, so a later
 		// FleeBattle returns to the state after this battle.
@@ -832,35 +829,35 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 
 	public void UpdateBattleCharacter(BattleCharacter bc)
 	{
-		DungeonUnit value = null;
-		if (!m_UsedCharacters.TryGetValue(bc.character.unitID, out value))
+		DungeonUnit dungeonUnit = null;
+		if (!m_UsedCharacters.TryGetValue(bc.character.unitID, out dungeonUnit))
 		{
-			value = new DungeonUnit();
-			value.unitID = bc.character.unitID;
-			value.died = false;
-			value.discarded = false;
-			m_UsedCharacters.Add(value.unitID, value);
+			dungeonUnit = new DungeonUnit();
+			dungeonUnit.unitID = bc.character.unitID;
+			dungeonUnit.died = false;
+			dungeonUnit.discarded = false;
+			m_UsedCharacters.Add(dungeonUnit.unitID, dungeonUnit);
 		}
 		// Both values are read as the same type. If they are integers this division truncates, so
 		// any hp under max gives 0.
-		value.hpPct = bc.character.hp / bc.character.maxHP;
-		value.died = bc.character.isDead;
-		if (value.skills == null)
+		dungeonUnit.hpPct = bc.character.hp / bc.character.maxHP;
+		dungeonUnit.died = bc.character.isDead;
+		if (dungeonUnit.skills == null)
 		{
-			value.skills = new Dictionary<string, int>(5);
+			dungeonUnit.skills = new Dictionary<string, int>(5);
 		}
 		foreach (Skill skill in bc.character.skills)
 		{
 			// Only cooldowns of active skills are kept between battles.
 			if (!skill.isPassive)
 			{
-				if (value.skills.ContainsKey(skill.skillID))
+				if (dungeonUnit.skills.ContainsKey(skill.skillID))
 				{
-					value.skills[skill.skillID] = skill.currentCooldown;
+					dungeonUnit.skills[skill.skillID] = skill.currentCooldown;
 				}
 				else
 				{
-					value.skills.Add(skill.skillID, skill.currentCooldown);
+					dungeonUnit.skills.Add(skill.skillID, skill.currentCooldown);
 				}
 			}
 		}
@@ -868,49 +865,49 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 
 	public void DraftCharacter(Character character)
 	{
-		DungeonUnit value = null;
-		if (!m_UsedCharacters.TryGetValue(character.unitID, out value))
+		DungeonUnit dungeonUnit = null;
+		if (!m_UsedCharacters.TryGetValue(character.unitID, out dungeonUnit))
 		{
-			value = new DungeonUnit();
-			value.unitID = character.unitID;
-			value.died = false;
-			value.discarded = false;
-			value.hpPct = 1f;
-			m_UsedCharacters.Add(value.unitID, value);
+			dungeonUnit = new DungeonUnit();
+			dungeonUnit.unitID = character.unitID;
+			dungeonUnit.died = false;
+			dungeonUnit.discarded = false;
+			dungeonUnit.hpPct = 1f;
+			m_UsedCharacters.Add(dungeonUnit.unitID, dungeonUnit);
 		}
 	}
 
 	public void DiscardCharacter(Character c)
 	{
-		DungeonUnit value = null;
-		if (!m_UsedCharacters.TryGetValue(c.unitID, out value))
+		DungeonUnit dungeonUnit = null;
+		if (!m_UsedCharacters.TryGetValue(c.unitID, out dungeonUnit))
 		{
-			value = new DungeonUnit();
-			value.unitID = c.unitID;
-			value.hpPct = 1f;
-			value.died = false;
-			m_UsedCharacters.Add(value.unitID, value);
+			dungeonUnit = new DungeonUnit();
+			dungeonUnit.unitID = c.unitID;
+			dungeonUnit.hpPct = 1f;
+			dungeonUnit.died = false;
+			m_UsedCharacters.Add(dungeonUnit.unitID, dungeonUnit);
 		}
-		value.discarded = true;
+		dungeonUnit.discarded = true;
 	}
 
 	public List<Character> GenerateAvailableDraftList(bool initialDraft)
 	{
-		List<Character> list = new List<Character>(BlitzHelper.currentUser.units.Count);
-		foreach (Character value in BlitzHelper.currentUser.units.Values)
+		List<Character> draftList = new List<Character>(BlitzHelper.currentUser.units.Count);
+		foreach (Character unit in BlitzHelper.currentUser.units.Values)
 		{
-			if (!m_UsedCharacters.ContainsKey(value.unitID))
+			if (!m_UsedCharacters.ContainsKey(unit.unitID))
 			{
-				list.Add(value);
+				draftList.Add(unit);
 			}
 		}
 		if (initialDraft)
 		{
 			for (int i = 0; i < BattleInitData.heroes.Count; i++)
 			{
-				if (list.Contains(BattleInitData.heroes[i]))
+				if (draftList.Contains(BattleInitData.heroes[i]))
 				{
-					list.Remove(BattleInitData.heroes[i]);
+					draftList.Remove(BattleInitData.heroes[i]);
 				}
 			}
 		}
@@ -918,39 +915,39 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		{
 			// When drafting mid-run, heroes already in the battle are left out as well as units
 			// the dungeon has already used.
-			list.RemoveAll((Character x) => BattleManager.Instance().characterManager.heroes.ContainsKey(x.unitID));
+			draftList.RemoveAll((Character x) => BattleManager.Instance().characterManager.heroes.ContainsKey(x.unitID));
 		}
-		list = list.OrderBy((Character x) => x.displayPower).ToList();
-		return list;
+		draftList = draftList.OrderBy((Character x) => x.displayPower).ToList();
+		return draftList;
 	}
 
 	public List<Character> GetDraftList()
 	{
-		List<Character> list = new List<Character>(BlitzHelper.currentUser.units.Count);
-		foreach (Character value in BlitzHelper.currentUser.units.Values)
+		List<Character> draftList = new List<Character>(BlitzHelper.currentUser.units.Count);
+		foreach (Character unit in BlitzHelper.currentUser.units.Values)
 		{
-			if (!m_UsedCharacters.ContainsKey(value.unitID))
+			if (!m_UsedCharacters.ContainsKey(unit.unitID))
 			{
-				list.Add(value);
+				draftList.Add(unit);
 			}
 		}
-		list = list.OrderBy((Character x) => x.displayPower).ToList();
-		return list;
+		draftList = draftList.OrderBy((Character x) => x.displayPower).ToList();
+		return draftList;
 	}
 
 	public int GetAvailableHeroCount()
 	{
 		// Counts every owned unit and then subtracts the dead or discarded ones. This assumes each
 		// unit in m_UsedCharacters is still owned.
-		int num = BlitzHelper.currentUser.units.Count;
-		foreach (DungeonUnit value in m_UsedCharacters.Values)
+		int availableCount = BlitzHelper.currentUser.units.Count;
+		foreach (DungeonUnit usedUnit in m_UsedCharacters.Values)
 		{
-			if (value.died || value.discarded)
+			if (usedUnit.died || usedUnit.discarded)
 			{
-				num--;
+				availableCount--;
 			}
 		}
-		return num;
+		return availableCount;
 	}
 
 	public GSDraftDungeonReward GetCurrentFloorRewards()
@@ -967,20 +964,20 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 			return null;
 		}
 		GSDraftDungeonFloor gSDraftDungeonFloor = m_Floors[floorIndex];
-		GSDraftDungeonReward result = null;
-		foreach (GSDraftDungeonReward value in GSStaticData<GSDraftDungeonReward>.data.Values)
+		GSDraftDungeonReward floorReward = null;
+		foreach (GSDraftDungeonReward reward in GSStaticData<GSDraftDungeonReward>.data.Values)
 		{
-			if (value.floorNumber == floorIndex + 1 && value.pvpTier == m_PvpTier)
+			if (reward.floorNumber == floorIndex + 1 && reward.pvpTier == m_PvpTier)
 			{
-				result = value;
+				floorReward = reward;
 				break;
 			}
 		}
-		if (result == null)
+		if (floorReward == null)
 		{
 			Debug.LogError($"DraftDungeonManager.GetFloorRewards() Cannot find reward for floor index {floorIndex}, reward type {gSDraftDungeonFloor.rewardType}, and pvp tier {m_PvpTier}");
 		}
-		return result;
+		return floorReward;
 	}
 
 	public GSDraftDungeonWeeklyReward GetCurrentWeeklyRewards()
@@ -1004,24 +1001,24 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 	/// </summary>
 	public static GSDraftDungeonWeeklyReward GetWeeklyRewards(int rank, int pvpTier)
 	{
-		GSDraftDungeonWeeklyReward result = null;
-		foreach (GSDraftDungeonWeeklyReward value in GSStaticData<GSDraftDungeonWeeklyReward>.data.Values)
+		GSDraftDungeonWeeklyReward weeklyReward = null;
+		foreach (GSDraftDungeonWeeklyReward reward in GSStaticData<GSDraftDungeonWeeklyReward>.data.Values)
 		{
-			if (value.pvpTier != pvpTier || value.rank < rank)
+			if (reward.pvpTier != pvpTier || reward.rank < rank)
 			{
 				continue;
 			}
-			if (result == null || result.rank < value.rank)
+			if (weeklyReward == null || weeklyReward.rank < reward.rank)
 			{
-				result = value;
+				weeklyReward = reward;
 				break;
 			}
 		}
-		if (result == null)
+		if (weeklyReward == null)
 		{
 			Debug.LogError($"DraftDungeonManager.GetWeeklyRewards() Cannot find reward for rank {rank} and tier {pvpTier}");
 		}
-		return result;
+		return weeklyReward;
 	}
 
 	public void StartBattle()
@@ -1053,11 +1050,11 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		}
 	}
 
-	private void OnFocusUpdateServerTime(ServerObj_Response obj)
+	private void OnFocusUpdateServerTime(ServerObj_Response response)
 	{
-		if (obj.dungeonInfo != null)
+		if (response.dungeonInfo != null)
 		{
-			UpdateServerTime(obj.dungeonInfo);
+			UpdateServerTime(response.dungeonInfo);
 		}
 	}
 
@@ -1071,13 +1068,13 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 		if (!m_Disabled && !DBTimeHelper.IsDirty())
 		{
 			long currentDBTimestamp = DBTimeHelper.GetCurrentDBTimestamp();
-			long num = m_TimeStamp - currentDBTimestamp;
-			long num2 = m_LockTimestamp - currentDBTimestamp;
+			long timer = m_TimeStamp - currentDBTimestamp;
+			long lockedTimer = m_LockTimestamp - currentDBTimestamp;
 			// Week-state listeners fire once, on the change from a positive timer to 0, because
 			// m_Timer stays 0 afterwards.
-			if (num > 0)
+			if (timer > 0)
 			{
-				m_Timer = num;
+				m_Timer = timer;
 			}
 			else if (m_Timer != 0L)
 			{
@@ -1090,9 +1087,9 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 			}
 			// m_LockedTimer is likewise reset to 0 once, so the new-week request goes out a single
 			// time until a response arrives and Initialize sets new timestamps.
-			if (num2 > 0)
+			if (lockedTimer > 0)
 			{
-				m_LockedTimer = num2;
+				m_LockedTimer = lockedTimer;
 			}
 			else if (m_LockedTimer != 0L)
 			{
@@ -1132,16 +1129,16 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 
 	public void ApplyCooldowns(Dictionary<int, BattleCharacter> chars)
 	{
-		foreach (BattleCharacter value in chars.Values)
+		foreach (BattleCharacter battleCharacter in chars.Values)
 		{
-			DungeonUnit value2 = null;
-			if (m_UsedCharacters.TryGetValue(value.character.unitID, out value2) && value2.skills != null)
+			DungeonUnit dungeonUnit = null;
+			if (m_UsedCharacters.TryGetValue(battleCharacter.character.unitID, out dungeonUnit) && dungeonUnit.skills != null)
 			{
-				foreach (Skill skill in value.character.skills)
+				foreach (Skill skill in battleCharacter.character.skills)
 				{
-					if (value2.skills.ContainsKey(skill.skillID))
+					if (dungeonUnit.skills.ContainsKey(skill.skillID))
 					{
-						skill.currentCooldown = value2.skills[skill.skillID];
+						skill.currentCooldown = dungeonUnit.skills[skill.skillID];
 					}
 				}
 			}
@@ -1150,47 +1147,47 @@ public class DraftDungeonManager : Singleton<DraftDungeonManager>
 
 	public List<QuantityChanceItem> GetFloorItems(int floorIndex, bool showReplayRewards = true)
 	{
-		List<QuantityChanceItem> list = new List<QuantityChanceItem>();
+		List<QuantityChanceItem> floorItems = new List<QuantityChanceItem>();
 		GSDraftDungeonReward floorRewards = GetFloorRewards(floorIndex);
 		if (floorRewards == null)
 		{
-			return list;
+			return floorItems;
 		}
-		QuantityChanceItem item = new QuantityChanceItem(GSItem.GetCurrency(LocalUser.CurrencyEnum.coins, floorRewards.coins), 1f, floorRewards.coins, floorRewards.coins, LocalUser.CurrencyEnum.none);
-		list.Add(item);
+		QuantityChanceItem coinsItem = new QuantityChanceItem(GSItem.GetCurrency(LocalUser.CurrencyEnum.coins, floorRewards.coins), 1f, floorRewards.coins, floorRewards.coins, LocalUser.CurrencyEnum.none);
+		floorItems.Add(coinsItem);
 		GSDraftDungeonFloor floor = Instance.GetFloor(floorIndex);
 		// With showReplayRewards, items and tokens are listed only for floors at or beyond the
 		// best floor reached. Coins are always listed.
 		if (floor != null && (!showReplayRewards || floorIndex >= Instance.GetBestFloorIndex()))
 		{
-			list.AddRange(DB.CraftingDB.FlattenItemQC(floorRewards.itemID));
+			floorItems.AddRange(DB.CraftingDB.FlattenItemQC(floorRewards.itemID));
 			for (int i = 0; i < floorRewards.tokenChances.Length; i++)
 			{
-				float num = floorRewards.tokenChances[i];
-				if (!(num < Util.EPSILON))
+				float tokenChance = floorRewards.tokenChances[i];
+				if (!(tokenChance < Util.EPSILON))
 				{
 					// A chance of 2.3 is shown as a range of 2 to 3 tokens. Chances below EPSILON
 					// are skipped.
-					int num2 = Mathf.CeilToInt(num);
+					int maxTokens = Mathf.CeilToInt(tokenChance);
 					// The index in tokenChances is the token rarity value.
 					GSDraftDungeonToken.Rarity rarity = (GSDraftDungeonToken.Rarity)i;
-					foreach (GSDraftDungeonToken value in GSStaticData<GSDraftDungeonToken>.data.Values)
+					foreach (GSDraftDungeonToken token in GSStaticData<GSDraftDungeonToken>.data.Values)
 					{
-						if (value.rewardType != floor.rewardType || value.rarity != rarity)
+						if (token.rewardType != floor.rewardType || token.rarity != rarity)
 						{
 							continue;
 						}
-						GSStaticData<GSCharacter>.data.TryGetValue(value.characterID, out var value2);
-						if (value2 != null)
+						GSStaticData<GSCharacter>.data.TryGetValue(token.characterID, out var tokenCharacter);
+						if (tokenCharacter != null)
 						{
-							QuantityChanceItem item2 = new QuantityChanceItem(ItemDB.GetItem(value2.tokenItemID), 1f, num2 - 1, num2, LocalUser.CurrencyEnum.none);
-							list.Add(item2);
+							QuantityChanceItem tokenItem = new QuantityChanceItem(ItemDB.GetItem(tokenCharacter.tokenItemID), 1f, maxTokens - 1, maxTokens, LocalUser.CurrencyEnum.none);
+							floorItems.Add(tokenItem);
 						}
 					}
 				}
 			}
 		}
-		return list;
+		return floorItems;
 	}
 
 	public static void NotifyActionAvailable()
