@@ -52,14 +52,14 @@ public partial class EventChallengeTooltip : MonoBehaviour
         }
         // When a reward is beaten but not yet collected, the collect title replaces the battle
         // title, and the dark backdrop is left as it was.
-        bool flag = checkpoint.beaten && !checkpoint.collected;
-        if (!flag)
+        bool readyToCollect = checkpoint.beaten && !checkpoint.collected;
+        if (!readyToCollect)
         {
             LocUtil.AssignText(this.title, ScriptLocalization.TXT_SCRIPTS_Generic_Battle.ToUpper() + " " + checkpoint.challengeBattle.battleIndex + " " + ScriptLocalization.TXT_SCRIPTS_Generic_Reward.ToUpper());
             this.behindCollectDark.SetActive(false);
         }
-        this.title.gameObject.SetActive(!flag);
-        this.collectTitle.gameObject.SetActive(flag);
+        this.title.gameObject.SetActive(!readyToCollect);
+        this.collectTitle.gameObject.SetActive(readyToCollect);
         this.hero.text = checkpoint.staticCharacter.localizedDisplayName + " " + checkpoint.staticCharacter.localizedName;
         this.rarity.color = checkpoint.staticCharacter.rarityColor;
         this.zoop.ZoopEvent(true, true);
