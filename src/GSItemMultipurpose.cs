@@ -149,7 +149,7 @@ public class GSItemMultipurpose : GSStaticData<GSItemMultipurpose> {
 			{
 				return s_ByNameId[nameId];
 			}
-			Debug.LogError((object)("multipurpose item with name " + nameId + " was not found!"));
+			Debug.LogError("multipurpose item with name " + nameId + " was not found!");
 		}
 
 		return null;
@@ -197,7 +197,7 @@ public class GSItemMultipurpose : GSStaticData<GSItemMultipurpose> {
 				}
 				return new List<GSItemMultipurpose>();
 			}
-			Debug.LogError((object)("multipurpose item with name " + nameId + " was not found!"));
+			Debug.LogError("multipurpose item with name " + nameId + " was not found!");
 		}
 
 		return new List<GSItemMultipurpose>();
