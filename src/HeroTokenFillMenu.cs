@@ -30,13 +30,13 @@ public class HeroTokenFillMenu : MonoBehaviour
 		{
 			rank = 1;
 		}
-		GSCharacterRankUp rankUpCost = GSCharacterRankUp.GetRankUpCosts(this.character.id, (int)this.character.rarity, rank);
+		GSCharacterRankUp rankUpCost = GSCharacterRankUp.GetRankUpCosts(this.character.id, this.character.rarity, rank);
 		if (rankUpCost != null && BlitzHelper.currentUser.items.ContainsKey(this.character.tokenItemID))
 		{
 			// Start = (owned − gained) clamped to [0, cost] / cost. Example: 25 owned, 10 gained,
 			// cost 50 gives 0.3 to 0.5. The target is not clamped and can go above 1.
-			this.fillVal = (float)Mathf.Clamp(BlitzHelper.currentUser.items[this.character.tokenItemID] - this.tokens, 0, rankUpCost.tokenQuantity) / (float)rankUpCost.tokenQuantity;
-			this.targetFillVal = (float)BlitzHelper.currentUser.items[this.character.tokenItemID] / (float)rankUpCost.tokenQuantity;
+			this.fillVal = (float)Mathf.Clamp(BlitzHelper.currentUser.items[this.character.tokenItemID] - this.tokens, 0, rankUpCost.tokenQuantity) / rankUpCost.tokenQuantity;
+			this.targetFillVal = (float)BlitzHelper.currentUser.items[this.character.tokenItemID] / rankUpCost.tokenQuantity;
 			// The shown count is clamped to [1, cost], so it never reads 0 and never goes above
 			// the cost.
 			this.progressText.text = Mathf.Clamp(BlitzHelper.currentUser.items[this.character.tokenItemID], 1, rankUpCost.tokenQuantity) + " / " + rankUpCost.tokenQuantity;
