@@ -57,7 +57,7 @@ public partial class Menu_HeroInfo : GameMenu, IGameMenu
 			m_TokenFrame.sprite = m_TokenAffinityFrames[GSCharacter.affinities.IndexOf(m_Character.affinity)];
 			m_BigGem.gameObject.SetActive(true);
 			// Rarity enum starts at 1, so rarity 1 maps to gem sprite 0.
-			m_BigGem.sprite = m_RarityGems[(int)m_Character.rarity - 1];
+			m_BigGem.sprite = m_RarityGems[m_Character.rarity - 1];
 		}
 		else
 		{
@@ -115,7 +115,7 @@ public partial class Menu_HeroInfo : GameMenu, IGameMenu
 			// Sorted by awaken level so FindLast returns the highest skill variant the hero has
 			// unlocked.
 			rawSkillCat.Sort((x, y) => x.awakenLevel.CompareTo(y.awakenLevel));
-			GSSkill rawSkill = rawSkillCat.FindLast(x => (int)x.awakenLevel <= m_Character.awakenedLevel);
+			GSSkill rawSkill = rawSkillCat.FindLast(x => x.awakenLevel <= m_Character.awakenedLevel);
 			// If no variant is unlocked yet, fall back to the lowest one so the slot is never
 			// empty.
 			if (rawSkill == null)
@@ -184,7 +184,7 @@ public partial class Menu_HeroInfo : GameMenu, IGameMenu
 
 	void OnRarityButtonClicked()
 	{
-		string tooltipID = "Rarity" + GSCharacter.localizeRarityIDSuffix[(int)m_Character.rarity];
+		string tooltipID = "Rarity" + GSCharacter.localizeRarityIDSuffix[m_Character.rarity];
 		Tooltip.Get().OpenTooltip(tooltipID);
 	}
 
@@ -274,7 +274,7 @@ public partial class Menu_HeroInfo : GameMenu, IGameMenu
 	{
 		if (m_PetEquipFxPrefab != null && m_PetEquipAnimator != null)
 		{
-			GameObject fx = (GameObject)Instantiate(m_PetEquipFxPrefab);
+			GameObject fx = Instantiate(m_PetEquipFxPrefab);
 			fx.transform.SetParent(m_PetEquipFxParent, false);
 
 			float fxDestroyDelay = GameUtil.CalculateEffectLifetime(fx);
