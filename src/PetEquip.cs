@@ -16,7 +16,7 @@ public partial class PetEquip : MonoBehaviour
         smokePrefab = DMBundleUtil.LoadAsset<GameObject>("UI_PetUpgrade");
         if(smokePrefab != null)
         {
-            var go = UnityEngine.Object.Instantiate(smokePrefab) as GameObject;
+            var go = UnityEngine.Object.Instantiate(smokePrefab);
             // Kept inactive until it is parented, posed and set to its first frame, so it never
             // shows in the wrong place.
             go.SetActive(false);
