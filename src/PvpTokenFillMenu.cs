@@ -12,7 +12,7 @@ public partial class PvpTokenFillMenu : MonoBehaviour
 		// On a reward win the kill that earned the chest is already counted, so the previous count
 		// is used to find the tier being completed.
 		winTierValues = DB.PvpDB.GetNextWinsRewardsValues(isRewardWin ? BlitzHelper.currentUser.pvpDailyKills -1 : BlitzHelper.currentUser.pvpDailyKills, tier);
-        targetFillVal = (float)winTierValues.Key / (float)winTierValues.Value;
+        targetFillVal = (float)winTierValues.Key / winTierValues.Value;
 
 		if (isRewardWin)
 		{
@@ -35,7 +35,7 @@ public partial class PvpTokenFillMenu : MonoBehaviour
 
 		flyingCoin.gameObject.SetActive(false);
 		bool particleEffectOn = false;
-		DarkTonic.MasterAudio.PlaySoundResult result = null;
+		DarkTonic.MasterAudio.PlaySoundResult fillSound = null;
 
 		while (timeTillClose > 0)
 		{
@@ -74,7 +74,7 @@ public partial class PvpTokenFillMenu : MonoBehaviour
 
                         flyingCoin.gameObject.SetActive(false);
 						particleEffectOn = true;
-						result = Singleton<AudioManager>.Instance.PlaySound("ui_victorypanel_playerxp_count_loop");
+						fillSound = Singleton<AudioManager>.Instance.PlaySound("ui_victorypanel_playerxp_count_loop");
                     }
 
                     // Fills one whole bar per second.
@@ -91,9 +91,9 @@ public partial class PvpTokenFillMenu : MonoBehaviour
             }
             else
             {
-                if (result != null)
+                if (fillSound != null)
                 {
-                    Singleton<AudioManager>.Instance.StopSound(result, 0.1f);
+                    Singleton<AudioManager>.Instance.StopSound(fillSound, 0.1f);
                 }
             }
 
