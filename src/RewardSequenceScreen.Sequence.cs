@@ -18,7 +18,7 @@ public partial class RewardSequenceScreen
         this.cg.DOFade(1f, ZoopAnimation.ZOOP_DURATION);
         this.textAreaPosition.DOKill(true);
         this.textAreaPosition.localPosition = this.initialTextAreaPosition;
-        this.textAreaPosition.DOLocalMoveX((float)this.titleTextXPosition, ZoopAnimation.ZOOP_DURATION, false).SetEase(Ease.InBounce);
+        this.textAreaPosition.DOLocalMoveX(this.titleTextXPosition, ZoopAnimation.ZOOP_DURATION, false).SetEase(Ease.InBounce);
         this.zoopCounterTextGO.SetActive(true);
         ZoopAnimation.StartZoop(this.zoopCounterTextGO, true);
         if (this.hero)
