@@ -124,7 +124,7 @@ public partial class RewardTooltip : MonoBehaviour
 		listItem_PvpMainHorizontalReward reward = null;
 		foreach (RewardTTItem t in rewardItems)
 		{
-			GameObject newReward = Instantiate(pvpRewardListItemPrefab) as GameObject;
+			GameObject newReward = Instantiate(pvpRewardListItemPrefab);
 			reward = newReward.GetComponent<listItem_PvpMainHorizontalReward>();
             reward.m_Background.SetActive(true);
 			reward.SetupWithQCItem(t.item, t.minquantity, t.maxquantity);
