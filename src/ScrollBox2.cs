@@ -634,8 +634,8 @@ public partial class ScrollBox2 : MonoBehaviour
         {
             try
             {
-                // The cast goes through object so any list item component type can be tested.
-                var matchAsT = (T) (object) match.listItem.externalListItem;
+                // A list item of another type fails the cast and counts as no match.
+                var matchAsT = (T) match.listItem.externalListItem;
                 return predicate.Invoke(matchAsT);
             }
             catch
@@ -723,15 +723,15 @@ public partial class ScrollBox2 : MonoBehaviour
 
     public void PerformActionOnData<T>(ScrollBox2DataSource source, Action<T> action) where T : ScrollBox2ListItem
     {
-        // The found wrapper, not an index, is held here; null means the source is not in the list.
-        var index = m_Data.Find(match => ReferenceEquals(match.externalData, source));
-        if (index != null)
+        // Null means the source is not in the list.
+        var dataSource = m_Data.Find(match => ReferenceEquals(match.externalData, source));
+        if (dataSource != null)
         {
             try
             {
-                if (index.listItem != null && index.listItem.externalListItem != null)
+                if (dataSource.listItem != null && dataSource.listItem.externalListItem != null)
                 {
-                    var item = (T) index.listItem.externalListItem;
+                    var item = (T) dataSource.listItem.externalListItem;
                     action.Invoke(item);
                 }
             }
@@ -1095,7 +1095,7 @@ public partial class ScrollBox2 : MonoBehaviour
         var returnVal = new ListItemInternal();
         // The prefab is looked up by data type, so a prefab must have been registered for this
         // type before any item of it is shown.
-        var item = (GameObject)Instantiate(m_Prefabs[type]);
+        var item = Instantiate(m_Prefabs[type]);
         returnVal.rectTransform = item.GetComponent<RectTransform>();
         returnVal.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_ContentSize.x);
         returnVal.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_ContentSize.y);
