@@ -535,10 +535,10 @@ public partial class ServerManager : MonoBehaviour
         {
             for (int i = 0; i < usedHeroes.Count; i++)
             {
-                UnitSurviveObj obj = new UnitSurviveObj();
-                obj.survived = !usedHeroes[i].deathHandler.IsDead();
-                obj.classID = usedHeroes[i].character.classID;
-                unitSurvival.Add(obj);
+                UnitSurviveObj unitSurvive = new UnitSurviveObj();
+                unitSurvive.survived = !usedHeroes[i].deathHandler.IsDead();
+                unitSurvive.classID = usedHeroes[i].character.classID;
+                unitSurvival.Add(unitSurvive);
             }
         }
 
@@ -1476,7 +1476,7 @@ public partial class ServerManager : MonoBehaviour
         keyVals.Add("cmd", "event.getProgressForEvent");
         keyVals.Add("eventID", progressionEventID);
         string sendString = GenerateSendJson(keyVals);
-        Action<ServerObj_Response> flag = (ServerObj_Response response) =>
+        Action<ServerObj_Response> onResponse = (ServerObj_Response response) =>
         {
             if (response != null && response.success && response.progressionEventProgress != null)
             {
@@ -1487,7 +1487,7 @@ public partial class ServerManager : MonoBehaviour
                 callback(response != null ? response.progressionEventProgress : null);
             }
         };
-        SendHTTPMessage("json", sendString, "event.getProgressForEvent", flag);
+        SendHTTPMessage("json", sendString, "event.getProgressForEvent", onResponse);
     }
 
     public void SendMSG_eventCollectProgressionReward(string eventID, string goalID, Action<ServerObj_Response> processedCallback)
@@ -1543,7 +1543,7 @@ public partial class ServerManager : MonoBehaviour
         keyVals.Add("targetUserID", playerID);
         string sendString = GenerateSendJson(keyVals);
 
-        Action<ServerObj_Response> flag = (ServerObj_Response response) =>
+        Action<ServerObj_Response> onResponse = (ServerObj_Response response) =>
         {
             if (processedCallback != null)
             {
@@ -1558,7 +1558,7 @@ public partial class ServerManager : MonoBehaviour
             }
         };
 
-        SendHTTPMessage("json", sendString, "getprofile", flag);
+        SendHTTPMessage("json", sendString, "getprofile", onResponse);
     }
 
     #endregion
