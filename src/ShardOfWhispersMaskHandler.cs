@@ -113,7 +113,7 @@ public partial class ShardOfWhispersMaskHandler : MonoBehaviour
                 Vector3 prevPosition = m_MaskRoots[j].position;
                 for (int i = 0; i < 100; i++)
                 {
-                    Vector3 delta = Util.LerpArc3(origin, m_FaceBone.position, arcNormal, m_ArcHeight, m_ArcApex, m_AnimateOutCurve.Evaluate((float)i / 99.0f));
+                    Vector3 delta = Util.LerpArc3(origin, m_FaceBone.position, arcNormal, m_ArcHeight, m_ArcApex, m_AnimateOutCurve.Evaluate(i / 99.0f));
                     Gizmos.DrawLine(prevPosition, delta);
                     prevPosition = delta;
                 }
