@@ -66,7 +66,7 @@ public partial class SkillManager : MonoBehaviour
             yield break;
         }
 
-        ActionController actionController = Instantiate(actionControllerPrefab) as ActionController;
+        ActionController actionController = Instantiate(actionControllerPrefab);
 
         AssertValidActionControllerSettings(skill, battleCharacter, target, actionController);
 
