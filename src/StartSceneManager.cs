@@ -38,22 +38,22 @@ public partial class StartSceneManager : MonoBehaviour
 
 		// Any environment string other than "release", "stable" or "rc", including null, leaves
 		// the game mode at Dev.
-		BlitzPlayerPrefs.GameMode g = BlitzPlayerPrefs.GameMode.Dev;
+		BlitzPlayerPrefs.GameMode gameMode = BlitzPlayerPrefs.GameMode.Dev;
 		
 		switch (Settings.enviroment) 
 		{
 			case "release":
-				g = BlitzPlayerPrefs.GameMode.Release;
+				gameMode = BlitzPlayerPrefs.GameMode.Release;
 				break;
 			case "stable":
-				g = BlitzPlayerPrefs.GameMode.Stable;
+				gameMode = BlitzPlayerPrefs.GameMode.Stable;
 				break;
 			case "rc":
-				g = BlitzPlayerPrefs.GameMode.RC;
+				gameMode = BlitzPlayerPrefs.GameMode.RC;
 				break;
 		}
 
-		BlitzPlayerPrefs.setupGameMode(g);
+		BlitzPlayerPrefs.setupGameMode(gameMode);
 		
 		Analytics.Instance.UpdateCommonAttribute ("environment", Settings.enviroment);
 		Analytics.Instance.UpdateCommonAttribute ("game_server", Settings.serverAddress);
@@ -161,8 +161,8 @@ public partial class StartSceneManager : MonoBehaviour
 			// only created when none exists.
 			LoadingManager loading = FindObjectOfType<LoadingManager>();
 			if(loading == null) {
-				var obj = Instantiate(loadingManager) as GameObject;
-				DontDestroyOnLoad(obj);
+				var loadingManagerObject = Instantiate(loadingManager);
+				DontDestroyOnLoad(loadingManagerObject);
 			}
 
 			LoadingManager.Instance.ApproachProgress(0.6f, 50);
@@ -261,7 +261,7 @@ public partial class StartSceneManager : MonoBehaviour
 
 		bool tutorialPlayed = false;
 		// I need to make sure the intro tutorial is loaded before loading anythign else
-		GameObject intro = Instantiate(introTutorialPrefab) as GameObject;
+		GameObject intro = Instantiate(introTutorialPrefab);
 		DontDestroyOnLoad(intro);
 		tutorialPlayed = true;
 		if (PlayerPrefs.HasKey("devStart_newUser") && PlayerPrefs.GetInt("devStart_newUser") == 1 &&
@@ -272,20 +272,20 @@ public partial class StartSceneManager : MonoBehaviour
 			// the skipped intro is treated as played.
 			ServerManager.Instance.SendMSG_giveUserExp(AccountLevelDB.ExpToLevel(5));
 
-			List<int> ints = new List<int>();
+			List<int> winKeys = new List<int>();
 
 			foreach (BattleDB.BattleDBItem battle in BattleDB.GetAllBattles().Values)
 			{
 				if (battle.mapID == "2000")
 				{
-					ints.Add ( battle.winKey );
+					winKeys.Add ( battle.winKey );
 				}
 			}
 			// The keys are only sent when at least one battle matched, which avoids an empty
 			// request.
-			if ( ints.Count > 0 )
+			if ( winKeys.Count > 0 )
 			{
-				ServerManager.Instance.SendMSG_addKeys( ints.ToArray(), true );
+				ServerManager.Instance.SendMSG_addKeys( winKeys.ToArray(), true );
 			}
 		}
 
@@ -760,7 +760,7 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		
 		// The copy is kept across scene loads so audio outlives the start scene.
-		GameObject newObj = (GameObject)Instantiate(asset);
+		GameObject newObj = Instantiate(asset);
 		DontDestroyOnLoad(newObj);
 		
 		Debug.Log("Successfully loaded " + asset.name);
@@ -828,17 +828,13 @@ public partial class StartSceneManager : MonoBehaviour
 	//temporary method
 	public string getEnemyPreset()
 	{
-		string temp = "{\"0\":" + "[{\"name\":\"Blob\",\"classID\":4,\"maxHP\":15,\"speed\":10,\"skillIDs\":[13],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Blob 2\",\"classID\":4,\"maxHP\":15,\"speed\":10,\"skillIDs\":[13],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Crab\",\"classID\":2,\"maxHP\":25,\"speed\":10,\"skillIDs\":[4],\"id\":0,\"passiveIDs\":[],\"isBoss\":false}]" + ",\"1\":" + "[{\"name\":\"Blob\",\"classID\":4,\"maxHP\":15,\"speed\":10,\"skillIDs\":[13],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Evil Barb\",\"classID\":5,\"maxHP\":35,\"speed\":10,\"skillIDs\":[5],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Crab\",\"classID\":2,\"maxHP\":20,\"speed\":10,\"skillIDs\":[4],\"id\":0,\"passiveIDs\":[],\"isBoss\":false}]" + ",\"2\":" +  "[{\"name\":\"Sand Golem\",\"classID\":13,\"maxHP\":80,\"speed\":10,\"skillIDs\":[1],\"id\":0,\"passiveIDs\":[],\"isBoss\":true}]}";
-
-		return temp;
+		return "{\"0\":" + "[{\"name\":\"Blob\",\"classID\":4,\"maxHP\":15,\"speed\":10,\"skillIDs\":[13],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Blob 2\",\"classID\":4,\"maxHP\":15,\"speed\":10,\"skillIDs\":[13],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Crab\",\"classID\":2,\"maxHP\":25,\"speed\":10,\"skillIDs\":[4],\"id\":0,\"passiveIDs\":[],\"isBoss\":false}]" + ",\"1\":" + "[{\"name\":\"Blob\",\"classID\":4,\"maxHP\":15,\"speed\":10,\"skillIDs\":[13],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Evil Barb\",\"classID\":5,\"maxHP\":35,\"speed\":10,\"skillIDs\":[5],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Crab\",\"classID\":2,\"maxHP\":20,\"speed\":10,\"skillIDs\":[4],\"id\":0,\"passiveIDs\":[],\"isBoss\":false}]" + ",\"2\":" +  "[{\"name\":\"Sand Golem\",\"classID\":13,\"maxHP\":80,\"speed\":10,\"skillIDs\":[1],\"id\":0,\"passiveIDs\":[],\"isBoss\":true}]}";
 	}
 	
 	//temporary method
 	public string getHeroPreset()
 	{
-		string temp = "[{\"name\":\"Bear\",\"classID\":10,\"maxHP\":100,\"speed\":10,\"skillIDs\":[10,11],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Ivy Druid\",\"classID\":3,\"maxHP\":100,\"speed\":10,\"skillIDs\":[12,14],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Barbarian\",\"classID\":1,\"maxHP\":100,\"speed\":10,\"skillIDs\":[9,2],\"id\":0,\"passiveIDs\":[],\"isBoss\":false}]";
-		
-		return temp;
+		return "[{\"name\":\"Bear\",\"classID\":10,\"maxHP\":100,\"speed\":10,\"skillIDs\":[10,11],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Ivy Druid\",\"classID\":3,\"maxHP\":100,\"speed\":10,\"skillIDs\":[12,14],\"id\":0,\"passiveIDs\":[],\"isBoss\":false},{\"name\":\"Barbarian\",\"classID\":1,\"maxHP\":100,\"speed\":10,\"skillIDs\":[9,2],\"id\":0,\"passiveIDs\":[],\"isBoss\":false}]";
 	}
 	
 	public static void RestartGame()
@@ -926,7 +922,7 @@ public partial class StartSceneManager : MonoBehaviour
 		
 		List<GameObject> toRemove = new List<GameObject>();
 		List<GameObject> singletonsToRemove = new List<GameObject>();
-		var gameObjects = FindObjectsOfType<GameObject>() as GameObject[];
+		var gameObjects = FindObjectsOfType<GameObject>();
 		foreach (var o in gameObjects)
 		{
 			// Objects holding these components, or carrying these names, survive the restart so
@@ -979,8 +975,8 @@ public partial class StartSceneManager : MonoBehaviour
 				
 		// The helper is created after the destroy calls, so it is not in either list and survives
 		// to reload the start scene.
-		GameObject q = new GameObject("_restartHelper");
-		q.AddComponent<StartSceneReloadHelper>();
+		GameObject restartHelper = new GameObject("_restartHelper");
+		restartHelper.AddComponent<StartSceneReloadHelper>();
 	}
 	
 	private static void OnTutorialEnd()
