@@ -58,7 +58,7 @@ public partial class SubMenu_NewHeroes : MonoBehaviour
     public void AddHeroToList(CharacterEvent chara)
     {
         GSCharacter character = GSStaticData<GSCharacter>.ByID(chara.CharacterID);
-        GameObject listItem = Object.Instantiate(m_ItemPrefab) as GameObject;
+        GameObject listItem = Object.Instantiate(m_ItemPrefab);
         listItem_Character item = listItem.GetComponent<listItem_Character>();
         // Sets the state on the shared character data, so other readers of this entry also see it.
         character.heroState = chara.CurrentState;
@@ -88,8 +88,8 @@ public partial class SubMenu_NewHeroes : MonoBehaviour
     public static bool HasPlayerSeenCharacter(string id)
     {
         // Any stored value other than 0 counts as seen, and a missing key reads as 0.
-        int show = PlayerPrefs.GetInt(s_StaticID + id, 0);
-        if (show != 0)
+        int seen = PlayerPrefs.GetInt(s_StaticID + id, 0);
+        if (seen != 0)
         {
             return true;
         }
