@@ -48,8 +48,8 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 			}
 			// Arena and tournament teams use separate key sets, so picking a tournament team never
 			// overwrites the saved arena team. Empty slots are saved as INVALID_ID.
-			string logString = (m_Tournament != null) ? REMEMBER_TOURNAMENT_UNIT_KEY : REMEMBER_SELECTED_UNIT_KEY;
-			PlayerPrefs.SetInt(string.Format(logString, i), unit != null ? unit.unitID : INVALID_ID);
+			string unitKeyFormat = (m_Tournament != null) ? REMEMBER_TOURNAMENT_UNIT_KEY : REMEMBER_SELECTED_UNIT_KEY;
+			PlayerPrefs.SetInt(string.Format(unitKeyFormat, i), unit != null ? unit.unitID : INVALID_ID);
 		}
 	}
 
@@ -265,9 +265,9 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 				//While player won't get different units back if they lose, it is reasonable to limit losses
 				//to what units the user can actually slot, because ideally, players are beaten with their best
 				//units at the time.
-				adjustedRank = Mathf.Min( m_Tournament.GetRankForRarity((int)gsc.rarity), unit.rank );
+				adjustedRank = Mathf.Min( m_Tournament.GetRankForRarity(gsc.rarity), unit.rank );
 
-				int lvCap = m_Tournament.GetExpForRarity((int)gsc.rarity);
+				int lvCap = m_Tournament.GetExpForRarity(gsc.rarity);
 				// The cap applies to experience, which is then passed as the level value, so an
 				// enemy above the cap is built exactly at the cap.
 				if( adjustedLV >= lvCap )
@@ -288,7 +288,7 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
 			if( m_Tournament != null )
 			{
-				m_EnemyPanels[m_EnemyUnits.Count].SetLevel( (int)enemyCharacter.rarity, enemyCharacter.level, enemyCharacter.level >= m_Tournament.GetLevelForRarity((int)enemyCharacter.rarity) );
+				m_EnemyPanels[m_EnemyUnits.Count].SetLevel( enemyCharacter.rarity, enemyCharacter.level, enemyCharacter.level >= m_Tournament.GetLevelForRarity(enemyCharacter.rarity) );
 			}
 
 			m_EnemyPanels[m_EnemyUnits.Count].Unselect();
@@ -448,7 +448,7 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
 		if( m_Tournament != null )
 		{
-			m_SelectedPanels[selectionIndex].SetLevel( (int)c.rarity, c.level, c.level >= m_Tournament.GetLevelForRarity((int)c.rarity) );
+			m_SelectedPanels[selectionIndex].SetLevel( c.rarity, c.level, c.level >= m_Tournament.GetLevelForRarity(c.rarity) );
 		}
 
 		UpdateSelectedHeroes();
@@ -533,8 +533,8 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 		for( int i=0; i < m_SelectedUnits.Length; ++i )
 		{
 			m_SelectedUnits[i] = null;
-			string logString = (m_Tournament != null) ? REMEMBER_TOURNAMENT_UNIT_KEY : REMEMBER_SELECTED_UNIT_KEY;
-			int pvpUnitID = PlayerPrefs.GetInt(string.Format(logString, i), INVALID_ID);
+			string unitKeyFormat = (m_Tournament != null) ? REMEMBER_TOURNAMENT_UNIT_KEY : REMEMBER_SELECTED_UNIT_KEY;
+			int pvpUnitID = PlayerPrefs.GetInt(string.Format(unitKeyFormat, i), INVALID_ID);
 
 			if( pvpUnitID == INVALID_ID )
 			{
@@ -627,12 +627,12 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
 	private void SetOpponenent( ServerObj_Response opponentData )
 	{
-		foreach( pvpOppData obj in opponentData.oppData )
+		foreach( pvpOppData opponent in opponentData.oppData )
 		{
 			// Server pet data is converted into Pet objects in place on the response before it is
 			// cached.
-			if(obj.pets != null)
-				obj.pets = obj.pets.Select(Pet.FromServer).ToList();
+			if(opponent.pets != null)
+				opponent.pets = opponent.pets.Select(Pet.FromServer).ToList();
 		}
 
 		// The whole list is kept for battle setup, but the screen shows only entry 0, so oppData
@@ -670,8 +670,8 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 			bool lvCapped = false;
 			if( m_Tournament != null )
 			{
-				int rankCap = Mathf.Min( m_Tournament.GetRankForRarity((int)c.rarity), c.rank );
-				int levelCap = m_Tournament.GetExpForRarity((int)c.rarity);
+				int rankCap = Mathf.Min( m_Tournament.GetRankForRarity(c.rarity), c.rank );
+				int levelCap = m_Tournament.GetExpForRarity(c.rarity);
 				lvCapped = (c.GetExperience() >= levelCap);
 				var gsCharacter =  GSStaticData<GSCharacter>.ByID(c.id);
 
@@ -695,7 +695,7 @@ public partial class SubMenu_PvpTeamSelect : MonoBehaviour, IGameMenu
 
 			if( m_Tournament != null )
 			{
-				data.SetPowerOverrides( (int)c.rarity, c.level, lvCapped );
+				data.SetPowerOverrides( c.rarity, c.level, lvCapped );
 			}
 
 			foreach( Character selectedChar in m_SelectedUnits )
