@@ -12,8 +12,8 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 	public static TournamentEvent FromStatic(string id, GSSchedule schedule)
 	{
 		GSTournamentEvent staticEvent = GSStaticData<GSTournamentEvent>.ByID(id);
-		string value = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
-		TournamentEvent tournamentEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<TournamentEvent>(value);
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
+		TournamentEvent tournamentEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<TournamentEvent>(json);
 		tournamentEvent.schedule = schedule;
 		return tournamentEvent;
 	}
@@ -53,7 +53,7 @@ public class TournamentEvent : GSTournamentEvent, ISchedulable
 		get
 		{
 			int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
-			return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+			return (DBTimeHelper.GetCurrentDBTimestamp() - seen) < DateUtil.SECONDS_DAY;
 		}
 	}
 
