@@ -12,12 +12,12 @@ public partial class UITutorialStateHandler : MonoBehaviour
 	/// </summary>
 	public static bool IsEnabled(GameObject gameObject)
 	{
-		UITutorialStateHandler component = gameObject.GetComponent<UITutorialStateHandler>();
-		if (component == null)
+		UITutorialStateHandler handler = gameObject.GetComponent<UITutorialStateHandler>();
+		if (handler == null)
 		{
 			return true;
 		}
-		return IsEnabled(component);
+		return IsEnabled(handler);
 	}
 
 	public static bool IsEnabled(UITutorialStateHandler uiTutorialStateHandler)
@@ -90,30 +90,29 @@ public partial class UITutorialStateHandler : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
-		UITutorialType[] myUITypes = MyUITypes;
-		foreach (UITutorialType uiType in myUITypes)
+		bool anySeen = false;
+		foreach (UITutorialType uiType in MyUITypes)
 		{
 			if (Singleton<UITutorialStateManager>.Instance.IsSeen(uiType))
 			{
-				flag = true;
+				anySeen = true;
 				break;
 			}
 		}
 		// Once any of its types has been seen, the object stays visible and only the first
 		// assigned button's interactability follows. Otherwise the whole object is shown or
 		// hidden.
-		if (flag && m_TutorialTargetButton != null)
+		if (anySeen && m_TutorialTargetButton != null)
 		{
 			base.gameObject.SetActive(value: true);
 			m_TutorialTargetButton.interactable = enabled;
 		}
-		else if (flag && m_TutorialTargetButton2 != null)
+		else if (anySeen && m_TutorialTargetButton2 != null)
 		{
 			base.gameObject.SetActive(value: true);
 			m_TutorialTargetButton2.interactable = enabled;
 		}
-		else if (flag && m_TutorialTargetNestingButton != null)
+		else if (anySeen && m_TutorialTargetNestingButton != null)
 		{
 			base.gameObject.SetActive(value: true);
 			m_TutorialTargetNestingButton.interactable = enabled;
@@ -158,31 +157,30 @@ public partial class UITutorialStateHandler : MonoBehaviour
 			SetIndicated(indicated: false);
 			return;
 		}
-		bool flag = false;
-		bool flag2 = false;
-		bool flag3 = false;
+		bool anyEnabled = false;
+		bool anyGlowing = false;
+		bool anyIndicated = false;
 		string text = null;
-		UITutorialType[] myUITypes = MyUITypes;
-		foreach (UITutorialType uITutorialType in myUITypes)
+		foreach (UITutorialType uiType in MyUITypes)
 		{
-			if (!flag && Singleton<UITutorialStateManager>.Instance.IsEnabled(uITutorialType))
+			if (!anyEnabled && Singleton<UITutorialStateManager>.Instance.IsEnabled(uiType))
 			{
-				flag = true;
+				anyEnabled = true;
 			}
-			if (!flag2 && Singleton<UITutorialStateManager>.Instance.IsGlowing(uITutorialType))
+			if (!anyGlowing && Singleton<UITutorialStateManager>.Instance.IsGlowing(uiType))
 			{
-				flag2 = true;
+				anyGlowing = true;
 			}
-			if (!flag3 && Singleton<UITutorialStateManager>.Instance.IsIndicated(uITutorialType))
+			if (!anyIndicated && Singleton<UITutorialStateManager>.Instance.IsIndicated(uiType))
 			{
-				flag3 = true;
+				anyIndicated = true;
 				// The hint text comes from the first indicated type in list order.
-				text = Singleton<UITutorialStateManager>.Instance.GetIndicationText(uITutorialType);
+				text = Singleton<UITutorialStateManager>.Instance.GetIndicationText(uiType);
 			}
 		}
-		SetInteractableState(flag);
-		SetGlowing(flag2);
-		SetIndicated(flag3, text);
+		SetInteractableState(anyEnabled);
+		SetGlowing(anyGlowing);
+		SetIndicated(anyIndicated, text);
 	}
 
 	private void CheckOut()
