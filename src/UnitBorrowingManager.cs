@@ -19,17 +19,17 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     m_BorrowedUnitData = new Dictionary<BorrowedUnitData.BorrowType, Dictionary<BorrowedUnitData.UserType, List<BorrowedUnitData>>>();
     m_SharedUnits = new Dictionary<int, List<SharedUnit>>();
     m_RequestedUnits = new Dictionary<BorrowedUnitData.UserType, Dictionary<int, RequestedUnit>>();
-    Array values = Enum.GetValues(typeof(BorrowedUnitData.BorrowType));
-    Array values2 = Enum.GetValues(typeof(BorrowedUnitData.UserType));
-    for (int i = 0; i < values.Length; i++)
+    Array borrowTypes = Enum.GetValues(typeof(BorrowedUnitData.BorrowType));
+    Array userTypes = Enum.GetValues(typeof(BorrowedUnitData.UserType));
+    for (int i = 0; i < borrowTypes.Length; i++)
     {
-      BorrowedUnitData.BorrowType borrowType = (BorrowedUnitData.BorrowType)values.GetValue(i);
+      BorrowedUnitData.BorrowType borrowType = (BorrowedUnitData.BorrowType)borrowTypes.GetValue(i);
       if (borrowType != BorrowedUnitData.BorrowType.None)
       {
         m_BorrowedUnitData[borrowType] = new Dictionary<BorrowedUnitData.UserType, List<BorrowedUnitData>>();
-        for (int j = 0; j < values2.Length; j++)
+        for (int j = 0; j < userTypes.Length; j++)
         {
-          BorrowedUnitData.UserType userType = (BorrowedUnitData.UserType)values2.GetValue(j);
+          BorrowedUnitData.UserType userType = (BorrowedUnitData.UserType)userTypes.GetValue(j);
           if (userType != BorrowedUnitData.UserType.None)
           {
             m_BorrowedUnitData[borrowType][userType] = new List<BorrowedUnitData>();
@@ -65,12 +65,12 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     {
       return false;
     }
-    List<BorrowedUnitData> list = m_BorrowedUnitData[borrowType][userType];
-    if (list == null)
+    List<BorrowedUnitData> borrowedUnits = m_BorrowedUnitData[borrowType][userType];
+    if (borrowedUnits == null)
     {
       return false;
     }
-    borrowedUnitData = list.ToArray();
+    borrowedUnitData = borrowedUnits.ToArray();
     return true;
   }
 
@@ -78,16 +78,16 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   TryGetBorrowedUnitData(int userID, BorrowedUnitData.BorrowType borrowType, BorrowedUnitData.UserType userType, out BorrowedUnitData borrowedUnitData)
   {
     borrowedUnitData = null;
-    BorrowedUnitData[] array = null;
-    if (!TryGetBorrowedUnitData(borrowType, userType, out array))
+    BorrowedUnitData[] borrowedUnits = null;
+    if (!TryGetBorrowedUnitData(borrowType, userType, out borrowedUnits))
     {
       return false;
     }
-    for (int i = 0; i < array.Length; i++)
+    for (int i = 0; i < borrowedUnits.Length; i++)
     {
-      if (array[i].BorrowedUserID == userID)
+      if (borrowedUnits[i].BorrowedUserID == userID)
       {
-        borrowedUnitData = array[i];
+        borrowedUnitData = borrowedUnits[i];
         return true;
       }
     }
@@ -119,8 +119,8 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   public bool
   IsUnitSharingUnlocked()
   {
-    int num = GSLevelUnlock.ByFeature("hero sharing");
-    return BlitzHelper.currentUser.GetLevel() >= num;
+    int unlockLevel = GSLevelUnlock.ByFeature("hero sharing");
+    return BlitzHelper.currentUser.GetLevel() >= unlockLevel;
   }
 
   public SharedUnit[]
@@ -138,17 +138,17 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   public SharedUnit[]
   GetCachedSharedUnits(BorrowedUnitData.UserType userType, CharacterRestriction restriction, IEnumerable<int> ignoreUserIDs)
   {
-    List<SharedUnit> list = new List<SharedUnit>();
+    List<SharedUnit> bestUnits = new List<SharedUnit>();
     // ignoreUserIDs is copied into a HashSet so that each user key is a constant-time check. A
     // null set means no user is skipped.
-    HashSet<int> hashSet = ((ignoreUserIDs == null) ? new HashSet<int>() : new HashSet<int>(ignoreUserIDs));
+    HashSet<int> ignoredUsers = ((ignoreUserIDs == null) ? new HashSet<int>() : new HashSet<int>(ignoreUserIDs));
     int localUserID = BlitzHelper.currentUser.ID;
     foreach (KeyValuePair<int, List<SharedUnit>> sharedUnit in m_SharedUnits)
     {
-      if (!hashSet.Contains(sharedUnit.Key))
+      if (!ignoredUsers.Contains(sharedUnit.Key))
       {
         SharedUnit bestUnit = null;
-        float num = 0f;
+        float bestPower = 0f;
         for (int i = 0; i < sharedUnit.Value.Count; i++)
         {
           // Entries with UnitID 0 or less and the local user's own shares are skipped. Only the
@@ -162,9 +162,9 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
               float displayPower = character.displayPower;
               // The comparison is strict, so a hero with displayPower of 0 or less is never picked
               // and the first of two equal heroes wins.
-              if (displayPower > num)
+              if (displayPower > bestPower)
               {
-                num = displayPower;
+                bestPower = displayPower;
                 bestUnit = sharedUnit.Value[i];
               }
             }
@@ -172,45 +172,45 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
         }
         if (bestUnit != null)
         {
-          list.Add(bestUnit);
+          bestUnits.Add(bestUnit);
         }
       }
     }
-    return list.ToArray();
+    return bestUnits.ToArray();
   }
 
   public SharedUnit[]
   GetCachedLocalUserSharedUnits(BorrowedUnitData.UserType userType)
   {
-    List<SharedUnit> value = null;
-    if (!m_SharedUnits.TryGetValue(BlitzHelper.currentUser.ID, out value))
+    List<SharedUnit> localUnits = null;
+    if (!m_SharedUnits.TryGetValue(BlitzHelper.currentUser.ID, out localUnits))
     {
       return new SharedUnit[0];
     }
     // Returns a new array each call and never null, so callers can loop without a check.
-    return value.FindAll((SharedUnit match) => match != null && match.UserType == userType && match.UnitID > 0).ToArray();
+    return localUnits.FindAll((SharedUnit match) => match != null && match.UserType == userType && match.UnitID > 0).ToArray();
   }
 
   public int[]
   GetSharedUserIDs(BorrowedUnitData.UserType userType, IEnumerable<int> unitIDs)
   {
-    List<int> list = new List<int>();
+    List<int> userIDs = new List<int>();
     foreach (int unitID in unitIDs)
     {
       foreach (KeyValuePair<int, List<SharedUnit>> sharedUnit in m_SharedUnits)
       {
         for (int i = 0; i < sharedUnit.Value.Count; i++)
         {
-          // Each user id is added once even if it shares several of the given units. list.Contains
+          // Each user id is added once even if it shares several of the given units. userIDs.Contains
           // makes this quadratic in the number of results.
-          if (sharedUnit.Value[i].UserType == userType && sharedUnit.Value[i].UnitID == unitID && !list.Contains(sharedUnit.Value[i].UserID))
+          if (sharedUnit.Value[i].UserType == userType && sharedUnit.Value[i].UnitID == unitID && !userIDs.Contains(sharedUnit.Value[i].UserID))
           {
-            list.Add(sharedUnit.Value[i].UserID);
+            userIDs.Add(sharedUnit.Value[i].UserID);
           }
         }
       }
     }
-    return list.ToArray();
+    return userIDs.ToArray();
   }
 
   public int
@@ -253,23 +253,23 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   public bool
   TryGetRequestedUnits(BorrowedUnitData.UserType userType, out Dictionary<int, RequestedUnit> requestedUnits)
   {
-    Dictionary<int, RequestedUnit> value = null;
-    if (!m_RequestedUnits.TryGetValue(userType, out value))
+    Dictionary<int, RequestedUnit> cachedRequests = null;
+    if (!m_RequestedUnits.TryGetValue(userType, out cachedRequests))
     {
       requestedUnits = null;
       return false;
     }
-    Dictionary<int, RequestedUnit> dictionary = new Dictionary<int, RequestedUnit>();
-    foreach (KeyValuePair<int, RequestedUnit> item in value)
+    Dictionary<int, RequestedUnit> recentRequests = new Dictionary<int, RequestedUnit>();
+    foreach (KeyValuePair<int, RequestedUnit> request in cachedRequests)
     {
       // Requests made before the last tower reset are dropped from the copy but left in
       // m_RequestedUnits, so the caller can change the copy without touching the cache.
-      if (item.Value.RequestedTimestamp > Singleton<TowerManager>.Instance.LastTowerResetTimeStamp)
+      if (request.Value.RequestedTimestamp > Singleton<TowerManager>.Instance.LastTowerResetTimeStamp)
       {
-        dictionary.Add(item.Key, item.Value);
+        recentRequests.Add(request.Key, request.Value);
       }
     }
-    requestedUnits = dictionary;
+    requestedUnits = recentRequests;
     return true;
   }
 
@@ -280,18 +280,18 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     {
       return false;
     }
-    BorrowedUnitData[] array = null;
-    TryGetBorrowedUnitData(borrowType, userType, out array);
+    BorrowedUnitData[] borrowedUnits = null;
+    TryGetBorrowedUnitData(borrowType, userType, out borrowedUnits);
     DateTime currentDBDateTime = DBTimeHelper.GetCurrentDBDateTime();
     TimeSpan cooldownAsTimeSpan = GSUnitBorrowData.GetCooldownAsTimeSpan(borrowType, userType);
-    // A BorrowType or UserType of None leaves array null, so callers must pass real types.
-    for (int i = 0; i < array.Length; i++)
+    // A BorrowType or UserType of None leaves borrowedUnits null, so callers must pass real types.
+    for (int i = 0; i < borrowedUnits.Length; i++)
     {
-      if (array[i].BorrowedUserID == userID)
+      if (borrowedUnits[i].BorrowedUserID == userID)
       {
         // Only the first entry for userID counts. UpdateBorrowedUnitDataFromServer keeps one entry
         // per borrowed user, which makes that entry the latest timestamp.
-        return currentDBDateTime >= array[i].BorrowedTimestamp + cooldownAsTimeSpan;
+        return currentDBDateTime >= borrowedUnits[i].BorrowedTimestamp + cooldownAsTimeSpan;
       }
     }
     return true;
@@ -327,10 +327,10 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     ServerManager.Instance.SendMSG_GetGuildSharedUnits(delegate(ServerObjects.ServerObj_Response response)
     {
       HandleGetSharedUnitsResponse(BorrowedUnitData.UserType.Guildmate, response);
-      SharedUnit[] obj = GetCachedSharedUnits(BorrowedUnitData.UserType.Guildmate, restriction);
+      SharedUnit[] sharedUnits = GetCachedSharedUnits(BorrowedUnitData.UserType.Guildmate, restriction);
       if (onComplete != null)
       {
-        onComplete(obj);
+        onComplete(sharedUnits);
       }
     });
   }
@@ -341,10 +341,10 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     ServerManager.Instance.SendMSG_GetFriendSharedUnits(delegate(ServerObjects.ServerObj_Response response)
     {
       HandleGetSharedUnitsResponse(BorrowedUnitData.UserType.Friend, response);
-      SharedUnit[] obj = GetCachedSharedUnits(BorrowedUnitData.UserType.Friend, restriction);
+      SharedUnit[] sharedUnits = GetCachedSharedUnits(BorrowedUnitData.UserType.Friend, restriction);
       if (onComplete != null)
       {
-        onComplete(obj);
+        onComplete(sharedUnits);
       }
       AlertManager.SetDirtySharedUnitNotifications();
     });
@@ -442,8 +442,7 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   public bool
   IsLocalUnitShared(int unitID, BorrowedUnitData.UserType userType)
   {
-    SharedUnit[] array = GetCachedLocalUserSharedUnits(userType);
-    foreach (SharedUnit sharedUnit in array)
+    foreach (SharedUnit sharedUnit in GetCachedLocalUserSharedUnits(userType))
     {
       if (sharedUnit.UnitID == unitID)
       {
@@ -456,8 +455,7 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   public bool
   IsLocalSlotShared(int slot, BorrowedUnitData.UserType userType)
   {
-    SharedUnit[] array = GetCachedLocalUserSharedUnits(userType);
-    foreach (SharedUnit sharedUnit in array)
+    foreach (SharedUnit sharedUnit in GetCachedLocalUserSharedUnits(userType))
     {
       if (sharedUnit.Slot == slot)
       {
@@ -517,65 +515,65 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   GetFirstAvailableShareSlot(BorrowedUnitData.UserType userType)
   {
     SharedUnit[] cachedLocalUserSharedUnits = GetCachedLocalUserSharedUnits(userType);
-    int result = -1;
+    int slot = -1;
     // MaxSharedUnits only grows from server responses. Until a response raises it, the full-slot
     // branch decides the slot.
     if (cachedLocalUserSharedUnits.Length < MaxSharedUnits)
     {
-      int num = 0;
+      int freeSlot = 0;
       for (int i = 0; i < cachedLocalUserSharedUnits.Length; i++)
       {
-        if (cachedLocalUserSharedUnits[i].Slot == num)
+        if (cachedLocalUserSharedUnits[i].Slot == freeSlot)
         {
           // Restarting the scan at -1 after each hit finds the lowest free slot even when slots
           // are unordered. With slots {1,0,3}, 0 is found, then 1, and the scan stops at 2.
           i = -1;
-          num++;
+          freeSlot++;
         }
       }
-      result = num;
+      slot = freeSlot;
     }
     else
     {
       // When every slot is full, the slot of the oldest share is reused, so answering a request
       // replaces the longest-standing shared hero.
-      DateTime dateTime = DateTime.MaxValue;
+      DateTime oldestShareTime = DateTime.MaxValue;
       SharedUnit sharedUnit = null;
       for (int j = 0; j < cachedLocalUserSharedUnits.Length; j++)
       {
-        if (cachedLocalUserSharedUnits[j].ShareDateTime < dateTime)
+        if (cachedLocalUserSharedUnits[j].ShareDateTime < oldestShareTime)
         {
-          dateTime = cachedLocalUserSharedUnits[j].ShareDateTime;
+          oldestShareTime = cachedLocalUserSharedUnits[j].ShareDateTime;
           sharedUnit = cachedLocalUserSharedUnits[j];
         }
       }
-      result = ((sharedUnit != null) ? sharedUnit.Slot : (-1));
+      slot = ((sharedUnit != null) ? sharedUnit.Slot : (-1));
     }
-    return result;
+    return slot;
   }
 
   public Character
   GetCharacterForRequest(RequestedUnit unit)
   {
     SharedUnit[] localUserUnits = GetCachedLocalUserSharedUnits(unit.UserType);
-    List<Character> list = GetCharactersWithRestriction(unit.GetRestriction());
+    List<Character> candidates = GetCharactersWithRestriction(unit.GetRestriction());
     for (int i = 0; i < localUserUnits.Length; i++)
     {
       // Heroes the local user already shares for this user type are removed, so a request is
       // answered with a hero not yet shared there.
-      int num = list.FindIndex((Character match) => match.unitID == localUserUnits[i].UnitID);
-      if (num != -1)
+      int sharedIndex = candidates.FindIndex((Character match) => match.unitID == localUserUnits[i].UnitID);
+      if (sharedIndex != -1)
       {
-        list.RemoveAt(num);
+        candidates.RemoveAt(sharedIndex);
       }
     }
-    if (list.Count == 0)
+    if (candidates.Count == 0)
     {
       return null;
     }
     // Sorted by descending displayPower, so index 0 is the strongest hero left.
-    list.Sort((Character x, Character y) => y.displayPower.CompareTo(x.displayPower));
-    return list[0];
+    candidates.Sort((Character x, Character y) => y.displayPower.CompareTo(x.displayPower));
+    return candidates[0];
   }
 
   public void
@@ -590,72 +588,71 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     {
       return;
     }
-    foreach (KeyValuePair<int, RequestedUnit> item in requestedUnits)
+    foreach (KeyValuePair<int, RequestedUnit> request in requestedUnits)
     {
-      string key = string.Format(REQUEST_SEEN_KEY_FORMAT, item.Value.UserType, item.Value.UserID);
+      string key = string.Format(REQUEST_SEEN_KEY_FORMAT, request.Value.UserType, request.Value.UserID);
       // The request's timestamp is stored as the seen marker. A newer request from the same user
       // gets a different timestamp and counts as unseen again.
-      BlitzPlayerPrefs.SetInt(key, item.Value.RequestedTimestamp);
+      BlitzPlayerPrefs.SetInt(key, request.Value.RequestedTimestamp);
     }
   }
 
   private List<Character>
   GetCharactersWithRestriction(CharacterRestriction restriction)
   {
-    List<Character> list = new List<Character>();
+    List<Character> characters = new List<Character>();
     foreach (KeyValuePair<int, Character> unit in BlitzHelper.currentUser.units)
     {
       if (restriction == null || !restriction.IsCharacterRestricted(unit.Value))
       {
-        list.Add(unit.Value);
+        characters.Add(unit.Value);
       }
     }
-    return list;
+    return characters;
   }
 
   private void
   DoInitialFriendShare(Action onComplete)
   {
-    List<int> list = new List<int>();
-    List<string> affinities = GSCharacter.affinities;
-    foreach (string text in affinities)
+    List<int> unitIDs = new List<int>();
+    foreach (string affinity in GSCharacter.affinities)
     {
-      CharacterRestriction restriction = CharacterRestriction.FromAffinity(text);
+      CharacterRestriction restriction = CharacterRestriction.FromAffinity(affinity);
       List<Character> charactersWithRestriction = GetCharactersWithRestriction(restriction);
       if (charactersWithRestriction.Count != 0)
       {
         charactersWithRestriction.Sort((Character x, Character y) => y.displayPower.CompareTo(x.displayPower));
-        list.Add(charactersWithRestriction[0].unitID);
+        unitIDs.Add(charactersWithRestriction[0].unitID);
       }
     }
-    List<BatchSharedUnit> list2 = new List<BatchSharedUnit>();
-    for (int j = 0; j < list.Count; j++)
+    List<BatchSharedUnit> batchUnits = new List<BatchSharedUnit>();
+    for (int j = 0; j < unitIDs.Count; j++)
     {
-      int unitID = list[j];
+      int unitID = unitIDs[j];
       // Slots are numbered 0 upward in the order the affinities came back. An affinity with no
       // hero takes no slot.
-      list2.Add(new BatchSharedUnit(j, unitID));
+      batchUnits.Add(new BatchSharedUnit(j, unitID));
     }
     // Only the server is told here. The local cache is not updated and OnUnitsBatchShared is not
     // raised.
-    ServerManager.Instance.SendMSG_BatchShareUnits(BorrowedUnitData.UserType.Friend, list2.ToArray(), null);
+    ServerManager.Instance.SendMSG_BatchShareUnits(BorrowedUnitData.UserType.Friend, batchUnits.ToArray(), null);
   }
 
   private void
   BatchShareUnits(BorrowedUnitData.UserType userType, BatchSharedUnit[] units, Action onComplete)
   {
-    List<SharedUnit> value;
-    if (!m_SharedUnits.TryGetValue(BlitzHelper.currentUser.ID, out value))
+    List<SharedUnit> localUnits;
+    if (!m_SharedUnits.TryGetValue(BlitzHelper.currentUser.ID, out localUnits))
     {
-      value = new List<SharedUnit>();
-      m_SharedUnits.Add(BlitzHelper.currentUser.ID, value);
+      localUnits = new List<SharedUnit>();
+      m_SharedUnits.Add(BlitzHelper.currentUser.ID, localUnits);
     }
     // A batch replaces every share of this user type. Null entries are cleared too. Shares of the
     // other type stay.
-    value.RemoveAll((SharedUnit match) => match == null || match.UserType == userType);
+    localUnits.RemoveAll((SharedUnit match) => match == null || match.UserType == userType);
     for (int i = 0; i < units.Length; i++)
     {
-      value.Add(SharedUnit.FromLocalUnit(units[i].UnitID, userType, units[i].Slot));
+      localUnits.Add(SharedUnit.FromLocalUnit(units[i].UnitID, userType, units[i].Slot));
     }
     // Listeners are told before the server answers, matching the optimistic cache update above.
     if (OnUnitsBatchShared != null)
@@ -679,17 +676,17 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   AddSharedUnitToLocalUnits(int unitID, BorrowedUnitData.UserType userType, int slot)
   {
     int localUserID = BlitzHelper.currentUser.ID;
-    List<SharedUnit> value = null;
-    if (!m_SharedUnits.TryGetValue(localUserID, out value))
+    List<SharedUnit> localUnits = null;
+    if (!m_SharedUnits.TryGetValue(localUserID, out localUnits))
     {
-      value = new List<SharedUnit>();
-      m_SharedUnits.Add(localUserID, value);
+      localUnits = new List<SharedUnit>();
+      m_SharedUnits.Add(localUserID, localUnits);
     }
     else
     {
-      for (int i = 0; i < value.Count; i++)
+      for (int i = 0; i < localUnits.Count; i++)
       {
-        if (value[i] != null && value[i].UnitID == unitID && value[i].UserType == userType)
+        if (localUnits[i] != null && localUnits[i].UnitID == unitID && localUnits[i].UserType == userType)
         {
           // A unit already shared for this user type is left as is, so the same hero never fills
           // two slots.
@@ -699,13 +696,13 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     }
     // Any unit already in the target slot is replaced, so there is one unit per slot per user
     // type.
-    int num = value.FindIndex((SharedUnit match) => match != null && match.UserType == userType && match.Slot == slot);
-    if (num >= 0)
+    int slotIndex = localUnits.FindIndex((SharedUnit match) => match != null && match.UserType == userType && match.Slot == slot);
+    if (slotIndex >= 0)
     {
-      value.RemoveAt(num);
+      localUnits.RemoveAt(slotIndex);
     }
     SharedUnit sharedUnit = SharedUnit.FromLocalUnit(unitID, userType, slot);
-    value.Add(sharedUnit);
+    localUnits.Add(sharedUnit);
     if (OnUnitShared != null)
     {
       OnUnitShared(userType, sharedUnit);
@@ -728,17 +725,17 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     }
     foreach (RequestedUnit requestedUnit in response.unitBorrowing.requestedUnits)
     {
-      RequestedUnit value = null;
+      RequestedUnit cachedRequest = null;
       // This indexes by the request's own UserType, which may differ from userType. The result
       // handed back is filtered by userType only.
-      Dictionary<int, RequestedUnit> dictionary = m_RequestedUnits[requestedUnit.UserType];
-      if (dictionary.TryGetValue(requestedUnit.UserID, out value))
+      Dictionary<int, RequestedUnit> userTypeRequests = m_RequestedUnits[requestedUnit.UserType];
+      if (userTypeRequests.TryGetValue(requestedUnit.UserID, out cachedRequest))
       {
-        value.UpdateFromServer(requestedUnit);
+        cachedRequest.UpdateFromServer(requestedUnit);
       }
       else
       {
-        dictionary.Add(requestedUnit.UserID, requestedUnit);
+        userTypeRequests.Add(requestedUnit.UserID, requestedUnit);
       }
     }
     Dictionary<int, RequestedUnit> requestedUnits = null;
@@ -760,8 +757,8 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     }
     foreach (KeyValuePair<int, SharedUnit[]> userUnits in response.unitBorrowing.sharedUnits)
     {
-      List<SharedUnit> value = null;
-      if (m_SharedUnits.TryGetValue(userUnits.Key, out value))
+      List<SharedUnit> cachedUnits = null;
+      if (m_SharedUnits.TryGetValue(userUnits.Key, out cachedUnits))
       {
         for (int i = 0; i < userUnits.Value.Length; i++)
         {
@@ -770,30 +767,30 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
           {
             continue;
           }
-          bool flag = false;
-          for (int j = 0; j < value.Count; j++)
+          bool matched = false;
+          for (int j = 0; j < cachedUnits.Count; j++)
           {
             // A server unit matches a cached one by user type and slot, not unit id, so a new hero
             // in the same slot overwrites the old entry in place.
-            if (value[j] != null && sharedUnit.UserType == value[j].UserType && sharedUnit.Slot == value[j].Slot)
+            if (cachedUnits[j] != null && sharedUnit.UserType == cachedUnits[j].UserType && sharedUnit.Slot == cachedUnits[j].Slot)
             {
-              value[j].UpdateFromServer(sharedUnit);
-              flag = true;
+              cachedUnits[j].UpdateFromServer(sharedUnit);
+              matched = true;
             }
           }
-          if (!flag)
+          if (!matched)
           {
-            value.Add(sharedUnit);
+            cachedUnits.Add(sharedUnit);
           }
         }
-        value.RemoveAll((SharedUnit match) => match == null);
+        cachedUnits.RemoveAll((SharedUnit match) => match == null);
       }
       else
       {
         // Users seen for the first time take the server array, with null entries removed.
-        value = new List<SharedUnit>(userUnits.Value);
-        value.RemoveAll((SharedUnit match) => match == null);
-        m_SharedUnits.Add(userUnits.Key, value);
+        cachedUnits = new List<SharedUnit>(userUnits.Value);
+        cachedUnits.RemoveAll((SharedUnit match) => match == null);
+        m_SharedUnits.Add(userUnits.Key, cachedUnits);
       }
     }
   }
@@ -850,23 +847,23 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
       {
         MaxSharedUnits = Mathf.Max(MaxSharedUnits, (response == null || response.unitBorrowing == null) ? 0 : response.unitBorrowing.maxSharedUnits);
         UpdateBorrowedUnitDataFromServer(response);
-        BorrowedUnitData[] obj = null;
+        BorrowedUnitData[] borrowedUnits = null;
         // A failed response still hands back an empty array, never null, so callers can loop over
         // it without a check.
         if (response != null && response.success)
         {
-          if (!TryGetBorrowedUnitData(borrowType, userType, out obj))
+          if (!TryGetBorrowedUnitData(borrowType, userType, out borrowedUnits))
           {
-            obj = new BorrowedUnitData[0];
+            borrowedUnits = new BorrowedUnitData[0];
           }
         }
         else
         {
-          obj = new BorrowedUnitData[0];
+          borrowedUnits = new BorrowedUnitData[0];
         }
         if (onComplete != null)
         {
-          onComplete(obj);
+          onComplete(borrowedUnits);
         }
       });
     }
@@ -881,22 +878,22 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
     }
     foreach (BorrowedUnitData borrowedUnitData in response.unitBorrowing.borrowedUnitData)
     {
-      List<BorrowedUnitData> list = m_BorrowedUnitData[borrowedUnitData.TypeOfBorrow][borrowedUnitData.TypeOfUser];
-      bool flag = false;
-      for (int j = 0; j < list.Count; j++)
+      List<BorrowedUnitData> borrowedUnits = m_BorrowedUnitData[borrowedUnitData.TypeOfBorrow][borrowedUnitData.TypeOfUser];
+      bool found = false;
+      for (int j = 0; j < borrowedUnits.Count; j++)
       {
-        if (borrowedUnitData.BorrowedUserID == list[j].BorrowedUserID)
+        if (borrowedUnitData.BorrowedUserID == borrowedUnits[j].BorrowedUserID)
         {
           // One entry is kept per borrowed user. Only its timestamp is refreshed, so the cooldown
           // check sees the latest borrow.
-          list[j].UpdateTimestamp(borrowedUnitData);
-          flag = true;
+          borrowedUnits[j].UpdateTimestamp(borrowedUnitData);
+          found = true;
           break;
         }
       }
-      if (!flag)
+      if (!found)
       {
-        list.Add(borrowedUnitData);
+        borrowedUnits.Add(borrowedUnitData);
       }
     }
   }
@@ -913,10 +910,10 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   private void
   OnUserLevelUpdated(bool newLvl)
   {
-    int num = GSLevelUnlock.ByFeature("hero sharing");
+    int unlockLevel = GSLevelUnlock.ByFeature("hero sharing");
     // Equality rather than >= runs the initial share only on reaching the unlock level exactly,
     // not on each later level-up.
-    if (BlitzHelper.currentUser.GetLevel() == num)
+    if (BlitzHelper.currentUser.GetLevel() == unlockLevel)
     {
       DoInitialFriendShare(null);
     }
@@ -938,19 +935,19 @@ public partial class UnitBorrowingManager : Singleton<UnitBorrowingManager>
   private int
   GetNotificationCount(BorrowedUnitData.UserType userType)
   {
-    int num = 0;
+    int unseenCount = 0;
     Dictionary<int, RequestedUnit> requestedUnits;
     if (TryGetRequestedUnits(userType, out requestedUnits))
     {
-      foreach (KeyValuePair<int, RequestedUnit> item in requestedUnits)
+      foreach (KeyValuePair<int, RequestedUnit> request in requestedUnits)
       {
-        if (!RequestedUnitIsSeen(item.Value))
+        if (!RequestedUnitIsSeen(request.Value))
         {
-          num++;
+          unseenCount++;
         }
       }
     }
-    return num;
+    return unseenCount;
   }
 
   private bool
