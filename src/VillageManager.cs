@@ -392,10 +392,10 @@ public partial class VillageManager : MonoBehaviour
 
         //Take the Virtual Pixels of distance and put it in terms of AR and Perspective-World distance
         float percent = midPoint / canvasResolution.x;
-        float magic = percent * CameraMovementController.GetCameraPlaneHeight(camera) * camera.aspect;
+        float worldOffset = percent * CameraMovementController.GetCameraPlaneHeight(camera) * camera.aspect;
 
         //apply it to the camera
-        CameraMovementController.SetPerspectiveOffset(camera, Vector2.right * magic);
+        CameraMovementController.SetPerspectiveOffset(camera, Vector2.right * worldOffset);
     }
 
     private void InitializeCameras()
@@ -463,7 +463,7 @@ public partial class VillageManager : MonoBehaviour
         {
             if (!(m_ReadoutOverrides.ContainsKey(readoutOverrides[i].readoutCategory)))
             {
-                m_ReadoutOverrides.Add(readoutOverrides[i].readoutCategory, readoutOverrides[i] as GSReadoutEvent);
+                m_ReadoutOverrides.Add(readoutOverrides[i].readoutCategory, readoutOverrides[i]);
                 if ((readoutOverrides[i].item_id != -1) && (readoutOverrides[i].readoutCategory == ReadoutEvent.ReadoutCategory.defaulted))
                 {
                     this.ReadoutOverride = readoutOverrides[i];
@@ -479,7 +479,7 @@ public partial class VillageManager : MonoBehaviour
             {
                 if (readoutEvent.readoutCategory == ReadoutEvent.ReadoutCategory.dailyDungeon)
                 {
-                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent as GSReadoutEvent);
+                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent);
                     break;
                 }
             }
@@ -491,7 +491,7 @@ public partial class VillageManager : MonoBehaviour
             {
                 if (readoutEvent.readoutCategory == ReadoutEvent.ReadoutCategory.heroTalents)
                 {
-                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent as GSReadoutEvent);
+                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent);
                     break;
                 }
             }
@@ -503,7 +503,7 @@ public partial class VillageManager : MonoBehaviour
             {
                 if (readoutEvent.readoutCategory == ReadoutEvent.ReadoutCategory.portalTokens)
                 {
-                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent as GSReadoutEvent);
+                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent);
                     break;
                 }
             }
@@ -515,7 +515,7 @@ public partial class VillageManager : MonoBehaviour
             {
                 if (readoutEvent.readoutCategory == ReadoutEvent.ReadoutCategory.portalTokensVM)
                 {
-                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent as GSReadoutEvent);
+                    m_ReadoutOverrides.Add(readoutEvent.readoutCategory, readoutEvent);
                     break;
                 }
             }
@@ -1284,10 +1284,10 @@ public partial class VillageManager : MonoBehaviour
         {
             for (int i = 0; i < MAXFLAGS; i++)
             {
-                int flag = i + 1;
+                int flagNumber = i + 1;
                 // Pads to two digits. Example: i = 0 gives "badge_flat_01", and i = 9 gives
                 // "badge_flat_10".
-                string qualifier = (flag >= 10) ? flag.ToString() : "0" + flag.ToString();
+                string qualifier = (flagNumber >= 10) ? flagNumber.ToString() : "0" + flagNumber.ToString();
                 string spriteName = "badge_flat_" + qualifier;
                 flags.Add(spriteName);
             }
