@@ -46,7 +46,7 @@ public partial class listItem_ExpCrystal : MonoBehaviour
 		{
 			// A press at max level for the unit's rank ends any hold and disables the button
 			// instead of using a crystal.
-			var currentLevel = GSLevelExperience.levelFromExperience((int)BlitzHelper.currentUser.units[m_UnitID].rarity, BlitzHelper.currentUser.units[m_UnitID].displayExp);
+			var currentLevel = GSLevelExperience.levelFromExperience(BlitzHelper.currentUser.units[m_UnitID].rarity, BlitzHelper.currentUser.units[m_UnitID].displayExp);
 			var maxLevel = Unit.GetMaxLevel(BlitzHelper.currentUser.units[m_UnitID].rank);
 
 			if (currentLevel >= maxLevel)
@@ -86,7 +86,7 @@ public partial class listItem_ExpCrystal : MonoBehaviour
     /// </summary>
     private bool CheckUsable()
     {
-        var currentLevel = GSLevelExperience.levelFromExperience((int)BlitzHelper.currentUser.units[m_UnitID].rarity, BlitzHelper.currentUser.units[m_UnitID].displayExp);
+        var currentLevel = GSLevelExperience.levelFromExperience(BlitzHelper.currentUser.units[m_UnitID].rarity, BlitzHelper.currentUser.units[m_UnitID].displayExp);
         var maxLevel = Unit.GetMaxLevel(BlitzHelper.currentUser.units[m_UnitID].rank);
 
         if (currentLevel >= maxLevel || m_Quantity <= 0)
