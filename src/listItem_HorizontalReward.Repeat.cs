@@ -154,8 +154,8 @@ public partial class listItem_HorizontalReward : MonoBehaviour
 
     private static listItem_HorizontalReward Instantiate()
     {
-        var obj = GameObject.Instantiate(DMBundleUtil.LoadAsset<GameObject>("listItem_HorizontalReward"));
-        return obj.GetComponent<listItem_HorizontalReward>();
+        var listItemObject = GameObject.Instantiate(DMBundleUtil.LoadAsset<GameObject>("listItem_HorizontalReward"));
+        return listItemObject.GetComponent<listItem_HorizontalReward>();
     }
 
     public void SetupAsGeneric(string spriteName, int quantity, GSItem item)
