@@ -17,7 +17,7 @@ public partial class ListItem_MapLocation : MonoBehaviour
 		GameObject loadedGameObject = DMBundleUtil.LoadAsset<GameObject>(islandPrefabName);
 		if (loadedGameObject != null)
 		{
-			GameObject newInstance = (GameObject)Instantiate(loadedGameObject);
+			GameObject newInstance = Instantiate(loadedGameObject);
 			newInstance.transform.SetParent(m_IslandParent, false);
 			newInstance.transform.localPosition = Vector3.zero;
 			newInstance.transform.localRotation = Quaternion.identity;
