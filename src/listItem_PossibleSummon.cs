@@ -44,9 +44,9 @@ public class listItem_PossibleSummon : MonoBehaviour
         GSCharacter gs_char = GSCharacter.ByClassID(classID);
         imgAvatar.InitializeStaticCharacter(gs_char);
 
-        // Rarity's enum value sets how many rank icons show; with rarity 3, icons 0 to 2 are
+        // The rarity sets how many rank icons show; with rarity 3, icons 0 to 2 are
         // active and yellow, the rest hidden.
-        int gsrankIdx = (int)gs_char.rarity;
+        int gsrankIdx = gs_char.rarity;
         for(int i = 0; i < m_RankIconImages.Length; i++)
         {
             m_RankIconImages[i].gameObject.SetActive(i < gsrankIdx);
