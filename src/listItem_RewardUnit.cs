@@ -44,7 +44,7 @@ public partial class listItem_RewardUnit : MonoBehaviour
 		if(m_HeroPower != null)
 		{
 			string power_description_text;
-			float curPow = Character.Power(m_ExpBar.GetCurrentLevel(), (int)m_Character.rarity, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.rank, m_Character.multiplier, out power_description_text);
+			float curPow = Character.Power(m_ExpBar.GetCurrentLevel(), m_Character.rarity, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.rank, m_Character.multiplier, out power_description_text);
 			float displayPow = m_Character.DisplayPower(curPow);
 			m_HeroPower.text = Mathf.RoundToInt(displayPow).ToString();
 		}
@@ -81,7 +81,7 @@ public partial class listItem_RewardUnit : MonoBehaviour
 			// we need to revert in order to show the correct value animating on the banner.
 			if(!Util.Approximately(totalMultiplier, 0.0f))
 				displayedNewXP /= totalMultiplier;
-			if ((int)m_Character.rarity >= 5) {
+			if (m_Character.rarity >= 5) {
 				m_BonusLegendaryBanner.SetActive(true);
 			} else {
 				m_BonusXPBanner.SetActive(true);
@@ -140,7 +140,7 @@ public partial class listItem_RewardUnit : MonoBehaviour
 			m_TxtLvl.text = ScriptLocalization.TXT_SCRIPTS_Generic_LV+" " + newLvl + " / "+ m_Character.maxLevel;
 		}
 		string power_description_text;
-		float curPow = Character.Power(newLvl, (int)m_Character.rarity, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.rank, m_Character.multiplier, out power_description_text);
+		float curPow = Character.Power(newLvl, m_Character.rarity, m_Character.awakenedLevel, m_Character.maxAwakeningLevel, m_Character.rank, m_Character.multiplier, out power_description_text);
 		float displayPow = m_Character.DisplayPower(curPow);
 
 		if(m_HeroPower != null)
