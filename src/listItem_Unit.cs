@@ -16,8 +16,7 @@ public partial class listItem_Unit : MonoBehaviour {
                                             int index = 0)
     {
         listItem_Unit item = GameObject.Instantiate(
-            Resources.Load<listItem_Unit>(ResourcePaths.LISTITEM_UNIT_RESOURCES_PATH))
-            as listItem_Unit;
+            Resources.Load<listItem_Unit>(ResourcePaths.LISTITEM_UNIT_RESOURCES_PATH));
 
         item.m_iconFriend.gameObject.SetActive(false);
 
@@ -117,7 +116,7 @@ public partial class listItem_Unit : MonoBehaviour {
         {
             // Progress is owned tokens over the rank-up token cost, clamped to 0..1; for example
             // 30 of 60 tokens fills half the bar.
-            float amount = Mathf.Clamp((float)BlitzHelper.currentUser.items[unitInfo.tokenItemID] / (float)rankUpCosts.tokenQuantity, 0, 1);
+            float amount = Mathf.Clamp((float)BlitzHelper.currentUser.items[unitInfo.tokenItemID] / rankUpCosts.tokenQuantity, 0, 1);
             m_RankProgressBar.SetCurrentFill(amount);
         }
         else if (rankUpCosts == null)
@@ -175,11 +174,11 @@ public partial class listItem_Unit : MonoBehaviour {
     /// </summary>
     public override bool Equals(object o)
     {
-        listItem_Unit b = (listItem_Unit)o;
-        if (b == null || b.m_UnitInfo == null || this.m_UnitInfo == null)
+        listItem_Unit other = (listItem_Unit)o;
+        if (other == null || other.m_UnitInfo == null || this.m_UnitInfo == null)
             return false;
 
-        return this.m_UnitInfo.unitID == b.m_UnitInfo.unitID;
+        return this.m_UnitInfo.unitID == other.m_UnitInfo.unitID;
     }
 
     #endregion
