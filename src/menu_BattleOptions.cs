@@ -194,12 +194,12 @@ public partial class menu_BattleOptions : MonoBehaviour
 		if (BattleInitData.isDraftDungeon) {
 			m_ProgressTooltip.gameObject.SetActive (false);
 		} else {
-			string result = LocUtil.Localize ("TXT_SCRIPTS_BattleUI_Wave", currentWave + 1, BattleInitData.enemies.Count);
+			string progressText = LocUtil.Localize ("TXT_SCRIPTS_BattleUI_Wave", currentWave + 1, BattleInitData.enemies.Count);
 			// Wave text is suppressed when there is only one wave, e.g. one enemy group with
 			// reinforcements shows just "enemies left".
 			if (currentWave < BattleInitData.enemyReinforcements.Count && BattleInitData.enemyReinforcements[currentWave].Length > 0) {
-				string result2 = LocUtil.Localize ("TXT_SCRIPTS_BattleUI_EnemiesLeft", BattleManager.GetEnemyCountRemainingThisWave());
-				result = ((BattleInitData.enemies.Count <= 1) ? result2 : Str.Build(result, " ", result2));
+				string enemiesLeftText = LocUtil.Localize ("TXT_SCRIPTS_BattleUI_EnemiesLeft", BattleManager.GetEnemyCountRemainingThisWave());
+				progressText = ((BattleInitData.enemies.Count <= 1) ? enemiesLeftText : Str.Build(progressText, " ", enemiesLeftText));
 
 				m_ProgressTooltip.gameObject.SetActive (true);
 				m_ProgressTooltip.SetTooltip (ENEMIES_LEFT_TOOLTIP_ID);
@@ -207,13 +207,13 @@ public partial class menu_BattleOptions : MonoBehaviour
 			else if (BattleInitData.map.HasRoundLimit())
 			{
 				// Rounds left counts the current round, e.g. a limit of 10 at round 3 shows 8.
-				string result3 = LocUtil.Localize("TXT_SCRIPTS_BattleUI_Round", BattleInitData.map.m_RoundLimit + 1 - currentRound);
-				result = ((BattleInitData.enemies.Count <= 1) ? result3 : Str.Build(result, " ", result3));
+				string roundsLeftText = LocUtil.Localize("TXT_SCRIPTS_BattleUI_Round", BattleInitData.map.m_RoundLimit + 1 - currentRound);
+				progressText = ((BattleInitData.enemies.Count <= 1) ? roundsLeftText : Str.Build(progressText, " ", roundsLeftText));
 	
 				m_ProgressTooltip.gameObject.SetActive (true);
 				m_ProgressTooltip.SetTooltip (ROUND_LIMIT_TOOLTIP_ID);
 			}
-			LocUtil.AssignText (m_ProgressText, result);
+			LocUtil.AssignText (m_ProgressText, progressText);
 		}
 	}
 
@@ -322,7 +322,7 @@ public partial class menu_BattleOptions : MonoBehaviour
 
 		if (m_BattleUIManager == null)
 		{
-			m_BattleUIManager = (FindObjectOfType<BattleUIManager>() as BattleUIManager);
+			m_BattleUIManager = FindObjectOfType<BattleUIManager>();
 		}
 		m_Overlay.gameObject.SetActive(false);
 		
@@ -338,10 +338,10 @@ public partial class menu_BattleOptions : MonoBehaviour
 		// list repeats entries.
 		GSVipBenefit[] cumulativeBenefits = GSVipBenefit.GetCumulativeBenefitsOfType(GSVipBenefit.BenefitType.BattleSpeed, Singleton<VipManager>.Instance.VipPoints);
 		foreach( var benefit in cumulativeBenefits ) {
-			if (!GAME_SPEEDS.Contains ((float)benefit.IntVariable)) {
-				GAME_SPEEDS.Add ((float)benefit.IntVariable);
+			if (!GAME_SPEEDS.Contains (benefit.IntVariable)) {
+				GAME_SPEEDS.Add (benefit.IntVariable);
 			}
-			VIP_SPEEDS.Add ((float)benefit.IntVariable);
+			VIP_SPEEDS.Add (benefit.IntVariable);
 
 		}
 	}
