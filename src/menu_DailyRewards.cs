@@ -68,10 +68,10 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		// window's button gets a click listener here.
 		if (!RulesButtonSeen)
 		{
-			Tweening.ScaleTween component = ((!isWeekly) ? VillageManager.Instance.m_DailyRewardsHeroWindow.m_RulesButton.GetComponent<Tweening.ScaleTween>() : m_RulesButton.GetComponent<Tweening.ScaleTween>());
-			if (component != null)
+			Tweening.ScaleTween rulesTween = ((!isWeekly) ? VillageManager.Instance.m_DailyRewardsHeroWindow.m_RulesButton.GetComponent<Tweening.ScaleTween>() : m_RulesButton.GetComponent<Tweening.ScaleTween>());
+			if (rulesTween != null)
 			{
-				component.PlayForward();
+				rulesTween.PlayForward();
 			}
 			if (!isWeekly)
 			{
@@ -84,10 +84,10 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 	{
 		if (!RulesButtonSeen)
 		{
-			Tweening.ScaleTween component = ((!isWeekly) ? VillageManager.Instance.m_DailyRewardsHeroWindow.m_RulesButton.GetComponent<Tweening.ScaleTween>() : m_RulesButton.GetComponent<Tweening.ScaleTween>());
-			if (component != null)
+			Tweening.ScaleTween rulesTween = ((!isWeekly) ? VillageManager.Instance.m_DailyRewardsHeroWindow.m_RulesButton.GetComponent<Tweening.ScaleTween>() : m_RulesButton.GetComponent<Tweening.ScaleTween>());
+			if (rulesTween != null)
 			{
-				component.Stop();
+				rulesTween.Stop();
 			}
 			RulesButtonSeen = true;
 		}
@@ -149,8 +149,8 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		bool foundFirstClaimableReward = false;
 		// The list is capped at the cycle length (week or month), even if the table holds more
 		// days.
-		int num = (isWeekly ? DailyRewardsManager.WEEK_DAY_COUNT : DailyRewardsManager.MONTH_DAY_COUNT);
-		for (int i = 0; i < Mathf.Min(num, dailyRewards.Count); i++)
+		int dayCount = (isWeekly ? DailyRewardsManager.WEEK_DAY_COUNT : DailyRewardsManager.MONTH_DAY_COUNT);
+		for (int i = 0; i < Mathf.Min(dayCount, dailyRewards.Count); i++)
 		{
 			bool isCurrentDay = (m_DailyRewardProgress.curDay == i + 1);
 			bool isClaimed = i + 1 < firstClaimableDay;
@@ -171,32 +171,32 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 				GSItem item = ItemDB.GetItem(dailyRewards[i].itemID);
 				if (item != null)
 				{
-					List<GSItem> list = CraftingDB.FlattenItem(dailyRewards[i].itemID);
-					if (list != null)
+					List<GSItem> flattenedItems = CraftingDB.FlattenItem(dailyRewards[i].itemID);
+					if (flattenedItems != null)
 					{
-						Dictionary<int, int> dictionary = ItemDB.ItemCounts(list);
+						Dictionary<int, int> itemCounts = ItemDB.ItemCounts(flattenedItems);
 						// The quantity is how often the item shows up in its flattened form,
 						// defaulting to 1.
-						int quantity = (dictionary.ContainsKey(item.ID) ? dictionary[item.ID] : 1);
-						GameObject gameObject = Object.Instantiate<GameObject>(m_ListItemPrefab);
-						listItem_DailyRewards component = gameObject.GetComponent<listItem_DailyRewards>();
-						component.Setup(item, quantity, dailyRewards[i].day, isCurrentDay, isClaimed, dailyRewards[i].isBonus == 1, isClaimable, this, isWeekly);
-						rewardList.AddItem(gameObject.transform as RectTransform);
+						int quantity = (itemCounts.ContainsKey(item.ID) ? itemCounts[item.ID] : 1);
+						GameObject listItemObject = Object.Instantiate<GameObject>(m_ListItemPrefab);
+						listItem_DailyRewards listItem = listItemObject.GetComponent<listItem_DailyRewards>();
+						listItem.Setup(item, quantity, dailyRewards[i].day, isCurrentDay, isClaimed, dailyRewards[i].isBonus == 1, isClaimable, this, isWeekly);
+						rewardList.AddItem(listItemObject.transform as RectTransform);
 						if (isClaimable)
 						{
-							m_CurrentClaimableReward = component;
+							m_CurrentClaimableReward = listItem;
 						}
 					}
 				}
 			}
 			else if (!Core.Str.IsEmpty(dailyRewards[i].itemMpNameID))
 			{
-				List<CraftingDB.QuantityChanceItem> list2 = CraftingDB.FlattenMultipurposeQC(dailyRewards[i].itemMpNameID);
+				List<CraftingDB.QuantityChanceItem> multipurposeItems = CraftingDB.FlattenMultipurposeQC(dailyRewards[i].itemMpNameID);
 				CraftingDB.QuantityChanceItem quantityChanceItem = null;
 				// Only the first entry of the multipurpose item is shown. More entries are logged
 				// as an error, and a range of quantities shows the minimum.
-				quantityChanceItem = list2[0];
-				if (list2.Count > 1)
+				quantityChanceItem = multipurposeItems[0];
+				if (multipurposeItems.Count > 1)
 				{
 					Debug.LogError("menu_DailyRewards; too many items; expecting only one item to be in the item multipurpose for daily rewards!");
 				}
@@ -209,13 +209,13 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 					}
 					if (quantityChanceItem.item != null)
 					{
-						GameObject gameObject2 = Object.Instantiate<GameObject>(m_ListItemPrefab);
-						listItem_DailyRewards component2 = gameObject2.GetComponent<listItem_DailyRewards>();
-						component2.Setup(quantityChanceItem.item, minQuantity, dailyRewards[i].day, isCurrentDay, isClaimed, dailyRewards[i].isBonus == 1, isClaimable, this, isWeekly);
-						rewardList.AddItem(component2.transform as RectTransform);
+						GameObject listItemObject = Object.Instantiate<GameObject>(m_ListItemPrefab);
+						listItem_DailyRewards listItem = listItemObject.GetComponent<listItem_DailyRewards>();
+						listItem.Setup(quantityChanceItem.item, minQuantity, dailyRewards[i].day, isCurrentDay, isClaimed, dailyRewards[i].isBonus == 1, isClaimable, this, isWeekly);
+						rewardList.AddItem(listItem.transform as RectTransform);
 						if (isClaimable)
 						{
-							m_CurrentClaimableReward = component2;
+							m_CurrentClaimableReward = listItem;
 						}
 					}
 				}
@@ -229,9 +229,9 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		// days 1-4 claimed, day 5 next and 7 items, the bar fills 5/7 while the text reads "4 /
 		// 7". An empty list gives a division by zero, which the clamp cannot turn into a valid
 		// fill.
-		float b = Mathf.Clamp((float)firstClaimableDay / (float)rewardList.GetCount(), 0f, 1f);
+		float progressFill = Mathf.Clamp((float)firstClaimableDay / rewardList.GetCount(), 0f, 1f);
 		VillageManager.Instance.m_DailyRewardsHeroWindow.m_ProgressText.text = firstClaimableDay - 1 + " / " + rewardList.GetCount();
-		VillageManager.Instance.m_DailyRewardsHeroWindow.m_ProgressBar.fillAmount = b;
+		VillageManager.Instance.m_DailyRewardsHeroWindow.m_ProgressBar.fillAmount = progressFill;
 		// Only the monthly list scrolls. An active menu waits one frame so the new items have a
 		// layout before positions are read.
 		if (!isWeekly)
@@ -277,8 +277,8 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		{
 			// An item's day is taken from its sibling order, 1-based, so this only works while
 			// list children stay in day order.
-			int num = rewardList.GetItem(i).GetSiblingIndex() + 1;
-			if (num == firstClaimableDay)
+			int day = rewardList.GetItem(i).GetSiblingIndex() + 1;
+			if (day == firstClaimableDay)
 			{
 				rectTransform = rewardList.GetItem(i);
 				break;
@@ -290,20 +290,20 @@ public partial class menu_DailyRewards : GameMenu, IGameMenu
 		}
 		// Item centre in viewport space. Padding is added on both sides, and the content moves
 		// only when the padded item goes past the top or bottom edge.
-		float num2 = rectTransform.anchoredPosition.y + m_RewardScrollRect.content.anchoredPosition.y;
-		float num3 = rectTransform.rect.height / 2f;
-		float num4 = num2 + num3 + rewardListStandard.GetPadding().y;
-		float num5 = num2 - num3 - rewardListStandard.GetPadding().y;
-		float num6 = 0f;
-		if (num4 > rect.yMax)
+		float itemCenterY = rectTransform.anchoredPosition.y + m_RewardScrollRect.content.anchoredPosition.y;
+		float halfHeight = rectTransform.rect.height / 2f;
+		float paddedTop = itemCenterY + halfHeight + rewardListStandard.GetPadding().y;
+		float paddedBottom = itemCenterY - halfHeight - rewardListStandard.GetPadding().y;
+		float scrollDelta = 0f;
+		if (paddedTop > rect.yMax)
 		{
-			num6 = num4 - rect.yMax;
+			scrollDelta = paddedTop - rect.yMax;
 		}
-		else if (num5 < rect.yMin)
+		else if (paddedBottom < rect.yMin)
 		{
-			num6 = num5 - rect.yMin;
+			scrollDelta = paddedBottom - rect.yMin;
 		}
-		m_RewardScrollRect.content.anchoredPosition = new Vector2(m_RewardScrollRect.content.anchoredPosition.x, m_RewardScrollRect.content.anchoredPosition.y - num6);
+		m_RewardScrollRect.content.anchoredPosition = new Vector2(m_RewardScrollRect.content.anchoredPosition.x, m_RewardScrollRect.content.anchoredPosition.y - scrollDelta);
 	}
 
 	private DailyRewardProgress GetDailyRewardProgress(ServerObj_Response resp)
