@@ -85,9 +85,9 @@ public partial class menu_DevWeChat : GameMenu
 	private void OnGetTokenButtonClicked()
 	{
 		Debug.Log("Trying to get token");
-		string text = CMPLoginUtils.Instance.GetToken(this.PLATFORM_TYPE);
+		string token = CMPLoginUtils.Instance.GetToken(this.PLATFORM_TYPE);
 		Debug.Log("Received token");
-		this.m_MessageText.text = text;
+		this.m_MessageText.text = token;
 	}
 
 	private void OnSocialLinkButtonClicked()
@@ -106,31 +106,31 @@ public partial class menu_DevWeChat : GameMenu
 		CMPLoginUtils.Instance.GetUserInfo(this.PLATFORM_TYPE);
 	}
 
-	private void OnLoginSuccess(string obj)
+	private void OnLoginSuccess(string message)
 	{
 		Debug.LogFormat("Login success: {0}", new object[]
 		{
-			obj
+			message
 		});
-		this.m_MessageText.text = obj;
+		this.m_MessageText.text = message;
 	}
 
-	private void OnLoginFail(string obj)
+	private void OnLoginFail(string message)
 	{
 		Debug.LogFormat("Login fail: {0}", new object[]
 		{
-			obj
+			message
 		});
-		this.m_MessageText.text = obj;
+		this.m_MessageText.text = message;
 	}
 
-	private void OnGetUserInfoSuccess(string obj)
+	private void OnGetUserInfoSuccess(string message)
 	{
 		Debug.LogFormat("Get user info success: {0}", new object[]
 		{
-			obj
+			message
 		});
-		this.m_MessageText.text = obj;
+		this.m_MessageText.text = message;
 		if (!this.m_SocialLinking)
 		{
 			return;
@@ -138,9 +138,9 @@ public partial class menu_DevWeChat : GameMenu
 		this.m_SocialLinking = false;
 		// The user-info payload must be JSON carrying platformContent.id; that id is sent to the
 		// server as the linked account id.
-		Newtonsoft.Json.Linq.JToken jtoken = Newtonsoft.Json.Linq.JToken.Parse(obj);
-		Newtonsoft.Json.Linq.JToken jtoken2 = jtoken["platformContent"];
-		string id = jtoken2["id"].ToObject<string>();
+		Newtonsoft.Json.Linq.JToken userInfo = Newtonsoft.Json.Linq.JToken.Parse(message);
+		Newtonsoft.Json.Linq.JToken platformContent = userInfo["platformContent"];
+		string id = platformContent["id"].ToObject<string>();
 		Debug.LogFormat("Received user id: {0}", new object[]
 		{
 			id
@@ -163,9 +163,9 @@ public partial class menu_DevWeChat : GameMenu
 				{
 					if (linkResponse == null || !linkResponse.success)
 					{
-						string text2 = "Received bad response while linking account";
-						Debug.Log(text2);
-						this.m_MessageText.text = text2;
+						string linkFailText = "Received bad response while linking account";
+						Debug.Log(linkFailText);
+						this.m_MessageText.text = linkFailText;
 						return;
 					}
 					Debug.Log("Successfully linked account");
@@ -178,41 +178,41 @@ public partial class menu_DevWeChat : GameMenu
 			// is still unset, so the new id is stored below.
 			if (this.m_ConflictedID == BlitzHelper.currentUser.ID)
 			{
-				string text3 = string.Format("WeChat account already linked: {0}", this.m_ConflictedID);
-				Debug.Log(text3);
-				this.m_MessageText.text = text3;
+				string alreadyLinkedText = string.Format("WeChat account already linked: {0}", this.m_ConflictedID);
+				Debug.Log(alreadyLinkedText);
+				this.m_MessageText.text = alreadyLinkedText;
 				return;
 			}
 			this.m_ConflictedID = checkResponse.accountConflicts.userID;
-			string text4 = string.Format("Account conflict found. User ID: {0}, username: {1}, user level: {2}", this.m_ConflictedID, checkResponse.accountConflicts.username, checkResponse.accountConflicts.level);
+			string conflictText = string.Format("Account conflict found. User ID: {0}, username: {1}, user level: {2}", this.m_ConflictedID, checkResponse.accountConflicts.username, checkResponse.accountConflicts.level);
 		});
 	}
 
-	private void OnGetUserInfoFail(string obj)
+	private void OnGetUserInfoFail(string message)
 	{
 		Debug.LogFormat("Get user info fail: {0}", new object[]
 		{
-			obj
+			message
 		});
 		this.m_SocialLinking = false;
-		this.m_MessageText.text = obj;
+		this.m_MessageText.text = message;
 	}
 
-	private void OnGetMyFriendsSuccess(string obj)
+	private void OnGetMyFriendsSuccess(string message)
 	{
 		Debug.LogFormat("Get my friends success: {0}", new object[]
 		{
-			obj
+			message
 		});
-		this.m_MessageText.text = obj;
+		this.m_MessageText.text = message;
 	}
 
-	private void OnGetMyFriendsFail(string obj)
+	private void OnGetMyFriendsFail(string message)
 	{
 		Debug.LogFormat("Get my friends fail: {0}", new object[]
 		{
-			obj
+			message
 		});
-		this.m_MessageText.text = obj;
+		this.m_MessageText.text = message;
 	}
 }
