@@ -176,7 +176,7 @@ public partial class menu_EventChallenge : EventMenu<ChallengeEvent>
                     battlesCompletedThisFloor = currentBattleIdx - i;
                 battlesThisFloor++;
 
-                GameObject go = (GameObject)GameObject.Instantiate(checkpointPrefab);
+                GameObject go = GameObject.Instantiate(checkpointPrefab);
                 go.transform.SetParent(parentTransform);
                 go.transform.localScale = Vector3.one;
                 Vector3 localPos = go.transform.localPosition;
@@ -212,7 +212,7 @@ public partial class menu_EventChallenge : EventMenu<ChallengeEvent>
         // Set progress bar for floor
         Vector2 anchorMax = barFilled.anchorMax;
         // Example: 2 of 5 battles on this floor gives 0.4 of the bar width.
-        anchorMax.x = (float)battlesCompletedThisFloor / (float)battlesThisFloor;
+        anchorMax.x = (float)battlesCompletedThisFloor / battlesThisFloor;
         barFilled.anchorMax = anchorMax;
         shortBarFilled.anchorMax = anchorMax;
 
@@ -227,17 +227,17 @@ public partial class menu_EventChallenge : EventMenu<ChallengeEvent>
         }
 
         // Setup final checkpoint
-        listItem_EventChallengeCheckpoint script2 = finalReward;
+        listItem_EventChallengeCheckpoint finalCheckpoint = finalReward;
         // The final reward is shown only when the player is not yet on the last floor, as a
         // preview of the last battle.
-        if (script2 != null && totalFloors > 0 && currentFloor < totalFloors)
+        if (finalCheckpoint != null && totalFloors > 0 && currentFloor < totalFloors)
         {
             GSChallengeEventBattle battle = battles.Last();
-            script2.Setup(challengeEventProgress, battle, CheckpointTapped);
+            finalCheckpoint.Setup(challengeEventProgress, battle, CheckpointTapped);
         }
-        else if (script2 != null)
+        else if (finalCheckpoint != null)
         {
-            script2.gameObject.SetActive(false);
+            finalCheckpoint.gameObject.SetActive(false);
         }
 
         // Hide round count header
@@ -260,8 +260,8 @@ public partial class menu_EventChallenge : EventMenu<ChallengeEvent>
 
         yield return new WaitForSecondsRealtime(0.5f);
 
-        float duration2 = 0.6f;
-        StartCoroutine(Core.Util.DoForDuration(duration2, (x) => {
+        float fillDuration = 0.6f;
+        StartCoroutine(Core.Util.DoForDuration(fillDuration, (x) => {
             Vector2 anchorMax = barFilled.anchorMax;
             // x runs 0 to 1 over the duration; the float x promotes the sum so the division is not
             // integer. Example: 2 done of 5 at x=0.5 gives 0.5.
