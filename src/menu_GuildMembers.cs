@@ -237,12 +237,12 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
 
     private void SetButtons()
     {
-        // flag is true when the current user belongs to any guild. The && short-circuit keeps the
+        // inGuild is true when the current user belongs to any guild. The && short-circuit keeps the
         // guild ID lookups below from running when the user has no guild.
-        bool flag = BlitzHelper.currentUser.guild != null;
+        bool inGuild = BlitzHelper.currentUser.guild != null;
         // Public guilds (type 0) get the direct join button and private ones (type 1) get the
         // request button, both only for players without a guild.
-        joinButton.SetActive(!flag && guild.guildInfo.guildType == 0);
+        joinButton.SetActive(!inGuild && guild.guildInfo.guildType == 0);
         if (guild.guildInfo.numMembers < GSProperties.ByIdAsInt("guild max members"))
         {
             UIDesaturater.SetDesaturated(joinButton, false);
@@ -251,7 +251,7 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
         {
             UIDesaturater.SetDesaturated(joinButton, true);
         }
-        requestJoinButton.SetActive(!flag && guild.guildInfo.guildType == 1);
+        requestJoinButton.SetActive(!inGuild && guild.guildInfo.guildType == 1);
         waitingForApproval = pendingGuildApprovalIds.Contains(guild.guildInfo.guildID);
         // The button stays visible but is greyed out while a request is pending or the guild is
         // full.
@@ -263,8 +263,8 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
         {
             UIDesaturater.SetDesaturated(requestJoinButton, false);
         }
-        leaveButton.SetActive(flag && guild.guildInfo.guildID == BlitzHelper.currentUser.guild.guildInfo.guildID);
-        editButton.SetActive(flag && guild.guildInfo.guildID == BlitzHelper.currentUser.guild.guildInfo.guildID && hasEditPrivilege);
+        leaveButton.SetActive(inGuild && guild.guildInfo.guildID == BlitzHelper.currentUser.guild.guildInfo.guildID);
+        editButton.SetActive(inGuild && guild.guildInfo.guildID == BlitzHelper.currentUser.guild.guildInfo.guildID && hasEditPrivilege);
     }
 
     private void PopulateMembers(List<GuildMember> members)
@@ -273,53 +273,53 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
         // before sorting, so that cache must be filled by this point.
         if (m_OverrideEvent != null)
         {
-            foreach (GuildMember item in members)
+            foreach (GuildMember member in members)
             {
-                item.eventScore = LeaderboardEvent.GetEventPointsForUser(m_OverrideEvent.id, item.PlayerID);
+                member.eventScore = LeaderboardEvent.GetEventPointsForUser(m_OverrideEvent.id, member.PlayerID);
             }
         }
-        List<GuildMember> list = members.OrderByDescending((GuildMember o) => (int)o.MemberRank).ToList();
+        List<GuildMember> sortedMembers = members.OrderByDescending((GuildMember o) => (int)o.MemberRank).ToList();
         // LINQ's OrderByDescending is a stable sort, so this second pass makes points the main
         // key, and the rank order from the previous line only breaks ties. The same condition must
         // be used here and where the score is chosen below, or the rank numbers stop matching the
         // row order.
-        list = ((m_OverrideEvent == null && TournamentEvent.currentEvent == null) ? list.OrderByDescending((GuildMember o) => o.guildPointsDonated).ToList() : list.OrderByDescending((GuildMember o) => o.eventScore).ToList());
+        sortedMembers = ((m_OverrideEvent == null && TournamentEvent.currentEvent == null) ? sortedMembers.OrderByDescending((GuildMember o) => o.guildPointsDonated).ToList() : sortedMembers.OrderByDescending((GuildMember o) => o.eventScore).ToList());
         // Dense numbering: a row gets a new number only when its rank or its score is lower than
         // the row before, and rows with equal rank and equal score share a number. The MaxValue
         // seeds make the first row always 1. With one rank and scores 500, 500, 300 the numbers
         // are 1, 1, 2.
-        int num = 0;
-        int num2 = int.MaxValue;
-        long num3 = long.MaxValue;
-        foreach (GuildMember item2 in list)
+        int ranking = 0;
+        int previousRank = int.MaxValue;
+        long previousScore = long.MaxValue;
+        foreach (GuildMember member in sortedMembers)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate(guildMemberPrefab);
-            gameObject.name = item2.Username;
-            gameObject.transform.SetParent(guildMemberTransform, false);
-            gameObject.transform.localScale = Vector3.one;
-            GuildMemberItem component = gameObject.GetComponent<GuildMemberItem>();
-            component.clickCallback = OnMemberClicked;
-            component.Initialize(item2, m_OverrideEvent);
-            long num4 = 0L;
-            num4 = ((m_OverrideEvent == null && TournamentEvent.currentEvent == null) ? item2.guildPointsDonated : item2.eventScore);
+            GameObject memberObject = UnityEngine.Object.Instantiate(guildMemberPrefab);
+            memberObject.name = member.Username;
+            memberObject.transform.SetParent(guildMemberTransform, false);
+            memberObject.transform.localScale = Vector3.one;
+            GuildMemberItem memberItem = memberObject.GetComponent<GuildMemberItem>();
+            memberItem.clickCallback = OnMemberClicked;
+            memberItem.Initialize(member, m_OverrideEvent);
+            long score = 0L;
+            score = ((m_OverrideEvent == null && TournamentEvent.currentEvent == null) ? member.guildPointsDonated : member.eventScore);
             // Because rows are sorted by score first, a lower rank with the same score also counts
             // as a step. Two members on 500 points at different ranks therefore get different
             // numbers.
-            if ((int)item2.MemberRank < num2 || num4 < num3)
+            if ((int)member.MemberRank < previousRank || score < previousScore)
             {
-                num++;
+                ranking++;
             }
-            num2 = (int)item2.MemberRank;
-            num3 = num4;
-            component.SetRanking(num);
-            guildMembers.Add(component);
-            if (item2.MemberRank == GuildRank.GuildLeader)
+            previousRank = (int)member.MemberRank;
+            previousScore = score;
+            memberItem.SetRanking(ranking);
+            guildMembers.Add(memberItem);
+            if (member.MemberRank == GuildRank.GuildLeader)
             {
                 // Re-evaluated on every leader row, so the last leader row in the sorted list
                 // decides.
-                isLeader = item2.PlayerID == BlitzHelper.currentUser.ID;
+                isLeader = member.PlayerID == BlitzHelper.currentUser.ID;
             }
-            if (BlitzHelper.currentUser.ID == item2.PlayerID && (int)item2.MemberRank > 800)
+            if (BlitzHelper.currentUser.ID == member.PlayerID && (int)member.MemberRank > 800)
             {
                 // Only ever set to true here, and nothing in this class clears it, so it carries
                 // over through RefreshMembers.
@@ -501,20 +501,20 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
             {
                 position = Input.mousePosition
             };
-            List<RaycastResult> list = new List<RaycastResult>();
-            EventSystem.current.RaycastAll(pointerEventData, list);
-            if (list.Count > 0)
+            List<RaycastResult> raycastResults = new List<RaycastResult>();
+            EventSystem.current.RaycastAll(pointerEventData, raycastResults);
+            if (raycastResults.Count > 0)
             {
                 // Clicks on a member row, or on anything whose name contains "Rank", are left to
                 // those objects' own handlers so their popups stay open. This depends on the
                 // GameObject names.
-                foreach (RaycastResult item in list)
+                foreach (RaycastResult hit in raycastResults)
                 {
-                    if (item.gameObject.name == "GuildMemberItem")
+                    if (hit.gameObject.name == "GuildMemberItem")
                     {
                         return;
                     }
-                    if (item.gameObject.name.Contains("Rank"))
+                    if (hit.gameObject.name.Contains("Rank"))
                     {
                         return;
                     }
@@ -747,8 +747,8 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
     public override void OnMenuClose()
     {
         // Saves the pending request IDs so the next Setup can restore them.
-        string value = JsonConvert.SerializeObject(pendingGuildApprovalIds);
-        BlitzPlayerPrefs.SetString("PendingGuildIds", value);
+        string json = JsonConvert.SerializeObject(pendingGuildApprovalIds);
+        BlitzPlayerPrefs.SetString("PendingGuildIds", json);
         base.OnMenuClose();
     }
 
@@ -813,29 +813,29 @@ public partial class menu_GuildMembers : GameMenu, IGameMenu
 
     private List<GuildMember> SortByType(SortType sortType, List<GuildMember> members)
     {
-        List<GuildMember> list = members;
+        List<GuildMember> sortedMembers = members;
         switch (sortType)
         {
             case SortType.Donations:
-                list = list.OrderByDescending((GuildMember o) => o.guildPointsDonated).ToList();
+                sortedMembers = sortedMembers.OrderByDescending((GuildMember o) => o.guildPointsDonated).ToList();
                 break;
             case SortType.Event:
-                list = list.OrderByDescending((GuildMember o) => o.eventScore).ToList();
+                sortedMembers = sortedMembers.OrderByDescending((GuildMember o) => o.eventScore).ToList();
                 break;
             case SortType.Rank:
-                list = list.OrderByDescending((GuildMember o) => (int)o.MemberRank).ToList();
+                sortedMembers = sortedMembers.OrderByDescending((GuildMember o) => (int)o.MemberRank).ToList();
                 break;
             case SortType.Trophies:
-                list = list.OrderByDescending((GuildMember o) => o.trophies).ToList();
+                sortedMembers = sortedMembers.OrderByDescending((GuildMember o) => o.trophies).ToList();
                 break;
             default:
                 // Stable sort again, so rank becomes the primary key and donations only order
                 // members within the same rank. This is the reverse of the order in
                 // PopulateMembers.
-                list = list.OrderByDescending((GuildMember o) => o.guildPointsDonated).ToList();
-                list = list.OrderByDescending((GuildMember o) => (int)o.MemberRank).ToList();
+                sortedMembers = sortedMembers.OrderByDescending((GuildMember o) => o.guildPointsDonated).ToList();
+                sortedMembers = sortedMembers.OrderByDescending((GuildMember o) => (int)o.MemberRank).ToList();
                 break;
         }
-        return list;
+        return sortedMembers;
     }
 }
