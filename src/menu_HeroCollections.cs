@@ -172,9 +172,9 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 		// Rarity values begin at 1, so the sprite list is indexed from rarity - 1; a max-rank hero
 		// shows the next sprite up.
 		if(!m_SelectedUnit.isMaxRank)
-			m_rarityGem.SetSprite(m_SpriteRarities[(int)m_SelectedUnit.rarity-1].name, false);
+			m_rarityGem.SetSprite(m_SpriteRarities[m_SelectedUnit.rarity-1].name, false);
 		else
-			m_rarityGem.SetSprite(m_SpriteRarities[(int)m_SelectedUnit.rarity].name, false);
+			m_rarityGem.SetSprite(m_SpriteRarities[m_SelectedUnit.rarity].name, false);
 
 		m_TalentTab.OnHeroSelected(m_SelectedUnit, this);
 
@@ -285,7 +285,7 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 
 			// Share of tokens held, for example 30 of 50 tokens gives 0.6; this can exceed 1 when
 			// more are held than needed.
-			float unitFillPercent = ((float)BlitzHelper.currentUser.items[m_SelectedUnit.tokenItemID]) / ((float)rankupCost.tokenQuantity);
+			float unitFillPercent = ((float)BlitzHelper.currentUser.items[m_SelectedUnit.tokenItemID]) / rankupCost.tokenQuantity;
 			m_RankBar.SetCurrentFill(unitFillPercent);
 
 			if(m_SelectedUnit.canRankUp)
@@ -713,7 +713,7 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 		}
 		else
 		{
-			int unitLevel = GSLevelExperience.levelFromExperience((int)m_SelectedUnit.rarity, m_CurrentUnitExp);
+			int unitLevel = GSLevelExperience.levelFromExperience(m_SelectedUnit.rarity, m_CurrentUnitExp);
 			// Each rank allows ten levels: at rank 2 the cap is reached at level 20, since 20 / 10
 			// >= 2 with integer division.
 			return unitLevel / 10 >= m_SelectedUnit.rank;
@@ -1019,7 +1019,7 @@ public partial class menu_HeroCollections : GameMenu, IGameMenu
 
 		yield return new WaitForSeconds(0.2f);
 
-		var startLevel = GSLevelExperience.levelFromExperience((int)m_SelectedUnit.rarity, startingTotalExp);
+		var startLevel = GSLevelExperience.levelFromExperience(m_SelectedUnit.rarity, startingTotalExp);
 		if(startLevel < m_SelectedUnit.level)
 		{
 			m_submenuLevelUp.ShowLevelUp(m_SelectedUnit, m_ModelObj, startingTotalExp, m_SelectedUnit.displayExp);
