@@ -47,7 +47,7 @@ public partial class menu_UserLevelPopup : GameMenu, IGameMenu
 		}
 
 		//load the level up sequence
-		LevelUpSequence loadedSequence = GameObject.Instantiate(this.m_LevelUpPrefab) as LevelUpSequence;
+		LevelUpSequence loadedSequence = GameObject.Instantiate(this.m_LevelUpPrefab);
 
 		if( loadedSequence != null )
 		{
@@ -219,8 +219,8 @@ public partial class menu_UserLevelPopup : GameMenu, IGameMenu
 					// callback or popup.
 					if(IntroTutorialManager.isTutorial)
 					{//tutorial players just get the level up silently
-						DB.AccountLevelObj obj = DB.AccountLevelDB.GetAccountLevelData(i);
-						ServerManager.Instance.SendMSG_villageCraft(obj.craftingID, "userLevelUp", -10, null, 1);
+						DB.AccountLevelObj levelData = DB.AccountLevelDB.GetAccountLevelData(i);
+						ServerManager.Instance.SendMSG_villageCraft(levelData.craftingID, "userLevelUp", -10, null, 1);
 					}
 					else
 					{
