@@ -119,14 +119,14 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
         
         if (eventData != null)
         {
-            List<GSLeaderboardEventReward> list = eventData.rewards.FindAll(x => x.type == m_DisplayedType.ToString());
+            List<GSLeaderboardEventReward> typeRewards = eventData.rewards.FindAll(x => x.type == m_DisplayedType.ToString());
 
             GSLeaderboardEventReward bestReward = null;
-            if (list.Count > 0)
+            if (typeRewards.Count > 0)
             {
                 // Keeps the reward with the lowest start rank, the top prize. On a tie the later
                 // entry wins, because the comparison uses >=.
-                bestReward = list.Aggregate((x, y) => x.startRank >= y.startRank ? y : x);
+                bestReward = typeRewards.Aggregate((x, y) => x.startRank >= y.startRank ? y : x);
             }
 
             m_PetInfoContainer.SetActive(false);
@@ -161,7 +161,7 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
 
                         m_CharacterName.text = string.Format("{0} {1}", character.localizedDisplayName.ToUpper(), character.localizedName.ToUpper());
                         m_CharacterRarity.text = character.localizedRarityName.ToUpper();
-                        m_CharacterRarity.color = ColorConstants.RarityColor((int)character.rarity);
+                        m_CharacterRarity.color = ColorConstants.RarityColor(character.rarity);
                         m_RarityGem.SetSprite(string.Format("Gem_Big_0{0}", character.rarity));
                         m_RarityGem.gameObject.SetActive(true);
 
@@ -174,7 +174,7 @@ public partial class subMenu_EventRewards : GameMenu, IGameMenu
                         {
                             // Shows one star per rarity level, up to the five stars listed; a
                             // rarity above five simply lights all of them.
-                            m_Stars[i].SetActive(i < (int)character.rarity);
+                            m_Stars[i].SetActive(i < character.rarity);
                         }
 
                         foreach (Transform c in VillageManager.Instance.m_HeroModelAnchor.transform)
