@@ -88,27 +88,27 @@ public partial class subMenu_HeroSkills : MonoBehaviour
 
 	private void SetupSkillListItems()
 	{
-		int num = 0;
-		foreach (List<GSSkill> value in m_Character.visibleRawSkills.Values)
+		int itemIndex = 0;
+		foreach (List<GSSkill> skillTiers in m_Character.visibleRawSkills.Values)
 		{
-			if (num >= m_SkillListItems.Length)
+			if (itemIndex >= m_SkillListItems.Length)
 			{
 				break;
 			}
 			// Sorts by awakening level and takes the highest tier the hero has reached; if none is
 			// reached the lowest tier is shown. Skill groups beyond the item count are ignored.
-			value.Sort((GSSkill x, GSSkill y) => x.awakenLevel.CompareTo(y.awakenLevel));
-			GSSkill gSSkill = value.FindLast((GSSkill x) => (int)x.awakenLevel <= m_Character.awakenedLevel);
-			if (gSSkill == null)
+			skillTiers.Sort((GSSkill x, GSSkill y) => x.awakenLevel.CompareTo(y.awakenLevel));
+			GSSkill staticSkill = skillTiers.FindLast((GSSkill x) => x.awakenLevel <= m_Character.awakenedLevel);
+			if (staticSkill == null)
 			{
-				gSSkill = value[0];
+				staticSkill = skillTiers[0];
 			}
-			Skill skill = Skill.FromStaticSkill(gSSkill, m_Character, -1);
-			m_SkillListItems[num].Setup(m_Character, skill);
-			num++;
+			Skill skill = Skill.FromStaticSkill(staticSkill, m_Character, -1);
+			m_SkillListItems[itemIndex].Setup(m_Character, skill);
+			itemIndex++;
 		}
 		// Leftover list items are cleared with null.
-		for (int i = num; i < m_SkillListItems.Length; i++)
+		for (int i = itemIndex; i < m_SkillListItems.Length; i++)
 		{
 			m_SkillListItems[i].Setup(null, null);
 		}
