@@ -55,31 +55,31 @@ public partial class subMenu_TalentInfoPopup : MonoBehaviour
 		}
 		// Holds the owned count of the first item in category 35, and stays 0 when the category
 		// has no items or the user owns none.
-		int num = 0;
-		List<GSItem> list = GSItem.ByCategoryId(35);
-		if (list != null && list.Count > 0)
+		int ownedRunes = 0;
+		List<GSItem> runeItems = GSItem.ByCategoryId(35);
+		if (runeItems != null && runeItems.Count > 0)
 		{
-			BlitzHelper.currentUser.items.TryGetValue(list[0].ID, out var value);
-			num = value;
+			BlitzHelper.currentUser.items.TryGetValue(runeItems[0].ID, out var ownedCount);
+			ownedRunes = ownedCount;
 		}
 		// The first failing condition wins: max level, then too few talent points, then too few
 		// runes.
-		bool flag = true;
+		bool canUpgrade = true;
 		if (m_Level == m_MaxLevel)
 		{
-			flag = false;
+			canUpgrade = false;
 		}
 		else if (m_Character.TalentPoints < m_Preset.m_Cost)
 		{
-			flag = false;
+			canUpgrade = false;
 		}
-		else if (m_Preset.m_GoldenRuneCost > num)
+		else if (m_Preset.m_GoldenRuneCost > ownedRunes)
 		{
-			flag = false;
+			canUpgrade = false;
 		}
-		m_ArrowIcon.SetActive(flag && m_Unlocked);
+		m_ArrowIcon.SetActive(canUpgrade && m_Unlocked);
 		// The icon container shows when an upgrade is possible or when the talent is still locked.
-		m_IconContainer.SetActive(flag || !m_Unlocked);
+		m_IconContainer.SetActive(canUpgrade || !m_Unlocked);
 		m_Background.gameObject.SetActive(true);
 		m_Glow.gameObject.SetActive(m_Level > 0);
 		m_Mask.gameObject.SetActive(m_Level == 0);
@@ -92,7 +92,7 @@ public partial class subMenu_TalentInfoPopup : MonoBehaviour
 		{
 			m_UpgradeText.text = LocUtil.Localize("TXT_UI_Talents_UpgradeAllCaps");
 		}
-		if (flag && m_Unlocked && m_Level < m_MaxLevel)
+		if (canUpgrade && m_Unlocked && m_Level < m_MaxLevel)
 		{
 			UIDesaturater.SetDesaturated(m_UpgradeButton.gameObject, desaturated: false);
 		}
@@ -104,7 +104,7 @@ public partial class subMenu_TalentInfoPopup : MonoBehaviour
 		{
 			m_UpgradeCostContainer.SetActive(true);
 			m_UpgradeCostText.text = Str.Build("x" + m_Preset.m_GoldenRuneCost.ToString());
-			if (m_Preset.m_GoldenRuneCost > num)
+			if (m_Preset.m_GoldenRuneCost > ownedRunes)
 			{
 				m_UpgradeCostText.color = ColorConstants.invalidRed;
 			}
@@ -121,7 +121,7 @@ public partial class subMenu_TalentInfoPopup : MonoBehaviour
 		VillageManager.Instance.GetMenu<menu_HeroCollections>(VillageManager.MenuType.Menu_HeroCollection).UpdatePower();
 		// Cached for OnUpgradeClicked so the click path reuses the checks made here rather than
 		// repeating them.
-		m_CanAffordUpgrade = flag;
+		m_CanAffordUpgrade = canUpgrade;
 	}
 
 	private void UpdateTalent()
@@ -259,9 +259,9 @@ public partial class subMenu_TalentInfoPopup : MonoBehaviour
 		// The prerequisite is the node one column to the left in the same row. Its first level
 		// supplies the display name, and its node supplies the required level.
 		List<GSTalent> talentLevels = talentTree.GetTalentLevels(m_Row, m_Column - 1, m_Character);
-		string value = LocUtil.Localize(talentLevels[0].m_DisplayName);
+		string prerequisiteName = LocUtil.Localize(talentLevels[0].m_DisplayName);
 		int requiredUnlockLevel = talentTree.GetTalentNode(m_Row, m_Column - 1).m_RequiredUnlockLevel;
-		m_UnlockDescription.text = LocUtil.Localize("TXT_UI_TalentsUnlockDescriptionMiddle", value, requiredUnlockLevel);
+		m_UnlockDescription.text = LocUtil.Localize("TXT_UI_TalentsUnlockDescriptionMiddle", prerequisiteName, requiredUnlockLevel);
 	}
 
 	public void OnUpgradeClicked()
