@@ -219,7 +219,7 @@ public partial class submenu_GauntletInfo : SubMenu, IGameMenu
                     if(character != null)
                     {
                         // update the rarity
-                        rarity = (int) character.rarity - 1;
+                        rarity = character.rarity - 1;
                     }
                     break;
                 case (int) ItemCategory.GiveCurrency:
