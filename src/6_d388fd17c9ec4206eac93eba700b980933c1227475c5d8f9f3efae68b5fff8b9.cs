@@ -27,11 +27,11 @@ public class RewardEvent : GSRewardEvent, ISchedulable
 
 	public static RewardEvent FromStatic(string id, GSSchedule schedule)
 	{
-		GSRewardEvent byID = GSStaticData<GSRewardEvent>.ByID(id);
+		GSRewardEvent staticEvent = GSStaticData<GSRewardEvent>.ByID(id);
 		// The static record is round-tripped through JSON to get a RewardEvent copy, so setting
 		// the schedule never touches the shared static-data object.
-		string value = JsonConvert.SerializeObject((object)byID);
-		RewardEvent rewardEvent = JsonConvert.DeserializeObject<RewardEvent>(value);
+		string json = JsonConvert.SerializeObject(staticEvent);
+		RewardEvent rewardEvent = JsonConvert.DeserializeObject<RewardEvent>(json);
 		rewardEvent.schedule = schedule;
 		return rewardEvent;
 	}

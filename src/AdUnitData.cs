@@ -44,7 +44,7 @@ public class AdUnitData
     /// </summary>
     public int GetSecondsToRefresh()
     {
-        return (int)DBTimeHelper.SecondsUntilTimestamp(m_RefreshTimestamp);
+        return DBTimeHelper.SecondsUntilTimestamp(m_RefreshTimestamp);
     }
 
 
