@@ -346,7 +346,7 @@ public partial class BattleUIManager : MonoBehaviour
 		int count = countNeeded - list.Count;
 		for( int i = 0; i < count; i++ )
 		{
-			DMCharacterUIHandler newHandler = (DMCharacterUIHandler) Instantiate( source );
+			DMCharacterUIHandler newHandler = Instantiate( source );
 			newHandler.transform.SetParent( source.transform.parent );
 			newHandler.gameObject.SetActive( true );
 			newHandler.Initialize();
@@ -787,7 +787,7 @@ public partial class BattleUIManager : MonoBehaviour
 				if (Singleton<DraftDungeonManager>.Instance.GetTimer() < 600)
 				{
 					progressTextBuilder.Append("<color=#FFA8A8FF>");
-					progressTextBuilder.Append(TimeStringConverter.SecToString(Mathf.FloorToInt((float)Singleton<DraftDungeonManager>.Instance.GetTimer())
+					progressTextBuilder.Append(TimeStringConverter.SecToString(Mathf.FloorToInt(Singleton<DraftDungeonManager>.Instance.GetTimer())
 							, TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros));
 					progressTextBuilder.Append("</color>   ");
 				}
