@@ -71,7 +71,7 @@ namespace DB
             if (accountObj != null && accountNextObj != null)
             {
                 // Example: level exp 100, next 300, user exp 250 gives 150/200 = 0.75.
-                float percentage = Mathf.Clamp((float)(BlitzHelper.currentUser.exp - accountObj.exp) / (float)(accountNextObj.exp - accountObj.exp), 0f, 1f);
+                float percentage = Mathf.Clamp((float)(BlitzHelper.currentUser.exp - accountObj.exp) / (accountNextObj.exp - accountObj.exp), 0f, 1f);
                 return percentage;
             }
             return 0f;
@@ -101,16 +101,16 @@ namespace DB
         {
             if (s_AccountLevelData == null)
                 init();
-            int number = 1;
-            foreach (int value in s_AccountLevelData.Keys)
+            int level = 1;
+            foreach (int key in s_AccountLevelData.Keys)
             {
                 // userExp is cast to int, so values beyond int range wrap before comparing.
-                if (s_AccountLevelData[value].exp <= (int)userExp && s_AccountLevelData[value].level > number)
+                if (s_AccountLevelData[key].exp <= (int)userExp && s_AccountLevelData[key].level > level)
                 {
-                    number = s_AccountLevelData[value].level;
+                    level = s_AccountLevelData[key].level;
                 }
             }
-            return number;
+            return level;
         }
 
         /// <summary>
@@ -123,10 +123,10 @@ namespace DB
                 init();
             // With no current user the full threshold of the level is returned.
             long currentExp = BlitzHelper.currentUser != null ? BlitzHelper.currentUser.exp : 0;
-            foreach (DB.AccountLevelObj obj in s_AccountLevelData.Values)
+            foreach (DB.AccountLevelObj levelObj in s_AccountLevelData.Values)
             {
-                if (obj.level == level)
-                    return (obj.exp - currentExp);
+                if (levelObj.level == level)
+                    return (levelObj.exp - currentExp);
             }
             return -1;
         }
