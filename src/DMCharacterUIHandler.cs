@@ -90,14 +90,12 @@ public partial class DMCharacterUIHandler : MonoBehaviour
     }
     public Rect CalculateBounds()
     {
-        bool flag = this.m_RectTransform == null;
-        if (flag)
+        if (this.m_RectTransform == null)
         {
             this.m_RectTransform = base.transform as RectTransform;
         }
-        bool flag2 = this.m_RectTransform == null;
         Rect result;
-        if (flag2)
+        if (this.m_RectTransform == null)
         {
             // If the transform is not a RectTransform, the last computed rect is returned
             // unchanged.
@@ -148,9 +146,9 @@ public partial class DMCharacterUIHandler : MonoBehaviour
     public void SetAsFirstSibling()
     {
         // Sends each element behind its siblings in its own parent.
-        foreach (Transform transform in this.m_HandledTransforms)
+        foreach (Transform handledTransform in this.m_HandledTransforms)
         {
-            transform.transform.SetAsFirstSibling();
+            handledTransform.transform.SetAsFirstSibling();
         }
     }
     public void ShowBonusDamageEffect(float damgeModifier)
@@ -159,16 +157,14 @@ public partial class DMCharacterUIHandler : MonoBehaviour
     }
     public void EndPreview()
     {
-        bool flag = this.m_BattleCharacter != null;
-        if (flag)
+        if (this.m_BattleCharacter != null)
         {
             this.m_BattleCharacter.character.EndPreview();
         }
     }
     public void StartNewPreview()
     {
-        bool flag = this.m_BattleCharacter != null;
-        if (flag)
+        if (this.m_BattleCharacter != null)
         {
             this.m_BattleCharacter.character.StartNewPreview();
         }
@@ -187,23 +183,23 @@ public partial class DMCharacterUIHandler : MonoBehaviour
     }
     public void PositionUI()
     {
-        bool flag = this.m_DontReposition || this.m_BattleCharacter == null;
-        if (!flag)
+        bool skipPositioning = this.m_DontReposition || this.m_BattleCharacter == null;
+        if (!skipPositioning)
         {
             // The overhead point is projected onto the root canvas. Nothing moves when there is no
             // canvas.
             Canvas componentInHighestParent = Core.Util.GetComponentInHighestParent<Canvas>(base.transform);
-            bool flag2 = componentInHighestParent == null;
-            if (!flag2)
+            bool noCanvas = componentInHighestParent == null;
+            if (!noCanvas)
             {
                 Vector3 fixedOverheadPoint = this.m_BattleCharacter.battleChar.GetFixedOverheadPoint(0f);
                 Vector3 position = Core.Util.ProjectOntoCanvas(fixedOverheadPoint, componentInHighestParent, 0f);
                 base.transform.position = position;
                 // The handled elements live under other parents, so each one must be moved to the
                 // projected point separately.
-                foreach (Transform transform in this.m_HandledTransforms)
+                foreach (Transform handledTransform in this.m_HandledTransforms)
                 {
-                    transform.position = position;
+                    handledTransform.position = position;
                 }
             }
         }
@@ -215,8 +211,7 @@ public partial class DMCharacterUIHandler : MonoBehaviour
             uitintable.gameObject.SetActive(true);
             // Alpha is reset to 0 only when no fade is running, so a fade-out that is reversed
             // continues from its current alpha.
-            bool flag = !uitintable.IsFading();
-            if (flag)
+            if (!uitintable.IsFading())
             {
                 uitintable.SetAlpha(0f);
             }
@@ -242,20 +237,18 @@ public partial class DMCharacterUIHandler : MonoBehaviour
     {
         // A dead character hides only after its death handling has finished and its health bar has
         // stopped animating, so the final drop stays visible.
-        bool flag = this.m_BattleCharacter != null && this.m_BattleCharacter.character != null && this.m_BattleCharacter.character.isDead && this.m_BattleCharacter.deathHandler.IsDead() && !this.m_HealthBar.IsUpdating();
+        bool hideAsDead = this.m_BattleCharacter != null && this.m_BattleCharacter.character != null && this.m_BattleCharacter.character.isDead && this.m_BattleCharacter.deathHandler.IsDead() && !this.m_HealthBar.IsUpdating();
         // While a preview runs, the panel stays up unless the preview shows the character dead and
         // its revive is not blocked.
-        bool flag2 = this.m_BattleCharacter != null && this.m_BattleCharacter.character.InPreview() && (!this.m_BattleCharacter.character.IsDeadPreview() || this.m_BattleCharacter.character.IsRevivedBlockedPreview());
-        flag = (flag && !flag2);
-        bool flag3 = !this.m_Hide && this.m_BattleCharacter != null && !flag;
+        bool keptByPreview = this.m_BattleCharacter != null && this.m_BattleCharacter.character.InPreview() && (!this.m_BattleCharacter.character.IsDeadPreview() || this.m_BattleCharacter.character.IsRevivedBlockedPreview());
+        hideAsDead = (hideAsDead && !keptByPreview);
+        bool shouldBeVisible = !this.m_Hide && this.m_BattleCharacter != null && !hideAsDead;
         // Fade only when visibility changes; restarting a fade every frame would stop it from
         // progressing.
-        bool flag4 = flag3 != this.m_Visible;
-        if (flag4)
+        if (shouldBeVisible != this.m_Visible)
         {
-            this.m_Visible = flag3;
-            bool visible = this.m_Visible;
-            if (visible)
+            this.m_Visible = shouldBeVisible;
+            if (this.m_Visible)
             {
                 this.FadeIn();
             }
