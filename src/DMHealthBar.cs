@@ -119,7 +119,7 @@ using UnityEngine.UI;
 		bar.gameObject.SetActive(true);
 		bar.fillAmount = Mathf.Clamp01(toAmount - fromAmount);
 
-		RectTransform barTransform = (RectTransform)bar.GetComponent<RectTransform>();
+		RectTransform barTransform = bar.GetComponent<RectTransform>();
 		// The segment is shifted by the start fraction of its own width, so every segment needs
 		// the same width as the full bar.
 		barTransform.anchoredPosition = new Vector2(Mathf.Clamp01(fromAmount) * barTransform.sizeDelta.x, barTransform.anchoredPosition.y);
