@@ -148,10 +148,10 @@ public class DraftDungeonPlayerPanel : MonoBehaviour
         {
             m_CountText.gameObject.SetActive(false);
             // Every card is set, so a reused panel shows again any cards hidden by an earlier call.
-            int num = m_Stack.Length - (count - 1);
+            int hiddenCount = m_Stack.Length - (count - 1);
             for (int i = 0; i < m_Stack.Length; ++i)
             {
-                m_Stack[m_Stack.Length - i - 1].gameObject.SetActive(i >= num);
+                m_Stack[m_Stack.Length - i - 1].gameObject.SetActive(i >= hiddenCount);
             }
         }
         else
