@@ -82,13 +82,13 @@ public class ELog : MonoBehaviour
 
 		if(type == LogType.Exception || type == LogType.Error || type == LogType.Assert){
 			string logDesc = BlitzHelper.currentUser != null
-				? (string)Str.Build("User ID: ", BlitzHelper.currentUser.ID.ToString(), "\n", logString, "\n", stackTrace)
+				? Str.Build("User ID: ", BlitzHelper.currentUser.ID.ToString(), "\n", logString, "\n", stackTrace)
 				: stackTrace;
 			// Cut to 500 characters before the " (at" replacement, so the final length can differ
 			// slightly.
 			if (logDesc.Length > 500)
 			{
-				logDesc = (string)Str.Build(logDesc.Substring(0, 500), "...");
+				logDesc = Str.Build(logDesc.Substring(0, 500), "...");
 			}
 			logDesc = logDesc.Replace(" (at", "\n");
 			if(type == LogType.Exception){
