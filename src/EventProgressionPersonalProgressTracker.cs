@@ -173,13 +173,13 @@ public class EventProgressionPersonalProgressTracker : MonoBehaviour
 					// Progress between goals is scaled within this goal's share. With goals at 100
 					// and 200 and progress at 150, the second share is half full, giving 0.25 +
 					// 0.125 = 0.375 with four goals.
-					float interpolation = Mathf.InverseLerp(previousMilestoneCount, m_Goals[i].requiredCount, (float)progress.PersonalProgress);
+					float interpolation = Mathf.InverseLerp(previousMilestoneCount, m_Goals[i].requiredCount, progress.PersonalProgress);
 					float newValue = MathUtil.ConvertRange(interpolation, 0f, 1f, 0f, componentValue);
 					total += newValue;
 				}
 				else
 				{
-					float interpolation = Mathf.InverseLerp(0f, m_Goals[i].requiredCount, (float)progress.PersonalProgress);
+					float interpolation = Mathf.InverseLerp(0f, m_Goals[i].requiredCount, progress.PersonalProgress);
 					float newValue = MathUtil.ConvertRange(interpolation, 0f, 1f, 0f, componentValue);
 					total += newValue;
 				}

@@ -72,7 +72,7 @@ public partial class EventProgressionSharedProgressTracker : MonoBehaviour
 		if (BlitzHelper.currentUser.guild != null && BlitzHelper.currentUser.guild.guildInfo != null
 			&& BlitzHelper.currentUser.guild.guildInfo.guildMembers != null)
 		{
-			var guildMember = BlitzHelper.currentUser.guild.guildInfo.guildMembers.Find((Predicate<ServerObjects.GuildMemberEntry>)((member) =>
+			var guildMember = BlitzHelper.currentUser.guild.guildInfo.guildMembers.Find((member) =>
 			{
 				if (member.userID == BlitzHelper.currentUser.ID)
 				{
@@ -80,7 +80,7 @@ public partial class EventProgressionSharedProgressTracker : MonoBehaviour
 				}
 
 				return false;
-			}));
+			});
 
 			if (guildMember != null)
 			{
@@ -134,7 +134,7 @@ public partial class EventProgressionSharedProgressTracker : MonoBehaviour
 		// The slider is empty when the player is not in a guild.
 		long displayedResourceCount = inGuild ? (long)Mathf.Min(m_Event.sharedProgress, nextGoalCount) : 0;
 
-		m_TargetSlider.value = nextGoalCount > 0.0f ? (float)displayedResourceCount / (float)nextGoalCount : 0.0f;
+		m_TargetSlider.value = nextGoalCount > 0.0f ? (float)displayedResourceCount / nextGoalCount : 0.0f;
 
 		UpdateSliderTextAndColor();
 	}
@@ -174,19 +174,19 @@ public partial class EventProgressionSharedProgressTracker : MonoBehaviour
 	{
 		bool inGuild = (BlitzHelper.currentUser.guildId != 0);
 
-		foreach (GameObject obj in m_InGuildObjects)
+		foreach (GameObject inGuildObject in m_InGuildObjects)
 		{
-			if (obj != null)
+			if (inGuildObject != null)
 			{
-				obj.SetActive(inGuild);
+				inGuildObject.SetActive(inGuild);
 			}
 		}
 
-		foreach (GameObject obj in m_NotInGuildObjects)
+		foreach (GameObject notInGuildObject in m_NotInGuildObjects)
 		{
-			if (obj != null)
+			if (notInGuildObject != null)
 			{
-				obj.SetActive(!inGuild);
+				notInGuildObject.SetActive(!inGuild);
 			}
 		}
 	}
