@@ -61,7 +61,7 @@ public class GSLeaderboardEventReward : GSStaticData<GSLeaderboardEventReward>
 			}
 			// A known event with no rewards of this type also lands here and logs an error, then
 			// returns null.
-			Debug.LogError((object)("event ID " + eventId + " was not found!"));
+			Debug.LogError("event ID " + eventId + " was not found!");
 		}
 		
 		return null;

@@ -122,9 +122,9 @@ public class GSTournamentWeekReward : GSStaticData<GSTournamentWeekReward>
             }
             else
             {
-                var list = new List<GSTournamentWeekReward>();
-                list.Add(reward);
-                s_RewardsForTier.Add(reward.tier, list);
+                var tierRewards = new List<GSTournamentWeekReward>();
+                tierRewards.Add(reward);
+                s_RewardsForTier.Add(reward.tier, tierRewards);
             }
         }
     }
