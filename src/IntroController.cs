@@ -118,21 +118,21 @@ public partial class IntroController : MonoBehaviour
         // rotation; OnExit addons measure their delay from the moment of exit.
         foreach (ActionSingleAddon addon in m_Addons)
         {
-            float num = 0f;
+            float elapsed = 0f;
             switch (addon.m_Timing)
             {
             case ActionSingleAddon.Timing.OnEnter:
-                num = m_Timer;
+                elapsed = m_Timer;
                 break;
             case ActionSingleAddon.Timing.OnExit:
                 if (!m_ExitedIntro)
                 {
                     continue;
                 }
-                num = m_Timer - m_TimeOfExit;
+                elapsed = m_Timer - m_TimeOfExit;
                 break;
             }
-            if (!addon.m_Started && !(num < addon.m_Delay))
+            if (!addon.m_Started && !(elapsed < addon.m_Delay))
             {
                 ActionBasicAddon actionBasicAddon = Object.Instantiate(addon.m_AddonPrefab);
                 actionBasicAddon.transform.position = m_AnimatorTransform.position + m_AnimatorTransform.rotation * addon.m_Position;

@@ -52,8 +52,8 @@ public partial class IntroTutorialOverlay : MonoBehaviour
 							// Need to so this first,because there are elements on the SAME GameObject That will invoke OnClick about 10 times if we just do GetEvents
 							if(result.gameObject.GetComponent<UITutorialStateHandler>() != null)
 							{
-                                UITutorialStateHandler temp = result.gameObject.GetComponent<UITutorialStateHandler>();
-								if (temp != null)
+                                UITutorialStateHandler stateHandler = result.gameObject.GetComponent<UITutorialStateHandler>();
+								if (stateHandler != null)
 								{
 									didSeeHandler = true;
 								}
@@ -61,11 +61,11 @@ public partial class IntroTutorialOverlay : MonoBehaviour
 								// handler listing two allowed types gets two clicks.
 								foreach (UITutorialType type in allowedButtons)
 								{
-									foreach (UITutorialType seenTypes in temp.MyUITypes)
+									foreach (UITutorialType seenTypes in stateHandler.MyUITypes)
 									{
 										if (seenTypes == type)
 										{
-                                            temp.InvokeClickTargetButton();
+                                            stateHandler.InvokeClickTargetButton();
 											didClickTrigger = true;
 										}
 									}
