@@ -19,24 +19,24 @@ public partial class NewsMenuHero : NewsMenuContent
 				m_HeroAffinity.GetComponent<TooltipButton>().SetTooltip(m_Hero.affinity);
 				m_RarityBanner.color = hero.rarityColor;
 				m_RarityText.text = hero.localizedRarityName.ToUpper();
-				int num = 0;
+				int iconIndex = 0;
 				// Each list is sorted in place by awaken level, so the hero's skill lists stay
 				// reordered afterwards.
-				foreach (List<GSSkill> value in hero.visibleRawSkills.Values)
+				foreach (List<GSSkill> skillTiers in hero.visibleRawSkills.Values)
 				{
-					value.Sort((GSSkill x, GSSkill y) => x.awakenLevel.CompareTo(y.awakenLevel));
+					skillTiers.Sort((GSSkill x, GSSkill y) => x.awakenLevel.CompareTo(y.awakenLevel));
 					// Picks the highest-tier skill the hero's awakened level has reached; with
 					// none reached, the lowest tier is used.
-					GSSkill gSSkill = value.FindLast((GSSkill x) => (int)x.awakenLevel <= hero.awakenedLevel);
-					if (gSSkill == null)
+					GSSkill rawSkill = skillTiers.FindLast((GSSkill x) => (int)x.awakenLevel <= hero.awakenedLevel);
+					if (rawSkill == null)
 					{
-						gSSkill = value[0];
+						rawSkill = skillTiers[0];
 					}
-					Skill skill = Skill.FromStaticSkill(gSSkill, hero, -1);
-					m_SkillIcons[num].Setup(hero, skill);
-					num++;
+					Skill skill = Skill.FromStaticSkill(rawSkill, hero, -1);
+					m_SkillIcons[iconIndex].Setup(hero, skill);
+					iconIndex++;
 					// Stops once every icon slot is filled, so extra skill groups are dropped.
-					if (num >= m_SkillIcons.Count)
+					if (iconIndex >= m_SkillIcons.Count)
 					{
 						break;
 					}

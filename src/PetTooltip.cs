@@ -36,12 +36,12 @@ public partial class PetTooltip : MonoBehaviour
 		LayoutRebuilder.ForceRebuildLayoutImmediate(this.m_RectTransform);
 		Canvas.ForceUpdateCanvases();
 		this.m_MainPanel.gameObject.SetActive(false);
-		RectTransform component = this.m_MainPanel.GetComponent<RectTransform>();
+		RectTransform panelRect = this.m_MainPanel.GetComponent<RectTransform>();
 		// Mouse coordinates are divided by the canvas scale into canvas units and clamped 2 units
 		// inside the screen. X is clamped from the panel width, so the panel's right edge sits
 		// near the cursor; at scale 2 with the mouse at 400,300 the target is 195,155 before
 		// clamping.
-		this.m_RectTransform.anchoredPosition = new Vector2(Mathf.Clamp(Input.mousePosition.x / canvasScale - 5f, component.rect.width + 2f, (float)Screen.width / canvasScale - 2f), Mathf.Clamp(Input.mousePosition.y / canvasScale + 5f, 2f, (float)Screen.height / canvasScale - component.rect.height - 2f));
+		this.m_RectTransform.anchoredPosition = new Vector2(Mathf.Clamp(Input.mousePosition.x / canvasScale - 5f, panelRect.rect.width + 2f, Screen.width / canvasScale - 2f), Mathf.Clamp(Input.mousePosition.y / canvasScale + 5f, 2f, Screen.height / canvasScale - panelRect.rect.height - 2f));
 		this.m_MainPanel.ZoopEvent(true);
 		this.m_Pet = null;
 	}
@@ -49,22 +49,21 @@ public partial class PetTooltip : MonoBehaviour
 	private string GetStatString()
 	{
 		StringBuilder stringBuilder = new StringBuilder();
-		string text = "+{0}{1} {2}";
+		string format = "+{0}{1} {2}";
 		for (int i = 0; i < this.m_Pet.stats.Count; i++)
 		{
 			Pet.Stat stat = this.m_Pet.stats[i];
-			float num = 1f;
-			string text2 = string.Empty;
+			float multiplier = 1f;
+			string suffix = string.Empty;
 			if (stat.isPercent)
 			{
 				// Percent stats are stored as fractions: 0.15 shows as "+15% name", while a flat
 				// 12.4 rounds to "+12 name".
-				num = 100f;
-				text2 = "%";
+				multiplier = 100f;
+				suffix = "%";
 			}
-			string arg = GameUtil.FormatNumber(Mathf.RoundToInt(stat.amount * num));
-			string statBarName = stat.statBarName;
-			stringBuilder.AppendFormat(text, arg, text2, statBarName);
+			string amountText = GameUtil.FormatNumber(Mathf.RoundToInt(stat.amount * multiplier));
+			stringBuilder.AppendFormat(format, amountText, suffix, stat.statBarName);
 			// Lines are joined with newlines and none is added after the last stat, so an empty
 			// list gives an empty string.
 			if (i < this.m_Pet.stats.Count - 1)
