@@ -13,8 +13,8 @@ public class ProgressionEvent : GSProgressionEvent, ISchedulable
 	public static ProgressionEvent FromStatic(string id, GSSchedule schedule)
 	{
 		GSProgressionEvent staticEvent = GSStaticData<GSProgressionEvent>.ByID(id);
-		string value = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
-		ProgressionEvent progressionEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<ProgressionEvent>(value);
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
+		ProgressionEvent progressionEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<ProgressionEvent>(json);
 		progressionEvent.schedule = schedule;
 		return progressionEvent;
 	}
@@ -27,7 +27,7 @@ public class ProgressionEvent : GSProgressionEvent, ISchedulable
 	public bool SeenToday()
 	{
 		int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
-		return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+		return (DBTimeHelper.GetCurrentDBTimestamp() - seen) < DateUtil.SECONDS_DAY;
 	}
 
 	public void MarkSeen()

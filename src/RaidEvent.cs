@@ -11,8 +11,8 @@ public class RaidEvent : GSRaidEvent, ISchedulable
 	public static RaidEvent FromStatic(string id, GSSchedule schedule)
 	{
 		GSRaidEvent staticEvent = GSStaticData<GSRaidEvent>.ByID(id);
-		string value = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
-		RaidEvent raidEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<RaidEvent>(value);
+		string json = Newtonsoft.Json.JsonConvert.SerializeObject(staticEvent);
+		RaidEvent raidEvent = Newtonsoft.Json.JsonConvert.DeserializeObject<RaidEvent>(json);
 		raidEvent.schedule = schedule;
 		return raidEvent;
 	}
@@ -25,7 +25,7 @@ public class RaidEvent : GSRaidEvent, ISchedulable
 	public bool SeenToday()
 	{
 		int seen = BlitzPlayerPrefs.GetInt(SEEN_PREFKEY + id, 0);
-		return ((long)DBTimeHelper.GetCurrentDBTimestamp() - (long)seen) < 86400L;
+		return (DBTimeHelper.GetCurrentDBTimestamp() - seen) < DateUtil.SECONDS_DAY;
 	}
 
 	public void MarkSeen()
