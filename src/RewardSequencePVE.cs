@@ -549,7 +549,7 @@ public partial class RewardSequencePVE : MonoBehaviour
 
 		if (m_EarnedPlayerXPReward)
 		{
-			GameObject flash = (GameObject)Instantiate(m_FXXPBarFlash, m_AnimatedRewardList.m_XPItemRef.transform.position, m_FXXPBarFlash.transform.rotation, m_AnimatedRewardList.m_XPItemRef.transform);
+			GameObject flash = Instantiate(m_FXXPBarFlash, m_AnimatedRewardList.m_XPItemRef.transform.position, m_FXXPBarFlash.transform.rotation, m_AnimatedRewardList.m_XPItemRef.transform);
 			flash.gameObject.SetActive(true);
 			yield return new WaitForSeconds(.8f);
 			ZoopAnimation.StartZoop(m_FXXPZinger.gameObject);
