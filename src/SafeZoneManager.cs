@@ -80,7 +80,7 @@ public class SafeZoneManager : MonoBehaviour
         ratio = res.x / res.y;
 
 #else
-        ratio = (float)Screen.width / (float)Screen.height;
+        ratio = (float)Screen.width / Screen.height;
 
 #endif
 
