@@ -11,14 +11,14 @@ public class StoreEvent : GSStoreEvent, ISchedulable
 	/// </summary>
 	public static StoreEvent FromStatic(string id, GSSchedule schedule)
 	{
-		var s = (GSStoreEvent)GSStaticData<GSStoreEvent>.ByID(id);
+		var staticEvent = GSStaticData<GSStoreEvent>.ByID(id);
 		return new StoreEvent()
 		{
-			id = s.id,
-			storeCategory = s.storeCategory,
-			storeItemID = s.storeItemID,
-			shopButtonOverride = s.shopButtonOverride,
-			daily = s.daily,
+			id = staticEvent.id,
+			storeCategory = staticEvent.storeCategory,
+			storeItemID = staticEvent.storeItemID,
+			shopButtonOverride = staticEvent.shopButtonOverride,
+			daily = staticEvent.daily,
 			schedule = schedule
 		};
 	}
