@@ -134,8 +134,8 @@ public partial class SideQuestListItem : MonoBehaviour {
                         // The separator is appended after a name only when an earlier slot set
                         // first, so the comma goes after the second name and later ones, not
                         // between the first two.
-                        string temp = first ? ", " : string.Empty;
-                        abilities += cStats.localizedDisplayName + temp;
+                        string separator = first ? ", " : string.Empty;
+                        abilities += cStats.localizedDisplayName + separator;
                     }
                     SetCharacterSlot(currentSideQuest.reqs[i].valueAsInt, i, currStats == null);
                     first = true;
@@ -308,8 +308,8 @@ public partial class SideQuestListItem : MonoBehaviour {
                 }
                 case "affinity":
                 {
-                    string temp = req.valueAsString;
-                    hero = availableHeroes.FirstOrDefault(x => x.affinity == temp);
+                    string affinity = req.valueAsString;
+                    hero = availableHeroes.FirstOrDefault(x => x.affinity == affinity);
                     break;
                 }
                 default:
