@@ -28,7 +28,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 
 		// Set up the summoning portal idle loop.
 
-		mIdleObject = (GameObject)Instantiate(m_IdleSequencePrefab);
+		mIdleObject = Instantiate(m_IdleSequencePrefab);
 		mIdleObject.transform.parent = transform;
 		mIdleObject.transform.localPosition = Vector3.zero;
 		mIdleObject.transform.localRotation = Quaternion.identity;
@@ -36,7 +36,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 
 		// Get the active sequence ready.
 
-		mActiveObject = (GameObject)Instantiate(m_ActiveSequencePrefab);
+		mActiveObject = Instantiate(m_ActiveSequencePrefab);
 		mActiveObject.transform.parent = transform;
 		mActiveObject.transform.localPosition = Vector3.zero;
 		mActiveObject.transform.localRotation = Quaternion.identity;
@@ -133,7 +133,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 			Destroy(mSummonObject2);
 		}
 
-		mLoadingFX = (GameObject)Instantiate(m_LoadingFXPrefab);
+		mLoadingFX = Instantiate(m_LoadingFXPrefab);
 		mLoadingFX.transform.parent = transform;
 		mLoadingFX.transform.localPosition = Vector3.zero;
 		mLoadingFX.transform.localRotation = Quaternion.identity;
@@ -198,7 +198,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 			// The quantity picks a prefab one-based, clamped to the array; for example 7 pieces
 			// with 5 prefabs uses index 4.
 			int heroPieceIndex = Mathf.Clamp(heroPieceQuantity - 1, 0, m_HeroPiecePrefabs.Length - 1);
-			mSummonObject2 = (GameObject)Instantiate(m_HeroPiecePrefabs[heroPieceIndex]);
+			mSummonObject2 = Instantiate(m_HeroPiecePrefabs[heroPieceIndex]);
 			mSummonObject2.transform.parent = transform;
 			mSummonObject2.transform.localPosition = 0.3f * Vector3.up + 3.0f * Vector3.forward;
 			mSummonObject2.transform.localRotation = Quaternion.identity;
@@ -420,7 +420,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 			return;
 		}
 
-		mSummonFX = (GameObject)Instantiate(prefab);
+		mSummonFX = Instantiate(prefab);
 		mSummonFX.transform.parent = transform;
 		mSummonFX.transform.localPosition = Vector3.zero;
 		mSummonFX.transform.localRotation = Quaternion.identity;
@@ -443,10 +443,10 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 		// Still checked because the default name may also be empty.
 		if (!Core.Str.IsEmpty(mKeyPrefab))
 		{
-			GameObject o = DMBundleUtil.LoadAsset<GameObject>(mKeyPrefab);
-			if (o != null)
+			GameObject keyPrefabAsset = DMBundleUtil.LoadAsset<GameObject>(mKeyPrefab);
+			if (keyPrefabAsset != null)
 			{
-				Transform t = ((GameObject)Instantiate(o)).transform;
+				Transform t = Instantiate(keyPrefabAsset).transform;
 				t.parent = keyTransform.parent;
 				t.localPosition = keyTransform.localPosition;
 				t.localRotation = keyTransform.localRotation;
@@ -632,7 +632,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 
 	public void TutorialShowFx()
 	{
-		mSummonFX = (GameObject)Instantiate(m_SummoningFXPrefabTutorial);
+		mSummonFX = Instantiate(m_SummoningFXPrefabTutorial);
 		mSummonFX.transform.parent = transform;
 		mSummonFX.transform.localPosition = Vector3.zero;
 		mSummonFX.transform.localRotation = Quaternion.identity;
@@ -682,7 +682,7 @@ public partial class SummonPortalBehaviour : MonoBehaviour, IGameMenu
 			if (mHeroPieceFX == null && mHeroPieceTimer < 0.5f)
 			{
 				Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_summoning_hero_explode");
-				mHeroPieceFX = (GameObject)Instantiate(m_HeroPieceFXPrefab);
+				mHeroPieceFX = Instantiate(m_HeroPieceFXPrefab);
 				mHeroPieceFX.transform.parent = transform;
 				mHeroPieceFX.transform.localPosition = Vector3.zero;
 				mHeroPieceFX.transform.localRotation = Quaternion.identity;
