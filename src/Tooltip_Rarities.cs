@@ -31,7 +31,7 @@ public class Tooltip_Rarities : MonoBehaviour
         // to Count.
         for (int j=0; j<m_TextRarities.Count; j++)
         {
-            m_TextRarities[j].text = LocUtil.LocalizeEnum(GSCharacter.localizeRarityIDSuffix[(int)j+1]);
+            m_TextRarities[j].text = LocUtil.LocalizeEnum(GSCharacter.localizeRarityIDSuffix[j+1]);
             m_TextRarities[j].color = ColorConstants.RarityColor(j+1);
         }
     }
@@ -93,11 +93,11 @@ public class Tooltip_Rarities : MonoBehaviour
     {
         // Falls back to "rarity rank" when the next tier has no entry, so the top tier repeats
         // itself with a rank.
-        if (maxRank && GSCharacter.localizeRarityIDSuffix.ContainsKey((int)rarity+1))
+        if (maxRank && GSCharacter.localizeRarityIDSuffix.ContainsKey(rarity+1))
         {
             return LocUtil.LocalizeEnum(GSCharacter.localizeRarityIDSuffix[rarity+1]);
         }
-        else if (GSCharacter.localizeRarityIDSuffix.ContainsKey((int)rarity))
+        else if (GSCharacter.localizeRarityIDSuffix.ContainsKey(rarity))
         {
             return string.Format("{0} {1}", LocUtil.LocalizeEnum(GSCharacter.localizeRarityIDSuffix[rarity]), rank);
         }
