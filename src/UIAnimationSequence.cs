@@ -263,14 +263,14 @@ public partial class UIAnimationSequence : MonoBehaviour
 			// Durations are divided by timeScale: a 2 s clip at timeScale 2 adds 1 s. The total is
 			// measured from the current sequence time.
 			float previousDuration = currentTrack.Animation.Duration;
-			float animationDuration = m_Timer + previousDuration / (float)m_SpineSequence[index].m_Target.timeScale;
+			float animationDuration = m_Timer + previousDuration / m_SpineSequence[index].m_Target.timeScale;
 			foreach (UIAnimationSequence.SpineSequenceElement.AddedAnimationInfo addedAnim in m_SpineSequence[index].m_AddedAnimations)
 			{
 				// Each added clip is queued with a delay relative to the previous entry, in the
 				// track's own time, which timeScale already scales.
 				TrackEntry entry = m_SpineSequence[index].m_Target.AnimationState.AddAnimation(0, addedAnim.m_AnimationName, addedAnim.m_Loop, previousDuration + addedAnim.m_TimingOffest);
 				previousDuration = entry.Animation.Duration;
-				animationDuration += previousDuration / (float)m_SpineSequence[index].m_Target.timeScale;
+				animationDuration += previousDuration / m_SpineSequence[index].m_Target.timeScale;
 			}
 
 			// The sequence only ends once the longest Spine chain, fade or cross-fade has
@@ -292,12 +292,12 @@ public partial class UIAnimationSequence : MonoBehaviour
 
 			TrackEntry currentTrack = m_SpineSequence[index].m_AltTarget.state.SetAnimation(0, m_SpineSequence[index].m_InitialAnimationName, false);
 			float previousDuration = currentTrack.Animation.Duration;
-			float animationDuration = m_Timer + previousDuration / (float)m_SpineSequence[index].m_AltTarget.timeScale;
+			float animationDuration = m_Timer + previousDuration / m_SpineSequence[index].m_AltTarget.timeScale;
 			foreach (UIAnimationSequence.SpineSequenceElement.AddedAnimationInfo addedAnim in m_SpineSequence[index].m_AddedAnimations)
 			{
 				var entry = m_SpineSequence[index].m_AltTarget.state.AddAnimation(0, addedAnim.m_AnimationName, addedAnim.m_Loop, previousDuration + addedAnim.m_TimingOffest);
 				previousDuration = entry.Animation.Duration;
-				animationDuration += previousDuration / (float)m_SpineSequence[index].m_AltTarget.timeScale;
+				animationDuration += previousDuration / m_SpineSequence[index].m_AltTarget.timeScale;
 			}
 
 			m_Duration = Mathf.Max(m_Duration, animationDuration);
