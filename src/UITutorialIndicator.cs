@@ -22,48 +22,48 @@ public partial class UITutorialIndicator : MonoBehaviour
 		{
 			return null;
 		}
-		RectTransform rectTransform = target as RectTransform;
-		if (rectTransform == null)
+		RectTransform targetRect = target as RectTransform;
+		if (targetRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator parent does not have a rect transform.");
 			return null;
 		}
-		UITutorialIndicator uITutorialIndicator = Resources.Load<UITutorialIndicator>("UI/Tutorial/TutorialArrowIndicator");
-		if (uITutorialIndicator == null)
+		UITutorialIndicator indicatorPrefab = Resources.Load<UITutorialIndicator>("UI/Tutorial/TutorialArrowIndicator");
+		if (indicatorPrefab == null)
 		{
 			Debug.LogError(Str.Build("UITutorialIndicator.CreateIndicator: No asset at path \"Resources/", "UI/Tutorial/TutorialArrowIndicator", "\"."));
 			return null;
 		}
-		UITutorialIndicator uITutorialIndicator2 = Object.Instantiate(uITutorialIndicator);
-		RectTransform rectTransform2 = uITutorialIndicator2.transform as RectTransform;
-		if (rectTransform2 == null)
+		UITutorialIndicator indicator = Object.Instantiate(indicatorPrefab);
+		RectTransform indicatorRect = indicator.transform as RectTransform;
+		if (indicatorRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator does not have a rect transform.");
-			Object.Destroy(uITutorialIndicator2);
+			Object.Destroy(indicator);
 			return null;
 		}
-		rectTransform2.SetParent(target.parent, worldPositionStays: false);
+		indicatorRect.SetParent(target.parent, worldPositionStays: false);
 		// Takes the target's slot, pushing the target one later, so the target draws over the
 		// indicator.
-		rectTransform2.SetSiblingIndex(target.GetSiblingIndex());
-		rectTransform2.position = target.position;
+		indicatorRect.SetSiblingIndex(target.GetSiblingIndex());
+		indicatorRect.position = target.position;
 		// Worked example: pivot (0,0), target 200x100 gives (0.5,0.5)*(200,100) = (100,50) to the
 		// centre, then +50 up to the top edge, then the tuned offset and the caller's offset.
-		rectTransform2.anchoredPosition += Core.Util.Vector2Mul(Vector2.one * 0.5f - rectTransform.pivot, rectTransform.rect.size) + Vector2.up * rectTransform.rect.height * 0.5f + Vector2.up * GSProperties.ByIdAsFloat("tutorial arrow indicator vertical offset") + offset;
-		rectTransform2.anchoredPosition3D = new Vector3(rectTransform2.anchoredPosition3D.x, rectTransform2.anchoredPosition3D.y, -500f);
+		indicatorRect.anchoredPosition += Core.Util.Vector2Mul(Vector2.one * 0.5f - targetRect.pivot, targetRect.rect.size) + Vector2.up * targetRect.rect.height * 0.5f + Vector2.up * GSProperties.ByIdAsFloat("tutorial arrow indicator vertical offset") + offset;
+		indicatorRect.anchoredPosition3D = new Vector3(indicatorRect.anchoredPosition3D.x, indicatorRect.anchoredPosition3D.y, -500f);
 		// Must come after the final placement so it works on the position the indicator ended up
 		// at.
-		UIDontGoOffScreen.RepositionAllChildren(uITutorialIndicator2.transform);
-		if (uITutorialIndicator2.m_TextPanel != null)
+		UIDontGoOffScreen.RepositionAllChildren(indicator.transform);
+		if (indicator.m_TextPanel != null)
 		{
 			// Text panel is hidden when text is null or empty.
-			uITutorialIndicator2.m_TextPanel.SetActive(!Str.IsEmpty(text));
-			if (uITutorialIndicator2.m_Text != null && !Str.IsEmpty(text))
+			indicator.m_TextPanel.SetActive(!Str.IsEmpty(text));
+			if (indicator.m_Text != null && !Str.IsEmpty(text))
 			{
-				LocUtil.LocalizeAndAssignText(uITutorialIndicator2.m_Text, text);
+				LocUtil.LocalizeAndAssignText(indicator.m_Text, text);
 			}
 		}
-		return uITutorialIndicator2.gameObject;
+		return indicator.gameObject;
 	}
 
 	/// <summary>
@@ -76,51 +76,45 @@ public partial class UITutorialIndicator : MonoBehaviour
 		{
 			return null;
 		}
-		RectTransform rectTransform = target as RectTransform;
-		if (rectTransform == null)
+		RectTransform targetRect = target as RectTransform;
+		if (targetRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator parent does not have a rect transform.");
 			return null;
 		}
-		UITutorialIndicator uITutorialIndicator = Resources.Load<UITutorialIndicator>("UI/Tutorial/TutorialGlowIndicator");
-		if (uITutorialIndicator == null)
+		UITutorialIndicator indicatorPrefab = Resources.Load<UITutorialIndicator>("UI/Tutorial/TutorialGlowIndicator");
+		if (indicatorPrefab == null)
 		{
 			Debug.LogError(Str.Build("UITutorialIndicator.CreateIndicator: No asset at path \"Resources/", "UI/Tutorial/TutorialGlowIndicator", "\"."));
 			return null;
 		}
-		UITutorialIndicator uITutorialIndicator2 = Object.Instantiate(uITutorialIndicator);
-		RectTransform rectTransform2 = uITutorialIndicator2.transform as RectTransform;
-		if (rectTransform2 == null)
+		UITutorialIndicator indicator = Object.Instantiate(indicatorPrefab);
+		RectTransform indicatorRect = indicator.transform as RectTransform;
+		if (indicatorRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator does not have a rect transform.");
-			Object.Destroy(uITutorialIndicator2);
+			Object.Destroy(indicator);
 			return null;
 		}
-		rectTransform2.SetParent(target.parent, worldPositionStays: false);
-		rectTransform2.SetSiblingIndex(target.GetSiblingIndex());
-		rectTransform2.position = target.position;
-		RectTransform obj = rectTransform2;
-		Vector2 anchoredPosition = rectTransform2.anchoredPosition;
-		Vector2 vector = Core.Util.Vector2Mul(Vector2.one * 0.5f - rectTransform.pivot, rectTransform.rect.size) + offset;
-		obj.anchoredPosition = anchoredPosition + vector;
-		UITutorialIndicator uITutorialIndicator3 = uITutorialIndicator2;
-		Rect rect2 = rectTransform.rect;
-		float width = rect2.width;
-		Rect rect3 = rectTransform.rect;
+		indicatorRect.SetParent(target.parent, worldPositionStays: false);
+		indicatorRect.SetSiblingIndex(target.GetSiblingIndex());
+		indicatorRect.position = target.position;
+		Vector2 anchoredPosition = indicatorRect.anchoredPosition;
+		Vector2 centreOffset = Core.Util.Vector2Mul(Vector2.one * 0.5f - targetRect.pivot, targetRect.rect.size) + offset;
+		indicatorRect.anchoredPosition = anchoredPosition + centreOffset;
+		float width = targetRect.rect.width;
 		// Must run before the scale below: it resizes this indicator's rect, and the scale divides
 		// by that rect.
-		uITutorialIndicator3.SelectBestGlowForAspect(width / rect3.height);
-		float num = GSProperties.ByIdAsFloat("tutorial glow thickness");
+		indicator.SelectBestGlowForAspect(width / targetRect.rect.height);
+		float thickness = GSProperties.ByIdAsFloat("tutorial glow thickness");
 		float x;
-		Rect rect4 = rectTransform.rect;
-		x = rect4.width + num + thicknessAdjustment.x;
+		x = targetRect.rect.width + thickness + thicknessAdjustment.x;
 		float y;
-		Rect rect5 = rectTransform.rect;
-		y = rect5.height + num + thicknessAdjustment.y;
+		y = targetRect.rect.height + thickness + thicknessAdjustment.y;
 		// Example: target 200x100, thickness 20, no adjustment gives 220x120. With a chosen glow
 		// of 110x60, the scale is (2,2,1).
-		rectTransform2.localScale = new Vector3(x / rectTransform2.rect.width, y / rectTransform2.rect.height, 1f);
-		return uITutorialIndicator2.gameObject;
+		indicatorRect.localScale = new Vector3(x / indicatorRect.rect.width, y / indicatorRect.rect.height, 1f);
+		return indicator.gameObject;
 	}
 
 	/// <summary>
@@ -134,27 +128,25 @@ public partial class UITutorialIndicator : MonoBehaviour
 			return;
 		}
 		RectTransform rectTransform = base.transform as RectTransform;
-		int num = 0;
-		Rect rect = m_Glows[num].rect;
-		float num2 = rect.width / m_Glows[num].rect.height;
+		int bestIndex = 0;
+		float bestAspect = m_Glows[bestIndex].rect.width / m_Glows[bestIndex].rect.height;
 		for (int i = 1; i < m_Glows.Length; i++)
 		{
-			Rect rect2 = m_Glows[i].rect;
-			float num3 = rect2.width / m_Glows[i].rect.height;
-			if (Mathf.Abs(num3 - targetAspect) < Mathf.Abs(num2 - targetAspect))
+			float aspect = m_Glows[i].rect.width / m_Glows[i].rect.height;
+			if (Mathf.Abs(aspect - targetAspect) < Mathf.Abs(bestAspect - targetAspect))
 			{
-				num = i;
-				num2 = num3;
+				bestIndex = i;
+				bestAspect = aspect;
 			}
 		}
 		for (int j = 0; j < m_Glows.Length; j++)
 		{
-			m_Glows[j].gameObject.SetActive(num == j);
+			m_Glows[j].gameObject.SetActive(bestIndex == j);
 		}
-		if (num >= 0)
+		if (bestIndex >= 0)
 		{
-			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_Glows[num].rect.width);
-			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_Glows[num].rect.height);
+			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_Glows[bestIndex].rect.width);
+			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_Glows[bestIndex].rect.height);
 		}
 	}
 }
