@@ -21,51 +21,51 @@ public partial class UITutorialIndicator : MonoBehaviour
 		{
 			return null;
 		}
-		RectTransform rectTransform = target as RectTransform;
-		if (rectTransform == null)
+		RectTransform targetRect = target as RectTransform;
+		if (targetRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator parent does not have a rect transform.");
 			return null;
 		}
-		UITutorialIndicator original = Resources.Load<UITutorialIndicator>(ARROW_INDICATOR_RESOURCES_PATH);
-		if (original == null)
+		UITutorialIndicator indicatorPrefab = Resources.Load<UITutorialIndicator>(ARROW_INDICATOR_RESOURCES_PATH);
+		if (indicatorPrefab == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: No asset at path \"Resources/" + ARROW_INDICATOR_RESOURCES_PATH + "\".");
 			return null;
 		}
-		UITutorialIndicator uITutorialIndicator = Object.Instantiate(original);
-		RectTransform rectTransform2 = uITutorialIndicator.transform as RectTransform;
-		if (rectTransform2 == null)
+		UITutorialIndicator indicator = Object.Instantiate(indicatorPrefab);
+		RectTransform indicatorRect = indicator.transform as RectTransform;
+		if (indicatorRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator does not have a rect transform.");
-			Object.Destroy(uITutorialIndicator);
+			Object.Destroy(indicator);
 			return null;
 		}
-		rectTransform2.SetParent(target.parent, false);
+		indicatorRect.SetParent(target.parent, false);
 		// The arrow takes the target's sibling index, which pushes the target one slot later so
 		// the target renders after the arrow.
-		rectTransform2.SetSiblingIndex(target.GetSiblingIndex());
-		rectTransform2.position = target.position;
+		indicatorRect.SetSiblingIndex(target.GetSiblingIndex());
+		indicatorRect.position = target.position;
 		// The first term moves from the target's pivot to its centre, and the second moves up half
 		// its height to the top edge. For example, pivot (0,0) and size 200x100 give (100,50) plus
 		// (0,50), which is (100,100) from the pivot before the property and caller offsets are
 		// added.
-		rectTransform2.anchoredPosition += Core.Util.Vector2Mul(Vector2.one * 0.5f - rectTransform.pivot, rectTransform.rect.size) + Vector2.up * rectTransform.rect.height * 0.5f + Vector2.up * GSProperties.ByIdAsFloat(ARROW_INDICATOR_VERTICAL_OFFSET_PROPERTY_ID) + offset;
+		indicatorRect.anchoredPosition += Core.Util.Vector2Mul(Vector2.one * 0.5f - targetRect.pivot, targetRect.rect.size) + Vector2.up * targetRect.rect.height * 0.5f + Vector2.up * GSProperties.ByIdAsFloat(ARROW_INDICATOR_VERTICAL_OFFSET_PROPERTY_ID) + offset;
 		// Only local z is changed; the x/y placement computed above is kept.
-		rectTransform2.anchoredPosition3D = new Vector3(rectTransform2.anchoredPosition3D.x, rectTransform2.anchoredPosition3D.y, -2500f);
+		indicatorRect.anchoredPosition3D = new Vector3(indicatorRect.anchoredPosition3D.x, indicatorRect.anchoredPosition3D.y, -2500f);
 		// This must run after final placement so children are clamped against the arrow's actual
 		// position.
-		UIDontGoOffScreen.RepositionAllChildren(uITutorialIndicator.transform);
-		if (uITutorialIndicator.m_TextPanel != null)
+		UIDontGoOffScreen.RepositionAllChildren(indicator.transform);
+		if (indicator.m_TextPanel != null)
 		{
 			// A null or empty text hides the whole text panel.
-			uITutorialIndicator.m_TextPanel.SetActive(!Core.Str.IsEmpty(text));
-			if (uITutorialIndicator.m_Text != null && !Core.Str.IsEmpty(text))
+			indicator.m_TextPanel.SetActive(!Core.Str.IsEmpty(text));
+			if (indicator.m_Text != null && !Core.Str.IsEmpty(text))
 			{
-				LocUtil.LocalizeAndAssignText(uITutorialIndicator.m_Text, text);
+				LocUtil.LocalizeAndAssignText(indicator.m_Text, text);
 			}
 		}
-		return uITutorialIndicator.gameObject;
+		return indicator.gameObject;
 	}
 
 	/// <summary>
@@ -78,40 +78,40 @@ public partial class UITutorialIndicator : MonoBehaviour
 		{
 			return null;
 		}
-		RectTransform rectTransform = target as RectTransform;
-		if (rectTransform == null)
+		RectTransform targetRect = target as RectTransform;
+		if (targetRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator parent does not have a rect transform.");
 			return null;
 		}
-		UITutorialIndicator original = Resources.Load<UITutorialIndicator>(GLOW_INDICATOR_RESOURCES_PATH);
-		if (original == null)
+		UITutorialIndicator indicatorPrefab = Resources.Load<UITutorialIndicator>(GLOW_INDICATOR_RESOURCES_PATH);
+		if (indicatorPrefab == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: No asset at path \"Resources/" + GLOW_INDICATOR_RESOURCES_PATH + "\".");
 			return null;
 		}
-		UITutorialIndicator uITutorialIndicator = Object.Instantiate(original);
-		RectTransform rectTransform2 = uITutorialIndicator.transform as RectTransform;
-		if (rectTransform2 == null)
+		UITutorialIndicator indicator = Object.Instantiate(indicatorPrefab);
+		RectTransform indicatorRect = indicator.transform as RectTransform;
+		if (indicatorRect == null)
 		{
 			Debug.LogError("UITutorialIndicator.CreateIndicator: Indicator does not have a rect transform.");
-			Object.Destroy(uITutorialIndicator);
+			Object.Destroy(indicator);
 			return null;
 		}
-		rectTransform2.SetParent(target.parent, false);
-		rectTransform2.SetSiblingIndex(target.GetSiblingIndex());
-		rectTransform2.position = target.position;
-		rectTransform2.anchoredPosition += Core.Util.Vector2Mul(Vector2.one * 0.5f - rectTransform.pivot, rectTransform.rect.size) + offset;
+		indicatorRect.SetParent(target.parent, false);
+		indicatorRect.SetSiblingIndex(target.GetSiblingIndex());
+		indicatorRect.position = target.position;
+		indicatorRect.anchoredPosition += Core.Util.Vector2Mul(Vector2.one * 0.5f - targetRect.pivot, targetRect.rect.size) + offset;
 		// Picking the glow resizes this rect, so it must happen before the scale below divides by
 		// that rect's size.
-		uITutorialIndicator.SelectBestGlowForAspect(rectTransform.rect.width / rectTransform.rect.height);
-		float number = GSProperties.ByIdAsFloat(GLOW_INDICATOR_THICKNESS_PROPERTY_ID);
-		float x = rectTransform.rect.width + number + thicknessAdjustment.x;
-		float y = rectTransform.rect.height + number + thicknessAdjustment.y;
+		indicator.SelectBestGlowForAspect(targetRect.rect.width / targetRect.rect.height);
+		float thickness = GSProperties.ByIdAsFloat(GLOW_INDICATOR_THICKNESS_PROPERTY_ID);
+		float x = targetRect.rect.width + thickness + thicknessAdjustment.x;
+		float y = targetRect.rect.height + thickness + thicknessAdjustment.y;
 		// For example, a 200x100 target with thickness 20 and no adjustment needs 220x120. A
 		// 110x60 glow then gets scale (2,2,1).
-		rectTransform2.localScale = new Vector3(x / rectTransform2.rect.width, y / rectTransform2.rect.height, 1f);
-		return uITutorialIndicator.gameObject;
+		indicatorRect.localScale = new Vector3(x / indicatorRect.rect.width, y / indicatorRect.rect.height, 1f);
+		return indicator.gameObject;
 	}
 
 	/// <summary>
@@ -126,29 +126,27 @@ public partial class UITutorialIndicator : MonoBehaviour
 			return;
 		}
 		RectTransform rectTransform = base.transform as RectTransform;
-		int num = 0;
-		float num2;
-		Rect rect = m_Glows[num].rect;
-		num2 = rect.width / m_Glows[num].rect.height;
+		int bestIndex = 0;
+		float bestAspect;
+		bestAspect = m_Glows[bestIndex].rect.width / m_Glows[bestIndex].rect.height;
 		for (int i = 1; i < m_Glows.Length; i++)
 		{
-			float num3;
-			Rect rect2 = m_Glows[i].rect;
-			num3 = rect2.width / m_Glows[i].rect.height;
-			if (Mathf.Abs(num3 - targetAspect) < Mathf.Abs(num2 - targetAspect))
+			float aspect;
+			aspect = m_Glows[i].rect.width / m_Glows[i].rect.height;
+			if (Mathf.Abs(aspect - targetAspect) < Mathf.Abs(bestAspect - targetAspect))
 			{
-				num = i;
-				num2 = num3;
+				bestIndex = i;
+				bestAspect = aspect;
 			}
 		}
 		for (int j = 0; j < m_Glows.Length; j++)
 		{
-			m_Glows[j].gameObject.SetActive(num == j);
+			m_Glows[j].gameObject.SetActive(bestIndex == j);
 		}
-		if (num >= 0)
+		if (bestIndex >= 0)
 		{
-			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_Glows[num].rect.width);
-			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_Glows[num].rect.height);
+			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_Glows[bestIndex].rect.width);
+			rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_Glows[bestIndex].rect.height);
 		}
 	}
 }
