@@ -24,62 +24,61 @@ public class ZoopAnimation : MonoBehaviour
    private Action m_OnComplete;
 
    public static void StopZooping(GameObject gameObject) {
-      if(gameObject != (UnityEngine.Object)null) {
-         ZoopAnimation component = gameObject.GetComponent<ZoopAnimation>();
-         if(component != (UnityEngine.Object)null) {
-            component.EndCurrentZoop(true);
+      if(gameObject != null) {
+         ZoopAnimation zoop = gameObject.GetComponent<ZoopAnimation>();
+         if(zoop != null) {
+            zoop.EndCurrentZoop(true);
          }
       }
    }
 
    public static void StartZoop(GameObject gameObject, bool active = true, Action onComplete = null) {
-      if(gameObject != (UnityEngine.Object)null) {
-         ZoopAnimation component = gameObject.GetComponent<ZoopAnimation>();
-         if(component == (UnityEngine.Object)null) {
+      if(gameObject != null) {
+         ZoopAnimation zoop = gameObject.GetComponent<ZoopAnimation>();
+         if(zoop == null) {
             if(onComplete != null) {
                onComplete();
             }
 
             gameObject.SetActive(active);
          } else {
-            component.m_OnComplete = onComplete;
-            component.ZoopEvent(active);
+            zoop.m_OnComplete = onComplete;
+            zoop.ZoopEvent(active);
          }
       }
    }
 
    public static void ToggleZoop(GameObject gameObject) {
-      if(gameObject != (UnityEngine.Object)null) {
-         ZoopAnimation component = gameObject.GetComponent<ZoopAnimation>();
-         if(component == (UnityEngine.Object)null) {
+      if(gameObject != null) {
+         ZoopAnimation zoop = gameObject.GetComponent<ZoopAnimation>();
+         if(zoop == null) {
             gameObject.SetActive(!gameObject.activeSelf);
          } else {
-            component.ToggleZoopEvent();
+            zoop.ToggleZoopEvent();
          }
       }
    }
 
    public static void ForceZoop(GameObject gameObject, bool active = true, Action onComplete = null) {
-      ZoopAnimation component = gameObject.GetComponent<ZoopAnimation>();
-      if(component == (UnityEngine.Object)null) {
+      ZoopAnimation zoop = gameObject.GetComponent<ZoopAnimation>();
+      if(zoop == null) {
          if(onComplete != null) {
             onComplete();
          }
 
          gameObject.SetActive(active);
       } else {
-         component.m_OnComplete = onComplete;
-         component.ForcedZoopEvent(active);
+         zoop.m_OnComplete = onComplete;
+         zoop.ForcedZoopEvent(active);
       }
    }
 
    public static bool CheckForZoop(GameObject gameObject) {
       ZoopAnimation[] zoops = gameObject.GetComponentsInParent<ZoopAnimation>();
-      ZoopAnimation[] allZoops = zoops;
       int length = zoops.Length;
 
       for(int i = 0; i < length; ++i) {
-         ZoopAnimation zoop = allZoops[i];
+         ZoopAnimation zoop = zoops[i];
          if(zoop.IsZooping()) {
             return true;
          }
@@ -114,14 +113,14 @@ public class ZoopAnimation : MonoBehaviour
          this.EndCurrentZoop(true);
          UIButtonBloop.StopBlooping(this.gameObject);
          BloopAnimation.StopBlooping(this.gameObject);
-         if(this.m_Fade == (UnityEngine.Object)null && this.GetComponent<RectTransform>() != (UnityEngine.Object)null) {
+         if(this.m_Fade == null && this.GetComponent<RectTransform>() != null) {
             this.m_Fade = this.gameObject.GetComponent<UITintable>();
-            if(this.m_Fade == (UnityEngine.Object)null) {
+            if(this.m_Fade == null) {
                this.m_Fade = this.gameObject.AddComponent<UITintable>();
             }
          }
 
-         if(this.m_ScaleTarget == (UnityEngine.Object)null) {
+         if(this.m_ScaleTarget == null) {
             this.m_ScaleTarget = this.transform;
          }
 
@@ -134,14 +133,14 @@ public class ZoopAnimation : MonoBehaviour
          if(active) {
             this.m_OriginScale = Vector3.one*zoopScale;
             this.m_DestinationScale = this.m_LocalScale;
-            if(this.m_Fade != (UnityEngine.Object)null) {
+            if(this.m_Fade != null) {
                this.m_Fade.SetAlpha(0.0F);
                this.m_Fade.StartFadeIn(this.m_ZoopDuration);
             }
          } else {
             this.m_OriginScale = this.m_LocalScale;
             this.m_DestinationScale = Vector3.one*zoopScale;
-            if(this.m_Fade != (UnityEngine.Object)null) {
+            if(this.m_Fade != null) {
                this.m_Fade.SetAlpha(1.0F);
                this.m_Fade.StartFadeOut(this.m_ZoopDuration);
             }
@@ -187,7 +186,7 @@ public class ZoopAnimation : MonoBehaviour
          }
 
          this.m_ScaleTarget.localScale = this.m_LocalScale;
-         if(this.m_Fade != (UnityEngine.Object)null) {
+         if(this.m_Fade != null) {
             this.m_Fade.ImmediatelyFinishFade();
             this.m_Fade.SetAlpha(1.0F);
          }
