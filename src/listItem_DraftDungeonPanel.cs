@@ -83,7 +83,7 @@ public class listItem_DraftDungeonPanel : MonoBehaviour
         else if (floorIndex == currentFloorIndex)
         {
             // Current floor being worked on; can only fill partially, and based on the current battle.
-            m_ProgressBarCore.fillAmount = (float)batteleIndex / (float)DraftDungeonManager.MAX_BATTLES_PER_FLOOR;
+            m_ProgressBarCore.fillAmount = (float)batteleIndex / DraftDungeonManager.MAX_BATTLES_PER_FLOOR;
             m_ProgressBarBot.gameObject.SetActive(false);       // disable bot bit if this is NOT a previously visited floor
         }
         else
