@@ -70,8 +70,8 @@ public partial class listItem_HeroInfoSkill : MonoBehaviour
             extraText = "\n" + string.Format(ScriptLocalization.TXT_SCRIPTS_Skills_CooldownTurns, m_Skill.cooldown);
         }
 
-        string text = "{0}<color=#{1}>{2}</color>";
+        string format = "{0}<color=#{1}>{2}</color>";
 
-        return string.Format(text, desc, colorCode, extraText);
+        return string.Format(format, desc, colorCode, extraText);
     }
 }
