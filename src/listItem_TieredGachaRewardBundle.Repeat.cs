@@ -15,7 +15,7 @@ public partial class listItem_TieredGachaRewardBundle : MonoBehaviour
         m_ResourceIcon.SetSprite(boxData.GetIcon());
         m_ResourceCost.text = boxData.Cost.ToString();
 
-        List<CraftingDB.QuantityChanceItem> list = new List<CraftingDB.QuantityChanceItem>();
+        List<CraftingDB.QuantityChanceItem> allItems = new List<CraftingDB.QuantityChanceItem>();
 
         // Entries are built only on the first Init, so later calls reuse the existing rewards even
         // if boxData differs.
@@ -27,21 +27,21 @@ public partial class listItem_TieredGachaRewardBundle : MonoBehaviour
             {
                 // Each gacha entry is tried as a pack, then as a craft, then as a plain item,
                 // using the first that returns anything.
-                var temp = CraftingDB.FlattenPackQC(items[i].ItemID);
+                var entryItems = CraftingDB.FlattenPackQC(items[i].ItemID);
 
-                if (temp.Count <= 0)
-                    temp = CraftingDB.FlattenCraftQC(items[i].ItemID);
+                if (entryItems.Count <= 0)
+                    entryItems = CraftingDB.FlattenCraftQC(items[i].ItemID);
 
-                if (temp.Count <= 0)
-                    temp = CraftingDB.FlattenItemQC(items[i].ItemID);
+                if (entryItems.Count <= 0)
+                    entryItems = CraftingDB.FlattenItemQC(items[i].ItemID);
 
-                for (int j = 0; j < temp.Count; j++)
-                    list.Add(temp[j]);
+                for (int j = 0; j < entryItems.Count; j++)
+                    allItems.Add(entryItems[j]);
             }
             
             // Merges duplicate items from different entries into one row before sorting by
             // category.
-            m_UniqueItems = CraftingDB.GroupLikeItems(list, false);
+            m_UniqueItems = CraftingDB.GroupLikeItems(allItems, false);
             List<CraftingDB.QuantityChanceItem> inventory = new List<CraftingDB.QuantityChanceItem>(m_UniqueItems.Values);
 
             inventory = CraftingDB.SortItemsByCategory(inventory);
