@@ -77,10 +77,10 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         this.m_HeroPicker.transform.SetParent(base.transform, false);
         this.m_HeroPicker.gameObject.SetActive(false);
         this.m_InfoButton.onClick.AddListener(this.OnInfoButtonClick);
-        Tweening.ScaleTween component = this.m_InfoButton.GetComponent<Tweening.ScaleTween>();
-        if (component != null)
+        Tweening.ScaleTween infoButtonTween = this.m_InfoButton.GetComponent<Tweening.ScaleTween>();
+        if (infoButtonTween != null)
         {
-            component.enabled = !this.GetInfoSeen();
+            infoButtonTween.enabled = !this.GetInfoSeen();
         }
 
         if (DailyDungeonManager.Instance.GetDungeonWithCollectableRewards() != null)
@@ -254,36 +254,36 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         // Floor rows are built only up to five floors past the current one. With current floor
         // index 2 and 20 floors, rows 0..7 are shown (min(2+1+5, 20) = 8). Rows pooled from an
         // earlier, longer list stay alive and are hidden by the loop below.
-        int num = Mathf.Min(this.m_CurrentFloorIndex + 1 + 5, floors.Count);
+        int shownFloorCount = Mathf.Min(this.m_CurrentFloorIndex + 1 + 5, floors.Count);
         // The loop runs over whichever is longer, the rows needed or the rows already pooled. Rows
         // are reused by index and new ones are cloned only when the pool is too short, so
         // switching dungeons never destroys rows.
-        for (int i = 0; i < num || i < this.m_Floors.Count; i++)
+        for (int i = 0; i < shownFloorCount || i < this.m_Floors.Count; i++)
         {
-            GSDailyDungeonFloor floor = (i < num) ? floors[i] : null;
-            if (i >= num)
+            GSDailyDungeonFloor floor = (i < shownFloorCount) ? floors[i] : null;
+            if (i >= shownFloorCount)
             {
                 this.m_Floors[i].gameObject.SetActive(false);
             }
             else
             {
-                listItem_DailyDungeonFloor listItem_DailyDungeonFloor = null;
+                listItem_DailyDungeonFloor floorItem = null;
                 if (i >= this.m_Floors.Count)
                 {
-                    listItem_DailyDungeonFloor = Object.Instantiate<listItem_DailyDungeonFloor>(this.m_SourceDungeonFloor);
-                    listItem_DailyDungeonFloor.transform.SetParent(this.m_SourceDungeonFloor.transform.parent, false);
-                    listItem_DailyDungeonFloor.Initialize(new System.Action<GSDailyDungeonFloor, GSDailyDungeonBattle>(this.OnFloorSelected));
-                    this.m_Floors.Add(listItem_DailyDungeonFloor);
+                    floorItem = Object.Instantiate<listItem_DailyDungeonFloor>(this.m_SourceDungeonFloor);
+                    floorItem.transform.SetParent(this.m_SourceDungeonFloor.transform.parent, false);
+                    floorItem.Initialize(new System.Action<GSDailyDungeonFloor, GSDailyDungeonBattle>(this.OnFloorSelected));
+                    this.m_Floors.Add(floorItem);
                 }
                 else
                 {
-                    listItem_DailyDungeonFloor = this.m_Floors[i];
+                    floorItem = this.m_Floors[i];
                 }
 
-                listItem_DailyDungeonFloor.gameObject.SetActive(true);
-                listItem_DailyDungeonFloor.ShowFloor(i, floor, this.m_CurrentFloorIndex, this.m_CurrentBattleIndex,
+                floorItem.gameObject.SetActive(true);
+                floorItem.ShowFloor(i, floor, this.m_CurrentFloorIndex, this.m_CurrentBattleIndex,
                     this.m_SelectedDungeonIsCurrent, this.RewardsAvailable());
-                listItem_DailyDungeonFloor.SetUnlocked(i <= this.m_CurrentFloorIndex, this.m_SelectedDungeonIsCurrent);
+                floorItem.SetUnlocked(i <= this.m_CurrentFloorIndex, this.m_SelectedDungeonIsCurrent);
             }
         }
 
@@ -304,29 +304,29 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         // The layout is forced first so row positions are current before they are measured after a
         // rebuild.
         UILayout.ForceLayoutUpdate(this.m_FloorsScrollRect.content.gameObject);
-        Rect rect = this.m_FloorsScrollRect.viewport.rect;
-        RectTransform rectTransform = this.m_Floors[this.m_SelectedFloor.floorIndex].transform as RectTransform;
+        Rect viewportRect = this.m_FloorsScrollRect.viewport.rect;
+        RectTransform rowTransform = this.m_Floors[this.m_SelectedFloor.floorIndex].transform as RectTransform;
         // This is the row centre in viewport space. The scroll content offset is added to the
         // row's own anchored position.
-        float num = rectTransform.anchoredPosition.y + this.m_FloorsScrollRect.content.anchoredPosition.y;
-        float num2 = rectTransform.rect.height / 2f;
+        float rowCentreY = rowTransform.anchoredPosition.y + this.m_FloorsScrollRect.content.anchoredPosition.y;
+        float halfRowHeight = rowTransform.rect.height / 2f;
         // The top and bottom edges of the row, padded by 5 units. If the top edge is above the
         // viewport, the content shifts down by the overflow. If the bottom edge is below it, the
         // content shifts up. When the row already fits, nothing moves.
-        float num3 = num + num2 + 5f;
-        float num4 = num - num2 - 5f;
-        float num5 = 0f;
-        if (num3 > rect.yMax)
+        float rowTop = rowCentreY + halfRowHeight + 5f;
+        float rowBottom = rowCentreY - halfRowHeight - 5f;
+        float scrollDelta = 0f;
+        if (rowTop > viewportRect.yMax)
         {
-            num5 = rect.yMax - num3;
+            scrollDelta = viewportRect.yMax - rowTop;
         }
-        else if (num4 < rect.yMin)
+        else if (rowBottom < viewportRect.yMin)
         {
-            num5 = rect.yMin - num4;
+            scrollDelta = viewportRect.yMin - rowBottom;
         }
 
         this.m_FloorsScrollRect.content.anchoredPosition = new Vector2(this.m_FloorsScrollRect.content.anchoredPosition.x,
-            this.m_FloorsScrollRect.content.anchoredPosition.y + num5);
+            this.m_FloorsScrollRect.content.anchoredPosition.y + scrollDelta);
     }
 
     private void OnFloorSelected(GSDailyDungeonFloor floor, GSDailyDungeonBattle battle)
@@ -345,41 +345,41 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         DB.CraftingDB.CraftCosts craftCosts =
             GSItemMultipurpose.Cost(this.m_SelectedFloor.battleCostItemMpNameID);
         DB.StoreDB.DisplayCost(craftCosts, this.m_CostImage, this.m_CostText);
-        bool flag = DB.StoreDB.CanAfford(craftCosts, false);
-        this.m_GoButton.interactable = (flag && this.m_SelectedDungeonIsCurrent);
+        bool canAfford = DB.StoreDB.CanAfford(craftCosts, false);
+        this.m_GoButton.interactable = (canAfford && this.m_SelectedDungeonIsCurrent);
         // The out-of-tickets button is enabled exactly when the floor cost cannot be paid,
         // independent of whether this dungeon is the current one.
-        this.m_OutOfTicketsButton.m_Interactable = !flag;
+        this.m_OutOfTicketsButton.m_Interactable = !canAfford;
         // Unlock rewards are shown only for the current floor and floors above it. Floors already
         // cleared hide the reward strip.
         if (floor.floorIndex >= this.m_CurrentFloorIndex)
         {
             this.m_FloorRewardsParent.parent.gameObject.SetActive(true);
-            List<DB.CraftingDB.QuantityChanceItem> list =
+            List<DB.CraftingDB.QuantityChanceItem> rewardItems =
                 DB.CraftingDB.FlattenMultipurposeQC(this.m_SelectedFloor.unlockRewardItemMpNameID);
             // Reward items are pooled like the floor rows. Existing items are reused and new ones
             // are created only when the list is longer. Leftover items are hidden below.
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < rewardItems.Count; i++)
             {
                 if (i < this.m_FloorRewards.Count)
                 {
                     this.m_FloorRewards[i]
-                        .SetupWithQCItem(list[i].item, list[i].minQuantity, list[i].maxQuantity);
+                        .SetupWithQCItem(rewardItems[i].item, rewardItems[i].minQuantity, rewardItems[i].maxQuantity);
                     this.m_FloorRewards[i].gameObject.SetActive(true);
                 }
                 else
                 {
-                    GameObject gameObject = Object.Instantiate(this.m_PvpRewardListItemPrefab);
-                    listItem_PvpMainHorizontalReward component =
-                        gameObject.GetComponent<listItem_PvpMainHorizontalReward>();
-                    component.m_Background.SetActive(false);
-                    component.SetupWithQCItem(list[i].item, list[i].minQuantity, list[i].maxQuantity);
-                    component.transform.SetParent(this.m_FloorRewardsParent, false);
-                    this.m_FloorRewards.Add(component);
+                    GameObject rewardObject = Object.Instantiate(this.m_PvpRewardListItemPrefab);
+                    listItem_PvpMainHorizontalReward rewardItem =
+                        rewardObject.GetComponent<listItem_PvpMainHorizontalReward>();
+                    rewardItem.m_Background.SetActive(false);
+                    rewardItem.SetupWithQCItem(rewardItems[i].item, rewardItems[i].minQuantity, rewardItems[i].maxQuantity);
+                    rewardItem.transform.SetParent(this.m_FloorRewardsParent, false);
+                    this.m_FloorRewards.Add(rewardItem);
                 }
             }
 
-            for (int j = list.Count; j < this.m_FloorRewards.Count; j++)
+            for (int j = rewardItems.Count; j < this.m_FloorRewards.Count; j++)
             {
                 this.m_FloorRewards[j].gameObject.SetActive(false);
             }
@@ -421,14 +421,14 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
     private void OnHeroPickerBattle()
     {
         LoadingManager.Instance.ShowBigLoad(null, -1f, null, GameState.None, GameMode.None);
-        List<Character> list = new List<Character>();
-        foreach (int num in this.m_HeroPicker.GetSelectedUnits())
+        List<Character> heroes = new List<Character>();
+        foreach (int unitID in this.m_HeroPicker.GetSelectedUnits())
         {
             // -1 marks an empty hero slot and is skipped, so the battle can start with fewer
             // heroes than there are slots.
-            if (num != -1)
+            if (unitID != -1)
             {
-                list.Add(BlitzHelper.currentUser.units[num]);
+                heroes.Add(BlitzHelper.currentUser.units[unitID]);
             }
         }
 
@@ -436,7 +436,7 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         // scene is started.
         DailyDungeonManager.Instance.StartBattle(this.m_SelectedDungeon.id, this.m_SelectedFloor.floorIndex,
             this.m_SelectedBattle.battleIndex);
-        BattleStart.StartDailyDungeonBattle(list, this.m_SelectedBattle.battleID);
+        BattleStart.StartDailyDungeonBattle(heroes, this.m_SelectedBattle.battleID);
     }
 
     public void ButtonCollectRewards()
@@ -497,30 +497,30 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
             DailyDungeonProgress nextProgress = DailyDungeonManager.Instance.GetNextProgress();
             // With no upcoming dungeon, the countdown shows zero. Seconds are cast to int for
             // display, so very large spans would overflow.
-            long num = (nextProgress == null) ? 0L : (nextProgress.startTime - DBTimeHelper.GetCurrentDBTimestamp());
+            long secondsToStart = (nextProgress == null) ? 0L : (nextProgress.startTime - DBTimeHelper.GetCurrentDBTimestamp());
             this.m_TimerLabel.text = I2.Loc.ScriptLocalization.TXT_UI_DailyDungeon_DungeonStartsIn;
             this.m_TimerText.text =
-                TimeStringConverter.SecToString((int) num,
+                TimeStringConverter.SecToString((int) secondsToStart,
                     TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros);
         }
         else
         {
             DailyDungeonProgress progress =
                 DailyDungeonManager.Instance.GetProgress(this.m_CurrentDungeon.id);
-            long num2 =
+            long secondsToEnd =
                 (progress == null) ? 0L : (progress.SafeEndTime - DBTimeHelper.GetCurrentDBTimestamp());
             this.m_TimerLabel.text = I2.Loc.ScriptLocalization.TXT_UI_DailyDungeon_DungeonEndsIn;
             this.m_TimerText.text =
-                TimeStringConverter.SecToString((int) num2,
+                TimeStringConverter.SecToString((int) secondsToEnd,
                     TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros);
         }
 
-        DailyDungeonProgress progress2 = DailyDungeonManager.Instance.GetProgress(this.m_SelectedDungeon.id);
+        DailyDungeonProgress selectedProgress = DailyDungeonManager.Instance.GetProgress(this.m_SelectedDungeon.id);
         // This assumes the selected dungeon always has progress. The value is negative once the
         // start time has passed.
-        long num3 = progress2.startTime - DBTimeHelper.GetCurrentDBTimestamp();
+        long secondsToSelectedStart = selectedProgress.startTime - DBTimeHelper.GetCurrentDBTimestamp();
         this.m_InactiveText.text = LocUtil.Localize("TXT_UI_DailyDungeon_InactiveTime",
-            TimeStringConverter.SecToString((int) num3,
+            TimeStringConverter.SecToString((int) secondsToSelectedStart,
                 TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros));
     }
 
@@ -543,10 +543,10 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
     private void OnInfoButtonClick()
     {
         SetInfoSeen();
-        Tweening.ScaleTween component = this.m_InfoButton.GetComponent<Tweening.ScaleTween>();
-        if (component != null)
+        Tweening.ScaleTween infoButtonTween = this.m_InfoButton.GetComponent<Tweening.ScaleTween>();
+        if (infoButtonTween != null)
         {
-            component.enabled = false;
+            infoButtonTween.enabled = false;
         }
     }
 }
