@@ -34,18 +34,18 @@ public class menu_DevTalents : GameMenu
 
 		// Rebuilt on every enable, so the list reflects the current roster each time the menu
 		// opens.
-		List<DevTalentScrollBox2DataSource> list = new List<DevTalentScrollBox2DataSource>();
+		List<DevTalentScrollBox2DataSource> dataSources = new List<DevTalentScrollBox2DataSource>();
 
 		foreach (Character character in BlitzHelper.currentUser.units.Values)
 		{
 			int rarity = (int)character.rarity;
 			if (GSTalentUnlock.GetUnlockedColumnCount(rarity, 50) > 0)
 			{
-				list.Add(new DevTalentScrollBox2DataSource(character));
+				dataSources.Add(new DevTalentScrollBox2DataSource(character));
 			}
 		}
 
 		// The prefab is hidden first because it serves only as the template for scroll items.
-		m_Scroll.AddItems(list, m_Prefab, false);
+		m_Scroll.AddItems(dataSources, m_Prefab, false);
 	}
 }
