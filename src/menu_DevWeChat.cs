@@ -154,29 +154,29 @@ public class menu_DevWeChat : GameMenu
         CMPLoginUtils.Instance.GetUserInfo(PLATFORM_TYPE);
     }
 
-    private void OnLoginSuccess(string obj)
+    private void OnLoginSuccess(string result)
     {
-        Debug.LogFormat("Login success: {0}", obj);
-        m_MessageText.text = obj;
+        Debug.LogFormat("Login success: {0}", result);
+        m_MessageText.text = result;
     }
 
-    private void OnLoginFail(string obj)
+    private void OnLoginFail(string error)
     {
-        Debug.LogFormat("Login fail: {0}", obj);
-        m_MessageText.text = obj;
+        Debug.LogFormat("Login fail: {0}", error);
+        m_MessageText.text = error;
     }
 
-    void OnGetUserInfoSuccess(string obj)
+    void OnGetUserInfoSuccess(string userInfoJson)
     {
-        Debug.LogFormat("Get user info success: {0}", obj);
-        m_MessageText.text = obj; 
+        Debug.LogFormat("Get user info success: {0}", userInfoJson);
+        m_MessageText.text = userInfoJson; 
 
         // The flag is cleared once consumed, so only the requested user-info result starts a link check.
         if (m_SocialLinking)
         {
             m_SocialLinking = false;
             // Expects JSON with platformContent.id; a different shape throws while parsing.
-            JToken json = JToken.Parse(obj);
+            JToken json = JToken.Parse(userInfoJson);
             JToken platformContent = json["platformContent"];
             string id = platformContent["id"].ToObject<string>();
             Debug.LogFormat("Received user id: {0}", id);
@@ -238,22 +238,22 @@ public class menu_DevWeChat : GameMenu
         }
     }
 
-    private void OnGetUserInfoFail(string obj)
+    private void OnGetUserInfoFail(string error)
     {
-        Debug.LogFormat("Get user info fail: {0}", obj);
+        Debug.LogFormat("Get user info fail: {0}", error);
         m_SocialLinking = false;
-        m_MessageText.text = obj;
+        m_MessageText.text = error;
     }
 
-    void OnGetMyFriendsSuccess(string obj)
+    void OnGetMyFriendsSuccess(string result)
     {
-        Debug.LogFormat("Get my friends success: {0}", obj);
-        m_MessageText.text = obj;
+        Debug.LogFormat("Get my friends success: {0}", result);
+        m_MessageText.text = result;
     }
 
-    void OnGetMyFriendsFail(string obj)
+    void OnGetMyFriendsFail(string error)
     {
-        Debug.LogFormat("Get my friends fail: {0}", obj);
-        m_MessageText.text = obj;
+        Debug.LogFormat("Get my friends fail: {0}", error);
+        m_MessageText.text = error;
     }
 }
