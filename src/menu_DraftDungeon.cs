@@ -62,28 +62,28 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		this.m_ScoreText.text = instance.GetHighScore().ToString();
 		this.m_LeagueIcon.SetSprite(PvpDB.GetLeagueAccountBadge(instance.GetPvPTier()), false);
 		this.m_WeekEndLeagueIcon.SetSprite(PvpDB.GetLeagueAccountBadge(instance.GetPvPTier()), false);
-		int num = 0;
+		int availableHeroCount = 0;
 		// A stuck run shows zero heroes available. This turns the count red and, below, swaps
 		// Fight for Reset.
 		if (!instance.IsStuck())
 		{
-			num = instance.GetAvailableHeroCount();
+			availableHeroCount = instance.GetAvailableHeroCount();
 		}
-		this.m_HeroesAvailableText.text = string.Format("<size=28>{0}</size><color=#ffffff>/{1}</color>", num, BlitzHelper.currentUser.units.Count);
-		this.m_HeroesAvailableText.color = ((num == 0) ? ColorConstants.pvpTextRed : ColorConstants.rankTeal);
-		foreach (listItem_DraftDungeonPanel listItem_DraftDungeonPanel in this.m_FloorPanels)
+		this.m_HeroesAvailableText.text = string.Format("<size=28>{0}</size><color=#ffffff>/{1}</color>", availableHeroCount, BlitzHelper.currentUser.units.Count);
+		this.m_HeroesAvailableText.color = ((availableHeroCount == 0) ? ColorConstants.pvpTextRed : ColorConstants.rankTeal);
+		foreach (listItem_DraftDungeonPanel floorPanel in this.m_FloorPanels)
 		{
-			UnityEngine.Object.Destroy(listItem_DraftDungeonPanel.gameObject);
+			UnityEngine.Object.Destroy(floorPanel.gameObject);
 		}
 		this.m_FloorPanels.Clear();
 		List<GSDraftDungeonFloor> floors = instance.GetFloors();
 		for (int i = 0; i < floors.Count; i++)
 		{
-			listItem_DraftDungeonPanel listItem_DraftDungeonPanel2 = UnityEngine.Object.Instantiate<listItem_DraftDungeonPanel>(this.m_SourcePanel);
-			listItem_DraftDungeonPanel2.transform.SetParent(this.m_SourcePanel.transform.parent, false);
-			listItem_DraftDungeonPanel2.gameObject.SetActive(true);
-			listItem_DraftDungeonPanel2.Initialize(floors[i], i);
-			this.m_FloorPanels.Add(listItem_DraftDungeonPanel2);
+			listItem_DraftDungeonPanel floorPanel = UnityEngine.Object.Instantiate<listItem_DraftDungeonPanel>(this.m_SourcePanel);
+			floorPanel.transform.SetParent(this.m_SourcePanel.transform.parent, false);
+			floorPanel.gameObject.SetActive(true);
+			floorPanel.Initialize(floors[i], i);
+			this.m_FloorPanels.Add(floorPanel);
 		}
 		// The floor panels were just created, so layouts are rebuilt now, before positions are
 		// read. Without this, GetAnchor would return positions from before the rebuild and the
@@ -97,16 +97,16 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		this.m_ScrollTarget.position = anchor.position;
 		// anchoredPosition.y of the target is negative going down the content, so negating it
 		// gives the distance from the top of the scroll content to the anchor.
-		float num2 = -this.m_ScrollTarget.anchoredPosition.y;
+		float scrollOffset = -this.m_ScrollTarget.anchoredPosition.y;
 		float height = this.m_ScrollRect.parent.GetComponent<RectTransform>().rect.height;
 		// Subtracting half the viewport height centres the anchor in the view. With the anchor
 		// 1500 below the top and a viewport of 800, the offset is 1500 - 400 = 1100.
-		num2 -= 0.5f * height;
+		scrollOffset -= 0.5f * height;
 		// The offset is clamped so the view never scrolls above the top or past the bottom. With
 		// 3000 of content and an 800 viewport, the largest allowed value is 2200. If the content
 		// is shorter than the viewport, the upper bound falls below zero.
-		num2 = Mathf.Clamp(num2, 0f, this.m_ScrollRect.rect.height - height);
-		this.m_ScrollRect.anchoredPosition = num2 * Vector2.up;
+		scrollOffset = Mathf.Clamp(scrollOffset, 0f, this.m_ScrollRect.rect.height - height);
+		this.m_ScrollRect.anchoredPosition = scrollOffset * Vector2.up;
 		if (instance.IsRewardAvailable())
 		{
 			this.m_RewardsChest.SetSprite(PvpDB.GetSmallLeagueChest(instance.GetPvPTier()), false);
@@ -181,7 +181,7 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 			return;
 		}
 		Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.START_BATTLE);
-		List<Character> list = new List<Character>(subMenu_HeroPicker.MAX_UNITS);
+		List<Character> heroes = new List<Character>(subMenu_HeroPicker.MAX_UNITS);
 		// Before the initial draft is done, the list stays empty and the battle starts without
 		// preselected units.
 		if (Singleton<DraftDungeonManager>.Instance.IsInitialDraftDone())
@@ -192,7 +192,7 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 				{
 					// At most 4 surviving, non-discarded units are taken. Any extras are logged
 					// and skipped.
-					if (list.Count >= 4)
+					if (heroes.Count >= 4)
 					{
 						Debug.LogWarning(string.Concat(new object[]
 						{
@@ -204,10 +204,10 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 					}
 					else
 					{
-						Character item;
-						if (BlitzHelper.currentUser.units.TryGetValue(dungeonUnit.unitID, out item))
+						Character unit;
+						if (BlitzHelper.currentUser.units.TryGetValue(dungeonUnit.unitID, out unit))
 						{
-							list.Add(item);
+							heroes.Add(unit);
 						}
 						else
 						{
@@ -218,7 +218,7 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 			}
 		}
 		Singleton<DraftDungeonManager>.Instance.StartBattle();
-		BattleStart.StartDraftDungeonBattle(list, Singleton<DraftDungeonManager>.Instance.GetEnemyGroups(), Singleton<DraftDungeonManager>.Instance.GetCurrentFloor().mapID);
+		BattleStart.StartDraftDungeonBattle(heroes, Singleton<DraftDungeonManager>.Instance.GetEnemyGroups(), Singleton<DraftDungeonManager>.Instance.GetCurrentFloor().mapID);
 	}
 
 	public void ButtonLeaderBoard()
@@ -276,15 +276,15 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		// be -1 or refer to a floor with no panel yet.
 		if (this.m_RewardsOverlay.activeInHierarchy && Singleton<DraftDungeonManager>.Instance.GetFloorRewardsIndex() >= 0 && Singleton<DraftDungeonManager>.Instance.GetFloorRewardsIndex() < this.m_FloorPanels.Count)
 		{
-			listItem_DraftDungeonPanel listItem_DraftDungeonPanel = this.m_FloorPanels[Singleton<DraftDungeonManager>.Instance.GetFloorRewardsIndex()];
-			this.m_RewardsIcon.position = listItem_DraftDungeonPanel.m_RewardIcon.transform.position;
+			listItem_DraftDungeonPanel floorPanel = this.m_FloorPanels[Singleton<DraftDungeonManager>.Instance.GetFloorRewardsIndex()];
+			this.m_RewardsIcon.position = floorPanel.m_RewardIcon.transform.position;
 		}
 		// The timer texts are refreshed about once a second instead of every frame. Setting
 		// m_Timer to -1 forces a refresh on the next Update.
 		this.m_Timer -= Time.deltaTime;
 		if (this.m_Timer < 0f)
 		{
-			this.m_TimerText.text = TimeStringConverter.SecToString(Mathf.FloorToInt((float)Singleton<DraftDungeonManager>.Instance.GetTimer()), TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros);
+			this.m_TimerText.text = TimeStringConverter.SecToString(Mathf.FloorToInt(Singleton<DraftDungeonManager>.Instance.GetTimer()), TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros);
 			if (this.m_WeekEndPending.activeInHierarchy)
 			{
 				this.m_WeekEndPendingText.text = string.Format(ScriptLocalization.TXT_UI_DraftDungeon_NewWeekIn, TimeStringConverter.SecToString(Mathf.FloorToInt((float)Singleton<DraftDungeonManager>.Instance.GetLockedTimer()), TimeStringConverter.timeFormat.dayHourMinSec_Letters_ShowZeros));
@@ -295,11 +295,11 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		{
 			// Each frame moves 2 * deltaTime of the remaining delta, which gives an exponential
 			// ease. At 60 fps about 3.3% of the remaining distance is covered per frame.
-			float num = 2f * Time.deltaTime * this.m_ScrollDelta;
-			this.m_ScrollRect.anchoredPosition += num * Vector2.up;
+			float scrollStep = 2f * Time.deltaTime * this.m_ScrollDelta;
+			this.m_ScrollRect.anchoredPosition += scrollStep * Vector2.up;
 			// The remaining delta is clamped at zero on the side of its sign, so a long frame
 			// cannot overshoot and flip the direction of the scroll.
-			this.m_ScrollDelta = ((this.m_ScrollDelta <= 0f) ? Mathf.Min(this.m_ScrollDelta - num, 0f) : Mathf.Max(this.m_ScrollDelta - num, 0f));
+			this.m_ScrollDelta = ((this.m_ScrollDelta <= 0f) ? Mathf.Min(this.m_ScrollDelta - scrollStep, 0f) : Mathf.Max(this.m_ScrollDelta - scrollStep, 0f));
 		}
 	}
 
@@ -361,9 +361,9 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		RectTransform result = null;
 		if (floorIndex < this.m_FloorPanels.Count)
 		{
-			listItem_DraftDungeonPanel listItem_DraftDungeonPanel = this.m_FloorPanels[floorIndex];
-			int num = Mathf.Min(battleIndex, listItem_DraftDungeonPanel.m_PlayerPanelAnchors.Length - 1);
-			result = listItem_DraftDungeonPanel.m_PlayerPanelAnchors[num];
+			listItem_DraftDungeonPanel floorPanel = this.m_FloorPanels[floorIndex];
+			int anchorIndex = Mathf.Min(battleIndex, floorPanel.m_PlayerPanelAnchors.Length - 1);
+			result = floorPanel.m_PlayerPanelAnchors[anchorIndex];
 		}
 		else
 		{
@@ -384,49 +384,49 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		}
 		this.m_PlayerPanels.Clear();
 		List<DraftDungeonManager.RankList> ranks = instance.GetRanks();
-		bool flag = false;
+		bool currentPlayerShown = false;
 		for (int i = 0; i < ranks.Count; i++)
 		{
 			DraftDungeonManager.RankList rankList = ranks[i];
 			// Entries with a score of zero or less get no panel.
 			if (rankList.m_Score > 0)
 			{
-				DraftDungeonPlayerPanel draftDungeonPlayerPanel2 = UnityEngine.Object.Instantiate<DraftDungeonPlayerPanel>(this.m_SourcePlayerPanel);
-				draftDungeonPlayerPanel2.gameObject.SetActive(true);
-				draftDungeonPlayerPanel2.transform.SetParent(this.m_SourcePlayerPanel.transform.parent, false);
+				DraftDungeonPlayerPanel playerPanel = UnityEngine.Object.Instantiate<DraftDungeonPlayerPanel>(this.m_SourcePlayerPanel);
+				playerPanel.gameObject.SetActive(true);
+				playerPanel.transform.SetParent(this.m_SourcePlayerPanel.transform.parent, false);
 				// The current player and the high score are matched by score value alone, so every
 				// rank entry with an equal score is flagged.
 				bool isCurrentPlayer = instance.GetCurrentScore() == rankList.m_Score;
 				bool isHighScore = instance.GetHighScore() == rankList.m_Score;
 				if (isCurrentPlayer)
 				{
-					flag = true;
+					currentPlayerShown = true;
 				}
-				draftDungeonPlayerPanel2.Initialize(rankList.m_Rank, isCurrentPlayer, isHighScore, rankList.m_Players, this.GetAnchor(rankList.m_FloorIndex, rankList.m_BattleIndex), this.m_LeaderBoard);
-				this.m_PlayerPanels.Add(draftDungeonPlayerPanel2);
+				playerPanel.Initialize(rankList.m_Rank, isCurrentPlayer, isHighScore, rankList.m_Players, this.GetAnchor(rankList.m_FloorIndex, rankList.m_BattleIndex), this.m_LeaderBoard);
+				this.m_PlayerPanels.Add(playerPanel);
 			}
 		}
 		// If no rank entry matched the current score, a standalone panel is shown for the player.
 		// At score 0 it sits at the floor's start anchor.
-		if (!flag && instance.GetFloorIndex() < this.m_FloorPanels.Count)
+		if (!currentPlayerShown && instance.GetFloorIndex() < this.m_FloorPanels.Count)
 		{
-			listItem_DraftDungeonPanel listItem_DraftDungeonPanel = this.m_FloorPanels[instance.GetFloorIndex()];
-			if (instance.GetBattleIndex() < listItem_DraftDungeonPanel.m_PlayerPanelAnchors.Length)
+			listItem_DraftDungeonPanel floorPanel = this.m_FloorPanels[instance.GetFloorIndex()];
+			if (instance.GetBattleIndex() < floorPanel.m_PlayerPanelAnchors.Length)
 			{
-				DraftDungeonPlayerPanel draftDungeonPlayerPanel3 = UnityEngine.Object.Instantiate<DraftDungeonPlayerPanel>(this.m_SourcePlayerPanel);
-				draftDungeonPlayerPanel3.gameObject.SetActive(true);
-				draftDungeonPlayerPanel3.transform.SetParent(this.m_SourcePlayerPanel.transform.parent, false);
-				draftDungeonPlayerPanel3.Initialize((instance.GetCurrentScore() == 0) ? listItem_DraftDungeonPanel.m_PlayerStartAnchor : listItem_DraftDungeonPanel.m_PlayerPanelAnchors[instance.GetBattleIndex()], this.m_LeaderBoard);
-				this.m_PlayerPanels.Add(draftDungeonPlayerPanel3);
+				DraftDungeonPlayerPanel playerPanel = UnityEngine.Object.Instantiate<DraftDungeonPlayerPanel>(this.m_SourcePlayerPanel);
+				playerPanel.gameObject.SetActive(true);
+				playerPanel.transform.SetParent(this.m_SourcePlayerPanel.transform.parent, false);
+				playerPanel.Initialize((instance.GetCurrentScore() == 0) ? floorPanel.m_PlayerStartAnchor : floorPanel.m_PlayerPanelAnchors[instance.GetBattleIndex()], this.m_LeaderBoard);
+				this.m_PlayerPanels.Add(playerPanel);
 			}
 		}
 	}
 
 	private void UpdateRankAndRewards()
 	{
-		foreach (listItem_DailyQuestReward listItem_DailyQuestReward in this.m_RewardPanels)
+		foreach (listItem_DailyQuestReward rewardPanel in this.m_RewardPanels)
 		{
-			UnityEngine.Object.Destroy(listItem_DailyQuestReward.gameObject);
+			UnityEngine.Object.Destroy(rewardPanel.gameObject);
 		}
 		this.m_RewardPanels.Clear();
 		// With no high score there is no rank, so no reward panels are built.
@@ -443,10 +443,10 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		{
 			menu_DraftDungeon.AddCurrencyPanel(this.m_SourceRewardPanel, this.m_RewardPanels, currentWeeklyRewards.coins, 2);
 			menu_DraftDungeon.AddCurrencyPanel(this.m_SourceRewardPanel, this.m_RewardPanels, currentWeeklyRewards.crowns, 1);
-			List<GSItem> list = CraftingDB.FlattenItem(currentWeeklyRewards.itemID, null);
-			Dictionary<int, int> itemCounts = ItemDB.ItemCounts(list);
+			List<GSItem> rewardItems = CraftingDB.FlattenItem(currentWeeklyRewards.itemID, null);
+			Dictionary<int, int> itemCounts = ItemDB.ItemCounts(rewardItems);
 			HashSet<int> shownItemIDs = new HashSet<int>();
-			foreach (GSItem gsitem in list)
+			foreach (GSItem gsitem in rewardItems)
 			{
 				// itemCounts is keyed by item ID, so each ID gets a single panel that shows the
 				// total count for that ID.
@@ -460,15 +460,15 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 
 	public static listItem_DailyQuestReward AddCurrencyPanel(listItem_DailyQuestReward sourcePanel, List<listItem_DailyQuestReward> panelList, int amount, int currencyType)
 	{
-		listItem_DailyQuestReward listItem_DailyQuestReward = UnityEngine.Object.Instantiate<listItem_DailyQuestReward>(sourcePanel);
-		listItem_DailyQuestReward.transform.SetParent(sourcePanel.transform.parent, false);
-		listItem_DailyQuestReward.gameObject.SetActive(true);
+		listItem_DailyQuestReward rewardPanel = UnityEngine.Object.Instantiate<listItem_DailyQuestReward>(sourcePanel);
+		rewardPanel.transform.SetParent(sourcePanel.transform.parent, false);
+		rewardPanel.gameObject.SetActive(true);
 		string currencyIconPath = global::UI.Util.GetCurrencyIconPath(currencyType);
 		string countText = string.Format("x{0}", amount);
 		string sortName = "currency" + currencyType;
-		listItem_DailyQuestReward.Setup(currencyIconPath, countText, sortName);
-		panelList.Add(listItem_DailyQuestReward);
-		return listItem_DailyQuestReward;
+		rewardPanel.Setup(currencyIconPath, countText, sortName);
+		panelList.Add(rewardPanel);
+		return rewardPanel;
 	}
 
 	public static listItem_DailyQuestReward AddItemPanel(listItem_DailyQuestReward sourcePanel, List<listItem_DailyQuestReward> panelList, GSItem rewardItem, int count)
@@ -478,17 +478,17 @@ public partial class menu_DraftDungeon : GameMenu, IGameMenu
 		{
 			return null;
 		}
-		listItem_DailyQuestReward listItem_DailyQuestReward = UnityEngine.Object.Instantiate<listItem_DailyQuestReward>(sourcePanel);
-		listItem_DailyQuestReward.transform.SetParent(sourcePanel.transform.parent, false);
-		listItem_DailyQuestReward.gameObject.SetActive(true);
+		listItem_DailyQuestReward rewardPanel = UnityEngine.Object.Instantiate<listItem_DailyQuestReward>(sourcePanel);
+		rewardPanel.transform.SetParent(sourcePanel.transform.parent, false);
+		rewardPanel.gameObject.SetActive(true);
 		string pathName = ItemDB.LoadSpriteImageName(rewardItem.ID, false);
 		string countText = string.Format("x{0}", count);
 		string displayName = rewardItem.localizedDisplayName;
 		string description = rewardItem.localizedDisplayDescription;
 		string img = rewardItem.img;
-		listItem_DailyQuestReward.Setup(pathName, countText, displayName, description, img);
-		panelList.Add(listItem_DailyQuestReward);
-		return listItem_DailyQuestReward;
+		rewardPanel.Setup(pathName, countText, displayName, description, img);
+		panelList.Add(rewardPanel);
+		return rewardPanel;
 	}
 
 	private void FloorRewardsDone()
