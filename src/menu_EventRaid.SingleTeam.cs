@@ -56,33 +56,33 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 		{
 			// The countdown text is rebuilt only when the whole-second value changes, not on every
 			// frame.
-			int num = Mathf.FloorToInt((float)this.m_Event.schedule.timeTillStart.TotalSeconds);
-			if (num != this.m_TimerSecondRemaining)
+			int secondsTillStart = Mathf.FloorToInt((float)this.m_Event.schedule.timeTillStart.TotalSeconds);
+			if (secondsTillStart != this.m_TimerSecondRemaining)
 			{
-				this.m_TimerSecondRemaining = num;
+				this.m_TimerSecondRemaining = secondsTillStart;
 				this.m_SelectedHeroesTimerText.text = TimeStringConverter.SecToString(this.m_TimerSecondRemaining, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 			}
 		}
 		if (this.m_Event.schedule.state == ScheduleState.MainPhase)
 		{
-			float? x = null;
+			float? secondsUntilReset = null;
 			if (this.m_EventProgress != null)
 			{
-				x = new float?((float)DBTimeHelper.SecondsUntilTimestamp(this.m_Event.DailyActionResetTimestamp));
+				secondsUntilReset = new float?((float)DBTimeHelper.SecondsUntilTimestamp(this.m_Event.DailyActionResetTimestamp));
 			}
 			// A refresh runs only after the daily reset time has passed and no refresh is already
 			// running. At least one second must also have passed since the last attempt.
-			// RefreshDailyActions sets m_EventProgress to null, so x stays null until the server
+			// RefreshDailyActions sets m_EventProgress to null, so secondsUntilReset stays null until the server
 			// reply arrives, and that stops repeat requests.
-			if (x != null && x.GetValueOrDefault() <= 0f && !this.m_RefreshingDailyActions && Time.realtimeSinceStartup >= this.m_LastDailyActionsRefreshTime + 1f)
+			if (secondsUntilReset != null && secondsUntilReset.GetValueOrDefault() <= 0f && !this.m_RefreshingDailyActions && Time.realtimeSinceStartup >= this.m_LastDailyActionsRefreshTime + 1f)
 			{
 				this.RefreshDailyActions();
 			}
-			if (x != null && this.m_TicketRefreshTime != null)
+			if (secondsUntilReset != null && this.m_TicketRefreshTime != null)
 			{
-				// x is already known to be non-null here, so this is its value.
-				float valueOrDefault = (!x.HasValue) ? 0f : x.GetValueOrDefault();
-				string text = TimeStringConverter.SecToString((int)valueOrDefault, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
+				// secondsUntilReset is already known to be non-null here, so this is its value.
+				float secondsLeft = (!secondsUntilReset.HasValue) ? 0f : secondsUntilReset.GetValueOrDefault();
+				string text = TimeStringConverter.SecToString((int)secondsLeft, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
 				this.m_TicketRefreshTime.text = string.Format(ScriptLocalization.TXT_UI_EventRaid_RefreshesIn_X, text);
 			}
 		}
@@ -330,16 +330,16 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 						{
 							this.m_ProgressionEvent = linkedEvents[i];
 							GSItem item = ItemDB.GetItem(linkedEvents[i].dailyActionItemID);
-							int num = 0;
-							BlitzHelper.currentUser.items.TryGetValue(linkedEvents[i].dailyActionItemID, out num);
+							int ticketCount = 0;
+							BlitzHelper.currentUser.items.TryGetValue(linkedEvents[i].dailyActionItemID, out ticketCount);
 							// The ticket count shows red when none are left and cyan otherwise.
 							// For example, 3 tickets with a daily maximum of 5 shows as a cyan "3"
 							// followed by "/5".
-							string text = "<color=" + (num <= 0 ? "#EA3B58FF" : "#65FFFB") + "> " + num.ToString() + "</color>";
+							string text = "<color=" + (ticketCount <= 0 ? "#EA3B58FF" : "#65FFFB") + "> " + ticketCount.ToString() + "</color>";
 							this.m_Tickets.text = string.Format(text + "/" + linkedEvents[i].maxDailyActions, new object[0]);
 							// The refresh countdown is shown only while the count is below the
 							// daily maximum. This method never hides it.
-							if (this.m_TicketRefreshTime != null && num < linkedEvents[i].maxDailyActions)
+							if (this.m_TicketRefreshTime != null && ticketCount < linkedEvents[i].maxDailyActions)
 							{
 								this.m_TicketRefreshTime.gameObject.SetActive(true);
 							}
@@ -350,10 +350,10 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 		}
 		// The ticket icon comes from the raid event's own daily action item, not from the linked
 		// event above.
-		GSItem item2 = ItemDB.GetItem(this.m_Event.DailyActionItemID);
-		if (item2 != null && this.m_TicketIcon != null)
+		GSItem ticketItem = ItemDB.GetItem(this.m_Event.DailyActionItemID);
+		if (ticketItem != null && this.m_TicketIcon != null)
 		{
-			this.m_TicketIcon.SetSprite(item2.img, false);
+			this.m_TicketIcon.SetSprite(ticketItem.img, false);
 		}
 	}
 
@@ -442,12 +442,12 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 								// Linked events without a daily action item are skipped.
 								if (linkedEvents[i].dailyActionItemID > 0)
 								{
-									int num = 0;
-									BlitzHelper.currentUser.items.TryGetValue(linkedEvents[i].dailyActionItemID, out num);
+									int ticketCount = 0;
+									BlitzHelper.currentUser.items.TryGetValue(linkedEvents[i].dailyActionItemID, out ticketCount);
 									// With at least one ticket, the top bar is hidden and fresh
 									// event data is fetched. The fight menu opens from that
 									// callback.
-									if (num > 0)
+									if (ticketCount > 0)
 									{
 										Singleton<LoadingManager>.Instance.ShowSmallLoad(0.6f, null, -1f);
 										VillageManager.Instance.SetTopVisible(false, true, true, true, true, true, true, false, false, false, ReadoutEvent.ReadoutCategory.defaulted, false, false, false);
@@ -617,18 +617,18 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 
 	private void CreateSelectedUserHero(int unitID)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_SelectedHeroPrefab, this.m_SelectedHeroesParent, false);
-		listItem_SelectedRaidEventHero component = gameObject.GetComponent<listItem_SelectedRaidEventHero>();
+		GameObject heroObject = UnityEngine.Object.Instantiate<GameObject>(this.m_SelectedHeroPrefab, this.m_SelectedHeroesParent, false);
+		listItem_SelectedRaidEventHero heroItem = heroObject.GetComponent<listItem_SelectedRaidEventHero>();
 		// A unit ID of zero or below means the slot is empty. Any positive ID must exist in the
 		// user's units, or the lookup throws.
 		if (unitID > 0)
 		{
 			Character character = BlitzHelper.currentUser.units[unitID];
-			component.Setup(character, true, new Action<Character>(this.OnUserCharacterClicked), null);
+			heroItem.Setup(character, true, new Action<Character>(this.OnUserCharacterClicked), null);
 		}
 		else
 		{
-			component.Setup(null, false, new Action<Character>(this.OnUserCharacterClicked), null);
+			heroItem.Setup(null, false, new Action<Character>(this.OnUserCharacterClicked), null);
 		}
 	}
 
@@ -687,10 +687,9 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 			GSTooltip gstooltip = GSStaticData<GSTooltip>.ByID(this.m_Event.CantCollectSharedRewardsTooltipID);
 			long timeToCollectGoals = linkedEvent.GetTimeToCollectGoals();
 			string text = TimeStringConverter.SecToString((int)timeToCollectGoals, TimeStringConverter.timeFormat.dayHourMinSec_Letters);
-			GSTooltip gstooltip2 = new GSTooltip();
-			gstooltip2.localizedHeaderText = gstooltip.localizedHeaderText;
-			gstooltip2.localizedInfoText = string.Format(gstooltip.localizedInfoText, text);
-			GSTooltip tooltipData = gstooltip2;
+			GSTooltip tooltipData = new GSTooltip();
+			tooltipData.localizedHeaderText = gstooltip.localizedHeaderText;
+			tooltipData.localizedInfoText = string.Format(gstooltip.localizedInfoText, text);
 			Tooltip.Get().OpenTooltip(tooltipData);
 		}
 		else
@@ -698,7 +697,7 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 			GSProgressionEvent gsprogressionEvent = GSStaticData<GSProgressionEvent>.ByID(goalDataByID.progressionEventID);
 			if (gsprogressionEvent != null)
 			{
-				string text2 = string.Empty;
+				string resourceName = string.Empty;
 				switch (gsprogressionEvent.progressionType)
 				{
 				case GSProgressionEvent.ProgressionType.item:
@@ -706,18 +705,18 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 					GSItem item = ItemDB.GetItem(gsprogressionEvent.progressionId);
 					if (item != null)
 					{
-						text2 = item.localizedDisplayName;
+						resourceName = item.localizedDisplayName;
 					}
 					break;
 				}
 				case GSProgressionEvent.ProgressionType.xp:
-					text2 = "XP";
+					resourceName = "XP";
 					break;
 				case GSProgressionEvent.ProgressionType.summon:
 				case GSProgressionEvent.ProgressionType.bounty:
 				case GSProgressionEvent.ProgressionType.pvp_kills:
 				case GSProgressionEvent.ProgressionType.titan_raid:
-					text2 = LocUtil.Localize(gsprogressionEvent.resourceName);
+					resourceName = LocUtil.Localize(gsprogressionEvent.resourceName);
 					break;
 				default:
 					Debug.LogWarningFormat("Unsupported progression type during tooltip setup: {0}", new object[]
@@ -726,23 +725,23 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 					});
 					break;
 				}
-				GSTooltip gstooltip3 = GSStaticData<GSTooltip>.ByID(goalDataByID.rewardTooltipID);
+				GSTooltip rewardTooltip = GSStaticData<GSTooltip>.ByID(goalDataByID.rewardTooltipID);
 				// Without a reward tooltip, the header falls back to the count and the resource
 				// name, for example "50 XP".
-				string displayText = (gstooltip3 != null) ? LocUtil.Localize(gstooltip3.headerText, new object[]
+				string displayText = (rewardTooltip != null) ? LocUtil.Localize(rewardTooltip.headerText, new object[]
 				{
 					goalDataByID.requiredCount,
-					text2
-				}) : Str.Build(goalDataByID.requiredCount.ToString(), " ", text2);
+					resourceName
+				}) : Str.Build(goalDataByID.requiredCount.ToString(), " ", resourceName);
 				GSItem gsitem = GSStaticData<GSItem>.ByID(goalDataByID.rewardItemID.ToString());
 				if (gsitem != null)
 				{
 					// The reward item is flattened into its contents, like items are merged, and
 					// the list is sorted by category before display.
-					List<CraftingDB.QuantityChanceItem> list = CraftingDB.FlattenItemQC(goalDataByID.rewardItemID);
-					List<CraftingDB.QuantityChanceItem> list2 = new List<CraftingDB.QuantityChanceItem>(CraftingDB.GroupLikeItems(list, true).Values);
-					list2 = CraftingDB.SortItemsByCategory(list2);
-					RewardTooltip.Get().OpenTooltip(list2, displayText, new Vector2?(target.GetScreenPosition()));
+					List<CraftingDB.QuantityChanceItem> rewardItems = CraftingDB.FlattenItemQC(goalDataByID.rewardItemID);
+					List<CraftingDB.QuantityChanceItem> groupedItems = new List<CraftingDB.QuantityChanceItem>(CraftingDB.GroupLikeItems(rewardItems, true).Values);
+					groupedItems = CraftingDB.SortItemsByCategory(groupedItems);
+					RewardTooltip.Get().OpenTooltip(groupedItems, displayText, new Vector2?(target.GetScreenPosition()));
 				}
 			}
 		}
