@@ -65,8 +65,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
 			// A confirmed keyboard sends once and is dropped. A cancelled but finished keyboard is
 			// never nulled here, so it is checked again every frame.
 			if(chatKeyboard.done && !chatKeyboard.wasCanceled) { 
-				var s = FilterBullshit(chatKeyboard.text);
-				SendChatMessage(s);
+				SendChatMessage(FilterBullshit(chatKeyboard.text));
 				chatKeyboard = null;
             }
             else if (chatKeyboard.active)
@@ -886,10 +885,10 @@ public partial class menu_Guild : GameMenu, IGameMenu
 	/// </summary>
 	private void PopulateChat()
 	{
-        List<GuildManager.ChatEntry> list = Singleton<GuildManager>.Instance.ChatStackSince(m_LastID);
-        if (list != null)
+        List<GuildManager.ChatEntry> newEntries = Singleton<GuildManager>.Instance.ChatStackSince(m_LastID);
+        if (newEntries != null)
         {
-            foreach (var entry in list)
+            foreach (var entry in newEntries)
             {
                 CreateChatObject(entry);
                 m_LastID = entry.m_id;
@@ -1096,18 +1095,18 @@ public partial class menu_Guild : GameMenu, IGameMenu
 	/// These chat types count as chat. Every other type counts as activity for the log filter.
 	/// </summary>
 	public List<ChatType> m_ChatFilterTypes = new List<ChatType> { ChatType.devMessage, ChatType.messageOther, ChatType.messageOwn };
-	private void SetObjectActiveForFilter(GuildChatObject obj)
+	private void SetObjectActiveForFilter(GuildChatObject chatObject)
 	{
 		bool visible = true;
 
 		switch(filterState)
 		{
 			case LogFilterState.OnlyActivities:
-				visible = !m_ChatFilterTypes.Contains(obj.Type);
+				visible = !m_ChatFilterTypes.Contains(chatObject.Type);
 				break;
 			
 			case LogFilterState.OnlyChat:
-				visible = m_ChatFilterTypes.Contains(obj.Type);
+				visible = m_ChatFilterTypes.Contains(chatObject.Type);
 				break;
 			
 			case LogFilterState.Both:
@@ -1115,7 +1114,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
 
 		}
 		
-		obj.gameObject.SetActive(visible);
+		chatObject.gameObject.SetActive(visible);
 	}
 
     /// <summary>
@@ -1318,7 +1317,7 @@ public partial class menu_Guild : GameMenu, IGameMenu
         int ceiling = GetDonationXPCeiling(currentPoints);
         int floor = GetDonationXPFloor(currentPoints);
 
-        float percent = (float)(currentPoints-floor) / (float)(ceiling-floor);
+        float percent = (float)(currentPoints-floor) / (ceiling-floor);
 
         progressBar.fillAmount = percent;
         progressText.text = (currentPoints-floor).ToString() + "/" + (ceiling-floor).ToString();
