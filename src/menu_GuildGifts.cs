@@ -65,13 +65,13 @@ public class menu_GuildGifts : GameMenu, IGameMenu
             }
             else
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_GiftPrefab);
-                gameObject.transform.SetParent(this.m_Container.transform);
-                gameObject.transform.localPosition = Vector3.zero;
-                gameObject.transform.localScale = Vector3.one;
-                listItem_GuildGifts component = gameObject.GetComponent<listItem_GuildGifts>();
-                component.Init(current, this, gSGuildGifts);
-                this.m_Entrys.Add(component);
+                GameObject giftObject = UnityEngine.Object.Instantiate<GameObject>(this.m_GiftPrefab);
+                giftObject.transform.SetParent(this.m_Container.transform);
+                giftObject.transform.localPosition = Vector3.zero;
+                giftObject.transform.localScale = Vector3.one;
+                listItem_GuildGifts giftItem = giftObject.GetComponent<listItem_GuildGifts>();
+                giftItem.Init(current, this, gSGuildGifts);
+                this.m_Entrys.Add(giftItem);
                 this.activeObjects++;
             }
         }
@@ -81,12 +81,12 @@ public class menu_GuildGifts : GameMenu, IGameMenu
 
     public override void CloseMenu()
     {
-        int num = BlitzHelper.currentUser.AvailableGuildGiftsCount();
-        if (num > 0)
+        int giftCount = BlitzHelper.currentUser.AvailableGuildGiftsCount();
+        if (giftCount > 0)
         {
             // Brings back the alert that Init cleared, so unredeemed gifts still raise it once the
             // menu closes.
-            AlertManager.Notify(19, num, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.GuildGifts);
+            AlertManager.Notify(19, giftCount, AlertManager.AlertType.ActionAvailable, AlertManager.AlertCategory.GuildGifts);
         }
         base.CloseMenu();
     }
