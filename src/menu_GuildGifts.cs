@@ -37,15 +37,15 @@ public class menu_GuildGifts : GameMenu, IGameMenu
         }
         foreach (ServerObjects.GuildGift current in BlitzHelper.currentUser.GuildGifts)
         {
-            GSGuildGifts gSGuildGifts = GSGuildGifts.ByNameId(current.giftId);
+            GSGuildGifts giftData = GSGuildGifts.ByNameId(current.giftId);
             // Gifts whose id has no definition get no entry and do not count as active.
-            if (gSGuildGifts == null)
+            if (giftData == null)
             {
                 continue;
             }
             // Gifts hiding their giver stack by gift id. The first one gets an entry, and later
             // ones only raise that entry's counter.
-            if (!gSGuildGifts.show_giver)
+            if (!giftData.show_giver)
             {
                 if (this.stackedEntries.ContainsKey(current.giftId))
                 {
@@ -58,7 +58,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
             }
             if (this.m_Entrys.Count > count && count >= 0)
             {
-                this.m_Entrys[count].Init(current, this, gSGuildGifts);
+                this.m_Entrys[count].Init(current, this, giftData);
                 this.m_Entrys[count].gameObject.SetActive(true);
                 count++;
                 this.activeObjects++;
@@ -70,7 +70,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
                 giftObject.transform.localPosition = Vector3.zero;
                 giftObject.transform.localScale = Vector3.one;
                 listItem_GuildGifts giftItem = giftObject.GetComponent<listItem_GuildGifts>();
-                giftItem.Init(current, this, gSGuildGifts);
+                giftItem.Init(current, this, giftData);
                 this.m_Entrys.Add(giftItem);
                 this.activeObjects++;
             }
