@@ -139,7 +139,7 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 		// Flag and language items are instantiated on every Setup call, so calling Setup twice on
 		// the same instance gives duplicate picker items.
 		for(int i = 0; i < VillageManager.Instance.flags.Count; i++) {
-			GameObject go = GameObject.Instantiate(guildFlagItemPrefab) as GameObject;
+			GameObject go = GameObject.Instantiate(guildFlagItemPrefab);
 			go.transform.SetParent(guildFlagTransform, false);
 			go.transform.localScale = Vector3.one;
 			GuildFlagItem item = go.GetComponent<GuildFlagItem>();
@@ -148,7 +148,7 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 		}
 		
 		for(int i = 0; i < VillageManager.Instance.languageFlags.Count; i++) {
-			GameObject go = GameObject.Instantiate(guildLanguageItemPrefab) as GameObject;
+			GameObject go = GameObject.Instantiate(guildLanguageItemPrefab);
 			go.transform.SetParent(guildLanguageTransform, false);
 			go.transform.localScale = Vector3.one;
 			GuildLanguageItem item = go.GetComponent<GuildLanguageItem>();
@@ -343,7 +343,7 @@ public partial class menu_GuildHub : GameMenu, IGameMenu {
 				continue;
 
 			Debug.Log(guilds[i].name);
-			GameObject go = GameObject.Instantiate(guildListItemPrefab) as GameObject;
+			GameObject go = GameObject.Instantiate(guildListItemPrefab);
 			go.transform.SetParent(guildListTransform, false);
 			go.transform.localScale = Vector3.one;
 			GuildListItem item = go.GetComponent<GuildListItem>();
