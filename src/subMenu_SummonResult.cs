@@ -190,7 +190,7 @@ public partial class subMenu_SummonResult : SubMenu, IGameMenu
 
 		// Each call adds one share of the gained pieces; after m_TokenCount calls the count
 		// reaches m_NewPieceCount.
-		m_CurrentPieceCount += adjustValue / (float) m_TokenCount;
+		m_CurrentPieceCount += adjustValue / m_TokenCount;
 		txtHeroPieces.text = ((int) m_CurrentPieceCount).ToString();
 		txtHeroPieces.text += m_RankupCraftReq == null ? string.Empty : " / " + maxValuePieceCount;
 
@@ -217,16 +217,16 @@ public partial class subMenu_SummonResult : SubMenu, IGameMenu
 			if (boxIndex >= 3)
 				continue;
 
-			var list = kv.Value;
+			var skillTiers = kv.Value;
 			// We don't have to check for duplicates because we sort by unlock, and getting the
 			// last item unlocked will give us the correct one by itself.
-			list.Sort((x, y) => x.awakenLevel.CompareTo(y.awakenLevel));
-			GSSkill gsSkill = list.FindLast(x => (int)x.awakenLevel <= c.awakenedLevel);
+			skillTiers.Sort((x, y) => x.awakenLevel.CompareTo(y.awakenLevel));
+			GSSkill gsSkill = skillTiers.FindLast(x => (int)x.awakenLevel <= c.awakenedLevel);
 
 			// When no skill is unlocked at the current awaken level, the lowest awaken entry is
 			// used.
 			if (gsSkill == null)
-				gsSkill = list[0]; //if gsSkill is null, return base skill
+				gsSkill = skillTiers[0]; //if gsSkill is null, return base skill
 
 			// Skills whose chosen entry needs awaken level above 1 are skipped and take no box.
 			if ((int)gsSkill.awakenLevel > 1)
