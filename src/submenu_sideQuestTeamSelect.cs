@@ -85,11 +85,11 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
             float requiredPowerForQuest = SideQuestDB.GetSideQuestById(currentQuest.sideQuestID).power;
             // Success is power over required power, capped at 100. For example, 750 against 1000
             // shows 75%, and 1500 against 1000 shows 100%.
-            float successRate = Mathf.Min(100, (((float) powerForQuest) / requiredPowerForQuest) * 100);
+            float successRate = Mathf.Min(100, (powerForQuest / requiredPowerForQuest) * 100);
             int successRateInt = (int)successRate;
             m_SuccessRateText.text = successRateInt.ToString() + "%";
             // The gradient takes the raw ratio, not the capped percentage.
-            m_SuccessRateText.color = successGradient.Evaluate(((float) powerForQuest) / requiredPowerForQuest);
+            m_SuccessRateText.color = successGradient.Evaluate(powerForQuest / requiredPowerForQuest);
         }
     }
 
@@ -347,10 +347,10 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
         m_PowerText.text = powerForQuest.ToString();
 
         float requiredPowerForQuest = SideQuestDB.GetSideQuestById(currentQuest.sideQuestID).power;
-        float successRate = Mathf.Min(100, (((float) powerForQuest) / requiredPowerForQuest) * 100);
+        float successRate = Mathf.Min(100, (powerForQuest / requiredPowerForQuest) * 100);
         int successRateInt = (int)successRate;
         m_SuccessRateText.text = successRateInt.ToString() + "%";
-        m_SuccessRateText.color = successGradient.Evaluate(((float) powerForQuest) / requiredPowerForQuest);
+        m_SuccessRateText.color = successGradient.Evaluate(powerForQuest / requiredPowerForQuest);
 
         // The panel is marked selected so the filter hides it from the list.
         m_HeroPanelData[unitIndex].SetSelected(true);
@@ -589,8 +589,8 @@ public partial class submenu_sideQuestTeamSelect : SubMenu {
                     }
                     break;
                 case "affinity":
-                    var temp = req.valueAsString;
-                    c = heroes.FirstOrDefault(x => x.affinity == temp);
+                    var affinity = req.valueAsString;
+                    c = heroes.FirstOrDefault(x => x.affinity == affinity);
                     break;
                 default:
                     Debug.LogError("Unsupported side quest hero requirement type: " + req.type);
