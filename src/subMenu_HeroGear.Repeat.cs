@@ -24,13 +24,13 @@ public partial class subMenu_HeroGear : MonoBehaviour
 		// Slot 0 of the gear slots table is skipped; slot i maps to list item i minus one.
 		for (int i = 1; i < GSGearUpgrade.GEAR_SLOTS.Length; i++)
 		{
-			int num = i - 1;
-			if (num >= 0)
+			int itemIndex = i - 1;
+			if (itemIndex >= 0)
 			{
-				listItem_Gear listItem_Gear = m_GearListItems[num];
-				if (listItem_Gear != null)
+				listItem_Gear gearItem = m_GearListItems[itemIndex];
+				if (gearItem != null)
 				{
-					listItem_Gear.Initialize(m_Character, (GearSlot)i);
+					gearItem.Initialize(m_Character, (GearSlot)i);
 				}
 			}
 		}
@@ -43,11 +43,11 @@ public partial class subMenu_HeroGear : MonoBehaviour
 		m_GearInfoPopup.Setup(m_Character, m_CurrentSlot);
 		// GearSlot.None or a slot below one gives a negative index, so nothing is selected or
 		// played.
-		int num = (int)(m_CurrentSlot - 1);
-		if (num >= 0)
+		int itemIndex = (int)(m_CurrentSlot - 1);
+		if (itemIndex >= 0)
 		{
 			Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.SELECT_GENERIC);
-			m_GearListItems[num].Select();
+			m_GearListItems[itemIndex].Select();
 		}
 	}
 
