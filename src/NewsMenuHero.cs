@@ -43,10 +43,10 @@ public partial class NewsMenuHero : NewsMenuContent
 				}
 				m_InfoButton.gameObject.SetActive(true);
 				m_ScheduleID = content.EventScheduleID;
-				GSSchedule gSSchedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
+				GSSchedule schedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
 				// The shop button appears only with a non-empty schedule ID that resolves to a
 				// schedule.
-				if (string.IsNullOrEmpty(m_ScheduleID) || gSSchedule == null)
+				if (string.IsNullOrEmpty(m_ScheduleID) || schedule == null)
 				{
 					m_ButtonObject.SetActive(false);
 				}
@@ -63,10 +63,10 @@ public partial class NewsMenuHero : NewsMenuContent
 	{
 		if (!string.IsNullOrEmpty(m_ScheduleID))
 		{
-			GSSchedule gSSchedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
-			if (gSSchedule != null)
+			GSSchedule schedule = GSSchedule.ByScheduleItemID(m_ScheduleID);
+			if (schedule != null)
 			{
-				GSSchedule.GetSchedulable(gSSchedule).BadgeClicked();
+				GSSchedule.GetSchedulable(schedule).BadgeClicked();
 			}
 		}
 	}
