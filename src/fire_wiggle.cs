@@ -21,12 +21,10 @@ public partial class fire_wiggle : MonoBehaviour
 		// bursts has an irregular length.
 		if (this.t > 2f + (2f - Mathf.Sin(this.wiggle_t)))
 		{
-			ParticleSystem component = base.GetComponent<ParticleSystem>();
 			// Each frame closes 1/30 of the gap to 40% of the base rate. For example, at base 100
 			// the rate goes 100 to 98.
-			component.emissionRate += (this.initial_emission_rate * 0.4f - base.GetComponent<ParticleSystem>().emissionRate) / 30f;
-			ParticleSystem component2 = base.GetComponent<ParticleSystem>();
-			component2.startLifetime += (this.initial_lifetime * 0.9f - base.GetComponent<ParticleSystem>().startLifetime) / 30f;
+			base.GetComponent<ParticleSystem>().emissionRate += (this.initial_emission_rate * 0.4f - base.GetComponent<ParticleSystem>().emissionRate) / 30f;
+			base.GetComponent<ParticleSystem>().startLifetime += (this.initial_lifetime * 0.9f - base.GetComponent<ParticleSystem>().startLifetime) / 30f;
 			// The threshold of 0.42 sits above the 0.4 target, because the easing only approaches
 			// that target and would never cross it.
 			if (base.GetComponent<ParticleSystem>().emissionRate < this.initial_emission_rate * 0.42f)
@@ -40,15 +38,11 @@ public partial class fire_wiggle : MonoBehaviour
 		}
 		else
 		{
-			ParticleSystem component3 = base.GetComponent<ParticleSystem>();
 			// Per-frame easing back to baseline, so its speed depends on frame rate.
-			component3.emissionRate += (this.initial_emission_rate - base.GetComponent<ParticleSystem>().emissionRate) / 30f;
-			ParticleSystem component4 = base.GetComponent<ParticleSystem>();
-			component4.startLifetime += (this.initial_lifetime - base.GetComponent<ParticleSystem>().startLifetime) / 30f;
-			ParticleSystem component5 = base.GetComponent<ParticleSystem>();
-			component5.startSpeed += (this.initial_start_speed - base.GetComponent<ParticleSystem>().startSpeed) / 30f;
-			ParticleSystem component6 = base.GetComponent<ParticleSystem>();
-			component6.startSize += (this.initial_size - base.GetComponent<ParticleSystem>().startSize) / 30f;
+			base.GetComponent<ParticleSystem>().emissionRate += (this.initial_emission_rate - base.GetComponent<ParticleSystem>().emissionRate) / 30f;
+			base.GetComponent<ParticleSystem>().startLifetime += (this.initial_lifetime - base.GetComponent<ParticleSystem>().startLifetime) / 30f;
+			base.GetComponent<ParticleSystem>().startSpeed += (this.initial_start_speed - base.GetComponent<ParticleSystem>().startSpeed) / 30f;
+			base.GetComponent<ParticleSystem>().startSize += (this.initial_size - base.GetComponent<ParticleSystem>().startSize) / 30f;
 		}
 	}
 }
