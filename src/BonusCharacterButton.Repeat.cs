@@ -63,10 +63,10 @@ public partial class BonusCharacterButton : MonoBehaviour
 
 	private void SetupAsCharacter()
 	{
-		GSCharacter gSCharacter = GSCharacter.ByClassID(m_Rule.IntVariable);
-		m_MainImage.SetSprite(gSCharacter.image, false);
+		GSCharacter character = GSCharacter.ByClassID(m_Rule.IntVariable);
+		m_MainImage.SetSprite(character.image, false);
 		m_RarityImage.gameObject.SetActive(value: true);
-		m_RarityImage.SetSprite(gSCharacter.rarityIcon, false);
+		m_RarityImage.SetSprite(character.rarityIcon, false);
 	}
 
 	private void SetupAsAffinity()
@@ -162,13 +162,13 @@ public partial class BonusCharacterButton : MonoBehaviour
 	private void OpenBrawlTierTooltip()
 	{
 		int pvpTrophies = BlitzHelper.currentUser.pvpTrophies;
-		DB.PvpDB.pvpTier pVPTierByTrophyCount = DB.PvpDB.GetPVPTierByTrophyCount(pvpTrophies);
+		DB.PvpDB.pvpTier tier = DB.PvpDB.GetPVPTierByTrophyCount(pvpTrophies);
 		string title = LocUtil.Localize("TXT_UI_BrawlMultiplier");
 		// The league name comes from the user's current trophy count.
-		string userTrophies = LocUtil.Localize("TXT_UI_YourBrawlLeague", pVPTierByTrophyCount.localizedNameToLower);
-		string data = GetBrawlDetailsString();
-		string badge = pVPTierByTrophyCount.badge;
-		EventPointRuleTooltip.Get().Open(title, userTrophies, string.Empty, data, badge);
+		string userTrophies = LocUtil.Localize("TXT_UI_YourBrawlLeague", tier.localizedNameToLower);
+		string ruleBreakdown = GetBrawlDetailsString();
+		string badge = tier.badge;
+		EventPointRuleTooltip.Get().Open(title, userTrophies, string.Empty, ruleBreakdown, badge);
 	}
 
 	private string GetBrawlDetailsString()
@@ -178,15 +178,15 @@ public partial class BonusCharacterButton : MonoBehaviour
 		string format = LocUtil.Localize("TXT_UI_BrawlTierRuleFormatNew");
 		for (int i = 0; i < m_BrawlTierRules.Count; i++)
 		{
-			int intVariable = m_BrawlTierRules[i].IntVariable;
-			DB.PvpDB.pvpTier pVPTier = DB.PvpDB.GetPVPTier(intVariable);
+			int brawlTierId = m_BrawlTierRules[i].IntVariable;
+			DB.PvpDB.pvpTier tierInfo = DB.PvpDB.GetPVPTier(brawlTierId);
 			if (i < m_BrawlTierRules.Count - 1)
 			{
-				Core.Str.AddLine(string.Format(format, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
+				Core.Str.AddLine(string.Format(format, tierInfo.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
 			}
 			else
 			{
-				Core.Str.Add(string.Format(format, pVPTier.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
+				Core.Str.Add(string.Format(format, tierInfo.localizedNameToLower, m_BrawlTierRules[i].Value * 100f));
 			}
 		}
 		return Core.Str.Finish();

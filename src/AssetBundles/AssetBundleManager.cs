@@ -626,8 +626,8 @@ namespace AssetBundles
             // and send operation are taken over instead of starting a second download.
             if (Singleton<BackgroundDownloadQueue>.Instance != null)
             {
-                UnityWebRequest current = Singleton<BackgroundDownloadQueue>.Instance.currentDownload;
-                if (current != null)
+                UnityWebRequest currentDownload = Singleton<BackgroundDownloadQueue>.Instance.currentDownload;
+                if (currentDownload != null)
                 {
                     GSDownloadQueue item = Singleton<BackgroundDownloadQueue>.Instance.currentDownloadEntry;
                     if (item != null && item.directory == abmName && item.assetbundle == assetBundleName)
