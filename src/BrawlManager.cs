@@ -23,8 +23,8 @@ public partial class BrawlManager : Singleton<BrawlManager>
     #region -Cached Values-
     public Brawl GetBrawlCache()
     {
-        long current = DBTimeHelper.GetCurrentDBTimestamp();
-        if(current > brawlCacheExpireTime)
+        long now = DBTimeHelper.GetCurrentDBTimestamp();
+        if(now > brawlCacheExpireTime)
         {
             return null;
         } else

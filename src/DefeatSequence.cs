@@ -23,26 +23,26 @@ public partial class DefeatSequence : MonoBehaviour
 			// experience was recorded for the battle.
 			BattleOverData.unitExpGained = new Dictionary<int, int>();
 		}
-		foreach ( Character cKey in BattleInitData.heroes )
+		foreach ( Character hero in BattleInitData.heroes )
 		{
 			// Heroes the current user does not own are skipped; the loop below indexes the user's
 			// units by these keys and would throw for a missing one.
-			if (!BattleOverData.unitExpGained.ContainsKey(cKey.unitID) && BlitzHelper.currentUser.units.ContainsKey(cKey.unitID) )
+			if (!BattleOverData.unitExpGained.ContainsKey(hero.unitID) && BlitzHelper.currentUser.units.ContainsKey(hero.unitID) )
 			{
-				BattleOverData.unitExpGained.Add(cKey.unitID, 0);
+				BattleOverData.unitExpGained.Add(hero.unitID, 0);
 			}
 		}
-		foreach (int key in BattleOverData.unitExpGained.Keys)
+		foreach (int unitID in BattleOverData.unitExpGained.Keys)
 		{
 			// Both multipliers stay 0 when the response has no map or no entry for this unit,
 			// since TryGetValue writes default on a miss.
 			float extraXPMultFromIndividualEffect = 0f, extraXPMultFromVIPBoost = 0f;
-			if (respObj.xpMultipliersApplied != null) respObj.xpMultipliersApplied.TryGetValue(key, out extraXPMultFromIndividualEffect);
-			if (respObj.vipXpMultipliersApplied != null) respObj.vipXpMultipliersApplied.TryGetValue(key, out extraXPMultFromVIPBoost);
+			if (respObj.xpMultipliersApplied != null) respObj.xpMultipliersApplied.TryGetValue(unitID, out extraXPMultFromIndividualEffect);
+			if (respObj.vipXpMultipliersApplied != null) respObj.vipXpMultipliersApplied.TryGetValue(unitID, out extraXPMultFromVIPBoost);
 			
 			GameObject obj = Instantiate(m_RewardUnitListItemPrefab);
 			listItem_RewardUnit unitItem = obj.GetComponent<listItem_RewardUnit>();
-			unitItem.Setup(BlitzHelper.currentUser.units[key], BlitzHelper.currentUser.units[key].displayExp, BattleOverData.unitExpGained[key], extraXPMultFromIndividualEffect, extraXPMultFromVIPBoost);
+			unitItem.Setup(BlitzHelper.currentUser.units[unitID], BlitzHelper.currentUser.units[unitID].displayExp, BattleOverData.unitExpGained[unitID], extraXPMultFromIndividualEffect, extraXPMultFromVIPBoost);
 			m_RewardUnits.Add(unitItem);
 			unitItem.transform.SetParent(m_UnitRewardArea, false);
 			// Width is fixed by the layout element at 140, and height follows from the 0.65 aspect
