@@ -18,20 +18,20 @@ public class GSBountyEventBonusCharacter : GSStaticData<GSBountyEventBonusCharac
 	public static void init()
 	{
 		GSBountyEventBonusCharacter.idsByBountyEventIDs = new Dictionary<string, List<string>>(GSStaticData<GSBountyEventBonusCharacter>.data.Count);
-		foreach (GSBountyEventBonusCharacter current in GSStaticData<GSBountyEventBonusCharacter>.data.Values)
+		foreach (GSBountyEventBonusCharacter bonusCharacter in GSStaticData<GSBountyEventBonusCharacter>.data.Values)
 		{
 			// Rows without an event ID are logged and left out of the index.
-			if (current.bountyEventID == null)
+			if (bonusCharacter.bountyEventID == null)
 			{
-				Debug.LogError("bountyEventID for " + current.id + " is null. Skipping.");
+				Debug.LogError("bountyEventID for " + bonusCharacter.id + " is null. Skipping.");
 			}
 			else
 			{
-				if (!GSBountyEventBonusCharacter.idsByBountyEventIDs.ContainsKey(current.bountyEventID))
+				if (!GSBountyEventBonusCharacter.idsByBountyEventIDs.ContainsKey(bonusCharacter.bountyEventID))
 				{
-					GSBountyEventBonusCharacter.idsByBountyEventIDs[current.bountyEventID] = new List<string>();
+					GSBountyEventBonusCharacter.idsByBountyEventIDs[bonusCharacter.bountyEventID] = new List<string>();
 				}
-				GSBountyEventBonusCharacter.idsByBountyEventIDs[current.bountyEventID].Add(current.id);
+				GSBountyEventBonusCharacter.idsByBountyEventIDs[bonusCharacter.bountyEventID].Add(bonusCharacter.id);
 			}
 		}
 	}
@@ -47,15 +47,15 @@ public class GSBountyEventBonusCharacter : GSStaticData<GSBountyEventBonusCharac
 		}
 		if (GSBountyEventBonusCharacter.idsByBountyEventIDs.ContainsKey(bountyEventID))
 		{
-			List<GSBountyEventBonusCharacter> list = new List<GSBountyEventBonusCharacter>();
+			List<GSBountyEventBonusCharacter> bonusCharacters = new List<GSBountyEventBonusCharacter>();
 			if (GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID] != null)
 			{
 				for (int i = 0; i < GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID].Count; i++)
 				{
-					list.Add(GSStaticData<GSBountyEventBonusCharacter>.ByID(GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID][i]));
+					bonusCharacters.Add(GSStaticData<GSBountyEventBonusCharacter>.ByID(GSBountyEventBonusCharacter.idsByBountyEventIDs[bountyEventID][i]));
 				}
 			}
-			return list;
+			return bonusCharacters;
 		}
 		return null;
 	}

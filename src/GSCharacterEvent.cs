@@ -298,25 +298,25 @@ public class GSCharacterEvent : GSEvent<GSCharacterEvent>
 						List<GSGachaList> gslist = GSGachaList.ByGachaBoxID(gachaBoxes[i].id);
 						for (int j=0;j < gslist.Count; ++j)
 						{
-							List<DB.CraftingDB.QuantityChanceItem> list = DB.CraftingDB.FlattenItemQC(gslist[j].ItemID);
+							List<DB.CraftingDB.QuantityChanceItem> flattenedItems = DB.CraftingDB.FlattenItemQC(gslist[j].ItemID);
 
 							GSItem item = DB.ItemDB.GetItem(gslist[j].ItemID);
 
 							int quantity = 1;
 							// A prize that flattens to exactly one entry is judged by that inner
 							// item; otherwise the listed item itself is checked.
-							if (list.Count == 1)
+							if (flattenedItems.Count == 1)
 							{
-								item = list[0].item;
-								quantity = list[0].minQuantity;
+								item = flattenedItems[0].item;
+								quantity = flattenedItems[0].minQuantity;
 							}
 
 							if (item.category == 3)
 							{
-								List<GSItemAttributes> itemList = DB.ItemDB.GetItemAttributes(item.ID);
+								List<GSItemAttributes> itemAttributes = DB.ItemDB.GetItemAttributes(item.ID);
 								// The hero's class id is read from val1 of the item's first
 								// attribute.
-								GSCharacter gsCharacter = (itemList.Count > 0) ? GSCharacter.ByClassID(itemList[0].val1) : null;
+								GSCharacter gsCharacter = (itemAttributes.Count > 0) ? GSCharacter.ByClassID(itemAttributes[0].val1) : null;
 								if (gsCharacter != null)
 								{
 									if (!s_GachaHeros.Contains(gsCharacter.classID))

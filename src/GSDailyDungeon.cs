@@ -20,8 +20,8 @@ public class GSDailyDungeon : GSStaticData<GSDailyDungeon>
 
 	public static List<GSDailyDungeon> GetSortedList()
 	{
-		List<GSDailyDungeon> list = data != null ? new List<GSDailyDungeon>(data.Values) : new List<GSDailyDungeon>();
-		list.Sort((x, y) => x.sortOrder.CompareTo(y.sortOrder));
-		return list;
+		List<GSDailyDungeon> dungeons = data != null ? new List<GSDailyDungeon>(data.Values) : new List<GSDailyDungeon>();
+		dungeons.Sort((x, y) => x.sortOrder.CompareTo(y.sortOrder));
+		return dungeons;
 	}
 }

@@ -128,20 +128,20 @@ public class GSLifetimeAward : GSStaticData<GSLifetimeAward>
 	public static GSLifetimeAward GetAwardForRank( string linkingID, int rank )
 	{
 		List<GSLifetimeAward> list = null;
-		GSLifetimeAward howAboutThisOne = null;
+		GSLifetimeAward bestAward = null;
 		if( ByLinkingID.TryGetValue( linkingID, out list ) )
 		{
 			for( int i = 0; i < list.Count; i++ )
 			{ 
 				if( rank <= list[i].MinRank )
 				{
-					if( null == howAboutThisOne || list[i].MinRank < howAboutThisOne.MinRank )
-					{ howAboutThisOne = list[i]; }
+					if( null == bestAward || list[i].MinRank < bestAward.MinRank )
+					{ bestAward = list[i]; }
 				}
 			}
 		}
 
-		return howAboutThisOne;
+		return bestAward;
 	}
 
 	#endregion
