@@ -98,8 +98,8 @@ public class GearUpgradeManager : MonoBehaviour
 
         //Get our essence count
         int essenceCount = 0;
-        string eissenceId = req.GetEssenceIdForAffinity(character.affinity);
-        GSItem essenceItem = GSStaticData<GSItem>.ByID(eissenceId);
+        string essenceId = req.GetEssenceIdForAffinity(character.affinity);
+        GSItem essenceItem = GSStaticData<GSItem>.ByID(essenceId);
         if (essenceItem != null)
         {
             BlitzHelper.currentUser.items.TryGetValue(essenceItem.ID, out essenceCount);
@@ -139,18 +139,18 @@ public class GearUpgradeManager : MonoBehaviour
             GSItem childItem = GSItem.ByNameId(upgrade.m_RequireItemToCraft);
             if(childItem != null)
             {
-                int current = 0;
-                BlitzHelper.currentUser.items.TryGetValue(childItem.ID, out current);
+                int totalItems = 0;
+                BlitzHelper.currentUser.items.TryGetValue(childItem.ID, out totalItems);
 
                 int required = (upgrade.m_RequireItemQuantity * count);
 
-                if (current >= required)
+                if (totalItems >= required)
                 {
                     return true;
                 }
                 else
                 {
-                    return CanDeepCraftComponents(upgrade.m_RequireItemToCraft, required - current);
+                    return CanDeepCraftComponents(upgrade.m_RequireItemToCraft, required - totalItems);
                 }
             }
         }
@@ -277,12 +277,12 @@ public class GearUpgradeManager : MonoBehaviour
             GSItem childItem = GSItem.ByNameId(upgrade.m_RequireItemToCraft);
             if (childItem != null)
             {
-                int current = 0;
-                BlitzHelper.currentUser.items.TryGetValue(childItem.ID, out current);
+                int totalItems = 0;
+                BlitzHelper.currentUser.items.TryGetValue(childItem.ID, out totalItems);
 
                 int required = (upgrade.m_RequireItemQuantity * count);
 
-                if (current >= required)
+                if (totalItems >= required)
                 {
                     if (isFragment)
                     {
@@ -300,15 +300,15 @@ public class GearUpgradeManager : MonoBehaviour
                 {
                     if (isFragment)
                     {
-                        package.fragments.Add(new GearUpgradePackage.UpgradeComponent(current, upgrade.m_RequireItemToCraft));
+                        package.fragments.Add(new GearUpgradePackage.UpgradeComponent(totalItems, upgrade.m_RequireItemToCraft));
                     }
                     else
                     {
-                        package.essences.Add(new GearUpgradePackage.UpgradeComponent(current, upgrade.m_RequireItemToCraft));
+                        package.essences.Add(new GearUpgradePackage.UpgradeComponent(totalItems, upgrade.m_RequireItemToCraft));
                     }
                     //Instead count of Items this is is number of the deep crafted item we need to create
                     package.coinCost += upgrade.m_CurrencyCost * count;
-                    return GetDeepCraftingComponents(upgrade.m_RequireItemToCraft, required - current, ref package, isFragment);
+                    return GetDeepCraftingComponents(upgrade.m_RequireItemToCraft, required - totalItems, ref package, isFragment);
                 }
             }
         }
@@ -437,8 +437,8 @@ public class GearUpgradeManager : MonoBehaviour
             GSItem childItem = GSItem.ByNameId(upgrade.m_RequireItemToCraft);
             if (childItem != null)
             {
-                int current = 0;
-                BlitzHelper.currentUser.items.TryGetValue(childItem.ID, out current);
+                int totalItems = 0;
+                BlitzHelper.currentUser.items.TryGetValue(childItem.ID, out totalItems);
 
                 if (isFragment)
                 {
