@@ -257,9 +257,9 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 			List<string> notificationID = GSNotifications.GetAllOfType(INACTIVE_NOTIFICATIONS[inactive]);
 			if (notificationID != null) {
 				for (int i = 0; i < notificationID.Count; i++) {
-					GSNotifications current = GSStaticData<GSNotifications>.ByID(notificationID[i]);
-					if (current == null) { continue; }
-					QueueNotification(current.id, current.delaySeconds);
+					GSNotifications gsn = GSStaticData<GSNotifications>.ByID(notificationID[i]);
+					if (gsn == null) { continue; }
+					QueueNotification(gsn.id, gsn.delaySeconds);
 				}
 			}
 		}

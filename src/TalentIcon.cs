@@ -82,12 +82,12 @@ public class TalentIcon : MonoBehaviour
         {
             // Golden runes are read as the first item of category 35; if that category has no
             // items, the rune cost is not checked.
-            List<GSItem> list = GSItem.ByCategoryId(35);
-            if(list != null && list.Count > 0)
+            List<GSItem> runeItems = GSItem.ByCategoryId(35);
+            if(runeItems != null && runeItems.Count > 0)
             {
                 int amount = 0;
 
-                BlitzHelper.currentUser.items.TryGetValue(list[0].ID, out amount);
+                BlitzHelper.currentUser.items.TryGetValue(runeItems[0].ID, out amount);
 
                 if(amount < talentPreset.m_GoldenRuneCost)
                 {
