@@ -756,7 +756,7 @@ public partial class VillageManager : MonoBehaviour
     // Manager Event Handling
     void CurrencyUpdated(long crownChange, long coinChange, string source)
     {
-        m_villageMain.CurrencyUpdated(CurrencyManager.getCurrency(1), CurrencyManager.getCurrency(2));
+        m_villageMain.CurrencyUpdated(CurrencyManager.getCurrency(LocalUser.CurrencyEnum.crowns), CurrencyManager.getCurrency(LocalUser.CurrencyEnum.coins));
     }
 
     void lvlUpdated(bool isNew)
