@@ -203,12 +203,12 @@ public partial class menu_DevItemsAndCurrency : GameMenu
         int coins = 0;
         int.TryParse(m_CoinsInput.text, out coins);
         // Currency type 2 is coins here and in the quantity label.
-        AddCurrency(2, coins);
+        AddCurrency((int)LocalUser.CurrencyEnum.coins, coins);
     }
 
     private void OnClearCoinsButtonClicked()
     {
-        ServerManager.Instance.SendMSG_dev_emptyCurrency(2);
+        ServerManager.Instance.SendMSG_dev_emptyCurrency((int)LocalUser.CurrencyEnum.coins);
     }
 
     /// <summary>
@@ -236,7 +236,7 @@ public partial class menu_DevItemsAndCurrency : GameMenu
                 coins = m_CoinsButtons[i].Quantity;
             }
         }
-        AddCurrency(2, coins);
+        AddCurrency((int)LocalUser.CurrencyEnum.coins, coins);
     }
 
     private void SetupCrowns()
@@ -262,12 +262,12 @@ public partial class menu_DevItemsAndCurrency : GameMenu
         int crowns = 0;
         int.TryParse(m_CrownsInput.text, out crowns);
         // Currency type 1 is crowns here and in the quantity label.
-        AddCurrency(1, crowns);
+        AddCurrency((int)LocalUser.CurrencyEnum.crowns, crowns);
     }
 
     private void OnClearCrownsButtonClicked()
     {
-        ServerManager.Instance.SendMSG_dev_emptyCurrency(1);
+        ServerManager.Instance.SendMSG_dev_emptyCurrency((int)LocalUser.CurrencyEnum.crowns);
     }
 
     private void OnAddCrownsQuantityButtonClicked(Button button)
@@ -292,7 +292,7 @@ public partial class menu_DevItemsAndCurrency : GameMenu
                 crowns = m_CrownsButtons[i].Quantity;
             }
         }
-        AddCurrency(1, crowns);
+        AddCurrency((int)LocalUser.CurrencyEnum.crowns, crowns);
     }
 
     /// <summary>
@@ -318,7 +318,7 @@ public partial class menu_DevItemsAndCurrency : GameMenu
 
     private void UpdateCurrencyText()
     {
-        m_CoinsQuantityText.text = string.Format("Quantity: {0}", CurrencyManager.getCurrency(2));
-        m_CrownsQuantityText.text = string.Format("Quantity: {0}", CurrencyManager.getCurrency(1));
+        m_CoinsQuantityText.text = string.Format("Quantity: {0}", CurrencyManager.getCurrency(LocalUser.CurrencyEnum.coins));
+        m_CrownsQuantityText.text = string.Format("Quantity: {0}", CurrencyManager.getCurrency(LocalUser.CurrencyEnum.crowns));
     }
 }
