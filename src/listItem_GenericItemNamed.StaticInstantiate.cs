@@ -77,8 +77,8 @@ public partial class listItem_GenericItemNamed : MonoBehaviour
 	/// </summary>
 	public static void Animate(Transform transform, AnimationCurve animationCurve)
 	{
-		listItem_GenericItemNamed component = transform.GetComponent<listItem_GenericItemNamed>();
-		if (component == null)
+		listItem_GenericItemNamed listItem = transform.GetComponent<listItem_GenericItemNamed>();
+		if (listItem == null)
 		{
 			return;
 		}
@@ -86,9 +86,9 @@ public partial class listItem_GenericItemNamed : MonoBehaviour
 		{
 			transform.GetComponent<UIButtonBloop>().ignoreOnInstantiateTime = 5f;
 		}
-		component.m_Animating = true;
-		component.m_Timer = 0f;
-		component.m_AnimationCurve = animationCurve;
+		listItem.m_Animating = true;
+		listItem.m_Timer = 0f;
+		listItem.m_AnimationCurve = animationCurve;
 	}
 
 	private void Update()

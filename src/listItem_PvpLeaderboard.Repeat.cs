@@ -124,10 +124,10 @@ public partial class listItem_PvpLeaderboard : MonoBehaviour, ScrollBox2ListItem
                         // quantity 1, so reward.quantity is ignored for them.
                         if (reward_item.category == 2)
                         {
-                            List<GSItem> mylist = CraftingDB.FlattenPack(reward_item.ID, AddHeroReward);
-                            for (int n = 0; n < mylist.Count; n++)
+                            List<GSItem> flattened = CraftingDB.FlattenPack(reward_item.ID, AddHeroReward);
+                            for (int n = 0; n < flattened.Count; n++)
                             {
-                                var leaderboardReward = listItem_HorizontalReward.InstantiateAsItem(mylist[n], 1, -1);
+                                var leaderboardReward = listItem_HorizontalReward.InstantiateAsItem(flattened[n], 1, -1);
                                 leaderboardReward.transform.SetParent(rewardList, false);
                                 leaderboardReward.GetComponent<RectTransform>().localScale = Vector3.one;
                                 leaderboardReward.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
@@ -185,18 +185,18 @@ public partial class listItem_PvpLeaderboard : MonoBehaviour, ScrollBox2ListItem
                         // skipped.
                         if (kvp.Value != Core.Str.EMPTY && m_tier == kvp.Key)
                         {
-                            List<GSItem> mylist = new List<GSItem>();
-                            mylist.Add(ItemDB.GetItem(GSStaticData<GSCharacter>.ByID(kvp.Value).itemID));
-                            mylist.Add(itemToCheck);
-                            return mylist;
+                            List<GSItem> withHero = new List<GSItem>();
+                            withHero.Add(ItemDB.GetItem(GSStaticData<GSCharacter>.ByID(kvp.Value).itemID));
+                            withHero.Add(itemToCheck);
+                            return withHero;
                         }
                     }
                 }
             }
         }
-        List<GSItem> list = new List<GSItem>();
-        list.Add(itemToCheck);
-        return list;
+        List<GSItem> itemOnly = new List<GSItem>();
+        itemOnly.Add(itemToCheck);
+        return itemOnly;
     }
 
     public void ButtonShowPlayerProfile()
