@@ -33,8 +33,8 @@ public class menu_DevAdUnits : GameMenu
 			foreach (KeyValuePair<string, GSAdUnit> datum in GSStaticData<GSAdUnit>.data)
 			{
 				GameObject obj = UnityEngine.Object.Instantiate(m_AdUnitListItemPrefab, m_AdUnitParent, worldPositionStays: false);
-				listItem_DevAdUnit component = obj.GetComponent<listItem_DevAdUnit>();
-				component.Setup(datum.Key);
+				listItem_DevAdUnit listItem = obj.GetComponent<listItem_DevAdUnit>();
+				listItem.Setup(datum.Key);
 			}
 			m_AdUnitListItemPrefab.SetActive(value: false);
 			// Guards against adding a duplicate set of rows on each re-enable.

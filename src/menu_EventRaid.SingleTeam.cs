@@ -243,11 +243,11 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 			Tooltip.Get().OpenTooltip(tooltipData);
 			return;
 		}
-		LoadingManager instance = Singleton<LoadingManager>.Instance;
+		LoadingManager loadingManager = Singleton<LoadingManager>.Instance;
 		float delay = 0.8f;
 		// The guild hub opens in search mode after a 0.8-second small load. This menu closes at
 		// once, without waiting for the load.
-		instance.ShowSmallLoad(delay, delegate()
+		loadingManager.ShowSmallLoad(delay, delegate()
 		{
 			VillageManager.Instance.OpenMenu<menu_GuildHub>(VillageManager.MenuType.menu_GuildHub, (menu_GuildHub menu) => {
 				menu.Setup(menu_GuildHub.GuildHubType.Search);
@@ -637,11 +637,11 @@ public partial class menu_EventRaid : EventMenu<RaidEvent>
 		// The static guild flag is set before the menu opens because the phase setup methods
 		// branch on it.
 		menu_EventRaid.m_InGuild = (BlitzHelper.currentUser.guild != null);
-		RaidEventManager instance = Singleton<RaidEventManager>.Instance;
+		RaidEventManager raidEventManager = Singleton<RaidEventManager>.Instance;
 		string id = raidEvent.id;
 		// Event data is requested alongside the menu opening. When it arrives, it refreshes the
 		// menu only if the menu instance exists.
-		instance.GetEventData(id, delegate(RaidEventData eventData)
+		raidEventManager.GetEventData(id, delegate(RaidEventData eventData)
 		{
 			menu_EventRaid menu = VillageManager.Instance.GetMenu<menu_EventRaid>();
 			if (menu != null)
