@@ -103,9 +103,9 @@ public partial class menu_GuildGods : GameMenu, IGameMenu
 		// Loaded models are destroyed and the list cleared, so a later Setup starts with an empty
 		// list.
 		base.OnMenuClose();
-		foreach (GameObject current in this.loadedGods)
+		foreach (GameObject godModel in this.loadedGods)
 		{
-			UnityEngine.Object.Destroy(current);
+			UnityEngine.Object.Destroy(godModel);
 		}
 		this.loadedGods.Clear();
 		for (int i = 0; i < this.titanValues.Length; i++)

@@ -12,7 +12,7 @@ public partial class menu_HeroFriends : GameMenu
 		this.m_SkillImg.gameObject.SetActive(false);
 		this.m_TxtFriendSkillName.text = string.Empty;
 		this.m_TxtFriendSkillDesc.text = string.Empty;
-		List<listItem_HeroFriend> list = new List<listItem_HeroFriend>();
+		List<listItem_HeroFriend> friendItems = new List<listItem_HeroFriend>();
 		foreach (int unitID in BlitzHelper.currentUser.units.Keys)
 		{
 			if (BlitzHelper.currentUser.units[unitID].classID != c.classID)
@@ -30,18 +30,18 @@ public partial class menu_HeroFriends : GameMenu
 						// The row gets a throwaway level-1 unit built from the class ID only, so
 						// it shows the friend's class rather than the owned unit's own state.
 						friendItem.Setup(new Unit(0, BlitzHelper.currentUser.units[unitID].classID, 1, 0, 1, "temp", new Dictionary<int, int>(), null), friendshipLevel, friendshipPctToNext);
-						list.Add(friendItem);
+						friendItems.Add(friendItem);
 					}
 				}
 			}
 		}
-		if (list.Count > 0)
+		if (friendItems.Count > 0)
 		{
 			// Only friendship level orders the rows; ties keep the order of the unit dictionary.
-			list = (from a in list
+			friendItems = (from a in friendItems
 			orderby a.FriendLvl descending
 			select a).ToList<listItem_HeroFriend>();
-			foreach (listItem_HeroFriend friendItem in list)
+			foreach (listItem_HeroFriend friendItem in friendItems)
 			{
 				this.friendList.AddItem(friendItem.GetComponent<RectTransform>());
 			}
