@@ -110,18 +110,18 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 		public List<Mission> GetAllUnlockedAndUnbeatenBattles()
 		{
-			List<Mission> list = new List<Mission>();
+			List<Mission> unbeatenMissions = new List<Mission>();
 			foreach (Difficulty difficulty in m_Difficulties)
 			{
 				foreach (Mission mission in difficulty.m_Missions)
 				{
 					if (DB.BattleDB.BattleIsUnlocked(mission.m_BattleID) && !DB.BattleDB.BattleIsBeaten(mission.m_BattleID))
 					{
-						list.Add(mission);
+						unbeatenMissions.Add(mission);
 					}
 				}
 			}
-			return list;
+			return unbeatenMissions;
 		}
 
 		public void Update(int difficulty)
@@ -199,16 +199,16 @@ public partial class menu_Map : GameMenu, IGameMenu
 
 	public int GetNextLowestPowerBattleID()
 	{
-		List<MapLocation.Mission> list = new List<MapLocation.Mission>();
+		List<MapLocation.Mission> unbeatenMissions = new List<MapLocation.Mission>();
 		for (int i = 0; i < m_Locations.Length; i++)
 		{
-			list.AddRange(m_Locations[i].GetAllUnlockedAndUnbeatenBattles());
+			unbeatenMissions.AddRange(m_Locations[i].GetAllUnlockedAndUnbeatenBattles());
 		}
 		MapLocation.Mission mission = null;
 		// Starts at int.MaxValue so the first candidate always wins; on ties the earlier location,
 		// difficulty and mission is kept because the comparison is strict.
 		int lowestPower = int.MaxValue;
-		foreach (MapLocation.Mission item in list)
+		foreach (MapLocation.Mission item in unbeatenMissions)
 		{
 			Dictionary<int, List<Character>> battleEnemies = GSBattleEnemy.GetBattleEnemies(item.m_BattleID);
 			float powerMultiplier = GSProperties.ByIdAsFloat("enemy team power multiplier waves " + battleEnemies.Count);
