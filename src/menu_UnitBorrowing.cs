@@ -94,17 +94,17 @@ public partial class menu_UnitBorrowing : GameMenu, IGameMenu
         m_NoUnitsContainer.SetActive(sharedUnits.Length == 0 && FriendManager.Instance.FriendCount > 0);
 
         m_ScrollBox.Clear();
-        List<BorrowUnitDataSource> list = new List<BorrowUnitDataSource>();
+        List<BorrowUnitDataSource> dataSources = new List<BorrowUnitDataSource>();
         for (int i = 0; i < sharedUnits.Length; i++)
         {
             SharedUnit sharedUnit = sharedUnits[i];
-            list.Add(new BorrowUnitDataSource(sharedUnit, m_BorrowType, OnBorrowButtonClicked, OnResetButtonClicked));
+            dataSources.Add(new BorrowUnitDataSource(sharedUnit, m_BorrowType, OnBorrowButtonClicked, OnResetButtonClicked));
         }
         // Descending by displayPower so the strongest unit is listed first; comparing y to x
         // reverses the default ascending order.
-        list.Sort((x, y) => y.SharedUnit.ToCharacter().displayPower.CompareTo(x.SharedUnit.ToCharacter().displayPower));
+        dataSources.Sort((x, y) => y.SharedUnit.ToCharacter().displayPower.CompareTo(x.SharedUnit.ToCharacter().displayPower));
 
-        m_ScrollBox.AddItems(list, m_UnitBorrowPrefab, false);
+        m_ScrollBox.AddItems(dataSources, m_UnitBorrowPrefab, false);
     }
     
     private void OnRulesButtonClicked()
