@@ -434,32 +434,32 @@ public partial class submenu_Pets : GameMenu, IGameMenu
     {
         m_MassSellConfirmIsActive = false;
         int cashForSell = GetMassSellPrice();
-        Dictionary<int, long> dictionary = BlitzHelper.currentUser.currency;
-        // Currency entry 2 is credited and the list items are removed locally before the server
+        Dictionary<int, long> currency = BlitzHelper.currentUser.currency;
+        // The coins are credited and the list items are removed locally before the server
         // request, so the screen does not wait for the response.
-        dictionary[2] += cashForSell;
-        CurrencyManager.updateCurrency(dictionary, "Mass Sell Pets");
-        List<int> list = new List<int>();
-        List<Pet> list2 = new List<Pet>();
+        currency[(int)LocalUser.CurrencyEnum.coins] += cashForSell;
+        CurrencyManager.updateCurrency(currency, "Mass Sell Pets");
+        List<int> petIDs = new List<int>();
+        List<Pet> soldPets = new List<Pet>();
         m_MassSellIsActive = false;
 
         foreach (Pet pet in m_MassSellPets)
         {
-            list.Add(pet.petID);
-            list2.Add(pet);
+            petIDs.Add(pet.petID);
+            soldPets.Add(pet);
         }
 
-        RemoveListItems(list2);
+        RemoveListItems(soldPets);
         SnapPets(m_SortingMethods[CurrentSortingIndex].comparison);
         m_MassSellPets.Clear();
 
-        ServerManager.Instance.SendMSG_villageSellPet(list, delegate (ServerObj_Response response)
+        ServerManager.Instance.SendMSG_villageSellPet(petIDs, delegate (ServerObj_Response response)
         {
             // If the pet shown in the info panel was among the sold pets, the panel is told so it
             // can react.
-            foreach (PetRemovedObj removedPets in response.petsRemoved)
+            foreach (PetRemovedObj removedPet in response.petsRemoved)
             {
-                if (m_PetInfo.GetPet().petID == removedPets.petID)
+                if (m_PetInfo.GetPet().petID == removedPet.petID)
                 {
                     m_PetInfo.OnMassSellConfirmed();
                 }
