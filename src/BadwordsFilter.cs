@@ -31,10 +31,10 @@ public static class BadwordsFilter
 		if (s_Words == null)
 		{
 			s_Words = new List<string>();
-			TextAsset list = Resources.Load<TextAsset>(WORD_LIST_RESOURCE);
-			if (list != null && list.text != null)
+			TextAsset wordList = Resources.Load<TextAsset>(WORD_LIST_RESOURCE);
+			if (wordList != null && wordList.text != null)
 			{
-				foreach (string line in list.text.Split('\n'))
+				foreach (string line in wordList.text.Split('\n'))
 				{
 					string word = line.Trim();
 					if (word.Length > 0)

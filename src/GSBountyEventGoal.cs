@@ -26,19 +26,19 @@ public class GSBountyEventGoal : GSStaticData<GSBountyEventGoal>
 	public static void init()
 	{
 		GSBountyEventGoal.idsByBountyEventIDs = new Dictionary<string, List<string>>(GSStaticData<GSBountyEventGoal>.data.Count);
-		foreach (GSBountyEventGoal current in GSStaticData<GSBountyEventGoal>.data.Values)
+		foreach (GSBountyEventGoal goal in GSStaticData<GSBountyEventGoal>.data.Values)
 		{
-			if (current.bountyEventID == null)
+			if (goal.bountyEventID == null)
 			{
-				Debug.LogError("bountyEventID for " + current.id + " is null. Skipping.");
+				Debug.LogError("bountyEventID for " + goal.id + " is null. Skipping.");
 			}
 			else
 			{
-				if (!GSBountyEventGoal.idsByBountyEventIDs.ContainsKey(current.bountyEventID))
+				if (!GSBountyEventGoal.idsByBountyEventIDs.ContainsKey(goal.bountyEventID))
 				{
-					GSBountyEventGoal.idsByBountyEventIDs[current.bountyEventID] = new List<string>();
+					GSBountyEventGoal.idsByBountyEventIDs[goal.bountyEventID] = new List<string>();
 				}
-				GSBountyEventGoal.idsByBountyEventIDs[current.bountyEventID].Add(current.id);
+				GSBountyEventGoal.idsByBountyEventIDs[goal.bountyEventID].Add(goal.id);
 			}
 		}
 	}
@@ -54,15 +54,15 @@ public class GSBountyEventGoal : GSStaticData<GSBountyEventGoal>
 		}
 		if (GSBountyEventGoal.idsByBountyEventIDs.ContainsKey(bountyEventID))
 		{
-			List<GSBountyEventGoal> list = new List<GSBountyEventGoal>();
+			List<GSBountyEventGoal> goals = new List<GSBountyEventGoal>();
 			if (GSBountyEventGoal.idsByBountyEventIDs[bountyEventID] != null)
 			{
 				for (int i = 0; i < GSBountyEventGoal.idsByBountyEventIDs[bountyEventID].Count; i++)
 				{
-					list.Add(GSStaticData<GSBountyEventGoal>.ByID(GSBountyEventGoal.idsByBountyEventIDs[bountyEventID][i]));
+					goals.Add(GSStaticData<GSBountyEventGoal>.ByID(GSBountyEventGoal.idsByBountyEventIDs[bountyEventID][i]));
 				}
 			}
-			return list;
+			return goals;
 		}
 		return null;
 	}

@@ -22,16 +22,16 @@ public class GSCharacterStatus : GSStaticData<GSCharacterStatus> {
                 GroupBy(x => x.characterID, x => x).
                 ToDictionary(x => x.Key, x => x.ToList());
         }
-        List<GSCharacterStatus> list = new List<GSCharacterStatus>();
+        List<GSCharacterStatus> activeStatuses = new List<GSCharacterStatus>();
         foreach (List<GSCharacterStatus> statusList in s_ByCharacterID.Values) {
             foreach(GSCharacterStatus statusItem in statusList) {
                 // The current DB time is read again for every status checked.
                 if (GameUtil.isDateWithin(DBTimeHelper.GetCurrentDBDateTime(), statusItem.startTime, statusItem.endTime)) {
-                    list.Add(statusItem);
+                    activeStatuses.Add(statusItem);
                 }
             }
         }
-        return list;
+        return activeStatuses;
 
     }
     
@@ -55,10 +55,10 @@ public class GSCharacterStatus : GSStaticData<GSCharacterStatus> {
 	
     // returns it if it's not expired
     public static HeroState GetCharacterStateIfActive(string charID) {
-        List<GSCharacterStatus> val = GetByCharacterID(charID);
-        if (val != null) {
+        List<GSCharacterStatus> statuses = GetByCharacterID(charID);
+        if (statuses != null) {
             // If time windows overlap, the first active status in list order wins.
-            foreach (GSCharacterStatus status in val) {
+            foreach (GSCharacterStatus status in statuses) {
                 if (GameUtil.isDateWithin(DBTimeHelper.GetCurrentDBDateTime(), status.startTime, status.endTime)) {
                     return status.characterState;
                 }
@@ -69,9 +69,9 @@ public class GSCharacterStatus : GSStaticData<GSCharacterStatus> {
 
     // returns it if it's not expired
     public static GSCharacterStatus GetGSCharacterStatusIfActive(string charID) {
-        List<GSCharacterStatus> val = GetByCharacterID(charID);
-        if (val != null) {
-            foreach (GSCharacterStatus status in val) {
+        List<GSCharacterStatus> statuses = GetByCharacterID(charID);
+        if (statuses != null) {
+            foreach (GSCharacterStatus status in statuses) {
                 if (GameUtil.isDateWithin(DBTimeHelper.GetCurrentDBDateTime(), status.startTime, status.endTime)) {
                     return status;
                 }

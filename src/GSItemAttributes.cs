@@ -21,14 +21,14 @@ public class GSItemAttributes : GSStaticData<GSItemAttributes>
 			{
 				foreach (GSItemAttributes attributes in data.Values)
 				{
-					List<GSItemAttributes> list = null;
-					if (!s_ByItemId.TryGetValue(attributes.item_id, out list))
+					List<GSItemAttributes> itemAttributes = null;
+					if (!s_ByItemId.TryGetValue(attributes.item_id, out itemAttributes))
 					{
-						list = new List<GSItemAttributes>();
-						s_ByItemId[attributes.item_id] = list;
+						itemAttributes = new List<GSItemAttributes>();
+						s_ByItemId[attributes.item_id] = itemAttributes;
 					}
 
-					list.Add(attributes);
+					itemAttributes.Add(attributes);
 				}
 			}
 		}
