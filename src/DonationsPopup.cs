@@ -144,13 +144,13 @@ public partial class DonationsPopup : MonoBehaviour
 				}
 			}
 		}
-		List<CharacterCount> list = new List<CharacterCount>(charDict.Values);
-		list.Sort((CharacterCount character1, CharacterCount character2) => character2.count.CompareTo(character1.count));
+		List<CharacterCount> units = new List<CharacterCount>(charDict.Values);
+		units.Sort((CharacterCount character1, CharacterCount character2) => character2.count.CompareTo(character1.count));
 		if (ownerCharacter != null)
 		{
-			list.Insert(0, ownerCharacter);
+			units.Insert(0, ownerCharacter);
 		}
-		return list;
+		return units;
 	}
 
 	private void CreateGridList()
@@ -159,13 +159,13 @@ public partial class DonationsPopup : MonoBehaviour
 		// tied to items that are about to be replaced.
 		this.CloseDonate();
 		List<CharacterCount> units = this.GetUnits();
-		List<DonationItemData> list = new List<DonationItemData>();
+		List<DonationItemData> donationItems = new List<DonationItemData>();
 		for (int i = 0; i < units.Count; i++)
 		{
 			bool isEventCharacter = this.m_DonationBonus != null && units[i].character.tokenItemID == this.m_DonationBonus.itemID;
-			list.Add(new DonationItemData(units[i].character, this, units[i].characterInstance, isEventCharacter));
+			donationItems.Add(new DonationItemData(units[i].character, this, units[i].characterInstance, isEventCharacter));
 		}
-		this.m_ScrollBox.AddItems<DonationItemData>(list, this.m_EntryPrefab, false);
+		this.m_ScrollBox.AddItems<DonationItemData>(donationItems, this.m_EntryPrefab, false);
 	}
 
 	public void ChangeSort(string affinity = null)
