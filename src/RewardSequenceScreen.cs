@@ -627,9 +627,9 @@ public partial class RewardSequenceScreen : GameMenu
         int currencyType = currencies.currencyType;
         // Type 2 shows coins and type 1 shows crowns. Any other type is logged and leaves the
         // title empty, with the sprite from the previous card.
-        if (currencyType != 2)
+        if (currencyType != (int)LocalUser.CurrencyEnum.coins)
         {
-            if (currencyType != 1)
+            if (currencyType != (int)LocalUser.CurrencyEnum.crowns)
             {
                 Debug.LogError("trying to load an icon for an unknown currency: " + currencies.currencyType);
             }
@@ -752,24 +752,24 @@ public partial class RewardSequenceScreen : GameMenu
         {
             while (enumerator.MoveNext())
             {
-                RewardCardItem current = enumerator.Current;
+                RewardCardItem rewardCard = enumerator.Current;
                 // Cards with no bonusText are skipped. InstatiateRewardItem hides the label on
                 // each card until this runs.
-                if (current != null && current.bonusText != null)
+                if (rewardCard != null && rewardCard.bonusText != null)
                 {
-                    if (current.zoopText.text == I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_Unlock)
+                    if (rewardCard.zoopText.text == I2.Loc.ScriptLocalization.TXT_SCRIPTS_Rewards_Unlock)
                     {
-                        current.bonusText.text = "+1";
+                        rewardCard.bonusText.text = "+1";
                     }
                     else
                     {
-                        string zoopText = current.zoopText.text;
+                        string zoopText = rewardCard.zoopText.text;
                         // Every "x" is replaced, so "x25" becomes "+25", which shows the doubled
                         // extra as the original amount.
                         string bonusText = zoopText.Replace("x", "+");
-                        current.bonusText.text = bonusText;
+                        rewardCard.bonusText.text = bonusText;
                     }
-                    current.bonusText.gameObject.SetActive(true);
+                    rewardCard.bonusText.gameObject.SetActive(true);
                 }
             }
         }
