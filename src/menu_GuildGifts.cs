@@ -35,9 +35,9 @@ public class menu_GuildGifts : GameMenu, IGameMenu
         {
             count = 0;
         }
-        foreach (ServerObjects.GuildGift current in BlitzHelper.currentUser.GuildGifts)
+        foreach (ServerObjects.GuildGift gift in BlitzHelper.currentUser.GuildGifts)
         {
-            GSGuildGifts giftData = GSGuildGifts.ByNameId(current.giftId);
+            GSGuildGifts giftData = GSGuildGifts.ByNameId(gift.giftId);
             // Gifts whose id has no definition get no entry and do not count as active.
             if (giftData == null)
             {
@@ -47,18 +47,18 @@ public class menu_GuildGifts : GameMenu, IGameMenu
             // ones only raise that entry's counter.
             if (!giftData.show_giver)
             {
-                if (this.stackedEntries.ContainsKey(current.giftId))
+                if (this.stackedEntries.ContainsKey(gift.giftId))
                 {
-                    this.m_Entrys[this.stackedEntries[current.giftId]].IncrementCounter();
+                    this.m_Entrys[this.stackedEntries[gift.giftId]].IncrementCounter();
                     continue;
                 }
                 // Records the index this gift's entry will hold: the next pooled slot if one is
                 // left, else the index the new item gets when appended.
-                this.stackedEntries.Add(current.giftId, (this.m_Entrys.Count > count && count >= 0) ? count : this.m_Entrys.Count);
+                this.stackedEntries.Add(gift.giftId, (this.m_Entrys.Count > count && count >= 0) ? count : this.m_Entrys.Count);
             }
             if (this.m_Entrys.Count > count && count >= 0)
             {
-                this.m_Entrys[count].Init(current, this, giftData);
+                this.m_Entrys[count].Init(gift, this, giftData);
                 this.m_Entrys[count].gameObject.SetActive(true);
                 count++;
                 this.activeObjects++;
@@ -70,7 +70,7 @@ public class menu_GuildGifts : GameMenu, IGameMenu
                 giftObject.transform.localPosition = Vector3.zero;
                 giftObject.transform.localScale = Vector3.one;
                 listItem_GuildGifts giftItem = giftObject.GetComponent<listItem_GuildGifts>();
-                giftItem.Init(current, this, giftData);
+                giftItem.Init(gift, this, giftData);
                 this.m_Entrys.Add(giftItem);
                 this.activeObjects++;
             }

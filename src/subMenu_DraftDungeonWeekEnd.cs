@@ -37,15 +37,15 @@ public partial class subMenu_DraftDungeonWeekEnd : SubMenu
 		{
 			foreach (DungeonPlayer player in ranks.m_Players)
 			{
-				GameObject gameObject = Object.Instantiate(m_LeaderPanelPrefab);
-				ListItem_DDLeaderboardPanel component = gameObject.GetComponent<ListItem_DDLeaderboardPanel>();
-				component.transform.SetParent(m_LeaderPanelParent, false);
-				component.gameObject.SetActive(true);
+				GameObject panelObject = Object.Instantiate(m_LeaderPanelPrefab);
+				ListItem_DDLeaderboardPanel leaderPanel = panelObject.GetComponent<ListItem_DDLeaderboardPanel>();
+				leaderPanel.transform.SetParent(m_LeaderPanelParent, false);
+				leaderPanel.gameObject.SetActive(true);
 				DraftDungeonPlayerRanking dungeonPlayerRanking = new DraftDungeonPlayerRanking();
 				dungeonPlayerRanking.rank = ranks;
 				dungeonPlayerRanking.user = player;
-				component.Setup(dungeonPlayerRanking);
-				m_LeaderPanels.Add(component);
+				leaderPanel.Setup(dungeonPlayerRanking);
+				m_LeaderPanels.Add(leaderPanel);
 				// Both loops stop at three panels, so only the top three players across all rank
 				// groups are shown.
 				if (m_LeaderPanels.Count == 3)

@@ -148,26 +148,26 @@ public partial class submenu_HeroCollectionBottomBar : GameMenu, IGameMenu
 
 	private List<Pet> GetSortedPetList()
 	{
-		List<Pet> list = new List<Pet>(m_Character.GetAllEquippedPets());
-		list.Sort(PetSorting.CompareByActive);
+		List<Pet> sortedPets = new List<Pet>(m_Character.GetAllEquippedPets());
+		sortedPets.Sort(PetSorting.CompareByActive);
 		// If any pet is active, it sorts to the front and blanks go at the end; with no active
 		// pet, blanks go first so position zero is empty. For example, with 3 previews and one
 		// inactive pet the list is null, null, pet.
-		if (list.Exists((Pet match) => match.active))
+		if (sortedPets.Exists((Pet match) => match.active))
 		{
-			while (list.Count < m_PetPreviews.Length)
+			while (sortedPets.Count < m_PetPreviews.Length)
 			{
-				list.Add(null);
+				sortedPets.Add(null);
 			}
 		}
 		else
 		{
-			while (list.Count < m_PetPreviews.Length)
+			while (sortedPets.Count < m_PetPreviews.Length)
 			{
-				list.Insert(0, null);
+				sortedPets.Insert(0, null);
 			}
 		}
-		return list;
+		return sortedPets;
 	}
 
 	private void OnPetPreviewClicked(submenu_PetPreview preview)
