@@ -60,12 +60,12 @@ public partial class menu_DailyDungeon : GameMenu, IGameMenu
         {
             while (enumerator.MoveNext())
             {
-                GSDailyDungeon current = enumerator.Current;
-                listItem_DailyDungeonButton listItem_DailyDungeonButton = Object.Instantiate<listItem_DailyDungeonButton>(
+                GSDailyDungeon dungeon = enumerator.Current;
+                listItem_DailyDungeonButton dungeonButton = Object.Instantiate<listItem_DailyDungeonButton>(
                     this.m_SourceDungeonButton);
-                listItem_DailyDungeonButton.transform.SetParent(this.m_SourceDungeonButton.transform.parent, false);
-                listItem_DailyDungeonButton.Inititalize(current, new System.Action<GSDailyDungeon>(this.SelectedDungeon));
-                this.m_Buttons.Add(listItem_DailyDungeonButton);
+                dungeonButton.transform.SetParent(this.m_SourceDungeonButton.transform.parent, false);
+                dungeonButton.Inititalize(dungeon, new System.Action<GSDailyDungeon>(this.SelectedDungeon));
+                this.m_Buttons.Add(dungeonButton);
             }
         }
 
