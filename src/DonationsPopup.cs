@@ -409,8 +409,8 @@ public partial class DonationsPopup : MonoBehaviour
 			{
 				if (response.donationData != null)
 				{
-					menu_Guild menu_Guild = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
-					if (menu_Guild != null)
+					menu_Guild guildMenu = VillageManager.Instance.GetMenu<menu_Guild>(VillageManager.MenuType.Menu_Guild);
+					if (guildMenu != null)
 					{
 						menu_Guild.cachedDonationPoints += response.donationData.points;
 					}
@@ -426,24 +426,24 @@ public partial class DonationsPopup : MonoBehaviour
 					if (BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl != response.donationData.titan.level)
 					{
 						BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl = response.donationData.titan.level;
-						if (menu_Guild != null)
+						if (guildMenu != null)
 						{
-							menu_Guild.titanLevelText.text = "Lv " + response.donationData.titan.level;
-							menu_Guild.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, true, false);
+							guildMenu.titanLevelText.text = "Lv " + response.donationData.titan.level;
+							guildMenu.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, true, false);
 						}
 						this.titanLevelledUp = true;
-						if (menu_Guild != null)
+						if (guildMenu != null)
 						{
-							menu_Guild.SetTitanBonusText(menu_Guild.titanBonusText, BlitzHelper.currentUser.guild.guildInfo.guildTitanID, BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl);
+							menu_Guild.SetTitanBonusText(guildMenu.titanBonusText, BlitzHelper.currentUser.guild.guildInfo.guildTitanID, BlitzHelper.currentUser.guild.guildInfo.currentTitanLvl);
 						}
 					}
-					else if (menu_Guild != null)
+					else if (guildMenu != null)
 					{
-						menu_Guild.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, false, false);
+						guildMenu.UpdatePointsBar(response.donationData.titan.level, response.donationData.points, false, false);
 					}
-					if (menu_Guild != null)
+					if (guildMenu != null)
 					{
-						menu_Guild.SetTitanXPBar(response.donationData.titan.level, response.donationData.titan.exp);
+						guildMenu.SetTitanXPBar(response.donationData.titan.level, response.donationData.titan.exp);
 					}
 					AnalyticsManager.Instance.GuildDonate(response.donationData);
 					QuestManager.Instance.OnGuildDonated();
