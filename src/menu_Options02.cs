@@ -555,12 +555,12 @@ public partial class menu_Options02 : GameMenu, IGameMenu
         {
             for (int i = 0; i < VillageManager.Instance.languageFlags.Count; i++)
             {
-                GameObject obj = Instantiate(m_LanguageItemPrefab);
-                obj.SetActive(true);
-                obj.transform.SetParent(m_LanguageTransform, false);
-                obj.transform.localScale = Vector3.one;
+                GameObject itemObject = Instantiate(m_LanguageItemPrefab);
+                itemObject.SetActive(true);
+                itemObject.transform.SetParent(m_LanguageTransform, false);
+                itemObject.transform.localScale = Vector3.one;
 
-                LanguageItem item = obj.GetComponent<LanguageItem>();
+                LanguageItem item = itemObject.GetComponent<LanguageItem>();
                 item.Initialize(i);
                 // Item i gets the display name at index i, and the same index later selects from
                 // LocalizationManager.GetAllLanguages, so both lists must be in the same order.

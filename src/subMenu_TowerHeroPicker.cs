@@ -660,8 +660,8 @@ public partial class subMenu_TowerHeroPicker : SubMenu, IGameMenu
         // even).
         float multiplier = GSProperties.ByIdAsFloat("enemy team power multiplier waves " + enemies.Count);
         multiplier = multiplier != 0.0f ? multiplier : 1.0f;
-        string str = Mathf.RoundToInt(enemies.Values.Sum(wave => wave.Sum(c => Mathf.RoundToInt(c.displayPower))) * multiplier).ToString();
-        m_EnemyPowerText.text = str;
+        string enemyPower = Mathf.RoundToInt(enemies.Values.Sum(wave => wave.Sum(c => Mathf.RoundToInt(c.displayPower))) * multiplier).ToString();
+        m_EnemyPowerText.text = enemyPower;
     }
 
     private void SetUpRestrictedSlots()
