@@ -47,11 +47,11 @@ public partial class Menu_TieredGacha : GameMenu, IGameMenu
         {
             for (int j = 0; j < m_BoxDatas[i].BoxQuantity(); j++)
             {
-                GameObject obj = UnityEngine.Object.Instantiate(this.m_CardObject) as GameObject;
-                obj.transform.SetParent(m_Container.transform);
-                obj.transform.localScale = Vector3.one;
-                obj.transform.localPosition = Vector3.zero;
-                listItem_Card card = obj.GetComponent<listItem_Card>();
+                GameObject cardObject = UnityEngine.Object.Instantiate(this.m_CardObject);
+                cardObject.transform.SetParent(m_Container.transform);
+                cardObject.transform.localScale = Vector3.one;
+                cardObject.transform.localPosition = Vector3.zero;
+                listItem_Card card = cardObject.GetComponent<listItem_Card>();
 
                 card.Init(m_BoxDatas[i], this, m_EventID);
 
@@ -127,11 +127,11 @@ public partial class Menu_TieredGacha : GameMenu, IGameMenu
                     // Surplus cards from a larger earlier layout are not removed or hidden here.
                     if (index >= m_Entries.Count)
                     {
-                        GameObject obj = UnityEngine.Object.Instantiate(this.m_CardObject) as GameObject;
-                        obj.transform.SetParent(m_Container.transform);
-                        obj.transform.localScale = Vector3.one;
-                        obj.transform.localPosition = Vector3.zero;
-                        listItem_Card card = obj.GetComponent<listItem_Card>();
+                        GameObject cardObject = UnityEngine.Object.Instantiate(this.m_CardObject);
+                        cardObject.transform.SetParent(m_Container.transform);
+                        cardObject.transform.localScale = Vector3.one;
+                        cardObject.transform.localPosition = Vector3.zero;
+                        listItem_Card card = cardObject.GetComponent<listItem_Card>();
                         m_Entries.Add(card);
                     }
 

@@ -43,32 +43,32 @@ public partial class NewsMenuSocial : MonoBehaviour
 
 	private List<string> GetLinks()
 	{
-		List<string> list = new List<string>();
+		List<string> links = new List<string>();
 		if (!string.IsNullOrEmpty(m_SocialItem.buttonLink01))
 		{
-			list.Add(m_SocialItem.buttonLink01);
+			links.Add(m_SocialItem.buttonLink01);
 		}
 		else
 		{
-			list.Add(string.Empty);
+			links.Add(string.Empty);
 		}
 		if (!string.IsNullOrEmpty(m_SocialItem.buttonLink02))
 		{
-			list.Add(m_SocialItem.buttonLink02);
+			links.Add(m_SocialItem.buttonLink02);
 		}
 		else
 		{
-			list.Add(string.Empty);
+			links.Add(string.Empty);
 		}
 		if (!string.IsNullOrEmpty(m_SocialItem.buttonLink03))
 		{
-			list.Add(m_SocialItem.buttonLink03);
+			links.Add(m_SocialItem.buttonLink03);
 		}
 		else
 		{
-			list.Add(string.Empty);
+			links.Add(string.Empty);
 		}
-		return list;
+		return links;
 	}
 
 	private void OpenLink(string link)

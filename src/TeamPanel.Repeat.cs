@@ -142,16 +142,16 @@ public partial class TeamPanel : MonoBehaviour
     teamPanelSkills = new List<TeamPanelSkill>(battleCharacter.activeSkills.Count);
     foreach (Skill skill in battleCharacter.character.skills)
     {
-      GameObject i = Instantiate(skillPrefab);
+      GameObject skillPanelObject = Instantiate(skillPrefab);
       // SetParent keeps the world scale by default, so the local scale is reset afterwards.
-      i.transform.SetParent(skillContainer);
-      i.transform.localScale = Vector3.one;
-      TeamPanelSkill teamPanelSkill = i.GetComponent<TeamPanelSkill>();
+      skillPanelObject.transform.SetParent(skillContainer);
+      skillPanelObject.transform.localScale = Vector3.one;
+      TeamPanelSkill teamPanelSkill = skillPanelObject.GetComponent<TeamPanelSkill>();
       teamPanelSkill.Setup(skill);
       teamPanelSkills.Add(teamPanelSkill);
-      ContextualTooltip component = teamPanelSkill.description.gameObject.GetComponent<ContextualTooltip>();
-      component.Setup(skill);
-      component.m_ParentRect = skillInfoPopup.GetComponent<RectTransform>();
+      ContextualTooltip tooltip = teamPanelSkill.description.gameObject.GetComponent<ContextualTooltip>();
+      tooltip.Setup(skill);
+      tooltip.m_ParentRect = skillInfoPopup.GetComponent<RectTransform>();
     }
   }
 

@@ -8,8 +8,8 @@ public partial class listItem_NoteItem : listItem_GenericItem
 	/// </summary>
 	public static listItem_NoteItem Instantiate( GSInvasionEventNotes note, InvasionEvent invasionEvent )
 	{
-		GameObject obj = (GameObject)Instantiate(DMBundleUtil.LoadAsset<GameObject>("listItem_NoteItem"));
-		listItem_NoteItem noteItem = obj.GetComponent<listItem_NoteItem>();
+		GameObject noteObject = Instantiate(DMBundleUtil.LoadAsset<GameObject>("listItem_NoteItem"));
+		listItem_NoteItem noteItem = noteObject.GetComponent<listItem_NoteItem>();
 		noteItem.SetUp(note, invasionEvent);
 		return noteItem;
 	}
