@@ -351,8 +351,8 @@ public partial class listItem_GenericItem : MonoBehaviour
 	/// </summary>
 	public static void Animate(Transform transform, AnimationCurve animationCurve)
 	{
-		listItem_GenericItem component = transform.GetComponent<listItem_GenericItem>();
-		if (component == null)
+		listItem_GenericItem listItem = transform.GetComponent<listItem_GenericItem>();
+		if (listItem == null)
 		{
 			return;
 		}
@@ -360,9 +360,9 @@ public partial class listItem_GenericItem : MonoBehaviour
 		{
 			transform.GetComponent<UIButtonBloop>().ignoreOnInstantiateTime = 5f;
 		}
-		component.m_Animating = true;
-		component.m_Timer = 0f;
-		component.m_AnimationCurve = animationCurve;
+		listItem.m_Animating = true;
+		listItem.m_Timer = 0f;
+		listItem.m_AnimationCurve = animationCurve;
 	}
 
 	private void Update()
