@@ -318,11 +318,10 @@ public partial class menu_Options02 : GameMenu, IGameMenu
         m_OptionsHeader.SetActive(false);
         m_AboutHeader.SetActive(true);
 
-        var v = scrollContent.anchoredPosition;
-        var v2 = v;
+        var position = scrollContent.anchoredPosition;
         // Only y is reset; x is kept from the current anchored position.
-        v2.y = 0;
-        scrollContent.anchoredPosition = v2;
+        position.y = 0;
+        scrollContent.anchoredPosition = position;
         scrollStartTime = Time.time;
 
         var parent = scrollContent.parent.GetComponent<RectTransform>();

@@ -381,11 +381,11 @@ public partial class subMenu_TowerHeroPicker : SubMenu, IGameMenu
                     var characterId = m_PlayerUnits[i].m_CharacterID;              
                     if (restriction.RestrictionType == CharacterRestrictionType.Affinity)
                     {
-                        Character character2 = null;
-                        BlitzHelper.currentUser.units.TryGetValue(selectedUnitID, out character2);
-                        if (character2 != null)
+                        Character selectedUnit = null;
+                        BlitzHelper.currentUser.units.TryGetValue(selectedUnitID, out selectedUnit);
+                        if (selectedUnit != null)
                         {
-                            if (character2.affinity != restriction.RestrictionID)
+                            if (selectedUnit.affinity != restriction.RestrictionID)
                             {
                                 restrictionConditionMet = false;                                
                             }
