@@ -705,7 +705,7 @@ public partial class StartSceneManager : MonoBehaviour
 		}
 		
 		timer = 0.0f;
-		while (DMBundleUtil.IsInitialized () == false)
+		while (menusABM.IsLoading () || envABM.IsLoading () || charABM.IsLoading ())
 		{
 			TimeOutCheck (ref timer, 600f, "D", Str.EMPTY);
 			yield return null;
