@@ -622,7 +622,7 @@ public partial class StartSceneManager : MonoBehaviour
         menusABM.AddBundleToDownloadQueue(VillageManager.TUTORIAL_SCENE_BUNDLE);
         menusABM.AddBundleToDownloadQueue(VillageManager.MENUS_SCENE_BUNDLE);
 
-        while (!DMBundleUtil.IsInitialized())
+        while (menusABM.IsLoading() || envABM.IsLoading() || charABM.IsLoading())
         {
             yield return null;
         }
