@@ -321,6 +321,12 @@ public partial class ServerManager : MonoBehaviour
 
             Singleton<AnalyticsManager>.Instance.ServerCallFailure(cmdName, Time.realtimeSinceStartup - startSend, www.error);
 
+            // The loading display shown while retrying is hidden here too, as after a response.
+            if (showingLoad && showSmallLoad)
+            {
+                Singleton<LoadingManager>.Instance.HideSmallLoad();
+            }
+
             if (showPopupOnError)
             {
                 PopupManager.Instance().NewOkayPopup(ScriptLocalization.TXT_SCRIPTS_Connection_Issue, ScriptLocalization.TXT_SCRIPTS_Connection_CouldNotConnect, () =>
