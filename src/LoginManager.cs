@@ -233,6 +233,12 @@ public partial class LoginManager : MonoBehaviour
 
     private void Response_CreateNewUser(string text)
     {
+        if (text == null)
+        {
+            // The request failed; ServerManager has shown the connection popup, whose button
+            // restarts the game.
+            return;
+        }
         // The new credentials must be saved before StartLoginProcess, which only logs in when
         // "userID" exists and reads "userPass" from prefs.
         newUserLoginObj userObj = JsonConvert.DeserializeObject<newUserLoginObj>(text);
@@ -621,6 +627,10 @@ public partial class LoginManager : MonoBehaviour
                 NullValueHandling = NullValueHandling.Ignore,
             };
             var errorData = JsonConvert.DeserializeObject<flareErrorData>(jsonErrorLogMsg, errorSettings);
+            PopupManager.Instance().NewOkayPopup(I2.Loc.ScriptLocalization.TXT_SCRIPTS_Connection_Issue,
+                I2.Loc.ScriptLocalization.TXT_SCRIPTS_Connection_CouldNotConnect,
+                () => { StartSceneManager.RestartGame(); });
+            return;
         }
         else if (!logObj.success && logObj.errorCode == 1) //banned
         {
