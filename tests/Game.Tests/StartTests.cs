@@ -66,6 +66,17 @@ public class StartTests
         Assert.False(popup);
     }
 
+    // A start goes on past its wait for the required bundles (the battle's scene among them) only once they are in.
+    [Fact]
+    public void A_start_goes_on_once_the_required_bundles_are_downloaded()
+    {
+        Assert.True(game.ToVillage());
+        StartSceneManager.RestartGame();
+        Assert.True(game.RunUntil(() => BlitzHelper.startSceneRan, 120));
+        Assert.True(MenusABM.Get().IsAssetBundleLoaded(BattleManager.BATTLE_SCENE_BUNDLE));
+        Assert.True(game.RunUntil(() => game.InVillage(), 120));
+    }
+
     bool Restart()
     {
         StartSceneManager.RestartGame();
