@@ -77,6 +77,21 @@ public class StartTests
         Assert.True(game.RunUntil(() => game.InVillage(), 120));
     }
 
+    // A request without an error popup whose every retry fails (the server out of reach) hides the small load it showed.
+    [Fact]
+    public void A_request_that_fails_every_retry_hides_its_small_load()
+    {
+        Assert.True(game.ToVillage());
+        string address = Settings.serverAddress;
+        Settings.serverAddress = "http://unreachable.example/game";
+        bool answered = false, shown = false;
+        ServerManager.Instance.SendMSG_pvpGetLogs(r => answered = true);
+        game.RunUntil(() => (shown |= LoadingManager.Instance.IsLoading()) && answered, 120);
+        bool hidden = game.RunUntil(() => !LoadingManager.Instance.IsLoading(), 1);
+        Settings.serverAddress = address;
+        Assert.True(shown && answered && hidden);
+    }
+
     bool Restart()
     {
         StartSceneManager.RestartGame();
