@@ -34,9 +34,9 @@ public class ConsumeTeamBuffsEffect : Effect
 
     public int FindNumberConsumable( ) {
         List<BattleCharacter> team = caster.isHeroTeam ? BattleManager.Instance().GetHeroTeam() : BattleManager.Instance().GetEnemyTeam();
-        // This count includes the caster's own effects, whereas ApplySpecial skips the caster.
+        // The caster's own effects are not counted, as ApplySpecial does not remove them.
         int numConsumed = team.Aggregate( 0, (count, bc) => {
-                return count + bc.character.GetAllEffects().Count( x => IsConsumable(x) ) ;
+                return bc == caster ? count : count + bc.character.GetAllEffects().Count( x => IsConsumable(x) ) ;
             }
         );
 
