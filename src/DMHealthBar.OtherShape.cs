@@ -159,24 +159,25 @@ public partial class DMHealthBar : MonoBehaviour
                 shield = Mathf.Max(m_BattleCharacter.character.shield, 0.0f);
             }
 
-            // Shield, health and max health are queued in that order and eased one at a time in
-            // that same order.
+            // Shield, max health and health are queued in that order and eased one at a time in
+            // that same order, so health eases on from where the max-health step rescaled it; a
+            // max-health change always queues health too, even when health itself is unchanged.
             if (!Util.Approximately(shield, lastShieldUpdate))
             {
                 m_ShieldUpdates.Add(shield);
                 m_ValueUpdates.Add(ValueUpdate.Shield);
             }
 
-            if (!Util.Approximately(health, lastHealthUpdate))
-            {
-                m_HealthUpdates.Add(health);
-                m_ValueUpdates.Add(ValueUpdate.Health);
-            }
-
             if (!Util.Approximately(maxHealth, lastMaxHealthUpdate))
             {
                 m_MaxHealthUpdates.Add(maxHealth);
                 m_ValueUpdates.Add(ValueUpdate.MaxHealth);
+            }
+
+            if (!Util.Approximately(health, lastHealthUpdate) || !Util.Approximately(maxHealth, lastMaxHealthUpdate))
+            {
+                m_HealthUpdates.Add(health);
+                m_ValueUpdates.Add(ValueUpdate.Health);
             }
         }
     }
