@@ -17,8 +17,8 @@ public partial class SpeedSim2 : MonoBehaviour
 
             if(Core.Util.Approximately(newPerson.speed, speed))
             {
-                // Equal speeds get a random order, so tied people can swap places on any sort.
-                return Random.Range(0, 2) == 0 ? 1 : -1;
+                // Equal speeds, a person with himself too, compare as equal.
+                return 0;
             }
 
             return speed.CompareTo(newPerson.speed);
@@ -66,7 +66,7 @@ public partial class SpeedSim2 : MonoBehaviour
         System.Array.Sort(sim);
         for (int index = 0; index < people.Length; index++)
         {
-            Debug.Log(sim[index].name + " average wait " + turns / sim[index].turns + " turns taken " + sim[index].turns);
+            Debug.Log(sim[index].name + " average wait " + (float)turns / sim[index].turns + " turns taken " + sim[index].turns);
         }
     }
 
