@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 public class BattleAffinityTests
@@ -47,5 +48,20 @@ public class BattleAffinityTests
         target.currentAffinity = "Dark";
 
         Assert.Equal(1.5f, attacker.GetAffinityDamageModifier(target), 3);
+    }
+
+    // The speed simulation sorts its people by speed: equal speeds, and a person with himself, compare as
+    // equal, so a sort of tied people neither throws nor puts a slower one after a faster.
+    [Fact]
+    public void Speed_sim_people_of_equal_speed_compare_equal()
+    {
+        var people = new SpeedSim2.SimPerson[40];
+        for (int i = 0; i < people.Length; i++)
+            people[i] = new SpeedSim2.SimPerson { speed = i % 2 == 0 ? 1f : 2f };
+
+        Assert.Equal(0, people[0].CompareTo(people[0]));
+        Assert.Equal(0, people[0].CompareTo(people[2]));
+        System.Array.Sort(people);
+        Assert.Equal(new[] { 1f, 2f }, people.Select(p => p.speed).Distinct());
     }
 }
