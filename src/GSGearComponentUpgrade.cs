@@ -37,8 +37,7 @@ public class GSGearComponentUpgrade : GSStaticData<GSGearComponentUpgrade>
 
     public static GSGearComponentUpgrade GetUpgradeForComponent(string componentID)
     {
-        // Built once on first lookup; this class clears nothing here, so the index can outlive a
-        // reload of data.
+        // Built on first lookup, and again after OnClearStaticCache.
         if (s_GearComponentUpgradeIDs == null)
             Initialize();
 
@@ -51,5 +50,10 @@ public class GSGearComponentUpgrade : GSStaticData<GSGearComponentUpgrade>
             return data[gearUpgradeID];
         else
             return null;
+    }
+
+    protected override void OnClearStaticCache()
+    {
+        s_GearComponentUpgradeIDs = null;
     }
 }
