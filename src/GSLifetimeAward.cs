@@ -80,8 +80,8 @@ public class GSLifetimeAward : GSStaticData<GSLifetimeAward>
 	#region Class Functions
 
 	/// <summary>
-	/// Null marks the index as unbuilt. OnClearStaticCache is not overridden here, so the index
-	/// survives a cache reset.
+	/// Null marks the index as unbuilt; OnClearStaticCache sets it back to null, so the next lookup
+	/// rebuilds it from the reloaded data.
 	/// </summary>
 	static Dictionary<string, List<GSLifetimeAward>> s_ByLinkingID = null;
 
@@ -142,6 +142,11 @@ public class GSLifetimeAward : GSStaticData<GSLifetimeAward>
 		}
 
 		return bestAward;
+	}
+
+	protected override void OnClearStaticCache()
+	{
+		s_ByLinkingID = null;
 	}
 
 	#endregion
