@@ -19,7 +19,8 @@ public class GSBountyEventGoal : GSStaticData<GSBountyEventGoal>
 	public int rewardItemID;
 
 	/// <summary>
-	/// Null until init runs. The first ByBountyEventID call builds it lazily.
+	/// Null until init runs. The first ByBountyEventID call builds it lazily, and again after
+	/// OnClearStaticCache.
 	/// </summary>
 	private static Dictionary<string, List<string>> idsByBountyEventIDs = null;
 
@@ -65,5 +66,10 @@ public class GSBountyEventGoal : GSStaticData<GSBountyEventGoal>
 			return goals;
 		}
 		return null;
+	}
+
+	protected override void OnClearStaticCache()
+	{
+		idsByBountyEventIDs = null;
 	}
 }
