@@ -11,10 +11,10 @@ public class GSBountyEventBonusCharacter : GSStaticData<GSBountyEventBonusCharac
 	public float killMultiplier;
 
 	/// <summary>
-	/// Maps a bounty event ID to its bonus character IDs. Because the field starts non-null, the
-	/// lazy init in ByBountyEventID never runs, and init must be called directly.
+	/// Maps a bounty event ID to its bonus character IDs. Null until init runs; the first
+	/// ByBountyEventID call builds it lazily, and again after OnClearStaticCache.
 	/// </summary>
-	private static Dictionary<string, List<string>> idsByBountyEventIDs = new Dictionary<string, List<string>>();
+	private static Dictionary<string, List<string>> idsByBountyEventIDs = null;
 	public static void init()
 	{
 		GSBountyEventBonusCharacter.idsByBountyEventIDs = new Dictionary<string, List<string>>(GSStaticData<GSBountyEventBonusCharacter>.data.Count);
@@ -58,5 +58,10 @@ public class GSBountyEventBonusCharacter : GSStaticData<GSBountyEventBonusCharac
 			return bonusCharacters;
 		}
 		return null;
+	}
+
+	protected override void OnClearStaticCache()
+	{
+		idsByBountyEventIDs = null;
 	}
 }
