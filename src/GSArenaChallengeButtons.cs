@@ -47,4 +47,9 @@ public class GSArenaChallengeButtons : GSStaticData<GSArenaChallengeButtons>
 		// Null when the static data is not loaded or the ID has no buttons.
 		return null;
 	}	
+
+	protected override void OnClearStaticCache()
+	{
+		byEventId.Clear();
+	}
 }
