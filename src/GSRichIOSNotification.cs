@@ -102,4 +102,9 @@ public class GSRichIOSNotification : GSStaticData<GSRichIOSNotification>
 		// scheduled.
 		this.localizedDisplayText = LocUtil.Localize(this.displayText);
 	}
+
+	protected override void OnClearStaticCache()
+	{
+		GSRichIOSNotification.staticNotificationsByType.Clear();
+	}
 }
