@@ -263,7 +263,7 @@ public class GSCharacterEvent : GSEvent<GSCharacterEvent>
 			if (state == HeroState.None)													// if we still don't have a state
 			{
 				// The featured-hero list is built once, from the store events current at that
-				// moment, and then kept.
+				// moment, and then kept until OnClearStaticCache.
 				if (s_GachaHeros == null)
 				{
 					s_GachaHeros = new List<int>();
@@ -359,6 +359,12 @@ public class GSCharacterEvent : GSEvent<GSCharacterEvent>
 	public static void PlayerHasSeenStatus(string id)
 	{
 		PlayerPrefs.SetInt(s_StaticID + id, 1);
+	}
+
+	protected override void OnClearStaticCache()
+	{
+		s_GachaHeros = null;
+		s_ParentEvents.Clear();
 	}
 }
 
