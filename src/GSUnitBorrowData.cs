@@ -111,7 +111,7 @@ public class GSUnitBorrowData : GSStaticData<GSUnitBorrowData>
     /// Clears the static cache so we don't potentially see old data
     /// </summary>
     public override void ClearStaticCache() {
-        // Only the local cache is reset here; the base implementation is not called.
         s_ByBorrowAndUserType = null;
+        base.ClearStaticCache();
     }
 }
