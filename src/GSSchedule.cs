@@ -554,9 +554,9 @@ public class GSSchedule : GSStaticData<GSSchedule>
     public bool UserMeetsLevelRequirements()
     {
         int playerLevel = BlitzHelper.currentUser.GetLevel();
-        // Requires both limits above zero; a schedule with either limit left at -1 always fails
-        // this check, unlike the filter in GetSchedulablesForDateRange.
-        if (minPlayerLevel > 0 && playerLevel >= minPlayerLevel && maxPlayerLevel > 0 && playerLevel <= maxPlayerLevel)
+        // A limit of zero or less (the default -1) is no limit, as in the filter in
+        // GetSchedulablesForDateRange.
+        if ((minPlayerLevel <= 0 || playerLevel >= minPlayerLevel) && (maxPlayerLevel <= 0 || playerLevel <= maxPlayerLevel))
             return true;
         return false;
     }
