@@ -280,9 +280,9 @@ public partial class Menu_LeaderboardEventRewards : GameMenu, IGameMenu
 	}
 
 	/// <summary>
-	/// Marks the ranking collected locally before the server replies, so a later state switch skips
-	/// it even if the reply fails. The despawn flag is reset because OnChestDespawned will set it
-	/// again.
+	/// Marks the ranking collected locally before the server replies; a failed reply gives the
+	/// buttons back, so the claim can be sent again. The despawn flag is reset because
+	/// OnChestDespawned will set it again.
 	/// </summary>
 	private void CollectPersonalRewards()
 	{
@@ -303,7 +303,7 @@ public partial class Menu_LeaderboardEventRewards : GameMenu, IGameMenu
 	}
 
 	/// <summary>
-	/// On failure nothing happens and m_InCollectSequence stays true, leaving both buttons inert.
+	/// On failure (ServerManager shows the error) the chest comes back and the buttons work again.
 	/// </summary>
 	private void OnRewardReceived(ServerObj_Response response)
 	{
@@ -316,6 +316,11 @@ public partial class Menu_LeaderboardEventRewards : GameMenu, IGameMenu
 			{
 				OpenRewardSequence();
 			}
+		}
+		else
+		{
+			m_InCollectSequence = false;
+			m_ChestSpawnSequence.Play();
 		}
 	}
 
