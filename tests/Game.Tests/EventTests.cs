@@ -291,4 +291,22 @@ public class EventTests
         menu.CloseMenu();
         LetTheMessageWindowPass();
     }
+
+    // A schedule that sets only a minimum level (the maximum left at -1, no limit) lets a player above it
+    // in: the progression menu shows the event's own description, not the low-level one.
+    [Fact]
+    public void A_schedule_with_only_a_minimum_level_lets_the_player_in()
+    {
+        Assert.True(game.ToVillage());
+        ProgressionEvent harvest = ProgressionEvent.currentEvent;
+        int max = harvest.schedule.maxPlayerLevel;
+        harvest.schedule.maxPlayerLevel = -1;
+        harvest.BadgeClicked();
+        menu_EventProgression menu = null;
+        Assert.True(game.RunUntil(() => (menu = VillageManager.TryGetMenu<menu_EventProgression>()) != null && menu.isActiveAndEnabled, 10));
+        string desc = menu.GetComponentsInChildren<UnityEngine.UI.Text>().First(t => t.name == "m_Desc").text;
+        harvest.schedule.maxPlayerLevel = max;
+        VillageManager.Instance.CloseAllMenus();
+        Assert.Equal(harvest.Desc, desc);
+    }
 }
