@@ -309,4 +309,28 @@ public class EventTests
         VillageManager.Instance.CloseAllMenus();
         Assert.Equal(harvest.Desc, desc);
     }
+
+    // A leaderboard reward's collect that the server refuses (here: the board is not over) brings the
+    // menu's buttons back: the claim can be sent again, and the leaderboard opens.
+    [Fact]
+    public void A_refused_leaderboard_reward_collect_leaves_the_rewards_menu_usable()
+    {
+        Assert.True(game.ToVillage());
+        LetTheMessageWindowPass();
+        ProgressionEvent harvest = ProgressionEvent.currentEvent;
+        LeaderboardEvent board = GSSchedule.GetSchedulableByItem<LeaderboardEvent>("lb_harvest");
+        var ranked = Newtonsoft.Json.JsonConvert.DeserializeObject<LeaderboardRanking>("{\"isRanked\": true, \"rank\": 1, \"points\": 30}");
+        var menu = VillageManager.Instance.OpenMenu<Menu_LeaderboardEventRewards>(VillageManager.MenuType.Menu_EventLeaderboardRewards,
+            m => m.Setup(harvest, board, ranked, new LeaderboardRanking()));
+        Assert.True(game.RunUntil(() => menu.isActiveAndEnabled, 10));
+        for (int tap = 0; tap < 2; tap++)
+        {
+            Assert.True(GameRun.Press(menu.transform, "m_CollectRewardsButton"));
+            CloseErrorPopup();
+        }
+        Assert.True(GameRun.Press(menu.transform, "m_ViewLeaderboardsButton"));
+        Assert.True(game.RunUntil(() => VillageManager.Instance.IsMenuOpen(VillageManager.MenuType.Menu_EventLeaderboard), 10));
+        VillageManager.Instance.CloseAllMenus();
+        LetTheMessageWindowPass();
+    }
 }
