@@ -273,13 +273,11 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 		nextRefresh = DBTimeHelper.GetCurrentDBTimestamp() + refreshInterval;
 		m_PvpSeasonButton.SetActive(false);
 
-		// A tier of zero or a missing user list disables the leaderboard, and the rewards, rank
-		// prefs and CachedBrawl are not updated. The loop below assumes the current user is in
-		// brawl.users; player is not null-checked here.
-		if (brawl != null && brawl.tier > 0 && brawl.users != null)
+		// A tier of zero, a missing user list or one without the current user disables the
+		// leaderboard, and the rewards, rank prefs and CachedBrawl are not updated.
+		BrawlUser player = brawl.UserByID(BlitzHelper.currentUser.ID);
+		if (brawl != null && brawl.tier > 0 && brawl.users != null && player != null)
 		{
-			BrawlUser player = brawl.UserByID(BlitzHelper.currentUser.ID);
-
 			CachedBrawl = brawl;
 
 			currentTier = brawl.tier;
@@ -691,9 +689,9 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 		int scheduableMax = BlitzPlayerPrefs.GetInt("ScheduableKillsMax", 0);
 
 		// PVPKillsMax holds the timestamp of the last max-kills tooltip and is compared against
-		// the seconds left before reset. stillMaxed depends on this comparison together with the
-		// kill check below.
-		if (pvpMax < GetSecondsTillChestReset())
+		// the chest reset timestamp, so a max recorded before the coming reset still holds.
+		// stillMaxed depends on this comparison together with the kill check below.
+		if (pvpMax < BlitzHelper.currentUser.pvpChestResetTS)
 		{
 			stillMaxed = true;
 		}
