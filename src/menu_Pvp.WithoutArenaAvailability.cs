@@ -247,12 +247,11 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 		
 		this.m_PvpSeasonButton.SetActive(false);
 		
-		// A brawl with tier zero or no users leaves the cached brawl and tier unchanged and only
-		// disables the leaderboard button.
-		if (brawl != null && brawl.tier > 0 && brawl.users != null)
+		// A brawl with tier zero, no users or a user list without the current user leaves the
+		// cached brawl and tier unchanged and only disables the leaderboard button.
+		BrawlUser player = brawl.UserByID(BlitzHelper.currentUser.ID);
+		if (brawl != null && brawl.tier > 0 && brawl.users != null && player != null)
 		{
-			BrawlUser player = brawl.UserByID(BlitzHelper.currentUser.ID);
-
 			this.CachedBrawl = brawl;
 			this.currentTier = brawl.tier;
 
@@ -596,9 +595,9 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 		bool scheduableStillMaxed = false;
 		int pvpMax = BlitzPlayerPrefs.GetInt("PVPKillsMax", 0);
 		int scheduableMax = BlitzPlayerPrefs.GetInt("ScheduableKillsMax", 0);
-		// The stored value is compared against the seconds left until the chest reset, not against
-		// the current time, so this test depends on both values sharing one scale.
-		if ((float)pvpMax < menu_Pvp.GetSecondsTillChestReset())
+		// The stored timestamp is compared against the chest reset timestamp, so a max recorded
+		// before the coming reset still holds.
+		if (pvpMax < BlitzHelper.currentUser.pvpChestResetTS)
 		{
 			stillMaxed = true;
 		}
