@@ -151,23 +151,26 @@ public class menu_PvpMatchFoundOLD : GameMenu {
     {
         // Goes through all three indexes and will add any model it can
         for(int i = 0; i < m_HeroObjects.Length; i++){
-            // A slot stays null until its model finishes loading. A quick second tap can therefore
-            // pick the same slot again while the first load is still running.
+            // The slot is taken and the unit marked at the tap, so a quick second tap while the
+            // model still loads picks the next slot, or on the same unit empties this one again.
             if ( m_HeroObjects[i] == null)
             {
                 Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_assign");
                 Singleton<AudioManager>.Instance.PlaySoundAndForget("ui_loadout_hero_drop");
                 int classID = aUnit.GetUnitInfo().classID;
                 m_LoadedUnits.Add( classID );
+                DefenseSlot slot = new DefenseSlot( aUnit.GetUnitInfo().unitID, null );
+                m_HeroObjects[i] = slot;
+                aUnit.SetSelected( true );
                 Singleton<LoadingManager>.Instance.ShowSmallLoad( 1f );
                 MenuModelLoader.Load3DModel( classID, VillageManager.Instance.m_CharacterCamera, m_HeroPositions[i], Quaternion.Euler( 0f, 150f, 0f ), 0.525f, this.GetComponentInParent<Canvas>().worldCamera, this.gameObject, (GameObject go) =>
                 {
-                    Character character = aUnit.GetUnitInfo();
                     // i is the loop variable declared by the for statement. The break right after
-                    // this ensures it still holds the chosen slot when the callback runs.
-                    m_HeroObjects[i] = new DefenseSlot( character.unitID, go );
+                    // this ensures it still holds the chosen slot when the callback runs. A slot
+                    // emptied while its model loaded does not keep the model.
+                    if ( m_HeroObjects[i] == slot ) slot.m_Model = go;
+                    else Destroy( go );
                     Singleton<LoadingManager>.Instance.HideSmallLoad();
-                    aUnit.SetSelected( true );
                 } );                
                 break;
             }
