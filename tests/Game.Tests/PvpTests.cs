@@ -231,6 +231,29 @@ public class PvpTests
         }
     }
 
+    // A player at the day's last chest threshold (kills required of the data's last daily chest) is refused
+    // matchmaking with the max-kill tooltip, and again on the next try before the chest resets.
+    [Fact]
+    public void The_daily_kill_max_refuses_matchmaking_again_before_the_reset()
+    {
+        Assert.True(game.ToVillage());
+        LocalUser user = BlitzHelper.currentUser;
+        (int kills, long reset) = (user.pvpDailyKills, user.pvpChestResetTS);
+        try
+        {
+            user.pvpDailyKills = GSProperties.ByIdAsInt("daily pvp chest 3 kills required");
+            user.pvpChestResetTS = DBTimeHelper.GetCurrentDBTimestamp() + 3600;
+            Assert.False(menu_Pvp.CheckMax());
+            Assert.False(menu_Pvp.CheckMax());
+        }
+        finally
+        {
+            (user.pvpDailyKills, user.pvpChestResetTS) = (kills, reset);
+            BlitzPlayerPrefs.DeleteKey("PVPKillsMax");
+            Tooltip.Get().CloseTooltip();
+        }
+    }
+
     // A second account wears its pet on its defending hero: the team select's versus panel shows it on that
     // opponent's hero, and the opponent's unit (as the battle's end reports the opponent's pets) wears it.
     [Fact]
