@@ -64,9 +64,9 @@ public partial class IntroTutorialManager : MonoBehaviour {
 		}
 
 		BattleManager.characterTapped onCharacterTapped = delegate (BattleCharacter target) {
-			// Only a tap on a character of the locked class ends the wait. Taps on any other
-			// character are ignored here.
-			if (target.character.classID == lockSelectionClassID) {
+			// With a lock, only a tap on a character of the locked class ends the wait; with the
+			// no-lock value, a tap on any character does.
+			if (lockSelectionClassID <= 0 || target.character.classID == lockSelectionClassID) {
 				firstTap = true;
 			}
 		};
