@@ -217,8 +217,8 @@ public partial class IntroTutorialManager : MonoBehaviour {
     }
     /// <summary>
     /// A class ID of 0 or less, such as the default -10, turns off forcing or locking. The wait
-    /// ends only when a character of lockSelectionClassID is tapped. If lockClassID is not
-    /// positive, that lock comes from a value set elsewhere.
+    /// ends when a character of lockSelectionClassID is tapped, or any character while no lock is
+    /// set. If lockClassID is not positive, that lock comes from a value set elsewhere.
     /// </summary>
     private IEnumerator Battle_TapToAttackWait(Vector2 pos, string txt, int forceSelectClassID = -10, int lockClassID = -10) {
         overlay.tapToAttack.SetActive(true);
@@ -254,7 +254,7 @@ public partial class IntroTutorialManager : MonoBehaviour {
         }
         BattleManager.characterTapped tapCallback = null;
         tapCallback = (BattleCharacter target) => {
-            if (target.character.classID == lockSelectionClassID) firstTap = true;
+            if (lockSelectionClassID <= 0 || target.character.classID == lockSelectionClassID) firstTap = true;
         };
         BattleManager.onCharacterTapped += tapCallback;
         blockCharacterSelection = false;
