@@ -424,7 +424,7 @@ public class menu_FeatureShop : GameMenu, IGameMenu
 
         Singleton<AudioManager>.Instance.PlayButtonSound(AudioManager.ButtonType.GENERIC);
         GSConfirmationPopupData popup = GSStaticData<GSConfirmationPopupData>.ByID("FeatureShop_RefreshConfirm");
-        PopupManager.Instance().NewConfirmationPopup(popup, OnPaidRefreshConfirmed, null, m_Shop.RefreshCrownCost);
+        PopupManager.Instance().NewConfirmationPopup(popup, OnPaidRefreshConfirmed, null, m_Shop.RefreshCrownCost > 0 ? m_Shop.RefreshCrownCost : (m_Shop.RefreshCoinCost > 0 ? m_Shop.RefreshCoinCost : m_Shop.RefreshItemCost));
     }
 
     private void OnFreeRefreshButtonClicked()
