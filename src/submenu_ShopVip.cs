@@ -328,9 +328,11 @@ public partial class submenu_ShopVip : MonoBehaviour
 
 		// Start collecting reward rewards
 		ServerObj_Response rewardResponse = null;
-		// An unsuccessful or null response leaves rewardResponse null, so the wait below for the
-		// response keeps waiting.
+		bool responded = false;
+		// An unsuccessful or null response leaves rewardResponse null, so this reward's sequence
+		// ends once the response has come and the next reward follows.
 		Singleton<VipManager>.Instance.CollectReward(reward.id, response => {
+			responded = true;
 			if (response != null && response.success)
 			{
 				rewardResponse = response;
@@ -346,7 +348,11 @@ public partial class submenu_ShopVip : MonoBehaviour
 		// The reward tooltip stays up until the player taps, after the overlay has finished
 		// zooming in.
 		yield return new WaitUntil(() => Input.GetMouseButtonDown(0));
-		yield return new WaitWhile(() => rewardResponse == null);
+		yield return new WaitUntil(() => responded);
+		if (rewardResponse == null)
+		{
+			yield break;
+		}
 
 		// Pause particles
 		if (rewardData.IsTierReward)
