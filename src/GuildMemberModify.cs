@@ -166,10 +166,10 @@ public class GuildMemberModify : MonoBehaviour
 		var targetGuildMembership = targetMember.MemberRank;
 
 		// Ranks compare by their integer value, and a larger value means a higher rank. Only
-		// ViceLeader and above get management actions.
-		if ((int)ownerGuildMembership >= (int)GuildRank.ViceLeader)
+		// Officer and above get management actions.
+		if ((int)ownerGuildMembership >= (int)GuildRank.Officer)
 		{
-			// Viceleader and all other ranks have the ability to promote others
+			// Officers and all higher ranks have the ability to promote others
 			// Don't show the demote button if the targeted member is of equal or greater rank than you.
 			if ((int)ownerGuildMembership > (int)targetGuildMembership && targetGuildMembership != GuildRank.Goblin)
 			{
