@@ -146,7 +146,8 @@ public class ShopTests
 
     // A reached VIP tier's reward (VipReward: its multipurpose items) is collected once through VipManager; a
     // second collect of it and an unreached tier's are refused by the manager's own check (nothing sent) and by
-    // the server.
+    // the server. Then a reward collected on another device, which an answer brings while the VIP tab's collection
+    // plays: the manager refuses it (a null answer) and the collection ends after the tap, its input blocker released.
     [Fact]
     public void A_reached_vip_tier_s_reward_is_collected_once()
     {
@@ -175,5 +176,22 @@ public class ShopTests
         }
         Assert.Equal(exp + 5, ServerItems(5001));
         Assert.Equal(new[] { "vip_tier_1" }, Player.vipCollectedRewards);
+
+        answer = null;
+        if (!vip.VipData.CollectedFreeVipPoints)
+            ServerManager.Instance.SendMSG_GiveFreeVipPoints(r => answer = r); // or the tab plays the free points' story
+        game.RunUntil(() => answer != null, 10);
+        answer = null;
+        ServerManager.Instance.SendMSG_GiveVipPoints(100 - vip.VipPoints, r => answer = r);
+        Assert.True(game.RunUntil(() => answer != null && vip.VipPoints == 100, 10));
+        Player.vipCollectedRewards.Add("vip_tier_2"); // as the other device's collect left it (its items aside, which the guild's donation counts)
+        VillageManager.Instance.ButtonShop();
+        Assert.True(game.RunUntil(() => Object.FindObjectOfType<menu_Shop>() != null, 10));
+        game.RunUntil(() => false, 1.5); // the daily hero deals' reveal
+        Object.FindObjectOfType<menu_Shop>().ButtonTabClicked(5);
+        ServerManager.Instance.SendMSG_GiveVipPoints(0, r => { });
+        Assert.True(game.RunUntil(() => { StandIn.Tap(); return !Singleton<LoadingManager>.Instance.IsLoading(); }, 20));
+        Assert.True(vip.IsRewardCollected("vip_tier_2"));
+        CloseMenus();
     }
 }
