@@ -126,6 +126,57 @@ public class GuildTests
         BlitzHelper.currentUser.guild = null;
     }
 
+    // A second account founds an open guild and a third joins it; the player joins from its member view and the founder
+    // makes him an officer. The officer's tap on the plain member offers the kick and the promote (a plain member has
+    // no lower rank to be demoted to).
+    [Fact]
+    public void An_officer_is_offered_the_kick_and_promote_of_a_plain_member()
+    {
+        Assert.True(game.ToVillage());
+        GameServer.Player p = game.Server.Store.Find(BlitzHelper.currentUser.ID);
+        var accounts = new List<(ServerClient client, int userID)>();
+        for (int i = 0; i < 2; i++)
+        {
+            var client = new ServerClient();
+            JObject created = client.Send(new JObject { ["cmd"] = "user.create" });
+            client.Send(new JObject { ["cmd"] = "user.login", ["userID"] = created["userID"], ["pass"] = created["pass"] });
+            accounts.Add((client, (int)created["userID"]));
+        }
+        int guildID = (int)accounts[0].client.Send(new JObject { ["cmd"] = "guild.create", ["name"] = "Officerhall", ["titanID"] = 295 })["guildID"];
+        Assert.True((bool)accounts[1].client.Send(new JObject { ["cmd"] = "guild.joinOpenGuild", ["guildID"] = guildID })["success"]);
+
+        VillageManager.Instance.OpenMenu<menu_GuildMembers>(VillageManager.MenuType.Menu_GuildMembers, menu => menu.Setup(new Guild { guildInfo = new ServerObjects.GuildInfo { guildID = guildID } }));
+        Assert.True(game.RunUntil(() => Open<menu_GuildMembers>() != null && Open<menu_GuildMembers>().GetComponentsInChildren<GuildMemberItem>().Length == 2, 10));
+        Open<menu_GuildMembers>().OnJoinClicked();
+        Assert.True(GuildMenuLoaded());
+        Assert.True((bool)accounts[0].client.Send(new JObject { ["cmd"] = "guild.adjustRank", ["userID"] = p.userID, ["newRank"] = (int)ServerObjects.GuildRank.Officer })["success"]);
+        // The menu loads again past GuildManager's 5 s reuse of its cached guild info (once more if a refresh came between).
+        Func<bool> officer = () => BlitzHelper.currentUser.guild.GetGuildMemberByID(p.userID)?.MemberRank == ServerObjects.GuildRank.Officer;
+        for (int tries = 0; tries < 3 && !officer(); tries++)
+        {
+            Frames(6);
+            Open<menu_Guild>().LoadGuildData();
+            game.RunUntil(officer, 3);
+        }
+        Open<menu_Guild>().MembersClick();
+        GuildMemberItem row = null;
+        Assert.True(game.RunUntil(() => (row = Open<menu_GuildMembers>()?.GetComponentsInChildren<GuildMemberItem>().FirstOrDefault(r => r.GetMember().PlayerID == accounts[1].userID)) != null, 10));
+        row.OnPointerUp(null);
+        GuildMemberModify modify = Open<menu_GuildMembers>().GetComponentInChildren<GuildMemberModify>();
+        Assert.True(modify.kickButton.activeSelf);
+        Assert.True(modify.promoteButton.activeSelf);
+        Assert.False(modify.demoteButton.activeSelf);
+
+        // The village as it was: the menus closed, the player out of the guild, the guild and the accounts gone.
+        VillageManager.Instance.CloseAllMenus();
+        Singleton<GuildManager>.Instance.Leave(resp => { });
+        Assert.True(game.RunUntil(() => p.guildID == 0, 10));
+        BlitzHelper.currentUser.guild = null;
+        game.Server.Store.State.guilds.Remove(guildID);
+        foreach (var account in accounts)
+            game.Server.Store.State.players.Remove(account.userID);
+    }
+
     // The guild menu that the founding opens, loaded. GuildManager answers from its cached guild info for 5 s after a
     // request, so the village's own refresh sent just before the founding closes the new menu as guildless: then the
     // player taps the guilds button again.
