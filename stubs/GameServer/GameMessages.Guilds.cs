@@ -545,7 +545,7 @@ namespace GameServer
         [Message("guild.kickUser")]
         JObject KickUser(JObject msg)
         {
-            GuildMemberRecord me = MemberAtLeast(ViceLeader);
+            GuildMemberRecord me = MemberAtLeast(Officer);
             GuildRecord g = MyGuild;
             int userID = (int?)msg["userID"] ?? 0;
             if (me == null || !g.members.TryGetValue(userID, out GuildMemberRecord target) || target.rank >= me.rank)

@@ -130,7 +130,7 @@ public class GuildTests
     // makes him an officer. The officer's tap on the plain member offers the kick and the promote (a plain member has
     // no lower rank to be demoted to).
     [Fact]
-    public void An_officer_is_offered_the_kick_and_promote_of_a_plain_member()
+    public void An_officer_can_kick_and_promote_a_plain_member()
     {
         Assert.True(game.ToVillage());
         GameServer.Player p = game.Server.Store.Find(BlitzHelper.currentUser.ID);
@@ -166,6 +166,12 @@ public class GuildTests
         Assert.True(modify.kickButton.activeSelf);
         Assert.True(modify.promoteButton.activeSelf);
         Assert.False(modify.demoteButton.activeSelf);
+        // The kick, confirmed (the popup's no button sends it), takes the member out of the guild.
+        Open<menu_GuildMembers>().OnKick();
+        GenericPopup popup = null;
+        Assert.True(game.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GenericPopup>()) != null, 5));
+        popup.GetComponentsInChildren<UnityEngine.UI.Button>().First(b => b.name == "m_NoButton").onClick.Invoke();
+        Assert.True(game.RunUntil(() => game.Server.Store.Find(accounts[1].userID).guildID == 0, 10));
 
         // The village as it was: the menus closed, the player out of the guild, the guild and the accounts gone.
         VillageManager.Instance.CloseAllMenus();
