@@ -190,9 +190,11 @@ public class GuildTests
     {
         if (game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20))
             return true;
-        Frames(6);
         VillageManager.Instance.CloseAllMenus();
-        Frames(1);
+        // The guildless menu's chat polls were refused: their popup, which pauses the game's time, closed.
+        foreach (var popup in UnityEngine.Object.FindObjectsOfType<GenericPopup>())
+            popup.Close();
+        Frames(6);
         VillageManager.Instance.ButtonGuilds();
         return game.RunUntil(() => Open<menu_Guild>() != null && Open<menu_Guild>().guildInfoLoaded, 20);
     }
