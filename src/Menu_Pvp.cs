@@ -597,7 +597,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	public void StartMatchmaking()
 	{
 		// Blocks re-entry while an opponent request is pending. The flag is cleared by CheckMax's
-		// callback, a missing opponent, the versus menu, or OnEnable.
+		// callback, a failed request, a missing opponent, the versus menu, or OnEnable.
 		if (isMatchmaking)
 		{
 			return;
@@ -631,6 +631,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 				else
 				{
 					LoadingManager.Instance.HideSmallLoad();
+					isMatchmaking = false;
 					m_UnavailableText.SetActive(true);
 					SetupArenaAvailableGameObjects(false);
 					BrawlManager.Instance.HandleNullBrawlResponse();
@@ -945,7 +946,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	{
 		// This waits one frame before retrying, and retries each frame for as long as the brawl is
 		// missing or ended.
-		if (CachedBrawl == null || CachedBrawl.end < DBTimeHelper.GetCurrentDBTimestamp())
+		if (CachedBrawl == null || CachedBrawl.end <= DBTimeHelper.GetCurrentDBTimestamp())
 		{
 			yield return null;
 		}

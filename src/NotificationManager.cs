@@ -360,7 +360,7 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 		}
 	}
 	void QuestComplete() {
-		GSNotifications gsn = GSStaticData<GSNotifications>.ByID("LeftAppWithKeys");
+		GSNotifications gsn = GSStaticData<GSNotifications>.ByID("QuestCompleted");
 		if (gsn == null) { return; }
 
 		DateTime cooldownEnd = new DateTime(Convert.ToInt64(PlayerPrefs.GetString(NotificationType.LeaveAppWithKeys.ToString(), "0")));	//cooldown end time
@@ -372,7 +372,7 @@ public partial class NotificationManager : Singleton<NotificationManager> {
 					int timeOut = nextLeadCompletion == null ? 0 : nextLeadCompletion.endTS - (int)DBTimeHelper.GetCurrentDBTimestamp();
 					if (timeOut > 0) {
 						QueueNotification(gsn.id, timeOut);
-						PlayerPrefs.SetString("LeftAppWithKeys", DateTime.Now.AddSeconds(gsn.cooldown).ToString());
+						PlayerPrefs.SetString("QuestCompleted", DateTime.Now.AddSeconds(gsn.cooldown).ToString());
 					}
 				}
 			}

@@ -71,7 +71,6 @@ public partial class ServerManager : MonoBehaviour
             if (qty > 0)
             {
                 pendingKeys.Add(BATCHED_SERVER_KEYS[i], qty);
-                PlayerPrefs.SetInt(key, 0);
             }
         }
 
@@ -1005,7 +1004,18 @@ public partial class ServerManager : MonoBehaviour
         string keys = JsonConvert.SerializeObject(keyIDs);
         string sendString = "{\"cmd\":\"dev.addKeysWithQuantities\",\"keys\":" + keys + "}";
         Debug.LogWarning(" > sending " + sendString);
-        SendHTTPMessage("json", sendString, "devtool", null, false);
+        // The sent quantities leave the stored counts once the server has added them, so a failed
+        // send keeps them for the next one.
+        SendHTTPMessage("json", sendString, "devtool", response =>
+        {
+            if (response != null && response.success)
+            {
+                foreach (KeyValuePair<int, int> sent in keyIDs)
+                {
+                    BatchServerKey(sent.Key, -sent.Value);
+                }
+            }
+        }, false);
     }
 
     public void SendMSG_upgradeItemSlot(int unitID, int slotID)

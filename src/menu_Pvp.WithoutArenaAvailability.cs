@@ -544,11 +544,12 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 				if (resp == null || !resp.success)
 				{
 					Singleton<LoadingManager>.Instance.HideSmallLoad();
+					this.isMatchmaking = false;
 					Singleton<BrawlManager>.Instance.HandleNullBrawlResponse();
 					return;
 				}
-				// The matchmaking flag is cleared only on the error path of ShowVersusMenu; on
-				// success this menu is deactivated and OnEnable clears it.
+				// The matchmaking flag is cleared on a failed request and on the error path of
+				// ShowVersusMenu; on success this menu is deactivated and OnEnable clears it.
 				ShowVersusMenu(resp, this.placementProgress, delegate
 				{
 					this.isMatchmaking = false;
@@ -841,7 +842,7 @@ public partial class menu_Pvp : GameMenu, IGameMenu
 	{
 		// Waits a single frame and then retries, so a brawl that is still stale leads to another
 		// wait on each retry.
-		if (this.CachedBrawl == null || this.CachedBrawl.end < DBTimeHelper.GetCurrentDBTimestamp())
+		if (this.CachedBrawl == null || this.CachedBrawl.end <= DBTimeHelper.GetCurrentDBTimestamp())
 		{
 			// wait for new brawl, which should be valid season
 			yield return null;

@@ -254,6 +254,76 @@ public class PvpTests
         }
     }
 
+    // An opponent request that fails every retry (the server out of reach) shows the arena's unavailable popup,
+    // and the next try asks again.
+    [Fact]
+    public void A_failed_opponent_request_lets_matchmaking_be_tried_again()
+    {
+        Assert.True(game.ToVillage());
+        string address = Settings.serverAddress;
+        try
+        {
+            VillageManager.Instance.ButtonPvp();
+            var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
+            Assert.True(game.RunUntil(() => arena.isActiveAndEnabled, 5));
+            game.RunUntil(() => false, 1);
+            BrawlManager.Instance.ClearCachedOpponent();
+            Settings.serverAddress = "http://unreachable.example/game";
+            arena.StartMatchmaking();
+            GenericPopup popup = null;
+            Assert.True(game.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GenericPopup>()) != null, 120));
+            Settings.serverAddress = address;
+            popup.Close();
+            game.RunUntil(() => false, 1);
+            arena.StartMatchmaking();
+            Assert.True(game.RunUntil(() => UnityEngine.Object.FindObjectOfType<GenericPopup>() != null
+                || VillageManager.Instance.GetMenu<menu_PvpVersusMenu>()?.isActiveAndEnabled == true, 20));
+        }
+        finally
+        {
+            Settings.serverAddress = address;
+            foreach (var popup in UnityEngine.Object.FindObjectsOfType<GenericPopup>())
+                popup.Close();
+            VillageManager.Instance.CloseAllMenus();
+            game.RunUntil(() => false, 1);
+            BrawlManager.Instance.ClearCachedOpponent();
+        }
+    }
+
+    // Season rewards asked for in the very second that the arena's brawl ends (a player past the placement
+    // matches) wait a frame for a running brawl, and the game goes on.
+    [Fact]
+    public void Season_rewards_asked_for_as_the_brawl_ends_wait_for_a_running_brawl()
+    {
+        Assert.True(game.ToVillage());
+        var placement = DB.PvpDB.s_PlacementMatchkeys.Where(k => !BlitzHelper.currentUser.keys.ContainsKey(k)).ToList();
+        foreach (int key in placement)
+            BlitzHelper.currentUser.keys[key] = 1;
+        Brawl brawl = null;
+        long end = 0;
+        try
+        {
+            VillageManager.Instance.ButtonPvp();
+            var arena = VillageManager.Instance.GetMenu<menu_Pvp>();
+            Assert.True(game.RunUntil(() => arena.isActiveAndEnabled && (brawl = BrawlManager.Instance.GetBrawlCache()) != null, 5));
+            game.RunUntil(() => false, 1);
+            end = brawl.end;
+            brawl.end = DBTimeHelper.GetCurrentDBTimestamp();
+            arena.ShowSeasonRewards();
+            game.RunUntil(() => false, 1);
+            Assert.True(arena.isActiveAndEnabled);
+        }
+        finally
+        {
+            VillageManager.Instance.CloseAllMenus();
+            game.RunUntil(() => false, 1);
+            if (brawl != null)
+                brawl.end = end;
+            foreach (int key in placement)
+                BlitzHelper.currentUser.keys.Remove(key);
+        }
+    }
+
     // A second account wears its pet on its defending hero: the team select's versus panel shows it on that
     // opponent's hero, and the opponent's unit (as the battle's end reports the opponent's pets) wears it.
     [Fact]

@@ -92,6 +92,28 @@ public class StartTests
         Assert.True(shown && answered && hidden);
     }
 
+    // Batched keys whose send fails every retry (the server out of reach) stay stored, and the next send that
+    // reaches the server adds them to the account.
+    [Fact]
+    public void Batched_keys_whose_send_fails_are_sent_again_later()
+    {
+        Assert.True(game.ToVillage());
+        string address = Settings.serverAddress, stored = "BatchedServerKey_20";
+        int held = game.Server.Store.Find(BlitzHelper.currentUser.ID).keys.TryGetValue(20, out int n) ? n : 0;
+        ServerManager.Instance.BatchServerKey(20, 2);
+        Settings.serverAddress = "http://unreachable.example/game";
+        ServerManager.Instance.SendBatchedServerKeys();
+        GenericPopup popup = null;
+        bool failed = game.RunUntil(() => (popup = UnityEngine.Object.FindObjectOfType<GenericPopup>()) != null, 120);
+        Settings.serverAddress = address;
+        popup?.Close();
+        Assert.True(failed);
+        Assert.Equal(2, UnityEngine.PlayerPrefs.GetInt(stored, 0));
+        ServerManager.Instance.SendBatchedServerKeys();
+        Assert.True(game.RunUntil(() => UnityEngine.PlayerPrefs.GetInt(stored, 0) == 0, 10));
+        Assert.Equal(held + 2, game.Server.Store.Find(BlitzHelper.currentUser.ID).keys[20]);
+    }
+
     bool Restart()
     {
         StartSceneManager.RestartGame();
