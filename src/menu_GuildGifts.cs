@@ -72,6 +72,10 @@ public class menu_GuildGifts : GameMenu, IGameMenu
                 listItem_GuildGifts giftItem = giftObject.GetComponent<listItem_GuildGifts>();
                 giftItem.Init(gift, this, giftData);
                 this.m_Entrys.Add(giftItem);
+                if (count >= 0)
+                {
+                    count++;
+                }
                 this.activeObjects++;
             }
         }
